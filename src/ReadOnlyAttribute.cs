@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// ReadOnlyAttribute
+// Enforces read-only fields in the Inspector
+
+public class ReadOnlyAttribute : PropertyAttribute {}

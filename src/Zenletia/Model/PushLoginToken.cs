@@ -1,0 +1,9 @@
+namespace Zenletia.Model
+{
+	public class PushLoginToken
+	{
+		public string uri;
+
+		public string token;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Zenletia.Model
+{
+	public class PushNotification
+	{
+		public string channel;
+
+		public PushNotificationContent content;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zenletia.Support
+{
+    /// <summary>
+    /// Carries no behaviour of its own.
+    /// </summary>
+    public class LanguageSourceInitializer : MonoBehaviour
+    {
+    }
+}
