@@ -1,0 +1,308 @@
+// The Player: what the engine's player and the missing scene files would do (shared/DESIGN.md, "The Player").
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class PlayerOptions
+{
+    public string Server;
+    public string Scene;
+    public float Seconds = 30f;
+    public int Seed;
+    public string InputFile;
+    public bool Dump;
+    // Where Application's data folders go; a fresh temporary folder when not given.
+    public string DataFolder;
+
+    public static PlayerOptions Parse(string[] args)
+    {
+        PlayerOptions o = new PlayerOptions();
+        for (int i = 0; i < args.Length; i++)
+        {
+            string a = args[i];
+            switch (a)
+            {
+                case "--server": o.Server = Value(args, ref i); break;
+                case "--scene": o.Scene = Value(args, ref i); break;
+                case "--seconds": o.Seconds = float.Parse(Value(args, ref i), CultureInfo.InvariantCulture); break;
+                case "--seed": o.Seed = int.Parse(Value(args, ref i), CultureInfo.InvariantCulture); break;
+                case "--input": o.InputFile = Value(args, ref i); break;
+                case "--dump": o.Dump = true; break;
+                default: throw new ArgumentException("unknown option " + a);
+            }
+        }
+        return o;
+    }
+
+    static string Value(string[] args, ref int i)
+    {
+        if (i + 1 >= args.Length) throw new ArgumentException(args[i] + " needs a value");
+        return args[++i];
+    }
+}
+
+public static class Player
+{
+    public const float Step = 1f / 60f;
+    public const string BootScene = "CI";
+
+    class InputEvent
+    {
+        public float at;
+        public string[] words;
+        public int line;
+    }
+
+    static readonly List<InputEvent> script = new List<InputEvent>();
+    static GameServer.ApiServer server;
+    static bool releaseMouse;
+    static float elapsed;
+
+    public static int Run(PlayerOptions options)
+    {
+        Boot(options);
+        try
+        {
+            RunSeconds(options.Seconds);
+            if (options.Dump) Dump(Console.Out);
+        }
+        finally
+        {
+            Shutdown();
+        }
+        return 0;
+    }
+
+    // Sets up the engine, the scenes and the server and loads the first scene (it builds on the first frame).
+    public static void Boot(PlayerOptions options)
+    {
+        string folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+        Application.SetDataFolder(folder);
+        UnityEngine.Random.InitState(options.Seed);
+        elapsed = 0f;
+        releaseMouse = false;
+        script.Clear();
+        if (options.InputFile != null) ReadScript(options.InputFile);
+
+        RegisterScenes();
+        SceneManager.sceneLoaded += OnSceneLoaded;
+
+        string url = options.Server;
+        if (url == null)
+        {
+            server = GameServer.ApiServer.Start();
+            url = server.Url;
+        }
+        Console.WriteLine("[Player] game server " + url);
+        SetServerHost(url);
+
+        SceneManager.LoadScene(options.Scene ?? BootScene);
+    }
+
+    static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        Console.WriteLine("[Player] scene " + scene.name + " (" + scene.buildIndex + ")");
+    }
+
+    public static void RunSeconds(float seconds)
+    {
+        RunFrames((int)Math.Round(seconds / Step));
+    }
+
+    public static void RunFrames(int frames)
+    {
+        for (int i = 0; i < frames && !Application.quitRequested; i++)
+        {
+            FeedInput();
+            EngineLoop.Frame(Step);
+            elapsed += Step;
+        }
+    }
+
+    public static void Shutdown()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+        EngineLoop.Quit();
+        EngineLoop.Reset();
+        if (server != null) server.Stop();
+        server = null;
+    }
+
+    // ---- scenes: the root objects each scene file would hold ----
+
+    static Type GameType(string name) { return Type.GetType(name + ", Assembly-CSharp"); }
+
+    static void RegisterScenes()
+    {
+        SceneManager.RegisterScene(BootScene, BuildBoot);
+    }
+
+    // The boot scene: CI with its logo Animator and line, and the MainController.
+    static void BuildBoot()
+    {
+        Type ci = GameType("CI");
+        if (ci != null)
+        {
+            GameObject root = new GameObject("CI");
+            GameObject logo = Placeholder.Make("Logo");
+            logo.transform.SetParent(root.transform, false);
+            Animator animator = logo.AddComponent<Animator>();
+            GameObject line = Placeholder.Make("Line");
+            line.transform.SetParent(root.transform, false);
+            Component c = root.AddComponent(ci);
+            ci.GetField("valvadorAnimator").SetValue(c, animator);
+            ci.GetField("lineObject").SetValue(c, line);
+        }
+        Type main = GameType("MainController");
+        if (main != null) new GameObject("MainController").AddComponent(main);
+    }
+
+    // SharedData.gameServerHost points the game's API client at the server.
+    static void SetServerHost(string url)
+    {
+        Type shared = GameType("Zenletia.Support.SharedData");
+        if (shared == null) return;
+        PropertyInfo instance = shared.GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+        PropertyInfo host = shared.GetProperty("gameServerHost");
+        if (instance == null || host == null) return;
+        host.SetValue(instance.GetValue(null), url);
+    }
+
+    // ---- input script ----
+
+    static void ReadScript(string file)
+    {
+        string[] lines = File.ReadAllLines(file);
+        for (int i = 0; i < lines.Length; i++)
+        {
+            string line = lines[i].Trim();
+            if (line.Length == 0 || line.StartsWith("#")) continue;
+            string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length < 3 || words[0] != "at") throw new FormatException(file + ":" + (i + 1) + ": expected 'at SECONDS ACTION ...'");
+            script.Add(new InputEvent { at = float.Parse(words[1], CultureInfo.InvariantCulture), words = words, line = i + 1 });
+        }
+        script.Sort((a, b) => a.at.CompareTo(b.at));
+    }
+
+    static void FeedInput()
+    {
+        if (releaseMouse)
+        {
+            Input.SetMouse(Input.mousePosition, false);
+            releaseMouse = false;
+        }
+        while (script.Count > 0 && script[0].at <= elapsed + Step / 2f)
+        {
+            InputEvent e = script[0];
+            script.RemoveAt(0);
+            Console.WriteLine("[Player] input " + string.Join(" ", e.words, 2, e.words.Length - 2));
+            Apply(e.words);
+        }
+    }
+
+    static void Apply(string[] w)
+    {
+        switch (w[2])
+        {
+            case "tap":
+                Input.SetMouse(new Vector3(Number(w[3]), Number(w[4]), 0f), true);
+                releaseMouse = true;
+                break;
+            case "click":
+            {
+                GameObject go = GameObject.Find(w[3]);
+                if (go == null) { Console.WriteLine("[Player] click: no active object " + w[3]); break; }
+                go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                break;
+            }
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[3], true));
+                break;
+            case "call":
+            {
+                GameObject go = GameObject.Find(w[3]);
+                if (go == null) { Console.WriteLine("[Player] call: no active object " + w[3]); break; }
+                int dot = w[4].LastIndexOf('.');
+                Component c = go.GetComponent(w[4].Substring(0, dot));
+                if (c == null) { Console.WriteLine("[Player] call: no component " + w[4].Substring(0, dot) + " on " + w[3]); break; }
+                MethodInfo m = c.GetType().GetMethod(w[4].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (m == null) { Console.WriteLine("[Player] call: no method " + w[4]); break; }
+                try
+                {
+                    m.Invoke(c, null);
+                }
+                catch (TargetInvocationException ex)
+                {
+                    Debug.LogException(ex.InnerException);
+                }
+                break;
+            }
+            default:
+                throw new FormatException("unknown input action " + w[2]);
+        }
+    }
+
+    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    // ---- dump: the active objects, their components, widgets' text and sprites, screen positions ----
+
+    public static void Dump(TextWriter output)
+    {
+        output.WriteLine("[Player] scene " + SceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
+        foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            if (go.transform.parent == null) DumpObject(output, go, 0);
+    }
+
+    static void DumpObject(TextWriter output, GameObject go, int depth)
+    {
+        if (!go.activeInHierarchy) return;
+        StringBuilder sb = new StringBuilder();
+        sb.Append(' ', depth * 2).Append(go.name).Append(' ').Append(ScreenPosition(go.transform.position));
+        List<string> parts = new List<string>();
+        foreach (Component c in go.GetComponents<Component>())
+        {
+            if (c is Transform) continue;
+            string part = c.GetType().Name;
+            string text = Member(c, "text");
+            string sprite = Member(c, "spriteName");
+            if (text != null) part += " text=\"" + text.Replace("\n", "\\n") + "\"";
+            if (sprite != null) part += " sprite=" + sprite;
+            parts.Add(part);
+        }
+        if (parts.Count > 0) sb.Append(" [").Append(string.Join(", ", parts)).Append(']');
+        output.WriteLine(sb.ToString());
+        foreach (Transform child in go.transform)
+            DumpObject(output, child.gameObject, depth + 1);
+    }
+
+    static string Member(Component c, string name)
+    {
+        Type t = c.GetType();
+        PropertyInfo p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
+        if (p != null && p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0) return (string)p.GetValue(c);
+        FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public);
+        if (f != null && f.FieldType == typeof(string)) return (string)f.GetValue(c);
+        return null;
+    }
+
+    // Screen position through the main camera when the engine has one, else the world position.
+    static string ScreenPosition(Vector3 world)
+    {
+        Type cameraType = typeof(GameObject).Assembly.GetType("UnityEngine.Camera");
+        object camera = cameraType == null ? null : cameraType.GetProperty("main", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
+        MethodInfo toScreen = cameraType?.GetMethod("WorldToScreenPoint", new Type[] { typeof(Vector3) });
+        if (camera != null && toScreen != null)
+        {
+            Vector3 s = (Vector3)toScreen.Invoke(camera, new object[] { world });
+            return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
+        }
+        return string.Format(CultureInfo.InvariantCulture, "world({0:F2},{1:F2},{2:F2})", world.x, world.y, world.z);
+    }
+}

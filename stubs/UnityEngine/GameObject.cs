@@ -1,0 +1,365 @@
+// Stand-in for the engine's GameObject: components, active state, tags, lookup and messages.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        static readonly List<GameObject> live = new List<GameObject>();
+
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfRaw = true;
+        internal bool dontDestroyOnLoad;
+        internal bool isPlaceholder;
+        internal int placeholderDepth;
+        internal bool isAsset;
+        Transform transformRef;
+
+        public GameObject() : this("New Game Object") { }
+
+        public GameObject(string name) : this(name, true) { }
+
+        public GameObject(string name, params Type[] components) : this(name, true)
+        {
+            foreach (Type t in components) AddComponent(t);
+        }
+
+        internal GameObject(string name, bool wake)
+        {
+            this.name = name;
+            tag = "Untagged";
+            transformRef = new Transform();
+            transformRef.Attach(this);
+            live.Add(this);
+            EngineLoop.NoteCreated(this);
+        }
+
+        internal static List<GameObject> AllLive() { return new List<GameObject>(live); }
+
+        public Transform transform { get { return transformRef; } }
+
+        public GameObject gameObject { get { return this; } }
+
+        public string tag { get; set; }
+
+        public int layer { get; set; }
+
+        public bool CompareTag(string tag) { return this.tag == tag; }
+
+        public bool activeSelf { get { return activeSelfRaw; } }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || isAsset || !activeSelfRaw) return false;
+                Transform p = transformRef.parent;
+                return p == null || p.gameObject.activeInHierarchy;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfRaw == value) return;
+            activeSelfRaw = value;
+            Lifecycle.Refresh(this);
+        }
+
+        // ---- components ----
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type componentType)
+        {
+            foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (t != null && !t.IsAbstract && GetComponentNoCreate(t) == null) AddComponent(t);
+            }
+            Component c = (Component)Activator.CreateInstance(componentType, true);
+            c.Attach(this);
+            if (isPlaceholder) Placeholder.FillFields(c, this);
+            Lifecycle.Refresh(this);
+            return c;
+        }
+
+        internal Component GetComponentNoCreate(Type type)
+        {
+            foreach (Component c in components)
+                if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type)
+        {
+            Component c = GetComponentNoCreate(type);
+            if (c == null && isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+                c = AddComponent(type);
+            return c;
+        }
+
+        public Component GetComponent(string type)
+        {
+            foreach (Component c in components)
+                if (c.GetType().Name == type && !c.destroyed) return c;
+            return null;
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = (T)(object)GetComponentNoCreate(typeof(T));
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            List<T> result = new List<T>();
+            foreach (Component c in components)
+                if (c is T && !c.destroyed) result.Add((T)(object)c);
+            return result.ToArray();
+        }
+
+        public Component[] GetComponents(Type type)
+        {
+            List<Component> result = new List<Component>();
+            foreach (Component c in components)
+                if (type.IsInstanceOfType(c) && !c.destroyed) result.Add(c);
+            return result.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+        public T GetComponentInChildren<T>(bool includeInactive)
+        {
+            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        }
+
+        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
+
+        public Component GetComponentInChildren(Type type, bool includeInactive)
+        {
+            Component found = FindInChildren(this, type, includeInactive);
+            if (found == null && isPlaceholder) found = GetComponent(type);
+            return found;
+        }
+
+        static Component FindInChildren(GameObject go, Type type, bool includeInactive)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return null;
+            Component c = go.GetComponentNoCreate(type);
+            if (c != null) return c;
+            foreach (Transform child in go.transform.children)
+            {
+                c = FindInChildren(child.gameObject, type, includeInactive);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            List<T> result = new List<T>();
+            foreach (Component c in GetComponentsInChildren(typeof(T), includeInactive)) result.Add((T)(object)c);
+            return result.ToArray();
+        }
+
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
+        {
+            result.Clear();
+            result.AddRange(GetComponentsInChildren<T>(includeInactive));
+        }
+
+        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+        {
+            List<Component> result = new List<Component>();
+            CollectInChildren(this, type, includeInactive, result);
+            return result.ToArray();
+        }
+
+        static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> result)
+        {
+            if (!includeInactive && !go.activeInHierarchy) return;
+            foreach (Component c in go.components)
+                if (type.IsInstanceOfType(c) && !c.destroyed) result.Add(c);
+            foreach (Transform child in go.transform.children)
+                CollectInChildren(child.gameObject, type, includeInactive, result);
+        }
+
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
+
+        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
+
+        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+
+        public Component GetComponentInParent(Type type, bool includeInactive)
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (!includeInactive && !t.gameObject.activeInHierarchy && t.gameObject != this) continue;
+                Component c = t.gameObject.GetComponentNoCreate(type);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
+        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
+
+        public T[] GetComponentsInParent<T>(bool includeInactive)
+        {
+            List<T> result = new List<T>();
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+                foreach (Component c in t.gameObject.components)
+                    if (c is T && !c.destroyed) result.Add((T)(object)c);
+            }
+            return result.ToArray();
+        }
+
+        // ---- lookup ----
+
+        public static GameObject Find(string name)
+        {
+            if (string.IsNullOrEmpty(name)) return null;
+            bool rooted = name.StartsWith("/");
+            string path = rooted ? name.Substring(1) : name;
+            int slash = path.IndexOf('/');
+            string first = slash < 0 ? path : path.Substring(0, slash);
+            string rest = slash < 0 ? null : path.Substring(slash + 1);
+            foreach (GameObject go in live)
+            {
+                if (go.destroyed || go.name != first || !go.activeInHierarchy) continue;
+                if (rooted && go.transform.parent != null) continue;
+                if (rest == null) return go;
+                Transform t = go.transform.FindNoCreate(rest);
+                if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+            }
+            return null;
+        }
+
+        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            foreach (GameObject go in live)
+                if (!go.destroyed && go.activeInHierarchy && go.tag == tag) return go;
+            return null;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag)
+        {
+            List<GameObject> result = new List<GameObject>();
+            foreach (GameObject go in live)
+                if (!go.destroyed && go.activeInHierarchy && go.tag == tag) result.Add(go);
+            return result.ToArray();
+        }
+
+        // ---- messages ----
+
+        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = Deliver(methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
+
+        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+
+        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            for (Transform t = transform; t != null; t = t.parent)
+                received |= t.gameObject.Deliver(methodName, value);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+
+        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+
+        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+        {
+            bool received = Broadcast(this, methodName, parameter);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+        }
+
+        static bool Broadcast(GameObject go, string methodName, object parameter)
+        {
+            if (!go.activeInHierarchy) return false;
+            bool received = go.Deliver(methodName, parameter);
+            foreach (Transform child in go.transform.children.ToArray())
+                received |= Broadcast(child.gameObject, methodName, parameter);
+            return received;
+        }
+
+        // Calls the method on every script of this object that defines it; messages reach active objects only.
+        internal bool Deliver(string methodName, object value)
+        {
+            if (!activeInHierarchy) return false;
+            bool received = false;
+            foreach (Component c in components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb == null || mb.destroyed) continue;
+                MethodInfo m = Lifecycle.FindMessage(mb.GetType(), methodName, value);
+                if (m == null) continue;
+                received = true;
+                object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
+                Lifecycle.Invoke(mb, m, args);
+            }
+            return received;
+        }
+
+        // ---- destroy ----
+
+        internal override void DestroyNow()
+        {
+            if (destroyed) return;
+            bool wasActive = activeInHierarchy;
+            activeSelfRaw = false;
+            if (wasActive) Lifecycle.Refresh(this);
+            foreach (Transform child in transformRef.children.ToArray())
+                child.gameObject.DestroyNow();
+            foreach (Component c in components.ToArray())
+                c.DestroyComponent();
+            Transform parent = transformRef.parent;
+            if (parent != null) parent.children.Remove(transformRef);
+            live.Remove(this);
+            destroyed = true;
+        }
+    }
+
+    public enum SendMessageOptions
+    {
+        RequireReceiver = 0,
+        DontRequireReceiver = 1
+    }
+}

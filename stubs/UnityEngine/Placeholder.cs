@@ -1,0 +1,110 @@
+// Stand-in for missing art and layout: a blank GameObject that makes, on first lookup, the children and components asked of it.
+using System;
+using System.Collections;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Placeholder
+    {
+        const int MaxDepth = 4;
+
+        // A blank object in the scene standing for what a designer made (a scene's content).
+        public static GameObject Make(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.isPlaceholder = true;
+            return go;
+        }
+
+        // A blank prefab: not in the scene (no messages, not found) until instantiated.
+        public static GameObject MakeAsset(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.isPlaceholder = true;
+            go.isAsset = true;
+            return go;
+        }
+
+        public static bool IsPlaceholder(GameObject go) { return go != null && go.isPlaceholder; }
+
+        internal static Transform MakeChild(Transform parent, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.isPlaceholder = true;
+            child.placeholderDepth = parent.gameObject.placeholderDepth + 1;
+            child.layer = parent.gameObject.layer;
+            child.transform.SetParent(parent, false);
+            return child.transform;
+        }
+
+        // What the engine would have deserialized: blank objects for the references, empty collections.
+        internal static void FillFields(Component c, GameObject go)
+        {
+            Fill(c, c.GetType(), go, go.placeholderDepth);
+        }
+
+        static void Fill(object target, Type type, GameObject go, int depth)
+        {
+            for (Type t = type; t != null && t.Assembly != typeof(Object).Assembly && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+                    if (f.GetValue(target) != null) continue;
+                    object value = Blank(f, go, depth);
+                    if (value != null) f.SetValue(target, value);
+                }
+            }
+        }
+
+        static object Blank(FieldInfo f, GameObject go, int depth)
+        {
+            Type ft = f.FieldType;
+            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) return Activator.CreateInstance(ft);
+            if (ft == typeof(string)) return "";
+            if (depth >= MaxDepth || f.IsDefined(typeof(HideInInspector), true)) return null;
+            if (ft == typeof(GameObject)) return MakeChild(go.transform, f.Name).gameObject;
+            if (ft == typeof(Transform)) return MakeChild(go.transform, f.Name);
+            if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract) return MakeChild(go.transform, f.Name).gameObject.GetComponent(ft);
+            if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false)
+                && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                object inner = Activator.CreateInstance(ft, true);
+                Fill(inner, ft, go, depth + 1);
+                return inner;
+            }
+            return null;
+        }
+
+        // A blank asset of a type that isn't a GameObject or component (a texture, a clip): its plain constructor.
+        internal static Object BlankAsset(Type type, string name)
+        {
+            if (type.IsAbstract)
+            {
+                foreach (Type t in typeof(Object).Assembly.GetTypes())
+                    if (type.IsAssignableFrom(t) && !t.IsAbstract) { type = t; break; }
+                if (type.IsAbstract) return null;
+            }
+            Object o = null;
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                o = (Object)Activator.CreateInstance(type, true);
+            else
+            {
+                foreach (ConstructorInfo ctor in type.GetConstructors())
+                {
+                    ParameterInfo[] ps = ctor.GetParameters();
+                    if (ps.Length == 0 || Array.Exists(ps, p => p.ParameterType != typeof(int))) continue;
+                    object[] args = new object[ps.Length];
+                    for (int i = 0; i < args.Length; i++) args[i] = 2;
+                    o = (Object)ctor.Invoke(args);
+                    break;
+                }
+            }
+            if (o != null) o.name = name;
+            return o;
+        }
+    }
+}

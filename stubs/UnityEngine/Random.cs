@@ -1,0 +1,31 @@
+// Stand-in for the engine's Random: one seedable generator (the Player's --seed).
+namespace UnityEngine
+{
+    public static class Random
+    {
+        static System.Random generator = new System.Random(0);
+
+        public static void InitState(int seed) { generator = new System.Random(seed); }
+
+        public static float value { get { return (float)generator.NextDouble(); } }
+
+        // Float range includes max, int range excludes max, as the engine's.
+        public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
+
+        public static int Range(int min, int max)
+        {
+            if (max <= min) return min;
+            return generator.Next(min, max);
+        }
+
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                double angle = generator.NextDouble() * 2.0 * System.Math.PI;
+                double radius = System.Math.Sqrt(generator.NextDouble());
+                return new Vector2((float)(radius * System.Math.Cos(angle)), (float)(radius * System.Math.Sin(angle)));
+            }
+        }
+    }
+}

@@ -1,0 +1,150 @@
+// Stand-in for the engine's scene management: scenes are built by builders that the Player registers by name.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single = 0,
+        Additive = 1
+    }
+
+    public struct Scene
+    {
+        readonly string sceneName;
+        readonly int index;
+
+        internal Scene(string name, int buildIndex)
+        {
+            sceneName = name;
+            index = buildIndex;
+        }
+
+        public string name { get { return sceneName; } }
+
+        public int buildIndex { get { return index; } }
+
+        public bool isLoaded { get { return sceneName != null; } }
+
+        public bool IsValid() { return sceneName != null; }
+
+        public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName && a.index == b.index; }
+
+        public static bool operator !=(Scene a, Scene b) { return !(a == b); }
+
+        public override bool Equals(object other) { return other is Scene && this == (Scene)other; }
+
+        public override int GetHashCode() { return (sceneName ?? "").GetHashCode() ^ index; }
+    }
+
+    public static class SceneManager
+    {
+        class PendingLoad
+        {
+            public string name;
+            public int index;
+            public LoadSceneMode mode;
+            public AsyncOperation operation;
+        }
+
+        static readonly List<string> names = new List<string>();
+        static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
+        static readonly List<PendingLoad> pending = new List<PendingLoad>();
+        static Scene active;
+
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+        // The Player's part: the objects a scene holds, built when it loads. Build index = order of registration.
+        public static void RegisterScene(string name, Action build)
+        {
+            if (!names.Contains(name)) names.Add(name);
+            builders[name] = build;
+        }
+
+        public static int sceneCountInBuildSettings { get { return names.Count; } }
+
+        public static Scene GetActiveScene() { return active; }
+
+        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, names.IndexOf(sceneName), mode); }
+
+        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
+
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(NameOf(sceneBuildIndex), sceneBuildIndex, mode); }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, names.IndexOf(sceneName), mode); }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
+
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(NameOf(sceneBuildIndex), sceneBuildIndex, mode); }
+
+        static string NameOf(int index)
+        {
+            if (index < 0 || index >= names.Count) throw new ArgumentException("Scene with build index " + index + " is not in the build.");
+            return names[index];
+        }
+
+        // A load takes effect at the start of the next frame; an async one waits for allowSceneActivation.
+        static AsyncOperation Queue(string name, int index, LoadSceneMode mode)
+        {
+            PendingLoad p = new PendingLoad { name = name, index = index, mode = mode, operation = new AsyncOperation() };
+            pending.Add(p);
+            return p.operation;
+        }
+
+        internal static void ProcessPending()
+        {
+            while (pending.Count > 0)
+            {
+                PendingLoad p = pending[0];
+                if (!p.operation.allowSceneActivation)
+                {
+                    p.operation.progress = 0.9f;
+                    return;
+                }
+                pending.RemoveAt(0);
+                Load(p.name, p.index, p.mode);
+                p.operation.Complete();
+            }
+        }
+
+        static void Load(string name, int index, LoadSceneMode mode)
+        {
+            if (mode == LoadSceneMode.Single)
+            {
+                foreach (GameObject go in GameObject.AllLive())
+                    if (!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad && !go.isAsset) go.DestroyNow();
+            }
+            Scene scene = new Scene(name, index);
+            if (mode == LoadSceneMode.Single) active = scene;
+            Action build;
+            builders.TryGetValue(name, out build);
+            EngineLoop.HoldAwake();
+            try
+            {
+                if (build != null) build();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            finally
+            {
+                EngineLoop.ReleaseAwake();
+            }
+            Time.LevelLoaded();
+            EngineLoop.SendToAll("OnLevelWasLoaded", index);
+            if (sceneLoaded != null) sceneLoaded(scene, mode);
+        }
+
+        internal static void Reset()
+        {
+            pending.Clear();
+            active = default(Scene);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+// Stand-in for the engine's Time: simulated time advanced by the Player's frame step.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; private set; }
+        public static float deltaTime { get; private set; }
+        public static float unscaledTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
+        public static float realtimeSinceStartup { get; private set; }
+        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime { get { return time; } }
+        public static int frameCount { get; private set; }
+
+        static float levelLoadTime;
+
+        internal static void Advance(float step)
+        {
+            frameCount++;
+            unscaledDeltaTime = step;
+            unscaledTime += step;
+            realtimeSinceStartup += step;
+            deltaTime = step * timeScale;
+            time += deltaTime;
+        }
+
+        internal static void LevelLoaded() { levelLoadTime = time; }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+}
