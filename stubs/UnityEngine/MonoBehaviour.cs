@@ -89,6 +89,7 @@ namespace UnityEngine
     {
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Dictionary<(Type, string), MethodInfo> plain = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, Type), MethodInfo> messages = new Dictionary<(Type, string, Type), MethodInfo>();
 
         // A parameterless method of that name, declared on the type or a base (any access), as the engine finds it.
         internal static MethodInfo Find(Type type, string name)
@@ -108,6 +109,14 @@ namespace UnityEngine
 
         // A method for SendMessage: no parameter, or one that takes the value.
         internal static MethodInfo FindMessage(Type type, string name, object value)
+        {
+            MethodInfo m;
+            var key = (type, name, value == null ? null : value.GetType());
+            if (!messages.TryGetValue(key, out m)) messages[key] = m = SearchMessage(type, name, value);
+            return m;
+        }
+
+        static MethodInfo SearchMessage(Type type, string name, object value)
         {
             MethodInfo noArg = null;
             for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)

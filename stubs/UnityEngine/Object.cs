@@ -122,12 +122,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsAssignableFrom(typeof(GameObject))) { result.Add(go); continue; }
                 foreach (Component c in go.components)
-                {
-                    if (!type.IsInstanceOfType(c)) continue;
-                    Behaviour b = c as Behaviour;
-                    if (b != null && !b.enabled) continue;
-                    result.Add(c);
-                }
+                    if (type.IsInstanceOfType(c)) result.Add(c);
             }
             return result.ToArray();
         }
@@ -280,21 +275,38 @@ namespace UnityEngine
             return go;
         }
 
+        // What the engine's copy carries: the serialized fields of scripts (public or [SerializeField], of a
+        // serializable type), the whole state of the engine's own components. Other fields keep their initial values.
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             for (Type type = from.GetType(); type != null && type != typeof(Component) && type != typeof(Object); type = type.BaseType)
             {
+                bool engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly && f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
-                    object value = f.GetValue(from);
-                    f.SetValue(to, Remap(value, map));
+                    if (f.IsInitOnly) continue;
+                    if (!engineType && !IsSerialized(f)) continue;
+                    f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
-            Behaviour b = to as Behaviour;
-            if (b != null) b.enabledRaw = ((Behaviour)from).enabledRaw;
             MonoBehaviour mb = to as MonoBehaviour;
             if (mb != null) mb.ResetLifecycle();
+        }
+
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            if (f.IsStatic || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;
+            return IsSerializableType(f.FieldType);
+        }
+
+        static bool IsSerializableType(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
+            if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
+            return !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly;
         }
 
         static object Remap(object value, Dictionary<Object, Object> map)
