@@ -62,6 +62,7 @@ public static class Player
     static GameServer.ApiServer server;
     static bool releaseMouse;
     static float elapsed;
+    static string madeFolder;
 
     public static int Run(PlayerOptions options)
     {
@@ -81,7 +82,8 @@ public static class Player
     // Sets up the engine, the scenes and the server and loads the first scene (it builds on the first frame).
     public static void Boot(PlayerOptions options)
     {
-        string folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+        string folder = options.DataFolder;
+        if (folder == null) folder = madeFolder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
         Application.SetDataFolder(folder);
         UnityEngine.Random.InitState(options.Seed);
         elapsed = 0f;
@@ -114,6 +116,18 @@ public static class Player
         RunFrames((int)Math.Round(seconds / Step));
     }
 
+    // Runs frames until the condition holds or the time is up; tells whether it held.
+    public static bool RunUntil(Func<bool> condition, float maxSeconds)
+    {
+        int frames = (int)Math.Round(maxSeconds / Step);
+        for (int i = 0; i < frames && !Application.quitRequested; i++)
+        {
+            if (condition()) return true;
+            RunFrames(1);
+        }
+        return condition();
+    }
+
     public static void RunFrames(int frames)
     {
         for (int i = 0; i < frames && !Application.quitRequested; i++)
@@ -131,6 +145,8 @@ public static class Player
         EngineLoop.Reset();
         if (server != null) server.Stop();
         server = null;
+        if (madeFolder != null && Directory.Exists(madeFolder)) Directory.Delete(madeFolder, true);
+        madeFolder = null;
     }
 
     // ---- scenes: the root objects each scene file would hold ----

@@ -16,15 +16,11 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get { return true; } }
 
-        // Every log line, with its type (the Player and Application.logMessageReceived read it).
-        internal static event Action<string, string, LogType> LogWritten;
-
         static void Write(LogType type, string message, string stackTrace)
         {
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
             Console.Out.WriteLine(prefix + message);
             if (!string.IsNullOrEmpty(stackTrace) && type == LogType.Exception) Console.Out.WriteLine(stackTrace);
-            if (LogWritten != null) LogWritten(message, stackTrace ?? "", type);
         }
 
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }

@@ -54,6 +54,7 @@ namespace UnityEngine
             StepCoroutines(CoroutinePhase.Update);
             CallAll("LateUpdate");
             ProcessDestroys();
+            CallAll("OnGUI");
             StepCoroutines(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
         }

@@ -49,7 +49,7 @@ namespace UnityEngine
         {
             if (gameObject == null || !gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine c = new Coroutine(this, routine, methodName);
