@@ -280,7 +280,7 @@ public static class Player
     {
         if (!go.activeInHierarchy) return;
         StringBuilder sb = new StringBuilder();
-        sb.Append(' ', depth * 2).Append(go.name).Append(' ').Append(ScreenPosition(go.transform.position));
+        sb.Append(' ', depth * 2).Append(go.name).Append(' ').Append(ScreenPosition(go));
         List<string> parts = new List<string>();
         foreach (Component c in go.GetComponents<Component>())
         {
@@ -308,16 +308,22 @@ public static class Player
         return null;
     }
 
-    // Screen position through the main camera when the engine has one, else the world position.
-    static string ScreenPosition(Vector3 world)
+    // Screen position through the first camera that draws the object's layer, else the world position.
+    static string ScreenPosition(GameObject go)
     {
+        Vector3 world = go.transform.position;
         Type cameraType = typeof(GameObject).Assembly.GetType("UnityEngine.Camera");
-        object camera = cameraType == null ? null : cameraType.GetProperty("main", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-        MethodInfo toScreen = cameraType?.GetMethod("WorldToScreenPoint", new Type[] { typeof(Vector3) });
-        if (camera != null && toScreen != null)
+        if (cameraType != null)
         {
-            Vector3 s = (Vector3)toScreen.Invoke(camera, new object[] { world });
-            return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
+            PropertyInfo mask = cameraType.GetProperty("cullingMask");
+            MethodInfo toScreen = cameraType.GetMethod("WorldToScreenPoint", new Type[] { typeof(Vector3) });
+            foreach (UnityEngine.Object camera in UnityEngine.Object.FindObjectsOfType(cameraType))
+            {
+                if (mask == null || toScreen == null || (camera is Behaviour && !((Behaviour)camera).enabled)) continue;
+                if ((((int)mask.GetValue(camera)) & (1 << go.layer)) == 0) continue;
+                Vector3 s = (Vector3)toScreen.Invoke(camera, new object[] { world });
+                return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
+            }
         }
         return string.Format(CultureInfo.InvariantCulture, "world({0:F2},{1:F2},{2:F2})", world.x, world.y, world.z);
     }
