@@ -96,9 +96,11 @@ namespace UnityEngine.SceneManagement
             return p.operation;
         }
 
+        // Loads asked for while a scene loads wait for the next frame.
         internal static void ProcessPending()
         {
-            while (pending.Count > 0)
+            int count = pending.Count;
+            for (int i = 0; i < count && pending.Count > 0; i++)
             {
                 PendingLoad p = pending[0];
                 if (!p.operation.allowSceneActivation)
