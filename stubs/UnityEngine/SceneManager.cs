@@ -68,7 +68,7 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, names.IndexOf(sceneName), mode); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, IndexOf(sceneName), mode); }
 
         public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
 
@@ -76,11 +76,18 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, names.IndexOf(sceneName), mode); }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, IndexOf(sceneName), mode); }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(NameOf(sceneBuildIndex), sceneBuildIndex, mode); }
+
+        // A scene the Player has no builder for is an empty placeholder scene, next in the build.
+        static int IndexOf(string name)
+        {
+            if (!names.Contains(name)) names.Add(name);
+            return names.IndexOf(name);
+        }
 
         static string NameOf(int index)
         {
