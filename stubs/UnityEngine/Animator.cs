@@ -5,21 +5,9 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal string stateName;
         internal float time;
-        internal float stateSpeed;
 
         public float normalizedTime { get { return time; } }
-
-        public float length { get { return 1f; } }
-
-        public float speed { get { return stateSpeed; } }
-
-        public bool loop { get { return false; } }
-
-        public int shortNameHash { get { return Animator.StringToHash(stateName ?? ""); } }
-
-        public bool IsName(string name) { return name == stateName || (stateName != null && stateName.EndsWith("." + name)); }
     }
 
     public class Animator : Behaviour
@@ -67,33 +55,16 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo { stateName = state, time = elapsed, stateSpeed = speed };
+            return new AnimatorStateInfo { time = elapsed };
         }
 
         public void SetTrigger(string name) { parameters[name] = true; }
 
-        public void ResetTrigger(string name) { parameters.Remove(name); }
-
         public void SetBool(string name, bool value) { parameters[name] = value; }
-
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool && (bool)v; }
 
         public void SetInteger(string name, int value) { parameters[name] = value; }
 
-        public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int ? (int)v : 0; }
-
         public void SetFloat(string name, float value) { parameters[name] = value; }
 
-        public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-
-        public static int StringToHash(string name)
-        {
-            unchecked
-            {
-                int h = (int)2166136261;
-                foreach (char c in name) h = (h ^ c) * 16777619;
-                return h;
-            }
-        }
     }
 }

@@ -47,8 +47,6 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static bool isPlaying { get { return true; } }
         public static string persistentDataPath { get { return Path.Combine(root, "persistent"); } }
         public static string temporaryCachePath { get { return Path.Combine(root, "cache"); } }

@@ -50,17 +50,11 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
         public T GetComponentInParent<T>(bool includeInactive) { return owner.GetComponentInParent<T>(includeInactive); }
         public Component GetComponentInParent(Type type) { return owner.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>() { return owner.GetComponentsInParent<T>(); }
-        public T[] GetComponentsInParent<T>(bool includeInactive) { return owner.GetComponentsInParent<T>(includeInactive); }
 
         public void SendMessage(string methodName) { owner.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
         public void SendMessage(string methodName, SendMessageOptions options) { owner.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-        public void SendMessageUpwards(string methodName) { owner.SendMessageUpwards(methodName); }
-        public void SendMessageUpwards(string methodName, object value) { owner.SendMessageUpwards(methodName, value); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { owner.SendMessageUpwards(methodName, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { owner.SendMessageUpwards(methodName, value, options); }
         public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
         public void BroadcastMessage(string methodName, object parameter) { owner.BroadcastMessage(methodName, parameter); }
         public void BroadcastMessage(string methodName, SendMessageOptions options) { owner.BroadcastMessage(methodName, options); }
@@ -104,9 +98,5 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
-        {
-            get { return enabledRaw && gameObject != null && gameObject.activeInHierarchy; }
-        }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
 
         static void Write(LogType type, string message, string stackTrace)
         {

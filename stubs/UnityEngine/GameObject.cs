@@ -216,20 +216,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive)
-        {
-            List<T> result = new List<T>();
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
-                foreach (Component c in t.gameObject.components)
-                    if (c is T && !c.destroyed) result.Add((T)(object)c);
-            }
-            return result.ToArray();
-        }
-
         // ---- lookup ----
 
         public static GameObject Find(string name)
@@ -279,21 +265,6 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = Deliver(methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            for (Transform t = transform; t != null; t = t.parent)
-                received |= t.gameObject.Deliver(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }

@@ -19,10 +19,6 @@ namespace UnityEngine
             started = false;
         }
 
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message) { Debug.Log(message); }
-
         // ---- coroutines ----
 
         public Coroutine StartCoroutine(IEnumerator routine)

@@ -36,7 +36,6 @@ namespace UnityEngine
                 string key = Uri.UnescapeDataString(parts[1]);
                 string value = Uri.UnescapeDataString(parts[2]);
                 if (parts[0] == "i") values[key] = int.Parse(value, CultureInfo.InvariantCulture);
-                else if (parts[0] == "f") values[key] = float.Parse(value, CultureInfo.InvariantCulture);
                 else values[key] = value;
             }
         }
@@ -47,7 +46,7 @@ namespace UnityEngine
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, object> kv in values)
             {
-                string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+                string type = kv.Value is int ? "i" : "s";
                 string value = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
                 sb.Append(type).Append('\t').Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(Uri.EscapeDataString(value)).Append('\n');
             }
@@ -59,11 +58,7 @@ namespace UnityEngine
 
         public static void DeleteKey(string key) { Values.Remove(key); }
 
-        public static void DeleteAll() { Values.Clear(); }
-
         public static void SetInt(string key, int value) { Values[key] = value; }
-
-        public static void SetFloat(string key, float value) { Values[key] = value; }
 
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 
@@ -73,14 +68,6 @@ namespace UnityEngine
         {
             object v;
             return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-        }
-
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object v;
-            return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
         }
 
         public static string GetString(string key) { return GetString(key, ""); }

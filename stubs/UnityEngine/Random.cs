@@ -18,14 +18,5 @@ namespace UnityEngine
             return generator.Next(min, max);
         }
 
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = generator.NextDouble() * 2.0 * System.Math.PI;
-                double radius = System.Math.Sqrt(generator.NextDouble());
-                return new Vector2((float)(radius * System.Math.Cos(angle)), (float)(radius * System.Math.Sin(angle)));
-            }
-        }
     }
 }

@@ -25,8 +25,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return index; } }
 
-        public bool isLoaded { get { return sceneName != null; } }
-
         public bool IsValid() { return sceneName != null; }
 
         public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName && a.index == b.index; }
@@ -61,8 +59,6 @@ namespace UnityEngine.SceneManagement
             if (!names.Contains(name)) names.Add(name);
             builders[name] = build;
         }
-
-        public static int sceneCountInBuildSettings { get { return names.Count; } }
 
         public static Scene GetActiveScene() { return active; }
 
@@ -145,7 +141,6 @@ namespace UnityEngine.SceneManagement
             {
                 EngineLoop.ReleaseAwake();
             }
-            Time.LevelLoaded();
             EngineLoop.SendToAll("OnLevelWasLoaded", index);
             if (sceneLoaded != null) sceneLoaded(scene, mode);
         }

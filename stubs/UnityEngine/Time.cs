@@ -8,13 +8,9 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime { get { return time; } }
         public static int frameCount { get; private set; }
-
-        static float levelLoadTime;
 
         internal static void Advance(float step)
         {
@@ -26,11 +22,9 @@ namespace UnityEngine
             time += deltaTime;
         }
 
-        internal static void LevelLoaded() { levelLoadTime = time; }
-
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = levelLoadTime = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             timeScale = 1f;
             frameCount = 0;
         }

@@ -117,8 +117,6 @@ namespace UnityEngine
             return t;
         }
 
-        public Transform FindChild(string n) { return Find(n); }
-
         internal Transform FindNoCreate(string n)
         {
             Transform t = this;
@@ -188,8 +186,6 @@ namespace UnityEngine
             get { return parentRef == null ? localScl : Vector3.Scale(parentRef.lossyScale, localScl); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
@@ -200,8 +196,6 @@ namespace UnityEngine
             return parentRef == null ? local : parentRef.TransformPoint(local);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = parentRef == null ? p : parentRef.InverseTransformPoint(p);
@@ -209,11 +203,7 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public Vector3 TransformVector(Vector3 v)
         {
@@ -236,8 +226,6 @@ namespace UnityEngine
             else position += TransformDirection(translation);
         }
 
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
         public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
 
         public void Rotate(Vector3 eulers, Space relativeTo)
@@ -247,8 +235,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
         public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -257,10 +243,6 @@ namespace UnityEngine
             if (relativeTo == Space.Self) localRot = localRot * q;
             else rotation = q * rotation;
         }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-
-        public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }
 
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 
