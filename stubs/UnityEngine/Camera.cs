@@ -1,0 +1,69 @@
+// Stand-in for the engine's camera: an orthographic camera over the 720 x 1280 screen, converting between screen, viewport and world; nothing is drawn.
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public bool orthographic { get; set; } = true;
+        public float orthographicSize { get; set; } = 5f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+
+        // The enabled camera of an active object tagged MainCamera.
+        public static Camera main
+        {
+            get
+            {
+                foreach (Camera c in FindObjectsOfType<Camera>())
+                    if (c.CompareTag("MainCamera")) return c;
+                return null;
+            }
+        }
+
+        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
+
+        public Rect pixelRect
+        {
+            get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
+        }
+
+        public int pixelWidth { get { return (int)pixelRect.width; } }
+        public int pixelHeight { get { return (int)pixelRect.height; } }
+        public float aspect { get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } }
+
+        // Viewport: (0,0) bottom left to (1,1) top right of the camera's rect; z is the distance in front of the camera.
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Transform t = transform;
+            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
+            float halfHeight = orthographicSize, halfWidth = orthographicSize * aspect;
+            return new Vector3(local.x / (2f * halfWidth) + 0.5f, local.y / (2f * halfHeight) + 0.5f, local.z);
+        }
+
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+        {
+            Transform t = transform;
+            float halfHeight = orthographicSize, halfWidth = orthographicSize * aspect;
+            Vector3 local = new Vector3((position.x - 0.5f) * 2f * halfWidth, (position.y - 0.5f) * 2f * halfHeight, position.z);
+            return t.position + t.rotation * local;
+        }
+
+        public Vector3 ViewportToScreenPoint(Vector3 position)
+        {
+            Rect p = pixelRect;
+            return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
+        }
+
+        public Vector3 ScreenToViewportPoint(Vector3 position)
+        {
+            Rect p = pixelRect;
+            return new Vector3((position.x - p.x) / p.width, (position.y - p.y) / p.height, position.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
+    }
+}

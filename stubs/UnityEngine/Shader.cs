@@ -1,0 +1,22 @@
+// Stand-in for the engine's shader: a name, found by that name.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Shader : Object
+    {
+        static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
+
+        public static Shader Find(string name)
+        {
+            Shader shader;
+            if (!shaders.TryGetValue(name, out shader))
+            {
+                shader = new Shader();
+                shader.name = name;
+                shaders[name] = shader;
+            }
+            return shader;
+        }
+    }
+}

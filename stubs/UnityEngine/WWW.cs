@@ -1,0 +1,85 @@
+// Stand-in for the engine's web request object, done with HttpClient: it runs in the background, and a coroutine that yields it resumes when it is done.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : CustomYieldInstruction, IDisposable
+    {
+        static readonly HttpClient client = new HttpClient();
+
+        readonly Task task;
+        byte[] data = new byte[0];
+        string errorText;
+
+        public string url { get; private set; }
+
+        public WWW(string url) : this(url, null, null) { }
+
+        // With postData the request is a POST carrying these bytes and headers, else a GET.
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            task = Run(postData, headers);
+        }
+
+        async Task Run(byte[] postData, Dictionary<string, string> headers)
+        {
+            try
+            {
+                Uri uri = new Uri(url);
+                if (uri.IsFile)
+                {
+                    data = await File.ReadAllBytesAsync(uri.LocalPath).ConfigureAwait(false);
+                    return;
+                }
+                HttpRequestMessage request = new HttpRequestMessage(postData != null ? HttpMethod.Post : HttpMethod.Get, uri);
+                if (postData != null) request.Content = new ByteArrayContent(postData);
+                if (headers != null)
+                {
+                    foreach (KeyValuePair<string, string> h in headers)
+                    {
+                        if (request.Headers.TryAddWithoutValidation(h.Key, h.Value)) continue;
+                        if (request.Content != null)
+                        {
+                            request.Content.Headers.Remove(h.Key);
+                            request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                        }
+                    }
+                }
+                using (HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false))
+                {
+                    data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    if (!response.IsSuccessStatusCode)
+                        errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                errorText = e.InnerException != null ? e.InnerException.Message : e.Message;
+            }
+        }
+
+        public bool isDone { get { return task.IsCompleted; } }
+
+        public override bool keepWaiting { get { return !task.IsCompleted; } }
+
+        // Null on success; read once the request is done.
+        public string error { get { return isDone ? errorText : null; } }
+
+        public byte[] bytes { get { return isDone ? data : new byte[0]; } }
+
+        public string text { get { return isDone ? Encoding.UTF8.GetString(data) : ""; } }
+
+        public void LoadImageIntoTexture(Texture2D texture)
+        {
+            texture.LoadImage(bytes);
+        }
+
+        public void Dispose() { }
+    }
+}
