@@ -1,0 +1,159 @@
+// Stand-in for NGUI's UICamera: delivers the Player's taps, clicks and drags to UI objects as OnPress/OnClick/OnDrag messages.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>The Player calls the static entries: Tap at a screen position (hit-tested against the widgets under
+/// each UIRoot, as an orthographic UI camera over the screen sees them), or Click/Press/Drag an object directly.</summary>
+public class UICamera : MonoBehaviour
+{
+    static readonly string[] EventNames = { "OnClick", "OnPress", "OnDrag" };
+    static readonly Dictionary<Type, bool> receiverTypes = new Dictionary<Type, bool>();
+
+    /// <summary>Screen position of the last tap or drag.</summary>
+    public static Vector2 lastTouchPosition = Vector2.zero;
+
+    /// <summary>The object the last tap or click went to.</summary>
+    public static GameObject hoveredObject;
+
+    /// <summary>Taps the screen at a position in pixels (origin bottom-left): clicks the top object there. Returns it, or null.</summary>
+    public static GameObject Tap(Vector2 screenPos)
+    {
+        lastTouchPosition = screenPos;
+        GameObject go = Raycast(screenPos);
+        if (go != null) Click(go);
+        return go;
+    }
+
+    /// <summary>Presses and releases the object: OnPress(true), OnPress(false), then OnClick.</summary>
+    public static void Click(GameObject go)
+    {
+        hoveredObject = go;
+        Press(go, true);
+        Press(go, false);
+        Notify(go, "OnClick", null);
+    }
+
+    public static void Press(GameObject go, bool pressed)
+    {
+        hoveredObject = go;
+        Notify(go, "OnPress", pressed);
+    }
+
+    /// <summary>Drags from the screen position by delta pixels: press, OnDrag(delta), release without a click.</summary>
+    public static void Drag(Vector2 screenPos, Vector2 delta)
+    {
+        lastTouchPosition = screenPos;
+        GameObject go = Raycast(screenPos);
+        if (go == null) return;
+        Press(go, true);
+        lastTouchPosition = screenPos + delta;
+        Notify(go, "OnDrag", delta);
+        Press(go, false);
+    }
+
+    static void Notify(GameObject go, string funcName, object arg)
+    {
+        if (go != null && go.activeInHierarchy) go.SendMessage(funcName, arg, SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>The object that takes events at the screen position: of the objects with an enabled collider or a
+    /// script answering OnClick/OnPress/OnDrag whose area (box collider, own widget, or widgets below) holds the
+    /// point, inside their panels' clip regions, the one drawn on top (highest panel depth, then widget depth).</summary>
+    public static GameObject Raycast(Vector2 screenPos)
+    {
+        GameObject best = null;
+        int bestDepth = int.MinValue;
+        foreach (UIRoot root in UnityEngine.Object.FindObjectsOfType<UIRoot>())
+        {
+            float scale = (float)root.activeHeight / Screen.height;
+            Vector3 world = root.transform.TransformPoint((screenPos.x - Screen.width * 0.5f) * scale, (screenPos.y - Screen.height * 0.5f) * scale, 0f);
+            foreach (Transform t in root.GetComponentsInChildren<Transform>())
+            {
+                GameObject go = t.gameObject;
+                if (!TakesEvents(go)) continue;
+                int depth;
+                if (!Contains(t, world, out depth)) continue;
+                if (depth >= bestDepth)
+                {
+                    best = go;
+                    bestDepth = depth;
+                }
+            }
+        }
+        return best;
+    }
+
+    static bool TakesEvents(GameObject go)
+    {
+        Collider col = NGUITools.Get<Collider>(go.transform);
+        if (col != null) return col.enabled;
+        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+            if (mb != null && mb.enabled && IsReceiver(mb.GetType())) return true;
+        return false;
+    }
+
+    static bool IsReceiver(Type type)
+    {
+        bool result;
+        if (receiverTypes.TryGetValue(type, out result)) return result;
+        result = false;
+        foreach (string name in EventNames)
+            for (Type ty = type; ty != null && !result; ty = ty.BaseType)
+                result = ty.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null;
+        receiverTypes[type] = result;
+        return result;
+    }
+
+    static bool Contains(Transform t, Vector3 world, out int depth)
+    {
+        depth = 0;
+        Vector3 min, max;
+        BoxCollider box = NGUITools.Get<BoxCollider>(t);
+        UIWidget widget = NGUITools.Get<UIWidget>(t);
+        if (box != null)
+        {
+            min = box.center - box.size * 0.5f;
+            max = box.center + box.size * 0.5f;
+        }
+        else if (widget != null)
+        {
+            Vector4 r = widget.localRect;
+            min = new Vector3(r.x, r.y, 0f);
+            max = new Vector3(r.z, r.w, 0f);
+        }
+        else if (!NGUIMath.CalculateRelativeWidgetBounds(t, t, out min, out max))
+        {
+            return false;
+        }
+        Vector3 p = t.InverseTransformPoint(world);
+        if (p.x < min.x || p.x > max.x || p.y < min.y || p.y > max.y) return false;
+
+        UIPanel panel = NGUITools.FindInParents<UIPanel>(t);
+        for (UIPanel pn = panel; pn != null; pn = pn.transform.parent != null ? NGUITools.FindInParents<UIPanel>(pn.transform.parent) : null)
+        {
+            if (!pn.isClipped) continue;
+            Vector4 clip = pn.finalClipRegion;
+            Vector3 pp = pn.transform.InverseTransformPoint(world);
+            if (Mathf.Abs(pp.x - clip.x) > clip.z * 0.5f || Mathf.Abs(pp.y - clip.y) > clip.w * 0.5f) return false;
+        }
+
+        int widgetDepth = int.MinValue;
+        if (widget != null) widgetDepth = widget.depth;
+        else foreach (UIWidget w in t.GetComponentsInChildren<UIWidget>()) widgetDepth = Mathf.Max(widgetDepth, w.depth);
+        if (widgetDepth == int.MinValue) widgetDepth = 0;
+        depth = (panel != null ? panel.depth : 0) * 100000 + widgetDepth;
+        return true;
+    }
+
+    /// <summary>A screen movement in pixels as a movement in t's space.</summary>
+    internal static Vector3 ScreenDeltaToLocal(Transform t, Vector2 delta)
+    {
+        UIRoot root = t != null ? NGUITools.FindInParents<UIRoot>(t) : null;
+        if (root == null) return new Vector3(delta.x, delta.y, 0f);
+        float scale = (float)root.activeHeight / Screen.height;
+        Vector3 world = root.transform.TransformVector(new Vector3(delta.x * scale, delta.y * scale, 0f));
+        return t.InverseTransformVector(world);
+    }
+}
