@@ -4,18 +4,56 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>The Player calls the static entries: Tap at a screen position (hit-tested against the widgets under
-/// each UIRoot, as an orthographic UI camera over the screen sees them), or Click/Press/Drag an object directly.</summary>
+/// <summary>On the UI camera's object it turns the Player's mouse (Input) into events each frame: a press on the object
+/// under the pointer, drags while held, and on release a click if the pointer did not drag. The static entries do
+/// the same at once: Tap a screen position, or Click/Press an object. Objects are hit-tested against the widgets
+/// under each UIRoot as an orthographic UI camera over the screen sees them.</summary>
 public class UICamera : MonoBehaviour
 {
     static readonly string[] EventNames = { "OnClick", "OnPress", "OnDrag" };
     static readonly Dictionary<Type, bool> receiverTypes = new Dictionary<Type, bool>();
+    const float DragThreshold = 10f;
 
-    /// <summary>Screen position of the last tap or drag.</summary>
+    /// <summary>Screen position of the last touch.</summary>
     public static Vector2 lastTouchPosition = Vector2.zero;
 
-    /// <summary>The object the last tap or click went to.</summary>
+    /// <summary>The object the last touch went to.</summary>
     public static GameObject hoveredObject;
+
+    static GameObject mPressed;
+    static Vector2 mPressPosition;
+    static bool mDragged;
+    static int mLastFrame = -1;
+
+    void Update()
+    {
+        // Several UI cameras share one pointer.
+        if (mLastFrame == Time.frameCount) return;
+        mLastFrame = Time.frameCount;
+        Vector2 pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+        if (Input.GetMouseButtonDown(0))
+        {
+            lastTouchPosition = mPressPosition = pos;
+            mDragged = false;
+            mPressed = Raycast(pos);
+            Press(mPressed, true);
+        }
+        else if (Input.GetMouseButton(0) && mPressed != null)
+        {
+            Vector2 delta = pos - lastTouchPosition;
+            lastTouchPosition = pos;
+            if (!mDragged && (pos - mPressPosition).magnitude > DragThreshold) mDragged = true;
+            if (mDragged && (delta.x != 0f || delta.y != 0f)) Notify(mPressed, "OnDrag", delta);
+        }
+        if (Input.GetMouseButtonUp(0) && mPressed != null)
+        {
+            GameObject go = mPressed;
+            mPressed = null;
+            lastTouchPosition = pos;
+            Press(go, false);
+            if (!mDragged && Raycast(pos) == go) Notify(go, "OnClick", null);
+        }
+    }
 
     /// <summary>Taps the screen at a position in pixels (origin bottom-left): clicks the top object there. Returns it, or null.</summary>
     public static GameObject Tap(Vector2 screenPos)
@@ -29,7 +67,6 @@ public class UICamera : MonoBehaviour
     /// <summary>Presses and releases the object: OnPress(true), OnPress(false), then OnClick.</summary>
     public static void Click(GameObject go)
     {
-        hoveredObject = go;
         Press(go, true);
         Press(go, false);
         Notify(go, "OnClick", null);
@@ -41,18 +78,6 @@ public class UICamera : MonoBehaviour
         Notify(go, "OnPress", pressed);
     }
 
-    /// <summary>Drags from the screen position by delta pixels: press, OnDrag(delta), release without a click.</summary>
-    public static void Drag(Vector2 screenPos, Vector2 delta)
-    {
-        lastTouchPosition = screenPos;
-        GameObject go = Raycast(screenPos);
-        if (go == null) return;
-        Press(go, true);
-        lastTouchPosition = screenPos + delta;
-        Notify(go, "OnDrag", delta);
-        Press(go, false);
-    }
-
     static void Notify(GameObject go, string funcName, object arg)
     {
         if (go != null && go.activeInHierarchy) go.SendMessage(funcName, arg, SendMessageOptions.DontRequireReceiver);
@@ -60,7 +85,8 @@ public class UICamera : MonoBehaviour
 
     /// <summary>The object that takes events at the screen position: of the objects with an enabled collider or a
     /// script answering OnClick/OnPress/OnDrag whose area (box collider, own widget, or widgets below) holds the
-    /// point, inside their panels' clip regions, the one drawn on top (highest panel depth, then widget depth).</summary>
+    /// point, inside their panels' clip regions, the one drawn on top (highest panel depth, then the depth of its
+    /// widgets under the point); on a tie the later in the hierarchy, so a child wins over its parent.</summary>
     public static GameObject Raycast(Vector2 screenPos)
     {
         GameObject best = null;
@@ -139,10 +165,14 @@ public class UICamera : MonoBehaviour
             if (Mathf.Abs(pp.x - clip.x) > clip.z * 0.5f || Mathf.Abs(pp.y - clip.y) > clip.w * 0.5f) return false;
         }
 
-        int widgetDepth = int.MinValue;
-        if (widget != null) widgetDepth = widget.depth;
-        else foreach (UIWidget w in t.GetComponentsInChildren<UIWidget>()) widgetDepth = Mathf.Max(widgetDepth, w.depth);
-        if (widgetDepth == int.MinValue) widgetDepth = 0;
+        int widgetDepth = widget != null ? widget.depth : 0;
+        foreach (UIWidget w in t.GetComponentsInChildren<UIWidget>())
+        {
+            if (!w.enabled || w.depth <= widgetDepth) continue;
+            Vector4 r = w.localRect;
+            Vector3 wp = w.transform.InverseTransformPoint(world);
+            if (wp.x >= r.x && wp.x <= r.z && wp.y >= r.y && wp.y <= r.w) widgetDepth = w.depth;
+        }
         depth = (panel != null ? panel.depth : 0) * 100000 + widgetDepth;
         return true;
     }

@@ -146,7 +146,7 @@ public class UIScrollView : MonoBehaviour
             DisableSpring();
             return;
         }
-        RestrictWithinBounds();
+        if (mDragged) RestrictWithinBounds();
         if (mDragged && onDragFinished != null) onDragFinished();
         if (mDragged && onStoppedMoving != null) onStoppedMoving();
         mDragged = false;

@@ -17,9 +17,9 @@ public class UIWidget : MonoBehaviour
 
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 
-    public int width { get { return mWidth; } set { mWidth = Mathf.Max(value, 2); } }
+    public int width { get { return mWidth; } set { mWidth = value; } }
 
-    public int height { get { return mHeight; } set { mHeight = Mathf.Max(value, 2); } }
+    public int height { get { return mHeight; } set { mHeight = value; } }
 
     public int depth { get { return mDepth; } set { mDepth = value; } }
 
