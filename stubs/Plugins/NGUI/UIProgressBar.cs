@@ -44,7 +44,10 @@ public class UIInput : MonoBehaviour
 
 public class UIPopupList : MonoBehaviour
 {
-    public UIFont bitmapFont;
+    [HideInInspector] [SerializeField] UIFont mBitmapFont;
+
     public Font trueTypeFont;
+
+    public UIFont bitmapFont { get { return mBitmapFont; } set { mBitmapFont = value; } }
     public List<EventDelegate> onChange = new List<EventDelegate>();
 }

@@ -168,12 +168,12 @@ public class UIScrollView : MonoBehaviour
 /// <summary>Passes presses and drags on its object to the scroll view that holds it.</summary>
 public class UIDragScrollView : MonoBehaviour
 {
-    public UIScrollView scrollView;
+    UIScrollView mScroll;
 
     UIScrollView FindScrollView()
     {
-        if (scrollView == null) scrollView = NGUITools.FindInParents<UIScrollView>(transform);
-        return scrollView;
+        if (mScroll == null) mScroll = NGUITools.FindInParents<UIScrollView>(transform);
+        return mScroll;
     }
 
     void OnPress(bool pressed)

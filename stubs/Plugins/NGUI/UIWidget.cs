@@ -67,7 +67,8 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-    [SerializeField] UIAtlas mAtlas;
+    // Atlases and fonts are assets that the widget refers to, not objects under it.
+    [HideInInspector] [SerializeField] UIAtlas mAtlas;
     [SerializeField] string mSpriteName;
     [SerializeField] float mFillAmount = 1f;
     [SerializeField] bool mInvert = false;
@@ -104,7 +105,7 @@ public class UILabel : UIWidget
     [SerializeField] Effect mEffectStyle = Effect.None;
     [SerializeField] Color mEffectColor = Color.black;
     [SerializeField] int mSpacingX = 0;
-    [SerializeField] UIFont mFont;
+    [HideInInspector] [SerializeField] UIFont mFont;
     [SerializeField] Font mTrueTypeFont;
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
