@@ -1,0 +1,186 @@
+// Stand-in for the Spine runtime's animation state: tracks play a named animation for one second of simulated time, then fire Complete (and End unless looping).
+using System.Collections.Generic;
+
+namespace Spine
+{
+    public class Animation
+    {
+        public string name;
+        public float duration;
+
+        public Animation(string name, float duration)
+        {
+            this.name = name;
+            this.duration = duration;
+        }
+    }
+
+    public class EventData
+    {
+        public string Name { get; private set; }
+
+        public EventData(string name)
+        {
+            Name = name;
+        }
+    }
+
+    /// <summary>
+    /// A keyed event of an animation's timeline. The stand-in's animations carry no timeline, so none is raised.
+    /// </summary>
+    public class Event
+    {
+        public EventData Data { get; private set; }
+
+        public Event(EventData data)
+        {
+            Data = data;
+        }
+    }
+
+    public class TrackEntry
+    {
+        public Animation animation { get; internal set; }
+        public bool Loop { get; set; }
+        public float TrackTime { get; internal set; }
+
+        public event AnimationState.TrackEntryDelegate End;
+        public event AnimationState.TrackEntryDelegate Complete;
+
+        internal void OnEnd()
+        {
+            if (End != null)
+            {
+                End(this);
+            }
+        }
+
+        internal void OnComplete()
+        {
+            if (Complete != null)
+            {
+                Complete(this);
+            }
+        }
+    }
+
+    public class AnimationState
+    {
+        public delegate void TrackEntryDelegate(TrackEntry trackEntry);
+        public delegate void TrackEntryEventDelegate(TrackEntry trackEntry, Event e);
+
+        /// <summary>
+        /// Simulated seconds that each animation lasts; the skeleton data that would give real lengths is not here.
+        /// </summary>
+        public const float AnimationDuration = 1f;
+
+        public float TimeScale = 1f;
+
+        public event TrackEntryDelegate End;
+        public event TrackEntryDelegate Complete;
+        public event TrackEntryEventDelegate Event;
+
+        readonly List<TrackEntry> tracks = new List<TrackEntry>();
+
+        /// <summary>
+        /// Replaces what the track plays; the entry it replaces ends.
+        /// </summary>
+        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        {
+            TrackEntry entry = new TrackEntry
+            {
+                animation = new Animation(animationName, AnimationDuration),
+                Loop = loop
+            };
+            TrackEntry old = GetCurrent(trackIndex);
+            while (tracks.Count <= trackIndex)
+            {
+                tracks.Add(null);
+            }
+            tracks[trackIndex] = entry;
+            if (old != null)
+            {
+                FireEnd(old);
+            }
+            return entry;
+        }
+
+        public TrackEntry GetCurrent(int trackIndex)
+        {
+            return trackIndex < tracks.Count ? tracks[trackIndex] : null;
+        }
+
+        public void ClearTrack(int trackIndex)
+        {
+            TrackEntry old = GetCurrent(trackIndex);
+            if (old != null)
+            {
+                tracks[trackIndex] = null;
+                FireEnd(old);
+            }
+        }
+
+        /// <summary>
+        /// Advances every track by delta seconds (times TimeScale). A looping entry completes once per
+        /// duration; a one-shot entry completes at its end, then ends and leaves the track (unless a
+        /// Complete handler already put another animation there).
+        /// </summary>
+        public void Update(float delta)
+        {
+            delta *= TimeScale;
+            if (delta <= 0f)
+            {
+                return;
+            }
+            for (int i = 0; i < tracks.Count; i++)
+            {
+                TrackEntry entry = tracks[i];
+                if (entry == null)
+                {
+                    continue;
+                }
+                float duration = entry.animation.duration;
+                float before = entry.TrackTime;
+                entry.TrackTime += delta;
+                if ((int)(entry.TrackTime / duration) == (int)(before / duration))
+                {
+                    continue;
+                }
+                entry.OnComplete();
+                if (Complete != null)
+                {
+                    Complete(entry);
+                }
+                if (!entry.Loop && i < tracks.Count && tracks[i] == entry)
+                {
+                    tracks[i] = null;
+                    FireEnd(entry);
+                }
+            }
+        }
+
+        void FireEnd(TrackEntry entry)
+        {
+            entry.OnEnd();
+            if (End != null)
+            {
+                End(entry);
+            }
+        }
+    }
+
+    public class Skeleton
+    {
+        /// <summary>
+        /// Alpha of the whole skeleton's tint.
+        /// </summary>
+        public float a = 1f;
+
+        public string SkinName { get; private set; }
+
+        public void SetSkin(string skinName)
+        {
+            SkinName = skinName;
+        }
+    }
+}
