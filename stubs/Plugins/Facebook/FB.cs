@@ -84,18 +84,6 @@ namespace Facebook.Unity
         IEnumerable<string> To { get; }
     }
 
-    class Result : ILoginResult, IGraphResult, IAppRequestResult
-    {
-        public string Error { get; set; }
-        public bool Cancelled { get; set; }
-        public string RawResult { get; set; }
-        public IDictionary<string, object> ResultDictionary { get; set; }
-        public AccessToken AccessToken { get; set; }
-        public IList<object> ResultList { get; set; }
-        public string RequestID { get; set; }
-        public IEnumerable<string> To { get; set; }
-    }
-
     public static class FB
     {
         public static bool IsInitialized { get; private set; }
@@ -219,6 +207,18 @@ namespace Facebook.Unity
         }
 
         static int requestCount;
+
+        class Result : ILoginResult, IGraphResult, IAppRequestResult
+        {
+            public string Error { get; set; }
+            public bool Cancelled { get; set; }
+            public string RawResult { get; set; }
+            public IDictionary<string, object> ResultDictionary { get; set; }
+            public AccessToken AccessToken { get; set; }
+            public IList<object> ResultList { get; set; }
+            public string RequestID { get; set; }
+            public IEnumerable<string> To { get; set; }
+        }
     }
 }
 
