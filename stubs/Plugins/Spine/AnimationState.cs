@@ -76,6 +76,11 @@ namespace Spine
 
         public float TimeScale = 1f;
 
+        /// <summary>
+        /// The component this state belongs to.
+        /// </summary>
+        internal object owner;
+
         public event TrackEntryDelegate End;
         public event TrackEntryDelegate Complete;
         public event TrackEntryEventDelegate Event;
@@ -177,6 +182,11 @@ namespace Spine
         public float a = 1f;
 
         public string SkinName { get; private set; }
+
+        /// <summary>
+        /// The component this skeleton belongs to.
+        /// </summary>
+        internal object owner;
 
         public void SetSkin(string skinName)
         {

@@ -24,19 +24,17 @@ namespace Spine.Unity
         public SkeletonDataAsset skeletonDataAsset;
 
         [System.NonSerialized] Skeleton skeletonOf;
-        [System.NonSerialized] SkeletonRenderer skeletonOwner;
 
         /// <summary>
-        /// Made on first use for this component (a copied component makes its own).
+        /// Made on first use for this component; a copy of the component makes its own.
         /// </summary>
         public Skeleton skeleton
         {
             get
             {
-                if (skeletonOf == null || skeletonOwner != this)
+                if (skeletonOf == null || !ReferenceEquals(skeletonOf.owner, this))
                 {
-                    skeletonOf = new Skeleton();
-                    skeletonOwner = this;
+                    skeletonOf = new Skeleton { owner = this };
                 }
                 return skeletonOf;
             }
@@ -49,16 +47,14 @@ namespace Spine.Unity
 
         [SerializeField] string _animationName;
         [System.NonSerialized] AnimationState stateOf;
-        [System.NonSerialized] SkeletonAnimation stateOwner;
 
         public AnimationState state
         {
             get
             {
-                if (stateOf == null || stateOwner != this)
+                if (stateOf == null || !ReferenceEquals(stateOf.owner, this))
                 {
-                    stateOf = new AnimationState();
-                    stateOwner = this;
+                    stateOf = new AnimationState { owner = this };
                     if (!string.IsNullOrEmpty(_animationName))
                     {
                         stateOf.SetAnimation(0, _animationName, loop);
