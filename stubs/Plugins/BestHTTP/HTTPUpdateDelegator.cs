@@ -18,6 +18,7 @@ namespace BestHTTP
             if (instance == null)
             {
                 GameObject go = new GameObject("HTTP Update Delegator");
+                go.hideFlags = HideFlags.HideAndDontSave;
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<HTTPUpdateDelegator>();
             }
