@@ -4,7 +4,6 @@ using System.Text;
 using ZaldaTra;
 using Zenletia.Model;
 using Zenletia.Util;
-using TLog;
 using UnityEngine;
 using UnityJson;
 

@@ -1,5 +1,4 @@
 using System;
-using TLog;
 
 namespace Zenletia.Support.SNS_
 {

@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the managers that live once per game: <see cref="instance"/> finds the one object of T
+/// in the scene, or makes it on a new GameObject named after T.
+/// </summary>
+public class SingletonGameobject<T> : MonoBehaviour where T : SingletonGameobject<T>
+{
+	private static T _instance;
+
+	public static T instance
+	{
+		get
+		{
+			// A destroyed instance compares equal to null, so a scene change that removed it
+			// makes the next call look again.
+			if (_instance == null)
+			{
+				_instance = FindObjectOfType<T>();
+				if (_instance == null)
+				{
+					_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+				}
+			}
+			return _instance;
+		}
+	}
+
+	/// <summary>
+	/// Adds T to the given object and makes it the instance, unless one already lives there.
+	/// </summary>
+	public static T Create(GameObject target)
+	{
+		T component = target.GetComponent<T>();
+		if (component == null)
+		{
+			component = target.AddComponent<T>();
+		}
+		_instance = component;
+		return component;
+	}
+
+	/// <summary>
+	/// Keeps the manager's object alive across scene loads.
+	/// </summary>
+	protected void _dontDestroyOnLoad()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// Kind of a special episode.
+	/// </summary>
+	public enum EpisodeSpecialType
+	{
+		SPECIAL_QUEST
+	}
+}

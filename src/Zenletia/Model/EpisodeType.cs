@@ -1,0 +1,9 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// Kind of an episode.
+	/// </summary>
+	public enum EpisodeType
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// Grand prix league; arrives by name.
+	/// </summary>
+	public enum GrandPrixJoinType
+	{
+		JUNIOR,
+		SENIOR,
+		PRO
+	}
+}

@@ -1,0 +1,9 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// Battle grade; its number names the grade sprite.
+	/// </summary>
+	public enum MatchGrade
+	{
+	}
+}

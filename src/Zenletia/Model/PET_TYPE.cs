@@ -1,0 +1,11 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// Regular pet or collaboration pet.
+	/// </summary>
+	public enum PET_TYPE
+	{
+		NORMAL,
+		COLLABO
+	}
+}

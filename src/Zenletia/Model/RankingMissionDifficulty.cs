@@ -1,0 +1,9 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// Difficulty of a mission-ranking mission; arrives by name.
+	/// </summary>
+	public enum RankingMissionDifficulty
+	{
+	}
+}

@@ -1,0 +1,34 @@
+namespace Zenletia.Model
+{
+	/// <summary>
+	/// In-game tutorial shown at a stage.
+	/// </summary>
+	public enum TutorialType
+	{
+		NONE,
+		NORMAL,
+		HINT,
+		SHUFFLE,
+		HAMMER,
+		PET,
+		BLINKING_BLOCK,
+		BLINKING_SPEED_BOOST,
+		BOSS_STAGE,
+		DESTINY_BLOCK,
+		EXCLAMATION_MARK_BLOCK,
+		FIRE_CRACKER_BLOCK,
+		GEAR_BLOCK,
+		JELLY_BLOCK,
+		KEY_BLOCK,
+		MISSION_BLOCK,
+		MOLE_BLOCK,
+		NUMBER_BLOCK,
+		OCTOPUS_BLOCK,
+		PHASES_STAGE,
+		QUESTION_BLOCK,
+		RUNAWAY_TUTU_BLOCK,
+		STONE_TRAP,
+		STOP_BLOCK,
+		TUTU_BLOCK
+	}
+}
