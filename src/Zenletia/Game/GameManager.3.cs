@@ -5,7 +5,7 @@ using System;
 using Zenletia.Model;
 using Zenletia.Support;
 using System.Collections.Generic;
-using Zenletia.Model.GrowthyCode;
+using static Zenletia.Model.GrowthyCode;
 
 namespace Zenletia.Game
 {

@@ -12,7 +12,6 @@ namespace Zenletia.Game
     public partial class GameManager : MonoBehaviour, IGameManagerHelper
     {
         #region Event
-        public delegate void OnRemoveBlocks(Zenletia.Model.Block[] blocks);
         public event OnRemoveBlocks onRemoveBlocks;
         #endregion Event
         

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Text;
 using System.Collections.Generic;
 using Zenletia.Support;
-using Zenletia.Model.QuestWorld;
+using static Zenletia.Model.QuestWorld;
 
 namespace Zenletia.MagicTower
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenletia.Support;
 using Zenletia.Model;
-using Zenletia.Model.QuestWorld;
+using static Zenletia.Model.QuestWorld;
 
 namespace Zenletia.MagicTower
 {

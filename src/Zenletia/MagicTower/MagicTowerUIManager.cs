@@ -8,7 +8,7 @@ using Zenletia.Menu;
 using System;
 using Zenletia.Model;
 using Zenletia;
-using Zenletia.Model.QuestWorld;
+using static Zenletia.Model.QuestWorld;
 using System.Collections.Generic;
 
 namespace Zenletia.MagicTower

@@ -11,6 +11,7 @@ using Event = Zenletia.Model.Event;
 
 namespace Zenletia.Support
 {
+    using Notice = Zenletia.Model.Notice;
     /// <summary>
     /// Game-wide state kept across scene loads and reached through the instance property.
     /// </summary>

@@ -9,7 +9,7 @@ using System.Text;
 using Zenletia.MagicTower;
 using Zenletia.Menu;
 using Zenletia.Model;
-using Zenletia.Model.BlockCollectionEvent;
+using static Zenletia.Model.BlockCollectionEvent;
 using Zenletia.Quest;
 using Zenletia.Tutorial;
 using Zenletia.UpgradePacks;
@@ -17,6 +17,7 @@ using UnityEngine;
 
 namespace Zenletia.Support
 {
+	using Notice = Zenletia.Model.Notice;
 	public class ZenleTiaUtils
 	{
 

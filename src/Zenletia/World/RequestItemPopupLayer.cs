@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using Zenletia.Model;
 using Zenletia.Support;
-using Zenletia.Model.GrowthyCode;
+using static Zenletia.Model.GrowthyCode;
 
 namespace Zenletia.World
 {

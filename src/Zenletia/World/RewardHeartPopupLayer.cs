@@ -1,7 +1,7 @@
 using UnityEngine;
 using Zenletia.Model;
 using Zenletia.Support;
-using Zenletia.Model.GrowthyCode;
+using static Zenletia.Model.GrowthyCode;
 
 namespace Zenletia.World
 {
