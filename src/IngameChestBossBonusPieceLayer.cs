@@ -278,7 +278,7 @@ public class IngameChestBossBonusPieceLayer : LayerManager
 
                 if (te != null)
                 {
-                    if (te.goodsType != TreasureGoodsType.none)
+                    if (te.goodsType != GoodsType.NONE)
                     {
                         rewardItemSprite.gameObject.SetActive(true);
                         rewardPetTexture.gameObject.SetActive(false);

@@ -272,7 +272,7 @@ public class IngameChestPieceLayer : LayerManager
 
 				if (effect != null)
 				{
-					if (effect.goodsType != ITEM_KIND.NONE)
+					if (effect.goodsType != GoodsType.NONE)
 					{
 						itemIcon.gameObject.SetActive(true);
 						petIcon.gameObject.SetActive(false);

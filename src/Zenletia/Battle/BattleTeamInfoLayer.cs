@@ -146,7 +146,7 @@ namespace Zenletia.Battle
 
                     string mode;
                     // Any mode other than STAGE is shown as Survival.
-                    if (matchEventInfo.matchV2EventSets[ongoingEventSetIndex].matchMode == MatchEventInfo.MODE.STAGE)
+                    if (matchEventInfo.matchV2EventSets[ongoingEventSetIndex].matchMode == MatchEventMode.STAGE)
                     {
                         mode = ScriptLocalization.Get("Text.Battle.Team.Stage");
                     }

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 using LitJson;
 
 using System.Linq;
@@ -562,7 +562,7 @@ namespace Zenletia.Game
 
         private void CreateTreasureChest()
         {
-            if(SharedData.instance.ingameTreasureBoxType == PetBoxType.None)
+            if(SharedData.instance.ingameTreasureBoxType == TreasureBoxType.NONE)
                 return;
 
             GameObject treasureChest = NGUITools.AddChild(gameTextRoot, AssetBundleManager.instance.LoadFrom<GameObject>("ingame", "TreasureChest", true));
@@ -590,7 +590,7 @@ namespace Zenletia.Game
 
         public void PlayChestAnimation()
         {
-            if(SharedData.instance.ingameTreasureBoxType == PetBoxType.None)
+            if(SharedData.instance.ingameTreasureBoxType == TreasureBoxType.NONE)
                 return;
 
             Transform treasureChestTransform = gameTextRoot.transform.Find("IngameTreasureChest");
@@ -744,7 +744,7 @@ namespace Zenletia.Game
 
 
             // On the first phase, the treasure sound replaces both pet block sounds.
-            if(SharedData.instance.ingameTreasureBoxType != PetBoxType.None && MapData.instance.IsFirstPhase() == true)
+            if(SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NONE && MapData.instance.IsFirstPhase() == true)
                 SoundManager.instance.PlaySound("treasure_block", false);
             else
             {

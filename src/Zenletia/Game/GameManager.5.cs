@@ -5,9 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Zenletia.Server;
 using Zenletia.Model;
-using MissionElementStatus = Zenletia.Support.MissionStatus.MissionElementStatus;
 using Zenletia.Support;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 
 namespace Zenletia.Game
 {

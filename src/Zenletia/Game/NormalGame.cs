@@ -548,7 +548,7 @@ namespace Zenletia.Game
 
         private void TreasureBoxAnim()
         {
-            if (SharedData.instance.ingameTreasureBoxType != TreasureBox.NONE)
+            if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NONE)
             {
                 GameObject gameObject = NGUITools.AddChild(this.bonusList.gameObject, AssetBundleManager.instance.LoadFrom<GameObject>("ingame", "TreasureChest", true));
                 gameObject.transform.localScale = new Vector3(0.4f, 0.4f, 1f);

@@ -149,7 +149,7 @@ namespace Zenletia.Game
 						quest.transform.Find("Time/Text").GetComponent<UILabel>().text = string.Format(ScriptLocalization.Get("Text.QuestWorld.LeftTime2"), hours, minutes);
 					}
 				
-					if(QuestWorldManager.instance.questWorld.rewardType == QuestWorldType.ALL_RANDOM)
+					if((RewardType)QuestWorldManager.instance.questWorld.rewardType == RewardType.ALL_RANDOM)
 					{
 						quest.transform.Find("Comment/Text").GetComponent<UILabel>().text = ScriptLocalization.Get("Text.QuestWorld.BossComment3");
 					}

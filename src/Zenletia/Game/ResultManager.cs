@@ -228,7 +228,7 @@ namespace Zenletia.Game
 				// ゲームをクリアしていない時はFalseにする。
 				isFail = false;
 
-				if (result.failGuideType == TutorialGuideType.NONE)
+				if (result.failGuideType == FailGuideType.NONE)
 				{
 					SceneManager.instance.ShowLayer("ResultFailLayer");
 				}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Zenletia.Game;
 using Zenletia.Extensions;
-using Zenletia.Enum;
 using UnityEngine;
 
 namespace Zenletia.Model

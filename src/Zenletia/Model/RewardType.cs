@@ -7,6 +7,7 @@ namespace Zenletia.Model
 	{
 		NONE,
 		COMMON,
+		ALL_RANDOM,
 		COSTUME,
 		DIAMOND,
 		HIDDEN_RANDOMBOX,

@@ -239,7 +239,7 @@ namespace Zenletia.Support
         public bool medalPointNew;
 
         [HideInInspector]
-        public MatchMode matchModeType;
+        public Model.MatchMode matchModeType;
         [HideInInspector]
         public bool isMatchWithFriend;
         [HideInInspector]

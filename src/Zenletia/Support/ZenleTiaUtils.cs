@@ -340,7 +340,7 @@ namespace Zenletia.Support
 
 		public static bool IsInfiniteBlockMode()
 		{
-			return SharedData.instance.matchMode && SharedData.instance.matchModeType == MatchMode.INFINITE;
+			return SharedData.instance.matchMode && SharedData.instance.matchModeType == Model.MatchMode.INFINITE;
 		}
 
 		public static bool ApplyFeverMode()

@@ -186,7 +186,7 @@ namespace Zenletia.World {
 
             // The icon, text, sound and in-game grant happen only for a goods type other than
             // NONE. Costume or pet results that carry NONE get no prize display here.
-            if (_purchaseResult != null && _purchaseResult.goodsType != GoodsTypeEnum.NONE) {
+            if (_purchaseResult != null && _purchaseResult.goodsType != GoodsType.NONE) {
 
                 // 報酬のアイコンを差し替え
                 ItemManager.SetItemIcon(_rewardResultItemIcon, _purchaseResult.goodsType);

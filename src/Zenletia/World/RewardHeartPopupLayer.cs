@@ -69,7 +69,7 @@ namespace Zenletia.World
                 case RewardType.PET:
                     // A COMMON pet reward opens the pet screen and is logged as a pet. Any other
                     // subtype is shown and logged as consumable goods.
-                    if(inviteReward.subRewardType == InviteRewardSubType.COMMON)
+                    if(inviteReward.subRewardType == RewardType.COMMON)
                     {
                         // HidePrevLayerType.ONE lets the reward screen replace this popup, so no
                         // separate HideLayer call is made.
