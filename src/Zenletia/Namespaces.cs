@@ -3,7 +3,6 @@
 namespace Zenletia.Android.Storage { }
 namespace Zenletia.BugReport { }
 namespace Zenletia.Common.PhotoEdit { }
-namespace Zenletia.Grid { }
 namespace Zenletia.Lib { }
 namespace Zenletia.Magictower { }
 namespace Zenletia.Model.Log { }

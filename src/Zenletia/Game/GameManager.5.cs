@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Zenletia.Server;
 using Zenletia.Model;
+using MissionElementStatus = Zenletia.Support.MissionStatus.MissionElementStatus;
 using Zenletia.Support;
 using static Zenletia.Game.InfiniteBlocks;
 
