@@ -139,7 +139,7 @@ namespace Zenletia.Support
             if (result == null || result.Cancelled || !string.IsNullOrEmpty(result.Error) || result.AccessToken == null)
             {
                 TLog.LogWarning("CFaceBook_Manager> login failed: ", result != null ? result.RawResult : "null");
-                Invoke(OnFaceBookLogOut_Fail);
+                Fire(OnFaceBookLogOut_Fail);
                 return;
             }
 
@@ -147,15 +147,15 @@ namespace Zenletia.Support
             m_UserId = result.AccessToken.UserId;
             FB.API("/me/friends", HttpMethod.GET, InGame_FriendsCallBack);
 
-            Invoke(IntroObject_CheckLocale);
-            Invoke(IntroObject_PrepareFacebookLogin);
+            Fire(IntroObject_CheckLocale);
+            Fire(IntroObject_PrepareFacebookLogin);
 
             SingletonGameobject<SNS>.instance.Login(false, success =>
             {
                 if (success)
-                    Invoke(OnFaceBookLogin_Success);
+                    Fire(OnFaceBookLogin_Success);
                 else
-                    Invoke(OnFaceBookLogOut_Fail);
+                    Fire(OnFaceBookLogOut_Fail);
             });
         }
 
@@ -211,19 +211,19 @@ namespace Zenletia.Support
                 case REQUEST_TYPE.HEART:
                 case REQUEST_TYPE.HEART_SEND:
                     AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.SendHeart"), SendFriend != null ? SendFriend.mid : null,
-                        () => ApiRequest.SendHeart(m_SendHeart_Ht).Call(r => Complete(SendSuccess, SendSuccess_ButtonSetting, r), e => Invoke(SendFailed, e)),
+                        () => ApiRequest.SendHeart(m_SendHeart_Ht).Call(r => Complete(SendSuccess, SendSuccess_ButtonSetting, r), e => Fire(SendFailed, e)),
                         SendCancelled_ButtonSetting);
                     break;
 
                 case REQUEST_TYPE.HEART_REQUEST:
                     AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.RequestHeart"), RequestFriend != null ? RequestFriend.mid : null,
-                        () => ApiRequest.RequestHeart(m_RequestHeart_Ht).Call(r => Complete(RequestSuccess, RequestSuccess_ButtonSetting, r), e => Invoke(RequestFailed, e)),
+                        () => ApiRequest.RequestHeart(m_RequestHeart_Ht).Call(r => Complete(RequestSuccess, RequestSuccess_ButtonSetting, r), e => Fire(RequestFailed, e)),
                         RequestCancelled_ButtonSetting);
                     break;
 
                 case REQUEST_TYPE.REQUEST_KEY:
                     AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.RequestKey"), ReceiverOf(m_Request_Key_Ht),
-                        () => ApiRequest.RequestKey(m_Request_Key_Ht).Call(r => Complete(Request_Key_Success, Request_Key_Success_ButtonSetting, r), e => Invoke(Request_Key_Failed, e)),
+                        () => ApiRequest.RequestKey(m_Request_Key_Ht).Call(r => Complete(Request_Key_Success, Request_Key_Success_ButtonSetting, r), e => Fire(Request_Key_Failed, e)),
                         Request_Key_Cancelled_ButtonSetting);
                     break;
 
@@ -241,24 +241,24 @@ namespace Zenletia.Support
                             e =>
                             {
                                 m_isReceiveClicked = false;
-                                Invoke(Re_Send_Request_Failed, e);
+                                Fire(Re_Send_Request_Failed, e);
                             }),
                         () =>
                         {
                             m_isReceiveClicked = false;
-                            Invoke(Re_Send_Request_Cancelled);
+                            Fire(Re_Send_Request_Cancelled);
                         });
                     break;
 
                 case REQUEST_TYPE.CATCH_FRIEND:
                     AppRequest(type, string.Format(ScriptLocalization.Get("Text.Facebook.Request.CatchFriend"), m_Caught_Friends_Name), null,
-                        () => ApiRequest.ShareCompanion(m_Caught_Request_Ht).Call(r => Invoke(Caught_Friends)),
+                        () => ApiRequest.ShareCompanion(m_Caught_Request_Ht).Call(r => Fire(Caught_Friends)),
                         null);
                     break;
 
                 case REQUEST_TYPE.COMEBACK_TOFRIEND:
                     AppRequest(type, Request_Comeback_Msg, m_Request_Comeback_Friend != null ? m_Request_Comeback_Friend.mid : null,
-                        () => ApiRequest.ComebackRequest(m_Request_Comeback_Ht).Call(r => Invoke(Request_Comeback_Success)),
+                        () => ApiRequest.ComebackRequest(m_Request_Comeback_Ht).Call(r => Fire(Request_Comeback_Success)),
                         null);
                     break;
             }
@@ -272,7 +272,7 @@ namespace Zenletia.Support
                 if (result == null || result.Cancelled || !string.IsNullOrEmpty(result.Error))
                 {
                     TLog.LogWarning("CFaceBook_Manager> app request not sent: ", type.ToString());
-                    Invoke(onCancelled);
+                    Fire(onCancelled);
                     return;
                 }
 
@@ -321,20 +321,20 @@ namespace Zenletia.Support
                 }
 
                 if (type == SHARE_TYPE.RANK_UP)
-                    ApiRequest.ShareRankUp(m_ShareRankUp_Ht).Call(r => Invoke(OnShareRankUp));
+                    ApiRequest.ShareRankUp(m_ShareRankUp_Ht).Call(r => Fire(OnShareRankUp));
                 else
-                    ApiRequest.ShareGlobalTopRank(m_ShareGlobal_TopRank_Ht).Call(r => Invoke(OnShareGlobal_TopRank));
+                    ApiRequest.ShareGlobalTopRank(m_ShareGlobal_TopRank_Ht).Call(r => Fire(OnShareGlobal_TopRank));
             }, form);
         }
         #endregion
 
-        private static void Invoke(Action action)
+        private static void Fire(Action action)
         {
             if (action != null)
                 action();
         }
 
-        private static void Invoke(Action<ApiErrorType> action, ApiErrorType errorType)
+        private static void Fire(Action<ApiErrorType> action, ApiErrorType errorType)
         {
             if (action != null)
                 action(errorType);
