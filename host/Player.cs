@@ -62,6 +62,7 @@ public static class Player
     static GameServer.ApiServer server;
     static bool releaseMouse;
     static float elapsed;
+    static string madeFolder;
 
     public static int Run(PlayerOptions options)
     {
@@ -81,7 +82,8 @@ public static class Player
     // Sets up the engine, the scenes and the server and loads the first scene (it builds on the first frame).
     public static void Boot(PlayerOptions options)
     {
-        string folder = options.DataFolder ?? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+        string folder = options.DataFolder;
+        if (folder == null) folder = madeFolder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
         Application.SetDataFolder(folder);
         UnityEngine.Random.InitState(options.Seed);
         elapsed = 0f;
@@ -114,6 +116,18 @@ public static class Player
         RunFrames((int)Math.Round(seconds / Step));
     }
 
+    // Runs frames until the condition holds or the time is up; tells whether it held.
+    public static bool RunUntil(Func<bool> condition, float maxSeconds)
+    {
+        int frames = (int)Math.Round(maxSeconds / Step);
+        for (int i = 0; i < frames && !Application.quitRequested; i++)
+        {
+            if (condition()) return true;
+            RunFrames(1);
+        }
+        return condition();
+    }
+
     public static void RunFrames(int frames)
     {
         for (int i = 0; i < frames && !Application.quitRequested; i++)
@@ -131,6 +145,8 @@ public static class Player
         EngineLoop.Reset();
         if (server != null) server.Stop();
         server = null;
+        if (madeFolder != null && Directory.Exists(madeFolder)) Directory.Delete(madeFolder, true);
+        madeFolder = null;
     }
 
     // ---- scenes: the root objects each scene file would hold ----
@@ -264,7 +280,7 @@ public static class Player
     {
         if (!go.activeInHierarchy) return;
         StringBuilder sb = new StringBuilder();
-        sb.Append(' ', depth * 2).Append(go.name).Append(' ').Append(ScreenPosition(go.transform.position));
+        sb.Append(' ', depth * 2).Append(go.name).Append(' ').Append(ScreenPosition(go));
         List<string> parts = new List<string>();
         foreach (Component c in go.GetComponents<Component>())
         {
@@ -292,16 +308,22 @@ public static class Player
         return null;
     }
 
-    // Screen position through the main camera when the engine has one, else the world position.
-    static string ScreenPosition(Vector3 world)
+    // Screen position through the first camera that draws the object's layer, else the world position.
+    static string ScreenPosition(GameObject go)
     {
+        Vector3 world = go.transform.position;
         Type cameraType = typeof(GameObject).Assembly.GetType("UnityEngine.Camera");
-        object camera = cameraType == null ? null : cameraType.GetProperty("main", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-        MethodInfo toScreen = cameraType?.GetMethod("WorldToScreenPoint", new Type[] { typeof(Vector3) });
-        if (camera != null && toScreen != null)
+        if (cameraType != null)
         {
-            Vector3 s = (Vector3)toScreen.Invoke(camera, new object[] { world });
-            return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
+            PropertyInfo mask = cameraType.GetProperty("cullingMask");
+            MethodInfo toScreen = cameraType.GetMethod("WorldToScreenPoint", new Type[] { typeof(Vector3) });
+            foreach (UnityEngine.Object camera in UnityEngine.Object.FindObjectsOfType(cameraType))
+            {
+                if (mask == null || toScreen == null || (camera is Behaviour && !((Behaviour)camera).enabled)) continue;
+                if ((((int)mask.GetValue(camera)) & (1 << go.layer)) == 0) continue;
+                Vector3 s = (Vector3)toScreen.Invoke(camera, new object[] { world });
+                return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
+            }
         }
         return string.Format(CultureInfo.InvariantCulture, "world({0:F2},{1:F2},{2:F2})", world.x, world.y, world.z);
     }
