@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Zenletia.Game.GameLogic;
+using static Zenletia.Game.GameLogic;
 using Zenletia.Support;
 
 /// <summary>

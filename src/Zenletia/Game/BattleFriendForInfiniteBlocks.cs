@@ -1,4 +1,4 @@
-using GameLogic;
+using static Zenletia.Game.GameLogic;
 using System;
 using System.Collections.Generic;
 using Zenletia.Inventory.PetShop;

@@ -2,7 +2,7 @@ namespace Zenletia.Game
 {
     using System;
     using System.Collections.Generic;
-    using GameLogic;
+    using static GameLogic;
     using UnityEngine;
 
     /// <summary>생존 모드 등으로 생성된 블록이 일정 시간에 의해 파괴되는 로직을 수행하는 클래스.</summary>

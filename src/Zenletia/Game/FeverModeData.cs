@@ -2,7 +2,7 @@ namespace Zenletia.Game
 {
     using System;
     using System.Collections.Generic;
-    using GameLogic;
+    using static GameLogic;
     using UnityEngine;
 
     using Random = UnityEngine.Random;

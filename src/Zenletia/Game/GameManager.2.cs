@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 using LitJson;
 
 using System.Linq;

@@ -1,6 +1,6 @@
 using System.Collections;
 using UnityEngine;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 using System;
 using Zenletia.Model;
 using Zenletia.Support;

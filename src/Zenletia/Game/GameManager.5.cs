@@ -7,7 +7,7 @@ using Zenletia.Server;
 using Zenletia.Model;
 using MissionElementStatus = Zenletia.Support.MissionStatus.MissionElementStatus;
 using Zenletia.Support;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 
 namespace Zenletia.Game
 {

@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using Zenletia.Model;
 using Zenletia.Support;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 
 
 namespace Zenletia.Game

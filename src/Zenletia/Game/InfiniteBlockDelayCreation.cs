@@ -2,7 +2,7 @@ namespace Zenletia.Game
 {
     using System.Collections.Generic;
     using System.Text;
-    using GameLogic;
+    using static GameLogic;
 using Zenletia.Model;
     using UnityEngine;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using Zenletia.Model;
 using Zenletia.UI;
 using Zenletia.Support;
-using GameLogic;
+using static Zenletia.Game.GameLogic;
 
 namespace Zenletia.Game
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Zenletia.Game;
-using Zenletia.Game.GameLogic;
+using static Zenletia.Game.GameLogic;
 
 namespace Zenletia.Model
 {

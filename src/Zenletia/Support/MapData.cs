@@ -1,5 +1,5 @@
 using Zenletia.Game;
-using Zenletia.Game.GameLogic;
+using static Zenletia.Game.GameLogic;
 using Zenletia.Model;
 using System.Collections.Generic;
 using UnityEngine;
