@@ -175,6 +175,7 @@ namespace Zenletia.Game
 
             var slots = new List<int[]>();
             var scissorSlots = new List<int[]>();
+            var hiddenSlots = new List<int[]>();
             for (int z = 0; z < numDepth; z++)
                 for (int y = 0; y < numRow; y++)
                     for (int x = 0; x < numCol; x++)
@@ -185,6 +186,8 @@ namespace Zenletia.Game
                         {
                             case (int)StageBlockType.BLANK: break;
                             case (int)StageBlockType.NORMAL: slots.Add(new[] { x, y, z }); break;
+                            case QUESTION:
+                            case BLINK: hiddenSlots.Add(new[] { x, y, z, cell }); break;
                             case (int)StageBlockType.SCISSOR_PAIR: scissorSlots.Add(new[] { x, y, z }); break;
                             case (int)StageBlockType.OBSTACLE: shape = OBSTACLE; break;
                             case (int)StageBlockType.ICE: shape = ICE; break;
@@ -205,8 +208,10 @@ namespace Zenletia.Game
                 Set(scissorSlots[i + 1], shape);
             }
 
-            // Special pairs, each taking two free slots.
+            // Special pairs, each taking two free plain slots; question and blink cells come last.
             Shuffle(slots);
+            Shuffle(hiddenSlots);
+            slots.AddRange(hiddenSlots);
             var specials = new List<int>();
             int[] bombs = map.GetBomb();
             for (int i = 0; i < bombs.Length; i++)
@@ -250,15 +255,13 @@ namespace Zenletia.Game
                 Set(slots[next + 1], shape);
             }
 
-            // Question and blink blocks hide the colour of dealt normal blocks, keeping the pairs.
+            // Question and blink cells hide the colour of the normal block dealt on them.
+            foreach (int[] p in hiddenSlots)
+                if (IsNormalBlock(Get(p))) Set(p, p[3] + Get(p));
+
             var normals = FindAll(IsNormalBlock);
             Shuffle(normals);
             int index = 0;
-            for (int i = 0; i < map.GetQuestionBlockCount() && index < normals.Count; i++, index++)
-                Set(normals[index], QUESTION + Get(normals[index]));
-            for (int i = 0; i < map.GetBlinkingBlockCount() && index < normals.Count; i++, index++)
-                Set(normals[index], BLINK + Get(normals[index]));
-
             // Jelly covers normal pairs; removing a jelly pair uncovers what lies beneath.
             int jellyType = 1;
             int.TryParse(map.GetJellyBlockType(), out jellyType);
