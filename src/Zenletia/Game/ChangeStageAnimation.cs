@@ -1,0 +1,26 @@
+using System.Collections;
+using UnityEngine;
+
+namespace Zenletia.Game
+{
+    /// <summary>The banner shown between the phases of a stage.</summary>
+    public class ChangeStageAnimation : MonoBehaviour
+    {
+        public IEnumerator ShowChangeStage()
+        {
+            bool done = false;
+            AnimGroup group = GetComponent<AnimGroup>();
+            if (group == null)
+            {
+                group = gameObject.AddComponent<AnimGroup>();
+            }
+            group.Play(() => { done = true; });
+            while (!done)
+            {
+                yield return null;
+            }
+            yield return new WaitForSeconds(0.5f);
+            gameObject.SetActive(false);
+        }
+    }
+}
