@@ -1,12 +1,14 @@
 namespace Zenletia.Game
 {
-    /// <summary>How far the boss bonus result has been shown, so a returning screen resumes there.</summary>
-    public enum BossBonusResultDisplayStep
-    {
-        NONE,
-        PIECE,
-        REWARD2,
-        EVENT_REWARD,
-        END
-    }
+	/// <summary>
+	/// Which part of a boss bonus result has been shown.
+	/// </summary>
+	public enum BossBonusResultDisplayStep
+	{
+		NONE,
+		REWARD2,
+		EVENT_REWARD,
+		PIECE,
+		END
+	}
 }

@@ -1,9 +1,11 @@
 namespace Zenletia.Game
 {
-    /// <summary>What a stage asks beyond clearing the board: a mission-block stage is cleared by its mission blocks.</summary>
-    public enum StageDetailType
-    {
-        NONE,
-        MISSION_BLOCK
-    }
+	/// <summary>
+	/// Special rule of a stage; arrives by name.
+	/// </summary>
+	public enum StageDetailType
+	{
+		NONE,
+		MISSION_BLOCK
+	}
 }
