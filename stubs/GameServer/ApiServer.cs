@@ -1,7 +1,362 @@
 // Stand-in for the game's API server: one player's data in a JSON file, answered on 127.0.0.1 only.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using LitJson;
+
 namespace GameServer
 {
+    /// <summary>
+    /// Answers each call from data/player.json (copied to a working folder per start):
+    /// "player" is the stored state, "stages" the per-stage replies, "calls" says for each path
+    /// what its reply holds and what it stores. Paths without an entry use "default".
+    /// Entry members: "reply" (literal result members), "player" (state members copied in),
+    /// "stage" (merge stages[stageNum]), "code" (answer with this error code), "echo" (result
+    /// member, dotted path, filled from a parameter when the data leaves it out), "store"
+    /// (parameter written to a user member), "spend" (goods taken from the user), "remove"
+    /// (state list, key: the element the parameter names is taken out and answered as "remove.as"),
+    /// "save" (state member the parameters are kept in, by stageNum).
+    /// </summary>
     public class ApiServer
     {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly string dataFile;
+        private readonly JsonData data;
+        private readonly object gate = new object();
+
+        public string Url { get; private set; }
+
+        private ApiServer(string dataFile)
+        {
+            this.dataFile = dataFile;
+            data = JsonMapper.ToObject(File.ReadAllText(dataFile));
+        }
+
+        /// <summary>
+        /// dataFolder holds player.json (default: the data folder next to this assembly); it is
+        /// copied to a fresh working folder, so the run never changes it.
+        /// </summary>
+        public static ApiServer Start(string dataFolder = null)
+        {
+            if (dataFolder == null)
+            {
+                dataFolder = Path.Combine(AppContext.BaseDirectory, "data");
+            }
+            string work = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(work);
+            string file = Path.Combine(work, "player.json");
+            File.Copy(Path.Combine(dataFolder, "player.json"), file);
+
+            ApiServer server = new ApiServer(file);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            server.Url = "http://127.0.0.1:" + port;
+            server.listener.Prefixes.Add(server.Url + "/");
+            server.listener.Start();
+            new Thread(server.Serve) { IsBackground = true, Name = "ApiServer" }.Start();
+            return server;
+        }
+
+        public void Stop()
+        {
+            listener.Close();
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            string body;
+            using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+            {
+                body = reader.ReadToEnd();
+            }
+            string path = context.Request.Url.AbsolutePath;
+            byte[] bytes;
+            try
+            {
+                lock (gate)
+                {
+                    bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
+                        : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body)).Replace("{url}", Url));
+                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("ApiServer> " + path + ": " + e.Message);
+                context.Response.StatusCode = 500;
+                context.Response.Close();
+                return;
+            }
+            if (bytes == null)
+            {
+                context.Response.StatusCode = 404;
+                context.Response.Close();
+                return;
+            }
+            context.Response.ContentType = path.StartsWith("/bundles/") ? "application/zip" : "application/json; charset=utf-8";
+            context.Response.ContentLength64 = bytes.Length;
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
+
+        /// <summary>
+        /// A form (name=value&amp;...) or a JSON object (a stored result sent again; text before
+        /// its first brace is skipped).
+        /// </summary>
+        private static Dictionary<string, string> ReadParams(string body)
+        {
+            Dictionary<string, string> result = new Dictionary<string, string>();
+            int brace = body.IndexOf('{');
+            if (brace >= 0)
+            {
+                JsonData json = JsonMapper.ToObject(body.Substring(brace));
+                foreach (string key in json.Keys)
+                {
+                    result[key] = json[key] == null ? string.Empty : json[key].ToString();
+                }
+                return result;
+            }
+            foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                string name = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq));
+                result[name] = eq < 0 ? string.Empty : WebUtility.UrlDecode(pair.Substring(eq + 1));
+            }
+            return result;
+        }
+
+        private string Reply(string path, Dictionary<string, string> param)
+        {
+            JsonData calls = data["calls"];
+            JsonData call = calls.ContainsKey(path) ? calls[path] : calls["default"];
+            JsonData player = data["player"];
+
+            if (call.ContainsKey("code"))
+            {
+                return Response((int)call["code"], "error", null);
+            }
+
+            bool changed = false;
+            if (call.ContainsKey("store"))
+            {
+                foreach (string name in call["store"].Keys)
+                {
+                    if (param.ContainsKey(name))
+                    {
+                        player["user"][(string)call["store"][name]] = Value(param[name]);
+                        changed = true;
+                    }
+                }
+            }
+            if (call.ContainsKey("spend"))
+            {
+                foreach (string goods in call["spend"].Keys)
+                {
+                    Spend(player["user"], goods, (int)call["spend"][goods]);
+                }
+                changed = true;
+            }
+            if (call.ContainsKey("save") && param.ContainsKey("stageNum"))
+            {
+                string member = (string)call["save"];
+                if (!player.ContainsKey(member))
+                {
+                    player[member] = new JsonData();
+                    player[member].SetJsonType(JsonType.Object);
+                }
+                JsonData saved = new JsonData();
+                saved.SetJsonType(JsonType.Object);
+                foreach (KeyValuePair<string, string> kv in param)
+                {
+                    saved[kv.Key] = kv.Value;
+                }
+                player[member][param["stageNum"]] = saved;
+                changed = true;
+            }
+
+            JsonData result = new JsonData();
+            result.SetJsonType(JsonType.Object);
+            if (call.ContainsKey("remove"))
+            {
+                JsonData remove = call["remove"];
+                JsonData list = player[(string)remove["list"]];
+                string key = (string)remove["key"];
+                JsonData kept = new JsonData();
+                kept.SetJsonType(JsonType.Array);
+                for (int i = 0; i < list.Count; i++)
+                {
+                    if (param.ContainsKey(key) && list[i][key].ToString() == param[key])
+                    {
+                        result[(string)remove["as"]] = list[i];
+                    }
+                    else
+                    {
+                        kept.Add(list[i]);
+                    }
+                }
+                player[(string)remove["list"]] = kept;
+                changed = true;
+            }
+            if (call.ContainsKey("player"))
+            {
+                foreach (JsonData name in call["player"])
+                {
+                    if (player.ContainsKey((string)name))
+                    {
+                        result[(string)name] = player[(string)name];
+                    }
+                }
+            }
+            if (call.ContainsKey("stage") && param.ContainsKey("stageNum") && data["stages"].ContainsKey(param["stageNum"]))
+            {
+                Merge(result, data["stages"][param["stageNum"]]);
+            }
+            if (call.ContainsKey("reply"))
+            {
+                Merge(result, call["reply"]);
+            }
+            if (call.ContainsKey("echo"))
+            {
+                foreach (string member in call["echo"].Keys)
+                {
+                    string name = (string)call["echo"][member];
+                    if (param.ContainsKey(name))
+                    {
+                        Echo(result, member, Value(param[name]));
+                    }
+                }
+            }
+
+            if (changed)
+            {
+                File.WriteAllText(dataFile, data.ToJson());
+            }
+            return Response(200, string.Empty, result);
+        }
+
+        /// <summary>
+        /// An asset bundle file NAME_V{version}.unity3d.zip of the list that service/check answers:
+        /// a zip of NAME.unity3d holding as many (blank) bytes as the list's checksum, the size the
+        /// client checks.
+        /// </summary>
+        private byte[] BundleFile(string fileName)
+        {
+            foreach (JsonData info in data["calls"]["/api/service/check"]["reply"]["assetBundleInfos"])
+            {
+                if (fileName != (string)info["bundleName"] + "_V" + (int)info["version"] + ".unity3d.zip")
+                {
+                    continue;
+                }
+                using (MemoryStream stream = new MemoryStream())
+                {
+                    using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                    using (Stream entry = zip.CreateEntry((string)info["bundleName"] + ".unity3d").Open())
+                    {
+                        entry.Write(new byte[(int)info["checksum"]], 0, (int)info["checksum"]);
+                    }
+                    return stream.ToArray();
+                }
+            }
+            return null;
+        }
+
+        private static string Response(int code, string msg, JsonData result)
+        {
+            JsonData response = new JsonData();
+            response.SetJsonType(JsonType.Object);
+            response["code"] = code;
+            response["msg"] = msg;
+            response["result"] = result;
+            return response.ToJson();
+        }
+
+        /// <summary>
+        /// Copies the members of from into to (a copy, so later changes of the reply do not reach
+        /// the data).
+        /// </summary>
+        private static void Merge(JsonData to, JsonData from)
+        {
+            foreach (string key in from.Keys)
+            {
+                to[key] = from[key] == null ? null : JsonMapper.ToObject("[" + from[key].ToJson() + "]")[0];
+            }
+        }
+
+        /// <summary>
+        /// Sets a dotted member ("gameResult.cleared") only where the data left it out.
+        /// </summary>
+        private static void Echo(JsonData result, string member, JsonData value)
+        {
+            string[] parts = member.Split('.');
+            JsonData node = result;
+            for (int i = 0; i < parts.Length - 1; i++)
+            {
+                if (!node.ContainsKey(parts[i]) || node[parts[i]] == null)
+                {
+                    node[parts[i]] = new JsonData();
+                    node[parts[i]].SetJsonType(JsonType.Object);
+                }
+                node = node[parts[i]];
+            }
+            string last = parts[parts.Length - 1];
+            if (!node.ContainsKey(last) || node[last] == null)
+            {
+                node[last] = value;
+            }
+        }
+
+        /// <summary>
+        /// Takes amount of goods ("Heart", "Coin", "Diamond", "Spade") from the free part first,
+        /// then the paid part, and lowers the total.
+        /// </summary>
+        private static void Spend(JsonData user, string goods, int amount)
+        {
+            int free = Math.Min(amount, (int)user["free" + goods]);
+            user["free" + goods] = (int)user["free" + goods] - free;
+            user["paid" + goods] = (int)user["paid" + goods] - (amount - free);
+            user["total" + goods] = (int)user["total" + goods] - amount;
+        }
+
+        /// <summary>
+        /// A form value as JSON: true/false as a bool, a whole number as a number, else text.
+        /// </summary>
+        private static JsonData Value(string text)
+        {
+            bool b;
+            int n;
+            if (bool.TryParse(text, out b))
+            {
+                return new JsonData(b);
+            }
+            if (int.TryParse(text, out n))
+            {
+                return new JsonData(n);
+            }
+            return new JsonData(text);
+        }
     }
 }
