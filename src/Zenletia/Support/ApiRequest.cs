@@ -322,7 +322,7 @@ namespace Zenletia.Support
 
 			if (result.treasureBook != null)
 			{
-				TreasureInspector.instance.treasureBookList = result.treasureBook;
+				TreasureInspector.instance.Initialize(result.treasureBook);
 			}
 		}
 

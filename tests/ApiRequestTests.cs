@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Threading;
+using GameServer;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Zenletia.Model;
+using Zenletia.Support;
+
+/// <summary>
+/// A call's round trip between ApiRequest and the game server stand-in on loopback; the replies
+/// come back through the engine's frame loop.
+/// </summary>
+[Collection("engine")]
+public class ApiRequestTests
+{
+    static void RunFramesUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 1000 && !done(); i++)
+        {
+            EngineLoop.Frame(1f / 60f);
+            Thread.Sleep(2);
+        }
+    }
+
+    static ApiServer StartServer(string path = null, int errorCode = 0)
+    {
+        EngineLoop.Reset();
+        string folder = null;
+        if (path != null)
+        {
+            folder = Path.Combine(Path.GetTempPath(), "api-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
+            data["calls"][path]["code"] = errorCode;
+            File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
+        }
+        ApiServer server = ApiServer.Start(folder);
+        SharedData.instance.gameServerHost = server.Url;
+        return server;
+    }
+
+    [Fact]
+    public void LoginReplyReachesOnSuccessAndSetsTheUser()
+    {
+        ApiServer server = StartServer();
+        Result result = null;
+        ApiRequest.Login2(new System.Collections.Hashtable { { "accessToken", "t" }, { "userId", "u0001" } })
+            .Call(r => result = r, e => Assert.Fail(e.ToString()));
+        RunFramesUntil(() => result != null);
+        server.Stop();
+
+        Assert.NotNull(result);
+        Assert.Equal(1, result.user.activeStage);
+        Assert.Same(result.user, LocalInfo.instance.User);
+        Assert.True(ApiRequest.TotalDownloadBytes > 0);
+    }
+
+    [Fact]
+    public void TreasureBookOfLoadDataFillsTheInspector()
+    {
+        ApiServer server = StartServer();
+        LoadData.instance.UpdateTreasureBook(true);
+        RunFramesUntil(() => TreasureInspector.instance.treasureBookList != null);
+        server.Stop();
+
+        Assert.Equal("tr_1", TreasureInspector.instance.treasureBookList[0].id);
+    }
+
+    [Fact]
+    public void ErrorCodeReachesOnErrorAsItsType()
+    {
+        ApiServer server = StartServer("/api/user/nickname", (int)ApiErrorType.BANNED_WORD);
+        ApiErrorType? error = null;
+        int seenCode = 0;
+        ApiRequest.ChangeNickName(new System.Collections.Hashtable { { "displayNickName", "x" } })
+            .Call(r => Assert.Fail("success"), e => error = e, res => { seenCode = res.code; return false; });
+        RunFramesUntil(() => error != null);
+        server.Stop();
+
+        Assert.Equal(ApiErrorType.BANNED_WORD, error);
+        Assert.Equal((int)ApiErrorType.BANNED_WORD, seenCode);
+    }
+
+    [Fact]
+    public void NoServerReachesOnError()
+    {
+        ApiServer server = StartServer();
+        server.Stop();
+        ApiErrorType? error = null;
+        ApiRequest.CheckService().Call(r => Assert.Fail("success"), e => error = e);
+        RunFramesUntil(() => error != null);
+
+        Assert.Equal(ApiErrorType.UNKNOWN_ERROR, error);
+    }
+}
