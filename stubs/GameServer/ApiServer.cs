@@ -101,7 +101,7 @@ namespace GameServer
                 lock (gate)
                 {
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
-                        : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body)).Replace("{url}", Url));
+                        : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url));
                 }
             }
             catch (Exception e)
@@ -127,11 +127,11 @@ namespace GameServer
         /// A form (name=value&amp;...) or a JSON object (a stored result sent again; text before
         /// its first brace is skipped).
         /// </summary>
-        private static Dictionary<string, string> ReadParams(string body)
+        private static Dictionary<string, string> ReadParams(string body, string contentType)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
             int brace = body.IndexOf('{');
-            if (brace >= 0)
+            if (contentType != null && contentType.StartsWith("application/json") && brace >= 0)
             {
                 JsonData json = JsonMapper.ToObject(body.Substring(brace));
                 foreach (string key in json.Keys)
