@@ -18,9 +18,12 @@ namespace GameServer
     /// Entry members: "reply" (literal result members), "player" (state members copied in),
     /// "stage" (merge stages[stageNum]), "code" (answer with this error code), "echo" (result
     /// member, dotted path, filled from a parameter when the data leaves it out), "store"
-    /// (parameter written to a user member), "spend" (goods taken from the user), "remove"
-    /// (state list, key: the element the parameter names is taken out and answered as "remove.as"),
-    /// "save" (state member the parameters are kept in, by stageNum).
+    /// (parameter written to a user member), "spend" (goods type: amount taken from the user),
+    /// "buy" (state list of products: the product named by productId is paid with its price and
+    /// its goods given), "remove" (state list, key: the element the parameter names is taken out,
+    /// answered as "as" and its "gain" list of goods given), "save" (state member the parameters
+    /// are kept in, by stageNum). "goods" names the user members a goods type counts in, "prices"
+    /// the goods type each purchase method pays with.
     /// </summary>
     public class ApiServer
     {
@@ -176,7 +179,7 @@ namespace GameServer
             {
                 foreach (string goods in call["spend"].Keys)
                 {
-                    Spend(player["user"], goods, (int)call["spend"][goods]);
+                    Change(goods, -(int)call["spend"][goods]);
                 }
                 changed = true;
             }
@@ -200,6 +203,18 @@ namespace GameServer
 
             JsonData result = new JsonData();
             result.SetJsonType(JsonType.Object);
+            if (call.ContainsKey("buy"))
+            {
+                JsonData product = Find(player[(string)call["buy"]], "productId", param);
+                if (product == null)
+                {
+                    return Response(922, "no such product", null);
+                }
+                Change((string)data["prices"][product["purchaseMethod"].ToString()], -(int)Number(product["salePrice"]));
+                Change(product["goodsType"].ToString(), (int)Number(product["totalGoodsAmount"]));
+                result["product"] = product;
+                changed = true;
+            }
             if (call.ContainsKey("remove"))
             {
                 JsonData remove = call["remove"];
@@ -212,6 +227,13 @@ namespace GameServer
                     if (param.ContainsKey(key) && list[i][key].ToString() == param[key])
                     {
                         result[(string)remove["as"]] = list[i];
+                        if (remove.ContainsKey("gain") && list[i].ContainsKey((string)remove["gain"]))
+                        {
+                            foreach (JsonData goods in list[i][(string)remove["gain"]])
+                            {
+                                Change(goods["attachmentType"].ToString(), (int)Number(goods["amount"]));
+                            }
+                        }
                     }
                     else
                     {
@@ -330,15 +352,40 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Takes amount of goods ("Heart", "Coin", "Diamond", "Spade") from the free part first,
-        /// then the paid part, and lowers the total.
+        /// Adds delta (negative: takes) to each user member that the data's "goods" lists for this
+        /// goods type.
         /// </summary>
-        private static void Spend(JsonData user, string goods, int amount)
+        private void Change(string goodsType, int delta)
         {
-            int free = Math.Min(amount, (int)user["free" + goods]);
-            user["free" + goods] = (int)user["free" + goods] - free;
-            user["paid" + goods] = (int)user["paid" + goods] - (amount - free);
-            user["total" + goods] = (int)user["total" + goods] - amount;
+            JsonData user = data["player"]["user"];
+            if (!data["goods"].ContainsKey(goodsType))
+            {
+                return;
+            }
+            foreach (JsonData member in data["goods"][goodsType])
+            {
+                user[(string)member] = (int)Number(user[(string)member]) + delta;
+            }
+        }
+
+        private static double Number(JsonData value)
+        {
+            return value.IsDouble ? (double)value : value.IsLong ? (long)value : (int)value;
+        }
+
+        /// <summary>
+        /// The element of list whose key member equals the parameter of the same name.
+        /// </summary>
+        private static JsonData Find(JsonData list, string key, Dictionary<string, string> param)
+        {
+            for (int i = 0; list != null && i < list.Count; i++)
+            {
+                if (param.ContainsKey(key) && list[i][key].ToString() == param[key])
+                {
+                    return list[i];
+                }
+            }
+            return null;
         }
 
         /// <summary>
