@@ -19,7 +19,7 @@ namespace GameServer
     /// "stage" (merge stages[stageNum]), "code" (answer with this error code), "echo" (result
     /// member, dotted path, filled from a parameter when the data leaves it out), "store"
     /// (parameter written to a user member), "spend" (goods type: amount taken from the user),
-    /// "buy" (state list of products: the product named by productId is paid with its price and
+    /// "buy" (state list or map of lists of products: the product named by productId is paid with its price and
     /// its goods given), "remove" (state list, key: the element the parameter names is taken out,
     /// answered as "as" and its "gain" list of goods given), "save" (state member the parameters
     /// are kept in, by stageNum). "goods" names the user members a goods type counts in, "prices"
@@ -104,7 +104,7 @@ namespace GameServer
                 lock (gate)
                 {
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
-                        : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url));
+                        : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
                 }
             }
             catch (Exception e)
@@ -374,10 +374,23 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The element of list whose key member equals the parameter of the same name.
+        /// The element of list (or of the lists of a map) whose key member equals the parameter
+        /// of the same name.
         /// </summary>
         private static JsonData Find(JsonData list, string key, Dictionary<string, string> param)
         {
+            if (list != null && list.IsObject)
+            {
+                foreach (string name in list.Keys)
+                {
+                    JsonData found = Find(list[name], key, param);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+                return null;
+            }
             for (int i = 0; list != null && i < list.Count; i++)
             {
                 if (param.ContainsKey(key) && list[i][key].ToString() == param[key])
