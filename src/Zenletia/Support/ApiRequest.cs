@@ -291,7 +291,8 @@ namespace Zenletia.Support
 
 		/// <summary>
 		/// What a reply carries for the whole client: the user with its goods, the session, and the
-		/// pet and spirit catalogues when the server sent new ones (their hashes differed).
+		/// pet, costume, spirit and treasure catalogues when the server sent them (the pet, costume
+		/// and spirit ones when the hash the client sent differed).
 		/// </summary>
 		private static void Apply(Result result)
 		{
@@ -312,6 +313,11 @@ namespace Zenletia.Support
 			if (result.petMetas != null && result.petSkillMetas != null)
 			{
 				PetInspector.instance.Initialize(result.petMetas, result.petSkillMetas, result.petHash);
+			}
+
+			if (result.costumeMeta != null)
+			{
+				CostumeInspector.instance.Initialize(result.costumeMeta, result.costumeHash);
 			}
 
 			if (result.spiritMeta != null)
