@@ -42,7 +42,7 @@ namespace Zenletia.Battle
             { 4, "vs_rank_wood" }
         };
 
-        private enum MatchType
+        public enum MatchType
         {
             NONE, RANDOM, FRIEND
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using Zenletia.Game;
 using static Zenletia.Game.GameLogic;
+using static Zenletia.Battle.BattleUIManager;
 
 namespace Zenletia.Model
 {

@@ -18,6 +18,7 @@ using UnityEngine;
 namespace Zenletia.Support
 {
 	using Notice = Zenletia.Model.Notice;
+	using Block = Zenletia.Model.BlockCollectionEvent.Block;
 	public class ZenleTiaUtils
 	{
 
