@@ -1,11 +1,11 @@
 using System.Collections;
 using UnityEngine;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 using System;
 using Zenletia.Model;
 using Zenletia.Support;
 using System.Collections.Generic;
-using Zenletia.Model.GrowthyCode;
+using static Zenletia.Model.GrowthyCode;
 
 namespace Zenletia.Game
 {

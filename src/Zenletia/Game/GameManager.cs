@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using Zenletia.Model;
 using Zenletia.Support;
-using InfiniteBlocks;
+using static Zenletia.Game.InfiniteBlocks;
 
 
 namespace Zenletia.Game
@@ -12,7 +12,6 @@ namespace Zenletia.Game
     public partial class GameManager : MonoBehaviour, IGameManagerHelper
     {
         #region Event
-        public delegate void OnRemoveBlocks(Zenletia.Model.Block[] blocks);
         public event OnRemoveBlocks onRemoveBlocks;
         #endregion Event
         

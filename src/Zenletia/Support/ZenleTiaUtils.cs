@@ -9,7 +9,7 @@ using System.Text;
 using Zenletia.MagicTower;
 using Zenletia.Menu;
 using Zenletia.Model;
-using Zenletia.Model.BlockCollectionEvent;
+using static Zenletia.Model.BlockCollectionEvent;
 using Zenletia.Quest;
 using Zenletia.Tutorial;
 using Zenletia.UpgradePacks;
@@ -17,6 +17,8 @@ using UnityEngine;
 
 namespace Zenletia.Support
 {
+	using Notice = Zenletia.Model.Notice;
+	using Block = Zenletia.Model.BlockCollectionEvent.Block;
 	public class ZenleTiaUtils
 	{
 
@@ -339,7 +341,7 @@ namespace Zenletia.Support
 
 		public static bool IsInfiniteBlockMode()
 		{
-			return SharedData.instance.matchMode && SharedData.instance.matchModeType == MatchMode.INFINITE;
+			return SharedData.instance.matchMode && SharedData.instance.matchModeType == Model.MatchMode.INFINITE;
 		}
 
 		public static bool ApplyFeverMode()
