@@ -115,12 +115,14 @@ namespace Zenletia.Game
                 {
                     continue;
                 }
+                // Each object steps to the next cell before GridItem re-reads its screen position.
+                for (int i = 0; i < group.Count; i++)
+                {
+                    int[] to = group[(i + 1) % group.Count];
+                    gridManager.GetGameObjectByPos(group[i][0], group[i][1], 0).transform.localPosition = CellPosition(to[0], to[1]);
+                }
                 logicManager.SwapBlocks(group);
                 gridManager.SwapBlocks(group);
-                foreach (int[] cell in group)
-                {
-                    TweenPosition.Begin(gridManager.GetGameObjectByPos(cell[0], cell[1], 0), RotateTime, CellPosition(cell[0], cell[1]));
-                }
             }
             logicManager.UpdateRemovableBlock();
             StartCoroutine(WaitRotate());

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenletia.Extensions;
 using Zenletia.Model;
 using Zenletia.Support;
 
