@@ -31,8 +31,10 @@ namespace Zenletia.Game
             tutu = SceneManager.instance.FindGameObject("Header/Boss/Tutu");
             zenletia = SceneManager.instance.FindGameObject("Header/Boss/Zenletia");
 
+            // One frame lets GameManager's own Start set up the scene references first.
+            yield return null;
             yield return StartCoroutine(gameManager.StartGameForBoss());
-            totalBlocks = gameManager.GetRemainBlock();
+            totalBlocks = SingletonGameobject<BoardController>.instance.LogicManager.remainBlock;
             gameManager.Ready();
         }
 
@@ -79,7 +81,8 @@ namespace Zenletia.Game
         public void ResetZenletiaPosition(int createdBlocks)
         {
             totalBlocks += createdBlocks;
-            float cleared = totalBlocks > 0 ? (float)(totalBlocks - gameManager.GetRemainBlock()) / totalBlocks : 0f;
+            int remain = SingletonGameobject<BoardController>.instance.LogicManager.remainBlock;
+            float cleared = totalBlocks > 0 ? (float)(totalBlocks - remain) / totalBlocks : 0f;
             zenletia.transform.localPosition = new Vector3(TrackLength * Mathf.Clamp01(cleared), 0, 0);
         }
 
