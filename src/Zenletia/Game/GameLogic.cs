@@ -691,6 +691,9 @@ namespace Zenletia.Game
                 if (FindPairs(true).Count > 0) break;
                 if (tries == 19) ForcePair(cells);
             }
+            // A paid shuffle also sends the NPCs to new cells.
+            if (shuffleType == ShuffleType.PAID)
+                MoveNpc();
 
             UpdateRemainBlock();
             UpdateRemovableBlock();
