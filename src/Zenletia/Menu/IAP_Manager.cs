@@ -1,0 +1,82 @@
+using System;
+using System.Collections;
+using UnityEngine;
+using Zenletia.Model;
+using Zenletia.Support;
+
+namespace Zenletia.Menu
+{
+    /// <summary>
+    /// The binding to the device's store for products paid with real money. CoinManager sets the
+    /// product, the friend it is for and the two outcome callbacks, then buys through
+    /// m_IAPpurchase. A paid purchase leaves its receipt (order id, token, package) here for the
+    /// server's verification; no store is reachable here, so every purchase answers unpaid.
+    /// </summary>
+    public class IAP_Manager : SingletonGameobject<IAP_Manager>
+    {
+        /// <summary>
+        /// The store side: it is set up for a product, then asked to buy it.
+        /// </summary>
+        public class IAPPurchase
+        {
+            private IAP_Manager owner;
+
+            /// <summary>The store's controller and its extensions while a purchase is set up.</summary>
+            public object m_StoreController;
+            public object m_StoreExtensionProvider;
+
+            public IAPPurchase(IAP_Manager owner)
+            {
+                this.owner = owner;
+            }
+
+            public void InitializePurchasing(Product product)
+            {
+                if (m_StoreController != null)
+                    return;
+                m_StoreController = product;
+                m_StoreExtensionProvider = owner;
+            }
+
+            /// <summary>
+            /// Asks the store for the product; the store answers in a later frame.
+            /// </summary>
+            public void Buy(string productId)
+            {
+                owner.StartCoroutine(owner.AnswerPurchase(productId, m_StoreController != null));
+            }
+        }
+
+        public Action InAppPurchase_Success;
+        public Action InAppPurchase_Fail;
+
+        public Product m_CurProduct;
+        public GameFriend m_GameFriend;
+
+        /// <summary>The receipt of the last paid purchase.</summary>
+        public string iap_id;
+        public string token;
+        public string packageName;
+
+        public IAPPurchase m_IAPpurchase;
+
+        private void Awake()
+        {
+            _dontDestroyOnLoad();
+            m_IAPpurchase = new IAPPurchase(this);
+        }
+
+        private IEnumerator AnswerPurchase(string productId, bool initialized)
+        {
+            yield return null;
+
+            // No store answers here: the purchase is not paid and no receipt is kept.
+            TLog.LogWarning("IAP_Manager> purchase not paid: ", productId, initialized ? string.Empty : " (store not set up)");
+            iap_id = null;
+            token = null;
+            packageName = null;
+            if (InAppPurchase_Fail != null)
+                InAppPurchase_Fail();
+        }
+    }
+}
