@@ -1,0 +1,9 @@
+namespace Zenletia.Common
+{
+    /// <summary>
+    /// A confirm/cancel dialogue layer (DialogueWindowBase).
+    /// </summary>
+    public interface IDialogueWindow
+    {
+    }
+}
