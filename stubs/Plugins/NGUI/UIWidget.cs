@@ -17,9 +17,9 @@ public class UIWidget : MonoBehaviour
 
     public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 
-    public int width { get { return mWidth; } set { mWidth = Mathf.Max(value, 2); } }
+    public int width { get { return mWidth; } set { mWidth = value; } }
 
-    public int height { get { return mHeight; } set { mHeight = Mathf.Max(value, 2); } }
+    public int height { get { return mHeight; } set { mHeight = value; } }
 
     public int depth { get { return mDepth; } set { mDepth = value; } }
 
@@ -67,7 +67,8 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-    [SerializeField] UIAtlas mAtlas;
+    // Atlases and fonts are assets that the widget refers to, not objects under it.
+    [HideInInspector] [SerializeField] UIAtlas mAtlas;
     [SerializeField] string mSpriteName;
     [SerializeField] float mFillAmount = 1f;
     [SerializeField] bool mInvert = false;
@@ -104,7 +105,7 @@ public class UILabel : UIWidget
     [SerializeField] Effect mEffectStyle = Effect.None;
     [SerializeField] Color mEffectColor = Color.black;
     [SerializeField] int mSpacingX = 0;
-    [SerializeField] UIFont mFont;
+    [HideInInspector] [SerializeField] UIFont mFont;
     [SerializeField] Font mTrueTypeFont;
 
     public string text { get { return mText; } set { mText = value ?? ""; } }
