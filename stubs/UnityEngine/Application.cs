@@ -70,5 +70,15 @@ namespace UnityEngine
         public static void OpenURL(string url) { Debug.Log("[Application] OpenURL " + url); }
 
         internal static void Reset() { quitRequested = false; }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        // Hears every line that Debug writes.
+        public static event LogCallback logMessageReceived;
+
+        internal static void CallLogCallback(string condition, string stackTrace, LogType type)
+        {
+            if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type);
+        }
     }
 }

@@ -55,9 +55,9 @@ namespace I2.Loc
         }
 
         /// <summary>
-        /// A term with no translation leaves the target as it is.
+        /// A term with no translation leaves the target as it is. It always applies, so Force changes nothing.
         /// </summary>
-        public void OnLocalize()
+        public void OnLocalize(bool Force = false)
         {
             if (string.IsNullOrEmpty(mTerm))
             {
