@@ -29,6 +29,11 @@ namespace Facebook.Unity
         public static string TokenString = Environment.GetEnvironmentVariable("FB_ACCESS_TOKEN") ?? string.Empty;
         public static List<KeyValuePair<string, string>> Friends = ParseFriends(Environment.GetEnvironmentVariable("FB_FRIENDS"));
 
+        /// <summary>
+        /// The form of each post made to the user's feed, oldest first.
+        /// </summary>
+        public static readonly List<IDictionary<string, string>> FeedPosts = new List<IDictionary<string, string>>();
+
         static List<KeyValuePair<string, string>> ParseFriends(string text)
         {
             List<KeyValuePair<string, string>> friends = new List<KeyValuePair<string, string>>();
@@ -143,7 +148,8 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Answers "/me/friends" (and "/me") from FacebookAccount; other queries answer an error.
+        /// Answers "/me/friends" and "/me" from FacebookAccount and keeps a POST to "/me/feed"; other
+        /// queries answer an error.
         /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
@@ -166,6 +172,11 @@ namespace Facebook.Unity
                     { "data", data },
                     { "summary", new Dictionary<string, object> { { "total_count", data.Count } } }
                 };
+            }
+            else if ((path == "/me/feed" || path == "me/feed") && method == HttpMethod.POST)
+            {
+                FacebookAccount.FeedPosts.Add(new Dictionary<string, string>(formData ?? new Dictionary<string, string>()));
+                result.ResultDictionary = new Dictionary<string, object> { { "id", FacebookAccount.UserId + "_" + FacebookAccount.FeedPosts.Count } };
             }
             else if (path == "/me" || path == "me")
             {
