@@ -1,4 +1,4 @@
-// Stand-in for the engine's audio source: it keeps its state (clip, volume, loop, mute, playing); there is no sound device.
+// Stand-in for the engine's audio source: it keeps its state (clip, volume, pitch, loop, playing); there is no sound device.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -7,8 +7,8 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
         public bool isPlaying { get { return playing; } }
 
@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public void Pause() { playing = false; }
 
-        // Fire and forget: nothing stays playing.
-        public void PlayOneShot(AudioClip clip) { }
+        public void UnPause() { playing = true; }
     }
 }

@@ -15,6 +15,7 @@ namespace UnityEngine
         readonly Task task;
         byte[] data = new byte[0];
         string errorText;
+        volatile float downloaded;
 
         public string url { get; private set; }
 
@@ -51,9 +52,19 @@ namespace UnityEngine
                         }
                     }
                 }
-                using (HttpResponseMessage response = await client.SendAsync(request).ConfigureAwait(false))
+                using (HttpResponseMessage response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
+                using (Stream body = await response.Content.ReadAsStreamAsync().ConfigureAwait(false))
                 {
-                    data = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    long total = response.Content.Headers.ContentLength ?? -1;
+                    MemoryStream received = new MemoryStream();
+                    byte[] buffer = new byte[81920];
+                    int n;
+                    while ((n = await body.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false)) > 0)
+                    {
+                        received.Write(buffer, 0, n);
+                        if (total > 0) downloaded = Math.Min(1f, (float)received.Length / total);
+                    }
+                    data = received.ToArray();
                     if (!response.IsSuccessStatusCode)
                         errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
@@ -65,6 +76,9 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return task.IsCompleted; } }
+
+        // The part of the body received so far (0 until its length is known), 1 when done.
+        public float progress { get { return isDone ? 1f : downloaded; } }
 
         public override bool keepWaiting { get { return !task.IsCompleted; } }
 
