@@ -34,14 +34,6 @@ namespace UnityEngine
             Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
         }
 
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set { m_Keys = (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-        }
-
-        public int length { get { return m_Keys.Length; } }
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
