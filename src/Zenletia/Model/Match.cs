@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 
 using Zenletia.Game;
-using Zenletia.Game.GameLogic;
+using static Zenletia.Game.GameLogic;
+using static Zenletia.Battle.BattleUIManager;
 
 namespace Zenletia.Model
 {

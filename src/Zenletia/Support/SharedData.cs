@@ -11,6 +11,7 @@ using Event = Zenletia.Model.Event;
 
 namespace Zenletia.Support
 {
+    using Notice = Zenletia.Model.Notice;
     /// <summary>
     /// Game-wide state kept across scene loads and reached through the instance property.
     /// </summary>
@@ -238,7 +239,7 @@ namespace Zenletia.Support
         public bool medalPointNew;
 
         [HideInInspector]
-        public MatchMode matchModeType;
+        public Model.MatchMode matchModeType;
         [HideInInspector]
         public bool isMatchWithFriend;
         [HideInInspector]
