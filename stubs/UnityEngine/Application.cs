@@ -67,23 +67,6 @@ namespace UnityEngine
             quitRequested = true;
         }
 
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        // Each line the game logs, as Debug writes it.
-        public static event LogCallback logMessageReceived;
-
-        static bool sendingLog;
-
-        // A line logged by a handler itself is not sent again.
-        internal static void SendLog(string condition, string stackTrace, LogType type)
-        {
-            LogCallback handlers = logMessageReceived;
-            if (handlers == null || sendingLog) return;
-            sendingLog = true;
-            try { handlers(condition, stackTrace ?? "", type); }
-            finally { sendingLog = false; }
-        }
-
         public static void OpenURL(string url) { Debug.Log("[Application] OpenURL " + url); }
 
         internal static void Reset() { quitRequested = false; }
