@@ -26,19 +26,13 @@ namespace UnityEngine
     {
         Keyframe[] m_Keys;
 
+        public AnimationCurve() : this(new Keyframe[0]) { }
+
         public AnimationCurve(params Keyframe[] keys)
         {
             m_Keys = (Keyframe[])(keys ?? new Keyframe[0]).Clone();
             Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
         }
-
-        public Keyframe[] keys
-        {
-            get { return (Keyframe[])m_Keys.Clone(); }
-            set { m_Keys = (Keyframe[])value.Clone(); Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time)); }
-        }
-
-        public int length { get { return m_Keys.Length; } }
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
