@@ -59,6 +59,11 @@ namespace Spine.Unity
                     {
                         stateOf.SetAnimation(0, _animationName, loop);
                     }
+                    else if (Placeholder.IsPlaceholder(gameObject))
+                    {
+                        // A skeleton made for missing content plays a blank animation, as its prefab would play its own.
+                        stateOf.SetAnimation(0, string.Empty, loop);
+                    }
                 }
                 return stateOf;
             }
