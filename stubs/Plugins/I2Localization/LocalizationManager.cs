@@ -41,7 +41,7 @@ namespace I2.Loc
             LocalizationManager.RemoveSource(this);
         }
 
-        public int GetLanguageIndex(string language, bool allowDiscartingRegion = true)
+        internal int GetLanguageIndex(string language, bool allowDiscartingRegion = true)
         {
             for (int i = 0; i < mLanguages.Count; i++)
             {
@@ -71,7 +71,7 @@ namespace I2.Loc
             return (paren < 0 ? language : language.Substring(0, paren)).Trim();
         }
 
-        public bool TryGetTranslation(string term, string language, out string translation)
+        internal bool TryGetTranslation(string term, string language, out string translation)
         {
             translation = null;
             int index = GetLanguageIndex(language);
@@ -97,6 +97,9 @@ namespace I2.Loc
 
     public static class LocalizationManager
     {
+        /// <summary>
+        /// The sources in the order they came; a destroyed one (the engine's null) is skipped.
+        /// </summary>
         public static readonly List<LanguageSource> Sources = new List<LanguageSource>();
 
         static string currentLanguage;
@@ -117,7 +120,7 @@ namespace I2.Loc
                     }
                     foreach (LanguageSource source in Sources)
                     {
-                        if (source.mLanguages.Count > 0)
+                        if (source != null && source.mLanguages.Count > 0)
                         {
                             return source.mLanguages[0].Name;
                         }
@@ -149,7 +152,7 @@ namespace I2.Loc
         {
             foreach (LanguageSource source in Sources)
             {
-                if (source.GetLanguageIndex(Language, AllowDiscartingRegion) >= 0)
+                if (source != null && source.GetLanguageIndex(Language, AllowDiscartingRegion) >= 0)
                 {
                     return true;
                 }
@@ -169,7 +172,7 @@ namespace I2.Loc
                 foreach (LanguageSource source in Sources)
                 {
                     string translation;
-                    if (source.TryGetTranslation(Term, language, out translation))
+                    if (source != null && source.TryGetTranslation(Term, language, out translation))
                     {
                         return translation;
                     }
