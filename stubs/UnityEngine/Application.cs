@@ -46,6 +46,10 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void OnLog(string condition, string stackTrace, LogType type) { if (logMessageReceived != null) logMessageReceived(condition, stackTrace, type); }
+
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isPlaying { get { return true; } }
         public static string persistentDataPath { get { return Path.Combine(root, "persistent"); } }

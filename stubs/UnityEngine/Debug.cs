@@ -20,6 +20,7 @@ namespace UnityEngine
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
             Console.Out.WriteLine(prefix + message);
             if (!string.IsNullOrEmpty(stackTrace) && type == LogType.Exception) Console.Out.WriteLine(stackTrace);
+            Application.OnLog(message, stackTrace ?? "", type);
         }
 
         static string Text(object message) { return message == null ? "Null" : message.ToString(); }

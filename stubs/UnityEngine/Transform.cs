@@ -196,6 +196,8 @@ namespace UnityEngine
             return parentRef == null ? local : parentRef.TransformPoint(local);
         }
 
+        public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
+
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 inParent = parentRef == null ? p : parentRef.InverseTransformPoint(p);
