@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -30,6 +31,8 @@ namespace UnityEngine
         static readonly List<GameObject> createdWhileHeld = new List<GameObject>();
         internal static bool holdAwake;
         static float fixedAccumulator;
+        static readonly List<Task> background = new List<Task>();
+        const int BackgroundWaitMilliseconds = 10000;
 
         // Called by frame-bound parts of the engine (animators, input) at the start of each frame.
         internal static event Action<float> BeforeFrame;
@@ -37,6 +40,7 @@ namespace UnityEngine
         // Runs one frame of deltaTime seconds (unscaled).
         public static void Frame(float deltaTime)
         {
+            AwaitBackground();
             Time.Advance(deltaTime);
             if (BeforeFrame != null) BeforeFrame(Time.deltaTime);
             SceneManagement.SceneManager.ProcessPending();
@@ -57,6 +61,32 @@ namespace UnityEngine
             CallAll("OnGUI");
             StepCoroutines(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
+        }
+
+        // Work outside the frame (a web request) that the next frame waits for, so that simulated time
+        // does not run ahead of it and a run repeats whatever the machine's speed.
+        public static void Track(Task work)
+        {
+            lock (background) background.Add(work);
+        }
+
+        static void AwaitBackground()
+        {
+            Task[] pending;
+            lock (background)
+            {
+                pending = background.ToArray();
+                background.Clear();
+            }
+            if (pending.Length == 0) return;
+            try
+            {
+                Task.WaitAll(pending, BackgroundWaitMilliseconds);
+            }
+            catch (AggregateException)
+            {
+                // A failed request reports itself through its own object.
+            }
         }
 
         // Sends OnApplicationQuit to every script and saves PlayerPrefs, as the engine does on exit.
