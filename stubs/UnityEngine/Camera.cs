@@ -5,9 +5,6 @@ namespace UnityEngine
     {
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -22,15 +19,11 @@ namespace UnityEngine
             }
         }
 
-        public static Camera[] allCameras { get { return FindObjectsOfType<Camera>(); } }
-
         public Rect pixelRect
         {
             get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
         public float aspect { get { Rect p = pixelRect; return p.height > 0f ? p.width / p.height : 1f; } }
 
         // Viewport: (0,0) bottom left to (1,1) top right of the camera's rect; z is the distance in front of the camera.
