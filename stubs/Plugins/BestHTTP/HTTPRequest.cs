@@ -88,7 +88,7 @@ namespace BestHTTP
         }
 
         /// <summary>
-        /// Starts the request on a worker; the callback comes on the main thread in a later frame.
+        /// Starts the request on a worker; the callback comes on the main thread in the next frame.
         /// </summary>
         public HTTPRequest Send()
         {
@@ -98,7 +98,8 @@ namespace BestHTTP
             HttpClient client = HTTPManager.GetClient(ConnectTimeout);
             CancellationTokenSource cts = new CancellationTokenSource(Timeout);
             State = HTTPRequestStates.Processing;
-            Task.Run(() => Run(client, message, cts));
+            // The next frame waits for the reply, so the callback comes in the frame after Send.
+            UnityEngine.EngineLoop.Track(Task.Run(() => Run(client, message, cts)));
             return this;
         }
 

@@ -42,7 +42,8 @@ namespace BestHTTP.WebSocket
             socket = new ClientWebSocket();
             socket.Options.KeepAliveInterval = TimeSpan.FromMilliseconds(PingFrequency);
             InternalRequest.State = HTTPRequestStates.Processing;
-            Task.Run(Run);
+            // The next frame waits for the handshake, so OnOpen (or OnError) comes in the frame after Open.
+            UnityEngine.EngineLoop.Track(Task.Run(Connect));
         }
 
         public void Send(string message)
@@ -52,7 +53,7 @@ namespace BestHTTP.WebSocket
                 return;
             }
             byte[] data = Encoding.UTF8.GetBytes(message);
-            Task.Run(async () =>
+            UnityEngine.EngineLoop.Track(Task.Run(async () =>
             {
                 await sendLock.WaitAsync();
                 try
@@ -67,7 +68,7 @@ namespace BestHTTP.WebSocket
                 {
                     sendLock.Release();
                 }
-            });
+            }));
         }
 
         /// <summary>
@@ -101,24 +102,36 @@ namespace BestHTTP.WebSocket
             });
         }
 
-        async Task Run()
+        async Task Connect()
         {
             try
             {
                 await socket.ConnectAsync(InternalRequest.Uri, stop.Token);
-                HTTPUpdateDelegator.Enqueue(() =>
+            }
+            catch (Exception ex)
+            {
+                Fail(ex);
+                return;
+            }
+            HTTPUpdateDelegator.Enqueue(() =>
+            {
+                if (socket.State != WebSocketState.Open)
                 {
-                    if (socket.State != WebSocketState.Open)
-                    {
-                        return;
-                    }
-                    IsOpen = true;
-                    if (OnOpen != null)
-                    {
-                        OnOpen(this);
-                    }
-                });
+                    return;
+                }
+                IsOpen = true;
+                if (OnOpen != null)
+                {
+                    OnOpen(this);
+                }
+            });
+            _ = Task.Run(Receive);
+        }
 
+        async Task Receive()
+        {
+            try
+            {
                 byte[] buffer = new byte[16 * 1024];
                 MemoryStream frame = new MemoryStream();
                 while (true)
