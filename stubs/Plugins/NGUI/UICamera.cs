@@ -94,7 +94,7 @@ public class UICamera : MonoBehaviour
         foreach (UIRoot root in UnityEngine.Object.FindObjectsOfType<UIRoot>())
         {
             float scale = (float)root.activeHeight / Screen.height;
-            Vector3 world = root.transform.TransformPoint((screenPos.x - Screen.width * 0.5f) * scale, (screenPos.y - Screen.height * 0.5f) * scale, 0f);
+            Vector3 world = root.transform.TransformPoint(new Vector3((screenPos.x - Screen.width * 0.5f) * scale, (screenPos.y - Screen.height * 0.5f) * scale, 0f));
             foreach (Transform t in root.GetComponentsInChildren<Transform>())
             {
                 GameObject go = t.gameObject;

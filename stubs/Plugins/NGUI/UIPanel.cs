@@ -71,10 +71,10 @@ public class UIPanel : MonoBehaviour
             Transform t = transform;
             return new Vector3[]
             {
-                t.TransformPoint(x0, y0, 0f),
-                t.TransformPoint(x0, y1, 0f),
-                t.TransformPoint(x1, y1, 0f),
-                t.TransformPoint(x1, y0, 0f)
+                t.TransformPoint(new Vector3(x0, y0, 0f)),
+                t.TransformPoint(new Vector3(x0, y1, 0f)),
+                t.TransformPoint(new Vector3(x1, y1, 0f)),
+                t.TransformPoint(new Vector3(x1, y0, 0f))
             };
         }
     }
@@ -174,6 +174,6 @@ public class UIAnchor : MonoBehaviour
         if (root == null) return null;
         Transform rt = root.transform;
         float h = root.activeHeight * 0.5f, w2 = h * Screen.width / Screen.height;
-        return new Vector3[] { rt.TransformPoint(-w2, -h, 0f), rt.TransformPoint(-w2, h, 0f), rt.TransformPoint(w2, h, 0f), rt.TransformPoint(w2, -h, 0f) };
+        return new Vector3[] { rt.TransformPoint(new Vector3(-w2, -h, 0f)), rt.TransformPoint(new Vector3(-w2, h, 0f)), rt.TransformPoint(new Vector3(w2, h, 0f)), rt.TransformPoint(new Vector3(w2, -h, 0f)) };
     }
 }

@@ -45,10 +45,10 @@ public class UIWidget : MonoBehaviour
             Transform t = transform;
             return new Vector3[]
             {
-                t.TransformPoint(r.x, r.y, 0f),
-                t.TransformPoint(r.x, r.w, 0f),
-                t.TransformPoint(r.z, r.w, 0f),
-                t.TransformPoint(r.z, r.y, 0f)
+                t.TransformPoint(new Vector3(r.x, r.y, 0f)),
+                t.TransformPoint(new Vector3(r.x, r.w, 0f)),
+                t.TransformPoint(new Vector3(r.z, r.w, 0f)),
+                t.TransformPoint(new Vector3(r.z, r.y, 0f))
             };
         }
     }
