@@ -32,7 +32,7 @@ public class BlockTreasure : MonoBehaviour
 		effect1 = transform.Find("effect1").gameObject;
 		effect2 = transform.Find("effect2").gameObject;
 		change = transform.Find("Change").gameObject;
-		if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NULL)
+		if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NONE)
 		{
 			blockSprite.spriteName = string.Format("sblock_treasure_{0}", spriteNameDictionary[SharedData.instance.ingameTreasureBoxType]);
 			UISpriteAnimation spriteAnimation = spinSprite.GetComponent<UISpriteAnimation>();
@@ -58,7 +58,7 @@ public class BlockTreasure : MonoBehaviour
 		obj.transform.localPosition = parent.transform.localPosition;
 		BlockTreasureDestroyEffect destroyEffect = obj.GetComponent<BlockTreasureDestroyEffect>();
 
-		if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NULL)
+		if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NONE)
 		{
 			destroyEffect.ShowAnimation(SharedData.instance.ingameTreasureBoxType);
 		}

@@ -487,13 +487,13 @@ namespace Zenletia
 
 				if(ZenleTiaUtils.IsNormalWorld())
 				{
-					// In a normal world, only ALL or STORY heart events extend the free pass. In a
+					// In a normal world, only ALL or NORMAL heart events extend the free pass. In a
 					// quest world, only ALL or QUEST events do. The longer of the event time and
 					// the player's own pass is kept.
 					if(SharedData.instance.heartFreeEvent != null && SharedData.instance.heartFreeEvent.remainSeconds > 0 )
 					{
 						if(SharedData.instance.heartFreeEvent.heartEventStageType == HeartEvent.HeartEventStageType.ALL
-							||SharedData.instance.heartFreeEvent.heartEventStageType == HeartEvent.HeartEventStageType.STORY)
+							||SharedData.instance.heartFreeEvent.heartEventStageType == HeartEvent.HeartEventStageType.NORMAL)
 						{
 							if(SharedData.instance.heartFreeEvent.remainSeconds > heartFreePassRemainSec)
 							{

@@ -204,7 +204,7 @@ namespace Zenletia.Battle
 
                     itemFrames[index].spriteName = item.frame;
 
-                    if(item.goodsType == GoodsType.BLOCK)
+                    if(item.goodsType == (int)GoodsType.BLOCK)
                         itemNames[index].text = ScriptLocalization.Get("Text.Item." + item.goodsType + ".ShortName");
                     else
                         itemNames[index].text = ScriptLocalization.Get("Text.Item." + item.goodsType + ".Name");
@@ -341,7 +341,7 @@ namespace Zenletia.Battle
             if (key == "HINT")
             {
                 item = new StageReadyItem();
-                item.goodsType = GoodsType.HINT;
+                item.goodsType = (int)GoodsType.HINT;
                 item.smallIcon = "hc_s";
                 item.largeIcon = "hc_l";
                 item.title = "title_hint";
@@ -359,7 +359,7 @@ namespace Zenletia.Battle
             else if (key == "SHUFFLE")
             {
                 item = new StageReadyItem();
-                item.goodsType = GoodsType.SHUFFLE;
+                item.goodsType = (int)GoodsType.SHUFFLE;
                 item.smallIcon = "sh_s";
                 item.largeIcon = "sh_l";
                 item.title = "title_shuffle";
@@ -375,7 +375,7 @@ namespace Zenletia.Battle
             else if (key == "HAMMER")
             {
                 item = new StageReadyItem();
-                item.goodsType = GoodsType.HAMMER;
+                item.goodsType = (int)GoodsType.HAMMER;
                 item.smallIcon = "bs_s";
                 item.largeIcon = "bs_l";
                 item.title = "title_hammer";
@@ -391,7 +391,7 @@ namespace Zenletia.Battle
             else if (key == "BLIND")
             {
                 item = new StageReadyItem();
-                item.goodsType = GoodsType.BLIND;
+                item.goodsType = (int)GoodsType.BLIND;
                 item.atlasName = "Item2Atlas";
                 item.smallIcon = "bl_s";
                 item.largeIcon = "bl_l";
@@ -408,7 +408,7 @@ namespace Zenletia.Battle
             else if (key == "BLOCK")
             {
                 item = new StageReadyItem();
-                item.goodsType = GoodsType.BLOCK;
+                item.goodsType = (int)GoodsType.BLOCK;
                 item.atlasName = "Item2Atlas";
                 item.smallIcon = "item_block_s";
                 item.largeIcon = "item_block_l";
@@ -427,7 +427,7 @@ namespace Zenletia.Battle
                 // MISSILE leaves chinesePositionX at its default, so the Chinese label uses that
                 // value rather than the English offset.
                 item = new StageReadyItem();
-                item.goodsType = GoodsType.MISSILE;
+                item.goodsType = (int)GoodsType.MISSILE;
                 item.smallIcon = "missile_s";
                 item.largeIcon = "missile_l";
                 item.title = "missile_title";

@@ -33,7 +33,7 @@ namespace Zenletia.Battle
         private void SetData()
         {
             // A non-pet shows the item sprite. A pet is shown only when petId is 0 or more.
-            if (rewardGoods.goodsType != Goods.GOODS_TYPE.PET)
+            if (rewardGoods.goodsType != GoodsType.PET)
             {
                 itemIcon.gameObject.SetActive(true);
                 petIcon.gameObject.SetActive(false);

@@ -218,7 +218,7 @@ namespace Zenletia.Game
 			if( key == "HINT")
 			{
 				itemInfo = new StageReadyItem();
-				itemInfo.goodsType = GoodsType.HINT;
+				itemInfo.goodsType = (int)GoodsType.HINT;
 				itemInfo.smallIcon = "hc_s";
 				itemInfo.largeIcon = "hc_l";
 				itemInfo.title = "title_hint";
@@ -233,7 +233,7 @@ namespace Zenletia.Game
 			}else if( key == "SHUFFLE")
 			{
 				itemInfo = new StageReadyItem();
-				itemInfo.goodsType = GoodsType.SHUFFLE;
+				itemInfo.goodsType = (int)GoodsType.SHUFFLE;
 				itemInfo.smallIcon = "sh_s";
 				itemInfo.largeIcon = "sh_l";
 				itemInfo.title = "title_shuffle";
@@ -246,7 +246,7 @@ namespace Zenletia.Game
 			}else if( key == "HAMMER")
 			{
 				itemInfo = new StageReadyItem();
-				itemInfo.goodsType = GoodsType.HAMMERS;
+				itemInfo.goodsType = (int)GoodsType.HAMMERS;
 				itemInfo.smallIcon = "bs_s";
 				itemInfo.largeIcon = "bs_l";
 				itemInfo.title = "title_hammer";                     //title

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Zenletia.Model
 {
 	/// <summary>
@@ -6,6 +8,14 @@ namespace Zenletia.Model
 	/// </summary>
 	public class Costume
 	{
+		public string id;
+		public string name;
+
+		/// <summary>
+		/// One entry a level.
+		/// </summary>
+		public List<CostumeEffect> effects;
+
 		public enum STAGE_SKILL_TYPE
 		{
 			NONE

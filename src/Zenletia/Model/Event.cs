@@ -26,7 +26,8 @@ namespace Zenletia.Model
             ALL = -1,
             NORMAL = 0,
             QUEST = 10000,
-            MAGIC_TOWER = 10001
+            MAGIC_TOWER = 10001,
+            CALENDAR = 10002
         };
 
         public HeartEventStageType heartEventStageType;

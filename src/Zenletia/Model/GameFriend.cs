@@ -31,7 +31,7 @@ namespace Zenletia.Model
 
         public Texture2D m_texPic;
 
-        public string GetDisplayName(bool isRankingName, bool ignoreShortNameIfLocalUser = false)
+        public string GetDisplayName(bool isRankingName = false, bool ignoreShortNameIfLocalUser = false)
         {
             return Zenletia.Model.User.ConverDisplayName(mid, displayName, displayNickName, isRankingName, ignoreShortNameIfLocalUser);
         }

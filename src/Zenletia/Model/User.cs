@@ -238,7 +238,7 @@ namespace Zenletia.Model
             return false;
         }
 
-        public string GetDisplayName(bool isRankingName, bool ignoreShortNameIfLocalUser = false)
+        public string GetDisplayName(bool isRankingName = false, bool ignoreShortNameIfLocalUser = false)
         {
             return ConverDisplayName(mid, displayName, displayNickName, isRankingName, ignoreShortNameIfLocalUser);
         }

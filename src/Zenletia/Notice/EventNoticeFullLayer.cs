@@ -179,11 +179,11 @@ namespace Zenletia.Notice
 					// Japanese and Chinese get their own date strings; any other saved language,
 					// including none, falls back to English.
 					string language = PlayerPrefs.GetString("LANGUAGE");
-					if(language == global::SystemLanguage.Japanese.ToString())
+					if(language == SystemLanguage.Japanese.ToString())
 					{
 						dateTime.text       = SharedData.instance.fullNotice[0].jaDateTime;
 					}
-					else if(language == global::SystemLanguage.Chinese.ToString())
+					else if(language == SystemLanguage.Chinese.ToString())
 					{
 						dateTime.text       = SharedData.instance.fullNotice[0].twDateTime;
 					}
@@ -206,11 +206,11 @@ namespace Zenletia.Notice
 				if(SharedData.instance.petNotice != null && SharedData.instance.petNotice.Count > 0)
 				{
 					string language = PlayerPrefs.GetString("LANGUAGE");
-					if(language == global::SystemLanguage.Japanese.ToString())
+					if(language == SystemLanguage.Japanese.ToString())
 					{
 						dateTime.text       = SharedData.instance.petNotice[0].jaDateTime;
 					}
-					else if(language == global::SystemLanguage.Chinese.ToString())
+					else if(language == SystemLanguage.Chinese.ToString())
 					{
 						dateTime.text       = SharedData.instance.petNotice[0].twDateTime;
 					}
@@ -236,11 +236,11 @@ namespace Zenletia.Notice
 				if(SharedData.instance.bannerNotice != null && SharedData.instance.bannerNotice.Count > 0)
 				{
 					string language = PlayerPrefs.GetString("LANGUAGE");
-					if(language == global::SystemLanguage.Japanese.ToString())
+					if(language == SystemLanguage.Japanese.ToString())
 					{
 						dateTime.text       = SharedData.instance.bannerNotice[index].jaDateTime;
 					}
-					else if(language == global::SystemLanguage.Chinese.ToString())
+					else if(language == SystemLanguage.Chinese.ToString())
 					{
 						dateTime.text       = SharedData.instance.bannerNotice[index].twDateTime;
 					}
@@ -265,11 +265,11 @@ namespace Zenletia.Notice
 				if(SharedData.instance.collaboNotice != null && SharedData.instance.collaboNotice.Count > 0)
 				{
 					string language = PlayerPrefs.GetString("LANGUAGE");
-					if(language == global::SystemLanguage.Japanese.ToString())
+					if(language == SystemLanguage.Japanese.ToString())
 					{
 						dateTime.text = SharedData.instance.collaboNotice[collaboNoticeIndex].jaDateTime;
 					}
-					else if(language == global::SystemLanguage.Chinese.ToString())
+					else if(language == SystemLanguage.Chinese.ToString())
 					{
 						dateTime.text = SharedData.instance.collaboNotice[collaboNoticeIndex].twDateTime;
 					}

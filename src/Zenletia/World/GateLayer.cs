@@ -666,7 +666,7 @@ namespace Zenletia.World
         //==========================================
         void SendGrowthyData()
         {
-            GrowthyCode.ITEM_CODE itemCode = GrowthyCode.ITEM_CODE.ITEM;
+            GrowthyCode.ITEM_CODE itemCode = GrowthyCode.ITEM_CODE.NONE;
             GoodsType itemType = GoodsType.NONE;
             int value = 0;
 
