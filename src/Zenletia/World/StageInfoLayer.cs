@@ -620,7 +620,7 @@ namespace Zenletia.World
           else
           {
             hour = SharedData.instance.questWorldRemainSeconds / 3600;
-            int minute = (SharedData.instance.questWorldRemainSeconds % 3600) / 60;
+            minute = (SharedData.instance.questWorldRemainSeconds % 3600) / 60;
             this.bottomQuest.transform.Find("Time/Text").GetComponent<UILabel>().text = string.Format(ScriptLocalization.Get("Text.QuestWorld.LeftTime2"), hour, minute);
           }
 
