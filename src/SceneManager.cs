@@ -8,6 +8,7 @@ using Zenletia.Game;
 using Zenletia.Model;
 using Zenletia.MiniMini;
 using Zenletia.Support;
+using SNS_ = Zenletia.Support.SNS_;
 using UnityEngine;
 
 public class SceneManager : MonoBehaviour
@@ -301,7 +302,7 @@ public class SceneManager : MonoBehaviour
     return layerManager != null ? layerManager.GetComponent<DialogueWindowBase>() : null;
   }
 
-  public LayerManager ShowPopup(PopupLayer.PopupType popupType, HidePrevLayerType hidePrevLayerType, string msg, UIWidget.Pivot pivot, Action okCallback, Action cancelCallback)
+  public LayerManager ShowPopup(PopupLayer.PopupType popupType, HidePrevLayerType hidePrevLayerType, string msg, UIWidget.Pivot pivot = UIWidget.Pivot.Center, Action okCallback = null, Action cancelCallback = null)
   {
     return ShowLayer("PopupLayer", hidePrevLayerType, new object[]
     {
@@ -331,6 +332,14 @@ public class SceneManager : MonoBehaviour
   /// the last popped layer's Release callback. In that case the returned value is usually still
   /// null, so callers that need the instance should pass onLayerCreated.
   /// </summary>
+  /// <summary>
+  /// The form callers use to pass the layer's parameters one by one (or none).
+  /// </summary>
+  public LayerManager ShowLayer(string name, HidePrevLayerType hidePrevLayerType = HidePrevLayerType.NONE, params object[] param)
+  {
+    return ShowLayer(name, hidePrevLayerType, param, (Action<LayerManager>)null);
+  }
+
   public LayerManager ShowLayer(string name, HidePrevLayerType hidePrevLayerType, object[] param, Action<LayerManager> onLayerCreated = null)
   {
     // The review layer is offered only on Android and iOS. On every other platform the call
@@ -560,7 +569,7 @@ public class SceneManager : MonoBehaviour
   /// Pops the top layer. onPlayAnim is cleared only when its Release finishes, or at once if the
   /// stack is empty. The dim and the action callback run after the release.
   /// </summary>
-  public void HideLayer(Action action)
+  public void HideLayer(Action action = null)
   {
     if (!this.onPlayAnim)
     {
@@ -797,7 +806,7 @@ public class SceneManager : MonoBehaviour
   /// The layer history is emptied first. Input is then blocked, and the fade-out in OnGUI loads the
   /// next scene once the screen is fully black.
   /// </summary>
-  public void GoToScene(string sceneName, Action<Action> preloadApi)
+  public void GoToScene(string sceneName, Action<Action> preloadApi = null)
   {
     this.layerManagerHistories.Clear();
 

@@ -18,7 +18,7 @@ namespace Zenletia.Support {
 			_dontDestroyOnLoad();			
 		}
 		
-		public void TryHeartBeat(float _fCallTime) {
+		public void TryHeartBeat(float _fCallTime = CHeartBeat_Config.DURATE_TIME) {
 			Debug.Log("TryHeartBeat Start");
 			if(FB.IsLoggedIn) {
 				StartCoroutine(HeartBeatCall(_fCallTime));				
