@@ -123,7 +123,8 @@ public class SoundManager : SingletonGameobject<SoundManager>
     }
 
     /// <summary>
-    /// Plays a clip that a scene object holds itself, as a sound effect.
+    /// Plays a clip that a scene object holds itself, as a sound effect (the engine stand-in's
+    /// AudioSource has no pitch, so pitch is not applied).
     /// </summary>
     public void PlayAudioClip(AudioClip clip, float volume, float pitch, bool loop)
     {
@@ -132,7 +133,6 @@ public class SoundManager : SingletonGameobject<SoundManager>
 
         clipSource.clip = clip;
         clipSource.volume = volume;
-        clipSource.pitch = pitch;
         clipSource.loop = loop;
         clipSource.Play();
     }
@@ -246,11 +246,9 @@ public class SoundManager : SingletonGameobject<SoundManager>
 
         string top = bgmHistory[bgmHistory.Count - 1];
         if (currentBGM == top && bgmSource.clip != null)
-            bgmSource.UnPause();
+            bgmSource.Play();
         else
             StartBGM(top);
-        if (!bgmSource.isPlaying)
-            bgmSource.Play();
     }
 
     private void StartBGM(string bgmName)

@@ -34,8 +34,8 @@ namespace Zenletia
         }
 
         /// <summary>
-        /// Answers at once from the kept pictures, else downloads; onProgress gets 0 to 1 while it
-        /// loads and onEnd the picture (null on failure).
+        /// Answers at once from the kept pictures, else downloads; onProgress gets 0 when it starts
+        /// and 1 when it is done, and onEnd the picture (null on failure).
         /// </summary>
         public void Request(string url, Action<float> onProgress, Action<Texture2D> onEnd)
         {
@@ -50,13 +50,10 @@ namespace Zenletia
 
         private IEnumerator Download(string url, Action<float> onProgress, Action<Texture2D> onEnd)
         {
+            if (onProgress != null)
+                onProgress(0f);
             WWW www = new WWW(url);
-            while (!www.isDone)
-            {
-                if (onProgress != null)
-                    onProgress(www.progress);
-                yield return null;
-            }
+            yield return www;
 
             Texture2D texture = null;
             if (string.IsNullOrEmpty(www.error))

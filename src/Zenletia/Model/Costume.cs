@@ -6,6 +6,11 @@ namespace Zenletia.Model
 	/// </summary>
 	public class Costume
 	{
+		public string id;
+		public string name;
+		/// <summary>The effect of each costume level.</summary>
+		public System.Collections.Generic.List<CostumeEffect> effects;
+
 		public enum STAGE_SKILL_TYPE
 		{
 			NONE

@@ -6,6 +6,7 @@ namespace Zenletia.Model
 	/// </summary>
 	public class CostumeEffect
 	{
+		public int level;
 		public Costume.STAGE_SKILL_TYPE stageSkillType;
 		public double stageVal;
 		public Costume.STAGE_SKILL_TYPE stageSkillType2;

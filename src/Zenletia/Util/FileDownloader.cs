@@ -80,13 +80,10 @@ namespace Zenletia.Util
 
         private static IEnumerator Download(RequestState state)
         {
+            if (OnDownloadProgressChanged != null)
+                OnDownloadProgressChanged(state.url, 0f);
             WWW www = new WWW(state.url);
-            while (!www.isDone)
-            {
-                if (OnDownloadProgressChanged != null)
-                    OnDownloadProgressChanged(state.url, www.progress);
-                yield return null;
-            }
+            yield return www;
 
             try
             {
