@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zenletia.Model;
-using Zenletia.UI;
 using Zenletia.Support;
 using static Zenletia.Game.GameLogic;
 
