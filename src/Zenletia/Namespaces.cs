@@ -26,3 +26,4 @@ namespace Zenletia.UpgradePacks { }
 namespace Zenletia.UserTag { }
 namespace Zenletia.View.Evolution { }
 namespace Zenletia.World.Purchaser { }
+namespace Zenletia.UI { }
