@@ -689,7 +689,7 @@ public class PetInspector
         return Convert.ToDouble(skill.baseFactor) + Convert.ToDouble(skill.levelFactor) * (ownPetInfo.level - 1);
     }
 
-    public double GetPetSkillPoint(int nPetCode, PET_SKILL_TYPE petSkillType, bool isBattleMode)
+    public float GetPetSkillPoint(int nPetCode, PET_SKILL_TYPE petSkillType, bool isBattleMode = true)
     {
         var petInfo = this.GetPetInfo(nPetCode);
         if (null == petInfo) return 0;
@@ -716,10 +716,10 @@ public class PetInspector
             else continue;
         }
         if (null == foundedSkill) return 0;
-        return Convert.ToDouble(foundedSkill.baseFactor) + Convert.ToDouble(foundedSkill.levelFactor) * (ownPetInfo.level - 1);
+        return (float)(Convert.ToDouble(foundedSkill.baseFactor) + Convert.ToDouble(foundedSkill.levelFactor) * (ownPetInfo.level - 1));
     }
 
-    public PetSkill[] GetPetSkills(int nPetCode, bool isBattleMode)
+    public PetSkill[] GetPetSkills(int nPetCode, bool isBattleMode = true)
     {
         // This overload passes false, but the three-argument version forces useDummy to true, so
         // both always fall back to a single dummy skill.

@@ -551,7 +551,7 @@ where TMessage : BaseWebSocketMessage, new()
 	/// Messages without a handler are sent without tracking. When not connected the handler gets a
 	/// 400 error at once.
 	/// </summary>
-	protected void Send(string method, Hashtable param, MessageHander onResponse)
+	protected void Send(string method, Hashtable param, MessageHander onResponse = null)
 	{
 		if (ws != null && readyStateWebSocket == OPEN)
 		{

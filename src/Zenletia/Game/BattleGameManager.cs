@@ -1250,7 +1250,7 @@ namespace Zenletia.Game
                     continue;
                 }
 
-                oma.Move(fromTransform, eachToTransform, localPosition: true, onDone: () =>
+                oma.Move(fromTransform, eachToTransform, destroyOnEnd: true, onPlayDone: () =>
                 {
                     countChecker.ActionDone();
                 });

@@ -45,7 +45,7 @@ namespace Zenletia.Game {
 		/// The callback always runs exactly once: immediately in infinite block mode, and otherwise
 		/// after the animation, or straight away when no pet is found for the slot.
 		/// </summary>
-		public IEnumerator ShowBattlePetInfo(int stage, Action action) {
+		public IEnumerator ShowBattlePetInfo(int stage, Action action = null) {
 			if (Zenletia.Support.ZenleTiaUtils.IsInfiniteBlockMode()) {
 				if (action != null) {
 					action();

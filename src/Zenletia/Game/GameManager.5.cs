@@ -326,7 +326,7 @@ namespace Zenletia.Game
             }
         }
 
-        private IEnumerator DestroyBlockAnim(GameObject go, bool first)
+        private IEnumerator DestroyBlockAnim(GameObject go, bool first = true)
         {
             Block block = go.GetComponent<Block>();
             // Blocks that play their own destroy effect are removed at once and skip the shared

@@ -220,7 +220,7 @@ namespace Zenletia.Game
                 {
                     // Other timed skills are not added to ignorePetSkills, so the same type can
                     // apply again at a later time from another slot.
-                    addSkillPointValue = (float)PetInspector.instance.GetPetSkillPoint(petInfo.num, petSkill.skillType, true);
+                    addSkillPointValue = PetInspector.instance.GetPetSkillPoint(petInfo.num, petSkill.skillType, true);
                 }
 
                 this.tempPetSkillInfos.Add(new PetSkillInfo(petSlotIndex, petInfo.num, petSkill.skillType, addSkillPointValue));
@@ -254,7 +254,7 @@ namespace Zenletia.Game
                 {
                     if(petSkill.skillType == petSkillType)
                     {
-                        totalValue += (float)PetInspector.instance.GetPetSkillPoint(userPet.pet, petSkill.skillType, true);
+                        totalValue += PetInspector.instance.GetPetSkillPoint(userPet.pet, petSkill.skillType, true);
                     }
                 }
             }

@@ -83,7 +83,7 @@ namespace Zenletia.Game
 				int clearedHeartPairCount = gameManager.clearHeartBlockCount; // 枚数を取得する
 				int clearedGoldbarPairCount = gameManager.clearGoldbarBlockCount; // 枚数を取得する
 				string rankingMissionsStr = gameManager.GetMissionRankingMissions();
-				string useFreeItem = gameManager.isUsedFreeItem;
+				string useFreeItem = gameManager.isUsedFreeItem.ToString().ToLower();
 				string timeExtend3Item15Used = timeManager.isTimeExtend3Item15Used.ToString().ToLower();
 				int clearedSpinSpadePairCount = gameManager.clearSpinSpadeBlockCount;
 				int clearedSpinHeartPairCount = gameManager.clearSpinHeartBlockCount;
@@ -393,7 +393,7 @@ namespace Zenletia.Game
 			}
 			else
 			{
-				GrowthyCode.MONEY_CODE code = ZenleTiaUtils.IsQuestIngame() ? GrowthyCode.MONEY_CODE.G_QUEST_STAGE_REWARD : GrowthyCode.MONEY_CODE.G_STAGE_REWARD;
+				GrowthyCode.MONEY_CODE code = ZenleTiaUtils.IsQuestIngame() ? GrowthyCode.MONEY_CODE.G_QUEST_PLAY : GrowthyCode.MONEY_CODE.G_STAGE_PLAY;
 
 				// Total coin for the stage reward log is the sum of these five coin sources.
 				int coin = result.clearCoin + result.clearGradeCoin + result.petCoin + result.costumeCoin + result.treasureCoin;

@@ -234,7 +234,7 @@ namespace Zenletia.Support
             }
         }
 
-        public static void MoneyLogFullyManual(MONEY_TAG tag, MONEY_CODE code, int amount, bool isFree, string desc = "")
+        public static void MoneyLogFullyManual(MONEY_TAG tag, MONEY_CODE code, int amount, bool isFree = true, string desc = "")
         {   // ログ送信タイミングにズレ（消費タイミングの方が遅い）が発生してしまう問題のための暫定的な対策用
             if (onMoneyEvent != null && tag != MONEY_TAG.NONE)
             {

@@ -645,7 +645,7 @@ namespace Zenletia.Support
 			return PlayerPrefs.HasKey ("REVISIT_USER2");
 		}
 
-		public static string GetLevelSpriteName(int level, bool isBig)
+		public static string GetLevelSpriteName(int level, bool isBig = false)
 		{
 			int spriteNumber = 1;
 			if(level >= 1 && level <= 4)
@@ -1475,7 +1475,7 @@ namespace Zenletia.Support
 			return isSame;
 		}
 
-		public static void ShowTutorialPagesLayer(TutorialPagesLayer.TutorialType tutorialType, Action onClose, bool showOnReviewWindow = false)
+		public static void ShowTutorialPagesLayer(TutorialPagesLayer.TutorialType tutorialType, Action onClose = null, bool showOnReviewWindow = false)
 		{
 			SceneManager.instance.ShowLayer("TutorialPagesLayer", 
 				SceneManager.HidePrevLayerType.NONE,

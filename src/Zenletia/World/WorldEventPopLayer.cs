@@ -302,9 +302,9 @@ namespace Zenletia.World
 					if (LocalInfo.instance.User.missionRankingTermsAgreed != true )
 					{
 						SceneManager.instance.ShowPopup(PopupLayer.PopupType.CONFIRM, SceneManager.HidePrevLayerType.ALL,
-						title: ScriptLocalization.Get("Text.MissionRanking.Privacy.Description"),
-						onClickDecideStyle: UIWidget.Pivot.Center,
-						onClickDecide: () => {
+						msg: ScriptLocalization.Get("Text.MissionRanking.Privacy.Description"),
+						pivot: UIWidget.Pivot.Center,
+						okCallback: () => {
 							// The layer opens only after the server accepts the agreement. On an
 							// API error the failure is only logged and nothing opens.
 							ApiRequest.MissionRankingPrivacyAgree().Call((result) =>
