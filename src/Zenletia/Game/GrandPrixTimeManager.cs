@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Zenletia.Model;
+using Zenletia.Support;
 
 namespace Zenletia.Game
 {

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Zenletia.Common;
 using Zenletia.Model;
+using Zenletia.Support;
 using System;
 
 namespace Zenletia.World

@@ -7,12 +7,12 @@ namespace Zenletia.World
 	/// </summary>
 	public class MapPosition
 	{
-		public double x;
-		public double y;
+		public float x;
+		public float y;
 
 		public Vector3 GetPosition()
 		{
-			return new Vector3((float)x, (float)y, 0);
+			return new Vector3(x, y, 0);
 		}
 	}
 }

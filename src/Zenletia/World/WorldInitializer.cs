@@ -10,6 +10,7 @@ using UnityEngine;
 
 namespace Zenletia.World
 {
+	using Notice = Zenletia.Model.Notice;
 	public class WorldInitializer : MonoBehaviour
 	{
 		[HideInInspector]
