@@ -15,8 +15,6 @@ public class SoundManager : SingletonGameobject<SoundManager>
     private const string PREF_BGM = "BGMEnable";
     private const string COLLABO_BGM_PREFIX = "bgm_collabo_";
     private const string INGAME_BGM = "bgm_ingame";
-    private const string BOSS_INGAME_BGM = "bgm_ingame_boss";
-    private const string BATTLE_INGAME_BGM = "bgm_ingame_battle";
 
     private bool enableSE = true;
     private bool enableBGM = true;
@@ -173,21 +171,11 @@ public class SoundManager : SingletonGameobject<SoundManager>
     }
 
     /// <summary>
-    /// The music of the play screen: the grand prix and the collaboration quest world have their
-    /// own tracks, boss and battle stages theirs.
+    /// The music of the play screen; the grand prix has its own.
     /// </summary>
     public void PlayIngameBGM()
     {
-        string bgmName = INGAME_BGM;
-        if (ZenleTiaUtils.IsGrandPrixIngame())
-            bgmName = GrandPrixIngameSoundFileName.BGM;
-        else if (ZenleTiaUtils.IsBattleIngame())
-            bgmName = BATTLE_INGAME_BGM;
-        else if (ZenleTiaUtils.IsBossIngame())
-            bgmName = BOSS_INGAME_BGM;
-        else if (ZenleTiaUtils.IsQuestIngame() && SharedData.instance.collaboEventAvailable && ZenleTiaUtils.IsQuestWorldMapTypeCollabo())
-            bgmName = COLLABO_BGM_PREFIX + "ingame";
-        PlayBGM(bgmName);
+        PlayBGM(ZenleTiaUtils.IsGrandPrixIngame() ? GrandPrixIngameSoundFileName.BGM : INGAME_BGM);
     }
 
     /// <summary>
