@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Zenletia.Model
 {
 	/// <summary>
@@ -8,8 +10,11 @@ namespace Zenletia.Model
 	{
 		public string id;
 		public string name;
-		/// <summary>The effect of each costume level.</summary>
-		public System.Collections.Generic.List<CostumeEffect> effects;
+
+		/// <summary>
+		/// One entry a level.
+		/// </summary>
+		public List<CostumeEffect> effects;
 
 		public enum STAGE_SKILL_TYPE
 		{
