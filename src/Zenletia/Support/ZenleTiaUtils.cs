@@ -1475,7 +1475,7 @@ namespace Zenletia.Support
 			return isSame;
 		}
 
-		public static void ShowTutorialPagesLayer(TutorialPagesLayer.TutorialType tutorialType, Action onClose, bool showOnReviewWindow = false)
+		public static void ShowTutorialPagesLayer(TutorialPagesLayer.TutorialType tutorialType, Action onClose = null, bool showOnReviewWindow = false)
 		{
 			SceneManager.instance.ShowLayer("TutorialPagesLayer", 
 				SceneManager.HidePrevLayerType.NONE,
