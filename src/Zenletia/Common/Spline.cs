@@ -4,13 +4,18 @@ using UnityEngine;
 namespace Zenletia.Common
 {
     /// <summary>
-    /// A Catmull-Rom curve through the children of a path object (in child order), in the local
-    /// space of the path's parent, raised by the Y offset of the world section it belongs to.
-    /// GetPosition(0) is the first point and GetPosition(1) the last.
+    /// A Catmull-Rom curve through given points, or through the children of a path object (in
+    /// child order, in the local space of the path's parent, raised by the Y offset of the world
+    /// section it belongs to). GetPosition(0) is the first point and GetPosition(1) the last.
     /// </summary>
     public class Spline
     {
         private List<Vector3> points = new List<Vector3>();
+
+        public Spline(List<Vector3> points)
+        {
+            this.points.AddRange(points);
+        }
 
         public Spline(GameObject pathObject, float worldPositionY)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using Zenletia.Common;
 using Zenletia.Menu;
 using Zenletia.Model;
 using Zenletia.Support;
