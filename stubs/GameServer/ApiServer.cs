@@ -68,9 +68,16 @@ namespace GameServer
             return server;
         }
 
+        /// <summary>
+        /// Closes the port and drops the working copy of the data.
+        /// </summary>
         public void Stop()
         {
             listener.Close();
+            lock (gate)
+            {
+                Directory.Delete(Path.GetDirectoryName(dataFile), true);
+            }
         }
 
         private void Serve()
