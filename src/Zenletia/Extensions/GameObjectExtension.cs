@@ -3,18 +3,10 @@ using UnityEngine;
 namespace Zenletia.Extensions
 {
     /// <summary>
-    /// Helpers the screens call on their objects: component lookup, short effects and timers.
+    /// Helpers the screens call on their objects: short effects and timers.
     /// </summary>
     public static class GameObjectExtension
     {
-        public static T GetOrAddCompopent<T>(this GameObject go) where T : Component
-        {
-            T component = go.GetComponent<T>();
-            if (component == null)
-                component = go.AddComponent<T>();
-            return component;
-        }
-
         /// <summary>
         /// Shakes the object around its current local position for a moment, then puts it back.
         /// </summary>
