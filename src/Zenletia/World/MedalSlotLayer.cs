@@ -595,12 +595,12 @@ namespace Zenletia.World
 			// enough medals, then in BOX mode at least one reward not yet received.
 			if (SharedData.instance.medalPointEvent.remainSeconds <= 0) {
 				string descText = ScriptLocalization.Get ("Text.MedalSlot.End.Alert");
-				Zenletia.World.SceneManager.instance.ShowPopup (PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, descText, UIWidget.Pivot.Center, delegate () {
+				global::SceneManager.instance.ShowPopup (PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, descText, UIWidget.Pivot.Center, delegate () {
 					Close ();
 				});
 			} else if (user.medalCoupon <= 0 && _medalPoint < _product.salePrice) {
 				string descText = ScriptLocalization.Get ("Text.MedalLack");
-				Zenletia.World.SceneManager.instance.ShowPopup (PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, descText, UIWidget.Pivot.Center);
+				global::SceneManager.instance.ShowPopup (PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, descText, UIWidget.Pivot.Center);
 			} else {
 				if (SharedData.instance.medalPointEvent.medalPointType == MedalPointEvent.MedalPointType.BOX.ToString()) {
 					bool isReceive = false;
@@ -617,7 +617,7 @@ namespace Zenletia.World
 						StartCoroutine ("GetReward");
 					} else {
 						string descText = ScriptLocalization.Get ("Text.MedalSlot.NoReward");
-						Zenletia.World.SceneManager.instance.ShowPopup (PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, descText, UIWidget.Pivot.Center);
+						global::SceneManager.instance.ShowPopup (PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, descText, UIWidget.Pivot.Center);
 					}
 				} else {
 					StartCoroutine ("GetReward");
