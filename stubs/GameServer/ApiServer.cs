@@ -12,18 +12,22 @@ using LitJson;
 namespace GameServer
 {
     /// <summary>
-    /// Answers each call from data/player.json (copied to a working folder per start):
-    /// "player" is the stored state, "stages" the per-stage replies, "calls" says for each path
-    /// what its reply holds and what it stores. Paths without an entry use "default".
-    /// Entry members: "reply" (literal result members), "player" (state members copied in),
-    /// "stage" (merge stages[stageNum]), "code" (answer with this error code), "echo" (result
-    /// member, dotted path, filled from a parameter when the data leaves it out), "store"
-    /// (parameter written to a user member), "spend" (goods type: amount taken from the user),
-    /// "buy" (state list or map of lists of products: the product named by productId is paid with its price and
-    /// its goods given), "remove" (state list, key: the element the parameter names is taken out,
-    /// answered as "as" and its "gain" list of goods given), "save" (state member the parameters
-    /// are kept in, by stageNum). "goods" names the user members a goods type counts in, "prices"
-    /// the goods type each purchase method pays with.
+    /// Answers each call (a POST to its path) from data/player.json, which is copied to a working
+    /// folder per start. Its members:
+    /// - "player": the stored state (user, posts, products...), in the members of the reply.
+    /// - "stages": per stage number, what the stage calls answer (playMap, stageStatus).
+    /// - "calls": per path (else "default"), what the reply holds and what the call stores:
+    ///   "reply" literal members; "player" state members copied in; "stage" merges
+    ///   stages[stageNum]; "code" answers that error code instead; "echo" fills a (dotted) member
+    ///   the data leaves out from a parameter; "store" writes parameters to user members; "spend"
+    ///   takes goods (type: amount); "buy" finds the product named by productId in a state list
+    ///   (or map of lists), takes its price and gives its goods; "remove" takes the element that
+    ///   the parameter names out of a state list, answers it as "as" and gives its "gain" goods;
+    ///   "save" keeps the parameters in a state member by stageNum.
+    /// - "goods": the user members a goods type counts in; "prices": the goods type each purchase
+    ///   method pays with.
+    /// "{url}" and "{ws}" in a reply become this server's address. GET /bundles/NAME_V{version}.unity3d.zip
+    /// serves the asset bundles that /api/service/check lists.
     /// </summary>
     public class ApiServer
     {
