@@ -178,9 +178,13 @@ public static class Player
         if (main != null) new GameObject("MainController").AddComponent(main);
     }
 
-    // SharedData.gameServerHost points the game's API client at the server.
+    // SharedData.gameServerHost points the game's API client at the server; the sign-in's answer
+    // names the same server, as the sign-in sets SharedData.gameServerHost again from it.
     static void SetServerHost(string url)
     {
+        Type account = GameType("ZaldaTra.ZaldaTraAccount");
+        FieldInfo signInHost = account == null ? null : account.GetField("GameServerHost");
+        if (signInHost != null && string.IsNullOrEmpty((string)signInHost.GetValue(null))) signInHost.SetValue(null, url);
         Type shared = GameType("Zenletia.Support.SharedData");
         if (shared == null) return;
         PropertyInfo instance = shared.GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
