@@ -15,8 +15,6 @@ public class SoundManager : SingletonGameobject<SoundManager>
     private const string PREF_BGM = "BGMEnable";
     private const string COLLABO_BGM_PREFIX = "bgm_collabo_";
     private const string INGAME_BGM = "bgm_ingame";
-    private const string BOSS_INGAME_BGM = "bgm_ingame_boss";
-    private const string BATTLE_INGAME_BGM = "bgm_ingame_battle";
 
     private bool enableSE = true;
     private bool enableBGM = true;
@@ -123,7 +121,8 @@ public class SoundManager : SingletonGameobject<SoundManager>
     }
 
     /// <summary>
-    /// Plays a clip that a scene object holds itself, as a sound effect.
+    /// Plays a clip that a scene object holds itself, as a sound effect (the engine stand-in's
+    /// AudioSource has no pitch, so pitch is not applied).
     /// </summary>
     public void PlayAudioClip(AudioClip clip, float volume, float pitch, bool loop)
     {
@@ -132,7 +131,6 @@ public class SoundManager : SingletonGameobject<SoundManager>
 
         clipSource.clip = clip;
         clipSource.volume = volume;
-        clipSource.pitch = pitch;
         clipSource.loop = loop;
         clipSource.Play();
     }
@@ -173,21 +171,11 @@ public class SoundManager : SingletonGameobject<SoundManager>
     }
 
     /// <summary>
-    /// The music of the play screen: the grand prix and the collaboration quest world have their
-    /// own tracks, boss and battle stages theirs.
+    /// The music of the play screen; the grand prix has its own.
     /// </summary>
     public void PlayIngameBGM()
     {
-        string bgmName = INGAME_BGM;
-        if (ZenleTiaUtils.IsGrandPrixIngame())
-            bgmName = GrandPrixIngameSoundFileName.BGM;
-        else if (ZenleTiaUtils.IsBattleIngame())
-            bgmName = BATTLE_INGAME_BGM;
-        else if (ZenleTiaUtils.IsBossIngame())
-            bgmName = BOSS_INGAME_BGM;
-        else if (ZenleTiaUtils.IsQuestIngame() && SharedData.instance.collaboEventAvailable && ZenleTiaUtils.IsQuestWorldMapTypeCollabo())
-            bgmName = COLLABO_BGM_PREFIX + "ingame";
-        PlayBGM(bgmName);
+        PlayBGM(ZenleTiaUtils.IsGrandPrixIngame() ? GrandPrixIngameSoundFileName.BGM : INGAME_BGM);
     }
 
     /// <summary>
@@ -246,11 +234,9 @@ public class SoundManager : SingletonGameobject<SoundManager>
 
         string top = bgmHistory[bgmHistory.Count - 1];
         if (currentBGM == top && bgmSource.clip != null)
-            bgmSource.UnPause();
+            bgmSource.Play();
         else
             StartBGM(top);
-        if (!bgmSource.isPlaying)
-            bgmSource.Play();
     }
 
     private void StartBGM(string bgmName)
