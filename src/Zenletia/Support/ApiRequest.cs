@@ -83,6 +83,7 @@ namespace Zenletia.Support
 		public static ApiRequest SaveConfig(Hashtable param) { return new ApiRequest("/api/user/config", param); }
 		public static ApiRequest MarketReview() { return new ApiRequest("/api/user/review", null); }
 		public static ApiRequest PushToken() { return new ApiRequest("/api/push/token", null); }
+		public static ApiRequest Post() { return new ApiRequest("/api/post", null); }
 		public static ApiRequest RecvPost(Hashtable param) { return new ApiRequest("/api/post/receive", param); }
 		public static ApiRequest GameFriendProfile(Hashtable param) { return new ApiRequest("/api/friend/profile", param); }
 		public static ApiRequest GameFriendsWakeUp(Hashtable param) { return new ApiRequest("/api/friend/wakeup", param); }
