@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zenletia.Model;
-using Zenletia.UI;
 using Zenletia.Support;
+using Zenletia.Extensions;
 using static Zenletia.Game.GameLogic;
 
 namespace Zenletia.Game
