@@ -250,8 +250,9 @@ public static class Player
                 GameObject go = GameObject.Find(w[3]);
                 if (go == null) { Console.WriteLine("[Player] call: no active object " + w[3]); break; }
                 int dot = w[4].LastIndexOf('.');
-                Component c = go.GetComponent(w[4].Substring(0, dot));
-                if (c == null) { Console.WriteLine("[Player] call: no component " + w[4].Substring(0, dot) + " on " + w[3]); break; }
+                string typeName = w[4].Substring(0, dot);
+                Component c = Array.Find(go.GetComponents<Component>(), k => k.GetType().Name == typeName || k.GetType().FullName == typeName);
+                if (c == null) { Console.WriteLine("[Player] call: no component " + typeName + " on " + w[3]); break; }
                 MethodInfo m = c.GetType().GetMethod(w[4].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
                 if (m == null) { Console.WriteLine("[Player] call: no method " + w[4]); break; }
                 try
