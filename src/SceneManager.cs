@@ -314,7 +314,7 @@ public class SceneManager : MonoBehaviour
     });
   }
 
-  public LayerManager MagicTowerShowPopup(PopupLayer.PopupType popupType, HidePrevLayerType hidePrevLayerType, string msg, UIWidget.Pivot pivot, Action okCallback, Action cancelCallback)
+  public LayerManager MagicTowerShowPopup(PopupLayer.PopupType popupType, HidePrevLayerType hidePrevLayerType, string msg, UIWidget.Pivot pivot, Action okCallback, Action cancelCallback = null)
   {
     return ShowLayer("MagicTowerPopupLayer", hidePrevLayerType, new object[]
     {
