@@ -54,6 +54,12 @@ namespace I2.Loc
             OnLocalize();
         }
 
+        public void SetTerm(string primary, string secondary)
+        {
+            mTermSecondary = secondary;
+            SetTerm(primary);
+        }
+
         /// <summary>
         /// A term with no translation leaves the target as it is. It always applies, so Force changes nothing.
         /// </summary>
