@@ -88,6 +88,14 @@ namespace Zenletia.Support
 		public static ApiRequest GameFriendProfile(Hashtable param) { return new ApiRequest("/api/friend/profile", param); }
 		public static ApiRequest GameFriendsWakeUp(Hashtable param) { return new ApiRequest("/api/friend/wakeup", param); }
 		public static ApiRequest ComebackGift(Hashtable param) { return new ApiRequest("/api/comeback/gift", param); }
+		public static ApiRequest SendHeart(Hashtable param) { return new ApiRequest("/api/friend/heart/send", param); }
+		public static ApiRequest RequestHeart(Hashtable param) { return new ApiRequest("/api/friend/heart/request", param); }
+		public static ApiRequest RequestKey(Hashtable param) { return new ApiRequest("/api/friend/key/request", param); }
+		public static ApiRequest ShareCompanion(Hashtable param) { return new ApiRequest("/api/friend/companion/share", param); }
+		public static ApiRequest StarRanking(Hashtable param) { return new ApiRequest("/api/friend/ranking/star", param); }
+		public static ApiRequest ComebackRequest(Hashtable param) { return new ApiRequest("/api/comeback/request", param); }
+		public static ApiRequest ShareRankUp(Hashtable param) { return new ApiRequest("/api/stage/share/rankup", param); }
+		public static ApiRequest ShareGlobalTopRank(Hashtable param) { return new ApiRequest("/api/stage/share/toprank", param); }
 		public static ApiRequest EpisodeNormal() { return new ApiRequest("/api/episode/normal", null); }
 		public static ApiRequest EpisodeSpecial() { return new ApiRequest("/api/episode/special", null); }
 		public static ApiRequest QuestWorld() { return new ApiRequest("/api/questworld", null); }
