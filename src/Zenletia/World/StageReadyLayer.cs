@@ -141,7 +141,6 @@ namespace Zenletia.World
 					SharedData.instance.gameStart_AutoHintItemEquipped = autoHint;
 					SharedData.instance.gameStart_BlinkingSpeedEquipped = blinkingSpeed;
 					SharedData.instance.missionRankingMissions = result.missionRankingMissions;
-					SharedData.instance.lastPlayedStage = SharedData.instance.stage;
 
 					RefreshHeart();
 					StartCoroutine(GoToIngame());

@@ -51,7 +51,7 @@ namespace Zenletia.World
 				rewardItem.Refresh(result.rewardGood);
 
 			SharedData.instance.lastObtainedTreasureID = id;
-			SoundManager.instance.PlaySound(result.levelUpgrade ? "treasure_levelup" : "treasure_get", false);
+			SoundManager.instance.PlaySound(result.levelUpgrade ? "treasure_unlock" : "treasure_get", false);
 			Show(null, null);
 		}
 

@@ -48,7 +48,7 @@ namespace Zenletia.World
 			gateMode = mode;
 			Transform effect = gateObject.transform.Find(mode == GATE_MODE.OPEN ? "OpenEffect" : "LockEffect");
 			effect.gameObject.SetActive(true);
-			SoundManager.instance.PlaySound(mode == GATE_MODE.OPEN ? "gate_open" : "gate_lock_enable", false);
+			SoundManager.instance.PlaySound("se_unlock", false);
 			yield return new WaitForSeconds(CHANGE_TIME);
 			effect.gameObject.SetActive(false);
 			ShowMode(gateObject);
