@@ -237,9 +237,7 @@ public static class Player
             {
                 GameObject go = GameObject.Find(w[3]);
                 if (go == null) { Console.WriteLine("[Player] click: no active object " + w[3]); break; }
-                go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-                go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-                go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+                UICamera.Click(go);
                 break;
             }
             case "key":
