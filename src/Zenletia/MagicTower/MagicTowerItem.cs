@@ -49,7 +49,7 @@ namespace Zenletia.MagicTower
 			_lock.SetActive(!_isPlayable);
 			_openEffect.SetActive(false);
 
-			if (isOpen)
+			if (isOpen && manager != null)
 			{
 				manager._nextStageItem = this;
 			}
@@ -98,7 +98,7 @@ namespace Zenletia.MagicTower
 			if (!_isPlayable || _manager == null)
 				return;
 
-			SoundManager.instance.PlaySound("button_click");
+			SoundManager.instance.PlaySound("input_common");
 			_manager.OnClickMagicTowerItem(this);
 		}
 	}

@@ -75,7 +75,7 @@ namespace Zenletia.SpecialGacha
 
 		void OnClick()
 		{
-			SoundManager.instance.PlaySound("button_click");
+			SoundManager.instance.PlaySound("input_common");
 			if (onPress != null)
 			{
 				onPress(this);

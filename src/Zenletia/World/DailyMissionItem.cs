@@ -80,7 +80,7 @@ namespace Zenletia.World
 
 		void GetReward()
 		{
-			SoundManager.instance.PlaySound("button_click");
+			SoundManager.instance.PlaySound("input_common");
 			SceneManager.instance.DisableTouchScreen();
 			rewardButton.SetActive(false);
 

@@ -11,7 +11,7 @@ namespace Zenletia.World
 	{
 		void InviteFriend()
 		{
-			SoundManager.instance.PlaySound("button_click");
+			SoundManager.instance.PlaySound("input_common");
 			SingletonGameobject<SNS>.instance.SwitchToLoginUserIfGuest(() =>
 			{
 				SceneManager.instance.ShowLayer("LineFriendLayer", SceneManager.HidePrevLayerType.ONE);

@@ -72,7 +72,7 @@ namespace Zenletia.World
 			if (lineUser == null || lineUser.invited)
 				return;
 
-			SoundManager.instance.PlaySound("button_click");
+			SoundManager.instance.PlaySound("input_common");
 			lineFriendLayer.DisableClosedButton();
 			SceneManager.instance.ShowLayer("RewardHeartPopup_Layer", SceneManager.HidePrevLayerType.NONE, new object[] { this });
 		}

@@ -69,14 +69,14 @@ namespace Zenletia.World {
     }
 
     void Detail() {
-      SoundManager.instance.PlaySound("button_click");
+      SoundManager.instance.PlaySound("input_common");
       if (OnDetail != null) {
         OnDetail(_limitedSale);
       }
     }
 
     void Buy() {
-      SoundManager.instance.PlaySound("button_click");
+      SoundManager.instance.PlaySound("input_common");
       if (OnBuy != null) {
         OnBuy(this, _limitedSale);
       }
