@@ -39,8 +39,6 @@ namespace Zenletia.GrandPrix {
 				string costumeId = costume != null ? costume.costumeId : "ct_0";
 				GameObject go = CostumeInspector.instance.AttachCostumeSpine (costumeId, _character, rootPanel);
 				if (go != null) {
-					// The costume mesh is drawn outside NGUI, so it takes its order from the root panel.
-					go.GetComponent<MeshRenderer> ().sortingOrder = CostumeInspector.instance.GetCostumeSortingOrder (rootPanel.sortingOrder);
 					go.transform.localPosition = Vector3.zero;
 					go.transform.localScale = new Vector3 (100, 100, 1);
 				}
