@@ -1025,7 +1025,7 @@ namespace Zenletia.World
 							}
 							
 							// Stage Skill
-							if (effect.stageSkillType != SkillManager.eSkillType.NONE) {
+							if (effect.stageSkillType != Costume.STAGE_SKILL_TYPE.NONE) {
 								_rewardResultCostumeSkillDesc[boardIndex].text = string.Format(ScriptLocalization.Get("Text.Costume.Item.Skill." + effect.stageSkillType), effect.stageVal );
 								if( _rewardResultCostumeSkillDesc[boardIndex].finalFontSize < minimumR2FontSize ) {
 									minimumR2FontSize = _rewardResultCostumeSkillDesc[boardIndex].finalFontSize;
@@ -1034,7 +1034,7 @@ namespace Zenletia.World
 							}
 							
 							// Stage Skill
-							if (effect.stageSkillType2 != SkillManager.eSkillType.NONE) {
+							if (effect.stageSkillType2 != Costume.STAGE_SKILL_TYPE.NONE) {
 								_rewardResultCostumeSkillDesc[boardIndex].text = string.Format(ScriptLocalization.Get("Text.Costume.Item.Skill." + effect.stageSkillType2), effect.stageVal2 );
 								if( _rewardResultCostumeSkillDesc[boardIndex].finalFontSize < minimumR2FontSize ) {
 									minimumR2FontSize = _rewardResultCostumeSkillDesc[boardIndex].finalFontSize;
@@ -1044,7 +1044,7 @@ namespace Zenletia.World
 							
 							// There are only three labels. The match skill is added only while a
 							// slot is still free.
-							if (effect.matchSkillType != SkillManager.eSkillType.NONE && boardIndex < 3 ) {
+							if (effect.matchSkillType != Costume.MATCH_SKILL_TYPE.NONE && boardIndex < 3 ) {
 								
 								_rewardResultCostumeSkillDesc[boardIndex].text = string.Format(ScriptLocalization.Get("Text.Costume.Item.Skill." + effect.matchSkillType), effect.matchVal );
 								if( _rewardResultCostumeSkillDesc[boardIndex].finalFontSize < minimumR2FontSize ) {
