@@ -12,7 +12,6 @@ namespace Zenletia.World
 	public class FriendProfileItem : MonoBehaviour
 	{
 		private List<GameFriend> friends;
-		private int stageNum;
 
 		private UserProfileUI profileUi;
 		private GameObject defaultImage;
@@ -24,7 +23,6 @@ namespace Zenletia.World
 		public void Init(List<GameFriend> friends, int stageNum)
 		{
 			this.friends = friends;
-			this.stageNum = stageNum;
 
 			profileUi = transform.Find("Profile").GetComponent<UserProfileUI>();
 			defaultImage = transform.Find("Default").gameObject;
