@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public class PlayerOptions
 {
@@ -60,6 +61,7 @@ public static class Player
 
     static readonly List<InputEvent> script = new List<InputEvent>();
     static GameServer.ApiServer server;
+    public static string ServerUrl { get; private set; }
     static bool releaseMouse;
     static float elapsed;
     static string madeFolder;
@@ -91,8 +93,8 @@ public static class Player
         script.Clear();
         if (options.InputFile != null) ReadScript(options.InputFile);
 
-        RegisterScenes();
-        SceneManager.sceneLoaded += OnSceneLoaded;
+        Scenes.Register();
+        USceneManager.sceneLoaded += OnSceneLoaded;
 
         string url = options.Server;
         if (url == null)
@@ -101,9 +103,11 @@ public static class Player
             url = server.Url;
         }
         Console.WriteLine("[Player] game server " + url);
-        SetServerHost(url);
+        ServerUrl = url;
+        // The sign-in's answer names the same server, as the sign-in sets SharedData.gameServerHost again from it.
+        if (string.IsNullOrEmpty(ZaldaTra.ZaldaTraAccount.GameServerHost)) ZaldaTra.ZaldaTraAccount.GameServerHost = url;
 
-        SceneManager.LoadScene(options.Scene ?? BootScene);
+        USceneManager.LoadScene(options.Scene ?? BootScene);
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -140,7 +144,7 @@ public static class Player
 
     public static void Shutdown()
     {
-        SceneManager.sceneLoaded -= OnSceneLoaded;
+        USceneManager.sceneLoaded -= OnSceneLoaded;
         EngineLoop.Quit();
         EngineLoop.Reset();
         if (server != null) server.Stop();
@@ -150,48 +154,6 @@ public static class Player
     }
 
     // ---- scenes: the root objects each scene file would hold ----
-
-    static Type GameType(string name) { return Type.GetType(name + ", Assembly-CSharp"); }
-
-    static void RegisterScenes()
-    {
-        SceneManager.RegisterScene(BootScene, BuildBoot);
-    }
-
-    // The boot scene: CI with its logo Animator and line, and the MainController.
-    static void BuildBoot()
-    {
-        Type ci = GameType("CI");
-        if (ci != null)
-        {
-            GameObject root = new GameObject("CI");
-            GameObject logo = Placeholder.Make("Logo");
-            logo.transform.SetParent(root.transform, false);
-            Animator animator = logo.AddComponent<Animator>();
-            GameObject line = Placeholder.Make("Line");
-            line.transform.SetParent(root.transform, false);
-            Component c = root.AddComponent(ci);
-            ci.GetField("valvadorAnimator").SetValue(c, animator);
-            ci.GetField("lineObject").SetValue(c, line);
-        }
-        Type main = GameType("MainController");
-        if (main != null) new GameObject("MainController").AddComponent(main);
-    }
-
-    // SharedData.gameServerHost points the game's API client at the server; the sign-in's answer
-    // names the same server, as the sign-in sets SharedData.gameServerHost again from it.
-    static void SetServerHost(string url)
-    {
-        Type account = GameType("ZaldaTra.ZaldaTraAccount");
-        FieldInfo signInHost = account == null ? null : account.GetField("GameServerHost");
-        if (signInHost != null && string.IsNullOrEmpty((string)signInHost.GetValue(null))) signInHost.SetValue(null, url);
-        Type shared = GameType("Zenletia.Support.SharedData");
-        if (shared == null) return;
-        PropertyInfo instance = shared.GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-        PropertyInfo host = shared.GetProperty("gameServerHost");
-        if (instance == null || host == null) return;
-        host.SetValue(instance.GetValue(null), url);
-    }
 
     // ---- input script ----
 
@@ -235,8 +197,10 @@ public static class Player
                 break;
             case "click":
             {
-                GameObject go = GameObject.Find(w[3]);
-                if (go == null) { Console.WriteLine("[Player] click: no active object " + w[3]); break; }
+                // A path may hold spaces ("UI Root/..."): the rest of the line.
+                string path = string.Join(" ", w, 3, w.Length - 3);
+                GameObject go = GameObject.Find(path);
+                if (go == null) { Console.WriteLine("[Player] click: no active object " + path); break; }
                 UICamera.Click(go);
                 break;
             }
@@ -245,14 +209,17 @@ public static class Player
                 break;
             case "call":
             {
-                GameObject go = GameObject.Find(w[3]);
-                if (go == null) { Console.WriteLine("[Player] call: no active object " + w[3]); break; }
-                int dot = w[4].LastIndexOf('.');
-                string typeName = w[4].Substring(0, dot);
+                // The path is the words between the action and the last one, COMPONENT.METHOD.
+                string path = string.Join(" ", w, 3, w.Length - 4);
+                string member = w[w.Length - 1];
+                GameObject go = GameObject.Find(path);
+                if (go == null) { Console.WriteLine("[Player] call: no active object " + path); break; }
+                int dot = member.LastIndexOf('.');
+                string typeName = member.Substring(0, dot);
                 Component c = Array.Find(go.GetComponents<Component>(), k => k.GetType().Name == typeName || k.GetType().FullName == typeName);
-                if (c == null) { Console.WriteLine("[Player] call: no component " + typeName + " on " + w[3]); break; }
-                MethodInfo m = c.GetType().GetMethod(w[4].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (m == null) { Console.WriteLine("[Player] call: no method " + w[4]); break; }
+                if (c == null) { Console.WriteLine("[Player] call: no component " + typeName + " on " + path); break; }
+                MethodInfo m = c.GetType().GetMethod(member.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (m == null) { Console.WriteLine("[Player] call: no method " + member); break; }
                 try
                 {
                     m.Invoke(c, null);
@@ -274,7 +241,7 @@ public static class Player
 
     public static void Dump(TextWriter output)
     {
-        output.WriteLine("[Player] scene " + SceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
+        output.WriteLine("[Player] scene " + USceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
             if (go.transform.parent == null) DumpObject(output, go, 0);
     }
