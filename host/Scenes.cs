@@ -9,6 +9,8 @@ public static class Scenes
     {
         USceneManager.RegisterScene(Player.BootScene, Boot);
         USceneManager.RegisterScene("Intro", Intro);
+        USceneManager.RegisterScene("Loading", Loading);
+        USceneManager.RegisterScene("World", World);
     }
 
     // A blank object standing for what a designer laid out: it makes the children and widgets the code asks of it.
@@ -80,5 +82,20 @@ public static class Scenes
         }
         intro.moviePlayer = movie.AddComponent<IntroMoviePlayer>();
         intro.moviePlayer.cuts = cuts;
+    }
+
+    // Loading: the UI root with the SceneMover (tips or the pet loadout, then the next scene).
+    static void Loading()
+    {
+        Persistent();
+        UiRoot().AddComponent<Zenletia.Loading.SceneMover>();
+    }
+
+    // World: the UI root with the WorldInitializer (map panel and grid, bear, notice popup, map objects).
+    static void World()
+    {
+        Persistent();
+        GameObject root = UiRoot();
+        Child(root, "World").AddComponent<Zenletia.World.WorldInitializer>();
     }
 }

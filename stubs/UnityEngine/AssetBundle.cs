@@ -55,7 +55,9 @@ namespace UnityEngine
             if (!assets.TryGetValue(key, out asset) || asset == null)
             {
                 string assetName = Path.GetFileNameWithoutExtension(name);
-                asset = prefab ? Placeholder.MakeAsset(assetName) : Placeholder.BlankAsset(type, assetName);
+                // A text asset with real data ships with the game under Resources/BUNDLE/NAME.
+                if (type == typeof(TextAsset)) asset = Resources.Load(Path.GetFileNameWithoutExtension(path) + "/" + assetName, type);
+                else asset = prefab ? Placeholder.MakeAsset(assetName) : Placeholder.BlankAsset(type, assetName);
                 if (asset == null) return null;
                 assets[key] = asset;
             }

@@ -26,6 +26,8 @@ namespace UnityEngine
         {
             this.url = url;
             task = Run(postData, headers);
+            // The next frame waits for the reply, as for the other web requests, so a run repeats.
+            EngineLoop.Track(task);
         }
 
         async Task Run(byte[] postData, Dictionary<string, string> headers)
