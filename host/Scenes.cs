@@ -5,12 +5,16 @@ using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public static class Scenes
 {
+    // The most stages one world of data/WorldMapNew holds.
+    const int MaxStagesInWorld = 6;
+
     public static void Register()
     {
         USceneManager.RegisterScene(Player.BootScene, Boot);
         USceneManager.RegisterScene("Intro", Intro);
         USceneManager.RegisterScene("Loading", Loading);
         USceneManager.RegisterScene("World", World);
+        Placeholder.PrefabContents["World"] = WorldSection;
     }
 
     // A blank object standing for what a designer laid out: it makes the children and widgets the code asks of it.
@@ -59,7 +63,10 @@ public static class Scenes
         GameObject layers = Child(root, "Layers");
         Child(Child(root, "Background"), "Background").AddComponent<UITexture>();
         SceneManager sceneManager = root.AddComponent<SceneManager>();
+        // No first layer; the layers go under "Layers".
+        Object.DestroyImmediate(sceneManager.initLayer.gameObject);
         sceneManager.initLayer = null;
+        Object.DestroyImmediate(sceneManager.layerParent);
         sceneManager.layerParent = layers;
         return root;
     }
@@ -96,6 +103,16 @@ public static class Scenes
     {
         Persistent();
         GameObject root = UiRoot();
+        root.AddComponent<CoinManager>();
         Child(root, "World").AddComponent<Zenletia.World.WorldInitializer>();
+    }
+
+    // The "World" prefab (a section of the map): a stage gate for each stage a world of the map data holds.
+    static void WorldSection(GameObject prefab)
+    {
+        Zenletia.World.WorldItem item = prefab.AddComponent<Zenletia.World.WorldItem>();
+        item.stageGates = new Zenletia.World.StageGate[MaxStagesInWorld];
+        for (int i = 0; i < item.stageGates.Length; i++)
+            item.stageGates[i] = Child(item.stageObj, "Stage" + (i + 1)).AddComponent<Zenletia.World.StageGate>();
     }
 }

@@ -17,12 +17,19 @@ namespace UnityEngine
             return go;
         }
 
+        // The Player's part: what a designer put into a prefab (by its name) that the code relies on, such as
+        // the number of parts in an array; it fills the blank prefab when it loads.
+        public static readonly System.Collections.Generic.Dictionary<string, Action<GameObject>> PrefabContents =
+            new System.Collections.Generic.Dictionary<string, Action<GameObject>>();
+
         // A blank prefab: not in the scene (no messages, not found) until instantiated.
         public static GameObject MakeAsset(string name)
         {
             GameObject go = new GameObject(name);
             go.isPlaceholder = true;
             go.isAsset = true;
+            Action<GameObject> contents;
+            if (PrefabContents.TryGetValue(name, out contents)) contents(go);
             return go;
         }
 
