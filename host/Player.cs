@@ -64,6 +64,7 @@ public static class Player
     public static string ServerUrl { get; private set; }
     static bool releaseMouse;
     static float elapsed;
+    public static float Elapsed { get { return elapsed; } }
     static string madeFolder;
 
     public static int Run(PlayerOptions options)
@@ -105,14 +106,15 @@ public static class Player
         Console.WriteLine("[Player] game server " + url);
         ServerUrl = url;
         // The sign-in's answer names the same server, as the sign-in sets SharedData.gameServerHost again from it.
-        if (string.IsNullOrEmpty(ZaldaTra.ZaldaTraAccount.GameServerHost)) ZaldaTra.ZaldaTraAccount.GameServerHost = url;
+        string named = Environment.GetEnvironmentVariable("ZALDATRA_GAME_SERVER");
+        ZaldaTra.ZaldaTraAccount.GameServerHost = string.IsNullOrEmpty(named) ? url : named;
 
         USceneManager.LoadScene(options.Scene ?? BootScene);
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
-        Console.WriteLine("[Player] scene " + scene.name + " (" + scene.buildIndex + ")");
+        Console.WriteLine("[Player] scene " + scene.name + " (" + scene.buildIndex + ") at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
     }
 
     public static void RunSeconds(float seconds)
@@ -182,7 +184,7 @@ public static class Player
         {
             InputEvent e = script[0];
             script.RemoveAt(0);
-            Console.WriteLine("[Player] input " + string.Join(" ", e.words, 2, e.words.Length - 2));
+            Console.WriteLine("[Player] input at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s: " + string.Join(" ", e.words, 2, e.words.Length - 2));
             Apply(e.words);
         }
     }

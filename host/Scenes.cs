@@ -8,6 +8,8 @@ public static class Scenes
     // The most stages one world of data/WorldMapNew holds.
     const int MaxStagesInWorld = 6;
 
+    static readonly System.Collections.Generic.Dictionary<string, System.Type> layerKinds = new System.Collections.Generic.Dictionary<string, System.Type>();
+
     public static void Register()
     {
         USceneManager.RegisterScene(Player.BootScene, Boot);
@@ -15,6 +17,16 @@ public static class Scenes
         USceneManager.RegisterScene("Loading", Loading);
         USceneManager.RegisterScene("World", World);
         Placeholder.PrefabContents["World"] = WorldSection;
+        // A layer's prefab holds the layer of its name (PopupLayer...); the others get theirs from the game's
+        // LayerManagerFactory, so a blank prefab holds none of itself.
+        Placeholder.NotMadeOnLookup.Add(typeof(LayerManager));
+        foreach (System.Type t in typeof(LayerManager).Assembly.GetTypes())
+            if (typeof(LayerManager).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(LayerManager)) layerKinds[t.Name] = t;
+        Placeholder.OtherPrefabContents = prefab =>
+        {
+            System.Type kind;
+            if (layerKinds.TryGetValue(prefab.name, out kind)) prefab.AddComponent(kind);
+        };
     }
 
     // A blank object standing for what a designer laid out: it makes the children and widgets the code asks of it.
@@ -23,6 +35,14 @@ public static class Scenes
         GameObject go = Placeholder.Make(name);
         if (parent != null) go.transform.SetParent(parent.transform, false);
         return go;
+    }
+
+    // The child of that name that is already there (Transform.Find would make it on a blank object).
+    static GameObject Named(GameObject parent, string name)
+    {
+        foreach (Transform child in parent.transform)
+            if (child.name == name) return child.gameObject;
+        return null;
     }
 
     // The boot scene: CI with its logo Animator and line, the MainController, and the objects that live
@@ -60,11 +80,13 @@ public static class Scenes
         GameObject camera = Child(root, "Camera");
         camera.AddComponent<Camera>();
         camera.AddComponent<UICamera>();
-        GameObject layers = Child(root, "Layers");
+        // The layers' parent holds no layer of itself: the code loads each layer's prefab into it.
+        GameObject layers = new GameObject("Layers");
+        layers.transform.SetParent(root.transform, false);
         Child(Child(root, "Background"), "Background").AddComponent<UITexture>();
         SceneManager sceneManager = root.AddComponent<SceneManager>();
         // No first layer; the layers go under "Layers".
-        Object.DestroyImmediate(sceneManager.initLayer.gameObject);
+        Object.DestroyImmediate(Named(root, "initLayer"));
         sceneManager.initLayer = null;
         Object.DestroyImmediate(sceneManager.layerParent);
         sceneManager.layerParent = layers;

@@ -103,7 +103,7 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = GetComponentNoCreate(type);
-            if (c == null && isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
+            if (c == null && isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !Placeholder.NotMadeOnLookup.Contains(type))
                 c = AddComponent(type);
             return c;
         }

@@ -22,6 +22,13 @@ namespace UnityEngine
         public static readonly System.Collections.Generic.Dictionary<string, Action<GameObject>> PrefabContents =
             new System.Collections.Generic.Dictionary<string, Action<GameObject>>();
 
+        // The Player's part: component types a designer's object does not hold of itself (the code adds them, as a
+        // factory adds a layer's kind), so a lookup on a blank object answers none instead of making one.
+        public static readonly System.Collections.Generic.HashSet<Type> NotMadeOnLookup = new System.Collections.Generic.HashSet<Type>();
+
+        // The same for the prefabs PrefabContents does not name (a rule over their names).
+        public static Action<GameObject> OtherPrefabContents;
+
         // A blank prefab: not in the scene (no messages, not found) until instantiated.
         public static GameObject MakeAsset(string name)
         {
@@ -30,6 +37,7 @@ namespace UnityEngine
             go.isAsset = true;
             Action<GameObject> contents;
             if (PrefabContents.TryGetValue(name, out contents)) contents(go);
+            else if (OtherPrefabContents != null) OtherPrefabContents(go);
             return go;
         }
 

@@ -111,6 +111,8 @@ namespace UnityEngine
             {
                 if (part.Length == 0) continue;
                 Transform next = t.FindChildNamed(part);
+                // Under a plain object (not a designer's blank one) the path ends as in the engine.
+                if (next == null && !t.gameObject.isPlaceholder) return null;
                 if (next == null) next = Placeholder.MakeChild(t, part);
                 t = next;
             }

@@ -1,0 +1,132 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Facebook.Unity;
+using GameServer;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using ZaldaTra;
+using Zenletia.Support;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
+
+/// <summary>
+/// The jobs from the Player's start: the boot scene, then what the game does with the Player's
+/// input script, against the game server stand-in on loopback.
+/// </summary>
+[Collection("engine")]
+public class PlayerJobTests : IDisposable
+{
+    readonly List<string> scenes = new List<string>();
+    ApiServer server;
+
+    // Starts the Player as its command line does, signed in as the stand-in's player; with a
+    // change to the server's data, against a server started on that data.
+    void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0)
+    {
+        FacebookAccount.UserId = "u0001";
+        ZaldaTraAccount.UserId = "u0001";
+        PlayerOptions options = new PlayerOptions { Seed = seed };
+        if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
+        if (dataPath != null)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
+            string[] keys = dataPath.Split('|');
+            JsonData at = data;
+            for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
+            at[keys[keys.Length - 1]] = dataValue;
+            File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
+            server = ApiServer.Start(folder);
+            options.Server = server.Url;
+        }
+        USceneManager.sceneLoaded += OnSceneLoaded;
+        Player.Boot(options);
+    }
+
+    void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+    {
+        scenes.Add(scene.name);
+    }
+
+    static string ActiveScene()
+    {
+        return USceneManager.GetActiveScene().name;
+    }
+
+    static string Label(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    public void Dispose()
+    {
+        USceneManager.sceneLoaded -= OnSceneLoaded;
+        Player.Shutdown();
+        if (server != null) server.Stop();
+    }
+
+    [Fact]
+    public void BootWaitsForTheLogoAnimationThenLoadsIntro()
+    {
+        Start();
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Intro", 5f));
+        // The logo's state plays one second before CI asks the MainController for the Intro.
+        Assert.True(Player.Elapsed >= 1f);
+        Assert.Equal(new[] { "CI", "Intro" }, scenes);
+    }
+
+    [Fact]
+    public void IntroSignsInDownloadsTheBundlesAndGoesToWorldThroughLoading()
+    {
+        Start("intro.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        Assert.Equal(new[] { "CI", "Intro", "Loading", "World" }, scenes);
+        Assert.Equal("u0001", LocalInfo.instance.User.mid);
+        Assert.Equal("u0001", CFaceBook_Manager.instance.m_UserId);
+        // The bundles that the service check named are unzipped into the persistent data folder.
+        Assert.True(SharedData.instance.assetBundleInfos.Count > 0);
+        foreach (Zenletia.Model.AssetBundleInfo info in SharedData.instance.assetBundleInfos)
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "zenletia", info.bundleName + ".unity3d")), info.bundleName);
+    }
+
+    [Fact]
+    public void IntroStopsAtTheMaintenancePopupWhenTheServerIsUnderMaintenance()
+    {
+        JsonData maintenance = JsonMapper.ToObject("{\"Start_Time\":\"0\",\"End_Time\":\"99999999999\",\"Message\":\"Back soon\",\"Android_ServerTest\":\"true\",\"iOS_ServerTest\":\"false\",\"Android_Server_Shop_Close_Msg\":\"\"}");
+        Start("intro.txt", "calls|/api/maintenance|reply", maintenance);
+
+        Player.RunSeconds(20f);
+
+        Assert.Equal("Intro", ActiveScene());
+        Assert.Equal("Back soon", Label("UI Root/Layers/PopupLayer/Body/Message"));
+        // The sign-in never came: no login layer, no scene after the Intro.
+        Assert.Null(GameObject.Find("UI Root/ManualLoginLayer"));
+        Assert.Equal(new[] { "CI", "Intro" }, scenes);
+    }
+
+    [Fact]
+    public void WorldBuildsTheMapFillsItAndStandsTheBearOnTheCurrentStage()
+    {
+        Start("intro.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        Player.RunSeconds(3f);
+
+        // Three sections of the map from data/WorldMapNew, the first world at the bottom.
+        Zenletia.World.WorldItem[] sections = UnityEngine.Object.FindObjectsOfType<Zenletia.World.WorldItem>();
+        Assert.Equal(3, sections.Length);
+        Assert.Contains(sections, s => s.worldInfo.num == 1);
+        // The world API filled the menu with the user's goods.
+        Assert.Equal("1,000", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+        // The player's marker stands on the active stage's gate.
+        Zenletia.World.StageGate current = Array.Find(UnityEngine.Object.FindObjectsOfType<Zenletia.World.StageGate>(),
+            g => g.stageNum == LocalInfo.instance.User.activeStage);
+        Assert.NotNull(current);
+        Assert.NotNull(current.GetComponentInChildren<Zenletia.World.MyProfileItem>());
+    }
+}
