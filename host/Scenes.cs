@@ -17,15 +17,17 @@ public static class Scenes
         USceneManager.RegisterScene("Loading", Loading);
         USceneManager.RegisterScene("World", World);
         Placeholder.PrefabContents["World"] = WorldSection;
-        // A layer's prefab holds the layer of its name (PopupLayer...); the others get theirs from the game's
+        // A layer's prefab holds the layer of its name (PopupLayer, StageReady_Layer: StageReadyLayer...); the others get theirs from the game's
         // LayerManagerFactory, so a blank prefab holds none of itself.
         Placeholder.NotMadeOnLookup.Add(typeof(LayerManager));
+        // The pool marks the objects it made itself.
+        Placeholder.NotMadeOnLookup.Add(typeof(GameObjectPoolItem));
         foreach (System.Type t in typeof(LayerManager).Assembly.GetTypes())
             if (typeof(LayerManager).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(LayerManager)) layerKinds[t.Name] = t;
         Placeholder.OtherPrefabContents = prefab =>
         {
             System.Type kind;
-            if (layerKinds.TryGetValue(prefab.name, out kind)) prefab.AddComponent(kind);
+            if (layerKinds.TryGetValue(prefab.name, out kind) || layerKinds.TryGetValue(prefab.name.Replace("_", ""), out kind)) prefab.AddComponent(kind);
         };
     }
 
@@ -43,6 +45,16 @@ public static class Scenes
         foreach (Transform child in parent.transform)
             if (child.name == name) return child.gameObject;
         return null;
+    }
+
+    // A button as a designer sets one up: its area, and the message a click sends to the object itself.
+    static void Button(GameObject go, string functionName, Vector3 size)
+    {
+        go.AddComponent<BoxCollider>().size = size;
+        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+        Object.DestroyImmediate(message.target);
+        message.target = null;
+        message.functionName = functionName;
     }
 
     // The boot scene: CI with its logo Animator and line, the MainController, and the objects that live
@@ -78,7 +90,8 @@ public static class Scenes
         GameObject root = Child(null, "UI Root");
         root.AddComponent<UIRoot>();
         GameObject camera = Child(root, "Camera");
-        camera.AddComponent<Camera>();
+        // NGUI's UI camera: orthographic over the root's two units of height.
+        camera.AddComponent<Camera>().orthographicSize = 1f;
         camera.AddComponent<UICamera>();
         // The layers' parent holds no layer of itself: the code loads each layer's prefab into it.
         GameObject layers = new GameObject("Layers");
@@ -126,7 +139,17 @@ public static class Scenes
         Persistent();
         GameObject root = UiRoot();
         root.AddComponent<CoinManager>();
-        Child(root, "World").AddComponent<Zenletia.World.WorldInitializer>();
+        GameObject world = Child(root, "World");
+        // The map's scroll view, whose content is the grid of map sections.
+        GameObject panel = Child(world, "WorldPanel");
+        panel.AddComponent<UIPanel>();
+        panel.AddComponent<UIScrollView>();
+        GameObject grid = Child(panel, "WorldGrid");
+        Zenletia.World.WorldInitializer initializer = world.AddComponent<Zenletia.World.WorldInitializer>();
+        Object.DestroyImmediate(initializer.worldPanel);
+        Object.DestroyImmediate(initializer.worldGrid);
+        initializer.worldPanel = panel;
+        initializer.worldGrid = grid;
     }
 
     // The "World" prefab (a section of the map): a stage gate for each stage a world of the map data holds.
@@ -135,6 +158,10 @@ public static class Scenes
         Zenletia.World.WorldItem item = prefab.AddComponent<Zenletia.World.WorldItem>();
         item.stageGates = new Zenletia.World.StageGate[MaxStagesInWorld];
         for (int i = 0; i < item.stageGates.Length; i++)
+        {
             item.stageGates[i] = Child(item.stageObj, "Stage" + (i + 1)).AddComponent<Zenletia.World.StageGate>();
+            // A tap on the gate opens its stage.
+            Button(item.stageGates[i].gameObject, "ShowStage", new Vector3(120f, 120f, 0f));
+        }
     }
 }
