@@ -16,7 +16,12 @@ public static class Scenes
         USceneManager.RegisterScene("Intro", Intro);
         USceneManager.RegisterScene("Loading", Loading);
         USceneManager.RegisterScene("World", World);
+        USceneManager.RegisterScene("Ingame", Ingame);
         Placeholder.PrefabContents["World"] = WorldSection;
+        Placeholder.PrefabContents["Block"] = BoardBlock;
+        // The effect of a removed block: a sprite of the first effect atlas.
+        Placeholder.PrefabContents["BlockDestroy"] = prefab =>
+            prefab.AddComponent<UISprite>().atlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("ingameblock", "Effect1Atlas");
         // A layer's prefab holds the layer of its name (PopupLayer, StageReady_Layer: StageReadyLayer...); the others get theirs from the game's
         // LayerManagerFactory, so a blank prefab holds none of itself.
         Placeholder.NotMadeOnLookup.Add(typeof(LayerManager));
@@ -163,5 +168,31 @@ public static class Scenes
             // A tap on the gate opens its stage.
             Button(item.stageGates[i].gameObject, "ShowStage", new Vector3(120f, 120f, 0f));
         }
+    }
+
+    // Ingame: the UI root with the GameManager (the board, header, footer, items; it adds the logic,
+    // grid and timer itself).
+    static void Ingame()
+    {
+        Persistent();
+        GameObject root = UiRoot();
+        root.AddComponent<CoinManager>();
+        // The doors that close over the board between phases live among the layers.
+        Child(Named(root, "Layers"), "DoorLayer").AddComponent<Zenletia.Game.DoorLayer>();
+        // The board's first floor, laid out so the widest map (11 x 12 cells) sits in the middle of the screen.
+        Child(Child(root, "BlockGrid"), "Floor1").transform.localPosition = new Vector3(-345f, 456f, 0f);
+        Child(root, "GameManager").AddComponent<Zenletia.Game.GameManager>();
+    }
+
+    // The "Block" prefab (a block of the board): its frame and images; the special parts (bonus, item, bomb,
+    // destiny, treasure, mole, spirit feed) are attached by the game when it makes such a block.
+    static void BoardBlock(GameObject prefab)
+    {
+        Zenletia.Model.Block block = prefab.AddComponent<Zenletia.Model.Block>();
+        foreach (GameObject part in new GameObject[] { block.bonusBlock, block.itemBlock, block.bombBlock, block.destinyBlock,
+            block.treasureBlock, block.moleBlock.gameObject, block.spiritFeedBlock })
+            Object.DestroyImmediate(part);
+        block.bonusBlock = block.itemBlock = block.bombBlock = block.destinyBlock = block.treasureBlock = block.spiritFeedBlock = null;
+        block.moleBlock = null;
     }
 }

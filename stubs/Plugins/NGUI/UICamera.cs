@@ -10,8 +10,6 @@ using UnityEngine;
 /// under each UIRoot as an orthographic UI camera over the screen sees them.</summary>
 public class UICamera : MonoBehaviour
 {
-    static readonly string[] EventNames = { "OnClick", "OnPress", "OnDrag" };
-    static readonly Dictionary<Type, bool> receiverTypes = new Dictionary<Type, bool>();
     const float DragThreshold = 10f;
 
     /// <summary>Screen position of the last touch.</summary>
@@ -83,9 +81,8 @@ public class UICamera : MonoBehaviour
         if (go != null && go.activeInHierarchy) go.SendMessage(funcName, arg, SendMessageOptions.DontRequireReceiver);
     }
 
-    /// <summary>The object that takes events at the screen position: of the objects with an enabled collider or a
-    /// script answering OnClick/OnPress/OnDrag whose area (box collider, own widget, or widgets below) holds the
-    /// point, inside their panels' clip regions, the one drawn on top (highest panel depth, then the depth of its
+    /// <summary>The object that takes events at the screen position: of the objects with an enabled collider whose
+    /// area (box collider, own widget, or widgets below) holds the point, inside their panels' clip regions, the one drawn on top (highest panel depth, then the depth of its
     /// widgets under the point); on a tie the later in the hierarchy, so a child wins over its parent.</summary>
     public static GameObject Raycast(Vector2 screenPos)
     {
@@ -111,25 +108,12 @@ public class UICamera : MonoBehaviour
         return best;
     }
 
+    // As NGUI's raycast, only objects with an enabled collider take events (the board's blocks, without one,
+    // are touched through the game's own hit test).
     static bool TakesEvents(GameObject go)
     {
         Collider col = NGUITools.Get<Collider>(go.transform);
-        if (col != null) return col.enabled;
-        foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-            if (mb != null && mb.enabled && IsReceiver(mb.GetType())) return true;
-        return false;
-    }
-
-    static bool IsReceiver(Type type)
-    {
-        bool result;
-        if (receiverTypes.TryGetValue(type, out result)) return result;
-        result = false;
-        foreach (string name in EventNames)
-            for (Type ty = type; ty != null && !result; ty = ty.BaseType)
-                result = ty.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) != null;
-        receiverTypes[type] = result;
-        return result;
+        return col != null && col.enabled;
     }
 
     static bool Contains(Transform t, Vector3 world, out int depth)
