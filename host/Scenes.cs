@@ -19,6 +19,7 @@ public static class Scenes
         USceneManager.RegisterScene("Ingame", Ingame);
         Placeholder.PrefabContents["World"] = WorldSection;
         Placeholder.PrefabContents["Block"] = BoardBlock;
+        Placeholder.PrefabContents["ResultClearLayer"] = ResultClear;
         // The effect of a removed block: a sprite of the first effect atlas.
         Placeholder.PrefabContents["BlockDestroy"] = prefab =>
             prefab.AddComponent<UISprite>().atlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("ingameblock", "Effect1Atlas");
@@ -194,5 +195,20 @@ public static class Scenes
             Object.DestroyImmediate(part);
         block.bonusBlock = block.itemBlock = block.bombBlock = block.destinyBlock = block.treasureBlock = block.spiritFeedBlock = null;
         block.moleBlock = null;
+    }
+
+    // The "ResultClearLayer" prefab: its three grade stars and their three particle effects.
+    static void ResultClear(GameObject prefab)
+    {
+        Zenletia.Game.ResultClearLayer layer = prefab.AddComponent<Zenletia.Game.ResultClearLayer>();
+        layer.stars = new GameObject[3];
+        layer.particles = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            layer.stars[i] = Child(prefab, "Star" + (i + 1));
+            layer.stars[i].SetActive(false);
+            layer.particles[i] = Child(prefab, "Particle" + (i + 1));
+            layer.particles[i].SetActive(false);
+        }
     }
 }

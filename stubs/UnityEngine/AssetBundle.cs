@@ -49,14 +49,16 @@ namespace UnityEngine
         // a prefab asked for as one of its components answers that component.
         public Object LoadAsset(string name, Type type)
         {
+            // A text asset with real data ships with the game under Resources/BUNDLE/NAME.
+            string shipped = Path.GetFileNameWithoutExtension(path) + "/" + Path.GetFileNameWithoutExtension(name);
+            if (type == typeof(Object) && Resources.HasText(shipped)) type = typeof(TextAsset);
             bool prefab = type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
             string key = prefab ? name : name + "|" + type.FullName;
             Object asset;
             if (!assets.TryGetValue(key, out asset) || asset == null)
             {
                 string assetName = Path.GetFileNameWithoutExtension(name);
-                // A text asset with real data ships with the game under Resources/BUNDLE/NAME.
-                if (type == typeof(TextAsset)) asset = Resources.Load(Path.GetFileNameWithoutExtension(path) + "/" + assetName, type);
+                if (type == typeof(TextAsset)) asset = Resources.Load(shipped, type);
                 else asset = prefab ? Placeholder.MakeAsset(assetName) : Placeholder.BlankAsset(type, assetName);
                 if (asset == null) return null;
                 assets[key] = asset;

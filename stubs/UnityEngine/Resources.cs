@@ -57,14 +57,24 @@ namespace UnityEngine
             return go;
         }
 
+        static readonly string[] TextExtensions = { ".txt", ".json", ".bytes", ".csv", ".xml", "" };
+
         static TextAsset LoadText(string path, string name)
         {
-            foreach (string ext in new string[] { ".txt", ".json", ".bytes", ".csv", ".xml", "" })
+            foreach (string ext in TextExtensions)
             {
                 string file = Path.Combine(Folder, path + ext);
                 if (File.Exists(file)) return new TextAsset(File.ReadAllBytes(file)) { name = name };
             }
             return new TextAsset("") { name = name };
+        }
+
+        // Whether a data file ships at the path (a text asset that isn't blank).
+        public static bool HasText(string path)
+        {
+            foreach (string ext in TextExtensions)
+                if (File.Exists(Path.Combine(Folder, path + ext))) return true;
+            return false;
         }
 
         public static AsyncOperation UnloadUnusedAssets()
