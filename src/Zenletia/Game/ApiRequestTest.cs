@@ -44,12 +44,12 @@ namespace Zenletia.Game
 
         public static List<Product> GetInplayProducts()
         {
-            return GetResult("/api/stage").inplayProducts;
+            return GetResult("/api/game/start").inplayProducts;
         }
 
         public static List<Product> GetTimeExtendProducts()
         {
-            return GetResult("/api/stage").timeExtendProducts;
+            return GetResult("/api/game/start").timeExtendProducts;
         }
     }
 }
