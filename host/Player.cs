@@ -62,6 +62,8 @@ public static class Player
     static readonly List<InputEvent> script = new List<InputEvent>();
     static GameServer.ApiServer server;
     public static string ServerUrl { get; private set; }
+    // The game server stand-in the Player started (none with --server).
+    public static GameServer.ApiServer Server { get { return server; } }
     static bool releaseMouse;
     static float elapsed;
     public static float Elapsed { get { return elapsed; } }

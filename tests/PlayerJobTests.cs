@@ -129,4 +129,50 @@ public class PlayerJobTests : IDisposable
         Assert.NotNull(current);
         Assert.NotNull(current.GetComponentInChildren<Zenletia.World.MyProfileItem>());
     }
+
+    [Fact]
+    public void StageIsDealtPlayedWithItemsClearedSavedAndTheWorldComesBack()
+    {
+        Start("stage.txt", seed: 0);
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 40f));
+        Zenletia.Game.GameLogic logic = BoardController.instance.LogicManager;
+        // The deal of stage 1's map (4 x 4) from the server's PlayMap, as the seed repeats it.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Header/Normal/RemainBlock/Text") == "16", 10f));
+        // The pair of blocks at (4,5) and (6,6) is refused: no line of three segments reaches the enclosed one.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 33f, 10f));
+        Assert.NotEqual(0, logic.GetBlockShape(4, 5, 0));
+        Assert.NotEqual(0, logic.GetBlockShape(6, 6, 0));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultClearLayer") != null, 30f));
+        Zenletia.Game.GameManager game = BoardController.instance.GameManager;
+        Assert.True(game.isCleared);
+        Assert.Equal(3, game.usedItems.Count);
+        // The score counts up to the server's answer.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultClearLayer/score") == "1,000", 10f));
+
+        // The result went to the server with its checksum.
+        JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
+        Assert.Equal("true", saved["cleared"].ToString().ToLower());
+        Assert.False(string.IsNullOrEmpty(saved["checksum"].ToString()));
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 15f));
+        Assert.Equal(new[] { "CI", "Intro", "Loading", "World", "Loading", "Ingame", "Loading", "World" }, scenes);
+    }
+
+    [Fact]
+    public void StageLeftAloneRunsOutOfTimeShowsTimeOverThenFail()
+    {
+        Start("timeover.txt", seed: 0);
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 40f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TimeOverLayer") != null, 80f));
+        // The stage's 60 seconds have run out; the layer offers the first chance of more time.
+        Assert.Equal("00", BoardController.instance.TimeManager.remainSeconds);
+        Assert.True(BoardController.instance.TimeManager.IsFirstChance());
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultFailLayer") != null, 40f));
+        Assert.False(BoardController.instance.GameManager.isCleared);
+        JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
+        Assert.Equal("false", saved["cleared"].ToString().ToLower());
+    }
 }

@@ -38,6 +38,11 @@ namespace GameServer
 
         public string Url { get; private set; }
 
+        /// <summary>
+        /// The working copy of the data, as the calls have changed it.
+        /// </summary>
+        public string DataFile { get { return dataFile; } }
+
         private ApiServer(string dataFile)
         {
             this.dataFile = dataFile;
@@ -286,7 +291,10 @@ namespace GameServer
 
             if (changed)
             {
-                File.WriteAllText(dataFile, data.ToJson());
+                // JsonData.ToJson() keeps the text of its first call, which misses later changes.
+                JsonWriter writer = new JsonWriter();
+                data.ToJson(writer);
+                File.WriteAllText(dataFile, writer.ToString());
             }
             return Response(200, string.Empty, result);
         }
