@@ -102,7 +102,20 @@ namespace GameServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    // A request still open when the server stops gets no reply.
+                    try
+                    {
+                        Answer(context);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                    catch (HttpListenerException)
+                    {
+                    }
+                });
             }
         }
 
