@@ -301,9 +301,10 @@ namespace Zenletia.Support
 		/// <summary>
 		/// What a reply carries for the whole client: the user with its goods, the session, and the
 		/// pet, costume, spirit and treasure catalogues when the server sent them (the pet, costume
-		/// and spirit ones when the hash the client sent differed).
+		/// and spirit ones when the hash the client sent differed). The test modes' replies
+		/// (ApiRequestTest) are applied through it too.
 		/// </summary>
-		private static void Apply(Result result)
+		internal static void Apply(Result result)
 		{
 			if (result.user != null)
 			{
