@@ -38,6 +38,11 @@ namespace GameServer
 
         public string Url { get; private set; }
 
+        /// <summary>
+        /// Where the calls about matches and pushes go, with this player's user (see MatchServer).
+        /// </summary>
+        public MatchServer Match { get; set; }
+
         private ApiServer(string dataFile)
         {
             this.dataFile = dataFile;
@@ -115,6 +120,7 @@ namespace GameServer
                 lock (gate)
                 {
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
+                        : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, ReadParams(body, context.Request.ContentType), data["player"]["user"]))
                         : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
                 }
             }
