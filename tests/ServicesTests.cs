@@ -23,11 +23,21 @@ public class ServicesTests
     }
 
     /// <summary>
+    /// A fresh engine in an (empty) loaded scene.
+    /// </summary>
+    static void StartScene()
+    {
+        EngineLoop.Reset();
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Test");
+        EngineLoop.Frame(1f / 60f);
+    }
+
+    /// <summary>
     /// A SoundManager whose clips load from a (blank) sound bundle, with both switches on.
     /// </summary>
     static SoundManager StartSound()
     {
-        EngineLoop.Reset();
+        StartScene();
         string folder = Path.Combine(Application.persistentDataPath, "zenletia");
         Directory.CreateDirectory(folder);
         File.WriteAllBytes(Path.Combine(folder, "sound" + AssetBundleManager.AssetBundleFileExt), new byte[0]);
@@ -78,7 +88,7 @@ public class ServicesTests
     [Fact]
     public void UnsentResultIsKeptEncryptedAndSentAgain()
     {
-        EngineLoop.Reset();
+        StartScene();
         string json = "{\"stageNum\":\"3\",\"score\":\"1234\"}";
         GameResultTemporaryStorage.SaveResultData(json);
         string stored = PlayerPrefs.GetString("RecentResult");
@@ -89,7 +99,7 @@ public class ServicesTests
         }
 
         ApiServer server = ApiServer.Start();
-        SharedData.instance.gameServerHost = server.Url;
+        new GameObject("SharedData").AddComponent<SharedData>().gameServerHost = server.Url;
         bool done = false;
         GameResultTemporaryStorage.RestoreResultData(() => done = true);
         RunFramesUntil(() => done);
