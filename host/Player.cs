@@ -63,6 +63,7 @@ public static class Player
     static bool releaseMouse;
     static float elapsed;
     static string madeFolder;
+    static string serverUrl;
 
     public static int Run(PlayerOptions options)
     {
@@ -91,8 +92,8 @@ public static class Player
         script.Clear();
         if (options.InputFile != null) ReadScript(options.InputFile);
 
-        RegisterScenes();
-        SceneManager.sceneLoaded += OnSceneLoaded;
+        RegisterScenes(options.Scene ?? BootScene);
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoaded;
 
         string url = options.Server;
         if (url == null)
@@ -103,7 +104,7 @@ public static class Player
         Console.WriteLine("[Player] game server " + url);
         SetServerHost(url);
 
-        SceneManager.LoadScene(options.Scene ?? BootScene);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(options.Scene ?? BootScene);
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -140,7 +141,7 @@ public static class Player
 
     public static void Shutdown()
     {
-        SceneManager.sceneLoaded -= OnSceneLoaded;
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
         EngineLoop.Quit();
         EngineLoop.Reset();
         if (server != null) server.Stop();
@@ -153,14 +154,17 @@ public static class Player
 
     static Type GameType(string name) { return Type.GetType(name + ", Assembly-CSharp"); }
 
-    static void RegisterScenes()
+    static void RegisterScenes(string first)
     {
-        SceneManager.RegisterScene(BootScene, BuildBoot);
+        UnityEngine.SceneManagement.SceneManager.RegisterScene(BootScene, BuildBoot);
+        // A run that starts elsewhere still has what the boot scene leaves behind.
+        if (first != BootScene) UnityEngine.SceneManagement.SceneManager.RegisterScene(first, EnsureSharedData);
     }
 
     // The boot scene: CI with its logo Animator and line, and the MainController.
     static void BuildBoot()
     {
+        EnsureSharedData();
         Type ci = GameType("CI");
         if (ci != null)
         {
@@ -182,15 +186,19 @@ public static class Player
     // names the same server, as the sign-in sets SharedData.gameServerHost again from it.
     static void SetServerHost(string url)
     {
+        serverUrl = url;
         Type account = GameType("ZaldaTra.ZaldaTraAccount");
         FieldInfo signInHost = account == null ? null : account.GetField("GameServerHost");
         if (signInHost != null && string.IsNullOrEmpty((string)signInHost.GetValue(null))) signInHost.SetValue(null, url);
+    }
+
+    // The boot scene's SharedData (it lives on across scenes), pointing the game's API client at the server.
+    static void EnsureSharedData()
+    {
         Type shared = GameType("Zenletia.Support.SharedData");
-        if (shared == null) return;
-        PropertyInfo instance = shared.GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-        PropertyInfo host = shared.GetProperty("gameServerHost");
-        if (instance == null || host == null) return;
-        host.SetValue(instance.GetValue(null), url);
+        if (shared == null || UnityEngine.Object.FindObjectOfType(shared) != null) return;
+        Component c = new GameObject("SharedData").AddComponent(shared);
+        shared.GetProperty("gameServerHost").SetValue(c, serverUrl);
     }
 
     // ---- input script ----
@@ -274,7 +282,7 @@ public static class Player
 
     public static void Dump(TextWriter output)
     {
-        output.WriteLine("[Player] scene " + SceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
+        output.WriteLine("[Player] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
             if (go.transform.parent == null) DumpObject(output, go, 0);
     }
