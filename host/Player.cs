@@ -199,6 +199,7 @@ public static class Player
         if (shared == null || UnityEngine.Object.FindObjectOfType(shared) != null) return;
         Component c = new GameObject("SharedData").AddComponent(shared);
         shared.GetProperty("gameServerHost").SetValue(c, serverUrl);
+        UnityEngine.Object.DontDestroyOnLoad(c);
     }
 
     // ---- input script ----
