@@ -157,6 +157,7 @@ public static class Player
     static void RegisterScenes(string first)
     {
         UnityEngine.SceneManagement.SceneManager.RegisterScene(BootScene, BuildBoot);
+        UnityEngine.SceneManagement.SceneManager.RegisterScene("Intro", BuildIntro);
         // A run that starts elsewhere still has what the boot scene leaves behind.
         if (first != BootScene) UnityEngine.SceneManagement.SceneManager.RegisterScene(first, EnsureSharedData);
     }
@@ -180,6 +181,74 @@ public static class Player
         }
         Type main = GameType("MainController");
         if (main != null) new GameObject("MainController").AddComponent(main);
+    }
+
+    // The UI every scene of the game has: "UI Root" with NGUI's root and the game's SceneManager, its
+    // camera, its background, the "Layers" the layers open under, and the dim, loading and touch-block panels.
+    static GameObject BuildUiRoot()
+    {
+        GameObject root = new GameObject("UI Root");
+        root.layer = UiLayer;
+        Add(root, "UIRoot");
+        GameObject camera = Child(root, "Camera", false);
+        Add(camera, "UnityEngine.Camera, UnityEngine");
+        Add(camera, "UICamera");
+        Add(Child(Child(root, "Background", true), "Background", true), "UITexture");
+        GameObject layers = Child(root, "Layers", false);
+        GameObject dim = Child(root, "Dim", true);
+        GameObject loading = Child(root, "Loading", true);
+        GameObject disable = Child(root, "Disable", true);
+        Component manager = Add(root, "SceneManager");
+        if (manager != null)
+        {
+            Set(manager, "layerParent", layers);
+            Set(manager, "dim", dim);
+            Set(manager, "loading", loading);
+            Set(manager, "disable", disable);
+        }
+        return root;
+    }
+
+    // Intro: the UI and the IntroObject with the intro's parts: the movie player with its cuts (each an
+    // Animator and its IntroCutScene), background, sign-in and download layers.
+    static void BuildIntro()
+    {
+        GameObject root = BuildUiRoot();
+        GameObject intro = Child(root, "Intro", true);
+        GameObject movie = Child(intro, "MoviePlayer", true);
+        GameObject[] cuts = new GameObject[IntroCuts];
+        for (int i = 0; i < cuts.Length; i++)
+        {
+            int cutNo = i + 1;
+            cuts[i] = Child(movie, "Cut" + cutNo, true);
+            cuts[i].AddComponent<Animator>();
+            Add(cuts[i], "IntroCutScene", c => Set(c, "cutNo", cutNo));
+        }
+        Component player = Add(movie, "IntroMoviePlayer", c => Set(c, "cuts", cuts));
+        Add(intro, "IntroObject", c => Set(c, "moviePlayer", player));
+    }
+
+    const int IntroCuts = 4;
+
+    const int UiLayer = 5;
+
+    static GameObject Child(GameObject parent, string name, bool placeholder)
+    {
+        GameObject go = placeholder ? Placeholder.Make(name) : new GameObject(name);
+        go.layer = parent.layer;
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static Component Add(GameObject go, string typeName, Action<Component> preset = null)
+    {
+        Type t = typeName.Contains(",") ? Type.GetType(typeName) : GameType(typeName);
+        return t == null ? null : Placeholder.Add(go, t, preset);
+    }
+
+    static void Set(Component c, string field, object value)
+    {
+        c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
     }
 
     // SharedData.gameServerHost points the game's API client at the server; the sign-in's answer
