@@ -313,8 +313,9 @@ public static class Player
                 break;
             case "click":
             {
-                GameObject go = GameObject.Find(w[3]);
-                if (go == null) { Console.WriteLine("[Player] click: no active object " + w[3]); break; }
+                string path = string.Join(" ", w, 3, w.Length - 3);
+                GameObject go = GameObject.Find(path);
+                if (go == null) { Console.WriteLine("[Player] click: no active object " + path); break; }
                 UICamera.Click(go);
                 break;
             }
@@ -323,14 +324,17 @@ public static class Player
                 break;
             case "call":
             {
-                GameObject go = GameObject.Find(w[3]);
-                if (go == null) { Console.WriteLine("[Player] call: no active object " + w[3]); break; }
-                int dot = w[4].LastIndexOf('.');
-                string typeName = w[4].Substring(0, dot);
+                // The path may hold spaces ("UI Root/..."); the last word is COMPONENT.METHOD.
+                string path = string.Join(" ", w, 3, w.Length - 4);
+                string member = w[w.Length - 1];
+                GameObject go = GameObject.Find(path);
+                if (go == null) { Console.WriteLine("[Player] call: no active object " + path); break; }
+                int dot = member.LastIndexOf('.');
+                string typeName = member.Substring(0, dot);
                 Component c = Array.Find(go.GetComponents<Component>(), k => k.GetType().Name == typeName || k.GetType().FullName == typeName);
-                if (c == null) { Console.WriteLine("[Player] call: no component " + typeName + " on " + w[3]); break; }
-                MethodInfo m = c.GetType().GetMethod(w[4].Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-                if (m == null) { Console.WriteLine("[Player] call: no method " + w[4]); break; }
+                if (c == null) { Console.WriteLine("[Player] call: no component " + typeName + " on " + path); break; }
+                MethodInfo m = c.GetType().GetMethod(member.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (m == null) { Console.WriteLine("[Player] call: no method " + member); break; }
                 try
                 {
                     m.Invoke(c, null);
