@@ -156,10 +156,21 @@ public static class Player
 
     static void RegisterScenes(string first)
     {
-        UnityEngine.SceneManagement.SceneManager.RegisterScene(BootScene, BuildBoot);
-        UnityEngine.SceneManagement.SceneManager.RegisterScene("Intro", BuildIntro);
+        Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        scenes[BootScene] = BuildBoot;
+        scenes["Intro"] = BuildIntro;
+        scenes["Loading"] = () => BuildUiScene("SceneMover", "Zenletia.Loading.SceneMover");
+        scenes["World"] = () => BuildUiScene("WorldInitializer", "Zenletia.World.WorldInitializer");
+        scenes["Ingame"] = () => BuildUiScene("GameManager", "Zenletia.Game.GameManager");
         // A run that starts elsewhere still has what the boot scene leaves behind.
-        if (first != BootScene) UnityEngine.SceneManagement.SceneManager.RegisterScene(first, EnsureSharedData);
+        if (first != BootScene)
+        {
+            Action build;
+            scenes.TryGetValue(first, out build);
+            scenes[first] = () => { EnsureSharedData(); if (build != null) build(); };
+        }
+        foreach (KeyValuePair<string, Action> scene in scenes)
+            UnityEngine.SceneManagement.SceneManager.RegisterScene(scene.Key, scene.Value);
     }
 
     // The boot scene: CI with its logo Animator and line, and the MainController.
@@ -183,11 +194,12 @@ public static class Player
         if (main != null) new GameObject("MainController").AddComponent(main);
     }
 
-    // The UI every scene of the game has: "UI Root" with NGUI's root and the game's SceneManager, its
-    // camera, its background, the "Layers" the layers open under, and the dim, loading and touch-block panels.
+    // The UI every scene of the game has: "UI Root" (designer content, a placeholder) with NGUI's root and
+    // the game's SceneManager, its camera, its background, the "Layers" the layers open under (only what
+    // the scene places there), and the dim, loading and touch-block panels.
     static GameObject BuildUiRoot()
     {
-        GameObject root = new GameObject("UI Root");
+        GameObject root = Placeholder.Make("UI Root");
         root.layer = UiLayer;
         Add(root, "UIRoot");
         GameObject camera = Child(root, "Camera", false);
@@ -198,14 +210,15 @@ public static class Player
         GameObject dim = Child(root, "Dim", true);
         GameObject loading = Child(root, "Loading", true);
         GameObject disable = Child(root, "Disable", true);
-        Component manager = Add(root, "SceneManager");
-        if (manager != null)
+        Component manager = Add(root, "SceneManager", c =>
         {
-            Set(manager, "layerParent", layers);
-            Set(manager, "dim", dim);
-            Set(manager, "loading", loading);
-            Set(manager, "disable", disable);
-        }
+            Set(c, "layerParent", layers);
+            Set(c, "dim", dim);
+            Set(c, "loading", loading);
+            Set(c, "disable", disable);
+        });
+        // No first layer opens by itself.
+        if (manager != null) ClearField(manager, "initLayer");
         return root;
     }
 
@@ -230,6 +243,14 @@ public static class Player
 
     const int IntroCuts = 4;
 
+    // A scene of the UI and one object of its content with the script that runs it (Loading: the
+    // SceneMover; World: the WorldInitializer; Ingame: the GameManager, found by that name).
+    static void BuildUiScene(string objectName, string typeName)
+    {
+        GameObject root = BuildUiRoot();
+        Add(Child(root, objectName, true), typeName);
+    }
+
     const int UiLayer = 5;
 
     static GameObject Child(GameObject parent, string name, bool placeholder)
@@ -244,6 +265,15 @@ public static class Player
     {
         Type t = typeName.Contains(",") ? Type.GetType(typeName) : GameType(typeName);
         return t == null ? null : Placeholder.Add(go, t, preset);
+    }
+
+    // Empties a reference the placeholder filled, and drops the blank it made.
+    static void ClearField(Component c, string field)
+    {
+        FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        Component blank = f.GetValue(c) as Component;
+        f.SetValue(c, null);
+        if (blank != null) UnityEngine.Object.DestroyImmediate(blank.gameObject);
     }
 
     static void Set(Component c, string field, object value)

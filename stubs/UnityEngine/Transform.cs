@@ -111,7 +111,11 @@ namespace UnityEngine
             {
                 if (part.Length == 0) continue;
                 Transform next = t.FindChildNamed(part);
-                if (next == null) next = Placeholder.MakeChild(t, part);
+                if (next == null)
+                {
+                    if (!t.gameObject.isPlaceholder) return null;
+                    next = Placeholder.MakeChild(t, part);
+                }
                 t = next;
             }
             return t;
