@@ -121,6 +121,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Application.Reset();
+            Input.Reset();
         }
 
         // Objects built between HoldAwake and ReleaseAwake wake together afterwards (a scene's load).

@@ -76,6 +76,16 @@ namespace UnityEngine
         // Down for one frame, up the next.
         public static void PressKey(KeyCode key) { pendingTaps.Add(key); }
 
+        internal static void Reset()
+        {
+            pendingPosition = position = previousPosition = Vector3.zero;
+            for (int i = 0; i < buttons.Length; i++) pendingButtons[i] = buttons[i] = previousButtons[i] = false;
+            pendingKeys.Clear();
+            pendingTaps.Clear();
+            keys.Clear();
+            previousKeys.Clear();
+        }
+
         static void BeginFrame(float deltaTime)
         {
             previousPosition = position;
