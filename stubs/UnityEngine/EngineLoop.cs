@@ -110,8 +110,10 @@ namespace UnityEngine
         // Destroys every object and forgets all state: a fresh engine (for tests in one process).
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.AllLive())
-                if (go.transform.parent == null) go.DestroyNow();
+            // OnDestroy may make objects (a singleton looked up once more): those go too.
+            for (int pass = 0; pass < 3 && GameObject.AllLive().Count > 0; pass++)
+                foreach (GameObject go in GameObject.AllLive())
+                    if (go.transform.parent == null) go.DestroyNow();
             behaviours.Clear();
             coroutines.Clear();
             invokes.Clear();
