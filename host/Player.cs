@@ -55,7 +55,6 @@ public static class Player
     {
         public float at;
         public string[] words;
-        public int line;
     }
 
     static readonly List<InputEvent> script = new List<InputEvent>();
@@ -312,7 +311,7 @@ public static class Player
             if (line.Length == 0 || line.StartsWith("#")) continue;
             string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 3 || words[0] != "at") throw new FormatException(file + ":" + (i + 1) + ": expected 'at SECONDS ACTION ...'");
-            script.Add(new InputEvent { at = float.Parse(words[1], CultureInfo.InvariantCulture), words = words, line = i + 1 });
+            script.Add(new InputEvent { at = float.Parse(words[1], CultureInfo.InvariantCulture), words = words });
         }
         script.Sort((a, b) => a.at.CompareTo(b.at));
     }
