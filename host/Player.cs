@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public class PlayerOptions
 {
@@ -55,14 +56,15 @@ public static class Player
     {
         public float at;
         public string[] words;
+        public int line;
     }
 
     static readonly List<InputEvent> script = new List<InputEvent>();
     static GameServer.ApiServer server;
+    public static string ServerUrl { get; private set; }
     static bool releaseMouse;
     static float elapsed;
     static string madeFolder;
-    static string serverUrl;
 
     public static int Run(PlayerOptions options)
     {
@@ -91,8 +93,8 @@ public static class Player
         script.Clear();
         if (options.InputFile != null) ReadScript(options.InputFile);
 
-        RegisterScenes(options.Scene ?? BootScene);
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += OnSceneLoaded;
+        Scenes.Register();
+        USceneManager.sceneLoaded += OnSceneLoaded;
 
         string url = options.Server;
         if (url == null)
@@ -101,9 +103,11 @@ public static class Player
             url = server.Url;
         }
         Console.WriteLine("[Player] game server " + url);
-        SetServerHost(url);
+        ServerUrl = url;
+        // The sign-in's answer names the same server, as the sign-in sets SharedData.gameServerHost again from it.
+        if (string.IsNullOrEmpty(ZaldaTra.ZaldaTraAccount.GameServerHost)) ZaldaTra.ZaldaTraAccount.GameServerHost = url;
 
-        UnityEngine.SceneManagement.SceneManager.LoadScene(options.Scene ?? BootScene);
+        USceneManager.LoadScene(options.Scene ?? BootScene);
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -140,7 +144,7 @@ public static class Player
 
     public static void Shutdown()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
+        USceneManager.sceneLoaded -= OnSceneLoaded;
         EngineLoop.Quit();
         EngineLoop.Reset();
         if (server != null) server.Stop();
@@ -150,155 +154,6 @@ public static class Player
     }
 
     // ---- scenes: the root objects each scene file would hold ----
-
-    static Type GameType(string name) { return Type.GetType(name + ", Assembly-CSharp"); }
-
-    static void RegisterScenes(string first)
-    {
-        Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        scenes[BootScene] = BuildBoot;
-        scenes["Intro"] = BuildIntro;
-        scenes["Loading"] = () => BuildUiScene("SceneMover", "Zenletia.Loading.SceneMover");
-        scenes["World"] = () => BuildUiScene("WorldInitializer", "Zenletia.World.WorldInitializer");
-        scenes["Ingame"] = () => BuildUiScene("GameManager", "Zenletia.Game.GameManager");
-        // A run that starts elsewhere still has what the boot scene leaves behind.
-        if (first != BootScene)
-        {
-            Action build;
-            scenes.TryGetValue(first, out build);
-            scenes[first] = () => { EnsureSharedData(); if (build != null) build(); };
-        }
-        foreach (KeyValuePair<string, Action> scene in scenes)
-            UnityEngine.SceneManagement.SceneManager.RegisterScene(scene.Key, scene.Value);
-    }
-
-    // The boot scene: CI with its logo Animator and line, and the MainController.
-    static void BuildBoot()
-    {
-        EnsureSharedData();
-        Type ci = GameType("CI");
-        if (ci != null)
-        {
-            GameObject root = new GameObject("CI");
-            GameObject logo = Placeholder.Make("Logo");
-            logo.transform.SetParent(root.transform, false);
-            Animator animator = logo.AddComponent<Animator>();
-            GameObject line = Placeholder.Make("Line");
-            line.transform.SetParent(root.transform, false);
-            Component c = root.AddComponent(ci);
-            ci.GetField("valvadorAnimator").SetValue(c, animator);
-            ci.GetField("lineObject").SetValue(c, line);
-        }
-        Type main = GameType("MainController");
-        if (main != null) new GameObject("MainController").AddComponent(main);
-    }
-
-    // The UI every scene of the game has: "UI Root" (designer content, a placeholder) with NGUI's root and
-    // the game's SceneManager, its camera, its background, the "Layers" the layers open under (only what
-    // the scene places there), and the dim, loading and touch-block panels.
-    static GameObject BuildUiRoot()
-    {
-        GameObject root = Placeholder.Make("UI Root");
-        root.layer = UiLayer;
-        Add(root, "UIRoot");
-        GameObject camera = Child(root, "Camera", false);
-        Add(camera, "UnityEngine.Camera, UnityEngine");
-        Add(camera, "UICamera");
-        Add(Child(Child(root, "Background", true), "Background", true), "UITexture");
-        GameObject layers = Child(root, "Layers", false);
-        GameObject dim = Child(root, "Dim", true);
-        GameObject loading = Child(root, "Loading", true);
-        GameObject disable = Child(root, "Disable", true);
-        Component manager = Add(root, "SceneManager", c =>
-        {
-            Set(c, "layerParent", layers);
-            Set(c, "dim", dim);
-            Set(c, "loading", loading);
-            Set(c, "disable", disable);
-        });
-        // No first layer opens by itself.
-        if (manager != null) ClearField(manager, "initLayer");
-        return root;
-    }
-
-    // Intro: the UI and the IntroObject with the intro's parts: the movie player with its cuts (each an
-    // Animator and its IntroCutScene), background, sign-in and download layers.
-    static void BuildIntro()
-    {
-        GameObject root = BuildUiRoot();
-        GameObject intro = Child(root, "Intro", true);
-        GameObject movie = Child(intro, "MoviePlayer", true);
-        GameObject[] cuts = new GameObject[IntroCuts];
-        for (int i = 0; i < cuts.Length; i++)
-        {
-            int cutNo = i + 1;
-            cuts[i] = Child(movie, "Cut" + cutNo, true);
-            cuts[i].AddComponent<Animator>();
-            Add(cuts[i], "IntroCutScene", c => Set(c, "cutNo", cutNo));
-        }
-        Component player = Add(movie, "IntroMoviePlayer", c => Set(c, "cuts", cuts));
-        Add(intro, "IntroObject", c => Set(c, "moviePlayer", player));
-    }
-
-    const int IntroCuts = 4;
-
-    // A scene of the UI and one object of its content with the script that runs it (Loading: the
-    // SceneMover; World: the WorldInitializer; Ingame: the GameManager, found by that name).
-    static void BuildUiScene(string objectName, string typeName)
-    {
-        GameObject root = BuildUiRoot();
-        Add(Child(root, objectName, true), typeName);
-    }
-
-    const int UiLayer = 5;
-
-    static GameObject Child(GameObject parent, string name, bool placeholder)
-    {
-        GameObject go = placeholder ? Placeholder.Make(name) : new GameObject(name);
-        go.layer = parent.layer;
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
-    static Component Add(GameObject go, string typeName, Action<Component> preset = null)
-    {
-        Type t = typeName.Contains(",") ? Type.GetType(typeName) : GameType(typeName);
-        return t == null ? null : Placeholder.Add(go, t, preset);
-    }
-
-    // Empties a reference the placeholder filled, and drops the blank it made.
-    static void ClearField(Component c, string field)
-    {
-        FieldInfo f = c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        Component blank = f.GetValue(c) as Component;
-        f.SetValue(c, null);
-        if (blank != null) UnityEngine.Object.DestroyImmediate(blank.gameObject);
-    }
-
-    static void Set(Component c, string field, object value)
-    {
-        c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(c, value);
-    }
-
-    // SharedData.gameServerHost points the game's API client at the server; the sign-in's answer
-    // names the same server, as the sign-in sets SharedData.gameServerHost again from it.
-    static void SetServerHost(string url)
-    {
-        serverUrl = url;
-        Type account = GameType("ZaldaTra.ZaldaTraAccount");
-        FieldInfo signInHost = account == null ? null : account.GetField("GameServerHost");
-        if (signInHost != null && string.IsNullOrEmpty((string)signInHost.GetValue(null))) signInHost.SetValue(null, url);
-    }
-
-    // The boot scene's SharedData (it lives on across scenes), pointing the game's API client at the server.
-    static void EnsureSharedData()
-    {
-        Type shared = GameType("Zenletia.Support.SharedData");
-        if (shared == null || UnityEngine.Object.FindObjectOfType(shared) != null) return;
-        Component c = new GameObject("SharedData").AddComponent(shared);
-        shared.GetProperty("gameServerHost").SetValue(c, serverUrl);
-        UnityEngine.Object.DontDestroyOnLoad(c);
-    }
 
     // ---- input script ----
 
@@ -311,7 +166,7 @@ public static class Player
             if (line.Length == 0 || line.StartsWith("#")) continue;
             string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length < 3 || words[0] != "at") throw new FormatException(file + ":" + (i + 1) + ": expected 'at SECONDS ACTION ...'");
-            script.Add(new InputEvent { at = float.Parse(words[1], CultureInfo.InvariantCulture), words = words });
+            script.Add(new InputEvent { at = float.Parse(words[1], CultureInfo.InvariantCulture), words = words, line = i + 1 });
         }
         script.Sort((a, b) => a.at.CompareTo(b.at));
     }
@@ -342,6 +197,7 @@ public static class Player
                 break;
             case "click":
             {
+                // A path may hold spaces ("UI Root/..."): the rest of the line.
                 string path = string.Join(" ", w, 3, w.Length - 3);
                 GameObject go = GameObject.Find(path);
                 if (go == null) { Console.WriteLine("[Player] click: no active object " + path); break; }
@@ -353,7 +209,7 @@ public static class Player
                 break;
             case "call":
             {
-                // The path may hold spaces ("UI Root/..."); the last word is COMPONENT.METHOD.
+                // The path is the words between the action and the last one, COMPONENT.METHOD.
                 string path = string.Join(" ", w, 3, w.Length - 4);
                 string member = w[w.Length - 1];
                 GameObject go = GameObject.Find(path);
@@ -385,7 +241,7 @@ public static class Player
 
     public static void Dump(TextWriter output)
     {
-        output.WriteLine("[Player] scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
+        output.WriteLine("[Player] scene " + USceneManager.GetActiveScene().name + " at " + elapsed.ToString("F2", CultureInfo.InvariantCulture) + "s");
         foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
             if (go.transform.parent == null) DumpObject(output, go, 0);
     }
