@@ -74,10 +74,7 @@ namespace UnityEngine
             return (T)AddComponent(typeof(T));
         }
 
-        public Component AddComponent(Type componentType) { return AddComponent(componentType, null); }
-
-        // preset sets fields before the placeholder blanks and before Awake, as a scene's data would.
-        internal Component AddComponent(Type componentType, Action<Component> preset)
+        public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
@@ -86,7 +83,6 @@ namespace UnityEngine
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.Attach(this);
-            if (preset != null) preset(c);
             if (isPlaceholder) Placeholder.FillFields(c, this);
             Lifecycle.Refresh(this);
             return c;

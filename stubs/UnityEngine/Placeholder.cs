@@ -33,12 +33,6 @@ namespace UnityEngine
             return go;
         }
 
-        // A component as a scene or prefab holds it: the fields preset sets, blanks for the other references.
-        public static Component Add(GameObject go, Type type, Action<Component> preset)
-        {
-            return go.AddComponent(type, preset);
-        }
-
         public static bool IsPlaceholder(GameObject go) { return go != null && go.isPlaceholder; }
 
         internal static Transform MakeChild(Transform parent, string name)
