@@ -37,7 +37,11 @@ public class ApiRequestTests
             File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
         }
         ApiServer server = ApiServer.Start(folder);
-        SharedData.instance.gameServerHost = server.Url;
+        // A scene holding the SharedData, pointed at the server as the Player's boot scene does.
+        UnityEngine.SceneManagement.SceneManager.RegisterScene("ApiTest", () =>
+            new GameObject("SharedData").AddComponent<SharedData>().gameServerHost = server.Url);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("ApiTest");
+        EngineLoop.Frame(1f / 60f);
         return server;
     }
 
