@@ -131,6 +131,10 @@ namespace GameServer
                 context.Response.Close();
                 return;
             }
+            if (bytes == null || !path.StartsWith("/bundles/"))
+            {
+                Console.WriteLine("[GameServer] " + path + (bytes == null ? " 404" : string.Empty));
+            }
             if (bytes == null)
             {
                 context.Response.StatusCode = 404;
