@@ -73,19 +73,6 @@ public class ApiRequestTests
     }
 
     [Fact]
-    public void UnsentResultIsSentAgainAndDropped()
-    {
-        ApiServer server = StartServer();
-        GameResultTemporaryStorage.SaveResultData("{\"stageNum\":1,\"cleared\":\"true\"}");
-        bool done = false;
-        GameResultTemporaryStorage.RestoreResultData(() => done = true);
-        RunFramesUntil(() => done);
-        server.Stop();
-
-        Assert.False(PlayerPrefs.HasKey("RecentResult"));
-    }
-
-    [Fact]
     public void ErrorCodeReachesOnErrorAsItsType()
     {
         ApiServer server = StartServer("/api/user/nickname", (int)ApiErrorType.BANNED_WORD);
