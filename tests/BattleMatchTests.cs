@@ -31,6 +31,9 @@ public class BattleMatchTests
         public void Start(string apiUrl)
         {
             EngineLoop.Reset();
+            UnityEngine.SceneManagement.SceneManager.LoadScene("Battle");
+            Frame();
+            new GameObject("SharedData").AddComponent<SharedData>();
             SharedData.instance.gameServerHost = apiUrl;
             ApiRequest.Login2(new Hashtable { { "accessToken", "t" }, { "userId", "u" } }).Call(r => heard.Add("login"));
             MatchLobby.instance.AddListener(this);
@@ -38,6 +41,7 @@ public class BattleMatchTests
 
         public void Frame() { EngineLoop.Frame(1f / 60f); }
         public bool Heard(string line) { return heard.Contains(line); }
+        public string Dump() { return string.Join(", ", heard); }
         public bool PushReady() { return PushClient.instance.isClientReady; }
         public void WaitInvitations() { MatchLobby.instance.isReady = true; MatchLobby.instance.Init(true); }
         public void MatchMaking() { MatchLobby.instance.Init(false); MatchLobby.instance.MatchMaking(MatchDifficulty.EASY, 2); }
@@ -141,7 +145,7 @@ public class BattleMatchTests
             b.Call("Frame");
             Thread.Sleep(2);
         }
-        Assert.True(done());
+        Assert.True(done(), "a: " + a.Call("Dump") + " / b: " + b.Call("Dump"));
     }
 
     private void Run(Action play)
@@ -175,6 +179,7 @@ public class BattleMatchTests
             a.Call("EnterRoom");
             b.Call("EnterRoom");
             Until(() => a.Heard("start") && b.Heard("start"));
+            Until(() => a.Heard("progress u0001 0") && b.Heard("progress u0002 0"));
 
             a.Call("Progress", 6);
             b.Call("Progress", 4);

@@ -326,8 +326,9 @@ namespace GameServer
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Console.Error.WriteLine("MatchServer> " + e.Message);
             }
             lock (gate)
             {
@@ -664,12 +665,12 @@ namespace GameServer
             List<object> players = new List<object>();
             foreach (Player player in room.players)
             {
-                string userMatch = UserMatch(player);
+                Dictionary<string, object> userMatch = UserMatch(player);
                 players.Add(new Dictionary<string, object>
                 {
                     { "mid", player.mid }, { "ready", player.ready }, { "online", player.connection != null },
                     { "removedBlocks", player.removedBlocks }, { "addedBlocks", player.addedBlocks }, { "winner", player.winner },
-                    { "over", false }, { "readyParam", player.readyParam }, { "userMatchJson", userMatch }, { "userMatch", JsonMapper.ToObject(userMatch) },
+                    { "over", false }, { "readyParam", player.readyParam }, { "userMatchJson", JsonMapper.ToJson(userMatch) }, { "userMatch", userMatch },
                 });
             }
             return new Dictionary<string, object>
@@ -683,7 +684,7 @@ namespace GameServer
         /// <summary>
         /// The player as the others see it: level and the profile of its user.
         /// </summary>
-        private static string UserMatch(Player player)
+        private static Dictionary<string, object> UserMatch(Player player)
         {
             JsonData user = player.user;
             Dictionary<string, object> lineFriend = new Dictionary<string, object>
@@ -692,11 +693,11 @@ namespace GameServer
                 { "displayName", user != null && user.ContainsKey("displayName") ? (string)user["displayName"] : player.mid },
                 { "pictureUrl", user != null && user.ContainsKey("pictureUrl") ? (string)user["pictureUrl"] : string.Empty },
             };
-            return JsonMapper.ToJson(new Dictionary<string, object>
+            return new Dictionary<string, object>
             {
                 { "level", 1 }, { "matchGrade", 1 },
                 { "matchRanking", new Dictionary<string, object> { { "ranking", 0 }, { "score", 0 }, { "lineFriend", lineFriend } } },
-            });
+            };
         }
 
         #endregion
