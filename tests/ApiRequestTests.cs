@@ -37,7 +37,11 @@ public class ApiRequestTests
             File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
         }
         ApiServer server = ApiServer.Start(folder);
-        SharedData.instance.gameServerHost = server.Url;
+        // A scene holding the SharedData, pointed at the server as the Player's boot scene does.
+        UnityEngine.SceneManagement.SceneManager.RegisterScene("ApiTest", () =>
+            new GameObject("SharedData").AddComponent<SharedData>().gameServerHost = server.Url);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("ApiTest");
+        EngineLoop.Frame(1f / 60f);
         return server;
     }
 
@@ -66,6 +70,19 @@ public class ApiRequestTests
         server.Stop();
 
         Assert.Equal("tr_1", TreasureInspector.instance.treasureBookList[0].id);
+    }
+
+    [Fact]
+    public void UnsentResultIsSentAgainAndDropped()
+    {
+        ApiServer server = StartServer();
+        GameResultTemporaryStorage.SaveResultData("{\"stageNum\":1,\"cleared\":\"true\"}");
+        bool done = false;
+        GameResultTemporaryStorage.RestoreResultData(() => done = true);
+        RunFramesUntil(() => done);
+        server.Stop();
+
+        Assert.False(PlayerPrefs.HasKey("RecentResult"));
     }
 
     [Fact]
