@@ -8,13 +8,33 @@ public static class Scenes
     // The most stages one world of data/WorldMapNew holds.
     const int MaxStagesInWorld = 6;
 
+    static readonly System.Collections.Generic.Dictionary<string, System.Type> layerKinds = new System.Collections.Generic.Dictionary<string, System.Type>();
+
     public static void Register()
     {
         USceneManager.RegisterScene(Player.BootScene, Boot);
         USceneManager.RegisterScene("Intro", Intro);
         USceneManager.RegisterScene("Loading", Loading);
         USceneManager.RegisterScene("World", World);
+        USceneManager.RegisterScene("Ingame", Ingame);
         Placeholder.PrefabContents["World"] = WorldSection;
+        Placeholder.PrefabContents["Block"] = BoardBlock;
+        Placeholder.PrefabContents["ResultClearLayer"] = ResultClear;
+        // The effect of a removed block: a sprite of the first effect atlas.
+        Placeholder.PrefabContents["BlockDestroy"] = prefab =>
+            prefab.AddComponent<UISprite>().atlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("ingameblock", "Effect1Atlas");
+        // A layer's prefab holds the layer of its name (PopupLayer, StageReady_Layer: StageReadyLayer...); the others get theirs from the game's
+        // LayerManagerFactory, so a blank prefab holds none of itself.
+        Placeholder.NotMadeOnLookup.Add(typeof(LayerManager));
+        // The pool marks the objects it made itself.
+        Placeholder.NotMadeOnLookup.Add(typeof(GameObjectPoolItem));
+        foreach (System.Type t in typeof(LayerManager).Assembly.GetTypes())
+            if (typeof(LayerManager).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(LayerManager)) layerKinds[t.Name] = t;
+        Placeholder.OtherPrefabContents = prefab =>
+        {
+            System.Type kind;
+            if (layerKinds.TryGetValue(prefab.name, out kind) || layerKinds.TryGetValue(prefab.name.Replace("_", ""), out kind)) prefab.AddComponent(kind);
+        };
     }
 
     // A blank object standing for what a designer laid out: it makes the children and widgets the code asks of it.
@@ -23,6 +43,24 @@ public static class Scenes
         GameObject go = Placeholder.Make(name);
         if (parent != null) go.transform.SetParent(parent.transform, false);
         return go;
+    }
+
+    // The child of that name that is already there (Transform.Find would make it on a blank object).
+    static GameObject Named(GameObject parent, string name)
+    {
+        foreach (Transform child in parent.transform)
+            if (child.name == name) return child.gameObject;
+        return null;
+    }
+
+    // A button as a designer sets one up: its area, and the message a click sends to the object itself.
+    static void Button(GameObject go, string functionName, Vector3 size)
+    {
+        go.AddComponent<BoxCollider>().size = size;
+        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+        Object.DestroyImmediate(message.target);
+        message.target = null;
+        message.functionName = functionName;
     }
 
     // The boot scene: CI with its logo Animator and line, the MainController, and the objects that live
@@ -58,13 +96,16 @@ public static class Scenes
         GameObject root = Child(null, "UI Root");
         root.AddComponent<UIRoot>();
         GameObject camera = Child(root, "Camera");
-        camera.AddComponent<Camera>();
+        // NGUI's UI camera: orthographic over the root's two units of height.
+        camera.AddComponent<Camera>().orthographicSize = 1f;
         camera.AddComponent<UICamera>();
-        GameObject layers = Child(root, "Layers");
+        // The layers' parent holds no layer of itself: the code loads each layer's prefab into it.
+        GameObject layers = new GameObject("Layers");
+        layers.transform.SetParent(root.transform, false);
         Child(Child(root, "Background"), "Background").AddComponent<UITexture>();
         SceneManager sceneManager = root.AddComponent<SceneManager>();
         // No first layer; the layers go under "Layers".
-        Object.DestroyImmediate(sceneManager.initLayer.gameObject);
+        Object.DestroyImmediate(Named(root, "initLayer"));
         sceneManager.initLayer = null;
         Object.DestroyImmediate(sceneManager.layerParent);
         sceneManager.layerParent = layers;
@@ -104,7 +145,17 @@ public static class Scenes
         Persistent();
         GameObject root = UiRoot();
         root.AddComponent<CoinManager>();
-        Child(root, "World").AddComponent<Zenletia.World.WorldInitializer>();
+        GameObject world = Child(root, "World");
+        // The map's scroll view, whose content is the grid of map sections.
+        GameObject panel = Child(world, "WorldPanel");
+        panel.AddComponent<UIPanel>();
+        panel.AddComponent<UIScrollView>();
+        GameObject grid = Child(panel, "WorldGrid");
+        Zenletia.World.WorldInitializer initializer = world.AddComponent<Zenletia.World.WorldInitializer>();
+        Object.DestroyImmediate(initializer.worldPanel);
+        Object.DestroyImmediate(initializer.worldGrid);
+        initializer.worldPanel = panel;
+        initializer.worldGrid = grid;
     }
 
     // The "World" prefab (a section of the map): a stage gate for each stage a world of the map data holds.
@@ -113,6 +164,51 @@ public static class Scenes
         Zenletia.World.WorldItem item = prefab.AddComponent<Zenletia.World.WorldItem>();
         item.stageGates = new Zenletia.World.StageGate[MaxStagesInWorld];
         for (int i = 0; i < item.stageGates.Length; i++)
+        {
             item.stageGates[i] = Child(item.stageObj, "Stage" + (i + 1)).AddComponent<Zenletia.World.StageGate>();
+            // A tap on the gate opens its stage.
+            Button(item.stageGates[i].gameObject, "ShowStage", new Vector3(120f, 120f, 0f));
+        }
+    }
+
+    // Ingame: the UI root with the GameManager (the board, header, footer, items; it adds the logic,
+    // grid and timer itself).
+    static void Ingame()
+    {
+        Persistent();
+        GameObject root = UiRoot();
+        root.AddComponent<CoinManager>();
+        // The doors that close over the board between phases live among the layers.
+        Child(Named(root, "Layers"), "DoorLayer").AddComponent<Zenletia.Game.DoorLayer>();
+        // The board's first floor, laid out so the widest map (11 x 12 cells) sits in the middle of the screen.
+        Child(Child(root, "BlockGrid"), "Floor1").transform.localPosition = new Vector3(-345f, 456f, 0f);
+        Child(root, "GameManager").AddComponent<Zenletia.Game.GameManager>();
+    }
+
+    // The "Block" prefab (a block of the board): its frame and images; the special parts (bonus, item, bomb,
+    // destiny, treasure, mole, spirit feed) are attached by the game when it makes such a block.
+    static void BoardBlock(GameObject prefab)
+    {
+        Zenletia.Model.Block block = prefab.AddComponent<Zenletia.Model.Block>();
+        foreach (GameObject part in new GameObject[] { block.bonusBlock, block.itemBlock, block.bombBlock, block.destinyBlock,
+            block.treasureBlock, block.moleBlock.gameObject, block.spiritFeedBlock })
+            Object.DestroyImmediate(part);
+        block.bonusBlock = block.itemBlock = block.bombBlock = block.destinyBlock = block.treasureBlock = block.spiritFeedBlock = null;
+        block.moleBlock = null;
+    }
+
+    // The "ResultClearLayer" prefab: its three grade stars and their three particle effects.
+    static void ResultClear(GameObject prefab)
+    {
+        Zenletia.Game.ResultClearLayer layer = prefab.AddComponent<Zenletia.Game.ResultClearLayer>();
+        layer.stars = new GameObject[3];
+        layer.particles = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            layer.stars[i] = Child(prefab, "Star" + (i + 1));
+            layer.stars[i].SetActive(false);
+            layer.particles[i] = Child(prefab, "Particle" + (i + 1));
+            layer.particles[i].SetActive(false);
+        }
     }
 }

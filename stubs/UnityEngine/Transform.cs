@@ -111,11 +111,9 @@ namespace UnityEngine
             {
                 if (part.Length == 0) continue;
                 Transform next = t.FindChildNamed(part);
-                if (next == null)
-                {
-                    if (!t.gameObject.isPlaceholder) return null;
-                    next = Placeholder.MakeChild(t, part);
-                }
+                // Under a plain object (not a designer's blank one) the path ends as in the engine.
+                if (next == null && !t.gameObject.isPlaceholder) return null;
+                if (next == null) next = Placeholder.MakeChild(t, part);
                 t = next;
             }
             return t;
