@@ -39,6 +39,11 @@ namespace GameServer
         public string Url { get; private set; }
 
         /// <summary>
+        /// Where the calls about matches and pushes go, with this player's user (see MatchServer).
+        /// </summary>
+        public MatchServer Match { get; set; }
+
+        /// <summary>
         /// The working copy of the data, as the calls have changed it.
         /// </summary>
         public string DataFile { get { return dataFile; } }
@@ -133,6 +138,7 @@ namespace GameServer
                 lock (gate)
                 {
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
+                        : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, ReadParams(body, context.Request.ContentType), data["player"]["user"]))
                         : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
                 }
             }
@@ -142,6 +148,10 @@ namespace GameServer
                 context.Response.StatusCode = 500;
                 context.Response.Close();
                 return;
+            }
+            if (bytes == null || !path.StartsWith("/bundles/"))
+            {
+                Console.WriteLine("[GameServer] " + path + (bytes == null ? " 404" : string.Empty));
             }
             if (bytes == null)
             {

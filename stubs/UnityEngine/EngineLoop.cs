@@ -110,8 +110,10 @@ namespace UnityEngine
         // Destroys every object and forgets all state: a fresh engine (for tests in one process).
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.AllLive())
-                if (go.transform.parent == null) go.DestroyNow();
+            // OnDestroy may make objects (a singleton looked up once more): those go too.
+            for (int pass = 0; pass < 3 && GameObject.AllLive().Count > 0; pass++)
+                foreach (GameObject go in GameObject.AllLive())
+                    if (go.transform.parent == null) go.DestroyNow();
             behaviours.Clear();
             coroutines.Clear();
             invokes.Clear();
@@ -121,6 +123,7 @@ namespace UnityEngine
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Application.Reset();
+            Input.Reset();
         }
 
         // Objects built between HoldAwake and ReleaseAwake wake together afterwards (a scene's load).

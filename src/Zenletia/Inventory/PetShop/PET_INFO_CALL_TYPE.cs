@@ -1,7 +1,7 @@
 namespace Zenletia.Inventory.PetShop
 {
 	/// <summary>
-	/// Which screen opened the pet info layer.
+	/// Which screen opened the pet info.
 	/// </summary>
 	public enum PET_INFO_CALL_TYPE
 	{
