@@ -21,7 +21,8 @@ namespace UnityEngine.SceneManagement
             index = buildIndex;
         }
 
-        public string name { get { return sceneName; } }
+        // Before any scene loads (code run outside the Player, as in a test) the active scene's name is empty.
+        public string name { get { return sceneName ?? string.Empty; } }
 
         public int buildIndex { get { return index; } }
 
