@@ -107,7 +107,13 @@ namespace GameServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    // A reply to a client that went away, or after Stop, is dropped.
+                    try { Answer(context); }
+                    catch (ObjectDisposedException) { }
+                    catch (HttpListenerException) { }
+                });
             }
         }
 

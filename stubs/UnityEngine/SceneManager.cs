@@ -21,7 +21,8 @@ namespace UnityEngine.SceneManagement
             index = buildIndex;
         }
 
-        public string name { get { return sceneName; } }
+        // Before any load the engine's scene is an untitled one, whose name is empty.
+        public string name { get { return sceneName ?? ""; } }
 
         public int buildIndex { get { return index; } }
 
