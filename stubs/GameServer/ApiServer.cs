@@ -109,17 +109,10 @@ namespace GameServer
                 }
                 ThreadPool.QueueUserWorkItem(_ =>
                 {
-                    // A request still open when the server stops gets no reply.
-                    try
-                    {
-                        Answer(context);
-                    }
-                    catch (ObjectDisposedException)
-                    {
-                    }
-                    catch (HttpListenerException)
-                    {
-                    }
+                    // A reply to a client that went away, or after Stop, is dropped.
+                    try { Answer(context); }
+                    catch (ObjectDisposedException) { }
+                    catch (HttpListenerException) { }
                 });
             }
         }

@@ -21,8 +21,8 @@ namespace UnityEngine.SceneManagement
             index = buildIndex;
         }
 
-        // Before any scene loads (code run outside the Player, as in a test) the active scene's name is empty.
-        public string name { get { return sceneName ?? string.Empty; } }
+        // Before any load the engine's scene is an untitled one, whose name is empty.
+        public string name { get { return sceneName ?? ""; } }
 
         public int buildIndex { get { return index; } }
 
