@@ -23,8 +23,8 @@ public static class Scenes
         // The effect of a removed block: a sprite of the first effect atlas.
         Placeholder.PrefabContents["BlockDestroy"] = prefab =>
             prefab.AddComponent<UISprite>().atlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("ingameblock", "Effect1Atlas");
-        // A layer's prefab holds the layer of its name (PopupLayer, StageReady_Layer: StageReadyLayer...); the others get theirs from the game's
-        // LayerManagerFactory, so a blank prefab holds none of itself.
+        // A layer's prefab holds the layer of its name (PopupLayer, StageReady_Layer: StageReadyLayer...); the
+        // others get theirs from the game's LayerManagerFactory, so a blank prefab holds none of itself.
         Placeholder.NotMadeOnLookup.Add(typeof(LayerManager));
         // The pool marks the objects it made itself.
         Placeholder.NotMadeOnLookup.Add(typeof(GameObjectPoolItem));
