@@ -100,6 +100,7 @@ public static class Player
         if (url == null)
         {
             server = GameServer.ApiServer.Start();
+            server.Match = GameServer.MatchServer.Start();
             url = server.Url;
         }
         Console.WriteLine("[Player] game server " + url);
