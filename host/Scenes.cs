@@ -20,6 +20,10 @@ public static class Scenes
         Placeholder.PrefabContents["World"] = WorldSection;
         Placeholder.PrefabContents["Block"] = BoardBlock;
         Placeholder.PrefabContents["ResultClearLayer"] = ResultClear;
+        // A cleared stage gate's grade: its three marks, as many shown as the grade.
+        Placeholder.PrefabContents["StageGrade"] = prefab => { for (int i = 1; i <= 3; i++) Child(prefab, i.ToString()); };
+        // A newly opened stage's effect: its glow fades in and out (the gate opens between the two).
+        Placeholder.PrefabContents["StageOpenEffect"] = prefab => Child(prefab, "Glow").AddComponent<TweenAlpha>().to = 0f;
         // The effect of a removed block: a sprite of the first effect atlas.
         Placeholder.PrefabContents["BlockDestroy"] = prefab =>
             prefab.AddComponent<UISprite>().atlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("ingameblock", "Effect1Atlas");

@@ -158,6 +158,11 @@ public class PlayerJobTests : IDisposable
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 15f));
         Assert.Equal(new[] { "CI", "Intro", "Loading", "World", "Loading", "Ingame", "Loading", "World" }, scenes);
+        // The server counts stage 1 cleared with its answered grade and opens stage 2; the World shows that grade.
+        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+        Assert.Equal(new[] { 1, 2 }, new[] { (int)player["clearGrades"][0], (int)player["user"]["activeStage"] });
+        Assert.True(Player.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Zenletia.World.StageGate>(),
+            g => g.stageNum == 1 && g.grades != null && g.grades.activeSelf && g.grades.transform.GetChild(0).gameObject.activeSelf), 5f));
     }
 
     [Fact]

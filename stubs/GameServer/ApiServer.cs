@@ -23,7 +23,9 @@ namespace GameServer
     ///   takes goods (type: amount); "buy" finds the product named by productId in a state list
     ///   (or map of lists), takes its price and gives its goods; "remove" takes the element that
     ///   the parameter names out of a state list, answers it as "as" and gives its "gain" goods;
-    ///   "save" keeps the parameters in a state member by stageNum.
+    ///   "save" keeps the parameters in a state member by stageNum; "clear" (a dotted member of
+    ///   the reply, the grade), where the parameter cleared is true, counts stageNum cleared with
+    ///   that grade in clearGrades, maxClearedStage and stageStatus, and opens the stage after it.
     /// - "goods": the user members a goods type counts in; "prices": the goods type each purchase
     ///   method pays with.
     /// "{url}" and "{ws}" in a reply become this server's address. GET /bundles/NAME_V{version}.unity3d.zip
@@ -305,6 +307,17 @@ namespace GameServer
                 }
             }
 
+            if (call.ContainsKey("clear") && param.ContainsKey("stageNum") && param.ContainsKey("cleared") && param["cleared"].ToLower() == "true")
+            {
+                JsonData grade = result;
+                foreach (string part in ((string)call["clear"]).Split('.'))
+                {
+                    grade = grade[part];
+                }
+                Clear(param["stageNum"], (int)Number(grade));
+                changed = true;
+            }
+
             if (changed)
             {
                 // JsonData.ToJson() keeps the text of its first call, which misses later changes.
@@ -313,6 +326,34 @@ namespace GameServer
                 File.WriteAllText(dataFile, writer.ToString());
             }
             return Response(200, string.Empty, result);
+        }
+
+        /// <summary>
+        /// Counts a stage cleared with a grade: player.clearGrades holds one grade a stage from
+        /// stage 1 (0 for one not cleared), the user's maxClearedStage and activeStage move on to
+        /// it and the stage after it, and the stage's own stageStatus shows the grade.
+        /// </summary>
+        private void Clear(string stageNum, int grade)
+        {
+            JsonData player = data["player"];
+            JsonData user = player["user"];
+            int stage = int.Parse(stageNum);
+            if (!player.ContainsKey("clearGrades"))
+            {
+                player["clearGrades"] = new JsonData();
+                player["clearGrades"].SetJsonType(JsonType.Array);
+            }
+            while (player["clearGrades"].Count < stage)
+            {
+                player["clearGrades"].Add(0);
+            }
+            player["clearGrades"][stage - 1] = grade;
+            user["maxClearedStage"] = Math.Max((int)Number(user["maxClearedStage"]), stage);
+            user["activeStage"] = Math.Max((int)Number(user["activeStage"]), stage + 1);
+            if (data["stages"].ContainsKey(stageNum) && data["stages"][stageNum].ContainsKey("stageStatus"))
+            {
+                data["stages"][stageNum]["stageStatus"]["clearGrade"] = grade;
+            }
         }
 
         /// <summary>
