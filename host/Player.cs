@@ -17,8 +17,6 @@ public class PlayerOptions
     public int Seed;
     public string InputFile;
     public bool Dump;
-    // Where Application's data folders go; a fresh temporary folder when not given.
-    public string DataFolder;
 
     public static PlayerOptions Parse(string[] args)
     {
@@ -87,9 +85,9 @@ public static class Player
     // Sets up the engine, the scenes and the server and loads the first scene (it builds on the first frame).
     public static void Boot(PlayerOptions options)
     {
-        string folder = options.DataFolder;
-        if (folder == null) folder = madeFolder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
-        Application.SetDataFolder(folder);
+        // Application's data folders go to a fresh temporary folder.
+        madeFolder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+        Application.SetDataFolder(madeFolder);
         UnityEngine.Random.InitState(options.Seed);
         elapsed = 0f;
         releaseMouse = false;
@@ -157,8 +155,6 @@ public static class Player
         if (madeFolder != null && Directory.Exists(madeFolder)) Directory.Delete(madeFolder, true);
         madeFolder = null;
     }
-
-    // ---- scenes: the root objects each scene file would hold ----
 
     // ---- input script ----
 
@@ -287,18 +283,11 @@ public static class Player
     static string ScreenPosition(GameObject go)
     {
         Vector3 world = go.transform.position;
-        Type cameraType = typeof(GameObject).Assembly.GetType("UnityEngine.Camera");
-        if (cameraType != null)
+        foreach (Camera camera in UnityEngine.Object.FindObjectsOfType<Camera>())
         {
-            PropertyInfo mask = cameraType.GetProperty("cullingMask");
-            MethodInfo toScreen = cameraType.GetMethod("WorldToScreenPoint", new Type[] { typeof(Vector3) });
-            foreach (UnityEngine.Object camera in UnityEngine.Object.FindObjectsOfType(cameraType))
-            {
-                if (mask == null || toScreen == null || (camera is Behaviour && !((Behaviour)camera).enabled)) continue;
-                if ((((int)mask.GetValue(camera)) & (1 << go.layer)) == 0) continue;
-                Vector3 s = (Vector3)toScreen.Invoke(camera, new object[] { world });
-                return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
-            }
+            if (!camera.enabled || (camera.cullingMask & (1 << go.layer)) == 0) continue;
+            Vector3 s = camera.WorldToScreenPoint(world);
+            return string.Format(CultureInfo.InvariantCulture, "screen({0:F0},{1:F0})", s.x, s.y);
         }
         return string.Format(CultureInfo.InvariantCulture, "world({0:F2},{1:F2},{2:F2})", world.x, world.y, world.z);
     }
