@@ -1,4 +1,4 @@
-// Stand-in for the engine's Animator: keeps its state and parameters; each state plays for one second of simulated time.
+// Stand-in for the engine's Animator: keeps its state; each state plays for one second of simulated time.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,7 +17,6 @@ namespace UnityEngine
         string state = "";
         float elapsed;
         bool wasRunning;
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         static Animator()
         {
@@ -29,8 +28,6 @@ namespace UnityEngine
             all.Add(this);
         }
 
-        public float speed { get; set; } = 1f;
-
         static void TickAll(float deltaTime)
         {
             all.RemoveAll(a => a.destroyed);
@@ -39,13 +36,11 @@ namespace UnityEngine
                 bool running = a.enabledRaw && a.gameObject != null && a.gameObject.activeInHierarchy;
                 if (running && !a.wasRunning) a.elapsed = 0f;
                 a.wasRunning = running;
-                if (running) a.elapsed += deltaTime * a.speed;
+                if (running) a.elapsed += deltaTime;
             }
         }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
@@ -57,14 +52,5 @@ namespace UnityEngine
         {
             return new AnimatorStateInfo { time = elapsed };
         }
-
-        public void SetTrigger(string name) { parameters[name] = true; }
-
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-
     }
 }

@@ -55,10 +55,7 @@ namespace UnityEngine
         public static string persistentDataPath { get { return Path.Combine(root, "persistent"); } }
         public static string temporaryCachePath { get { return Path.Combine(root, "cache"); } }
         public static string dataPath { get { return Path.Combine(root, "data"); } }
-        public static string streamingAssetsPath { get { return Path.Combine(root, "data", "StreamingAssets"); } }
-        public static string version { get; set; } = "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 

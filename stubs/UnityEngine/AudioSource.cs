@@ -17,7 +17,5 @@ namespace UnityEngine
         public void Stop() { playing = false; }
 
         public void Pause() { playing = false; }
-
-        public void UnPause() { playing = true; }
     }
 }

@@ -1,9 +1,8 @@
-// Stand-in for the engine's camera: an orthographic camera over the 720 x 1280 screen, converting between screen, viewport and world; nothing is drawn.
+// Stand-in for the engine's camera: an orthographic camera over the 720 x 1280 screen, converting world points to viewport and screen; nothing is drawn.
 namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public int cullingMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
@@ -35,28 +34,12 @@ namespace UnityEngine
             return new Vector3(local.x / (2f * halfWidth) + 0.5f, local.y / (2f * halfHeight) + 0.5f, local.z);
         }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            Transform t = transform;
-            float halfHeight = orthographicSize, halfWidth = orthographicSize * aspect;
-            Vector3 local = new Vector3((position.x - 0.5f) * 2f * halfWidth, (position.y - 0.5f) * 2f * halfHeight, position.z);
-            return t.position + t.rotation * local;
-        }
-
         public Vector3 ViewportToScreenPoint(Vector3 position)
         {
             Rect p = pixelRect;
             return new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position)
-        {
-            Rect p = pixelRect;
-            return new Vector3((position.x - p.x) / p.width, (position.y - p.y) / p.height, position.z);
-        }
-
         public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
     }
 }

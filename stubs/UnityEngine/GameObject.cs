@@ -77,10 +77,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-            {
-                foreach (Type t in new Type[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && !t.IsAbstract && GetComponentNoCreate(t) == null) AddComponent(t);
-            }
+                if (!req.m_Type0.IsAbstract && GetComponentNoCreate(req.m_Type0) == null) AddComponent(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             c.Attach(this);
             if (isPlaceholder) Placeholder.FillFields(c, this);
@@ -234,15 +231,6 @@ namespace UnityEngine
                 Transform t = go.transform.FindNoCreate(rest);
                 if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
             }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in live)
-                if (!go.destroyed && go.activeInHierarchy && go.tag == tag) return go;
             return null;
         }
 

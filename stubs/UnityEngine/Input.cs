@@ -14,11 +14,8 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public enum KeyCode
@@ -42,7 +39,6 @@ namespace UnityEngine
     {
         static Vector3 pendingPosition;
         static readonly bool[] pendingButtons = new bool[3];
-        static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
         static readonly List<KeyCode> pendingTaps = new List<KeyCode>();
 
         static Vector3 position;
@@ -65,14 +61,6 @@ namespace UnityEngine
             pendingButtons[0] = pressed;
         }
 
-        public static void SetMouseButton(int button, bool pressed) { pendingButtons[button] = pressed; }
-
-        public static void SetKey(KeyCode key, bool pressed)
-        {
-            if (pressed) pendingKeys.Add(key);
-            else pendingKeys.Remove(key);
-        }
-
         // Down for one frame, up the next.
         public static void PressKey(KeyCode key) { pendingTaps.Add(key); }
 
@@ -80,7 +68,6 @@ namespace UnityEngine
         {
             pendingPosition = position = previousPosition = Vector3.zero;
             for (int i = 0; i < buttons.Length; i++) pendingButtons[i] = buttons[i] = previousButtons[i] = false;
-            pendingKeys.Clear();
             pendingTaps.Clear();
             keys.Clear();
             previousKeys.Clear();
@@ -98,7 +85,6 @@ namespace UnityEngine
             previousKeys.Clear();
             previousKeys.UnionWith(keys);
             keys.Clear();
-            keys.UnionWith(pendingKeys);
             keys.UnionWith(pendingTaps);
             pendingTaps.Clear();
         }
@@ -113,23 +99,7 @@ namespace UnityEngine
 
         public static bool GetMouseButtonUp(int button) { return !buttons[button] && previousButtons[button]; }
 
-        public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-
         public static bool GetKeyDown(KeyCode key) { return keys.Contains(key) && !previousKeys.Contains(key); }
-
-        public static bool GetKeyUp(KeyCode key) { return !keys.Contains(key) && previousKeys.Contains(key); }
-
-        public static bool anyKey { get { return keys.Count > 0 || buttons[0] || buttons[1] || buttons[2]; } }
-
-        public static bool anyKeyDown
-        {
-            get
-            {
-                foreach (KeyCode k in keys) if (!previousKeys.Contains(k)) return true;
-                for (int i = 0; i < buttons.Length; i++) if (buttons[i] && !previousButtons[i]) return true;
-                return false;
-            }
-        }
 
         // The first button is the finger, as on the device.
         public static int touchCount { get { return buttons[0] || previousButtons[0] ? 1 : 0; } }
@@ -138,7 +108,7 @@ namespace UnityEngine
         {
             TouchPhase phase = GetMouseButtonDown(0) ? TouchPhase.Began : GetMouseButtonUp(0) ? TouchPhase.Ended
                 : position != previousPosition ? TouchPhase.Moved : TouchPhase.Stationary;
-            return new Touch { fingerId = 0, position = position, deltaPosition = position - previousPosition, phase = phase, tapCount = 1 };
+            return new Touch { position = position, phase = phase };
         }
     }
 }

@@ -379,16 +379,11 @@ namespace UnityEngine
 
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
-
-        public float xMin { get { return x; } set { width += x - value; x = value; } }
-        public float yMin { get { return y; } set { height += y - value; y = value; } }
-        public float xMax { get { return x + width; } set { width = value - x; } }
-        public float yMax { get { return y + height; } set { height = value - y; } }
         public Vector2 center { get { return new Vector2(x + width / 2f, y + height / 2f); } }
 
         public bool Contains(Vector2 point)
         {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+            return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
         }
 
         public bool Contains(Vector3 point) { return Contains((Vector2)point); }
@@ -424,8 +419,6 @@ namespace UnityEngine
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
         }
-
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 
         public bool Contains(Vector3 point)
         {

@@ -22,8 +22,6 @@ namespace UnityEngine
 
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";

@@ -26,8 +26,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return index; } }
 
-        public bool IsValid() { return sceneName != null; }
-
         public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName && a.index == b.index; }
 
         public static bool operator !=(Scene a, Scene b) { return !(a == b); }

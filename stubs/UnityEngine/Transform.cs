@@ -73,8 +73,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-        public int GetSiblingIndex() { return parentRef == null ? 0 : parentRef.children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (parentRef == null) return;
@@ -83,22 +81,6 @@ namespace UnityEngine
             if (index < 0) index = 0;
             if (index > list.Count) index = list.Count;
             list.Insert(index, this);
-        }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void DetachChildren()
-        {
-            foreach (Transform child in children.ToArray()) child.SetParent(null, true);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentRef)
-                if (t == p) return true;
-            return false;
         }
 
         // A child by name or by path "a/b/c"; a placeholder makes the children it is asked for.
