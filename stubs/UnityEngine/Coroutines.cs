@@ -55,24 +55,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return !predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-
-        public override bool keepWaiting { get { return predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         Action<AsyncOperation> onCompleted;

@@ -83,12 +83,10 @@ namespace UnityEngine
 
         public struct MinMaxCurve
         {
-            public float constantMin { get; set; }
             public float constantMax { get; set; }
 
             public MinMaxCurve(float constant) : this()
             {
-                constantMin = constant;
                 constantMax = constant;
             }
         }

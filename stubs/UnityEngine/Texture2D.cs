@@ -1,4 +1,4 @@
-// Stand-in for the engine's 2D texture: keeps its pixels in memory; an image loaded from bytes keeps the bytes and the size from their header (pixels are not decoded: nothing is drawn here).
+// Stand-in for the engine's 2D texture: keeps its pixels in memory; an image loaded from bytes takes the size from their header (pixels are not decoded: nothing is drawn here).
 using System;
 
 namespace UnityEngine
@@ -8,16 +8,10 @@ namespace UnityEngine
         Color[] pixels;
         int w, h;
 
-        TextureFormat format;
-
-        // The encoded image given to LoadImage, kept as it came.
-        internal byte[] imageBytes;
-
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            format = textureFormat;
             Resize(width, height);
         }
 
@@ -68,12 +62,11 @@ namespace UnityEngine
         // Uploading to the graphics card: nothing to do without one.
         public void Apply() { }
 
-        // Takes the size from a PNG or JPEG header and keeps the bytes; false when they are no image.
+        // Takes the size from a PNG or JPEG header; false when they are no image.
         public bool LoadImage(byte[] data)
         {
             int width, height;
             if (!ReadImageSize(data, out width, out height)) return false;
-            imageBytes = data;
             Resize(width, height);
             return true;
         }

@@ -73,16 +73,6 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
-        public void SetSiblingIndex(int index)
-        {
-            if (parentRef == null) return;
-            List<Transform> list = parentRef.children;
-            list.Remove(this);
-            if (index < 0) index = 0;
-            if (index > list.Count) index = list.Count;
-            list.Insert(index, this);
-        }
-
         // A child by name or by path "a/b/c"; a placeholder makes the children it is asked for.
         public Transform Find(string n)
         {
@@ -170,10 +160,6 @@ namespace UnityEngine
             get { return parentRef == null ? localScl : Vector3.Scale(parentRef.lossyScale, localScl); }
         }
 
-        public Vector3 up { get { return rotation * Vector3.up; } }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = localPos + localRot * Vector3.Scale(localScl, p);
@@ -189,8 +175,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
         public Vector3 TransformVector(Vector3 v)
         {
             Vector3 local = localRot * Vector3.Scale(localScl, v);
@@ -204,45 +188,13 @@ namespace UnityEngine
             return new Vector3(Div(r.x, localScl.x), Div(r.y, localScl.y), Div(r.z, localScl.z));
         }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+        public void Rotate(Vector3 axis, float angle) { localRot = localRot * Quaternion.AngleAxis(angle, axis); }
 
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            if (relativeTo == Space.World) position += translation;
-            else position += TransformDirection(translation);
-        }
-
-        public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRot = localRot * q;
-            else rotation = q * rotation;
-        }
-
-        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
-
-        public void Rotate(Vector3 axis, float angle, Space relativeTo)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRot = localRot * q;
-            else rotation = q * rotation;
-        }
-
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
             if (dir.sqrMagnitude < 1e-12f) return;
-            rotation = Quaternion.LookRotation(dir, worldUp);
+            rotation = Quaternion.LookRotation(dir, Vector3.up);
         }
-    }
-
-    public enum Space
-    {
-        World = 0,
-        Self = 1
     }
 }
