@@ -105,13 +105,6 @@ namespace UnityEngine
             return c;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in components)
-                if (c.GetType().Name == type && !c.destroyed) return c;
-            return null;
-        }
-
         public bool TryGetComponent<T>(out T component)
         {
             component = (T)(object)GetComponentNoCreate(typeof(T));
@@ -126,22 +119,12 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            foreach (Component c in components)
-                if (type.IsInstanceOfType(c) && !c.destroyed) result.Add(c);
-            return result.ToArray();
-        }
-
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -172,14 +155,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            result.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
         public Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
             List<Component> result = new List<Component>();
@@ -196,11 +171,7 @@ namespace UnityEngine
                 CollectInChildren(child.gameObject, type, includeInactive, result);
         }
 
-        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
-
-        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
+        public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T), false); }
 
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
@@ -244,39 +215,11 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = Deliver(methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = Broadcast(this, methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        static bool Broadcast(GameObject go, string methodName, object parameter)
-        {
-            if (!go.activeInHierarchy) return false;
-            bool received = go.Deliver(methodName, parameter);
-            foreach (Transform child in go.transform.children.ToArray())
-                received |= Broadcast(child.gameObject, methodName, parameter);
-            return received;
         }
 
         // Calls the method on every script of this object that defines it; messages reach active objects only.
