@@ -129,55 +129,20 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Clone(original, null, false, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent, false, null, null);
+            return (T)Clone(original, null, false);
         }
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
-            return (T)Clone(original, parent, worldPositionStays, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Clone(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Clone(original, parent, false, position, rotation);
+            return (T)Clone(original, parent, worldPositionStays);
         }
 
         public static Object Instantiate(Object original)
         {
-            return Clone(original, null, false, null, null);
+            return Clone(original, null, false);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Clone(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Clone(original, null, false, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Clone(original, parent, false, position, rotation);
-        }
-
-        static Object Clone(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        static Object Clone(Object original, Transform parent, bool worldPositionStays)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject sourceGo = original as GameObject;
@@ -197,8 +162,6 @@ namespace UnityEngine
             {
                 t.SetParent(parent, worldPositionStays);
             }
-            if (position.HasValue) t.position = position.Value;
-            if (rotation.HasValue) t.rotation = rotation.Value;
             GameObjectCloner.Activate(clone, sourceGo.activeSelf);
             if (original is Component) return map[original];
             return clone;
