@@ -30,7 +30,6 @@ namespace UnityEngine
         static readonly List<TimedDestroy> timedDestroys = new List<TimedDestroy>();
         static readonly List<GameObject> createdWhileHeld = new List<GameObject>();
         internal static bool holdAwake;
-        static float fixedAccumulator;
         static readonly List<Task> background = new List<Task>();
         const int BackgroundWaitMilliseconds = 10000;
 
@@ -44,13 +43,6 @@ namespace UnityEngine
             Time.Advance(deltaTime);
             if (BeforeFrame != null) BeforeFrame(Time.deltaTime);
             SceneManagement.SceneManager.ProcessPending();
-
-            fixedAccumulator += Time.deltaTime;
-            while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f)
-            {
-                fixedAccumulator -= Time.fixedDeltaTime;
-                CallAll("FixedUpdate");
-            }
 
             RunStarts();
             CallAll("Update");
@@ -119,7 +111,6 @@ namespace UnityEngine
             invokes.Clear();
             destroyQueue.Clear();
             timedDestroys.Clear();
-            fixedAccumulator = 0f;
             Time.Reset();
             SceneManagement.SceneManager.Reset();
             Application.Reset();

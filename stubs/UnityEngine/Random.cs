@@ -7,8 +7,6 @@ namespace UnityEngine
 
         public static void InitState(int seed) { generator = new System.Random(seed); }
 
-        public static float value { get { return (float)generator.NextDouble(); } }
-
         // Float range includes max, int range excludes max, as the engine's.
         public static float Range(float min, float max) { return min + (float)generator.NextDouble() * (max - min); }
 

@@ -9,7 +9,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float step)
