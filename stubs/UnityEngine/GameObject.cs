@@ -1,7 +1,6 @@
 // Stand-in for the engine's GameObject: components, active state, tags, lookup and messages.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -230,12 +229,7 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb == null || mb.destroyed) continue;
-                MethodInfo m = Lifecycle.FindMessage(mb.GetType(), methodName, value);
-                if (m == null) continue;
-                received = true;
-                object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-                Lifecycle.Invoke(mb, m, args);
+                if (mb != null && !mb.destroyed && Lifecycle.Call(mb, methodName, value)) received = true;
             }
             return received;
         }

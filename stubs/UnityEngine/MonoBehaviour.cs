@@ -149,10 +149,12 @@ namespace UnityEngine
             if (m != null) Invoke(mb, m, null);
         }
 
-        internal static void Call(MonoBehaviour mb, string name, object arg)
+        // Tells whether the script has the message.
+        internal static bool Call(MonoBehaviour mb, string name, object arg)
         {
             MethodInfo m = FindMessage(mb.GetType(), name, arg);
             if (m != null) Invoke(mb, m, m.GetParameters().Length == 0 ? null : new object[] { arg });
+            return m != null;
         }
 
         internal static void Refresh(GameObject go)
