@@ -41,7 +41,6 @@ namespace UnityEngine.SceneManagement
         {
             public string name;
             public int index;
-            public LoadSceneMode mode;
             public AsyncOperation operation;
         }
 
@@ -61,21 +60,9 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return active; }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
+        public static void LoadScene(string sceneName) { Queue(sceneName); }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(sceneName, IndexOf(sceneName), mode); }
-
-        public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { Queue(NameOf(sceneBuildIndex), sceneBuildIndex, mode); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(sceneName, IndexOf(sceneName), mode); }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single); }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(NameOf(sceneBuildIndex), sceneBuildIndex, mode); }
+        public static AsyncOperation LoadSceneAsync(string sceneName) { return Queue(sceneName); }
 
         // A scene the Player has no builder for is an empty placeholder scene, next in the build.
         static int IndexOf(string name)
@@ -84,16 +71,10 @@ namespace UnityEngine.SceneManagement
             return names.IndexOf(name);
         }
 
-        static string NameOf(int index)
-        {
-            if (index < 0 || index >= names.Count) throw new ArgumentException("Scene with build index " + index + " is not in the build.");
-            return names[index];
-        }
-
         // A load takes effect at the start of the next frame; an async one waits for allowSceneActivation.
-        static AsyncOperation Queue(string name, int index, LoadSceneMode mode)
+        static AsyncOperation Queue(string name)
         {
-            PendingLoad p = new PendingLoad { name = name, index = index, mode = mode, operation = new AsyncOperation() };
+            PendingLoad p = new PendingLoad { name = name, index = IndexOf(name), operation = new AsyncOperation() };
             pending.Add(p);
             return p.operation;
         }
@@ -111,20 +92,18 @@ namespace UnityEngine.SceneManagement
                     return;
                 }
                 pending.RemoveAt(0);
-                Load(p.name, p.index, p.mode);
+                Load(p.name, p.index);
                 p.operation.Complete();
             }
         }
 
-        static void Load(string name, int index, LoadSceneMode mode)
+        // Every load replaces the scene (the game loads no scene additively).
+        static void Load(string name, int index)
         {
-            if (mode == LoadSceneMode.Single)
-            {
-                foreach (GameObject go in GameObject.AllLive())
-                    if (!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad && !go.isAsset) go.DestroyNow();
-            }
+            foreach (GameObject go in GameObject.AllLive())
+                if (!go.destroyed && go.transform.parent == null && !go.dontDestroyOnLoad && !go.isAsset) go.DestroyNow();
             Scene scene = new Scene(name, index);
-            if (mode == LoadSceneMode.Single) active = scene;
+            active = scene;
             Action build;
             builders.TryGetValue(name, out build);
             EngineLoop.HoldAwake();
@@ -141,7 +120,7 @@ namespace UnityEngine.SceneManagement
                 EngineLoop.ReleaseAwake();
             }
             EngineLoop.SendToAll("OnLevelWasLoaded", index);
-            if (sceneLoaded != null) sceneLoaded(scene, mode);
+            if (sceneLoaded != null) sceneLoaded(scene, LoadSceneMode.Single);
         }
 
         internal static void Reset()
