@@ -9,7 +9,7 @@ namespace UnityEngine
     public class Object
     {
         static int nextInstanceId = 1;
-        readonly int instanceId = nextInstanceId++;
+        int instanceId = nextInstanceId++;
         internal bool destroyed;
         internal bool destroyQueued;
         string objectName = "";
@@ -170,15 +170,10 @@ namespace UnityEngine
         internal object MemberwiseCloneObject()
         {
             Object copy = (Object)MemberwiseClone();
-            copy.SetFreshId();
+            copy.instanceId = nextInstanceId++;
+            copy.destroyed = false;
+            copy.destroyQueued = false;
             return copy;
-        }
-
-        internal void SetFreshId()
-        {
-            typeof(Object).GetField("instanceId", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, nextInstanceId++);
-            destroyed = false;
-            destroyQueued = false;
         }
     }
 
