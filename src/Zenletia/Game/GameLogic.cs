@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Zenletia.Extensions;
 using Zenletia.Model;
 using Zenletia.Support;
 
@@ -200,7 +201,7 @@ namespace Zenletia.Game
                     }
 
             // Scissor cells pair up among themselves (MapData keeps their number even).
-            Shuffle(scissorSlots);
+            scissorSlots = scissorSlots.Shuffle();
             for (int i = 0; i + 1 < scissorSlots.Count; i += 2)
             {
                 int shape = RandomNormalShape();
@@ -209,8 +210,8 @@ namespace Zenletia.Game
             }
 
             // Special pairs, each taking two free plain slots; question and blink cells come last.
-            Shuffle(slots);
-            Shuffle(hiddenSlots);
+            slots = slots.Shuffle();
+            hiddenSlots = hiddenSlots.Shuffle();
             slots.AddRange(hiddenSlots);
             var specials = new List<int>();
             int[] bombs = map.GetBomb();
@@ -260,7 +261,7 @@ namespace Zenletia.Game
                 if (IsNormalBlock(Get(p))) Set(p, p[3] + Get(p));
 
             var normals = FindAll(IsNormalBlock);
-            Shuffle(normals);
+            normals = normals.Shuffle();
             int index = 0;
             // Jelly covers normal pairs; removing a jelly pair uncovers what lies beneath.
             int jellyType = 1;
@@ -281,8 +282,7 @@ namespace Zenletia.Game
             foreach (BlockGroup group in groups)
                 if (useGroups == null || useGroups.Length == 0 || Array.IndexOf(useGroups, group.seq) >= 0)
                     for (int i = 0; i < group.count; i++) shapes.Add(group.startNum + i);
-            Shuffle(shapes);
-            return shapes;
+            return shapes.Shuffle();
         }
 
         int RandomNormalShape()
@@ -340,15 +340,6 @@ namespace Zenletia.Game
                     for (int x = 0; x < numCol; x++)
                         if (predicate(board[z, y, x])) result.Add(new[] { x, y, z });
             return result;
-        }
-
-        static void Shuffle<T>(List<T> list)
-        {
-            for (int i = list.Count - 1; i > 0; i--)
-            {
-                int j = UnityEngine.Random.Range(0, i + 1);
-                T t = list[i]; list[i] = list[j]; list[j] = t;
-            }
         }
 
         bool IsInner(int x, int y)
@@ -686,7 +677,7 @@ namespace Zenletia.Game
 
             for (int tries = 0; tries < 20; tries++)
             {
-                Shuffle(shapes);
+                shapes = shapes.Shuffle();
                 for (int i = 0; i < cells.Count; i++) Set(cells[i], shapes[i]);
                 if (FindPairs(true).Count > 0) break;
                 if (tries == 19) ForcePair(cells);
@@ -808,7 +799,7 @@ namespace Zenletia.Game
             Manager.AddBlockObjectsByPair(type, pairs);
             var byShape = new Dictionary<int, List<int[]>>();
             List<int[]> normals = FindAll(IsNormalBlock);
-            Shuffle(normals);
+            normals = normals.Shuffle();
             foreach (int[] p in normals)
             {
                 if (IsDeadBlock(p[0], p[1], p[2])) continue;
@@ -841,7 +832,7 @@ namespace Zenletia.Game
             var created = new List<GameObject>();
             List<int[]> blanks = FindAll(IsBlank);
             blanks.RemoveAll(p => !IsInner(p[0], p[1]));
-            Shuffle(blanks);
+            blanks = blanks.Shuffle();
             for (int i = 0; i < pairs && 2 * i + 1 < blanks.Count; i++)
             {
                 int shape = ShapeOf(type, RandomNormalShape());
@@ -869,7 +860,7 @@ namespace Zenletia.Game
             var created = new List<GameObject>();
             List<int[]> blanks = FindAll(IsBlank);
             blanks.RemoveAll(p => !IsInner(p[0], p[1]));
-            Shuffle(blanks);
+            blanks = blanks.Shuffle();
             int designs = Mathf.Clamp(blockDesignGroupCount, 1, candidateShapes.Count);
             int next = 0;
             for (int i = 0; i + 1 < blockCreationInfos.Count && next + 1 < blanks.Count; i += 2)
@@ -940,8 +931,7 @@ namespace Zenletia.Game
         {
             List<int[]> blanks = FindAll(IsBlank);
             blanks.RemoveAll(p => !IsInner(p[0], p[1]));
-            Shuffle(blanks);
-            return blanks.GetRange(0, Math.Min(count, blanks.Count));
+            return blanks.Shuffle().GetRange(0, Math.Min(count, blanks.Count));
         }
 
         void MoveNpc()
