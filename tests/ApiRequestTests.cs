@@ -1,10 +1,10 @@
 using System;
 using System.IO;
-using System.Threading;
 using GameServer;
 using LitJson;
 using UnityEngine;
 using Xunit;
+using static TestFrames;
 using Zenletia.Model;
 using Zenletia.Support;
 
@@ -15,15 +15,6 @@ using Zenletia.Support;
 [Collection("engine")]
 public class ApiRequestTests
 {
-    static void RunFramesUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++)
-        {
-            EngineLoop.Frame(1f / 60f);
-            Thread.Sleep(2);
-        }
-    }
-
     static ApiServer StartServer(string path = null, int errorCode = 0)
     {
         EngineLoop.Reset();

@@ -1,9 +1,9 @@
 using System;
 using System.IO;
-using System.Threading;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static TestFrames;
 using Zenletia.Support;
 
 /// <summary>
@@ -13,15 +13,6 @@ using Zenletia.Support;
 [Collection("engine")]
 public class ServicesTests
 {
-    static void RunFramesUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++)
-        {
-            EngineLoop.Frame(1f / 60f);
-            Thread.Sleep(2);
-        }
-    }
-
     /// <summary>
     /// A fresh engine in an (empty) loaded scene.
     /// </summary>
