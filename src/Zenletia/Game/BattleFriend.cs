@@ -52,7 +52,6 @@ namespace Zenletia.Game
 			mid = player.mid;
 			playerInfo = player;
 			removableBlocks = blocks;
-			blockCreationCount = new Dictionary<string, int>();
 			startX = transform.localPosition.x;
 
 			if (player.userMatch != null && player.userMatch.matchRanking != null)
@@ -119,22 +118,8 @@ namespace Zenletia.Game
 		{
 		}
 
-		/// <summary>
-		/// Counts the blocks that came to the player's board, by sender.
-		/// </summary>
 		public virtual void SetInfiniteBlockCreated(List<BlockCreationInfo> blockCreationInfos, int remainBlockCount)
 		{
-			if (blockCreationInfos == null)
-			{
-				return;
-			}
-			foreach (BlockCreationInfo info in blockCreationInfos)
-			{
-				string from = info.userMid ?? string.Empty;
-				int count;
-				blockCreationCount.TryGetValue(from, out count);
-				blockCreationCount[from] = count + 1;
-			}
 		}
 
 		private void HideBlind()
