@@ -18,11 +18,8 @@ namespace Zenletia.Game
         public UISprite image;
         public GameObject change;
 
-        ItemType myType;
-
         public void SetBlock(ItemType type, Vector3 pos, Block block)
         {
-            myType = type;
             transform.localPosition = pos;
             transform.localScale = block.transform.localScale;
             switch (type)

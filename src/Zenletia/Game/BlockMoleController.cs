@@ -10,16 +10,10 @@ namespace Zenletia.Game
     /// </summary>
     public class BlockMoleController : SingletonGameobject<BlockMoleController>
     {
-        TimeManager timeManager;
-        GameManager gameManager;
-        GameLogic logicManager;
         BlockMole[] moles;
 
         public void Initialize(TimeManager timeManager, GameManager gameManager, GameLogic logicManager, BlockMole[] moles)
         {
-            this.timeManager = timeManager;
-            this.gameManager = gameManager;
-            this.logicManager = logicManager;
             this.moles = moles;
         }
 

@@ -11,14 +11,12 @@ namespace Zenletia.Game
     {
         public bool IsCooling { get; private set; }
 
-        GoodsType goodsType;
         UILabel countLabel;
         UISprite coolGauge;
         float coolEnd;
 
         public void Initialize(GoodsType goodsType)
         {
-            this.goodsType = goodsType;
             countLabel = transform.Find("Text").GetComponent<UILabel>();
             coolGauge = transform.Find("Cool").GetComponent<UISprite>();
             coolGauge.gameObject.SetActive(false);

@@ -11,12 +11,10 @@ namespace Zenletia.Game
     /// </summary>
     public class IngameTreasureChest : MonoBehaviour
     {
-        TreasureBoxType boxType;
         Animator animator;
 
         public void InitializeChest(TreasureBoxType type)
         {
-            boxType = type;
             animator = GetComponent<Animator>();
             UISprite sprite = transform.Find("Chest").GetComponent<UISprite>();
             sprite.spriteName = "treasure_chest_" + type.ToString().ToLower();
