@@ -444,19 +444,21 @@ namespace Zenletia.Game
             return null;
         }
 
-        bool CanPair(int[] a, int[] b)
+        /// <summary>The folds of the line that joins a pair (see FindLine), or null when a and b are no pair.</summary>
+        List<int[]> PairLine(int[] a, int[] b)
         {
             int sa = Get(a), sb = Get(b);
-            return !(a[0] == b[0] && a[1] == b[1] && a[2] == b[2]) && IsSelectable(sa) && IsSelectable(sb)
-                && MatchKey(sa) == MatchKey(sb) && a[2] == b[2] && FindLine(a[0], a[1], b[0], b[1], a[2]) != null;
+            if ((a[0] == b[0] && a[1] == b[1] && a[2] == b[2]) || !IsSelectable(sa) || !IsSelectable(sb)
+                || MatchKey(sa) != MatchKey(sb) || a[2] != b[2])
+                return null;
+            return FindLine(a[0], a[1], b[0], b[1], a[2]);
         }
 
         public bool IsMatch(int x1, int y1, int z1, int x2, int y2, int z2)
         {
-            int[] a = { x1, y1, z1 }, b = { x2, y2, z2 };
-            if (!CanPair(a, b))
+            List<int[]> folds = PairLine(new[] { x1, y1, z1 }, new[] { x2, y2, z2 });
+            if (folds == null)
                 return false;
-            List<int[]> folds = FindLine(x1, y1, x2, y2, z1);
             foldingPoint = folds.Count > 0 ? folds : null;
             return true;
         }
@@ -464,25 +466,30 @@ namespace Zenletia.Game
         /// <summary>Every removable pair on the board, or just the first one found.</summary>
         List<int[][]> FindPairs(bool firstOnly, Func<int, bool> filter = null)
         {
-            var byKey = new Dictionary<int, List<int[]>>();
-            foreach (int[] p in FindAll(IsSelectable))
-            {
-                if (filter != null && !filter(Get(p))) continue;
-                int key = MatchKey(Get(p));
-                if (!byKey.ContainsKey(key)) byKey[key] = new List<int[]>();
-                byKey[key].Add(p);
-            }
-
             var pairs = new List<int[][]>();
-            foreach (List<int[]> group in byKey.Values)
+            foreach (List<int[]> group in GroupByMatchKey(p => filter == null || filter(Get(p))).Values)
                 for (int i = 0; i < group.Count; i++)
                     for (int j = i + 1; j < group.Count; j++)
-                        if (CanPair(group[i], group[j]))
+                        if (PairLine(group[i], group[j]) != null)
                         {
                             pairs.Add(new[] { group[i], group[j] });
                             if (firstOnly) return pairs;
                         }
             return pairs;
+        }
+
+        /// <summary>The selectable blocks that keep accepts, grouped by the shape they pair by.</summary>
+        Dictionary<int, List<int[]>> GroupByMatchKey(Func<int[], bool> keep)
+        {
+            var byKey = new Dictionary<int, List<int[]>>();
+            foreach (int[] p in FindAll(IsSelectable))
+            {
+                if (!keep(p)) continue;
+                int key = MatchKey(Get(p));
+                if (!byKey.ContainsKey(key)) byKey[key] = new List<int[]>();
+                byKey[key].Add(p);
+            }
+            return byKey;
         }
 
         public void UpdateRemovableBlock()
@@ -602,15 +609,9 @@ namespace Zenletia.Game
         public int CountBlocksByHammer()
         {
             if (board == null) return 0;
-            var counts = new Dictionary<int, int>();
-            foreach (int[] p in FindAll(IsSelectable))
-            {
-                int key = MatchKey(Get(p));
-                counts[key] = counts.ContainsKey(key) ? counts[key] + 1 : 1;
-            }
             int total = 0;
-            foreach (int c in counts.Values)
-                if (c >= 2) total += c;
+            foreach (List<int[]> group in GroupByMatchKey(p => true).Values)
+                if (group.Count >= 2) total += group.Count;
             return total;
         }
 
@@ -618,15 +619,7 @@ namespace Zenletia.Game
         public List<Block> GetRandomBlockPairToDestroy()
         {
             var candidates = new List<int[][]>();
-            var byKey = new Dictionary<int, List<int[]>>();
-            foreach (int[] p in FindAll(IsSelectable))
-            {
-                if (IsDeadBlock(p[0], p[1], p[2])) continue;
-                int key = MatchKey(Get(p));
-                if (!byKey.ContainsKey(key)) byKey[key] = new List<int[]>();
-                byKey[key].Add(p);
-            }
-            foreach (List<int[]> group in byKey.Values)
+            foreach (List<int[]> group in GroupByMatchKey(p => !IsDeadBlock(p[0], p[1], p[2])).Values)
                 for (int i = 0; i + 1 < group.Count; i += 2)
                     candidates.Add(new[] { group[i], group[i + 1] });
             if (candidates.Count == 0) return null;
@@ -830,9 +823,7 @@ namespace Zenletia.Game
         {
             Manager.AddBlockObjectsByPair(type, pairs);
             var created = new List<GameObject>();
-            List<int[]> blanks = FindAll(IsBlank);
-            blanks.RemoveAll(p => !IsInner(p[0], p[1]));
-            blanks = blanks.Shuffle();
+            List<int[]> blanks = PickBlanks(2 * pairs);
             for (int i = 0; i < pairs && 2 * i + 1 < blanks.Count; i++)
             {
                 int shape = ShapeOf(type, RandomNormalShape());
@@ -858,9 +849,7 @@ namespace Zenletia.Game
         public GameObject[] CreateBlockPairsAfterPlaying(List<BlockCreationInfo> blockCreationInfos, int blockDesignGroupCount)
         {
             var created = new List<GameObject>();
-            List<int[]> blanks = FindAll(IsBlank);
-            blanks.RemoveAll(p => !IsInner(p[0], p[1]));
-            blanks = blanks.Shuffle();
+            List<int[]> blanks = PickBlanks(blockCreationInfos.Count);
             int designs = Mathf.Clamp(blockDesignGroupCount, 1, candidateShapes.Count);
             int next = 0;
             for (int i = 0; i + 1 < blockCreationInfos.Count && next + 1 < blanks.Count; i += 2)
@@ -927,6 +916,7 @@ namespace Zenletia.Game
             UpdateRemovableBlock();
         }
 
+        /// <summary>Up to count empty inner cells, in random order.</summary>
         List<int[]> PickBlanks(int count)
         {
             List<int[]> blanks = FindAll(IsBlank);
