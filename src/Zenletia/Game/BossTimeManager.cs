@@ -13,7 +13,6 @@ namespace Zenletia.Game
         {
             READY,
             PLAY_FREEZED,
-            PLAY_PLUSTIME,
             PLAY,
             PAUSE,
             STOP,
@@ -38,7 +37,7 @@ namespace Zenletia.Game
 
         void Update()
         {
-            if (timeStatus != TimeType.PLAY && timeStatus != TimeType.PLAY_PLUSTIME)
+            if (timeStatus != TimeType.PLAY)
             {
                 return;
             }
@@ -76,7 +75,8 @@ namespace Zenletia.Game
 
         public bool IsPlay() { return timeStatus == TimeType.PLAY; }
         public bool IsFreezed() { return timeStatus == TimeType.PLAY_FREEZED; }
-        public bool IsPlusTime() { return timeStatus == TimeType.PLAY_PLUSTIME; }
+        /// <summary>Plus time is kept by TimeManager itself (SetTimePlus); the boss clock never has it.</summary>
+        public bool IsPlusTime() { return false; }
         public bool IsPause() { return timeStatus == TimeType.PAUSE; }
         public bool IsStop() { return timeStatus == TimeType.STOP; }
         public bool IsTransition() { return timeStatus == TimeType.TRANSITION; }
