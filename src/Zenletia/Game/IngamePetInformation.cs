@@ -17,11 +17,7 @@ namespace Zenletia.Game
             }
 
             bool done = false;
-            AnimGroup group = GetComponent<AnimGroup>();
-            if (group == null)
-            {
-                group = gameObject.AddComponent<AnimGroup>();
-            }
+            AnimGroup group = gameObject.GetOrAddCompopent<AnimGroup>();
             group.Play(() => { done = true; });
             while (!done)
             {
