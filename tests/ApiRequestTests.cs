@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using GameServer;
-using LitJson;
 using UnityEngine;
 using Xunit;
 using static TestFrames;
@@ -21,11 +18,7 @@ public class ApiRequestTests
         string folder = null;
         if (path != null)
         {
-            folder = Path.Combine(Path.GetTempPath(), "api-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
-            data["calls"][path]["code"] = errorCode;
-            File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
+            folder = TestServerData.FolderWith(data => data["calls"][path]["code"] = errorCode);
         }
         ApiServer server = ApiServer.Start(folder);
         // A scene holding the SharedData, pointed at the server as the Player's boot scene does.

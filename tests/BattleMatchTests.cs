@@ -1,12 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Threading;
 using GameServer;
-using LitJson;
 using UnityEngine;
 using Xunit;
 using Zenletia.Model;
@@ -127,12 +125,7 @@ public class BattleMatchTests
 
     private ApiServer StartApi(string mid)
     {
-        string folder = Path.Combine(Path.GetTempPath(), "battle-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
-        data["player"]["user"]["mid"] = mid;
-        File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
-        ApiServer api = ApiServer.Start(folder);
+        ApiServer api = ApiServer.Start(TestServerData.FolderWith(data => data["player"]["user"]["mid"] = mid));
         api.Match = match;
         return api;
     }

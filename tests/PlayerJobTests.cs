@@ -30,15 +30,13 @@ public class PlayerJobTests : IDisposable
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
         if (dataPath != null)
         {
-            string folder = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
-            string[] keys = dataPath.Split('|');
-            JsonData at = data;
-            for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
-            at[keys[keys.Length - 1]] = dataValue;
-            File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
-            server = ApiServer.Start(folder);
+            server = ApiServer.Start(TestServerData.FolderWith(data =>
+            {
+                string[] keys = dataPath.Split('|');
+                JsonData at = data;
+                for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
+                at[keys[keys.Length - 1]] = dataValue;
+            }));
             options.Server = server.Url;
         }
         USceneManager.sceneLoaded += OnSceneLoaded;

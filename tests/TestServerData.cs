@@ -1,0 +1,20 @@
+using System;
+using System.IO;
+using LitJson;
+
+/// <summary>
+/// The game server stand-in's data (data/player.json) with a change, written to a fresh
+/// temporary folder for ApiServer.Start.
+/// </summary>
+static class TestServerData
+{
+    internal static string FolderWith(Action<JsonData> change)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
+        change(data);
+        File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
+        return folder;
+    }
+}
