@@ -40,7 +40,7 @@ namespace Zenletia.Game
 		public MatchPlayer playerInfo;
 
 		/// <summary>
-		/// Blocks the player got from each sender (a player's mid, or "" for the timer and pets).
+		/// Blocks the player got from each sender; BattleFriendForInfiniteBlocks resets it at Init.
 		/// </summary>
 		protected Dictionary<string, int> blockCreationCount;
 
