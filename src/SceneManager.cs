@@ -327,12 +327,6 @@ public class SceneManager : MonoBehaviour
   }
 
   /// <summary>
-  /// Shows the named layer and records it on top of the history stack. While onPlayAnim is set, no
-  /// layer is shown and the call returns null. With ONE, TWO or ALL, the new layer is built inside
-  /// the last popped layer's Release callback. In that case the returned value is usually still
-  /// null, so callers that need the instance should pass onLayerCreated.
-  /// </summary>
-  /// <summary>
   /// The form callers use to pass the layer's parameters one by one (or none).
   /// </summary>
   public LayerManager ShowLayer(string name, HidePrevLayerType hidePrevLayerType = HidePrevLayerType.NONE, params object[] param)
@@ -340,6 +334,12 @@ public class SceneManager : MonoBehaviour
     return ShowLayer(name, hidePrevLayerType, param, (Action<LayerManager>)null);
   }
 
+  /// <summary>
+  /// Shows the named layer and records it on top of the history stack. While onPlayAnim is set, no
+  /// layer is shown and the call returns null. With ONE, TWO or ALL, the new layer is built inside
+  /// the last popped layer's Release callback. In that case the returned value is usually still
+  /// null, so callers that need the instance should pass onLayerCreated.
+  /// </summary>
   public LayerManager ShowLayer(string name, HidePrevLayerType hidePrevLayerType, object[] param, Action<LayerManager> onLayerCreated = null)
   {
     // The review layer is offered only on Android and iOS. On every other platform the call
