@@ -17,7 +17,6 @@ namespace Zenletia.World
 		private UILabel amountLabel;
 
 		private Action onClose;
-		private bool isClosing;
 
 		public override void Initialize(params object[] param)
 		{
@@ -25,7 +24,6 @@ namespace Zenletia.World
 
 			Goods goods = param[0] as Goods;
 			onClose = param.Length > 1 ? param[1] as Action : null;
-			isClosing = false;
 
 			if (goods != null)
 			{
@@ -48,15 +46,7 @@ namespace Zenletia.World
 
 		void OnClickOk()
 		{
-			if (isClosing)
-				return;
-			isClosing = true;
-			Action close = onClose;
-			SceneManager.instance.HideLayer(() =>
-			{
-				if (close != null)
-					close();
-			});
+			SceneManager.instance.HideLayer(onClose);
 		}
 	}
 }

@@ -15,7 +15,6 @@ namespace Zenletia.World
 		private ItemInfoListUI rewardList;
 
 		private Action onClose;
-		private bool isClosing;
 
 		public override void Initialize(params object[] param)
 		{
@@ -23,7 +22,6 @@ namespace Zenletia.World
 
 			List<PurchaseResult> results = param[0] as List<PurchaseResult>;
 			onClose = param.Length > 1 ? param[1] as Action : null;
-			isClosing = false;
 
 			List<Goods> goods = new List<Goods>();
 			List<RewardPet> pets = new List<RewardPet>();
@@ -54,15 +52,7 @@ namespace Zenletia.World
 
 		void OnClickOk()
 		{
-			if (isClosing)
-				return;
-			isClosing = true;
-			Action close = onClose;
-			SceneManager.instance.HideLayer(() =>
-			{
-				if (close != null)
-					close();
-			});
+			SceneManager.instance.HideLayer(onClose);
 		}
 	}
 }

@@ -24,7 +24,6 @@ namespace Zenletia.World
 
 		private TreasurePieceResult result;
 		private Action onClose;
-		private bool isClosing;
 
 		public override void Initialize(params object[] param)
 		{
@@ -32,7 +31,6 @@ namespace Zenletia.World
 
 			result = (TreasurePieceResult)param[0];
 			onClose = param.Length > 1 ? param[1] as Action : null;
-			isClosing = false;
 
 			string id = result.treasureId;
 			pieceTexture.mainTexture = TreasureInspector.instance.GetTextureFragment(id);
@@ -69,15 +67,7 @@ namespace Zenletia.World
 
 		void OnClickOk()
 		{
-			if (isClosing)
-				return;
-			isClosing = true;
-			Action close = onClose;
-			SceneManager.instance.HideLayer(() =>
-			{
-				if (close != null)
-					close();
-			});
+			SceneManager.instance.HideLayer(onClose);
 		}
 	}
 }
