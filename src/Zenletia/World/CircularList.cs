@@ -19,7 +19,6 @@ namespace Zenletia.World
         public T this[int i]
         {
             get { return list[i]; }
-            set { list[i] = value; }
         }
 
         public void Add(T item)
