@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenletia.Model;
 using Zenletia.Support;
-using Zenletia.Extensions;
 using static Zenletia.Game.GameLogic;
 
 namespace Zenletia.Game
