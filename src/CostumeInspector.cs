@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Zenletia.Extensions;
 using Zenletia.Grid;
 using Zenletia.Model;
 using Zenletia.Support;
@@ -121,18 +122,9 @@ public class CostumeInspector : SingletonGameobject<CostumeInspector>
     public CostumeEffect GetCostumeEffect(string costumeId, int level)
     {
         Costume costume;
-        if (costumeId == null || !_costumes.TryGetValue(costumeId, out costume) || costume.effects == null || costume.effects.Count == 0)
+        if (costumeId == null || !_costumes.TryGetValue(costumeId, out costume))
             return null;
-
-        CostumeEffect found = null;
-        foreach (CostumeEffect effect in costume.effects)
-        {
-            if (effect.level == level)
-                return effect;
-            if (effect.level < level && (found == null || found.level < effect.level))
-                found = effect;
-        }
-        return found ?? costume.effects[0];
+        return costume.effects.AtLevel(level, effect => effect.level);
     }
     #endregion
 

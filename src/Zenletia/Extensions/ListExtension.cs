@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Zenletia.Extensions
@@ -21,6 +22,26 @@ namespace Zenletia.Extensions
 				result[j] = item;
 			}
 			return result;
+		}
+
+		/// <summary>
+		/// The entry of the given level among per-level entries (a costume's or a treasure's
+		/// effects); past the last level, the last one; null when there are none.
+		/// </summary>
+		public static T AtLevel<T>(this List<T> entries, int level, Func<T, int> levelOf) where T : class
+		{
+			if (entries == null || entries.Count == 0)
+				return null;
+
+			T found = null;
+			foreach (T entry in entries)
+			{
+				if (levelOf(entry) == level)
+					return entry;
+				if (levelOf(entry) < level && (found == null || levelOf(found) < levelOf(entry)))
+					found = entry;
+			}
+			return found ?? entries[0];
 		}
 	}
 }

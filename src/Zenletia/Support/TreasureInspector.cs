@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Zenletia.Extensions;
 using Zenletia.Model;
 
 namespace Zenletia.Support
@@ -98,18 +99,7 @@ namespace Zenletia.Support
         public TreasureEffect GetTreasureEffect(string id, int level)
         {
             Treasure treasure = GetTreasureByID(id);
-            if (treasure == null || treasure.effects == null || treasure.effects.Count == 0)
-                return null;
-
-            TreasureEffect found = null;
-            foreach (TreasureEffect effect in treasure.effects)
-            {
-                if (effect.level == level)
-                    return effect;
-                if (effect.level < level && (found == null || found.level < effect.level))
-                    found = effect;
-            }
-            return found ?? treasure.effects[0];
+            return treasure != null ? treasure.effects.AtLevel(level, effect => effect.level) : null;
         }
 
         /// <summary>The player's holding of the treasure, or null when not owned.</summary>
