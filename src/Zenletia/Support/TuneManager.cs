@@ -1,23 +1,18 @@
-using System.Collections.Generic;
-
 namespace Zenletia.Support
 {
     /// <summary>
     /// Bridge to the install-attribution SDK: it is set up once, then told of sessions, of a new
-    /// player's registration and of cleared stages. No SDK is linked here; the bridge keeps
-    /// what it was told and logs it.
+    /// player's registration and of cleared stages. No SDK is linked here; the bridge logs what
+    /// it was told.
     /// </summary>
     public class TuneManager : SingletonGameobject<TuneManager>
     {
         public bool isInitialized { get; private set; }
         public int sessionCount { get; private set; }
-        public bool isRegistered { get; private set; }
-        public List<int> clearedStages { get; private set; }
 
         private void Awake()
         {
             _dontDestroyOnLoad();
-            clearedStages = new List<int>();
         }
 
         public void Initialize()
@@ -46,14 +41,12 @@ namespace Zenletia.Support
         /// <summary>Reports that a new player has registered.</summary>
         public void Registration()
         {
-            isRegistered = true;
             TLog.Log("TuneManager> registration");
         }
 
         /// <summary>Reports a cleared stage.</summary>
         public void ClearStage(int stageNum)
         {
-            clearedStages.Add(stageNum);
             TLog.Log("TuneManager> clear stage ", stageNum.ToString());
         }
     }
