@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenletia;
 
 /// <summary>
 /// Base of the managers that live once per game: <see cref="instance"/> finds the one object of T
@@ -31,13 +32,8 @@ public class SingletonGameobject<T> : MonoBehaviour where T : SingletonGameobjec
 	/// </summary>
 	public static T Create(GameObject target)
 	{
-		T component = target.GetComponent<T>();
-		if (component == null)
-		{
-			component = target.AddComponent<T>();
-		}
-		_instance = component;
-		return component;
+		_instance = target.GetOrAddCompopent<T>();
+		return _instance;
 	}
 
 	/// <summary>
