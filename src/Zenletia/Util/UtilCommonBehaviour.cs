@@ -59,11 +59,7 @@ namespace Zenletia.Util
                     CoinManager.instance.UpdateCoins();
                 if (onSuccess != null)
                     onSuccess(result);
-            }, errorType =>
-            {
-                if (onError != null)
-                    onError(errorType);
-            });
+            }, onError);
         }
 
         private static void ShowShortage(string messageKey, ProductGroup shop)
