@@ -12,11 +12,11 @@ namespace Zenletia.Support.SNS_
     /// </summary>
     public class SNSFriend : ISNSFriend
     {
-        private ISNS sns;
-
+        /// <summary>
+        /// Nothing to keep: the friends come from CFaceBook_Manager, not from the service.
+        /// </summary>
         public void Initialize(ISNS sns)
         {
-            this.sns = sns;
         }
 
         private static List<LineUser> Friends
