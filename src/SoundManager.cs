@@ -121,8 +121,7 @@ public class SoundManager : SingletonGameobject<SoundManager>
     }
 
     /// <summary>
-    /// Plays a clip that a scene object holds itself, as a sound effect (the engine stand-in's
-    /// AudioSource has no pitch, so pitch is not applied).
+    /// Plays a clip that a scene object holds itself, as a sound effect.
     /// </summary>
     public void PlayAudioClip(AudioClip clip, float volume, float pitch, bool loop)
     {
@@ -131,6 +130,7 @@ public class SoundManager : SingletonGameobject<SoundManager>
 
         clipSource.clip = clip;
         clipSource.volume = volume;
+        clipSource.pitch = pitch;
         clipSource.loop = loop;
         clipSource.Play();
     }
