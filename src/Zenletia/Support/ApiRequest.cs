@@ -340,6 +340,11 @@ namespace Zenletia.Support
 			{
 				TreasureInspector.instance.Initialize(result.treasureBook);
 			}
+
+			if (result.userExplore != null)
+			{
+				SharedData.instance.exploreInfo.userExplore = result.userExplore;
+			}
 		}
 
 		/// <summary>
