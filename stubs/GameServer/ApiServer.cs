@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using LitJson;
 
 namespace GameServer
@@ -72,15 +70,13 @@ namespace GameServer
             File.Copy(Path.Combine(dataFolder, "player.json"), file);
 
             ApiServer server = new ApiServer(file);
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            server.Url = "http://127.0.0.1:" + port;
-            server.listener.Prefixes.Add(server.Url + "/");
-            server.listener.Start();
-            new Thread(server.Serve) { IsBackground = true, Name = "ApiServer" }.Start();
+            server.Url = "http://127.0.0.1:" + Listener.Start(server.listener, "ApiServer", context =>
+            {
+                // A reply to a client that went away, or after Stop, is dropped.
+                try { server.Answer(context); }
+                catch (ObjectDisposedException) { }
+                catch (HttpListenerException) { }
+            });
             return server;
         }
 
@@ -93,29 +89,6 @@ namespace GameServer
             lock (gate)
             {
                 Directory.Delete(Path.GetDirectoryName(dataFile), true);
-            }
-        }
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ =>
-                {
-                    // A reply to a client that went away, or after Stop, is dropped.
-                    try { Answer(context); }
-                    catch (ObjectDisposedException) { }
-                    catch (HttpListenerException) { }
-                });
             }
         }
 

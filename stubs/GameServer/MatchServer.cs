@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Net.WebSockets;
 using System.Text;
 using System.Threading;
@@ -41,7 +40,6 @@ namespace GameServer
             public readonly object sendLock = new object();
             public string mid;
             public Room room;
-            public bool pushReady;
         }
 
         private class Player
@@ -50,7 +48,6 @@ namespace GameServer
             public JsonData user;
             public bool ready;
             public string readyParam;
-            public string clientState;
             public int removedBlocks;
             public int addedBlocks;
             public bool winner;
@@ -89,14 +86,7 @@ namespace GameServer
         public static MatchServer Start()
         {
             MatchServer server = new MatchServer();
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            server.Url = "ws://127.0.0.1:" + port;
-            server.listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            server.listener.Start();
-            new Thread(server.Serve) { IsBackground = true, Name = "MatchServer" }.Start();
+            server.Url = "ws://127.0.0.1:" + Listener.Start(server.listener, "MatchServer", server.Run);
             return server;
         }
 
@@ -172,9 +162,6 @@ namespace GameServer
                         }
                         result["matchJoinToken"] = JoinToken(rooms[room.nextMatchKey], mid);
                         break;
-
-                    default:
-                        return Response(SUCCESS, string.Empty, result);
                 }
                 return Response(SUCCESS, string.Empty, result);
             }
@@ -262,23 +249,6 @@ namespace GameServer
         }
 
         #region websocket
-
-        private void Serve()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                ThreadPool.QueueUserWorkItem(_ => Run(context));
-            }
-        }
 
         private void Run(HttpListenerContext context)
         {
@@ -393,16 +363,11 @@ namespace GameServer
                         Send(old, new Dictionary<string, object> { { "method", "onDuplicatedUser" }, { "time", Now() }, { "param", new Dictionary<string, object>() } });
                     }
                     connection.mid = mid;
-                    connection.pushReady = Param(request, "ready") != null && (bool)Param(request, "ready");
                     pushConnections[mid] = connection;
                     Answer(connection, request, SUCCESS, new Dictionary<string, object> { { "pingInterval", 10.0 } });
                     break;
 
                 case "setReady":
-                    connection.pushReady = Param(request, "ready") != null && (bool)Param(request, "ready");
-                    Answer(connection, request, SUCCESS, null);
-                    break;
-
                 case "ping":
                     Answer(connection, request, SUCCESS, null);
                     break;
@@ -484,11 +449,6 @@ namespace GameServer
                             });
                         }
                     }
-                    break;
-
-                case "setClientState":
-                    me.clientState = (string)Param(request, "clientState");
-                    Answer(connection, request, SUCCESS, null);
                     break;
 
                 case "setRematch":
