@@ -1,6 +1,5 @@
 // Stand-in for BestHTTP's HTTPManager: the settings the game sets, and the HttpClient that does the requests.
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 
 namespace BestHTTP
@@ -10,28 +9,27 @@ namespace BestHTTP
         public static byte MaxConnectionPerServer = 4;
         public static Func<string> RootCacheFolderProvider;
 
-        static readonly Dictionary<TimeSpan, HttpClient> clients = new Dictionary<TimeSpan, HttpClient>();
+        static readonly object gate = new object();
+        static HttpClient client;
 
         /// <summary>
-        /// One client per connect timeout, so each keeps its own pooled connections; the request's
-        /// own Timeout is applied per call.
+        /// The one client of all requests, made on first use: a connection must be made within 20
+        /// seconds; each request's own time limit is applied per call.
         /// </summary>
-        internal static HttpClient GetClient(TimeSpan connectTimeout)
+        internal static HttpClient GetClient()
         {
-            lock (clients)
+            lock (gate)
             {
-                HttpClient client;
-                if (!clients.TryGetValue(connectTimeout, out client))
+                if (client == null)
                 {
                     SocketsHttpHandler handler = new SocketsHttpHandler
                     {
-                        ConnectTimeout = connectTimeout,
+                        ConnectTimeout = TimeSpan.FromSeconds(20),
                         MaxConnectionsPerServer = Math.Max(1, (int)MaxConnectionPerServer),
                         AllowAutoRedirect = true,
                         AutomaticDecompression = System.Net.DecompressionMethods.All
                     };
                     client = new HttpClient(handler) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
-                    clients[connectTimeout] = client;
                 }
                 return client;
             }

@@ -29,8 +29,6 @@ namespace BestHTTP
         public HTTPRequestStates State { get; internal set; }
         public HTTPResponse Response { get; internal set; }
         public Exception Exception { get; internal set; }
-        public TimeSpan Timeout { get; set; }
-        public TimeSpan ConnectTimeout { get; set; }
 
         /// <summary>
         /// Sent as the body as it is; takes the place of the form fields when set.
@@ -38,13 +36,9 @@ namespace BestHTTP
         public byte[] RawData { get; set; }
 
         readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
-        readonly Dictionary<string, List<string>> headers = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+        readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public HTTPRequest(Uri uri) : this(uri, HTTPMethods.Get, true, false, null)
-        {
-        }
-
-        public HTTPRequest(Uri uri, OnRequestFinishedDelegate callback) : this(uri, HTTPMethods.Get, true, false, callback)
         {
         }
 
@@ -59,8 +53,6 @@ namespace BestHTTP
             IsKeepAlive = isKeepAlive;
             DisableCache = disableCache;
             Callback = callback;
-            Timeout = TimeSpan.FromSeconds(60);
-            ConnectTimeout = TimeSpan.FromSeconds(20);
             State = HTTPRequestStates.Initial;
         }
 
@@ -72,19 +64,9 @@ namespace BestHTTP
             fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
 
-        public void AddHeader(string name, string value)
-        {
-            List<string> values;
-            if (!headers.TryGetValue(name, out values))
-            {
-                headers[name] = values = new List<string>();
-            }
-            values.Add(value);
-        }
-
         public void SetHeader(string name, string value)
         {
-            headers[name] = new List<string> { value };
+            headers[name] = value;
         }
 
         /// <summary>
@@ -95,8 +77,9 @@ namespace BestHTTP
             HTTPUpdateDelegator.CheckInstance();
             State = HTTPRequestStates.Queued;
             HttpRequestMessage message = BuildMessage();
-            HttpClient client = HTTPManager.GetClient(ConnectTimeout);
-            CancellationTokenSource cts = new CancellationTokenSource(Timeout);
+            HttpClient client = HTTPManager.GetClient();
+            // A request gets 60 seconds in all.
+            CancellationTokenSource cts = new CancellationTokenSource(TimeSpan.FromSeconds(60));
             State = HTTPRequestStates.Processing;
             // The next frame waits for the reply, so the callback comes in the frame after Send.
             UnityEngine.EngineLoop.Track(Task.Run(() => Run(client, message, cts)));
@@ -122,7 +105,7 @@ namespace BestHTTP
             {
                 message.Headers.CacheControl = new System.Net.Http.Headers.CacheControlHeaderValue { NoCache = true };
             }
-            foreach (KeyValuePair<string, List<string>> header in headers)
+            foreach (KeyValuePair<string, string> header in headers)
             {
                 // Content headers (Content-Type...) belong to the body.
                 if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value) && message.Content != null)

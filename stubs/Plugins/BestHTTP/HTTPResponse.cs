@@ -10,14 +10,6 @@ namespace BestHTTP
         public int StatusCode { get; private set; }
         public byte[] Data { get; private set; }
 
-        /// <summary>
-        /// 2xx, and 304 (the cached copy is still good).
-        /// </summary>
-        public bool IsSuccess
-        {
-            get { return (StatusCode >= 200 && StatusCode < 300) || StatusCode == 304; }
-        }
-
         string dataAsText;
 
         public string DataAsText

@@ -1,4 +1,4 @@
-// Stand-in for the mobile-notifications package: channels and scheduled notifications are kept and can be listed; nothing is shown.
+// Stand-in for the mobile-notifications package: channels and scheduled notifications are kept; nothing is shown.
 using System;
 using System.Collections.Generic;
 
@@ -52,19 +52,6 @@ namespace Unity.Notifications.Android
         public static void CancelNotification(int id)
         {
             scheduled.Remove(id);
-        }
-
-        public static IEnumerable<AndroidNotificationChannel> GetNotificationChannels()
-        {
-            return new List<AndroidNotificationChannel>(channels.Values);
-        }
-
-        /// <summary>
-        /// The notifications still scheduled, by id, each with its channel id.
-        /// </summary>
-        public static IDictionary<int, KeyValuePair<string, AndroidNotification>> GetScheduledNotifications()
-        {
-            return new SortedDictionary<int, KeyValuePair<string, AndroidNotification>>(scheduled);
         }
     }
 }
