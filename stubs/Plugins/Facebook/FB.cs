@@ -7,8 +7,6 @@ namespace Facebook.Unity
 {
     public delegate void InitDelegate();
 
-    public delegate void HideUnityDelegate(bool isUnityShown);
-
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
     public enum HttpMethod
@@ -55,13 +53,10 @@ namespace Facebook.Unity
 
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
-        public IEnumerable<string> Permissions { get; private set; }
-
-        internal AccessToken(string tokenString, string userId, IEnumerable<string> permissions)
+        internal AccessToken(string tokenString, string userId)
         {
             TokenString = tokenString;
             UserId = userId;
-            Permissions = permissions;
         }
     }
 
@@ -70,7 +65,6 @@ namespace Facebook.Unity
         string Error { get; }
         bool Cancelled { get; }
         string RawResult { get; }
-        IDictionary<string, object> ResultDictionary { get; }
     }
 
     public interface ILoginResult : IResult
@@ -85,8 +79,6 @@ namespace Facebook.Unity
 
     public interface IAppRequestResult : IResult
     {
-        string RequestID { get; }
-        IEnumerable<string> To { get; }
     }
 
     public static class FB
@@ -103,7 +95,7 @@ namespace Facebook.Unity
         /// </summary>
         public static int ActivateCount { get; private set; }
 
-        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
+        public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
             if (onInitComplete != null)
@@ -127,7 +119,7 @@ namespace Facebook.Unity
             }
             else
             {
-                AccessToken.CurrentAccessToken = new AccessToken(FacebookAccount.TokenString, FacebookAccount.UserId, permissions ?? new string[0]);
+                AccessToken.CurrentAccessToken = new AccessToken(FacebookAccount.TokenString, FacebookAccount.UserId);
                 result.AccessToken = AccessToken.CurrentAccessToken;
                 result.ResultDictionary = new Dictionary<string, object>
                 {
@@ -148,7 +140,7 @@ namespace Facebook.Unity
         }
 
         /// <summary>
-        /// Answers "/me/friends" and "/me" from FacebookAccount and keeps a POST to "/me/feed"; other
+        /// Answers "/me/friends" from FacebookAccount and keeps a POST to "/me/feed"; other
         /// queries answer an error.
         /// </summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
@@ -159,7 +151,7 @@ namespace Facebook.Unity
             {
                 result.Error = "An active access token must be used to query information about the current user.";
             }
-            else if (path == "/me/friends" || path == "me/friends")
+            else if (path == "/me/friends")
             {
                 List<object> data = new List<object>();
                 foreach (KeyValuePair<string, string> friend in FacebookAccount.Friends)
@@ -173,14 +165,10 @@ namespace Facebook.Unity
                     { "summary", new Dictionary<string, object> { { "total_count", data.Count } } }
                 };
             }
-            else if ((path == "/me/feed" || path == "me/feed") && method == HttpMethod.POST)
+            else if (path == "/me/feed" && method == HttpMethod.POST)
             {
                 FacebookAccount.FeedPosts.Add(new Dictionary<string, string>(formData ?? new Dictionary<string, string>()));
                 result.ResultDictionary = new Dictionary<string, object> { { "id", FacebookAccount.UserId + "_" + FacebookAccount.FeedPosts.Count } };
-            }
-            else if (path == "/me" || path == "me")
-            {
-                result.ResultDictionary = new Dictionary<string, object> { { "id", FacebookAccount.UserId } };
             }
             else
             {
@@ -206,9 +194,7 @@ namespace Facebook.Unity
             else
             {
                 List<string> recipients = to == null ? new List<string>() : new List<string>(to);
-                result.RequestID = (++requestCount).ToString();
-                result.To = recipients;
-                result.ResultDictionary = new Dictionary<string, object> { { "request", result.RequestID }, { "to", string.Join(",", recipients) } };
+                result.ResultDictionary = new Dictionary<string, object> { { "request", (++requestCount).ToString() }, { "to", string.Join(",", recipients) } };
                 result.RawResult = JsonMapper.ToJson(result.ResultDictionary);
             }
             if (callback != null)
@@ -227,8 +213,6 @@ namespace Facebook.Unity
             public IDictionary<string, object> ResultDictionary { get; set; }
             public AccessToken AccessToken { get; set; }
             public IList<object> ResultList { get; set; }
-            public string RequestID { get; set; }
-            public IEnumerable<string> To { get; set; }
         }
     }
 }
