@@ -101,8 +101,6 @@ public abstract class UITweener : MonoBehaviour
 
     public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
 
-    public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
-
     /// <summary>Sets the target to the value at the factor after the easing method and curve.</summary>
     public void Sample(float factor, bool isFinished)
     {
