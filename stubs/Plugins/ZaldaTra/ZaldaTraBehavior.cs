@@ -18,9 +18,9 @@ namespace ZaldaTra
         public Action<string> onNoticeResult;
 
         /// <summary>
-        /// Answers waiting for the next frame: (transaction id, answer, listener to call after the job).
+        /// Answers waiting for the next frame.
         /// </summary>
-        readonly List<KeyValuePair<string, KeyValuePair<string, Action<string>>>> answers = new List<KeyValuePair<string, KeyValuePair<string, Action<string>>>>();
+        readonly List<Action> answers = new List<Action>();
 
         /// <summary>
         /// Hands the request to the native side; answers 0 (accepted). Its answer comes in a later frame.
@@ -77,25 +77,31 @@ namespace ZaldaTra
             {
                 return;
             }
-            KeyValuePair<string, KeyValuePair<string, Action<string>>>[] due = answers.ToArray();
+            Action[] due = answers.ToArray();
             answers.Clear();
-            foreach (KeyValuePair<string, KeyValuePair<string, Action<string>>> item in due)
+            foreach (Action answer in due)
             {
-                Action<string> job = ZaldaTraJobRegister.Instance.takeJob(item.Key);
-                if (job != null)
-                {
-                    job(item.Value.Key);
-                }
-                if (item.Value.Value != null)
-                {
-                    item.Value.Value(item.Value.Key);
-                }
+                answer();
             }
         }
 
+        /// <summary>
+        /// In a later frame, hands the answer to the request's job, then to the listener.
+        /// </summary>
         void Queue(string transactionId, string answer, Action<string> listener)
         {
-            answers.Add(new KeyValuePair<string, KeyValuePair<string, Action<string>>>(transactionId, new KeyValuePair<string, Action<string>>(answer, listener)));
+            answers.Add(() =>
+            {
+                Action<string> job = ZaldaTraJobRegister.Instance.takeJob(transactionId);
+                if (job != null)
+                {
+                    job(answer);
+                }
+                if (listener != null)
+                {
+                    listener(answer);
+                }
+            });
         }
 
         static void Call(Action<string> listener, string answer)
