@@ -1,10 +1,7 @@
-using System;
-using System.IO;
-using System.Threading;
 using GameServer;
-using LitJson;
 using UnityEngine;
 using Xunit;
+using static TestFrames;
 using Zenletia.Model;
 using Zenletia.Support;
 
@@ -15,26 +12,13 @@ using Zenletia.Support;
 [Collection("engine")]
 public class ApiRequestTests
 {
-    static void RunFramesUntil(Func<bool> done)
-    {
-        for (int i = 0; i < 1000 && !done(); i++)
-        {
-            EngineLoop.Frame(1f / 60f);
-            Thread.Sleep(2);
-        }
-    }
-
     static ApiServer StartServer(string path = null, int errorCode = 0)
     {
         EngineLoop.Reset();
         string folder = null;
         if (path != null)
         {
-            folder = Path.Combine(Path.GetTempPath(), "api-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
-            data["calls"][path]["code"] = errorCode;
-            File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
+            folder = TestServerData.FolderWith(data => data["calls"][path]["code"] = errorCode);
         }
         ApiServer server = ApiServer.Start(folder);
         // A scene holding the SharedData, pointed at the server as the Player's boot scene does.

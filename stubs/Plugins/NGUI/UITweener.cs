@@ -41,8 +41,6 @@ public abstract class UITweener : MonoBehaviour
         }
     }
 
-    public float tweenFactor { get { return mFactor; } set { mFactor = Mathf.Clamp01(value); } }
-
     protected virtual void Update()
     {
         float delta = ignoreTimeScale ? RealTime.deltaTime : Time.deltaTime;
@@ -102,8 +100,6 @@ public abstract class UITweener : MonoBehaviour
     public void SetOnFinished(EventDelegate del) { EventDelegate.Set(onFinished, del); }
 
     public void AddOnFinished(EventDelegate.Callback del) { EventDelegate.Add(onFinished, del); }
-
-    public void AddOnFinished(EventDelegate del) { EventDelegate.Add(onFinished, del); }
 
     /// <summary>Sets the target to the value at the factor after the easing method and curve.</summary>
     public void Sample(float factor, bool isFinished)
