@@ -1,9 +1,10 @@
 // The Player's part: the root objects and components each scene file would hold, only what the game's code looks up.
+// Each area of the game registers its scenes and prefabs in a file of its own (Scenes.AREA.cs), through its Register method below.
 using UnityEngine;
 using Zenletia.Support;
 using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
-public static class Scenes
+public static partial class Scenes
 {
     // The most stages one world of data/WorldMapNew holds.
     const int MaxStagesInWorld = 6;
@@ -17,6 +18,14 @@ public static class Scenes
         USceneManager.RegisterScene("Loading", Loading);
         USceneManager.RegisterScene("World", World);
         USceneManager.RegisterScene("Ingame", Ingame);
+        RegisterMenu();
+        RegisterPlayerScenes();
+        RegisterStages();
+        RegisterWorlds();
+        RegisterBattle();
+        RegisterCollections();
+        RegisterShop();
+        RegisterSocial();
         Placeholder.PrefabContents["World"] = WorldSection;
         Placeholder.PrefabContents["Block"] = BoardBlock;
         Placeholder.PrefabContents["ResultClearLayer"] = ResultClear;
@@ -40,6 +49,15 @@ public static class Scenes
             if (layerKinds.TryGetValue(prefab.name, out kind) || layerKinds.TryGetValue(prefab.name.Replace("_", ""), out kind)) prefab.AddComponent(kind);
         };
     }
+
+    static partial void RegisterMenu();
+    static partial void RegisterPlayerScenes();
+    static partial void RegisterStages();
+    static partial void RegisterWorlds();
+    static partial void RegisterBattle();
+    static partial void RegisterCollections();
+    static partial void RegisterShop();
+    static partial void RegisterSocial();
 
     // A blank object standing for what a designer laid out: it makes the children and widgets the code asks of it.
     static GameObject Child(GameObject parent, string name)

@@ -15,57 +15,8 @@ using USceneManager = UnityEngine.SceneManagement.SceneManager;
 /// input script, against the game server stand-in on loopback.
 /// </summary>
 [Collection("engine")]
-public class PlayerJobTests : IDisposable
+public class PlayerJobTests : PlayerRun
 {
-    readonly List<string> scenes = new List<string>();
-    ApiServer server;
-
-    // Starts the Player as its command line does, signed in as the stand-in's player; with a
-    // change to the server's data, against a server started on that data.
-    void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0)
-    {
-        FacebookAccount.UserId = "u0001";
-        ZaldaTraAccount.UserId = "u0001";
-        PlayerOptions options = new PlayerOptions { Seed = seed };
-        if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
-        if (dataPath != null)
-        {
-            server = ApiServer.Start(TestServerData.FolderWith(data =>
-            {
-                string[] keys = dataPath.Split('|');
-                JsonData at = data;
-                for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
-                at[keys[keys.Length - 1]] = dataValue;
-            }));
-            options.Server = server.Url;
-        }
-        USceneManager.sceneLoaded += OnSceneLoaded;
-        Player.Boot(options);
-    }
-
-    void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
-    {
-        scenes.Add(scene.name);
-    }
-
-    static string ActiveScene()
-    {
-        return USceneManager.GetActiveScene().name;
-    }
-
-    static string Label(string path)
-    {
-        GameObject go = GameObject.Find(path);
-        return go == null ? null : go.GetComponent<UILabel>().text;
-    }
-
-    public void Dispose()
-    {
-        USceneManager.sceneLoaded -= OnSceneLoaded;
-        Player.Shutdown();
-        if (server != null) server.Stop();
-    }
-
     [Fact]
     public void BootWaitsForTheLogoAnimationThenLoadsIntro()
     {

@@ -3,7 +3,7 @@ using System.IO;
 using LitJson;
 
 /// <summary>
-/// The game server stand-in's data (data/player.json) with a change, written to a fresh
+/// The game server stand-in's data (data/*.json, merged) with a change, written to a fresh
 /// temporary folder for ApiServer.Start.
 /// </summary>
 static class TestServerData
@@ -12,7 +12,7 @@ static class TestServerData
     {
         string folder = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
-        JsonData data = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "player.json")));
+        JsonData data = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"));
         change(data);
         File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
         return folder;

@@ -28,8 +28,12 @@ namespace GameServer
     ///   method pays with.
     /// "{url}" and "{ws}" in a reply become this server's address. GET /bundles/NAME_V{version}.unity3d.zip
     /// serves the asset bundles that /api/service/check lists.
+    /// The data's other files (data/*.json, by name) add their members to player.json's, one area of the game each.
+    /// A call whose reply follows a rule of the server (a score, a draw, a ranking) has a [Rule(path)] method
+    /// in this class's other files: it fills the reply from the parameters and State, after the steps above and
+    /// before "clear", and tells whether it changed the state; it throws Refusal to answer an error code.
     /// </summary>
-    public class ApiServer
+    public partial class ApiServer
     {
         private readonly HttpListener listener = new HttpListener();
         private readonly string dataFile;
@@ -52,6 +56,78 @@ namespace GameServer
         {
             this.dataFile = dataFile;
             data = JsonMapper.ToObject(File.ReadAllText(dataFile));
+            foreach (System.Reflection.MethodInfo method in typeof(ApiServer).GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            {
+                foreach (RuleAttribute rule in method.GetCustomAttributes(typeof(RuleAttribute), false))
+                {
+                    rules[rule.Path] = (Func<Dictionary<string, string>, JsonData, bool>)method.CreateDelegate(typeof(Func<Dictionary<string, string>, JsonData, bool>), this);
+                }
+            }
+        }
+
+        private readonly Dictionary<string, Func<Dictionary<string, string>, JsonData, bool>> rules = new Dictionary<string, Func<Dictionary<string, string>, JsonData, bool>>();
+
+        /// <summary>
+        /// Marks a method (Dictionary&lt;string, string&gt; param, JsonData result) → bool as the rule of the call at Path.
+        /// </summary>
+        [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+        protected sealed class RuleAttribute : Attribute
+        {
+            public readonly string Path;
+            public RuleAttribute(string path) { Path = path; }
+        }
+
+        /// <summary>
+        /// Thrown by a rule: the call answers this error code.
+        /// </summary>
+        protected sealed class Refusal : Exception
+        {
+            public readonly int Code;
+            public Refusal(int code, string message) : base(message) { Code = code; }
+        }
+
+        /// <summary>
+        /// The stored state of the player the call is for.
+        /// </summary>
+        protected JsonData State { get { return data["player"]; } }
+
+        /// <summary>
+        /// The whole data: State, stages, calls, goods, prices and the other areas' members.
+        /// </summary>
+        protected JsonData Data { get { return data; } }
+
+        /// <summary>
+        /// player.json with the members of the folder's other data files (by name) added: an object's
+        /// members are merged, anything else is replaced.
+        /// </summary>
+        public static JsonData ReadData(string dataFolder)
+        {
+            JsonData merged = JsonMapper.ToObject(File.ReadAllText(Path.Combine(dataFolder, "player.json")));
+            string[] files = Directory.GetFiles(dataFolder, "*.json");
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                if (Path.GetFileName(file) != "player.json")
+                {
+                    MergeInto(merged, JsonMapper.ToObject(File.ReadAllText(file)));
+                }
+            }
+            return merged;
+        }
+
+        private static void MergeInto(JsonData to, JsonData from)
+        {
+            foreach (string key in from.Keys)
+            {
+                if (to.ContainsKey(key) && to[key] != null && to[key].IsObject && from[key] != null && from[key].IsObject)
+                {
+                    MergeInto(to[key], from[key]);
+                }
+                else
+                {
+                    to[key] = from[key];
+                }
+            }
         }
 
         /// <summary>
@@ -67,7 +143,9 @@ namespace GameServer
             string work = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(work);
             string file = Path.Combine(work, "player.json");
-            File.Copy(Path.Combine(dataFolder, "player.json"), file);
+            JsonWriter merged = new JsonWriter();
+            ReadData(dataFolder).ToJson(merged);
+            File.WriteAllText(file, merged.ToString());
 
             ApiServer server = new ApiServer(file);
             server.Url = "http://127.0.0.1:" + Listener.Start(server.listener, "ApiServer", context =>
@@ -277,6 +355,19 @@ namespace GameServer
                     {
                         Echo(result, member, Value(param[name]));
                     }
+                }
+            }
+
+            Func<Dictionary<string, string>, JsonData, bool> rule;
+            if (rules.TryGetValue(path, out rule))
+            {
+                try
+                {
+                    changed |= rule(param, result);
+                }
+                catch (Refusal refusal)
+                {
+                    return Response(refusal.Code, refusal.Message, null);
                 }
             }
 

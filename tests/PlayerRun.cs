@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Facebook.Unity;
+using GameServer;
+using LitJson;
+using UnityEngine;
+using ZaldaTra;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
+
+/// <summary>
+/// What the job tests share: the Player started as its command line does, against the game server
+/// stand-in on loopback, the scenes it loaded, and what a screen shows.
+/// </summary>
+public abstract class PlayerRun : IDisposable
+{
+    protected readonly List<string> scenes = new List<string>();
+    protected ApiServer server;
+
+    // Starts the Player as its command line does, signed in as the stand-in's player; with a
+    // change to the server's data, against a server started on that data.
+    protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0)
+    {
+        FacebookAccount.UserId = "u0001";
+        ZaldaTraAccount.UserId = "u0001";
+        PlayerOptions options = new PlayerOptions { Seed = seed };
+        if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
+        if (dataPath != null)
+        {
+            server = ApiServer.Start(TestServerData.FolderWith(data =>
+            {
+                string[] keys = dataPath.Split('|');
+                JsonData at = data;
+                for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
+                at[keys[keys.Length - 1]] = dataValue;
+            }));
+            options.Server = server.Url;
+        }
+        USceneManager.sceneLoaded += OnSceneLoaded;
+        Player.Boot(options);
+    }
+
+    void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+    {
+        scenes.Add(scene.name);
+    }
+
+    protected static string ActiveScene()
+    {
+        return USceneManager.GetActiveScene().name;
+    }
+
+    protected static string Label(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    public void Dispose()
+    {
+        USceneManager.sceneLoaded -= OnSceneLoaded;
+        Player.Shutdown();
+        if (server != null) server.Stop();
+    }
+}
