@@ -167,6 +167,8 @@ public static partial class Scenes
         Persistent();
         GameObject root = UiRoot();
         root.AddComponent<CoinManager>();
+        // The friends' hearts (send, request) that the rankings and profiles hand on to.
+        root.AddComponent<HeartManager>();
         GameObject world = Child(root, "World");
         // The map's scroll view, whose content is the grid of map sections.
         GameObject panel = Child(world, "WorldPanel");

@@ -157,6 +157,87 @@ namespace Zenletia.Menu
             SceneManager.instance.ShowLayer("GameFriend_Layer", SceneManager.HidePrevLayerType.ONE, new object[] { GAMEFRIENDLAYER_TYPE.REQUEST_HEART });
         }
 
+        #region menu buttons
+        void ShowCoinShop()
+        {
+            SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { ProductGroup.COIN });
+        }
+
+        void ShowDiamondShop()
+        {
+            SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { ProductGroup.DIAMOND });
+        }
+
+        void ShowHeartShop()
+        {
+            SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { ProductGroup.HEART });
+        }
+
+        void ShowSpirit()
+        {
+            SceneManager.instance.ShowLayer("SpiritMainLayer", SceneManager.HidePrevLayerType.ONE, null);
+        }
+
+        void ShowPetGacha()
+        {
+            SceneManager.instance.ShowLayer("SpecialGachaLayer", SceneManager.HidePrevLayerType.ONE, new object[] { SpecialGachaType.PREMIUM_PET });
+        }
+
+        void ShowPetShop()
+        {
+            SceneManager.instance.ShowLayer("PetShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { null });
+        }
+
+        void ShowCostumeSpin()
+        {
+            SceneManager.instance.ShowLayer("SpecialGachaLayer", SceneManager.HidePrevLayerType.ONE, new object[] { SpecialGachaType.COSTUME });
+        }
+
+        void ShowTreasure()
+        {
+            SceneManager.instance.ShowLayer("TreasureMainLayer", SceneManager.HidePrevLayerType.ONE, null);
+        }
+
+        void ShowPost()
+        {
+            SceneManager.instance.ShowLayer("PostLayer", SceneManager.HidePrevLayerType.ONE, null);
+        }
+
+        void ShowSetting()
+        {
+            SceneManager.instance.ShowLayer("SettingLayer", SceneManager.HidePrevLayerType.ONE, null);
+        }
+
+        void GoToBattle()
+        {
+            // The battle lobby offers its tutorial only when the player comes from the world map.
+            SharedData.instance.movedFromWorldToBattle = true;
+            SceneManager.instance.GoToScene("Battle");
+        }
+
+        void GoToQuestWorld()
+        {
+            SceneManager.instance.GoToScene("QuestWorld");
+        }
+
+        void GoToMagicTower()
+        {
+            // The scene changes only after the tower's data arrives; on error the player stays here.
+            ApiRequest.RequestMagicTower().Call((result) =>
+            {
+                SceneManager.instance.GoToScene("MagicTower");
+            }, (errorType) =>
+            {
+
+            });
+        }
+
+        void GoToWorld()
+        {
+            SceneManager.instance.GoToScene("World");
+        }
+        #endregion
+
         #region spirit button
         public void UpdateSpiritMenuSpiritImage(UserSpirit userSpirit)
         {

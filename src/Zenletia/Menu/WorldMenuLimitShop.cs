@@ -18,9 +18,8 @@ namespace Zenletia.Menu
 
         protected override IEnumerator RemainTimeTimer()
         {
-            // The loop depends only on the first sale's shared seconds, but the label shows the
-            // inherited remainTime, which this class never sets or decrements. The shown text
-            // therefore does not follow the sale.
+            // The loop and the label depend only on the first sale's shared seconds, which this
+            // class never decrements.
             while (SharedData.instance.limitedSales != null && 0 < SharedData.instance.limitedSales.Count && -1 < SharedData.instance.limitedSales[0].remainSeconds)
             {
                 if (remainTimeLabel != null)
@@ -28,7 +27,7 @@ namespace Zenletia.Menu
                     if (remainTimeLabel.gameObject.activeSelf == false)
                         remainTimeLabel.gameObject.SetActive(true);
 
-                    System.TimeSpan remainTimeSpan = new System.TimeSpan(0, 0, remainTime);
+                    System.TimeSpan remainTimeSpan = System.TimeSpan.FromSeconds(SharedData.instance.limitedSales[0].remainSeconds);
                     if (remainTimeSpan.TotalHours <= 23)
                     {
                         remainTimeLabel.text = string.Format(ScriptLocalization.Get("Text.DateTime.Hour"), remainTimeSpan.Hours, remainTimeSpan.Minutes);

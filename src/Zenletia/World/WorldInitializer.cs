@@ -640,6 +640,7 @@ namespace Zenletia.World
 
 				SharedData.instance.banUserInfo = result.banUserInfo;
 
+				SharedData.instance.limitedSales = result.limitedSales;
 				SharedData.instance.specialSales = result.specialSales;
 
 				SharedData.instance.treasureEvent = result.treasureEvent;
