@@ -3,7 +3,7 @@ using Zenletia;
 
 /// <summary>
 /// Base of the managers that live once per game: <see cref="instance"/> finds the one object of T
-/// in the scene, or makes it on a new GameObject named after T.
+/// in the scene, or makes it on a new GameObject named "_" and T's full name, as the managers look theirs up.
 /// </summary>
 public class SingletonGameobject<T> : MonoBehaviour where T : SingletonGameobject<T>
 {
@@ -20,7 +20,7 @@ public class SingletonGameobject<T> : MonoBehaviour where T : SingletonGameobjec
 				_instance = FindObjectOfType<T>();
 				if (_instance == null)
 				{
-					_instance = new GameObject(typeof(T).Name).AddComponent<T>();
+					_instance = new GameObject("_" + typeof(T).ToString()).AddComponent<T>();
 				}
 			}
 			return _instance;
