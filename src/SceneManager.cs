@@ -327,11 +327,11 @@ public class SceneManager : MonoBehaviour
   }
 
   /// <summary>
-  /// The form callers use to pass the layer's parameters one by one (or none).
+  /// The form callers use to pass the layer's parameters one by one (or none: the layer gets null).
   /// </summary>
   public LayerManager ShowLayer(string name, HidePrevLayerType hidePrevLayerType = HidePrevLayerType.NONE, params object[] param)
   {
-    return ShowLayer(name, hidePrevLayerType, param, (Action<LayerManager>)null);
+    return ShowLayer(name, hidePrevLayerType, param != null && param.Length == 0 ? null : param, (Action<LayerManager>)null);
   }
 
   /// <summary>
