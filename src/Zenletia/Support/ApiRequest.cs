@@ -299,9 +299,10 @@ namespace Zenletia.Support
 		}
 
 		/// <summary>
-		/// What a reply carries for the whole client: the user with its goods, the session, and the
+		/// What a reply carries for the whole client: the user with its goods, the session, the
 		/// pet, costume, spirit and treasure catalogues when the server sent them (the pet, costume
-		/// and spirit ones when the hash the client sent differed). The test modes' replies
+		/// and spirit ones when the hash the client sent differed), and the magic tower, minis and
+		/// limited sales that screens read back from SharedData. The test modes' replies
 		/// (ApiRequestTest) are applied through it too.
 		/// </summary>
 		internal static void Apply(Result result)
@@ -344,6 +345,22 @@ namespace Zenletia.Support
 			if (result.userExplore != null)
 			{
 				SharedData.instance.exploreInfo.userExplore = result.userExplore;
+			}
+
+			if (result.magicTower != null)
+			{
+				SharedData.instance.magicTower = result.magicTower;
+				SharedData.instance.magicTowerAllClear = result.magicTowerAllClear;
+			}
+
+			if (result.userMiniList != null)
+			{
+				SharedData.instance.userMiniList = result.userMiniList;
+			}
+
+			if (result.limitedSales != null)
+			{
+				SharedData.instance.limitedSales = result.limitedSales;
 			}
 		}
 
