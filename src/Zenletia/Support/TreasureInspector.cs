@@ -39,7 +39,7 @@ namespace Zenletia.Support
             get { return _treasureBookList; }
         }
 
-        /// <summary>Treasures won in the magic match (type MAGIC_MATCH).</summary>
+        /// <summary>Treasures won in the magic match (type MAGIC_MATCH) and those of no type (NONE), as TreasureInfoPanel reads them.</summary>
         public List<Treasure> magicTreasureList
         {
             get { return _magicTreasureList; }
@@ -77,7 +77,7 @@ namespace Zenletia.Support
 
             foreach (Treasure treasure in book)
             {
-                if (treasure.type == TreasureType.MAGIC_MATCH)
+                if (treasure.type == TreasureType.MAGIC_MATCH || treasure.type == TreasureType.NONE)
                     _magicTreasureList.Add(treasure);
                 else
                     _rewardTreasureList.Add(treasure);
