@@ -15,6 +15,12 @@ namespace Zenletia.Support
 
         void Awake()
         {
+            // The device's push is LINE's, as SNS signs in with LINE there; elsewhere none.
+            if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+                push = new PushLine();
+            else
+                push = new PushNone();
+            push.Initialize();
         }
 
         /// <summary>
