@@ -105,6 +105,11 @@ namespace Zenletia.Support
                 //4月10日追加 条件達成型新課金ショップ
                 case "ConditionalPackageShopLayer": layerObject = targetObject.AddComponent<ConditionalPackageShopLayer>(); break;
 
+                // Names the code opens whose class is named otherwise.
+                case "GateOpenLayer": layerObject = targetObject.AddComponent<Zenletia.World.GateLayer>(); break;
+                case "LanguageSelectLayer": layerObject = targetObject.AddComponent<Zenletia.World.WorldLanguageSelectLayer>(); break;
+                case "ContinueAttendanceRewards_Layer": layerObject = targetObject.AddComponent<Zenletia.World.ContinueAttendanceRewardLayer>(); break;
+
                 // An unknown name adds nothing and returns null, so callers must check the result.
                 default: break;
             }
