@@ -1,13 +1,15 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Zenletia.Model;
+using Zenletia.Support;
 
 namespace Zenletia.Tutorial
 {
     /// <summary>
-    /// The practice board of the tutorial scene ("UI Root/TutorialManager"). Its TutorialBlocks
-    /// report presses here: a released block is selected, and a second block of the same shape
-    /// clears the pair (a different shape takes the selection over). When no block is left the
-    /// player goes back to the world map.
+    /// The practice boards of the tutorial scene ("UI Root/TutorialManager"), one for each tutorial
+    /// under "Type". Their TutorialBlocks report presses here: a released block is selected, and a
+    /// second block of the same shape clears the pair (a different shape takes the selection
+    /// over). When no block is left the player goes back to the world map.
     /// </summary>
     public class TutorialManager : MonoBehaviour
     {
@@ -19,6 +21,16 @@ namespace Zenletia.Tutorial
 
         private void Start()
         {
+            // The board of the tutorial asked for (SharedData.tutorialType; NONE is the basic
+            // one) is the child of "Type" named after it; the other boards are hidden. A first
+            // showing counts as shown; a replay from the tutorial list does not.
+            TutorialType type = SharedData.instance.tutorialType;
+            foreach (Transform board in transform.Find("Type"))
+                board.gameObject.SetActive(board.name == type.ToString());
+            if (!SharedData.instance.tutorialReplay && !ZenleTiaUtils.IsShowedTutorial(type))
+                ZenleTiaUtils.SetShowedTutorial(type);
+            SharedData.instance.tutorialReplay = false;
+
             blocks.AddRange(GetComponentsInChildren<TutorialBlock>());
             foreach (TutorialBlock block in blocks)
                 block.Show();
