@@ -108,6 +108,8 @@ namespace Zenletia.Game
         {
             zenletia.transform.localPosition = new Vector3(TrackLength, 0, 0);
             Animator animator = tutu.GetComponent<Animator>();
+            // The clear paused play, which stopped the boss's animator: its defeat still plays.
+            animator.enabled = true;
             animator.Play("Defeat");
             yield return null;
             while (animator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
