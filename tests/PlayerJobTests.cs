@@ -43,16 +43,21 @@ public class PlayerJobTests : PlayerRun
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "zenletia", info.bundleName + ".unity3d")), info.bundleName);
     }
 
-    [Fact]
-    public void IntroStopsAtTheMaintenancePopupWhenTheServerIsUnderMaintenance()
+    [Theory]
+    // Under maintenance: the service window is open and the server is in test.
+    [InlineData("99999999999", "true", "1.0.0", "Back soon")]
+    // The server serves a newer version than the Player's (src/Resources/_ClientVersion): the update popup.
+    [InlineData("0", "false", "1.0.1", "There is a new version of game. Update now!")]
+    public void IntroStopsAtThePopupWhenTheServerIsUnderMaintenanceOrServesANewerVersion(string end, string serverTest, string version, string message)
     {
-        JsonData maintenance = JsonMapper.ToObject("{\"Start_Time\":\"0\",\"End_Time\":\"99999999999\",\"Message\":\"Back soon\",\"Android_ServerTest\":\"true\",\"iOS_ServerTest\":\"false\",\"Android_Server_Shop_Close_Msg\":\"\"}");
+        JsonData maintenance = JsonMapper.ToObject("{\"Start_Time\":\"0\",\"End_Time\":\"" + end + "\",\"Message\":\"Back soon\",\"Android_ServerTest\":\"" + serverTest
+            + "\",\"iOS_ServerTest\":\"false\",\"Android_Server_Version\":\"" + version + "\",\"Android_Server_Shop_Close_Msg\":\"\"}");
         Start("intro.txt", "calls|/api/maintenance|reply", maintenance);
 
         Player.RunSeconds(20f);
 
         Assert.Equal("Intro", ActiveScene());
-        Assert.Equal("Back soon", Label("UI Root/Layers/PopupLayer/Body/Message"));
+        Assert.Equal(message, Label("UI Root/Layers/PopupLayer/Body/Message"));
         // The sign-in never came: no login layer, no scene after the Intro.
         Assert.Null(GameObject.Find("UI Root/ManualLoginLayer"));
         Assert.Equal(new[] { "CI", "Intro" }, scenes);

@@ -42,11 +42,11 @@ namespace Zenletia.Support
 		#region calls
 
 		/// <summary>
-		/// Sends the app's version, which the server answers with the version it serves.
+		/// The server answers with its service window and the version it serves.
 		/// </summary>
 		public static ApiRequest MainTenance()
 		{
-			return new ApiRequest("/api/maintenance", new Hashtable { { "appVersion", LocalInfo.instance.AppVersion } }) { applyRaw = ApplyMaintenance };
+			return new ApiRequest("/api/maintenance", null) { applyRaw = ApplyMaintenance };
 		}
 		public static ApiRequest Advertising_count() { return new ApiRequest("/api/advertising/count", null); }
 		public static ApiRequest CheckService() { return new ApiRequest("/api/service/check", null); }
