@@ -1250,7 +1250,7 @@ namespace Zenletia.Game
                     continue;
                 }
 
-                oma.Move(fromTransform, eachToTransform, destroyOnEnd: true, onPlayDone: () =>
+                oma.Move(fromTransform, eachToTransform, onPlayDone: () =>
                 {
                     countChecker.ActionDone();
                 });

@@ -106,9 +106,9 @@ namespace Zenletia.Game
         private FeverData feverData = null;
         public static FeverModeData Load()
         {
-            // Loaded from the "ingame" bundle, which the bundle loader keeps loaded, so repeated
-            // calls can hand back the same instance.
-            var temp = AssetBundleManager.instance.LoadFrom<FeverModeData>("ingame", nameof(FeverModeData), printLog: true);
+            // Loaded from the "ingame" bundle through the cache, so repeated calls can hand back
+            // the same instance.
+            var temp = AssetBundleManager.instance.LoadFrom<FeverModeData>("ingame", nameof(FeverModeData));
             return temp;
         }
         public void Initialize()
