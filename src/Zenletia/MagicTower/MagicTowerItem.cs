@@ -4,7 +4,7 @@ using Zenletia.Support;
 namespace Zenletia.MagicTower
 {
 	/**
-	 * @details 마법의 탑 스테이지 버튼 한 개. A cleared stage shows its grade, the next stage to
+	 * @details One stage button of the magic tower. A cleared stage shows its grade, the next stage to
 	 * play is open (and tells MagicTowerUIManager it is the next stage item), later stages are
 	 * locked. A tap on a cleared or open stage goes to MagicTowerUIManager.OnClickMagicTowerItem.
 	 */

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Zenletia.MagicTower
 {
 	/**
-	 * @details 마법의 탑 한 페이지(스테이지 3개). MagicTowerWrapContent moves the groups while the
+	 * @details One page of the magic tower (three stages). MagicTowerWrapContent moves the groups while the
 	 * tower scrolls and MagicTowerUIManager hands each its page: page p holds the stages
 	 * p * 3 + 1 to p * 3 + 3.
 	 */

@@ -1,7 +1,7 @@
 namespace Zenletia.MagicTower
 {
 	/**
-	 * @details 마법의 탑의 페이지 스크롤: the wrap content that keeps the few MagicTowerItemGroups
+	 * @details The magic tower's page scroll: the wrap content that keeps the few MagicTowerItemGroups
 	 * over the tower's pages, one page per itemSize, within minIndex to maxIndex.
 	 */
 	public class MagicTowerWrapContent : UIWrapContent

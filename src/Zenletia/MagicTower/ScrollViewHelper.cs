@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Zenletia.MagicTower
 {
 	/**
-	 * @details 스크롤뷰를 목표 위치로 이동시킨다. Begin starts moving a scroll view's content to
+	 * @details Moves a scroll view to a target position. Begin starts moving a scroll view's content to
 	 * a local position: over `interval` seconds when one is set, else easing in by `strength` as
 	 * a spring does. onMove runs each step and onFinished once the target is reached.
 	 */
