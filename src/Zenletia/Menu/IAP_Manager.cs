@@ -21,7 +21,7 @@ namespace Zenletia.Menu
         {
             private IAP_Manager owner;
 
-            /// <summary>The store's controller and its extensions while a purchase is set up.</summary>
+            /// <summary>The store's controller and its extensions, which CoinManager lets go after a purchase.</summary>
             public object m_StoreController;
             public object m_StoreExtensionProvider;
 
@@ -30,12 +30,11 @@ namespace Zenletia.Menu
                 this.owner = owner;
             }
 
+            /// <summary>
+            /// Sets the store up for the product; no store is reachable here.
+            /// </summary>
             public void InitializePurchasing(Product product)
             {
-                if (m_StoreController != null)
-                    return;
-                m_StoreController = product;
-                m_StoreExtensionProvider = owner;
             }
 
             /// <summary>
@@ -43,7 +42,7 @@ namespace Zenletia.Menu
             /// </summary>
             public void Buy(string productId)
             {
-                owner.StartCoroutine(owner.AnswerPurchase(productId, m_StoreController != null));
+                owner.StartCoroutine(owner.AnswerPurchase(productId));
             }
         }
 
@@ -66,12 +65,12 @@ namespace Zenletia.Menu
             m_IAPpurchase = new IAPPurchase(this);
         }
 
-        private IEnumerator AnswerPurchase(string productId, bool initialized)
+        private IEnumerator AnswerPurchase(string productId)
         {
             yield return null;
 
             // No store answers here: the purchase is not paid and no receipt is kept.
-            TLog.LogWarning("IAP_Manager> purchase not paid: ", productId, initialized ? string.Empty : " (store not set up)");
+            TLog.LogWarning("IAP_Manager> purchase not paid: ", productId);
             iap_id = null;
             token = null;
             packageName = null;
