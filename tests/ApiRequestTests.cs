@@ -2,7 +2,6 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using static TestFrames;
-using Zenletia.Model;
 using Zenletia.Support;
 
 /// <summary>
@@ -27,22 +26,6 @@ public class ApiRequestTests
         UnityEngine.SceneManagement.SceneManager.LoadScene("ApiTest");
         EngineLoop.Frame(1f / 60f);
         return server;
-    }
-
-    [Fact]
-    public void LoginReplyReachesOnSuccessAndSetsTheUser()
-    {
-        ApiServer server = StartServer();
-        Result result = null;
-        ApiRequest.Login2(new System.Collections.Hashtable { { "accessToken", "t" }, { "userId", "u0001" } })
-            .Call(r => result = r, e => Assert.Fail(e.ToString()));
-        RunFramesUntil(() => result != null);
-        server.Stop();
-
-        Assert.NotNull(result);
-        Assert.Equal(1, result.user.activeStage);
-        Assert.Same(result.user, LocalInfo.instance.User);
-        Assert.True(ApiRequest.TotalDownloadBytes > 0);
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System.IO;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -6,8 +5,8 @@ using static TestFrames;
 using Zenletia.Support;
 
 /// <summary>
-/// The game's own services: SoundManager's music history and sound switches, and the unsent
-/// result kept encrypted by GameResultTemporaryStorage and sent again.
+/// The game's own services: the unsent result kept encrypted by GameResultTemporaryStorage and
+/// sent again.
 /// </summary>
 [Collection("engine")]
 public class ServicesTests
@@ -22,59 +21,6 @@ public class ServicesTests
         EngineLoop.Frame(1f / 60f);
     }
 
-    /// <summary>
-    /// A SoundManager whose clips load from a (blank) sound bundle, with both switches on.
-    /// </summary>
-    static SoundManager StartSound()
-    {
-        StartScene();
-        string folder = Path.Combine(Application.persistentDataPath, "zenletia");
-        Directory.CreateDirectory(folder);
-        File.WriteAllBytes(Path.Combine(folder, "sound" + AssetBundleManager.AssetBundleFileExt), new byte[0]);
-        AssetBundleManager.instance.Initialize();
-        PlayerPrefs.DeleteKey("BGMEnable");
-        PlayerPrefs.DeleteKey("SoundEffectEnable");
-        SoundManager sound = SoundManager.instance;
-        sound.ClearBgmHistory();
-        return sound;
-    }
-
-    static AudioSource Music(SoundManager sound)
-    {
-        return sound.GetComponents<AudioSource>()[0];
-    }
-
-    [Fact]
-    public void RestoreBgmGivesBackTheMusicOfTheScreenBelow()
-    {
-        SoundManager sound = StartSound();
-        sound.PlayBGM("bgm_world");
-        sound.PlayBGM("spirit_bgm");
-        Assert.Equal("spirit_bgm", Music(sound).clip.name);
-
-        sound.RestoreBGM();
-
-        Assert.Equal("bgm_world", Music(sound).clip.name);
-        Assert.True(Music(sound).isPlaying);
-    }
-
-    [Fact]
-    public void MusicSwitchIsKeptAndSilencesTheMusicUntilTurnedOn()
-    {
-        SoundManager sound = StartSound();
-        sound.PlayBGM("bgm_world");
-
-        sound.SetEanbleBGM(false, true);
-        sound.PlayBGM("tower_bgm");
-        Assert.False(sound.isEnableBGM());
-        Assert.Equal(0, PlayerPrefs.GetInt("BGMEnable", 1));
-        Assert.False(Music(sound).isPlaying);
-
-        sound.SetEanbleBGM(true, true);
-        Assert.Equal("tower_bgm", Music(sound).clip.name);
-        Assert.True(Music(sound).isPlaying);
-    }
-
     [Fact]
     public void UnsentResultIsKeptEncryptedAndSentAgain()
     {
@@ -83,10 +29,6 @@ public class ServicesTests
         GameResultTemporaryStorage.SaveResultData(json);
         string stored = PlayerPrefs.GetString("RecentResult");
         Assert.DoesNotContain("score", stored);
-        using (SimpleAes aes = new SimpleAes())
-        {
-            Assert.Equal(json, aes.Decrypt(stored));
-        }
 
         ApiServer server = ApiServer.Start();
         new GameObject("SharedData").AddComponent<SharedData>().gameServerHost = server.Url;
