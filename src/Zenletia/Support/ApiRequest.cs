@@ -301,8 +301,9 @@ namespace Zenletia.Support
 		/// <summary>
 		/// What a reply carries for the whole client: the user with its goods, the session, the
 		/// pet, costume, spirit and treasure catalogues when the server sent them (the pet, costume
-		/// and spirit ones when the hash the client sent differed), and the magic tower, minis and
-		/// limited sales that screens read back from SharedData. The test modes' replies
+		/// and spirit ones when the hash the client sent differed), and the magic tower, minis,
+		/// limited sales and a game start's further time extensions that screens read back from
+		/// SharedData. The test modes' replies
 		/// (ApiRequestTest) are applied through it too.
 		/// </summary>
 		internal static void Apply(Result result)
@@ -361,6 +362,12 @@ namespace Zenletia.Support
 			if (result.limitedSales != null)
 			{
 				SharedData.instance.limitedSales = result.limitedSales;
+			}
+
+			if (result.gameStartResult != null)
+			{
+				SharedData.instance.secondTimeExtendAvailable = result.secondTimeExtendAvailable;
+				SharedData.instance.thirdTimeExtendAvailable = result.thirdTimeExtendAvailable;
 			}
 		}
 
