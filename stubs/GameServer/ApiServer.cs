@@ -154,6 +154,7 @@ namespace GameServer
                 try { server.Answer(context); }
                 catch (ObjectDisposedException) { }
                 catch (HttpListenerException) { }
+                catch (InvalidOperationException) { }
             });
             return server;
         }
