@@ -13,6 +13,8 @@ namespace UnityEngine
         internal bool dontDestroyOnLoad;
         internal bool isPlaceholder;
         internal int placeholderDepth;
+        // Whether the object has been active in the hierarchy (a designer's components woke then).
+        internal bool everActive;
         internal bool isAsset;
         Transform transformRef;
 
@@ -100,7 +102,12 @@ namespace UnityEngine
         {
             Component c = GetComponentNoCreate(type);
             if (c == null && isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !Placeholder.NotMadeOnLookup.Contains(type))
+            {
                 c = AddComponent(type);
+                // A designer's component woke when its object first became active, though the object is inactive now.
+                MonoBehaviour mb = c as MonoBehaviour;
+                if (mb != null && everActive) Lifecycle.Wake(mb);
+            }
             return c;
         }
 

@@ -160,6 +160,7 @@ namespace UnityEngine
         internal static void Refresh(GameObject go)
         {
             if (go.destroyed) return;
+            if (go.activeInHierarchy) go.everActive = true;
             foreach (Component c in go.components.ToArray())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
@@ -176,11 +177,7 @@ namespace UnityEngine
             bool active = go.activeInHierarchy;
             if (active && !mb.awoken)
             {
-                if (EngineLoop.holdAwake) return;
-                mb.awoken = true;
-                EngineLoop.Register(mb);
-                Call(mb, "Awake");
-                if (mb.destroyed) return;
+                if (!Wake(mb)) return;
                 active = go.activeInHierarchy;
             }
             bool should = active && mb.enabledRaw && mb.awoken;
@@ -195,6 +192,17 @@ namespace UnityEngine
                 Call(mb, "OnDisable");
                 if (!go.activeInHierarchy) mb.StopAllCoroutines();
             }
+        }
+
+        // Awake, once; tells whether the script is still there to go on with.
+        internal static bool Wake(MonoBehaviour mb)
+        {
+            if (mb.awoken) return true;
+            if (EngineLoop.holdAwake) return false;
+            mb.awoken = true;
+            EngineLoop.Register(mb);
+            Call(mb, "Awake");
+            return !mb.destroyed;
         }
 
         internal static void Destroying(MonoBehaviour mb)

@@ -43,11 +43,14 @@ namespace UnityEngine
 
         public static bool IsPlaceholder(GameObject go) { return go != null && go.isPlaceholder; }
 
+        // A child on a path the code names: at its parent's depth, which counts only the chain of references that
+        // the fields' blanks make (a child for a field is one deeper); it was there, active, whenever its parent was.
         internal static Transform MakeChild(Transform parent, string name)
         {
             GameObject child = new GameObject(name);
             child.isPlaceholder = true;
-            child.placeholderDepth = parent.gameObject.placeholderDepth + 1;
+            child.placeholderDepth = parent.gameObject.placeholderDepth;
+            child.everActive = parent.gameObject.everActive;
             child.layer = parent.gameObject.layer;
             child.transform.SetParent(parent, false);
             return child.transform;
@@ -81,9 +84,9 @@ namespace UnityEngine
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) return Activator.CreateInstance(ft);
             if (ft == typeof(string)) return "";
             if (depth >= MaxDepth || f.IsDefined(typeof(HideInInspector), true)) return null;
-            if (ft == typeof(GameObject)) return MakeChild(go.transform, f.Name).gameObject;
-            if (ft == typeof(Transform)) return MakeChild(go.transform, f.Name);
-            if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract) return MakeChild(go.transform, f.Name).gameObject.GetComponent(ft);
+            if (ft == typeof(GameObject)) return FieldChild(go, f.Name, depth).gameObject;
+            if (ft == typeof(Transform)) return FieldChild(go, f.Name, depth);
+            if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract) return FieldChild(go, f.Name, depth).gameObject.GetComponent(ft);
             if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false)
                 && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
@@ -92,6 +95,13 @@ namespace UnityEngine
                 return inner;
             }
             return null;
+        }
+
+        static Transform FieldChild(GameObject go, string name, int depth)
+        {
+            Transform child = MakeChild(go.transform, name);
+            child.gameObject.placeholderDepth = depth + 1;
+            return child;
         }
 
         // A blank asset of a type that isn't a GameObject or component (a texture, a clip): its plain constructor.
