@@ -1,4 +1,5 @@
-// Stand-in for the engine's Animator: keeps its state; each state plays for one second of simulated time.
+// Stand-in for the engine's Animator: keeps its state; each state plays for one second of simulated time and
+// fires the events of its clip (the controller's clip named as the state) at their times.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,6 +19,9 @@ namespace UnityEngine
         float elapsed;
         bool wasRunning;
 
+        // The controller a designer set, with the clips of its states.
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
         static Animator()
         {
             EngineLoop.BeforeFrame += TickAll;
@@ -36,7 +40,27 @@ namespace UnityEngine
                 bool running = a.enabledRaw && a.gameObject != null && a.gameObject.activeInHierarchy;
                 if (running && !a.wasRunning) a.elapsed = 0f;
                 a.wasRunning = running;
-                if (running) a.elapsed += deltaTime;
+                if (!running) continue;
+                float from = a.elapsed;
+                a.elapsed += deltaTime;
+                a.FireEvents(from, a.elapsed);
+            }
+        }
+
+        // The events of the state's clip whose time falls in [from, to), sent to the object's scripts as the engine does.
+        void FireEvents(float from, float to)
+        {
+            if (runtimeAnimatorController == null) return;
+            string playing = state;
+            foreach (AnimationClip clip in runtimeAnimatorController.animationClips)
+            {
+                if (clip.name != playing) continue;
+                foreach (AnimationEvent e in clip.events)
+                {
+                    if (e.time < from || e.time >= to) continue;
+                    gameObject.Deliver(e.functionName, e);
+                    if (destroyed || state != playing || !gameObject.activeInHierarchy) return;
+                }
             }
         }
 
@@ -52,5 +76,17 @@ namespace UnityEngine
         {
             return new AnimatorStateInfo { time = elapsed };
         }
+    }
+
+    // A designer's animation clip: here only its name (the state that plays it) and its events.
+    public class AnimationClip : Object
+    {
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    // A designer's animator controller: the clips of its states.
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 }
