@@ -208,6 +208,20 @@ public static class Player
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[3], true));
                 break;
+            case "type":
+            {
+                // The text is in quotes at the end of the line ("" for none); the path is before it.
+                string rest = string.Join(" ", w, 3, w.Length - 3);
+                int quote = rest.IndexOf('"');
+                string path = rest.Substring(0, quote).TrimEnd();
+                string text = rest.Substring(quote + 1).TrimEnd('"');
+                GameObject go = GameObject.Find(path);
+                UIInput input = go == null ? null : go.GetComponent<UIInput>();
+                if (input == null) { Console.WriteLine("[Player] type: no active input " + path); break; }
+                input.value = text;
+                input.Submit();
+                break;
+            }
             case "call":
             {
                 // The path is the words between the action and the last one, COMPONENT.METHOD.

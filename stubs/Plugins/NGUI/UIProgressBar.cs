@@ -40,6 +40,20 @@ public class UIInput : MonoBehaviour
     public string defaultText = "";
 
     public string value { get { return mValue; } set { mValue = value ?? ""; } }
+
+    /// <summary>The input that is submitting, while its onSubmit runs.</summary>
+    public static UIInput current;
+
+    public List<EventDelegate> onSubmit = new List<EventDelegate>();
+
+    /// <summary>Submits the text (the keyboard's Enter): runs onSubmit with this input as current.</summary>
+    public void Submit()
+    {
+        if (!NGUITools.GetActive(this) || current != null) return;
+        current = this;
+        EventDelegate.Execute(onSubmit);
+        current = null;
+    }
 }
 
 public class UIPopupList : MonoBehaviour
