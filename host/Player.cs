@@ -222,6 +222,10 @@ public static class Player
                 input.Submit();
                 break;
             }
+            case "pause":
+                // The app goes to the background (true) or comes back (false).
+                EngineLoop.SendToAll("OnApplicationPause", bool.Parse(w[3]));
+                break;
             case "call":
             {
                 // The path is the words between the action and the last one, COMPONENT.METHOD.

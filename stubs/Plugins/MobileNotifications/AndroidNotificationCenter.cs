@@ -34,6 +34,11 @@ namespace Unity.Notifications.Android
         static readonly SortedDictionary<int, KeyValuePair<string, AndroidNotification>> scheduled = new SortedDictionary<int, KeyValuePair<string, AndroidNotification>>();
         static int lastId;
 
+        /// <summary>
+        /// The notifications kept (not cancelled), by id, with their channel.
+        /// </summary>
+        public static IReadOnlyDictionary<int, KeyValuePair<string, AndroidNotification>> Scheduled { get { return scheduled; } }
+
         public static void RegisterNotificationChannel(AndroidNotificationChannel channel)
         {
             channels[channel.Id] = channel;
