@@ -17,6 +17,7 @@ public class PlayerOptions
     public int Seed;
     public string InputFile;
     public bool Dump;
+    public string DataFolder;
 
     public static PlayerOptions Parse(string[] args)
     {
@@ -32,6 +33,7 @@ public class PlayerOptions
                 case "--seed": o.Seed = int.Parse(Value(args, ref i), CultureInfo.InvariantCulture); break;
                 case "--input": o.InputFile = Value(args, ref i); break;
                 case "--dump": o.Dump = true; break;
+                case "--data": o.DataFolder = Value(args, ref i); break;
                 default: throw new ArgumentException("unknown option " + a);
             }
         }
@@ -85,9 +87,9 @@ public static class Player
     // Sets up the engine, the scenes and the server and loads the first scene (it builds on the first frame).
     public static void Boot(PlayerOptions options)
     {
-        // Application's data folders go to a fresh temporary folder.
-        madeFolder = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
-        Application.SetDataFolder(madeFolder);
+        // Application's data folders go to the --data folder, kept for the next start, else to a fresh temporary folder.
+        madeFolder = options.DataFolder == null ? Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N")) : null;
+        Application.SetDataFolder(madeFolder ?? Path.GetFullPath(options.DataFolder));
         UnityEngine.Random.InitState(options.Seed);
         elapsed = 0f;
         releaseMouse = false;

@@ -16,6 +16,8 @@ public abstract class PlayerRun : IDisposable
 {
     protected readonly List<string> scenes = new List<string>();
     protected ApiServer server;
+    // The Player's data folder (--data), kept from one start to the next; none: a fresh one per start.
+    protected string dataFolder;
 
     // Starts the Player as its command line does, signed in as the stand-in's player; with a
     // change to the server's data, against a server started on that data.
@@ -23,7 +25,7 @@ public abstract class PlayerRun : IDisposable
     {
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
-        PlayerOptions options = new PlayerOptions { Seed = seed };
+        PlayerOptions options = new PlayerOptions { Seed = seed, DataFolder = dataFolder };
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
         if (dataPath != null)
         {
@@ -36,6 +38,8 @@ public abstract class PlayerRun : IDisposable
             }));
             options.Server = server.Url;
         }
+        // A test of the engine alone may have left its objects: the Player starts on a fresh engine, as a process does.
+        EngineLoop.Reset();
         USceneManager.sceneLoaded += OnSceneLoaded;
         Player.Boot(options);
     }

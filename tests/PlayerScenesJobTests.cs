@@ -1,14 +1,49 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using LitJson;
 using Unity.Notifications.Android;
 using UnityEngine;
 using Xunit;
+using Zenletia.Support;
 
 /// <summary>
-/// What the Player does as the engine's player would beyond one run from its start: the app paused and resumed.
+/// What the Player does as the engine's player would beyond one run from its start: a second start on the
+/// data the first one kept, the app paused and resumed.
 /// </summary>
 [Collection("engine")]
 public class PlayerScenesJobTests : PlayerRun
 {
+    [Fact]
+    public void ASecondStartOnTheKeptDataDownloadsNoBundleAndSendsTheUnsentResultAgain()
+    {
+        dataFolder = Path.Combine(Path.GetTempPath(), "player-kept-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            // The first start plays stage 1, whose save the server refuses: the result stays on the device.
+            Start("stage.txt", "calls|/api/game/save|code", new JsonData(900));
+            Assert.True(Player.RunUntil(() => scenes.Count == 8 && ActiveScene() == "World", 80f));
+            Assert.DoesNotContain("savedResults", JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"].Keys);
+            string bundle = Path.Combine(Application.persistentDataPath, "zenletia", SharedData.instance.assetBundleInfos[0].bundleName + ".unity3d");
+            DateTime downloaded = File.GetLastWriteTimeUtc(bundle);
+            Dispose();
+            server = null;
+            scenes.Clear();
+
+            Start("intro.txt");
+            Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+            // No bundle was downloaded again; the kept result reached the server before the World.
+            Assert.Equal(downloaded, File.GetLastWriteTimeUtc(bundle));
+            JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
+            Assert.Equal("true", saved["cleared"].ToString().ToLower());
+        }
+        finally
+        {
+            Dispose();
+            Directory.Delete(dataFolder, true);
+        }
+    }
+
     [Fact]
     public void PauseInAStagePausesTheGameAndKeepsTheHeartsNotificationUntilTheResume()
     {
