@@ -208,8 +208,12 @@ public static class Player
                 break;
             }
             case "key":
-                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), w[3], true));
+            {
+                KeyCode key;
+                if (!Enum.TryParse(w[3], true, out key)) { Console.WriteLine("[Player] key: no key " + w[3]); break; }
+                Input.PressKey(key);
                 break;
+            }
             case "type":
             {
                 // The text is in quotes at the end of the line ("" for none); the path is before it.
