@@ -1,4 +1,4 @@
-// Stand-in for the AppsFlyer attribution SDK: keeps its settings and the events the game tracks; nothing is sent.
+// Stand-in for the AppsFlyer attribution SDK: keeps its settings and the events the game tracks (a log line each); nothing is sent.
 using System.Collections.Generic;
 
 public class AppsFlyer
@@ -30,5 +30,6 @@ public class AppsFlyer
     public static void trackRichEvent(string eventName, Dictionary<string, string> eventValues)
     {
         TrackedEvents.Add(new KeyValuePair<string, Dictionary<string, string>>(eventName, new Dictionary<string, string>(eventValues)));
+        UnityEngine.Debug.Log("[AppsFlyer] event " + eventName + " " + string.Join(", ", eventValues));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Growthy analytics SDK: keeps its started state, login user and the events queued and flushed; nothing is sent.
+// Stand-in for the Growthy analytics SDK: keeps its started state, login user and the events queued (a log line each) and flushed; nothing is sent.
 using System.Collections.Generic;
 
 namespace Growthy
@@ -54,11 +54,13 @@ namespace Growthy
         public static void trackSequentialEvent(string seqValue, string seqName)
         {
             PendingEvents.Add(new KeyValuePair<string, string>(seqName, seqValue));
+            UnityEngine.Debug.Log("[Growthy] event " + seqName + " " + seqValue);
         }
 
         public static void trackCustomEvent(string json, string category)
         {
             PendingEvents.Add(new KeyValuePair<string, string>(category, json));
+            UnityEngine.Debug.Log("[Growthy] event " + category + " " + json);
         }
 
         public static void flushAllEvents()

@@ -1,4 +1,4 @@
-// Stand-in for the analytics SDK's Android bridge (RuntimeJNI): keeps the session state, user id and purchase events; nothing is sent.
+// Stand-in for the analytics SDK's Android bridge (RuntimeJNI): keeps the session state, user id and purchase events (a log line each); nothing is sent.
 using System.Collections.Generic;
 
 public static class RuntimeJNI
@@ -35,5 +35,6 @@ public static class RuntimeJNI
     public static void purchaseEvent(string itemName, int quantity, double usd, double mmk)
     {
         PurchaseEvents.Add(new KeyValuePair<string, double[]>(itemName, new double[] { quantity, usd, mmk }));
+        UnityEngine.Debug.Log("[KDDI] purchase " + itemName + " x" + quantity + " usd " + usd + " mmk " + mmk);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the mobile-notifications package: channels and scheduled notifications are kept; nothing is shown.
+// Stand-in for the mobile-notifications package: channels and scheduled notifications are kept (a log line each); nothing is shown.
 using System;
 using System.Collections.Generic;
 
@@ -51,12 +51,13 @@ namespace Unity.Notifications.Android
         {
             int id = ++lastId;
             scheduled[id] = new KeyValuePair<string, AndroidNotification>(channelId, notification);
+            UnityEngine.Debug.Log("[Notifications] #" + id + " on " + channelId + " at " + notification.FireTime.ToString("yyyy-MM-dd HH:mm", System.Globalization.CultureInfo.InvariantCulture) + ": " + notification.Text);
             return id;
         }
 
         public static void CancelNotification(int id)
         {
-            scheduled.Remove(id);
+            if (scheduled.Remove(id)) UnityEngine.Debug.Log("[Notifications] #" + id + " cancelled");
         }
     }
 }
