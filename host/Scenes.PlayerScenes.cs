@@ -1,11 +1,41 @@
-// The Player's own scenes and the prefabs whose designer-made parts the engine stand-in plays (animation clips' events).
+// The Player's own scenes (the developer scene BundleList) and the prefabs whose designer-made parts the engine
+// stand-in plays (animation clips' events).
 using UnityEngine;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public static partial class Scenes
 {
     static partial void RegisterPlayerScenes()
     {
         Placeholder.PrefabContents["IngameChestBossBonusLayer"] = ChestBossBonus;
+        USceneManager.RegisterScene("BundleList", BundleList);
+    }
+
+    // The developer scene "BundleList": the UI root with the BundleListUI (its labels, row template, scroll view
+    // and grid made as it asks), its three options off (bundles loaded only, kept, no instances) and its buttons.
+    static void BundleList()
+    {
+        GameObject root = Child(null, "UI Root");
+        root.AddComponent<UIRoot>();
+        GameObject camera = Child(root, "Camera");
+        camera.AddComponent<Camera>().orthographicSize = 1f;
+        camera.AddComponent<UICamera>();
+        GameObject list = Child(root, "BundleList");
+        BundleListUI ui = list.AddComponent<BundleListUI>();
+        foreach (UIToggledObjects option in new[] { ui.loadAllAssetsOptionUI, ui.unloadBundleOptionUI, ui.createInstancesOptionUI })
+        {
+            GameObject on = Child(option.gameObject, "On");
+            on.SetActive(false);
+            option.activate.Add(on);
+        }
+        // A row is a button: its click loads or unloads its bundle.
+        ui.bundleEntityReferenceUI.gameObject.AddComponent<BoxCollider>().size = new Vector3(600f, 60f, 0f);
+        foreach (string method in new[] { "OnLoadAll", "OnUnloadAll", "OnCheckLoadTime" })
+        {
+            GameObject button = Child(list, method.Substring(2));
+            Button(button, method, new Vector3(200f, 80f, 0f));
+            button.GetComponent<UIButtonMessage>().target = list;
+        }
     }
 
     // The clip events a designer set on an animator: each state's clip calls AnimationTrigger (the
