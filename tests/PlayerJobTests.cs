@@ -97,8 +97,8 @@ public class PlayerJobTests : PlayerRun
         Zenletia.Game.GameManager game = BoardController.instance.GameManager;
         Assert.True(game.isCleared);
         Assert.Equal(3, game.usedItems.Count);
-        // The score counts up to the server's answer.
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultClearLayer/score") == "1,000", 10f));
+        // The score counts up to the server's answer, computed from the play (8 pairs, a five-combo, 39 seconds left).
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultClearLayer/score") == "1,690", 10f));
 
         // The result went to the server with its checksum.
         JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
@@ -107,9 +107,10 @@ public class PlayerJobTests : PlayerRun
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 15f));
         Assert.Equal(new[] { "CI", "Intro", "Loading", "World", "Loading", "Ingame", "Loading", "World" }, scenes);
-        // The server counts stage 1 cleared with its answered grade and opens stage 2; the World shows that grade.
+        // The server counts stage 1 cleared with its computed grade (39 seconds left: 2 of the time grades 40, 30, 20)
+        // and opens stage 2; the World shows that grade.
         JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
-        Assert.Equal(new[] { 1, 2 }, new[] { (int)player["clearGrades"][0], (int)player["user"]["activeStage"] });
+        Assert.Equal(new[] { 2, 2 }, new[] { (int)player["clearGrades"][0], (int)player["user"]["activeStage"] });
         Assert.True(Player.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Zenletia.World.StageGate>(),
             g => g.stageNum == 1 && g.grades != null && g.grades.activeSelf && g.grades.transform.GetChild(0).gameObject.activeSelf), 5f));
     }

@@ -1,0 +1,110 @@
+// Stand-in for the game server's stage rules: a saved result's score, grade and clear coins, and the time extensions' price.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+    public partial class ApiServer
+    {
+        // What a removed pair, a five-combo and a second left on the clock add to the score.
+        private const int ScorePerPair = 100;
+        private const int ScorePerFiveCombo = 500;
+        private const int ScorePerSecond = 10;
+        // The coins a clear earns for each grade it reaches.
+        private const int CoinPerGrade = 10;
+
+        /// <summary>
+        /// The result of a played stage: the score from the pairs removed, the five-combos and the
+        /// seconds left; the grade (cleared only) counts the stage's time grades that the seconds left
+        /// still reach, one at least; the clear coins follow the grade and go to the user's coins.
+        /// The next stage opens on the first clear of the user's active stage. The "clear" step
+        /// then counts the stage with this grade.
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool SaveGame(Dictionary<string, string> param, JsonData result)
+        {
+            bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+            int stage = int.Parse(param["stageNum"]);
+            int remain = cleared ? IntParam(param, "remainSeconds") : 0;
+            int grade = 0;
+            if (cleared && Data["stages"].ContainsKey(stage.ToString()))
+            {
+                JsonData timeGrade = Data["stages"][stage.ToString()]["playMap"]["timeGrade"];
+                for (int i = 0; i < timeGrade.Count; i++)
+                {
+                    if (remain >= (int)Number(timeGrade[i]))
+                    {
+                        grade++;
+                    }
+                }
+            }
+            if (cleared)
+            {
+                grade = Math.Max(1, grade);
+            }
+            JsonData user = State["user"];
+            JsonData gameResult = result["gameResult"];
+            gameResult["score"] = IntParam(param, "clearedBlockPairCount") * ScorePerPair + IntParam(param, "fiveComboCount") * ScorePerFiveCombo + remain * ScorePerSecond;
+            gameResult["clearGrade"] = grade;
+            gameResult["clearCoin"] = grade * CoinPerGrade;
+            gameResult["nextStageOpen"] = cleared && stage >= (int)Number(user["activeStage"]);
+            Change("1", grade * CoinPerGrade);
+            return grade > 0;
+        }
+
+        /// <summary>
+        /// Ten more seconds: a 10-second coupon of the user's if any, else the product's price in diamonds.
+        /// </summary>
+        [Rule("/api/game/extend/time10")]
+        private bool ExtendTime10(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime(10, "timeExtend10Coupon");
+        }
+
+        /// <summary>
+        /// Twenty more seconds: a 20-second coupon of the user's if any, else the product's price in diamonds.
+        /// </summary>
+        [Rule("/api/game/extend/time20")]
+        private bool ExtendTime20(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime(11, "timeExtend20Coupon");
+        }
+
+        /// <summary>
+        /// Takes a coupon, or the price of the time extension product of this goods type that the
+        /// game start offered; too few diamonds are refused (LACK_OF_DIAMOND).
+        /// </summary>
+        private bool ExtendTime(int goodsType, string coupon)
+        {
+            JsonData user = State["user"];
+            if (user.ContainsKey(coupon) && (int)Number(user[coupon]) > 0)
+            {
+                user[coupon] = (int)Number(user[coupon]) - 1;
+                return true;
+            }
+            JsonData products = Data["calls"]["/api/game/start"]["reply"]["timeExtendProducts"];
+            for (int i = 0; i < products.Count; i++)
+            {
+                if ((int)Number(products[i]["goodsType"]) != goodsType)
+                {
+                    continue;
+                }
+                int price = (int)Number(products[i]["salePrice"]);
+                if ((int)Number(user["totalDiamond"]) < price)
+                {
+                    throw new Refusal(909, "lack of diamond");
+                }
+                Change((string)Data["prices"][products[i]["purchaseMethod"].ToString()], -price);
+                return true;
+            }
+            throw new Refusal(922, "no such product");
+        }
+
+        private static int IntParam(Dictionary<string, string> param, string name)
+        {
+            int value;
+            return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
+        }
+    }
+}
