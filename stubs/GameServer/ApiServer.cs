@@ -402,6 +402,11 @@ namespace GameServer
             JsonData player = data["player"];
             JsonData user = player["user"];
             int stage = int.Parse(stageNum);
+            // The quest world's stages (10001 on), the grand prix's and the magic tower's count in their own state (Worlds.cs).
+            if (stage > 10000)
+            {
+                return;
+            }
             if (!player.ContainsKey("clearGrades"))
             {
                 player["clearGrades"] = new JsonData();

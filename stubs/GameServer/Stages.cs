@@ -50,6 +50,8 @@ namespace GameServer
             gameResult["clearCoin"] = grade * CoinPerGrade;
             gameResult["nextStageOpen"] = cleared && stage >= (int)Number(user["activeStage"]);
             Change("1", grade * CoinPerGrade);
+            // The stages of the worlds beside the map count in their own state (Worlds.cs).
+            SaveWorldStage(stage, grade, param, result);
             return grade > 0;
         }
 

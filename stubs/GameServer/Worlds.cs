@@ -1,0 +1,93 @@
+// Stand-in for the game server's rules of the worlds beside the map: the magic tower's floors and rewards.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+    public partial class ApiServer
+    {
+        // The stage numbers of the magic tower's floors follow this one (floor 1 is 60001).
+        private const int MagicTowerStageBase = 60000;
+        // The floors of one area of the tower, whose last floor's clear earns the area's rewards.
+        private const int MagicTowerFloorsPerArea = 3;
+
+        /// <summary>
+        /// The magic tower from the player's state: its floors, the grades of the floors cleared, the areas'
+        /// rewards, whether this is the first visit (only the first answer says so) and the time left; it is
+        /// all cleared when every floor is.
+        /// </summary>
+        [Rule("/api/magictower")]
+        private bool MagicTower(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData tower = State["magicTower"];
+            result["magicTower"] = Copy(tower);
+            result["magicTowerAllClear"] = tower["clearGrades"].Count >= (int)Number(tower["stageCount"]);
+            if (!(bool)tower["firstVisit"])
+            {
+                return false;
+            }
+            tower["firstVisit"] = false;
+            return true;
+        }
+
+        /// <summary>
+        /// A saved stage of the worlds beside the map (from Stages' save rule, with the grade it computed).
+        /// A magic tower floor cleared for the first time is the next floor: its grade is kept and the floor
+        /// after it opens; the clear of an area's last floor earns that area's rewards, the clear of the
+        /// tower's last floor its final rewards too, and both reach the user's goods.
+        /// </summary>
+        private void SaveWorldStage(int stage, int grade, Dictionary<string, string> param, JsonData result)
+        {
+            if (stage <= MagicTowerStageBase)
+            {
+                return;
+            }
+            JsonData tower = State["magicTower"];
+            JsonData grades = tower["clearGrades"];
+            int floor = stage - MagicTowerStageBase;
+            bool firstClear = grade > 0 && floor == grades.Count + 1;
+            JsonData gameResult = result["gameResult"];
+            gameResult["nextStageOpen"] = firstClear && floor < (int)Number(tower["stageCount"]);
+            if (grade > 0 && floor <= grades.Count)
+            {
+                grades[floor - 1] = Math.Max((int)Number(grades[floor - 1]), grade);
+            }
+            if (!firstClear)
+            {
+                return;
+            }
+            grades.Add(grade);
+            if (floor % MagicTowerFloorsPerArea == 0)
+            {
+                gameResult["magicTowerArenaRewards"] = Rewards(tower["areaRewards"][floor / MagicTowerFloorsPerArea - 1]);
+            }
+            if (floor == (int)Number(tower["stageCount"]))
+            {
+                gameResult["magicTowerFinalRewards"] = Rewards(tower["finalRewards"]);
+            }
+        }
+
+        /// <summary>
+        /// Gives the user a list of rewards (goodsType, amount) and answers a copy of it.
+        /// </summary>
+        private JsonData Rewards(JsonData rewards)
+        {
+            foreach (JsonData reward in rewards)
+            {
+                Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+            }
+            return Copy(rewards);
+        }
+
+        /// <summary>
+        /// A copy of a part of the state, as it is now (JsonData.ToJson() keeps the text of its first call).
+        /// </summary>
+        private static JsonData Copy(JsonData value)
+        {
+            JsonWriter writer = new JsonWriter();
+            value.ToJson(writer);
+            return JsonMapper.ToObject(writer.ToString());
+        }
+    }
+}

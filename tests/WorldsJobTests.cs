@@ -1,0 +1,53 @@
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Zenletia.Support;
+
+/// <summary>
+/// The worlds beside the map from the Player's start: the magic tower.
+/// </summary>
+[Collection("engine")]
+public class WorldsJobTests : PlayerRun
+{
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+    }
+
+    [Fact]
+    public void MagicTowerFloorClearCountsInTheTowerAndEarnsItsAreaRewards()
+    {
+        Start("magictower.txt", seed: 0);
+
+        // The tower from the server's state: floors 1 and 2 cleared, floor 3 open, floor 4 locked.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "MagicTower", 25f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 22.5f, 5f));
+        Assert.Equal("4", Label("UI Root/Tower/Areas/Area2/Floor1/_stageLabel"));
+        Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area2/Floor1/_lock"));
+        Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_open"));
+        // The tap on the locked floor 4 opened nothing.
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
+
+        // Floor 3 plays as stage 60003 and, cleared, counts in the tower: back there its area's rewards show,
+        // floor 3 is cleared and floor 4 open.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 15f));
+        Assert.Equal(60003, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MagicTowerResultRewardLayer") != null, 45f));
+        Assert.Equal("MagicTower", ActiveScene());
+        Assert.Equal("X100", Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Tower/Areas/Area2/Floor1/_open") != null, 2f));
+        Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_clear"));
+        Assert.Null(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_open"));
+
+        // The server kept floor 3's grade (2: 39 seconds left of 40, 30, 20) and gave the clear's 20 coins and
+        // the area's 100 coins and hint.
+        JsonData kept = Kept();
+        Assert.Equal(3, kept["magicTower"]["clearGrades"].Count);
+        Assert.Equal(2, (int)kept["magicTower"]["clearGrades"][2]);
+        Assert.Equal(1120, (int)kept["user"]["totalCoin"]);
+        Assert.Equal(4, (int)kept["user"]["hintItem"]);
+        // The map's own stages are not touched.
+        Assert.Equal(0, kept["clearGrades"].Count);
+    }
+}
