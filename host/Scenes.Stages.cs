@@ -14,6 +14,12 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Item/1/Item2", "SelectItem2");
             LayerButton(prefab, "Body/Item/3/Item1", "SelectItem1");
         };
+        // The episode's entry: its close button.
+        Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.EpisodeLayer>();
+            LayerButton(prefab, "background/close", "Close");
+        };
         // The popup: its OK and Cancel buttons.
         Placeholder.PrefabContents["PopupLayer"] = prefab =>
         {

@@ -1,4 +1,4 @@
-// Stand-in for the game server's stage rules: a saved result's score, grade and clear coins, and the time extensions' price.
+// Stand-in for the game server's stage rules: a saved result's score, grade and clear coins, the time extensions' price, the normal episode's progress.
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -59,7 +59,7 @@ namespace GameServer
         [Rule("/api/game/extend/time10")]
         private bool ExtendTime10(Dictionary<string, string> param, JsonData result)
         {
-            return ExtendTime(10, "timeExtend10Coupon");
+            return ExtendTime("time10", "timeExtend10Coupon");
         }
 
         /// <summary>
@@ -68,14 +68,14 @@ namespace GameServer
         [Rule("/api/game/extend/time20")]
         private bool ExtendTime20(Dictionary<string, string> param, JsonData result)
         {
-            return ExtendTime(11, "timeExtend20Coupon");
+            return ExtendTime("time20", "timeExtend20Coupon");
         }
 
         /// <summary>
-        /// Takes a coupon, or the price of the time extension product of this goods type that the
-        /// game start offered; too few diamonds are refused (LACK_OF_DIAMOND).
+        /// Takes a coupon, or the price of the time extension product (by its id) that the game start
+        /// offered; too few diamonds are refused (LACK_OF_DIAMOND).
         /// </summary>
-        private bool ExtendTime(int goodsType, string coupon)
+        private bool ExtendTime(string productId, string coupon)
         {
             JsonData user = State["user"];
             if (user.ContainsKey(coupon) && (int)Number(user[coupon]) > 0)
@@ -86,7 +86,7 @@ namespace GameServer
             JsonData products = Data["calls"]["/api/game/start"]["reply"]["timeExtendProducts"];
             for (int i = 0; i < products.Count; i++)
             {
-                if ((int)Number(products[i]["goodsType"]) != goodsType)
+                if ((string)products[i]["productId"] != productId)
                 {
                     continue;
                 }
@@ -99,6 +99,22 @@ namespace GameServer
                 return true;
             }
             throw new Refusal(922, "no such product");
+        }
+
+        /// <summary>
+        /// The normal episode that the World names, complete once the user has cleared its last stage;
+        /// the stage of it the user plays next is the active stage while that lies in the episode.
+        /// </summary>
+        [Rule("/api/episode/normal")]
+        private bool EpisodeNormal(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData episode = Data["calls"]["/api/world"]["reply"]["normalEpisode"];
+            JsonData user = State["user"];
+            int active = (int)Number(user["activeStage"]);
+            result["normalEpisode"] = episode;
+            result["isEpisodeComplete"] = (int)Number(user["maxClearedStage"]) >= (int)Number(episode["endStageNum"]);
+            result["nextNormalEpisodeStage"] = active >= (int)Number(episode["startStageNum"]) && active <= (int)Number(episode["endStageNum"]) ? active : 0;
+            return false;
         }
 
         private static int IntParam(Dictionary<string, string> param, string name)
