@@ -8,7 +8,9 @@ public static partial class Scenes
 {
     static partial void RegisterWorlds()
     {
+        USceneManager.RegisterScene("QuestWorld", QuestWorld);
         USceneManager.RegisterScene("MagicTower", MagicTower);
+        Placeholder.PrefabContents["StageGate"] = WorldStageGate;
         // The tower's reward layer: the tower's manager it tells to open the next area arrives with its
         // parameters (the layer holds none of its own).
         Placeholder.PrefabContents["MagicTowerResultRewardLayer"] = prefab =>
@@ -16,6 +18,80 @@ public static partial class Scenes
             MagicTowerResultRewardLayer layer = prefab.AddComponent<MagicTowerResultRewardLayer>();
             Replace(ref layer._nextStageItem, null);
         };
+    }
+
+    // The quest world's stages, and its map's background parts.
+    const int QuestStages = 15;
+    const int QuestBackgrounds = 5;
+
+    // QuestWorld: the UI root holds the QuestWorldManager (its Awake loads the menu, with the QuestWorldMenuManager)
+    // and the map: the scroll panel with the stages' places (StagePanel/0 to 14, from the bottom up), the
+    // backgrounds, the bear, the reward and clear animations; the map objects (the quest map's own, Normal and
+    // Collabo per CollaboSetterForQuestWorld); the cut scene and the dim over the start.
+    static void QuestWorld()
+    {
+        Persistent();
+        GameObject root = UiRoot();
+        root.AddComponent<CoinManager>();
+        GameObject map = Child(root, "WorldMap");
+        GameObject panel = Child(map, "WorldPanel");
+        panel.AddComponent<UIPanel>();
+        panel.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        GameObject world = Child(panel, "World");
+        GameObject stagePanel = Child(world, "StagePanel");
+        for (int i = 0; i < QuestStages; i++)
+            Child(stagePanel, i.ToString()).transform.localPosition = new Vector3(i % 2 == 0 ? -150f : 150f, -540f + 160f * i, 0f);
+        GameObject background = Child(world, "Background");
+        for (int i = 1; i <= QuestBackgrounds; i++) Child(background, i.ToString()).AddComponent<UITexture>();
+        Child(panel, "Bear");
+        // The quest world's clear and a stage's clear reward: each shows one of its animations, a tap on which
+        // closes the panel and goes on.
+        GameObject clear = Child(panel, "Clear");
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardPetAnimation>(clear, "Pet").clear, clear);
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardCostumeAnimation>(clear, "Costume").clear, clear);
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardBoxAnimation>(clear, "RandomBox").clear, clear);
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardItemAnimation>(clear, "Item").clear, clear);
+        GameObject stageClear = Child(panel, "StageClearReward");
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardPetAnimation>(stageClear, "Pet").clear, stageClear);
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardCostumeAnimation>(stageClear, "Costume").clear, stageClear);
+        Replace(ref RewardAnimation<Zenletia.Quest.RewardItemAnimation>(stageClear, "Item").clear, stageClear);
+        clear.SetActive(false);
+        stageClear.SetActive(false);
+        GameObject objects = Child(map, "WorldmapObjects");
+        Child(objects, "1").AddComponent<Zenletia.Collabo.CollaboSetterForQuestWorld>();
+        objects.transform.Find("1").gameObject.SetActive(false);
+        Child(root, "CutScene").AddComponent<Zenletia.Quest.CutSceneAnimation>();
+        Child(Child(root, "InitDim"), "Dim").AddComponent<UISprite>().gameObject.AddComponent<TweenAlpha>().to = 0f;
+        root.AddComponent<Zenletia.Quest.QuestWorldManager>();
+    }
+
+    // A reward animation of the quest world, shown when its reward comes; a tap closes it.
+    static T RewardAnimation<T>(GameObject panel, string name) where T : MonoBehaviour
+    {
+        GameObject go = Child(panel, name);
+        T animation = go.AddComponent<T>();
+        Button(go, "Close", new Vector3(400f, 400f, 0f));
+        go.SetActive(false);
+        return animation;
+    }
+
+    // The stage gate of the quest world and the grand prix: the gate's background and picture (Normal and Collabo
+    // for the map kinds), its number, its grade marks (three grades; the grand prix's four ranks) and a tap that
+    // opens its stage.
+    static void WorldStageGate(GameObject prefab)
+    {
+        foreach (string part in new[] { "Background", "Gate" })
+        {
+            GameObject go = Child(prefab, part);
+            go.AddComponent<UISprite>();
+            Child(go, "Normal").AddComponent<UISprite>();
+            Child(go, "Collabo").AddComponent<UISprite>();
+        }
+        Child(prefab, "Num").AddComponent<UILabel>();
+        Zenletia.World.StageGate gate = prefab.AddComponent<Zenletia.World.StageGate>();
+        gate.grades = Child(prefab, "Grade");
+        for (int i = 1; i <= 4; i++) Child(gate.grades, i.ToString()).AddComponent<UISprite>();
+        Button(prefab, "ShowStage", new Vector3(120f, 120f, 0f));
     }
 
     // The tower's floors per area (a page of the scroll) and the areas the scroll keeps at once.

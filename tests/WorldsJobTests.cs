@@ -5,7 +5,7 @@ using Xunit;
 using Zenletia.Support;
 
 /// <summary>
-/// The worlds beside the map from the Player's start: the magic tower.
+/// The worlds beside the map from the Player's start: the quest world and the magic tower.
 /// </summary>
 [Collection("engine")]
 public class WorldsJobTests : PlayerRun
@@ -13,6 +13,34 @@ public class WorldsJobTests : PlayerRun
     static JsonData Kept()
     {
         return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+    }
+
+    [Fact]
+    public void QuestWorldStageClearMovesTheQuestWorldOnWithItsReward()
+    {
+        Start("questworld.txt", seed: 0);
+
+        // The quest world from the server's state: stage 1 cleared, stage 2 open; the tap on the closed stage 3
+        // opened nothing.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "QuestWorld", 25f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 23.5f, 5f));
+        Assert.Equal("2", Label("UI Root/WorldMap/WorldPanel/World/StagePanel/1/StageGate/Num"));
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
+
+        // Stage 2 plays as stage 10002; back in the quest world its clear reward shows, and its tap sends the bear
+        // to stage 3, whose info opens.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 15f));
+        Assert.Equal(10002, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => ActiveScene() == "QuestWorld", 40f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/WorldMap/WorldPanel/StageClearReward/Item/Amount") == "x50", 3f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/StageInfoLayer/stageNum") == "3", 10f));
+        Assert.Equal(10003, SharedData.instance.stage);
+
+        // The server kept stage 2's grade and gave the clear's 20 coins and the reward's 50.
+        JsonData kept = Kept();
+        Assert.Equal(2, kept["questWorld"]["clearGrades"].Count);
+        Assert.Equal(1070, (int)kept["user"]["totalCoin"]);
+        Assert.Equal(0, kept["clearGrades"].Count);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for the game server's rules of the worlds beside the map: the magic tower's floors and rewards.
+// Stand-in for the game server's rules of the worlds beside the map: the quest world's progress and rewards, the magic
+// tower's floors and rewards.
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -7,10 +8,44 @@ namespace GameServer
 {
     public partial class ApiServer
     {
+        // The stage numbers of the quest world's stages follow this one (stage 1 is 10001), up to the bonus stages'.
+        private const int QuestStageBase = 10000;
+        private const int QuestStageEnd = 30000;
         // The stage numbers of the magic tower's floors follow this one (floor 1 is 60001).
         private const int MagicTowerStageBase = 60000;
         // The floors of one area of the tower, whose last floor's clear earns the area's rewards.
         private const int MagicTowerFloorsPerArea = 3;
+
+        /// <summary>
+        /// The quest world from the player's state: available while its time lasts, the grades of the stages
+        /// cleared, the stages' clear rewards; its boss stages (none); the World's events for the menu's side buttons.
+        /// </summary>
+        [Rule("/api/questworld")]
+        private bool QuestWorld(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData quest = Copy(State["questWorld"]);
+            quest["available"] = (int)Number(quest["remainSeconds"]) > 0;
+            result["questWorld"] = quest;
+            result["bossStages"] = new JsonData();
+            result["bossStages"].SetJsonType(JsonType.Object);
+            WorldEvents(result);
+            return false;
+        }
+
+        /// <summary>
+        /// The events the World's reply carries (the menu's side buttons read them on every map).
+        /// </summary>
+        private void WorldEvents(JsonData result)
+        {
+            JsonData events = Data["calls"]["/api/world"]["reply"];
+            foreach (string name in events.Keys)
+            {
+                if (!result.ContainsKey(name))
+                {
+                    result[name] = Copy(events[name]);
+                }
+            }
+        }
 
         /// <summary>
         /// The magic tower from the player's state: its floors, the grades of the floors cleared, the areas'
@@ -39,6 +74,11 @@ namespace GameServer
         /// </summary>
         private void SaveWorldStage(int stage, int grade, Dictionary<string, string> param, JsonData result)
         {
+            if (stage > QuestStageBase && stage < QuestStageEnd)
+            {
+                SaveQuestStage(stage, grade, result["gameResult"]);
+                return;
+            }
             if (stage <= MagicTowerStageBase)
             {
                 return;
@@ -69,15 +109,65 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A quest world stage cleared for the first time is the next stage: its grade is kept, the stage after
+        /// it opens and its clear reward (if the quest world has one for it) is answered and given; the first
+        /// clear of the last stage clears the quest world, whose reward is answered and given.
+        /// </summary>
+        private void SaveQuestStage(int stage, int grade, JsonData gameResult)
+        {
+            JsonData quest = State["questWorld"];
+            JsonData grades = quest["clearGrades"];
+            int num = stage - QuestStageBase;
+            bool firstClear = grade > 0 && num == grades.Count + 1;
+            bool last = num == (int)Number(quest["stageCount"]);
+            gameResult["nextStageOpen"] = firstClear && !last;
+            gameResult["questWorldFirstCleared"] = firstClear && last;
+            if (grade > 0 && num <= grades.Count)
+            {
+                grades[num - 1] = Math.Max((int)Number(grades[num - 1]), grade);
+            }
+            if (!firstClear)
+            {
+                return;
+            }
+            grades.Add(grade);
+            foreach (JsonData clearReward in quest["clearRewards"])
+            {
+                if ((int)Number(clearReward["stageNum"]) == stage)
+                {
+                    gameResult["stageClearRewardResult"] = Copy(clearReward);
+                    Give(clearReward["reward"]);
+                }
+            }
+            if (last)
+            {
+                JsonData rewardResult = new JsonData();
+                rewardResult["rewardType"] = quest["rewardType"];
+                rewardResult["reward"] = Copy(quest["reward"]);
+                gameResult["questWorldRewardResults"] = new JsonData();
+                gameResult["questWorldRewardResults"].Add(rewardResult);
+                Give(quest["reward"]);
+            }
+        }
+
+        /// <summary>
         /// Gives the user a list of rewards (goodsType, amount) and answers a copy of it.
         /// </summary>
         private JsonData Rewards(JsonData rewards)
         {
             foreach (JsonData reward in rewards)
             {
-                Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+                Give(reward);
             }
             return Copy(rewards);
+        }
+
+        /// <summary>
+        /// Gives the user one reward (goodsType, amount).
+        /// </summary>
+        private void Give(JsonData reward)
+        {
+            Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
         }
 
         /// <summary>
@@ -87,7 +177,7 @@ namespace GameServer
         {
             JsonWriter writer = new JsonWriter();
             value.ToJson(writer);
-            return JsonMapper.ToObject(writer.ToString());
+            return JsonMapper.ToObject("[" + writer.ToString() + "]")[0];
         }
     }
 }
