@@ -9,7 +9,23 @@ public static partial class Scenes
     static partial void RegisterWorlds()
     {
         USceneManager.RegisterScene("QuestWorld", QuestWorld);
+        USceneManager.RegisterScene("GrandPrix", GrandPrix);
         USceneManager.RegisterScene("MagicTower", MagicTower);
+        // Ingame holds the grand prix's race too (its header's racers, the race's result animation).
+        USceneManager.RegisterScene("Ingame", () => { Ingame(); GrandPrixRace(); });
+        // The grand prix race's result: its next and retry buttons.
+        Placeholder.PrefabContents["ResultGrandPrixLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.Game.ResultGrandPrixLayer>();
+            LayerButton(prefab, "Button/Next", "Close");
+            LayerButton(prefab, "Button/Retry", "Retry");
+        };
+        // The grand prix's join layer: its ready button joins.
+        Placeholder.PrefabContents["GrandPrixJoinLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.GrandPrixJoinLayer>();
+            LayerButton(prefab, "Body/Ready", "MoveToGrandPrix").AddComponent<Zenletia.Common.Button>();
+        };
         Placeholder.PrefabContents["StageGate"] = WorldStageGate;
         // The tower's reward layer: the tower's manager it tells to open the next area arrives with its
         // parameters (the layer holds none of its own).
@@ -65,6 +81,62 @@ public static partial class Scenes
         root.AddComponent<Zenletia.Quest.QuestWorldManager>();
     }
 
+    // The grand prix's stages and its map's background parts.
+    const int GrandPrixStages = 8;
+    const int GrandPrixBackgrounds = 4;
+
+    // GrandPrix: the UI root holds the GrandPrixManager (its Awake loads the menu, with the GrandPrixMenuManager)
+    // and the map: the scroll panel with the stages' places (StagePanel/0 to 7, from the bottom up), the
+    // backgrounds and the bear; the cut scene and the dim over the start.
+    static void GrandPrix()
+    {
+        Persistent();
+        GameObject root = UiRoot();
+        root.AddComponent<CoinManager>();
+        GameObject panel = Child(Child(root, "WorldMap"), "WorldPanel");
+        panel.AddComponent<UIPanel>();
+        panel.AddComponent<UIScrollView>().movement = UIScrollView.Movement.Vertical;
+        GameObject world = Child(panel, "World");
+        GameObject stagePanel = Child(world, "StagePanel");
+        for (int i = 0; i < GrandPrixStages; i++)
+            Child(stagePanel, i.ToString()).transform.localPosition = new Vector3(i % 2 == 0 ? -150f : 150f, -540f + 160f * i, 0f);
+        GameObject background = Child(world, "Background");
+        for (int i = 1; i <= GrandPrixBackgrounds; i++) Child(background, i.ToString()).AddComponent<UITexture>();
+        Child(panel, "Bear");
+        // The cut scene shows itself on the first visit; the dim is only for a failed start.
+        GameObject cutScene = Child(root, "CutScene");
+        cutScene.AddComponent<Zenletia.GrandPrix.GrandPrixCutSceneAnimation>();
+        // Its three racers each play their clip once, one after the other.
+        GameObject npc = Child(cutScene, "Npc");
+        for (int i = 1; i <= 3; i++)
+        {
+            GameObject racer = Child(npc, "CutSceneNpc" + i);
+            racer.AddComponent<Spine.Unity.SkeletonAnimation>().AnimationName = "animation";
+            racer.SetActive(false);
+        }
+        cutScene.SetActive(false);
+        Child(root, "InitDim").SetActive(false);
+        root.AddComponent<Zenletia.GrandPrix.GrandPrixManager>();
+    }
+
+    // The grand prix race in Ingame's header: the player's racer and the three others along the track, each
+    // a body sprite on its first running frame (the race swaps the frame number at the end of the name).
+    static void GrandPrixRace()
+    {
+        GameObject friends = GameObject.Find("UI Root").transform.Find("Header/GrandPrix/TimeBar/Friends").gameObject;
+        string[] racers = { "My", "1", "2", "3" };
+        string[] sprites = { "racer_user", "racer_npc_a", "racer_npc_b", "racer_npc_c" };
+        for (int i = 0; i < racers.Length; i++)
+        {
+            GameObject racer = Child(friends, racers[i]);
+            racer.AddComponent<TweenPosition>().enabled = false;
+            UISprite body = Child(racer, "Body").AddComponent<UISprite>();
+            body.spriteName = sprites[i] + "1";
+            body.gameObject.AddComponent<TweenPosition>().enabled = false;
+            racer.AddComponent<Zenletia.Game.GrandPrixRacer>();
+        }
+    }
+
     // A reward animation of the quest world, shown when its reward comes; a tap closes it.
     static T RewardAnimation<T>(GameObject panel, string name) where T : MonoBehaviour
     {
@@ -90,7 +162,7 @@ public static partial class Scenes
         Child(prefab, "Num").AddComponent<UILabel>();
         Zenletia.World.StageGate gate = prefab.AddComponent<Zenletia.World.StageGate>();
         gate.grades = Child(prefab, "Grade");
-        for (int i = 1; i <= 4; i++) Child(gate.grades, i.ToString()).AddComponent<UISprite>();
+        for (int i = 1; i <= 4; i++) Child(gate.grades, i.ToString()).AddComponent<UISprite>().gameObject.SetActive(false);
         Button(prefab, "ShowStage", new Vector3(120f, 120f, 0f));
     }
 

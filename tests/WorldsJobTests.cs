@@ -5,7 +5,7 @@ using Xunit;
 using Zenletia.Support;
 
 /// <summary>
-/// The worlds beside the map from the Player's start: the quest world and the magic tower.
+/// The worlds beside the map from the Player's start: the quest world, the grand prix and the magic tower.
 /// </summary>
 [Collection("engine")]
 public class WorldsJobTests : PlayerRun
@@ -41,6 +41,48 @@ public class WorldsJobTests : PlayerRun
         Assert.Equal(2, kept["questWorld"]["clearGrades"].Count);
         Assert.Equal(1070, (int)kept["user"]["totalCoin"]);
         Assert.Equal(0, kept["clearGrades"].Count);
+    }
+
+    [Fact]
+    public void GrandPrixRaceRanksThePlayerAgainstTheRacersAndMovesOn()
+    {
+        Start("grandprix.txt", seed: 0);
+
+        // The join layer's ready and the privacy popup's OK lead to the grand prix; after its cut scene the
+        // tap on the closed stage 2 opened nothing.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/GrandPrixJoinLayer") != null, 20f));
+        Assert.True(Player.RunUntil(() => ActiveScene() == "GrandPrix", 10f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 45.2f, 25f));
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
+
+        // Stage 1 plays as stage 50001; cleared in 21.98 seconds it ranks second behind racer A (the grand
+        // prix time 60 less the time grade 40), ahead of racers B and C.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 10f));
+        Assert.Equal(50001, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/1/Time") == "00:21:98", 40f));
+        Assert.Equal("Player", Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/1/Name"));
+        Assert.Equal("00:20:00", Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/0/Time"));
+        JsonData record = Kept()["grandPrix"]["clearRecords"][0];
+        Assert.Equal(2, (int)record["rank"]);
+        Assert.Equal(21.98, (double)record["clearSeconds"], 2);
+
+        // Next: back in the grand prix the bear walks to stage 2, whose info opens.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "GrandPrix", 15f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StageInfoLayer") != null, 10f));
+        Assert.Equal(50002, SharedData.instance.stage);
+        Assert.Equal("1/8", Label("UI Root/Menu/Top/MainRecord/Frame/StageClearProgress"));
+    }
+
+    [Fact]
+    public void GrandPrixJoinBelowItsLevelShowsTheRestriction()
+    {
+        // A senior grand prix (active stage 301 on) for a player on stage 1.
+        Start("grandprix.txt", "calls|/api/world|reply|grandPrix|grandPrixJoinType", new JsonData(1));
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 20.5f, 25f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24f, 5f));
+        Assert.Equal("World", ActiveScene());
     }
 
     [Fact]

@@ -1,5 +1,5 @@
-// Stand-in for the game server's rules of the worlds beside the map: the quest world's progress and rewards, the magic
-// tower's floors and rewards.
+// Stand-in for the game server's rules of the worlds beside the map: the quest world's progress and rewards, the grand
+// prix's race against its racers and its rankings, the magic tower's floors and rewards.
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -11,6 +11,9 @@ namespace GameServer
         // The stage numbers of the quest world's stages follow this one (stage 1 is 10001), up to the bonus stages'.
         private const int QuestStageBase = 10000;
         private const int QuestStageEnd = 30000;
+        // The stage numbers of the grand prix's stages follow this one (stage 1 is 50001).
+        private const int GrandPrixStageBase = 50000;
+        private const int GrandPrixStages = 8;
         // The stage numbers of the magic tower's floors follow this one (floor 1 is 60001).
         private const int MagicTowerStageBase = 60000;
         // The floors of one area of the tower, whose last floor's clear earns the area's rewards.
@@ -48,6 +51,149 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The grand prix: the event the World names, the player's clear records (stage, rank, time) with their
+        /// total, the World's events for the menu's side buttons.
+        /// </summary>
+        [Rule("/api/grandprix")]
+        private bool GrandPrix(Dictionary<string, string> param, JsonData result)
+        {
+            result["grandPrix"] = Copy(Data["calls"]["/api/world"]["reply"]["grandPrix"]);
+            result["userGrandPrix"] = UserGrandPrix();
+            result["existNewGrandPrixMission"] = false;
+            WorldEvents(result);
+            return false;
+        }
+
+        /// <summary>
+        /// The player's grand prix from the state: the clear records and their total time.
+        /// </summary>
+        private JsonData UserGrandPrix()
+        {
+            JsonData user = new JsonData();
+            JsonData records = Copy(State["grandPrix"]["clearRecords"]);
+            double total = 0;
+            foreach (JsonData record in records)
+            {
+                total += Number(record["clearSeconds"]);
+            }
+            user["clearRecords"] = records;
+            user["totalClearSeconds"] = total;
+            user["totalClearRecord"] = RecordString(total);
+            user["ranking"] = records.Count > 0 ? (int)Number(GrandPrixWorldRanking(total)["rank"]) : 0;
+            return user;
+        }
+
+        /// <summary>
+        /// A race of the grand prix: the player's time (the stage's time less the seconds left) against the three
+        /// racers', who finish in the stage's grand prix time less each of its time grades; the four ranked by
+        /// time (a player who did not clear comes last, retired). The first clear of a stage, or a faster one,
+        /// is kept in the clear records and opens the stage after it; the total and its world rank follow.
+        /// </summary>
+        private void SaveGrandPrixStage(int stage, Dictionary<string, string> param, JsonData gameResult)
+        {
+            JsonData playMap = Data["stages"][stage.ToString()]["playMap"];
+            bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+            // The grand prix's clock sends its seconds left with two decimals.
+            double remain;
+            double.TryParse(param.ContainsKey("remainSeconds") ? param["remainSeconds"] : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out remain);
+            double mine = cleared ? Math.Round((int)Number(playMap["time"]) - remain, 2) : 0;
+            List<JsonData> racers = new List<JsonData>();
+            racers.Add(Racer(0, mine));
+            JsonData timeGrade = playMap["timeGrade"];
+            for (int i = 0; i < timeGrade.Count; i++)
+            {
+                racers.Add(Racer(i + 1, (int)Number(playMap["grandPrixTime"]) - (int)Number(timeGrade[i])));
+            }
+            racers.Sort((a, b) => RaceTime(a).CompareTo(RaceTime(b)));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            int myRank = 0;
+            for (int i = 0; i < racers.Count; i++)
+            {
+                racers[i]["rank"] = i + 1;
+                rankings.Add(racers[i]);
+                if ((int)racers[i]["racerType"] == 0)
+                {
+                    myRank = i + 1;
+                }
+            }
+            gameResult["grandPrixSingleRankings"] = rankings;
+            gameResult["grandPrixMySingleRanking"] = myRank;
+
+            JsonData records = State["grandPrix"]["clearRecords"];
+            int num = stage - GrandPrixStageBase;
+            bool firstClear = cleared && num == records.Count + 1;
+            bool faster = cleared && num <= records.Count && mine < Number(records[num - 1]["clearSeconds"]);
+            if (firstClear)
+            {
+                records.Add(new JsonData());
+            }
+            if (firstClear || faster)
+            {
+                records[num - 1]["stageNum"] = num;
+                records[num - 1]["rank"] = myRank;
+                records[num - 1]["clearSeconds"] = mine;
+            }
+            JsonData user = UserGrandPrix();
+            double total = Number(user["totalClearSeconds"]);
+            gameResult["newScore"] = firstClear || faster;
+            gameResult["grandPrixFirstCleared"] = firstClear;
+            gameResult["nextStageOpen"] = firstClear && num < GrandPrixStages;
+            gameResult["grandPrixMyTotalScore"] = total;
+            gameResult["grandPrixMyTotalScoreString"] = RecordString(total);
+            gameResult["grandPrixMyRanking"] = records.Count > 0 ? GrandPrixWorldRanking(total) : null;
+        }
+
+        /// <summary>
+        /// A racer of a race (0: the player, 1 to 3: the racers A to C) with its time; a time of 0 is retired.
+        /// </summary>
+        private static JsonData Racer(int racerType, double seconds)
+        {
+            JsonData racer = new JsonData();
+            racer["racerType"] = racerType;
+            racer["record"] = seconds;
+            racer["recordString"] = seconds > 0 ? RecordString(seconds) : "Retire";
+            return racer;
+        }
+
+        private static double RaceTime(JsonData racer)
+        {
+            double seconds = Number(racer["record"]);
+            return seconds > 0 ? seconds : double.MaxValue;
+        }
+
+        /// <summary>
+        /// The player's place in the grand prix's world ranking: the others' totals the data holds and the
+        /// player's, the shortest first.
+        /// </summary>
+        private JsonData GrandPrixWorldRanking(double total)
+        {
+            int rank = 1;
+            foreach (JsonData other in Data["grandPrix"]["racers"])
+            {
+                if (Number(other["totalClearSeconds"]) < total)
+                {
+                    rank++;
+                }
+            }
+            JsonData ranking = new JsonData();
+            ranking["rank"] = rank;
+            ranking["record"] = total;
+            ranking["recordString"] = RecordString(total);
+            ranking["mine"] = true;
+            return ranking;
+        }
+
+        /// <summary>
+        /// A time as the grand prix shows it: minutes, seconds and hundredths.
+        /// </summary>
+        private static string RecordString(double seconds)
+        {
+            int hundredths = (int)Math.Round(seconds * 100);
+            return string.Format("{0:D2}:{1:D2}:{2:D2}", hundredths / 6000, hundredths / 100 % 60, hundredths % 100);
+        }
+
+        /// <summary>
         /// The magic tower from the player's state: its floors, the grades of the floors cleared, the areas'
         /// rewards, whether this is the first visit (only the first answer says so) and the time left; it is
         /// all cleared when every floor is.
@@ -77,6 +223,11 @@ namespace GameServer
             if (stage > QuestStageBase && stage < QuestStageEnd)
             {
                 SaveQuestStage(stage, grade, result["gameResult"]);
+                return;
+            }
+            if (stage > GrandPrixStageBase && stage <= GrandPrixStageBase + GrandPrixStages)
+            {
+                SaveGrandPrixStage(stage, param, result["gameResult"]);
                 return;
             }
             if (stage <= MagicTowerStageBase)
