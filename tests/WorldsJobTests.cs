@@ -71,6 +71,10 @@ public class WorldsJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StageInfoLayer") != null, 10f));
         Assert.Equal(50002, SharedData.instance.stage);
         Assert.Equal("1/8", Label("UI Root/Menu/Top/MainRecord/Frame/StageClearProgress"));
+
+        // Its ranking: the race's single ranking, then the world's, from the other players' times the server holds.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/GrandPrixRankingLayer/World/Ranking/List/RankingListItem/Name") == "Aoi", 12f));
+        Assert.Equal("00:24:10", Label("UI Root/Layers/GrandPrixRankingLayer/World/Ranking/List/RankingListItem/Record"));
     }
 
     [Fact]

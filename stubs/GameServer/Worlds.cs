@@ -65,7 +65,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The player's grand prix from the state: the clear records and their total time.
+        /// The player's grand prix from the state: the clear records, their total time and its world rank.
         /// </summary>
         private JsonData UserGrandPrix()
         {
@@ -76,18 +76,18 @@ namespace GameServer
             {
                 total += Number(record["clearSeconds"]);
             }
+            JsonData mine = GrandPrixRankings(0, false)["grandPrixMyRanking"];
             user["clearRecords"] = records;
             user["totalClearSeconds"] = total;
             user["totalClearRecord"] = RecordString(total);
-            user["ranking"] = records.Count > 0 ? (int)Number(GrandPrixWorldRanking(total)["rank"]) : 0;
+            user["ranking"] = mine == null ? 0 : (int)mine["rank"];
             return user;
         }
 
         /// <summary>
         /// A race of the grand prix: the player's time (the stage's time less the seconds left) against the three
-        /// racers', who finish in the stage's grand prix time less each of its time grades; the four ranked by
-        /// time (a player who did not clear comes last, retired). The first clear of a stage, or a faster one,
-        /// is kept in the clear records and opens the stage after it; the total and its world rank follow.
+        /// racers', and the first clear of a stage, or a faster one, kept in the clear records, which opens the
+        /// stage after it; the total and its world rank follow.
         /// </summary>
         private void SaveGrandPrixStage(int stage, Dictionary<string, string> param, JsonData gameResult)
         {
@@ -97,27 +97,8 @@ namespace GameServer
             double remain;
             double.TryParse(param.ContainsKey("remainSeconds") ? param["remainSeconds"] : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out remain);
             double mine = cleared ? Math.Round((int)Number(playMap["time"]) - remain, 2) : 0;
-            List<JsonData> racers = new List<JsonData>();
-            racers.Add(Racer(0, mine));
-            JsonData timeGrade = playMap["timeGrade"];
-            for (int i = 0; i < timeGrade.Count; i++)
-            {
-                racers.Add(Racer(i + 1, (int)Number(playMap["grandPrixTime"]) - (int)Number(timeGrade[i])));
-            }
-            racers.Sort((a, b) => RaceTime(a).CompareTo(RaceTime(b)));
-            JsonData rankings = new JsonData();
-            rankings.SetJsonType(JsonType.Array);
-            int myRank = 0;
-            for (int i = 0; i < racers.Count; i++)
-            {
-                racers[i]["rank"] = i + 1;
-                rankings.Add(racers[i]);
-                if ((int)racers[i]["racerType"] == 0)
-                {
-                    myRank = i + 1;
-                }
-            }
-            gameResult["grandPrixSingleRankings"] = rankings;
+            int myRank;
+            gameResult["grandPrixSingleRankings"] = Race(stage, mine, out myRank);
             gameResult["grandPrixMySingleRanking"] = myRank;
 
             JsonData records = State["grandPrix"]["clearRecords"];
@@ -141,7 +122,37 @@ namespace GameServer
             gameResult["nextStageOpen"] = firstClear && num < GrandPrixStages;
             gameResult["grandPrixMyTotalScore"] = total;
             gameResult["grandPrixMyTotalScoreString"] = RecordString(total);
-            gameResult["grandPrixMyRanking"] = records.Count > 0 ? GrandPrixWorldRanking(total) : null;
+            gameResult["grandPrixMyRanking"] = GrandPrixRankings(0, false)["grandPrixMyRanking"];
+        }
+
+        /// <summary>
+        /// A stage's race: the player's time (0: retired, last) and the three racers', who finish in the stage's
+        /// grand prix time less each of its time grades, ranked by time.
+        /// </summary>
+        private JsonData Race(int stage, double mine, out int myRank)
+        {
+            JsonData playMap = Data["stages"][stage.ToString()]["playMap"];
+            List<JsonData> racers = new List<JsonData>();
+            racers.Add(Racer(0, mine));
+            JsonData timeGrade = playMap["timeGrade"];
+            for (int i = 0; i < timeGrade.Count; i++)
+            {
+                racers.Add(Racer(i + 1, (int)Number(playMap["grandPrixTime"]) - (int)Number(timeGrade[i])));
+            }
+            racers.Sort((a, b) => RaceTime(a).CompareTo(RaceTime(b)));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            myRank = 0;
+            for (int i = 0; i < racers.Count; i++)
+            {
+                racers[i]["rank"] = i + 1;
+                rankings.Add(racers[i]);
+                if ((int)racers[i]["racerType"] == 0)
+                {
+                    myRank = i + 1;
+                }
+            }
+            return rankings;
         }
 
         /// <summary>
@@ -163,25 +174,153 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The player's place in the grand prix's world ranking: the others' totals the data holds and the
-        /// player's, the shortest first.
+        /// The single ranking of the grand prix (all its stages the player cleared): the racers' times summed
+        /// over those stages against the player's total.
         /// </summary>
-        private JsonData GrandPrixWorldRanking(double total)
+        [Rule("/api/grandprix/ranking/single")]
+        private bool GrandPrixRankingSingle(Dictionary<string, string> param, JsonData result)
         {
-            int rank = 1;
-            foreach (JsonData other in Data["grandPrix"]["racers"])
+            JsonData records = State["grandPrix"]["clearRecords"];
+            double[] totals = new double[4];
+            for (int i = 0; i < records.Count; i++)
             {
-                if (Number(other["totalClearSeconds"]) < total)
+                int rank;
+                foreach (JsonData racer in Race(GrandPrixStageBase + i + 1, Number(records[i]["clearSeconds"]), out rank))
                 {
-                    rank++;
+                    totals[(int)racer["racerType"]] += Number(racer["record"]);
                 }
             }
-            JsonData ranking = new JsonData();
-            ranking["rank"] = rank;
-            ranking["record"] = total;
-            ranking["recordString"] = RecordString(total);
-            ranking["mine"] = true;
-            return ranking;
+            List<JsonData> racers = new List<JsonData>();
+            for (int i = 0; i < totals.Length; i++)
+            {
+                racers.Add(Racer(i, totals[i]));
+            }
+            racers.Sort((a, b) => RaceTime(a).CompareTo(RaceTime(b)));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            for (int i = 0; i < racers.Count; i++)
+            {
+                racers[i]["rank"] = i + 1;
+                rankings.Add(racers[i]);
+            }
+            result["grandPrixSingleRankings"] = rankings;
+            return false;
+        }
+
+        /// <summary>
+        /// A stage's single ranking: its race with the player's kept time.
+        /// </summary>
+        [Rule("/api/grandprix/stage/ranking/single")]
+        private bool GrandPrixStageRankingSingle(Dictionary<string, string> param, JsonData result)
+        {
+            int stage = int.Parse(param["stageNum"]);
+            JsonData records = State["grandPrix"]["clearRecords"];
+            int num = stage - GrandPrixStageBase;
+            int rank;
+            result["grandPrixSingleRankings"] = Race(stage, num <= records.Count ? Number(records[num - 1]["clearSeconds"]) : 0, out rank);
+            return false;
+        }
+
+        [Rule("/api/grandprix/ranking/world")]
+        private bool GrandPrixRankingWorld(Dictionary<string, string> param, JsonData result)
+        {
+            Merge(result, GrandPrixRankings(0, false));
+            return false;
+        }
+
+        [Rule("/api/grandprix/ranking/friends")]
+        private bool GrandPrixRankingFriends(Dictionary<string, string> param, JsonData result)
+        {
+            Merge(result, GrandPrixRankings(0, true));
+            return false;
+        }
+
+        [Rule("/api/grandprix/stage/ranking/world")]
+        private bool GrandPrixStageRankingWorld(Dictionary<string, string> param, JsonData result)
+        {
+            Merge(result, GrandPrixRankings(int.Parse(param["stageNum"]) - GrandPrixStageBase, false));
+            return false;
+        }
+
+        [Rule("/api/grandprix/stage/ranking/friends")]
+        private bool GrandPrixStageRankingFriends(Dictionary<string, string> param, JsonData result)
+        {
+            Merge(result, GrandPrixRankings(int.Parse(param["stageNum"]) - GrandPrixStageBase, true));
+            return false;
+        }
+
+        /// <summary>
+        /// The world (or friends) ranking of a stage (0: the whole grand prix): the other players' times the data
+        /// holds (their friends among them) and the player's kept ones; more stages cleared first, then the shorter
+        /// total. grandPrixMyRanking is the player's entry, none before a first clear.
+        /// </summary>
+        private JsonData GrandPrixRankings(int num, bool friends)
+        {
+            List<JsonData> entries = new List<JsonData>();
+            foreach (JsonData racer in Data["grandPrix"]["racers"])
+            {
+                if (!friends || (bool)racer["friend"])
+                {
+                    entries.Add(RankingEntry(racer["lineFriend"], racer["clearSeconds"], num, false));
+                }
+            }
+            JsonData user = State["user"];
+            JsonData me = new JsonData();
+            me["mid"] = user["mid"];
+            me["displayName"] = user["displayName"];
+            me["pictureUrl"] = user["pictureUrl"];
+            JsonData seconds = new JsonData();
+            seconds.SetJsonType(JsonType.Array);
+            foreach (JsonData record in State["grandPrix"]["clearRecords"])
+            {
+                seconds.Add(record["clearSeconds"]);
+            }
+            JsonData mine = RankingEntry(me, seconds, num, true);
+            if (mine != null)
+            {
+                entries.Add(mine);
+            }
+            entries.RemoveAll(entry => entry == null);
+            entries.Sort((a, b) => (int)b["stages"] != (int)a["stages"] ? ((int)b["stages"]).CompareTo((int)a["stages"]) : Number(a["record"]).CompareTo(Number(b["record"])));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            for (int i = 0; i < entries.Count; i++)
+            {
+                entries[i]["rank"] = i + 1;
+                ((System.Collections.IDictionary)entries[i]).Remove("stages");
+                rankings.Add(entries[i]);
+            }
+            JsonData result = new JsonData();
+            result["grandPrixRankings"] = rankings;
+            result["grandPrixMyRanking"] = mine;
+            return result;
+        }
+
+        /// <summary>
+        /// A ranking's entry from a player's clear times: of one stage, or the total of all (with how many); none
+        /// where the player has not cleared it.
+        /// </summary>
+        private static JsonData RankingEntry(JsonData lineFriend, JsonData clearSeconds, int num, bool mine)
+        {
+            if (clearSeconds.Count == 0 || num > clearSeconds.Count)
+            {
+                return null;
+            }
+            double seconds = 0;
+            for (int i = 0; i < clearSeconds.Count; i++)
+            {
+                if (num == 0 || num == i + 1)
+                {
+                    seconds += Number(clearSeconds[i]);
+                }
+            }
+            JsonData entry = new JsonData();
+            entry["stages"] = num == 0 ? clearSeconds.Count : 1;
+            entry["record"] = seconds;
+            entry["recordString"] = RecordString(seconds);
+            entry["mine"] = mine;
+            entry["lineFriend"] = Copy(lineFriend);
+            return entry;
         }
 
         /// <summary>
