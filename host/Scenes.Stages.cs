@@ -14,6 +14,41 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Item/1/Item2", "SelectItem2");
             LayerButton(prefab, "Body/Item/3/Item1", "SelectItem1");
         };
+        // The ready screen: its four item switches, each a button.
+        Placeholder.PrefabContents["StageReady_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.StageReadyLayer>();
+            for (int i = 1; i <= 4; i++)
+            {
+                GameObject item = prefab.transform.Find("Top/Item/Item" + i).gameObject;
+                item.AddComponent<BoxCollider>().size = new Vector3(120f, 120f, 0f);
+                item.AddComponent<Zenletia.World.UIOnOff>();
+                item.AddComponent<EquipItemButton>();
+            }
+        };
+        // An item's shop: a Buy button on each product's row, and Close.
+        Placeholder.PrefabContents["ItemBuy_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.ItemBuyLayer>();
+            for (int i = 1; i <= 3; i++) LayerButton(prefab, "Body/Product" + i + "/Buy", "Buy" + i);
+            LayerButton(prefab, "Body/Close", "Close");
+        };
+        // The start items' balloon: its animation (with the receiver of its clip's events) ends on "complete";
+        // a slot per start item, shown as the game sets them.
+        Placeholder.PrefabContents["EasyModeEffect"] = prefab =>
+        {
+            GameObject root = Child(prefab, "animationRoot");
+            root.AddComponent<AnimationEventReceiver>();
+            ClipEvents(root.AddComponent<Animator>(), "", (0.2f, "se1"), (2.5f, "complete"));
+            GameObject items = root.transform.Find("balloon/Item/Item").gameObject;
+            for (int i = 1; i <= 4; i++) Child(items, i.ToString()).SetActive(false);
+            root.transform.Find("balloon/Item/FreeItem").gameObject.SetActive(false);
+            GameObject free = Child(prefab, "FreeItem");
+            free.AddComponent<UISprite>();
+            free.AddComponent<TweenPosition>();
+            free.AddComponent<TweenScale>();
+            free.SetActive(false);
+        };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
         {

@@ -54,6 +54,38 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The stage's board (the "stage" step) with the products of the items the ready screen offers,
+        /// the user's catalogue.
+        /// </summary>
+        [Rule("/api/stage")]
+        private bool Stage(Dictionary<string, string> param, JsonData result)
+        {
+            result["productsMap"] = State["productsMap"];
+            return false;
+        }
+
+        /// <summary>
+        /// A game starts with the items equipped on the ready screen: each takes one of the user's
+        /// (one equipped without any owned comes with a free event or pass).
+        /// </summary>
+        [Rule("/api/game/start")]
+        private bool StartGame(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData user = State["user"];
+            bool changed = false;
+            foreach (string item in new[] { "easyItem", "plus3SecItem", "autoHintItem" })
+            {
+                if (!param.ContainsKey(item) || param[item] != "true" || !user.ContainsKey(item) || (int)Number(user[item]) <= 0)
+                {
+                    continue;
+                }
+                user[item] = (int)Number(user[item]) - 1;
+                changed = true;
+            }
+            return changed;
+        }
+
+        /// <summary>
         /// Ten more seconds: a 10-second coupon of the user's if any, else the product's price in diamonds.
         /// </summary>
         [Rule("/api/game/extend/time10")]
