@@ -49,6 +49,23 @@ public static partial class Scenes
             free.AddComponent<TweenScale>();
             free.SetActive(false);
         };
+        // The in-game tutorial: for each in-game tutorial type its two pages (only those: the layer pages on
+        // while the next one is there), and the Prev, Next and OK buttons.
+        Placeholder.PrefabContents["TutorialLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.Game.TutorialLayer>();
+            GameObject types = Plain(prefab, "Type");
+            foreach (Zenletia.Model.TutorialType type in System.Enum.GetValues(typeof(Zenletia.Model.TutorialType)))
+            {
+                if (!Zenletia.Support.ZenleTiaUtils.IsIngameTutorial(type)) continue;
+                GameObject pages = Plain(types, type.ToString());
+                for (int i = 1; i <= 2; i++) Plain(pages, i.ToString()).SetActive(false);
+                pages.SetActive(false);
+            }
+            LayerButton(prefab, "Button/Prev", "Prev");
+            LayerButton(prefab, "Button/Next", "Next");
+            LayerButton(prefab, "Button/Ok", "Close");
+        };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
         {
@@ -62,6 +79,14 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Ok", "Ok");
             LayerButton(prefab, "Body/Cancel", "Cancel");
         };
+    }
+
+    // A designer's object that holds only what it was given (a lookup of another child finds none).
+    static GameObject Plain(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
     }
 
     // A button of a layer's prefab at path: its area, and the message a click sends to the layer.
