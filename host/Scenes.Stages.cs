@@ -1,10 +1,21 @@
 // The Player's part for the stages: the prefabs of the stage screens, only what the game's code looks up.
 using UnityEngine;
+using Zenletia.Model;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public static partial class Scenes
 {
     static partial void RegisterStages()
     {
+        USceneManager.RegisterScene("Tutorial", Tutorial);
+        // The tutorial list: the item list's header opens it; its rows replay the item tutorials.
+        Placeholder.PrefabContents["TutorialListLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.Tutorial.TutorialListLayer>();
+            LayerButton(prefab, "TutorialList/ItemTutorial/Contents/Background", "ScrollItemList");
+            foreach (string item in new[] { "Hint", "Shuffle", "Hammer" })
+                LayerButton(prefab, "TutorialList/ItemTutorial/Contents/Grid/" + item, "ShowItem" + item);
+        };
         // The time-over layer: each offered time extension is a button (the first and second chance
         // lay out two, the third one).
         Placeholder.PrefabContents["TimeOverLayer"] = prefab =>
@@ -99,5 +110,37 @@ public static partial class Scenes
         message.target = layer;
         message.functionName = functionName;
         return go;
+    }
+
+    // Tutorial: the UI root with the TutorialManager and its practice boards under "Type", one for the basic
+    // tutorial (NONE) and each item's, each a few blocks in pairs of shapes.
+    static void Tutorial()
+    {
+        Persistent();
+        GameObject manager = Plain(UiRoot(), "TutorialManager");
+        GameObject types = Plain(manager, "Type");
+        TutorialBoard(types, TutorialType.NONE, new[] { 95, 289, 95, 289 });
+        TutorialBoard(types, TutorialType.HINT, new[] { 53, 116, 116, 53 });
+        TutorialBoard(types, TutorialType.SHUFFLE, new[] { 95, 53, 289, 53, 95, 289 });
+        TutorialBoard(types, TutorialType.HAMMER, new[] { 116, 116 });
+        manager.AddComponent<Zenletia.Tutorial.TutorialManager>();
+    }
+
+    // A practice board: a row of blocks (Block1...) of these shapes, each with its frame and image and the area a tap reaches.
+    static void TutorialBoard(GameObject types, TutorialType type, int[] shapes)
+    {
+        GameObject board = Plain(types, type.ToString());
+        for (int i = 0; i < shapes.Length; i++)
+        {
+            GameObject go = Plain(board, "Block" + (i + 1));
+            go.transform.localPosition = new Vector3((i - (shapes.Length - 1) / 2f) * 69f, 0f, 0f);
+            go.AddComponent<BoxCollider>().size = new Vector3(69f, 83f, 0f);
+            Zenletia.Tutorial.TutorialBlock block = go.AddComponent<Zenletia.Tutorial.TutorialBlock>();
+            block.frame = Plain(go, "frame").AddComponent<UISprite>();
+            block.frame.spriteName = "ef_rt01_01";
+            block.image = Plain(go, "image").AddComponent<UISprite>();
+            block.image.spriteName = "oj_blockImage_" + shapes[i];
+            block.shape = shapes[i];
+        }
     }
 }
