@@ -77,6 +77,32 @@ public static partial class Scenes
             LayerButton(prefab, "Button/Next", "Next");
             LayerButton(prefab, "Button/Ok", "Close");
         };
+        // The gate-open screen (GateLayer): its buttons, and the gate tutorial it shows.
+        Placeholder.PrefabContents["GateOpenLayer"] = prefab =>
+        {
+            Zenletia.World.GateLayer layer = prefab.AddComponent<Zenletia.World.GateLayer>();
+            Object.DestroyImmediate(layer.tutorial);
+            Object.DestroyImmediate(layer.nextWorldButton);
+            Object.DestroyImmediate(layer.closeBtn);
+            layer.tutorial = Child(prefab, "Tutorial");
+            layer.tutorial.SetActive(false);
+            Zenletia.World.GateTutorial tutorial = layer.tutorial.AddComponent<Zenletia.World.GateTutorial>();
+            Object.DestroyImmediate(tutorial.gateLayer.gameObject);
+            tutorial.gateLayer = layer;
+            layer.nextWorldButton = LayerButton(prefab, "Buttons/NextWorld", "NextWorld");
+            layer.closeBtn = LayerButton(prefab, "Buttons/Close", "Close");
+            LayerButton(prefab, "Buttons/Tutorial", "ShowTutorial");
+            LayerButton(prefab, "Buttons/OpenViaKey", "OpenViaKey");
+            LayerButton(prefab, "Buttons/OpenViaProduct", "OpenViaProduct");
+            LayerButton(prefab, "Buttons/OpenViaCoupon", "OpenViaCoupon");
+        };
+        // The market review: Review and Close.
+        Placeholder.PrefabContents["MarketReview_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.MarketReviewLayer>();
+            LayerButton(prefab, "Body/Review", "Review");
+            LayerButton(prefab, "Body/Close", "Close");
+        };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
         {

@@ -169,6 +169,8 @@ public static partial class Scenes
         root.AddComponent<CoinManager>();
         // The friends' hearts (send, request) that the rankings and profiles hand on to.
         root.AddComponent<HeartManager>();
+        // The dim that a tutorial raises over the layers.
+        Child(root, "Dim").AddComponent<UIPanel>();
         GameObject world = Child(root, "World");
         // The map's scroll view, whose content is the grid of map sections.
         GameObject panel = Child(world, "WorldPanel");
@@ -186,6 +188,8 @@ public static partial class Scenes
     static void WorldSection(GameObject prefab)
     {
         Zenletia.World.WorldItem item = prefab.AddComponent<Zenletia.World.WorldItem>();
+        // A tap on the world's gate reaches it.
+        item.gate.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 200f, 0f);
         item.stageGates = new Zenletia.World.StageGate[MaxStagesInWorld];
         for (int i = 0; i < item.stageGates.Length; i++)
         {

@@ -149,6 +149,91 @@ namespace GameServer
             return false;
         }
 
+        /// <summary>
+        /// The keys friends sent for the gate of the user's active world, and the product that opens it.
+        /// </summary>
+        [Rule("/api/gate/keys")]
+        private bool GateKeys(Dictionary<string, string> param, JsonData result)
+        {
+            result["gateKeys"] = KeysOfWorld((int)Number(State["user"]["activeWorld"]));
+            result["product"] = Data["gates"][State["user"]["activeWorld"].ToString()]["product"];
+            return false;
+        }
+
+        /// <summary>
+        /// Opens the gate of the user's active world: with three of its
+        /// keys (taken), a world open coupon, the product's price, or free from the gate tutorial (NONE).
+        /// The user goes on to the next world and its first stage.
+        /// </summary>
+        [Rule("/api/gate/open")]
+        private bool GateOpen(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData user = State["user"];
+            int world = (int)Number(user["activeWorld"]);
+            JsonData keys = KeysOfWorld(world);
+            string type = param.ContainsKey("gateOpenType") ? param["gateOpenType"] : "NONE";
+            if (type == "KEY")
+            {
+                if (keys.Count < 3)
+                {
+                    throw new Refusal(911, "lack of keys");
+                }
+                JsonData kept = new JsonData();
+                kept.SetJsonType(JsonType.Array);
+                int taken = 0;
+                foreach (JsonData key in State["gateKeys"])
+                {
+                    if (taken < 3 && (int)Number(key["worldNum"]) == world)
+                    {
+                        taken++;
+                    }
+                    else
+                    {
+                        kept.Add(key);
+                    }
+                }
+                State["gateKeys"] = kept;
+            }
+            else if (type == "COUPON")
+            {
+                if ((int)Number(user["worldOpenCoupon"]) <= 0)
+                {
+                    throw new Refusal(907, "lack of coupon");
+                }
+                user["worldOpenCoupon"] = (int)Number(user["worldOpenCoupon"]) - 1;
+            }
+            else if (type == "PRODUCT")
+            {
+                JsonData product = Data["gates"][world.ToString()]["product"];
+                int price = (int)Number(product["salePrice"]);
+                if ((int)Number(user["totalDiamond"]) < price)
+                {
+                    throw new Refusal(909, "lack of diamond");
+                }
+                Change((string)Data["prices"][product["purchaseMethod"].ToString()], -price);
+            }
+            user["activeWorld"] = world + 1;
+            user["activeStage"] = Math.Max((int)Number(user["activeStage"]), (int)Number(user["maxClearedStage"]) + 1);
+            return true;
+        }
+
+        private JsonData KeysOfWorld(int world)
+        {
+            JsonData keys = new JsonData();
+            keys.SetJsonType(JsonType.Array);
+            if (State.ContainsKey("gateKeys"))
+            {
+                foreach (JsonData key in State["gateKeys"])
+                {
+                    if ((int)Number(key["worldNum"]) == world)
+                    {
+                        keys.Add(key);
+                    }
+                }
+            }
+            return keys;
+        }
+
         private static int IntParam(Dictionary<string, string> param, string name)
         {
             int value;
