@@ -1,10 +1,21 @@
 // The Player's part for the stages: the prefabs of the stage screens, only what the game's code looks up.
 using UnityEngine;
+using Zenletia.Model;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
 
 public static partial class Scenes
 {
     static partial void RegisterStages()
     {
+        USceneManager.RegisterScene("Tutorial", Tutorial);
+        // The tutorial list: the item list's header opens it; its rows replay the item tutorials.
+        Placeholder.PrefabContents["TutorialListLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.Tutorial.TutorialListLayer>();
+            LayerButton(prefab, "TutorialList/ItemTutorial/Contents/Background", "ScrollItemList");
+            foreach (string item in new[] { "Hint", "Shuffle", "Hammer" })
+                LayerButton(prefab, "TutorialList/ItemTutorial/Contents/Grid/" + item, "ShowItem" + item);
+        };
         // The time-over layer: each offered time extension is a button (the first and second chance
         // lay out two, the third one).
         Placeholder.PrefabContents["TimeOverLayer"] = prefab =>
@@ -13,6 +24,84 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Item/1/Item1", "SelectItem1");
             LayerButton(prefab, "Body/Item/1/Item2", "SelectItem2");
             LayerButton(prefab, "Body/Item/3/Item1", "SelectItem1");
+        };
+        // The ready screen: its four item switches, each a button.
+        Placeholder.PrefabContents["StageReady_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.StageReadyLayer>();
+            for (int i = 1; i <= 4; i++)
+            {
+                GameObject item = prefab.transform.Find("Top/Item/Item" + i).gameObject;
+                item.AddComponent<BoxCollider>().size = new Vector3(120f, 120f, 0f);
+                item.AddComponent<Zenletia.World.UIOnOff>();
+                item.AddComponent<EquipItemButton>();
+            }
+        };
+        // An item's shop: a Buy button on each product's row, and Close.
+        Placeholder.PrefabContents["ItemBuy_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.ItemBuyLayer>();
+            for (int i = 1; i <= 3; i++) LayerButton(prefab, "Body/Product" + i + "/Buy", "Buy" + i);
+            LayerButton(prefab, "Body/Close", "Close");
+        };
+        // The start items' balloon: its animation (with the receiver of its clip's events) ends on "complete";
+        // a slot per start item, shown as the game sets them.
+        Placeholder.PrefabContents["EasyModeEffect"] = prefab =>
+        {
+            GameObject root = Child(prefab, "animationRoot");
+            root.AddComponent<AnimationEventReceiver>();
+            ClipEvents(root.AddComponent<Animator>(), "", (0.2f, "se1"), (2.5f, "complete"));
+            GameObject items = root.transform.Find("balloon/Item/Item").gameObject;
+            for (int i = 1; i <= 4; i++) Child(items, i.ToString()).SetActive(false);
+            root.transform.Find("balloon/Item/FreeItem").gameObject.SetActive(false);
+            GameObject free = Child(prefab, "FreeItem");
+            free.AddComponent<UISprite>();
+            free.AddComponent<TweenPosition>();
+            free.AddComponent<TweenScale>();
+            free.SetActive(false);
+        };
+        // The in-game tutorial: for each in-game tutorial type its two pages (only those: the layer pages on
+        // while the next one is there), and the Prev, Next and OK buttons.
+        Placeholder.PrefabContents["TutorialLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.Game.TutorialLayer>();
+            GameObject types = Plain(prefab, "Type");
+            foreach (Zenletia.Model.TutorialType type in System.Enum.GetValues(typeof(Zenletia.Model.TutorialType)))
+            {
+                if (!Zenletia.Support.ZenleTiaUtils.IsIngameTutorial(type)) continue;
+                GameObject pages = Plain(types, type.ToString());
+                for (int i = 1; i <= 2; i++) Plain(pages, i.ToString()).SetActive(false);
+                pages.SetActive(false);
+            }
+            LayerButton(prefab, "Button/Prev", "Prev");
+            LayerButton(prefab, "Button/Next", "Next");
+            LayerButton(prefab, "Button/Ok", "Close");
+        };
+        // The gate-open screen (GateLayer): its buttons, and the gate tutorial it shows.
+        Placeholder.PrefabContents["GateOpenLayer"] = prefab =>
+        {
+            Zenletia.World.GateLayer layer = prefab.AddComponent<Zenletia.World.GateLayer>();
+            Object.DestroyImmediate(layer.tutorial);
+            Object.DestroyImmediate(layer.nextWorldButton);
+            Object.DestroyImmediate(layer.closeBtn);
+            layer.tutorial = Child(prefab, "Tutorial");
+            layer.tutorial.SetActive(false);
+            Zenletia.World.GateTutorial tutorial = layer.tutorial.AddComponent<Zenletia.World.GateTutorial>();
+            Object.DestroyImmediate(tutorial.gateLayer.gameObject);
+            tutorial.gateLayer = layer;
+            layer.nextWorldButton = LayerButton(prefab, "Buttons/NextWorld", "NextWorld");
+            layer.closeBtn = LayerButton(prefab, "Buttons/Close", "Close");
+            LayerButton(prefab, "Buttons/Tutorial", "ShowTutorial");
+            LayerButton(prefab, "Buttons/OpenViaKey", "OpenViaKey");
+            LayerButton(prefab, "Buttons/OpenViaProduct", "OpenViaProduct");
+            LayerButton(prefab, "Buttons/OpenViaCoupon", "OpenViaCoupon");
+        };
+        // The market review: Review and Close.
+        Placeholder.PrefabContents["MarketReview_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.MarketReviewLayer>();
+            LayerButton(prefab, "Body/Review", "Review");
+            LayerButton(prefab, "Body/Close", "Close");
         };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
@@ -29,6 +118,14 @@ public static partial class Scenes
         };
     }
 
+    // A designer's object that holds only what it was given (a lookup of another child finds none).
+    static GameObject Plain(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
     // A button of a layer's prefab at path: its area, and the message a click sends to the layer.
     static GameObject LayerButton(GameObject layer, string path, string functionName)
     {
@@ -39,5 +136,37 @@ public static partial class Scenes
         message.target = layer;
         message.functionName = functionName;
         return go;
+    }
+
+    // Tutorial: the UI root with the TutorialManager and its practice boards under "Type", one for the basic
+    // tutorial (NONE) and each item's, each a few blocks in pairs of shapes.
+    static void Tutorial()
+    {
+        Persistent();
+        GameObject manager = Plain(UiRoot(), "TutorialManager");
+        GameObject types = Plain(manager, "Type");
+        TutorialBoard(types, TutorialType.NONE, new[] { 95, 289, 95, 289 });
+        TutorialBoard(types, TutorialType.HINT, new[] { 53, 116, 116, 53 });
+        TutorialBoard(types, TutorialType.SHUFFLE, new[] { 95, 53, 289, 53, 95, 289 });
+        TutorialBoard(types, TutorialType.HAMMER, new[] { 116, 116 });
+        manager.AddComponent<Zenletia.Tutorial.TutorialManager>();
+    }
+
+    // A practice board: a row of blocks (Block1...) of these shapes, each with its frame and image and the area a tap reaches.
+    static void TutorialBoard(GameObject types, TutorialType type, int[] shapes)
+    {
+        GameObject board = Plain(types, type.ToString());
+        for (int i = 0; i < shapes.Length; i++)
+        {
+            GameObject go = Plain(board, "Block" + (i + 1));
+            go.transform.localPosition = new Vector3((i - (shapes.Length - 1) / 2f) * 69f, 0f, 0f);
+            go.AddComponent<BoxCollider>().size = new Vector3(69f, 83f, 0f);
+            Zenletia.Tutorial.TutorialBlock block = go.AddComponent<Zenletia.Tutorial.TutorialBlock>();
+            block.frame = Plain(go, "frame").AddComponent<UISprite>();
+            block.frame.spriteName = "ef_rt01_01";
+            block.image = Plain(go, "image").AddComponent<UISprite>();
+            block.image.spriteName = "oj_blockImage_" + shapes[i];
+            block.shape = shapes[i];
+        }
     }
 }

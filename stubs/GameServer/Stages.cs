@@ -56,6 +56,38 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The stage's board (the "stage" step) with the products of the items the ready screen offers,
+        /// the user's catalogue.
+        /// </summary>
+        [Rule("/api/stage")]
+        private bool Stage(Dictionary<string, string> param, JsonData result)
+        {
+            result["productsMap"] = State["productsMap"];
+            return false;
+        }
+
+        /// <summary>
+        /// A game starts with the items equipped on the ready screen: each takes one of the user's
+        /// (one equipped without any owned comes with a free event or pass).
+        /// </summary>
+        [Rule("/api/game/start")]
+        private bool StartGame(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData user = State["user"];
+            bool changed = false;
+            foreach (string item in new[] { "easyItem", "plus3SecItem", "autoHintItem" })
+            {
+                if (!param.ContainsKey(item) || param[item] != "true" || !user.ContainsKey(item) || (int)Number(user[item]) <= 0)
+                {
+                    continue;
+                }
+                user[item] = (int)Number(user[item]) - 1;
+                changed = true;
+            }
+            return changed;
+        }
+
+        /// <summary>
         /// Ten more seconds: a 10-second coupon of the user's if any, else the product's price in diamonds.
         /// </summary>
         [Rule("/api/game/extend/time10")]
@@ -117,6 +149,91 @@ namespace GameServer
             result["isEpisodeComplete"] = (int)Number(user["maxClearedStage"]) >= (int)Number(episode["endStageNum"]);
             result["nextNormalEpisodeStage"] = active >= (int)Number(episode["startStageNum"]) && active <= (int)Number(episode["endStageNum"]) ? active : 0;
             return false;
+        }
+
+        /// <summary>
+        /// The keys friends sent for the gate of the user's active world, and the product that opens it.
+        /// </summary>
+        [Rule("/api/gate/keys")]
+        private bool GateKeys(Dictionary<string, string> param, JsonData result)
+        {
+            result["gateKeys"] = KeysOfWorld((int)Number(State["user"]["activeWorld"]));
+            result["product"] = Data["gates"][State["user"]["activeWorld"].ToString()]["product"];
+            return false;
+        }
+
+        /// <summary>
+        /// Opens the gate of the user's active world: with three of its
+        /// keys (taken), a world open coupon, the product's price, or free from the gate tutorial (NONE).
+        /// The user goes on to the next world and its first stage.
+        /// </summary>
+        [Rule("/api/gate/open")]
+        private bool GateOpen(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData user = State["user"];
+            int world = (int)Number(user["activeWorld"]);
+            JsonData keys = KeysOfWorld(world);
+            string type = param.ContainsKey("gateOpenType") ? param["gateOpenType"] : "NONE";
+            if (type == "KEY")
+            {
+                if (keys.Count < 3)
+                {
+                    throw new Refusal(911, "lack of keys");
+                }
+                JsonData kept = new JsonData();
+                kept.SetJsonType(JsonType.Array);
+                int taken = 0;
+                foreach (JsonData key in State["gateKeys"])
+                {
+                    if (taken < 3 && (int)Number(key["worldNum"]) == world)
+                    {
+                        taken++;
+                    }
+                    else
+                    {
+                        kept.Add(key);
+                    }
+                }
+                State["gateKeys"] = kept;
+            }
+            else if (type == "COUPON")
+            {
+                if ((int)Number(user["worldOpenCoupon"]) <= 0)
+                {
+                    throw new Refusal(907, "lack of coupon");
+                }
+                user["worldOpenCoupon"] = (int)Number(user["worldOpenCoupon"]) - 1;
+            }
+            else if (type == "PRODUCT")
+            {
+                JsonData product = Data["gates"][world.ToString()]["product"];
+                int price = (int)Number(product["salePrice"]);
+                if ((int)Number(user["totalDiamond"]) < price)
+                {
+                    throw new Refusal(909, "lack of diamond");
+                }
+                Change((string)Data["prices"][product["purchaseMethod"].ToString()], -price);
+            }
+            user["activeWorld"] = world + 1;
+            user["activeStage"] = Math.Max((int)Number(user["activeStage"]), (int)Number(user["maxClearedStage"]) + 1);
+            return true;
+        }
+
+        private JsonData KeysOfWorld(int world)
+        {
+            JsonData keys = new JsonData();
+            keys.SetJsonType(JsonType.Array);
+            if (State.ContainsKey("gateKeys"))
+            {
+                foreach (JsonData key in State["gateKeys"])
+                {
+                    if ((int)Number(key["worldNum"]) == world)
+                    {
+                        keys.Add(key);
+                    }
+                }
+            }
+            return keys;
         }
 
         private static int IntParam(Dictionary<string, string> param, string name)
