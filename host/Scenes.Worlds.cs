@@ -11,7 +11,7 @@ public static partial class Scenes
         USceneManager.RegisterScene("QuestWorld", QuestWorld);
         USceneManager.RegisterScene("GrandPrix", GrandPrix);
         USceneManager.RegisterScene("MagicTower", MagicTower);
-        // Ingame holds the grand prix's race too (its header's racers, the race's result animation).
+        // Ingame holds the grand prix's race too (its header's racers).
         USceneManager.RegisterScene("Ingame", () => { Ingame(); GrandPrixRace(); });
         // The grand prix race's result: its next and retry buttons.
         Placeholder.PrefabContents["ResultGrandPrixLayer"] = prefab =>
@@ -26,6 +26,7 @@ public static partial class Scenes
             prefab.AddComponent<Zenletia.World.GrandPrixJoinLayer>();
             LayerButton(prefab, "Body/Ready", "MoveToGrandPrix").AddComponent<Zenletia.Common.Button>();
         };
+        // The quest world's and the grand prix's stage gate.
         Placeholder.PrefabContents["StageGate"] = WorldStageGate;
         // The tower's reward layer: the tower's manager it tells to open the next area arrives with its
         // parameters (the layer holds none of its own).
