@@ -1,0 +1,127 @@
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Zenletia.Support;
+
+/// <summary>
+/// The worlds beside the map from the Player's start: the quest world, the grand prix and the magic tower.
+/// </summary>
+[Collection("engine")]
+public class WorldsJobTests : PlayerRun
+{
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+    }
+
+    [Fact]
+    public void QuestWorldStageClearMovesTheQuestWorldOnWithItsReward()
+    {
+        Start("questworld.txt", seed: 0);
+
+        // The quest world from the server's state: stage 1 cleared, stage 2 open; the tap on the closed stage 3
+        // opened nothing.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "QuestWorld", 25f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 23.5f, 5f));
+        Assert.Equal("2", Label("UI Root/WorldMap/WorldPanel/World/StagePanel/1/StageGate/Num"));
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
+
+        // Stage 2 plays as stage 10002; back in the quest world its clear reward shows, and its tap sends the bear
+        // to stage 3, whose info opens.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 15f));
+        Assert.Equal(10002, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => ActiveScene() == "QuestWorld", 40f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/WorldMap/WorldPanel/StageClearReward/Item/Amount") == "x50", 3f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/StageInfoLayer/stageNum") == "3", 10f));
+        Assert.Equal(10003, SharedData.instance.stage);
+
+        // The server kept stage 2's grade and gave the clear's 20 coins and the reward's 50.
+        JsonData kept = Kept();
+        Assert.Equal(2, kept["questWorld"]["clearGrades"].Count);
+        Assert.Equal(1070, (int)kept["user"]["totalCoin"]);
+        Assert.Equal(0, kept["clearGrades"].Count);
+    }
+
+    [Fact]
+    public void GrandPrixRaceRanksThePlayerAgainstTheRacersAndMovesOn()
+    {
+        Start("grandprix.txt", seed: 0);
+
+        // The join layer's ready and the privacy popup's OK lead to the grand prix; after its cut scene the
+        // tap on the closed stage 2 opened nothing.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/GrandPrixJoinLayer") != null, 20f));
+        Assert.True(Player.RunUntil(() => ActiveScene() == "GrandPrix", 10f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 45.2f, 25f));
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
+
+        // Stage 1 plays as stage 50001; cleared in 21.98 seconds it ranks second behind racer A (the grand
+        // prix time 60 less the time grade 40), ahead of racers B and C.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 10f));
+        Assert.Equal(50001, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/1/Time") == "00:21:98", 40f));
+        Assert.Equal("Player", Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/1/Name"));
+        Assert.Equal("00:20:00", Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/0/Time"));
+        JsonData record = Kept()["grandPrix"]["clearRecords"][0];
+        Assert.Equal(2, (int)record["rank"]);
+        Assert.Equal(21.98, (double)record["clearSeconds"], 2);
+
+        // Next: back in the grand prix the bear walks to stage 2, whose info opens.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "GrandPrix", 15f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StageInfoLayer") != null, 10f));
+        Assert.Equal(50002, SharedData.instance.stage);
+        Assert.Equal("1/8", Label("UI Root/Menu/Top/MainRecord/Frame/StageClearProgress"));
+
+        // Its ranking: the race's single ranking, then the world's, from the other players' times the server holds.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/GrandPrixRankingLayer/World/Ranking/List/RankingListItem/Name") == "Aoi", 12f));
+        Assert.Equal("00:24:10", Label("UI Root/Layers/GrandPrixRankingLayer/World/Ranking/List/RankingListItem/Record"));
+    }
+
+    [Fact]
+    public void GrandPrixJoinBelowItsLevelShowsTheRestriction()
+    {
+        // A senior grand prix (active stage 301 on) for a player on stage 1.
+        Start("grandprix.txt", "calls|/api/world|reply|grandPrix|grandPrixJoinType", new JsonData(1));
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 20.5f, 25f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24f, 5f));
+        Assert.Equal("World", ActiveScene());
+    }
+
+    [Fact]
+    public void MagicTowerFloorClearCountsInTheTowerAndEarnsItsAreaRewards()
+    {
+        Start("magictower.txt", seed: 0);
+
+        // The tower from the server's state: floors 1 and 2 cleared, floor 3 open, floor 4 locked.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "MagicTower", 25f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 22.5f, 5f));
+        Assert.Equal("4", Label("UI Root/Tower/Areas/Area2/Floor1/_stageLabel"));
+        Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area2/Floor1/_lock"));
+        Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_open"));
+        // The tap on the locked floor 4 opened nothing.
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
+
+        // Floor 3 plays as stage 60003 and, cleared, counts in the tower: back there its area's rewards show,
+        // floor 3 is cleared and floor 4 open.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 15f));
+        Assert.Equal(60003, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MagicTowerResultRewardLayer") != null, 45f));
+        Assert.Equal("MagicTower", ActiveScene());
+        Assert.Equal("X100", Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Tower/Areas/Area2/Floor1/_open") != null, 2f));
+        Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_clear"));
+        Assert.Null(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_open"));
+
+        // The server kept floor 3's grade (2: 39 seconds left of 40, 30, 20) and gave the clear's 20 coins and
+        // the area's 100 coins and hint.
+        JsonData kept = Kept();
+        Assert.Equal(3, kept["magicTower"]["clearGrades"].Count);
+        Assert.Equal(2, (int)kept["magicTower"]["clearGrades"][2]);
+        Assert.Equal(1120, (int)kept["user"]["totalCoin"]);
+        Assert.Equal(4, (int)kept["user"]["hintItem"]);
+        // The map's own stages are not touched.
+        Assert.Equal(0, kept["clearGrades"].Count);
+    }
+}
