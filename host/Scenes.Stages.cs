@@ -103,6 +103,21 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Review", "Review");
             LayerButton(prefab, "Body/Close", "Close");
         };
+        // A bonus block (the boss's too): its three pong effects, each with its tweens.
+        Placeholder.PrefabContents["BlockBonus"] = prefab =>
+        {
+            Zenletia.Game.BlockBonus bonus = prefab.AddComponent<Zenletia.Game.BlockBonus>();
+            bonus.effect = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                bonus.effect[i] = Child(prefab, "Effect" + (i + 1));
+                bonus.effect[i].AddComponent<UISprite>();
+                bonus.effect[i].AddComponent<TweenPosition>();
+                bonus.effect[i].AddComponent<TweenAlpha>();
+                bonus.effect[i].AddComponent<TweenScale>();
+                bonus.effect[i].SetActive(false);
+            }
+        };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
         {
