@@ -118,6 +118,20 @@ public static partial class Scenes
                 bonus.effect[i].SetActive(false);
             }
         };
+        // The minis running across the stage info: their front (normal or collabo) and a row of the user's minis,
+        // from the one item the layer copies for each.
+        Placeholder.PrefabContents["MiniMiniLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.MiniMini.MiniMiniLayer>();
+            GameObject contents = prefab.transform.Find("Panel/Contents").gameObject;
+            contents.AddComponent<TweenPosition>();
+            UIGrid list = Plain(contents, "MiniMiniList").AddComponent<UIGrid>();
+            list.cellWidth = 100f;
+            GameObject item = Plain(list.gameObject, "MiniMiniItem");
+            Plain(item, "Icon").AddComponent<UISprite>();
+            item.AddComponent<TweenPosition>();
+            item.AddComponent<Zenletia.MiniMini.MiniMiniItem>();
+        };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
         {
