@@ -103,6 +103,35 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Review", "Review");
             LayerButton(prefab, "Body/Close", "Close");
         };
+        // A bonus block (the boss's too): its three pong effects, each with its tweens.
+        Placeholder.PrefabContents["BlockBonus"] = prefab =>
+        {
+            Zenletia.Game.BlockBonus bonus = prefab.AddComponent<Zenletia.Game.BlockBonus>();
+            bonus.effect = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                bonus.effect[i] = Child(prefab, "Effect" + (i + 1));
+                bonus.effect[i].AddComponent<UISprite>();
+                bonus.effect[i].AddComponent<TweenPosition>();
+                bonus.effect[i].AddComponent<TweenAlpha>();
+                bonus.effect[i].AddComponent<TweenScale>();
+                bonus.effect[i].SetActive(false);
+            }
+        };
+        // The minis running across the stage info: their front (normal or collabo) and a row of the user's minis,
+        // from the one item the layer copies for each.
+        Placeholder.PrefabContents["MiniMiniLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.MiniMini.MiniMiniLayer>();
+            GameObject contents = prefab.transform.Find("Panel/Contents").gameObject;
+            contents.AddComponent<TweenPosition>();
+            UIGrid list = Plain(contents, "MiniMiniList").AddComponent<UIGrid>();
+            list.cellWidth = 100f;
+            GameObject item = Plain(list.gameObject, "MiniMiniItem");
+            Plain(item, "Icon").AddComponent<UISprite>();
+            item.AddComponent<TweenPosition>();
+            item.AddComponent<Zenletia.MiniMini.MiniMiniItem>();
+        };
         // The episode's entry: its close button.
         Placeholder.PrefabContents["EpisodeLayer"] = prefab =>
         {
