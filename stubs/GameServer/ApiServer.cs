@@ -19,7 +19,8 @@ namespace GameServer
     ///   stages[stageNum]; "code" answers that error code instead; "echo" fills a (dotted) member
     ///   the data leaves out from a parameter; "store" writes parameters to user members; "spend"
     ///   takes goods (type: amount); "buy" finds the product named by productId in a state list
-    ///   (or map of lists), takes its price and gives its goods; "remove" takes the element that
+    ///   (or map of lists), takes its price and gives its goods (answered as purchaseResults), refusing
+    ///   a store product and a price above the balance; "remove" takes the element that
     ///   the parameter names out of a state list, answers it as "as" and gives its "gain" goods;
     ///   "save" keeps the parameters in a state member by stageNum; "clear" (a dotted member of
     ///   the reply, the grade), where the parameter cleared is true, counts stageNum cleared with
@@ -295,9 +296,23 @@ namespace GameServer
                 {
                     return Response(922, "no such product", null);
                 }
-                Change((string)data["prices"][product["purchaseMethod"].ToString()], -(int)Number(product["salePrice"]));
+                // A store product is paid at the store, which never pays here; the others are refused when
+                // the user holds less than the price, as the server keeps balances from going below zero.
+                string method = product["purchaseMethod"].ToString();
+                if (!data["prices"].ContainsKey(method))
+                {
+                    return Response(922, "a store product", null);
+                }
+                string price = (string)data["prices"][method];
+                if (Balance(price) < Number(product["salePrice"]))
+                {
+                    return Response(price == "1" ? 910 : 909, "too few goods", null);
+                }
+                Change(price, -(int)Number(product["salePrice"]));
                 Change(product["goodsType"].ToString(), (int)Number(product["totalGoodsAmount"]));
                 result["product"] = product;
+                // What the purchase gave, as the client lists it.
+                result["purchaseResults"] = JsonMapper.ToObject("[{\"goodsType\":" + product["goodsType"].ToJson() + ",\"amount\":" + product["totalGoodsAmount"].ToJson() + "}]");
                 changed = true;
             }
             if (call.ContainsKey("remove"))
@@ -506,6 +521,19 @@ namespace GameServer
             {
                 user[(string)member] = (int)Number(user[(string)member]) + delta;
             }
+        }
+
+        /// <summary>
+        /// How many of a goods type the user holds: the most that a user member of it counts.
+        /// </summary>
+        private double Balance(string goodsType)
+        {
+            double most = 0;
+            foreach (JsonData member in data["goods"][goodsType])
+            {
+                most = Math.Max(most, Number(data["player"]["user"][(string)member]));
+            }
+            return most;
         }
 
         private static double Number(JsonData value)
