@@ -15,6 +15,7 @@ public static partial class Scenes
         // A special offer's button is its "buy_button" child.
         Placeholder.PrefabContents["ShopSpecialItem_preb"] = prefab => ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
         Placeholder.PrefabContents["PostLayer"] = PostLayerPrefab;
+        Placeholder.PrefabContents["DailyMissionLayer"] = DailyMissionLayerPrefab;
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).
@@ -59,5 +60,26 @@ public static partial class Scenes
         PostItem item = row.AddComponent<PostItem>();
         ButtonTo(item.friendButton, row, "Receive");
         ButtonTo(item.giftButton, row, "Receive");
+    }
+
+    // The missions: the daily and weekly tabs, the two lists (plain scroll views with their grids: the layer fills
+    // a list once, while it holds no row) and the row template, whose reward button calls the row's GetReward.
+    static void DailyMissionLayerPrefab(GameObject prefab)
+    {
+        ButtonTo(Child(prefab, "Close"), prefab, "Close");
+        GameObject tab = Child(prefab, "Tab");
+        ButtonTo(Child(tab, "Daily"), prefab, "ShowDailyMission");
+        ButtonTo(Child(tab, "Weekly"), prefab, "ShowWeeklyMission");
+        GameObject contents = Child(prefab, "Contents");
+        foreach (string kind in new[] { "Daily", "Weekly" })
+        {
+            GameObject list = new GameObject("MissionList");
+            list.transform.SetParent(Child(contents, kind).transform, false);
+            list.AddComponent<UIScrollView>();
+            list.AddComponent<UIGrid>();
+        }
+        GameObject row = Child(contents, "MissionItem");
+        row.AddComponent<DailyMissionItem>();
+        ButtonTo(Child(row, "RewardButton"), row, "GetReward");
     }
 }
