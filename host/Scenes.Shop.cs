@@ -16,6 +16,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["ShopSpecialItem_preb"] = prefab => ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
         Placeholder.PrefabContents["PostLayer"] = PostLayerPrefab;
         Placeholder.PrefabContents["DailyMissionLayer"] = DailyMissionLayerPrefab;
+        Placeholder.PrefabContents["ContinueAttendanceRewards_Layer"] = ContinueAttendancePrefab;
+        Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
+        Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).
@@ -81,5 +84,55 @@ public static partial class Scenes
         GameObject row = Child(contents, "MissionItem");
         row.AddComponent<DailyMissionItem>();
         ButtonTo(Child(row, "RewardButton"), row, "GetReward");
+    }
+
+    // The days of a login reward layer, and one part of each day (its amount, icon, stamp...).
+    static GameObject[] Days(GameObject prefab, int count)
+    {
+        GameObject[] days = new GameObject[count];
+        for (int i = 0; i < count; i++) days[i] = Child(prefab, "Day" + (i + 1));
+        return days;
+    }
+
+    static T[] Parts<T>(GameObject[] days, string name) where T : Component
+    {
+        return System.Array.ConvertAll(days, day => Child(day, name).AddComponent<T>());
+    }
+
+    // The consecutive login days' rewards: seven days, each with its item, amount, icon, background, stamp and
+    // day labels; the panda that stands on today; the button (today's reward) that closes it.
+    static void ContinueAttendancePrefab(GameObject prefab)
+    {
+        ContinueAttendanceRewardLayer layer = prefab.AddComponent<ContinueAttendanceRewardLayer>();
+        layer.items = Days(prefab, 7);
+        layer.itemAmounts = Parts<UILabel>(layer.items, "Amount");
+        layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
+        layer.itemRewardBgs = Parts<UISprite>(layer.items, "RewardBg");
+        layer.rewardMarkers = Parts<UISprite>(layer.items, "Stamp");
+        layer.readyDays = Parts<UILabel>(layer.items, "ReadyDay");
+        layer.rewardDays = Parts<UILabel>(layer.items, "RewardDay");
+        ButtonTo(Child(prefab, "Ok"), prefab, "Close");
+    }
+
+    // The month's login rewards: ten days, each with its amount, icon and stamp; the button that closes it.
+    static void CumulativeAttendancePrefab(GameObject prefab)
+    {
+        CumulativeAttendanceRewardsLayer layer = prefab.AddComponent<CumulativeAttendanceRewardsLayer>();
+        layer.items = Days(prefab, 10);
+        layer.itemAmounts = Parts<UILabel>(layer.items, "Amount");
+        layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
+        layer.rewardMarkers = Parts<UISprite>(layer.items, "Stamp");
+        ButtonTo(Child(prefab, "Ok"), prefab, "Close");
+    }
+
+    // A new user's login rewards: seven days, each with its amount, icon and received mark; the button that closes it.
+    static void NewbieAttendancePrefab(GameObject prefab)
+    {
+        NewbieAttendanceRewardsLayer layer = prefab.AddComponent<NewbieAttendanceRewardsLayer>();
+        layer.items = Days(prefab, 7);
+        layer.itemAmounts = Parts<UILabel>(layer.items, "Amount");
+        layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
+        layer.receivedMarkers = System.Array.ConvertAll(layer.items, day => Child(day, "Received"));
+        ButtonTo(Child(prefab, "Ok"), prefab, "Close");
     }
 }

@@ -61,7 +61,10 @@ namespace GameServer
             {
                 foreach (RuleAttribute rule in method.GetCustomAttributes(typeof(RuleAttribute), false))
                 {
-                    rules[rule.Path] = (Func<Dictionary<string, string>, JsonData, bool>)method.CreateDelegate(typeof(Func<Dictionary<string, string>, JsonData, bool>), this);
+                    Func<Dictionary<string, string>, JsonData, bool> next = (Func<Dictionary<string, string>, JsonData, bool>)method.CreateDelegate(typeof(Func<Dictionary<string, string>, JsonData, bool>), this);
+                    Func<Dictionary<string, string>, JsonData, bool> before;
+                    // Two areas' rules of one call both run, in turn.
+                    rules[rule.Path] = rules.TryGetValue(rule.Path, out before) ? (param, result) => before(param, result) | next(param, result) : next;
                 }
             }
         }

@@ -93,5 +93,37 @@ namespace GameServer
                 }
             }
         }
+
+        /// <summary>
+        /// The day's first world call gives the login rewards of the day (data "attendance": the
+        /// consecutive days' table by continualLoginDays, kept on its last day beyond it; the month's by
+        /// monthlyLoginDays; a new user's by newUserLoginDays) and answers the tables, which the client
+        /// shows; player.attendanceTaken tells that the day's were given.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool Attendance(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("attendanceTaken") || (bool)State["attendanceTaken"])
+            {
+                return false;
+            }
+            State["attendanceTaken"] = true;
+            JsonData user = State["user"];
+            JsonData tables = Data["attendance"];
+            foreach (string table in tables.Keys)
+            {
+                string days = table == "continuousLoginReward" ? "continualLoginDays" : table == "cumulativeLoginReward" ? "monthlyLoginDays" : "newUserLoginDays";
+                int day = System.Math.Min((int)user[days], tables[table].Count);
+                JsonData reward = tables[table][day.ToString()];
+                // A new user's day holds its goods; the others are goods themselves.
+                JsonData goods = reward.ContainsKey("goods") ? reward["goods"] : reward;
+                if (goods != null)
+                {
+                    Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                }
+                result[table] = tables[table];
+            }
+            return true;
+        }
     }
 }
