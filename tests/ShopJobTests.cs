@@ -1,0 +1,88 @@
+using System.IO;
+using GameServer;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The shop area's jobs from the Player's start: the shop, the mailbox, the missions and the login rewards.
+/// </summary>
+[Collection("engine")]
+public class ShopJobTests : PlayerRun
+{
+    JsonData User()
+    {
+        return JsonMapper.ToObject(File.ReadAllText((server ?? Player.Server).DataFile))["player"]["user"];
+    }
+
+    [Fact]
+    public void ShopSellsCoinsForDiamondsRefusesTooFewAndTheStoreAnswersUnpaid()
+    {
+        Start("shop.txt");
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/CoinList/coin_550") != null, 25f));
+        Assert.Equal("550", Label("UI Root/Layers/ShopLayer/Body/CoinList/coin_550/labelAmountAfter"));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 26f, 10f));
+        Assert.Equal(new[] { 1100, 9 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
+        // Too few diamonds for 60 hearts: the game's check turns to the diamond tab, nothing is bought.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/GemList/DP001") != null, 6f));
+        Assert.Null(GameObject.Find("UI Root/Layers/ShopLayer/Body/HeartList"));
+        // The store product: its failure popup, no diamonds given.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 37f, 10f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer") == null, 5f));
+        Assert.Equal(new[] { 1100, 9, 5 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["totalHeart"] });
+        Assert.True(Player.RunUntil(() => Label("UI Root/Menu/Top/Coin/Coin_Amount") == "1,100", 3f));
+        Assert.Equal("9", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+    }
+
+    [Fact]
+    public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
+    {
+        Start("post.txt");
+
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PostLayer/Top/Count") == "4", 20f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SystemPostInfoLayer") != null, 4f));
+        Assert.Equal("Diamonds for the new season", Label("UI Root/Layers/SystemPostInfoLayer/Body/Top/Title"));
+        Assert.Equal(15, (int)User()["totalDiamond"]);
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PostLayer/Top/Count") == "3", 3f));
+        // Hearts full: the popup, and the heart post stays on the server.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MaxHeartPopupLayer") != null, 3f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SocialPostInfo_Layer") != null, 5f));
+        JsonData posts = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["posts"];
+        Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
+        Assert.Equal(2, posts.Count);
+    }
+
+    [Fact]
+    public void MissionsListTheirProgressAndTakingARewardGivesItsGoods()
+    {
+        Start("mission.txt");
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem") != null, 20f));
+        Assert.Equal("3 / [FFF900]3[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem/Progressbar/ProgressText"));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 26f, 10f));
+        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+        Assert.Equal(1150, (int)player["user"]["totalCoin"]);
+        // The daily mission taken counts towards the all-clear one.
+        Assert.False((bool)player["dailyMissions"][1]["rewardExists"]);
+        Assert.Equal(1, (int)player["dailyMissions"][0]["progress"]);
+        Assert.False((bool)player["weeklyMissions"][1]["rewardExists"]);
+    }
+
+    [Fact]
+    public void LoginRewardsQueueTheirLayersAndReachTheUsersGoods()
+    {
+        Start("attendance.txt", "player|attendanceTaken", new JsonData(false));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/NewbieAttendanceRewardsLayer") != null, 20f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
+        // The server gave the day's three rewards: 100 + 50 coins and 2 diamonds.
+        Assert.Equal(new[] { 1150, 12 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ContinueAttendanceRewards_Layer") != null, 6f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 3f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 3f));
+        Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+        Assert.Equal("12", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+    }
+}
