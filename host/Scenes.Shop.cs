@@ -19,6 +19,8 @@ public static partial class Scenes
         Placeholder.PrefabContents["ContinueAttendanceRewards_Layer"] = ContinueAttendancePrefab;
         Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
+        Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
+        Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).
@@ -134,5 +136,26 @@ public static partial class Scenes
         layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
         layer.receivedMarkers = System.Array.ConvertAll(layer.items, day => Child(day, "Received"));
         ButtonTo(Child(prefab, "Ok"), prefab, "Close");
+    }
+
+    // The events popup: its list of events (a grid the layer fills from the row template, whose click opens the
+    // event's layer) and its hot time events.
+    static void WorldEventPopPrefab(GameObject prefab)
+    {
+        prefab.AddComponent<WorldEventPopLayer>();
+        GameObject events = Child(prefab, "Event");
+        GameObject list = new GameObject("List");
+        list.transform.SetParent(events.transform, false);
+        list.AddComponent<UIGrid>();
+        GameObject row = Child(events, "EventItem");
+        row.AddComponent<WorldEventPopEventItem>();
+        ButtonTo(row, row, "ShowEventLayer");
+    }
+
+    // The medal slot's spin button, and the OK button of its result panel.
+    static void MedalSlotPrefab(GameObject prefab)
+    {
+        ButtonTo(Child(Child(Child(prefab, "SlotMachine"), "BottomButton"), "Spin"), prefab, "MedalSlotSpin");
+        ButtonTo(Child(Child(prefab, "Result"), "Ok"), prefab, "ResultClose");
     }
 }

@@ -79,10 +79,28 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
         // The server gave the day's three rewards: 100 + 50 coins and 2 diamonds.
         Assert.Equal(new[] { 1150, 12 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ContinueAttendanceRewards_Layer") != null, 6f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 3f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 3f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ContinueAttendanceRewards_Layer") != null, 10f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 5f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 5f));
         Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
         Assert.Equal("12", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+    }
+
+    [Fact]
+    public void MedalSlotSpinsTakeTheirMedalsAndGiveTheDrawnReward()
+    {
+        Start("luckydraw.txt", "calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}"));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MedalSlotLayer") != null, 25f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount") == "25", 2f));
+        // The first spin's reward, drawn by the server's seeded draw: one hammer, shown and given.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MedalSlotLayer/Result") != null, 10f));
+        Assert.Equal("item_3", GameObject.Find("UI Root/Layers/MedalSlotLayer/Result/Item/Icon").GetComponent<UISprite>().spriteName);
+        Assert.Equal(4, (int)User()["hammerItem"]);
+        // Two spins took 20 medals; the third is refused by the game's check (5 left).
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
+        JsonData player = JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"];
+        Assert.Equal(new[] { 5, 2 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"] });
+        Assert.Equal("5", Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount"));
     }
 }

@@ -125,5 +125,76 @@ namespace GameServer
             }
             return true;
         }
+
+        /// <summary>
+        /// The medal slot: the medals the player holds, the spin's product and the rewards on the slot.
+        /// </summary>
+        [Rule("/api/medalslot")]
+        private bool MedalSlot(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData slot = State["medalSlot"];
+            result["product"] = Data["medalSlotProducts"]["TP008"];
+            result["medalPoint"] = slot["medalPoint"];
+            result["medalPointResetCount"] = slot["medalPointResetCount"];
+            result["medalPointGoods"] = slot["medalPointGoods"];
+            return false;
+        }
+
+        /// <summary>
+        /// A spin of the medal slot (productId TP008, or TP011 for the box, whose rewards each come once):
+        /// it takes a medal coupon, else the product's price in medals (too few are refused); its reward is
+        /// drawn from the slot's rewards and given.
+        /// </summary>
+        [Rule("/api/medalslot/spin")]
+        private bool MedalSlotSpin(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData slot = State["medalSlot"];
+            JsonData user = State["user"];
+            int price = (int)Data["medalSlotProducts"][param["productId"]]["salePrice"];
+            bool box = param["productId"] == "TP011";
+            if (user.ContainsKey("medalCoupon") && (int)user["medalCoupon"] > 0)
+            {
+                user["medalCoupon"] = (int)user["medalCoupon"] - 1;
+            }
+            else if ((int)slot["medalPoint"] < price)
+            {
+                throw new Refusal(907, "too few medals");
+            }
+            else
+            {
+                slot["medalPoint"] = (int)slot["medalPoint"] - price;
+            }
+            List<JsonData> rewards = new List<JsonData>();
+            foreach (JsonData reward in slot["medalPointGoods"])
+            {
+                if (!box || !(bool)reward["receive"])
+                {
+                    rewards.Add(reward);
+                }
+            }
+            JsonData prize = rewards[Draw(rewards.Count)];
+            if (box)
+            {
+                prize["receive"] = true;
+            }
+            Change(prize["goodsType"].ToString(), (int)prize["amount"]);
+            result["purchaseResults"] = JsonMapper.ToObject("[{\"goodsType\":" + prize["goodsType"].ToJson() + ",\"amount\":" + prize["amount"].ToJson() + "}]");
+            result["medalPoint"] = slot["medalPoint"];
+            result["medalPointResetCount"] = slot["medalPointResetCount"];
+            result["medalPointGoods"] = slot["medalPointGoods"];
+            result["medalPointNew"] = false;
+            return true;
+        }
+
+        /// <summary>
+        /// A draw among count prizes: a System.Random seeded with the number of draws the player made
+        /// before (player.draws), so that a run repeats.
+        /// </summary>
+        private int Draw(int count)
+        {
+            int draws = State.ContainsKey("draws") ? (int)State["draws"] : 0;
+            State["draws"] = draws + 1;
+            return new System.Random(draws).Next(count);
+        }
     }
 }
