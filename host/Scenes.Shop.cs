@@ -21,6 +21,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
+        Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).
@@ -157,5 +158,13 @@ public static partial class Scenes
     {
         ButtonTo(Child(Child(Child(prefab, "SlotMachine"), "BottomButton"), "Spin"), prefab, "MedalSlotSpin");
         ButtonTo(Child(Child(prefab, "Result"), "Ok"), prefab, "ResultClose");
+    }
+
+    // The lucky bags: the row template of their list, whose buy button calls the row's Buy.
+    static void LuckyBagShopPrefab(GameObject prefab)
+    {
+        GameObject row = Child(Child(prefab, "Body"), "LuckyBagListItem");
+        row.AddComponent<LuckyBagShopItem>();
+        ButtonTo(Child(row, "BuyButton"), row, "Buy");
     }
 }

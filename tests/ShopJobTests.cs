@@ -103,4 +103,19 @@ public class ShopJobTests : PlayerRun
         Assert.Equal(new[] { 5, 2 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"] });
         Assert.Equal("5", Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount"));
     }
+
+    [Fact]
+    public void LuckyBagFromTheSpecialShopGivesItsRewardsAndADrawnBonus()
+    {
+        Start("luckybag.txt");
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001") != null, 30f));
+        Assert.Equal("5", Label("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001/BuyButton/Price"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 10f));
+        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+        // 5 diamonds paid; 500 coins and 2 hint items given, and one bonus drawn.
+        Assert.Equal(new[] { 1500, 5, 5, 1 }, new[] { (int)player["user"]["totalCoin"], (int)player["user"]["totalDiamond"],
+            (int)player["user"]["hintItem"], (int)player["draws"] });
+        Assert.Equal(1, (int)player["specialShop"][0]["userBoughtCount"]);
+    }
 }

@@ -196,5 +196,47 @@ namespace GameServer
             State["draws"] = draws + 1;
             return new System.Random(draws).Next(count);
         }
+
+        /// <summary>
+        /// A lucky bag of the special shop bought with diamonds (too few are refused): it gives the bag's
+        /// rewards (player.luckyBagMap) and one of its bonus rewards, drawn; the purchase is counted.
+        /// </summary>
+        [Rule("/api/luckybag/buy")]
+        private bool LuckyBagBuy(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData sale = null;
+            foreach (JsonData limitedSale in State["specialShop"])
+            {
+                if ((string)limitedSale["product"]["productId"] == param["productId"])
+                {
+                    sale = limitedSale;
+                }
+            }
+            if (sale == null || !State["luckyBagMap"].ContainsKey(param["productId"]))
+            {
+                throw new Refusal(922, "no such lucky bag");
+            }
+            int price = (int)Number(sale["product"]["salePrice"]);
+            if (Balance("2") < price)
+            {
+                throw new Refusal(909, "too few diamonds");
+            }
+            Change("2", -price);
+            JsonData bag = State["luckyBagMap"][param["productId"]];
+            JsonData given = new JsonData();
+            given.SetJsonType(JsonType.Array);
+            foreach (JsonData goods in bag["totalRewards"])
+            {
+                given.Add(goods);
+            }
+            given.Add(bag["bonusRewards"][Draw(bag["bonusRewards"].Count)]);
+            foreach (JsonData goods in given)
+            {
+                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            }
+            sale["userBoughtCount"] = (int)sale["userBoughtCount"] + 1;
+            result["purchaseResults"] = given;
+            return true;
+        }
     }
 }
