@@ -22,6 +22,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
+        // The mission ranking's how-to: its close button.
+        Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).

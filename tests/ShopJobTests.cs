@@ -118,4 +118,16 @@ public class ShopJobTests : PlayerRun
             (int)player["user"]["hintItem"], (int)player["draws"] });
         Assert.Equal(1, (int)player["specialShop"][0]["userBoughtCount"]);
     }
+
+    [Fact]
+    public void MissionRankingShowsTheRankAmongTheBoardsPoints()
+    {
+        Start("missionranking.txt");
+
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Ranking/Text") == "4", 30f));
+        // 120 points: three players of the board have more.
+        Assert.Equal("120", Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Point/Text"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 25f, 8f));
+        Assert.Equal(1, PlayerPrefs.GetInt("ShowedMissionRankingTutorial", 0));
+    }
 }

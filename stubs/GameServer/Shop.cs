@@ -238,5 +238,34 @@ namespace GameServer
             result["purchaseResults"] = given;
             return true;
         }
+
+        /// <summary>
+        /// The mission ranking: the player's record and missions, the event's rewards (data
+        /// "missionRankingData"), and the player's rank among the other players' points of the board
+        /// (data "missionRankingBoard"): one more than the players with more points.
+        /// </summary>
+        [Rule("/api/mission/ranking")]
+        private bool MissionRanking(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData ranking = State["missionRanking"];
+            int point = (int)ranking["record"]["point"];
+            int rank = 1;
+            foreach (JsonData other in Data["missionRankingBoard"])
+            {
+                if ((int)other > point)
+                {
+                    rank++;
+                }
+            }
+            result["missionRankingRecord"] = ranking["record"];
+            result["missionRankingMissions"] = ranking["missions"];
+            result["missionRankingChangeCount"] = ranking["changeCount"];
+            result["missionRankingRanking"] = JsonMapper.ToObject("{\"rank\":" + rank + ",\"point\":" + point + ",\"mine\":true}");
+            foreach (string name in Data["missionRankingData"].Keys)
+            {
+                result[name] = Data["missionRankingData"][name];
+            }
+            return false;
+        }
     }
 }
