@@ -20,6 +20,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
+        // The login event: its button that closes it.
+        Placeholder.PrefabContents["LoginEventLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
         // The mission ranking's how-to: its close button.

@@ -77,13 +77,14 @@ public class ShopJobTests : PlayerRun
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/NewbieAttendanceRewardsLayer") != null, 20f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
-        // The server gave the day's three rewards: 100 + 50 coins and 2 diamonds.
-        Assert.Equal(new[] { 1150, 12 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
+        // The server gave the day's rewards: 100 + 50 coins, 2 diamonds, and the login event's third day, 2 diamonds.
+        Assert.Equal(new[] { 1150, 14 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ContinueAttendanceRewards_Layer") != null, 10f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 5f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LoginEventLayer") != null, 5f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 5f));
         Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
-        Assert.Equal("12", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+        Assert.Equal("14", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
     }
 
     [Fact]

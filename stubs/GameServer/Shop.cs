@@ -98,7 +98,8 @@ namespace GameServer
         /// The day's first world call gives the login rewards of the day (data "attendance": the
         /// consecutive days' table by continualLoginDays, kept on its last day beyond it; the month's by
         /// monthlyLoginDays; a new user's by newUserLoginDays) and answers the tables, which the client
-        /// shows; player.attendanceTaken tells that the day's were given.
+        /// shows; and the day of the login event (data "loginEvent", day player.loginEventDays);
+        /// player.attendanceTaken tells that the day's were given.
         /// </summary>
         [Rule("/api/world")]
         private bool Attendance(Dictionary<string, string> param, JsonData result)
@@ -123,6 +124,22 @@ namespace GameServer
                 }
                 result[table] = tables[table];
             }
+            // The login event of data "loginEvent": the day player.loginEventDays of its rewards is given.
+            JsonData loginEvent = Data["loginEvent"];
+            int loginDay = (int)State["loginEventDays"];
+            JsonData eventDays = new JsonData();
+            eventDays.SetJsonType(JsonType.Array);
+            for (int i = 0; i < loginEvent["rewards"].Count; i++)
+            {
+                JsonData reward = JsonMapper.ToObject("{\"attendanceDay\":" + (i + 1) + ",\"isNowLocation\":" + (i + 1 == loginDay ? "true" : "false") + "}");
+                reward["rewardGoods"] = loginEvent["rewards"][i];
+                eventDays.Add(reward);
+            }
+            JsonData todays = loginEvent["rewards"][loginDay - 1];
+            Change(todays["goodsType"].ToString(), (int)todays["amount"]);
+            result["checkAttendanceEvent"] = loginEvent["checkAttendanceEvent"];
+            result["checkAttendanceEventRewardList"] = eventDays;
+            result["checkAttendanceEventReward"] = JsonMapper.ToObject("{\"goodsList\":[" + todays.ToJson() + "]}");
             return true;
         }
 
