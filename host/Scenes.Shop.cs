@@ -25,6 +25,8 @@ public static partial class Scenes
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
+        // The limited shop's buy button.
+        Placeholder.PrefabContents["LimitedShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItem");
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");

@@ -37,6 +37,18 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void LimitedShopFromTheSpecialShopSellsItsGoods()
+    {
+        Start("limitedshop.txt");
+
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/LimitedShopLayer/Item/Amount") == "x5", 30f));
+        Assert.Equal("x200", Label("UI Root/Layers/LimitedShopLayer/Price/Sale/Text"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LimitedShopLayer") == null, 8f));
+        Assert.Equal(new[] { 800, 8 }, new[] { (int)User()["totalCoin"], (int)User()["hintItem"] });
+        Assert.Equal("800", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+    }
+
+    [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
         Start("post.txt");

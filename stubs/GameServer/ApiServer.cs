@@ -546,7 +546,7 @@ namespace GameServer
 
         /// <summary>
         /// The element of list (or of the lists of a map) whose key member equals the parameter
-        /// of the same name.
+        /// of the same name; of a list of limited sales, the product that a sale holds.
         /// </summary>
         private static JsonData Find(JsonData list, string key, Dictionary<string, string> param)
         {
@@ -564,9 +564,11 @@ namespace GameServer
             }
             for (int i = 0; list != null && i < list.Count; i++)
             {
-                if (param.ContainsKey(key) && list[i][key].ToString() == param[key])
+                // A limited sale holds its product.
+                JsonData item = list[i].ContainsKey("product") ? list[i]["product"] : list[i];
+                if (param.ContainsKey(key) && item[key].ToString() == param[key])
                 {
-                    return list[i];
+                    return item;
                 }
             }
             return null;
