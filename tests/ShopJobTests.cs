@@ -143,4 +143,15 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 25f, 8f));
         Assert.Equal(1, PlayerPrefs.GetInt("ShowedMissionRankingTutorial", 0));
     }
+
+    [Fact]
+    public void MysteryBoxGivesThePrizeTheServerDrawsAndOpensTheMysterySpin()
+    {
+        Start("mysteryspin.txt");
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinLayer") != null, 35f));
+        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+        // 3 diamonds paid, one prize drawn and given (the seeded draw's first: 3 hammers).
+        Assert.Equal(new[] { 7, 1, 6 }, new[] { (int)player["user"]["totalDiamond"], (int)player["draws"], (int)player["user"]["hammerItem"] });
+    }
 }

@@ -284,5 +284,22 @@ namespace GameServer
             }
             return false;
         }
+
+        /// <summary>
+        /// A mystery box (goods type 42) bought in the special shop: its prize is drawn from data
+        /// "mysteryBox" and given.
+        /// </summary>
+        [Rule("/api/purchase/limited")]
+        private bool MysteryBox(Dictionary<string, string> param, JsonData result)
+        {
+            if (!result.ContainsKey("product") || (int)result["product"]["goodsType"] != 42)
+            {
+                return false;
+            }
+            JsonData prize = Data["mysteryBox"][Draw(Data["mysteryBox"].Count)];
+            Change(prize["goodsType"].ToString(), (int)prize["amount"]);
+            result["purchaseResults"] = JsonMapper.ToObject("[" + prize.ToJson() + "]");
+            return true;
+        }
     }
 }
