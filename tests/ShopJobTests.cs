@@ -100,6 +100,17 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void WelcomeBackShowsTheComebackEventAfterTheStarRankingAndGivesTodaysRewards()
+    {
+        Start("welcomeback.txt", "player|comeback", new JsonData(true));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WelcomeBackLayer") != null, 25f));
+        Assert.Equal("2/10", Label("UI Root/Layers/WelcomeBackLayer/Body/Gift/Progress/Bar/Text"));
+        // Today's comeback rewards: 2 diamonds and a hint item.
+        Assert.Equal(new[] { 12, 4 }, new[] { (int)User()["totalDiamond"], (int)User()["hintItem"] });
+    }
+
+    [Fact]
     public void MedalSlotSpinsTakeTheirMedalsAndGiveTheDrawnReward()
     {
         Start("luckydraw.txt", "calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}"));

@@ -301,5 +301,31 @@ namespace GameServer
             result["purchaseResults"] = JsonMapper.ToObject("[" + prize.ToJson() + "]");
             return true;
         }
+
+        /// <summary>
+        /// A player back after a while (player.comeback): the first world call gives the comeback event's
+        /// rewards of today (data "comeback") and answers the event, whose welcome back popup shows once.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool Comeback(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("comeback") || !(bool)State["comeback"])
+            {
+                return false;
+            }
+            State["comeback"] = false;
+            foreach (JsonData day in Data["comeback"]["userComebackReward"])
+            {
+                if ((bool)day["today"])
+                {
+                    foreach (JsonData goods in day["rewards"])
+                    {
+                        Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                    }
+                }
+            }
+            result["userComebackInfo"] = Data["comeback"];
+            return true;
+        }
     }
 }
