@@ -111,6 +111,20 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void WorldClearEventShowsTheWorldsToClearFromThePlayersWorld()
+    {
+        Start("worldclear.txt", "calls|/api/world|reply", JsonMapper.ToObject(
+            "{\"currentMillis\": 0, \"dailymissionEvent\": {\"remainSeconds\": 7200}, \"grandPrix\": {\"remainSeconds\": 7200}, \"luckyBagEvent\": {\"remainSeconds\": 7200}," +
+            " \"limitedSales\": [{\"remainSeconds\": 7200}], \"gateOpenEvent\": {\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}}"));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WorldClearEventLayer") != null, 25f));
+        // Worlds 1 and 2 of the event, from the player's world 1: neither cleared yet.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/WorldClearEventLayer/WorldGates/WorldGates2/WorldGate2/Stage/Text") == "2", 2f));
+        Assert.Equal("1", Label("UI Root/Layers/WorldClearEventLayer/WorldGates/WorldGates2/WorldGate1/Stage/Text"));
+        Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
+    }
+
+    [Fact]
     public void MedalSlotSpinsTakeTheirMedalsAndGiveTheDrawnReward()
     {
         Start("luckydraw.txt", "calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}"));

@@ -327,5 +327,20 @@ namespace GameServer
             result["userComebackInfo"] = Data["comeback"];
             return true;
         }
+
+        /// <summary>
+        /// The world clear event (data "worldClearEvent": its worlds and rewards): the player's world is
+        /// the user's activeWorld, and the reward waits once the player's world is past the event's last.
+        /// </summary>
+        [Rule("/api/world/clear/event")]
+        private bool WorldClearEvent(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData gateOpen = JsonMapper.ToObject(Data["worldClearEvent"].ToJson());
+            int activeWorld = (int)State["user"]["activeWorld"];
+            gateOpen["activeWorldNum"] = activeWorld;
+            gateOpen["hasReward"] = activeWorld > (int)gateOpen["endWorldNum"];
+            result["gateOpen"] = gateOpen;
+            return false;
+        }
     }
 }
