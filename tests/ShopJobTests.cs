@@ -49,6 +49,18 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void ConditionalShopOpensFromThePopupQueueAndTheStoreAnswersUnpaid()
+    {
+        Start("conditionalshop.txt", "calls|/api/world|reply|stageClearProduct", JsonMapper.ToObject(
+            "{\"productId\": \"SC001\", \"productGroup\": 1, \"purchaseMethod\": 2, \"salePrice\": 360, \"goodsType\": 2, \"totalGoodsAmount\": 40, \"bonusRate\": 30, \"iapProductId\": \"stage_clear_40\"}"));
+
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ConditionalShopLayer/Contents/Item/Amount") == "40", 25f));
+        Assert.Equal("30%", Label("UI Root/Layers/ConditionalShopLayer/Contents/Item/Bonus/Text"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 8f));
+        Assert.Equal(10, (int)User()["totalDiamond"]);
+    }
+
+    [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
         Start("post.txt");
