@@ -92,6 +92,7 @@ public class ShopJobTests : PlayerRun
         Assert.False((bool)player["dailyMissions"][1]["rewardExists"]);
         Assert.Equal(1, (int)player["dailyMissions"][0]["progress"]);
         Assert.False((bool)player["weeklyMissions"][1]["rewardExists"]);
+        Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
     }
 
     [Fact]
