@@ -1,0 +1,181 @@
+// The shop's prefabs (ShopLayer, its product rows) and the other layers of the shop, lucky draws, missions,
+// attendance and the mailbox: only what their code looks up.
+using UnityEngine;
+using Zenletia.World;
+
+public static partial class Scenes
+{
+    static partial void RegisterShop()
+    {
+        Placeholder.PrefabContents["ShopLayer"] = ShopLayerPrefab;
+        Placeholder.PrefabContents["ShopCoinItem_preb"] = prefab => ShopItem<ShopCoinItem>(prefab, prefab);
+        Placeholder.PrefabContents["ShopGemItem_preb"] = prefab => ShopItem<ShopGemItem>(prefab, prefab);
+        Placeholder.PrefabContents["ShopHeartItemPreb"] = prefab => ShopItem<ShopHeartItem>(prefab, prefab);
+        Placeholder.PrefabContents["ShopSpadeItemPreb"] = prefab => ShopItem<ShopSpadeItem>(prefab, prefab);
+        // A special offer's button is its "buy_button" child.
+        Placeholder.PrefabContents["ShopSpecialItem_preb"] = prefab => ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
+        Placeholder.PrefabContents["PostLayer"] = PostLayerPrefab;
+        Placeholder.PrefabContents["DailyMissionLayer"] = DailyMissionLayerPrefab;
+        Placeholder.PrefabContents["ContinueAttendanceRewards_Layer"] = ContinueAttendancePrefab;
+        Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
+        Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
+        Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
+        // The login event: its button that closes it.
+        Placeholder.PrefabContents["LoginEventLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
+        Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
+        // The limited shop's buy button.
+        Placeholder.PrefabContents["LimitedShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItem");
+        // The conditional shop's buy button.
+        Placeholder.PrefabContents["ConditionalShopLayer"] = prefab =>
+            ButtonTo(Child(prefab, "BuyButton"), prefab.AddComponent<ConditionalShopLayer>().gameObject, "BuyItem");
+        // The mission ranking's how-to: its close button.
+        Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");
+    }
+
+    // A button whose click sends its message to another object (the layer or row that owns it).
+    static GameObject ButtonTo(GameObject go, GameObject receiver, string functionName)
+    {
+        Button(go, functionName, new Vector3(120f, 60f, 0f));
+        go.GetComponent<UIButtonMessage>().target = receiver;
+        return go;
+    }
+
+    // The shop: its tabs (the layer makes them radio buttons), its close button and the product lists of the body,
+    // each a scroll view in its own panel. The lists are plain objects: the layer finds a row by its product id
+    // and adds only the rows it finds none of.
+    static void ShopLayerPrefab(GameObject prefab)
+    {
+        ButtonTo(Child(prefab, "Close"), prefab, "Close");
+        GameObject body = Child(prefab, "Body");
+        foreach (string list in new[] { "GemList", "CoinList", "HeartList", "SpadeList", "SpecialList" })
+        {
+            GameObject go = new GameObject(list);
+            go.transform.SetParent(body.transform, false);
+            go.AddComponent<UIPanel>();
+            go.AddComponent<UIScrollView>();
+        }
+    }
+
+    // A product row: its component, and its buy button (the row itself or a child) that calls the row's Buy.
+    static void ShopItem<T>(GameObject prefab, GameObject button) where T : Component
+    {
+        prefab.AddComponent<T>();
+        ButtonTo(button, prefab, "Buy");
+    }
+
+    // The mailbox: its close button and the grid of posts, whose first row "0" is the template of the others.
+    // A row's friend and gift buttons receive its post.
+    static void PostLayerPrefab(GameObject prefab)
+    {
+        ButtonTo(Child(prefab, "Close"), prefab, "OnClickClose");
+        GameObject grid = Child(Child(Child(prefab, "Body"), "ScrollView"), "Grid");
+        grid.AddComponent<UIGrid>();
+        GameObject row = Child(grid, "0");
+        PostItem item = row.AddComponent<PostItem>();
+        ButtonTo(item.friendButton, row, "Receive");
+        ButtonTo(item.giftButton, row, "Receive");
+    }
+
+    // The missions: the daily and weekly tabs, the two lists (plain scroll views with their grids: the layer fills
+    // a list once, while it holds no row) and the row template, whose reward button calls the row's GetReward.
+    static void DailyMissionLayerPrefab(GameObject prefab)
+    {
+        ButtonTo(Child(prefab, "Close"), prefab, "Close");
+        GameObject tab = Child(prefab, "Tab");
+        ButtonTo(Child(tab, "Daily"), prefab, "ShowDailyMission");
+        ButtonTo(Child(tab, "Weekly"), prefab, "ShowWeeklyMission");
+        GameObject contents = Child(prefab, "Contents");
+        foreach (string kind in new[] { "Daily", "Weekly" })
+        {
+            GameObject list = new GameObject("MissionList");
+            list.transform.SetParent(Child(contents, kind).transform, false);
+            list.AddComponent<UIScrollView>();
+            list.AddComponent<UIGrid>();
+        }
+        GameObject row = Child(contents, "MissionItem");
+        row.AddComponent<DailyMissionItem>();
+        ButtonTo(Child(row, "RewardButton"), row, "GetReward");
+    }
+
+    // The days of a login reward layer, and one part of each day (its amount, icon, stamp...).
+    static GameObject[] Days(GameObject prefab, int count)
+    {
+        GameObject[] days = new GameObject[count];
+        for (int i = 0; i < count; i++) days[i] = Child(prefab, "Day" + (i + 1));
+        return days;
+    }
+
+    static T[] Parts<T>(GameObject[] days, string name) where T : Component
+    {
+        return System.Array.ConvertAll(days, day => Child(day, name).AddComponent<T>());
+    }
+
+    // The consecutive login days' rewards: seven days, each with its item, amount, icon, background, stamp and
+    // day labels; the panda that stands on today; the button (today's reward) that closes it.
+    static void ContinueAttendancePrefab(GameObject prefab)
+    {
+        ContinueAttendanceRewardLayer layer = prefab.AddComponent<ContinueAttendanceRewardLayer>();
+        layer.items = Days(prefab, 7);
+        layer.itemAmounts = Parts<UILabel>(layer.items, "Amount");
+        layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
+        layer.itemRewardBgs = Parts<UISprite>(layer.items, "RewardBg");
+        layer.rewardMarkers = Parts<UISprite>(layer.items, "Stamp");
+        layer.readyDays = Parts<UILabel>(layer.items, "ReadyDay");
+        layer.rewardDays = Parts<UILabel>(layer.items, "RewardDay");
+        ButtonTo(Child(prefab, "Ok"), prefab, "Close");
+    }
+
+    // The month's login rewards: ten days, each with its amount, icon and stamp; the button that closes it.
+    static void CumulativeAttendancePrefab(GameObject prefab)
+    {
+        CumulativeAttendanceRewardsLayer layer = prefab.AddComponent<CumulativeAttendanceRewardsLayer>();
+        layer.items = Days(prefab, 10);
+        layer.itemAmounts = Parts<UILabel>(layer.items, "Amount");
+        layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
+        layer.rewardMarkers = Parts<UISprite>(layer.items, "Stamp");
+        ButtonTo(Child(prefab, "Ok"), prefab, "Close");
+    }
+
+    // A new user's login rewards: seven days, each with its amount, icon and received mark; the button that closes it.
+    static void NewbieAttendancePrefab(GameObject prefab)
+    {
+        NewbieAttendanceRewardsLayer layer = prefab.AddComponent<NewbieAttendanceRewardsLayer>();
+        layer.items = Days(prefab, 7);
+        layer.itemAmounts = Parts<UILabel>(layer.items, "Amount");
+        layer.itemIcons = Parts<UISprite>(layer.items, "Icon");
+        layer.receivedMarkers = System.Array.ConvertAll(layer.items, day => Child(day, "Received"));
+        ButtonTo(Child(prefab, "Ok"), prefab, "Close");
+    }
+
+    // The events popup: its list of events (a grid the layer fills from the row template, whose click opens the
+    // event's layer) and its hot time events.
+    static void WorldEventPopPrefab(GameObject prefab)
+    {
+        prefab.AddComponent<WorldEventPopLayer>();
+        GameObject events = Child(prefab, "Event");
+        GameObject list = new GameObject("List");
+        list.transform.SetParent(events.transform, false);
+        list.AddComponent<UIGrid>();
+        GameObject row = Child(events, "EventItem");
+        row.AddComponent<WorldEventPopEventItem>();
+        ButtonTo(row, row, "ShowEventLayer");
+    }
+
+    // The medal slot's spin button, and the OK button of its result panel.
+    static void MedalSlotPrefab(GameObject prefab)
+    {
+        ButtonTo(Child(Child(Child(prefab, "SlotMachine"), "BottomButton"), "Spin"), prefab, "MedalSlotSpin");
+        ButtonTo(Child(Child(prefab, "Result"), "Ok"), prefab, "ResultClose");
+    }
+
+    // The lucky bags: the row template of their list, whose buy button calls the row's Buy.
+    static void LuckyBagShopPrefab(GameObject prefab)
+    {
+        GameObject row = Child(Child(prefab, "Body"), "LuckyBagListItem");
+        row.AddComponent<LuckyBagShopItem>();
+        ButtonTo(Child(row, "BuyButton"), row, "Buy");
+    }
+}
