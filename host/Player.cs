@@ -106,6 +106,8 @@ public static class Player
         }
         Console.WriteLine("[Player] game server " + url);
         ServerUrl = url;
+        // The outside hosts the game's code names (pictures of notices and shops, the heartbeat) are this server.
+        foreach (string host in new[] { "cdn.example", "game-cdn.example", "api.game-service.example" }) WWW.Hosts[host] = url;
         // The sign-in's answer names the same server, as the sign-in sets SharedData.gameServerHost again from it.
         string named = Environment.GetEnvironmentVariable("ZALDATRA_GAME_SERVER");
         ZaldaTra.ZaldaTraAccount.GameServerHost = string.IsNullOrEmpty(named) ? url : named;

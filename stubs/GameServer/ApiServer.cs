@@ -27,7 +27,8 @@ namespace GameServer
     /// - "goods": the user members a goods type counts in; "prices": the goods type each purchase
     ///   method pays with.
     /// "{url}" and "{ws}" in a reply become this server's address. GET /bundles/NAME_V{version}.unity3d.zip
-    /// serves the asset bundles that /api/service/check lists.
+    /// serves the asset bundles that /api/service/check lists; any path ending in .png a blank image (the
+    /// pictures of the outside hosts that the Player sends here).
     /// The data's other files (data/*.json, by name) add their members to player.json's, one area of the game each.
     /// A call whose reply follows a rule of the server (a score, a draw, a ranking) has a [Rule(path)] method
     /// in this class's other files: it fills the reply from the parameters and State, after the steps above and
@@ -184,6 +185,7 @@ namespace GameServer
                 lock (gate)
                 {
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
+                        : path.EndsWith(".png") ? BlankImage
                         : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, ReadParams(body, context.Request.ContentType), data["player"]["user"]))
                         : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
                 }
@@ -205,7 +207,7 @@ namespace GameServer
                 context.Response.Close();
                 return;
             }
-            context.Response.ContentType = path.StartsWith("/bundles/") ? "application/zip" : "application/json; charset=utf-8";
+            context.Response.ContentType = path.StartsWith("/bundles/") ? "application/zip" : path.EndsWith(".png") ? "image/png" : "application/json; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();

@@ -12,6 +12,10 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient();
 
+        // Outside hosts (by name) and the address on this machine that answers for each: a request
+        // to such a host goes to that address instead, with the same path and query.
+        public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>();
+
         readonly Task task;
         byte[] data = new byte[0];
         string errorText;
@@ -35,6 +39,8 @@ namespace UnityEngine
             try
             {
                 Uri uri = new Uri(url);
+                string local;
+                if (Hosts.TryGetValue(uri.Host, out local)) uri = new Uri(local.TrimEnd('/') + uri.PathAndQuery);
                 if (uri.IsFile)
                 {
                     data = await File.ReadAllBytesAsync(uri.LocalPath).ConfigureAwait(false);
