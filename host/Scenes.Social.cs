@@ -11,18 +11,31 @@ public static partial class Scenes
         Placeholder.PrefabContents["I2Languages"] = Languages;
         Placeholder.PrefabContents["SettingLayer"] = Settings;
         Placeholder.PrefabContents["LanguageSelectLayer"] = LanguageSelect;
+        Placeholder.PrefabContents["MyProfile"] = MyProfile;
+        Placeholder.PrefabContents["StarRankingLayer"] = StarRanking;
+        Placeholder.PrefabContents["WorldMapProfileLayer"] = Profile;
+        Placeholder.PrefabContents["WorldMapProfileImageListLayer"] = ProfileImageList;
+        Placeholder.PrefabContents["WorldMapProfileImageInfoLayer"] = ProfileImageInfo;
+        Placeholder.PrefabContents["WorldMapProfileNickNameLayer"] = ProfileNickName;
     }
 
-    // A button of a layer's prefab: its area, and the message a click sends to the layer's object.
+    // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
     static GameObject LayerButton(GameObject layer, string path, string functionName)
     {
-        GameObject go = layer;
-        foreach (string name in path.Split('/')) go = Named(go, name) ?? Child(go, name);
+        GameObject go = At(layer, path);
         go.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 0f);
         UIButtonMessage message = go.AddComponent<UIButtonMessage>();
         Object.DestroyImmediate(message.target);
         message.target = layer;
         message.functionName = functionName;
+        return go;
+    }
+
+    // The object at the path under root, made where the prefab does not hold it yet.
+    static GameObject At(GameObject root, string path)
+    {
+        GameObject go = root;
+        foreach (string name in path.Split('/')) go = Named(go, name) ?? Child(go, name);
         return go;
     }
 
@@ -70,6 +83,64 @@ public static partial class Scenes
         LayerButton(prefab, "Body/Japanese", "SelectJapanese");
         LayerButton(prefab, "Body/Chinese", "SelectChinese");
         LayerButton(prefab, "Body/Ok", "Ok");
+        LayerButton(prefab, "Top/Close", "Close");
+    }
+
+    // The player's marker on the map: a tap opens the player's profile.
+    static void MyProfile(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.MyProfileItem>();
+        Button(prefab, "ShowMyProfile", new Vector3(80f, 80f, 0f));
+    }
+
+    // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart and close buttons.
+    static void Profile(GameObject prefab)
+    {
+        LayerButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
+        LayerButton(prefab, "Profile/Desc/Name_Box/EditButton", "OnProfileNameClicked");
+        LayerButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
+        LayerButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
+        LayerButton(prefab, "Title/Close", "Close");
+    }
+
+    // The list of pictures or frames: the cell its grid copies for each, a tap on a cell shows it; cancel.
+    static void ProfileImageList(GameObject prefab)
+    {
+        Zenletia.World.WorldMapProfileImageListLayer layer = prefab.AddComponent<Zenletia.World.WorldMapProfileImageListLayer>();
+        // Three pictures a row.
+        layer.gridUi.maxPerLine = 3;
+        GameObject cell = layer.referenceUi.gameObject;
+        cell.name = "0";
+        cell.transform.SetParent(layer.gridUi.transform, false);
+        Button(cell, "OnClicked", new Vector3(150f, 150f, 0f));
+        LayerButton(prefab, "Cancel", "OnCancelClicked");
+    }
+
+    // A picture or frame shown: wear it, or cancel.
+    static void ProfileImageInfo(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.WorldMapProfileImageInfoLayer>();
+        LayerButton(prefab, "equipBtnUi", "OnEquipClicked");
+        LayerButton(prefab, "Cancel", "OnCancelClicked");
+    }
+
+    // The nickname editor: its input, OK and cancel.
+    static void ProfileNickName(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.WorldMapProfileNickNameLayer>();
+        LayerButton(prefab, "Ok", "OnOkClicked");
+        LayerButton(prefab, "Cancel", "OnCancelClicked");
+    }
+
+    // StarRankingLayer (the factory adds the layer): the row each ranking's grid copies, with its heart button; close.
+    static void StarRanking(GameObject prefab)
+    {
+        foreach (string panel in new[] { "CurrentRankingPanel", "LastRankingPanel" })
+        {
+            GameObject row = At(prefab, "BodyPanel/" + panel + "/Grid/0");
+            row.AddComponent<Zenletia.World.StarRankingItem>();
+            LayerButton(row, "sendButton", "SendHeart");
+        }
         LayerButton(prefab, "Top/Close", "Close");
     }
 }

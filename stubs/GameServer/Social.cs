@@ -1,5 +1,6 @@
 // Stand-in for the game server's friends, profile and settings calls, and for the outside hosts the Player sends
 // here (their pictures, the heartbeat).
+using System;
 using System.Collections.Generic;
 using LitJson;
 
@@ -34,6 +35,254 @@ namespace GameServer
             }
             State["heartBeats"]["count"] = (int)State["heartBeats"]["count"] + 1;
             State["heartBeats"]["user_id"] = param.ContainsKey("user_id") ? param["user_id"] : string.Empty;
+            return true;
+        }
+
+        /// <summary>
+        /// The friend of that mid among the state's friends (what the server knows of the player's friends), or null.
+        /// </summary>
+        private JsonData Friend(string mid)
+        {
+            if (State.ContainsKey("friends"))
+            {
+                foreach (JsonData friend in State["friends"])
+                {
+                    if ((string)friend["mid"] == mid)
+                    {
+                        return friend;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A state list of mids (heartsSent, heartsRequested), made empty when missing.
+        /// </summary>
+        private JsonData Mids(string name)
+        {
+            if (!State.ContainsKey(name))
+            {
+                State[name] = new JsonData();
+                State[name].SetJsonType(JsonType.Array);
+            }
+            return State[name];
+        }
+
+        private static bool Holds(JsonData list, string mid)
+        {
+            foreach (JsonData item in list)
+            {
+                if ((string)item == mid)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The player's stars: the sum of the grades of the cleared stages.
+        /// </summary>
+        private int Stars()
+        {
+            int stars = 0;
+            if (State.ContainsKey("clearGrades"))
+            {
+                foreach (JsonData grade in State["clearGrades"])
+                {
+                    stars += (int)Number(grade);
+                }
+            }
+            return stars;
+        }
+
+        private static string Text(JsonData of, string name)
+        {
+            return of.ContainsKey(name) && of[name] != null ? of[name].ToString() : string.Empty;
+        }
+
+        /// <summary>
+        /// A GameFriend of the reply: the player (from user) or a friend (from friends), with whether a heart may
+        /// still be sent to or asked of the friend.
+        /// </summary>
+        private JsonData GameFriend(string mid)
+        {
+            JsonData user = State["user"];
+            bool mine = mid == (string)user["mid"];
+            JsonData of = mine ? user : Friend(mid);
+            if (of == null)
+            {
+                throw new Refusal(923, "no such user");
+            }
+            JsonData friend = new JsonData();
+            friend.SetJsonType(JsonType.Object);
+            foreach (string name in new[] { "mid", "displayName", "displayNickName", "pictureUrl", "statusMessage", "activeProfilePictureId", "activeFrameId" })
+            {
+                friend[name] = Text(of, name);
+            }
+            friend["activeStage"] = (int)Number(of["activeStage"]);
+            friend["enableHeartSend"] = !mine && !Holds(Mids("heartsSent"), mid);
+            friend["enableHeartRequest"] = !mine && !Holds(Mids("heartsRequested"), mid);
+            JsonData costume = new JsonData();
+            costume.SetJsonType(JsonType.Object);
+            costume["costumeId"] = of.ContainsKey("costume") ? Text(of["costume"], "costumeId") : string.Empty;
+            costume["level"] = of.ContainsKey("costume") ? (int)Number(of["costume"]["level"]) : 0;
+            friend["costume"] = costume;
+            return friend;
+        }
+
+        /// <summary>
+        /// The week's star ranking among the player and the friends it names (friendMids, by comma): each one's
+        /// stars (the player's from the grades of its cleared stages), the most first, equal stars sharing a rank.
+        /// Last week's ranking is the data's (lastWeekStarRankings of the call's reply).
+        /// </summary>
+        [Rule("/api/friend/ranking/star")]
+        private bool StarRanking(Dictionary<string, string> param, JsonData result)
+        {
+            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], Stars()));
+            string named = param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty;
+            foreach (string mid in named.Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonData friend = Friend(mid);
+                if (friend != null)
+                {
+                    scores.Add(new KeyValuePair<string, int>(mid, (int)Number(friend["stars"])));
+                }
+            }
+            scores.Sort((a, b) => b.Value.CompareTo(a.Value));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            for (int i = 0; i < scores.Count; i++)
+            {
+                JsonData ranking = new JsonData();
+                ranking["rank"] = i > 0 && scores[i].Value == scores[i - 1].Value ? (int)rankings[i - 1]["rank"] : i + 1;
+                ranking["score"] = scores[i].Value;
+                ranking["mine"] = i == scores.FindIndex(s => s.Key == (string)State["user"]["mid"]);
+                ranking["petCode"] = -1;
+                ranking["gameFriend"] = GameFriend(scores[i].Key);
+                rankings.Add(ranking);
+            }
+            result["starRanking"] = rankings;
+            return false;
+        }
+
+        /// <summary>
+        /// A heart sent to a friend (receiverMid): once a day for each friend; the friend's hearts count it.
+        /// </summary>
+        [Rule("/api/friend/heart/send")]
+        private bool SendHeart(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("receiverMid") ? param["receiverMid"] : string.Empty;
+            JsonData friend = Friend(mid);
+            if (friend == null)
+            {
+                throw new Refusal(923, "no such user");
+            }
+            if (Holds(Mids("heartsSent"), mid))
+            {
+                throw new Refusal(919, "a heart was sent to this friend today");
+            }
+            Mids("heartsSent").Add(mid);
+            friend["hearts"] = (friend.ContainsKey("hearts") ? (int)Number(friend["hearts"]) : 0) + 1;
+            return true;
+        }
+
+        /// <summary>
+        /// A heart asked of a friend (receiverMid): once a day for each friend, kept in heartsRequested.
+        /// </summary>
+        [Rule("/api/friend/heart/request")]
+        private bool RequestHeart(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("receiverMid") ? param["receiverMid"] : string.Empty;
+            if (Friend(mid) == null)
+            {
+                throw new Refusal(923, "no such user");
+            }
+            if (Holds(Mids("heartsRequested"), mid))
+            {
+                throw new Refusal(919, "a heart was asked of this friend today");
+            }
+            Mids("heartsRequested").Add(mid);
+            return true;
+        }
+
+        /// <summary>
+        /// The profile of the player or of a friend (friendMid): the GameFriend with its stars and battle record.
+        /// </summary>
+        [Rule("/api/friend/profile")]
+        private bool FriendProfile(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("friendMid") ? param["friendMid"] : string.Empty;
+            bool mine = mid == (string)State["user"]["mid"];
+            JsonData profile = GameFriend(mid);
+            JsonData of = mine ? State["user"] : Friend(mid);
+            JsonData adventure = new JsonData();
+            adventure["star"] = mine ? Stars() : (int)Number(of["stars"]);
+            profile["adventureModeProfile"] = adventure;
+            JsonData match = new JsonData();
+            foreach (string name in new[] { "win", "lose", "level" })
+            {
+                match[name] = of.ContainsKey(name) ? (int)Number(of[name]) : 0;
+            }
+            profile["matchModeProfile"] = match;
+            result["gameFriendProfile"] = profile;
+            return false;
+        }
+
+        /// <summary>
+        /// The pictures a player may wear (the data's profilePictures) and those the player owns.
+        /// </summary>
+        [Rule("/api/user/profile/picture/meta")]
+        private bool ProfilePictureMeta(Dictionary<string, string> param, JsonData result)
+        {
+            result["profilePictureMeta"] = Data["profilePictures"];
+            result["userProfilePictureMeta"] = State["user"]["ownProfilePictures"];
+            return false;
+        }
+
+        /// <summary>
+        /// Wears an owned picture (id; empty: the sign-in's photo again); it is no longer new.
+        /// </summary>
+        [Rule("/api/user/profile/picture")]
+        private bool ChangeProfilePicture(Dictionary<string, string> param, JsonData result)
+        {
+            string id = param.ContainsKey("id") ? param["id"] : string.Empty;
+            JsonData user = State["user"];
+            JsonData owned = null;
+            foreach (JsonData picture in user["ownProfilePictures"])
+            {
+                if ((string)picture["profilePictureId"] == id)
+                {
+                    owned = picture;
+                }
+            }
+            if (id.Length > 0 && owned == null)
+            {
+                throw new Refusal(903, "the player does not own this picture");
+            }
+            if (owned != null)
+            {
+                owned["newProfilePicture"] = false;
+            }
+            user["activeUserProfilePicture"] = owned;
+            user["activeProfilePictureId"] = id;
+            return true;
+        }
+
+        /// <summary>
+        /// A new nickname (displayNickName), refused when its length is outside the data's nicknameLength.
+        /// </summary>
+        [Rule("/api/user/nickname")]
+        private bool ChangeNickName(Dictionary<string, string> param, JsonData result)
+        {
+            string name = param.ContainsKey("displayNickName") ? param["displayNickName"] : string.Empty;
+            if (name.Length < (int)Data["nicknameLength"]["min"] || name.Length > (int)Data["nicknameLength"]["max"])
+            {
+                throw new Refusal(1026, "nickname length");
+            }
+            State["user"]["displayNickName"] = name;
             return true;
         }
     }

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Facebook.Unity;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The friends, profile, settings and language, notices, notifications and analytics jobs from the Player's
+/// start, with two Facebook friends the server stand-in knows (data/social.json).
+/// </summary>
+[Collection("engine")]
+public class SocialJobTests : PlayerRun, IDisposable
+{
+    readonly List<KeyValuePair<string, string>> friendsBefore = FacebookAccount.Friends;
+
+    public SocialJobTests()
+    {
+        FacebookAccount.Friends = new List<KeyValuePair<string, string>>
+        {
+            new KeyValuePair<string, string>("u0002", "Alice"),
+            new KeyValuePair<string, string>("u0003", "Bob")
+        };
+    }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        FacebookAccount.Friends = friendsBefore;
+    }
+
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+    }
+
+    [Fact]
+    public void TheMarkerOpensTheProfileWhosePictureListWearsTheChosenPicture()
+    {
+        Start("profile.txt");
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 18.5f, 20f));
+        Assert.Equal("1", Label("UI Root/Layers/WorldMapProfileLayer/PanelWorldInfo/Stage/StageNum"));
+        Player.RunSeconds(5.5f);
+
+        // The sign-in's photo, then the pictures by order: the first owned and now worn, the third not owned.
+        GameObject grid = GameObject.Find("UI Root/Layers/WorldMapProfileImageListLayer/gridUi");
+        Assert.Equal("picture_photo_1", grid.transform.GetChild(1).Find("imageUi").GetComponent<UISprite>().spriteName);
+        Assert.Equal("profile_select_bg", grid.transform.GetChild(1).Find("bgUi").GetComponent<UISprite>().spriteName);
+        Assert.True(grid.transform.GetChild(3).Find("lockUi").gameObject.activeSelf);
+        JsonData user = Kept()["user"];
+        Assert.Equal("1", (string)user["activeUserProfilePicture"]["profilePictureId"]);
+        Assert.False((bool)user["ownProfilePictures"][0]["newProfilePicture"]);
+    }
+}
