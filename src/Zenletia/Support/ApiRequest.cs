@@ -42,11 +42,11 @@ namespace Zenletia.Support
 		#region calls
 
 		/// <summary>
-		/// Sends the app's version, which the server answers with the version it serves.
+		/// The server answers with its service window and the version it serves.
 		/// </summary>
 		public static ApiRequest MainTenance()
 		{
-			return new ApiRequest("/api/maintenance", new Hashtable { { "appVersion", LocalInfo.instance.AppVersion } }) { applyRaw = ApplyMaintenance };
+			return new ApiRequest("/api/maintenance", null) { applyRaw = ApplyMaintenance };
 		}
 		public static ApiRequest Advertising_count() { return new ApiRequest("/api/advertising/count", null); }
 		public static ApiRequest CheckService() { return new ApiRequest("/api/service/check", null); }
@@ -299,9 +299,10 @@ namespace Zenletia.Support
 		}
 
 		/// <summary>
-		/// What a reply carries for the whole client: the user with its goods, the session, and the
+		/// What a reply carries for the whole client: the user with its goods, the session, the
 		/// pet, costume, spirit and treasure catalogues when the server sent them (the pet, costume
-		/// and spirit ones when the hash the client sent differed). The test modes' replies
+		/// and spirit ones when the hash the client sent differed), and the magic tower, minis and
+		/// limited sales that screens read back from SharedData. The test modes' replies
 		/// (ApiRequestTest) are applied through it too.
 		/// </summary>
 		internal static void Apply(Result result)
@@ -344,6 +345,22 @@ namespace Zenletia.Support
 			if (result.userExplore != null)
 			{
 				SharedData.instance.exploreInfo.userExplore = result.userExplore;
+			}
+
+			if (result.magicTower != null)
+			{
+				SharedData.instance.magicTower = result.magicTower;
+				SharedData.instance.magicTowerAllClear = result.magicTowerAllClear;
+			}
+
+			if (result.userMiniList != null)
+			{
+				SharedData.instance.userMiniList = result.userMiniList;
+			}
+
+			if (result.limitedSales != null)
+			{
+				SharedData.instance.limitedSales = result.limitedSales;
 			}
 		}
 
