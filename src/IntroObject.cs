@@ -592,7 +592,7 @@ public class IntroObject : MonoBehaviour {
       LanguageSourceList.Instance.Refresh();
       
       // 언어 검색 
-      string prefLanguage = SystemLanguage.English.ToString();
+      string prefLanguage = PlayerPrefs.GetString("LANGUAGE", SystemLanguage.English.ToString());
   
       // 설정된 언어가 있다면 설정한다.
       if (I2.Loc.LocalizationManager.HasLanguage(prefLanguage, true, true, true)) {

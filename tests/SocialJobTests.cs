@@ -53,4 +53,24 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Equal("1", (string)user["activeUserProfilePicture"]["profilePictureId"]);
         Assert.False((bool)user["ownProfilePictures"][0]["newProfilePicture"]);
     }
+
+    [Fact]
+    public void SettingsKeepTheSwitchesAndTheLanguageSelectRestartsTheIntroInJapanese()
+    {
+        Start("settings.txt");
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 19.5f, 20f));
+        Assert.Equal("Version1.0.1", Label("UI Root/Layers/SettingLayer/Body/Bottom/Version/Text"));
+        Assert.True(GameObject.Find("UI Root/Layers/SettingLayer/bgmOn").activeSelf);
+        Player.RunSeconds(2f);
+        Assert.True(GameObject.Find("UI Root/Layers/SettingLayer/bgmOff").activeSelf);
+        Assert.Equal(0, PlayerPrefs.GetInt("BGMEnable", 1));
+        Assert.Equal(0, PlayerPrefs.GetInt("SoundEffectEnable", 1));
+        Assert.False((bool)Kept()["user"]["recieveLineMsg"]);
+
+        Assert.True(Player.RunUntil(() => scenes.Count == 5, 5f));
+        Assert.Equal("Intro", scenes[4]);
+        Assert.Equal("Japanese", PlayerPrefs.GetString("LANGUAGE"));
+        Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
+    }
 }
