@@ -13,6 +13,11 @@ public static partial class Scenes
         Placeholder.PrefabContents["LanguageSelectLayer"] = LanguageSelect;
         Placeholder.PrefabContents["MyProfile"] = MyProfile;
         Placeholder.PrefabContents["StarRankingLayer"] = StarRanking;
+        Placeholder.PrefabContents["LineFriendLayer"] = FriendList;
+        Placeholder.PrefabContents["RewardHeartPopup_Layer"] = InvitePopup;
+        Placeholder.PrefabContents["RequestItemPopupLayer"] = HeartPopup;
+        // The friend list adds its invitation rewards panel to its bottom itself.
+        Placeholder.NotMadeOnLookup.Add(typeof(Zenletia.World.InvitationRewardsPanel));
         Placeholder.PrefabContents["WorldMapProfileLayer"] = Profile;
         Placeholder.PrefabContents["WorldMapProfileImageListLayer"] = ProfileImageList;
         Placeholder.PrefabContents["WorldMapProfileImageInfoLayer"] = ProfileImageInfo;
@@ -137,10 +142,42 @@ public static partial class Scenes
     {
         foreach (string panel in new[] { "CurrentRankingPanel", "LastRankingPanel" })
         {
+            // One ranking a line, 125 high (StarRankingLayer's frameHeight).
+            UIGrid grid = At(prefab, "BodyPanel/" + panel + "/Grid").AddComponent<UIGrid>();
+            grid.arrangement = UIGrid.Arrangement.Vertical;
+            grid.cellHeight = 125f;
             GameObject row = At(prefab, "BodyPanel/" + panel + "/Grid/0");
             row.AddComponent<Zenletia.World.StarRankingItem>();
             LayerButton(row, "sendButton", "SendHeart");
         }
         LayerButton(prefab, "Top/Close", "Close");
+    }
+
+    // LineFriendLayer (the factory adds the layer): the row its grid copies, with the invite button; close.
+    static void FriendList(GameObject prefab)
+    {
+        // One friend a line, 120 high (LineFriendLayer's frameHeight).
+        UIGrid grid = At(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
+        grid.arrangement = UIGrid.Arrangement.Vertical;
+        grid.cellHeight = 120f;
+        GameObject row = At(prefab, "Body/FriendList/Grid/0");
+        row.AddComponent<Zenletia.World.LineFriendItem>();
+        LayerButton(row, "Invite", "Invite");
+        LayerButton(prefab, "Top/Close", "Close");
+    }
+
+    // The popup after an invitation: OK.
+    static void InvitePopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.RewardHeartPopupLayer>();
+        LayerButton(prefab, "Ok", "Ok");
+    }
+
+    // The question before a heart is sent to or asked of a friend: OK and cancel.
+    static void HeartPopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.RequestItemPopupLayer>();
+        LayerButton(prefab, "BtnOk", "Ok");
+        LayerButton(prefab, "BtnCancel", "Cancel");
     }
 }

@@ -73,4 +73,38 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Equal("Japanese", PlayerPrefs.GetString("LANGUAGE"));
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
     }
+
+    [Fact]
+    public void TheFriendListShowsTheFacebookFriendsAndMarksTheInvitedOne()
+    {
+        Start("friends.txt");
+
+        Player.RunSeconds(23f);
+
+        Assert.Equal("Alice", Label("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/userNameUi"));
+        Assert.Equal("Bob", Label("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/1/userNameUi"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/Invited"));
+        Assert.Null(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/Invite"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/1/Invite"));
+        Assert.Null(GameObject.Find("UI Root/Layers/RewardHeartPopup_Layer"));
+        Assert.Equal(1, Zenletia.Support.LocalInfo.instance.User.inviteCount);
+    }
+
+    [Fact]
+    public void TheStarRankingRanksTheFriendsByStarsAndSendsAHeartOnce()
+    {
+        Start("hearts.txt");
+
+        Player.RunSeconds(21f);
+
+        string grid = "UI Root/Layers/StarRankingLayer/BodyPanel/CurrentRankingPanel/Grid/";
+        Assert.Equal(new[] { "Alice", "Bob", "Player" }, new[] { Label(grid + "0/userNameUi"), Label(grid + "1/userNameUi"), Label(grid + "2/userNameUi") });
+        Assert.Equal(new[] { "14", "2", "0" }, new[] { Label(grid + "0/score"), Label(grid + "1/score"), Label(grid + "2/score") });
+        Assert.NotNull(GameObject.Find(grid + "0/doneButton"));
+        Assert.Null(GameObject.Find(grid + "0/sendButton"));
+        Assert.NotNull(GameObject.Find(grid + "1/sendButton"));
+        JsonData kept = Kept();
+        Assert.Equal("u0002", (string)kept["heartsSent"][0]);
+        Assert.Equal(1, (int)kept["friends"][0]["hearts"]);
+    }
 }

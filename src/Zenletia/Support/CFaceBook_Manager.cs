@@ -24,7 +24,8 @@ namespace Zenletia.Support
             HEART_RE_SEND,
             REQUEST_KEY,
             CATCH_FRIEND,
-            COMEBACK_TOFRIEND
+            COMEBACK_TOFRIEND,
+            INVITE
         }
 
         public enum SHARE_TYPE
@@ -95,6 +96,10 @@ namespace Zenletia.Support
         public Hashtable m_Request_Comeback_Ht;
         public string Request_Comeback_Msg;
         public Action Request_Comeback_Success;
+
+        public LineUser m_Invite_Friend;
+        public Action Invite_Success;
+        public Action Invite_Cancelled;
 
         public Hashtable m_ShareRankUp_Ht;
         public Action OnShareRankUp;
@@ -254,6 +259,12 @@ namespace Zenletia.Support
                     AppRequest(type, string.Format(ScriptLocalization.Get("Text.Facebook.Request.CatchFriend"), m_Caught_Friends_Name), null,
                         () => ApiRequest.ShareCompanion(m_Caught_Request_Ht).Call(r => Fire(Caught_Friends)),
                         null);
+                    break;
+
+                case REQUEST_TYPE.INVITE:
+                    AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.Invite"), m_Invite_Friend != null ? m_Invite_Friend.mid : null,
+                        () => Fire(Invite_Success),
+                        Invite_Cancelled);
                     break;
 
                 case REQUEST_TYPE.COMEBACK_TOFRIEND:

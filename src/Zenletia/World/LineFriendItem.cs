@@ -7,8 +7,8 @@ namespace Zenletia.World
 	/// <summary>
 	/// One row of the LINE friend list (a pooled row that LineFriendLayer moves while scrolling):
 	/// the friend's picture and name, and the invite button or, once invited, the invited mark.
-	/// The invite button opens the invite popup; the list's close button stays off until that
-	/// popup hands back through EnableClosedButton.
+	/// The invite button sends the invitation and opens the invite popup; the list's close button
+	/// stays off until that popup (or a cancelled invitation) hands back through EnableClosedButton.
 	/// </summary>
 	public class LineFriendItem : ListReuseItem
 	{
@@ -74,7 +74,21 @@ namespace Zenletia.World
 
 			SoundManager.instance.PlaySound("input_common");
 			lineFriendLayer.DisableClosedButton();
-			SceneManager.instance.ShowLayer("RewardHeartPopup_Layer", SceneManager.HidePrevLayerType.NONE, new object[] { this });
+
+			// The invitation goes to the friend as an app request, as the game's other requests to friends do.
+			// Once sent the friend counts as invited, and the popup tells of the invitation's reward.
+			CFaceBook_Manager manager = SingletonGameobject<CFaceBook_Manager>.instance;
+			manager.m_Invite_Friend = lineUser;
+			manager.Invite_Success = () =>
+			{
+				lineUser.invited = true;
+				SingletonGameobject<LocalInfo>.instance.User.inviteCount++;
+				UpdateInfo();
+				lineFriendLayer.UpdateInvitationStatus();
+				SceneManager.instance.ShowLayer("RewardHeartPopup_Layer", SceneManager.HidePrevLayerType.NONE, new object[] { this });
+			};
+			manager.Invite_Cancelled = EnableClosedButton;
+			manager.FBAppRequest(CFaceBook_Manager.REQUEST_TYPE.INVITE);
 		}
 
 		public void EnableClosedButton()
