@@ -36,13 +36,13 @@ public class SocialJobTests : PlayerRun, IDisposable
     }
 
     [Fact]
-    public void TheMarkerOpensTheProfileWhosePictureListWearsTheChosenPicture()
+    public void TheMarkerOpensTheProfileWherePictureAndNicknameChange()
     {
         Start("profile.txt");
 
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 18.5f, 20f));
         Assert.Equal("1", Label("UI Root/Layers/WorldMapProfileLayer/PanelWorldInfo/Stage/StageNum"));
-        Player.RunSeconds(5.5f);
+        Player.RunSeconds(5f);
 
         // The sign-in's photo, then the pictures by order: the first owned and now worn, the third not owned.
         GameObject grid = GameObject.Find("UI Root/Layers/WorldMapProfileImageListLayer/gridUi");
@@ -52,6 +52,14 @@ public class SocialJobTests : PlayerRun, IDisposable
         JsonData user = Kept()["user"];
         Assert.Equal("1", (string)user["activeUserProfilePicture"]["profilePictureId"]);
         Assert.False((bool)user["ownProfilePictures"][0]["newProfilePicture"]);
+
+        // An empty nickname: the game's check closes the editor and sends nothing.
+        Player.RunSeconds(5f);
+        Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileNickNameLayer"));
+        Assert.Equal("Player", (string)Kept()["user"]["displayNickName"]);
+        Player.RunSeconds(5f);
+        Assert.Equal("Neko7", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
+        Assert.Equal("Neko7", (string)Kept()["user"]["displayNickName"]);
     }
 
     [Fact]
