@@ -16,6 +16,8 @@ public static partial class Scenes
         Placeholder.PrefabContents["LineFriendLayer"] = FriendList;
         Placeholder.PrefabContents["RewardHeartPopup_Layer"] = InvitePopup;
         Placeholder.PrefabContents["RequestItemPopupLayer"] = HeartPopup;
+        Placeholder.PrefabContents["EventNoticeFullLayer"] = FullNotice;
+        Placeholder.PrefabContents["EventNoticeBannerLayer"] = BannerNotices;
         // The friend list adds its invitation rewards panel to its bottom itself.
         Placeholder.NotMadeOnLookup.Add(typeof(Zenletia.World.InvitationRewardsPanel));
         Placeholder.PrefabContents["WorldMapProfileLayer"] = Profile;
@@ -179,5 +181,23 @@ public static partial class Scenes
         prefab.AddComponent<Zenletia.World.RequestItemPopupLayer>();
         LayerButton(prefab, "BtnOk", "Ok");
         LayerButton(prefab, "BtnCancel", "Cancel");
+    }
+
+    // A full notice: its picture (a tap opens its page) and close.
+    static void FullNotice(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.Notice.EventNoticeFullLayer>();
+        LayerButton(prefab, "Notice/Texture", "OnClickImage");
+        LayerButton(prefab, "Close", "NoticeClose");
+    }
+
+    // The banner notices: the row its table copies for each banner (a tap shows the banner's full notice); close.
+    static void BannerNotices(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.Notice.EventNoticeBannerLayer>();
+        GameObject row = At(prefab, "BannerList/EventNoticeBannerItem");
+        row.AddComponent<Zenletia.Notice.EventNoticeBannerItem>();
+        row.AddComponent<BoxCollider>().size = new Vector3(600f, 150f, 0f);
+        LayerButton(prefab, "Close", "BannerClose");
     }
 }

@@ -115,4 +115,25 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Equal("u0002", (string)kept["heartsSent"][0]);
         Assert.Equal(1, (int)kept["friends"][0]["hearts"]);
     }
+
+    [Fact]
+    public void TheSignInsNoticesShowOnTheWorldAndHelpOpensTheWebViewTheBackKeyCloses()
+    {
+        JsonData reply = JsonMapper.ToObject("{\"newUser\":false,\"todayFirstLogin\":true,\"tutorials\":{},\"petNotice\":[],\"collaboNotice\":[],"
+            + "\"fullNotice\":[{\"orderId\":1,\"contentTextureName\":\"notice_1\",\"targetUrl\":\"\",\"enDateTime\":\"2026/12/14\"}],"
+            + "\"bannerNotice\":[{\"orderId\":1,\"titleTextureName\":\"banner_title_1\",\"contentTextureName\":\"banner_1\",\"targetUrl\":\"\",\"enDateTime\":\"2026/12/01 - 12/31\"}]}");
+        Start("notices.txt", "calls|/api/user/login2|reply", reply);
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 17.5f, 20f));
+        Assert.Equal("2026/12/14", Label("UI Root/Layers/EventNoticeFullLayer/Notice/DateTime"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/EventNoticeFullLayer/Notice/Texture").GetComponent<UITexture>().mainTexture);
+        Player.RunSeconds(3f);
+        Assert.Equal("2026/12/01 - 12/31", Label("UI Root/Layers/EventNoticeBannerLayer/BannerList/Table/EventNoticeBannerItem/DateTime"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/EventNoticeFullLayer"));
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 28f, 10f));
+        Assert.StartsWith("https://cs.example/htmls/help/", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
+        Player.RunSeconds(1.5f);
+        Assert.Null(GameObject.Find("WebViewObject"));
+    }
 }
