@@ -136,4 +136,33 @@ public class SocialJobTests : PlayerRun, IDisposable
         Player.RunSeconds(1.5f);
         Assert.Null(GameObject.Find("WebViewObject"));
     }
+
+    [Fact]
+    public void ASecondStartSignsInByItselfTracksTheLoginAndSendsTheHeartbeat()
+    {
+        dataFolder = Path.Combine(Path.GetTempPath(), "player-kept-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            Start("intro.txt");
+            Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+            Dispose();
+            scenes.Clear();
+            AppsFlyer.TrackedEvents.Clear();
+            RuntimeJNI.finishSession();
+
+            Start("analytics.txt");
+            Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+            Assert.Contains(AppsFlyer.TrackedEvents, e => e.Key == "af_login" && e.Value["af_userid"] == "u0001");
+            Assert.True(RuntimeJNI.InSession);
+            Assert.Equal("u0001", RuntimeJNI.UserId);
+            // Five minutes after the sign-in the heartbeat, sent to the outside host, reaches the server stand-in.
+            Player.RunSeconds(300f);
+            Assert.Equal(1, (int)Kept()["heartBeats"]["count"]);
+        }
+        finally
+        {
+            Dispose();
+            Directory.Delete(dataFolder, true);
+        }
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK: sign-in answers for the user that FacebookAccount names, and the Graph API answers that user's friend list.
+// Stand-in for the Facebook SDK: sign-in answers for the user that FacebookAccount names (the session kept on the device, in PlayerPrefs, as the SDK keeps it), and the Graph API answers that user's friend list.
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -49,7 +49,32 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        public static AccessToken CurrentAccessToken { get; internal set; }
+        // The SDK keeps the session on the device, so a later start of the app is signed in already.
+        const string KeptUserId = "com.facebook.AccessToken.userId";
+        const string KeptToken = "com.facebook.AccessToken.token";
+
+        public static AccessToken CurrentAccessToken
+        {
+            get
+            {
+                string userId = UnityEngine.PlayerPrefs.GetString(KeptUserId);
+                return userId.Length == 0 ? null : new AccessToken(UnityEngine.PlayerPrefs.GetString(KeptToken), userId);
+            }
+            internal set
+            {
+                if (value == null)
+                {
+                    UnityEngine.PlayerPrefs.DeleteKey(KeptUserId);
+                    UnityEngine.PlayerPrefs.DeleteKey(KeptToken);
+                }
+                else
+                {
+                    UnityEngine.PlayerPrefs.SetString(KeptUserId, value.UserId);
+                    UnityEngine.PlayerPrefs.SetString(KeptToken, value.TokenString);
+                }
+                UnityEngine.PlayerPrefs.Save();
+            }
+        }
 
         public string TokenString { get; private set; }
         public string UserId { get; private set; }
