@@ -27,9 +27,9 @@ public static partial class Scenes
     }
 
     // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
-    static GameObject LayerButton(GameObject layer, string path, string functionName)
+    static GameObject SocialButton(GameObject layer, string path, string functionName)
     {
-        GameObject go = At(layer, path);
+        GameObject go = SocialPath(layer, path);
         go.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 0f);
         UIButtonMessage message = go.AddComponent<UIButtonMessage>();
         Object.DestroyImmediate(message.target);
@@ -39,7 +39,7 @@ public static partial class Scenes
     }
 
     // The object at the path under root, made where the prefab does not hold it yet.
-    static GameObject At(GameObject root, string path)
+    static GameObject SocialPath(GameObject root, string path)
     {
         GameObject go = root;
         foreach (string name in path.Split('/')) go = Named(go, name) ?? Child(go, name);
@@ -72,25 +72,25 @@ public static partial class Scenes
     static void Settings(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.SettingLayer>();
-        LayerButton(prefab, "Body/Bgm/TogggleButton", "ToggleBgm");
-        LayerButton(prefab, "Body/SoundEffect/TogggleButton", "ToggleSoundEffect");
-        LayerButton(prefab, "Body/LineMessage/TogggleButton", "ToggleLineMessage");
-        LayerButton(prefab, "Body/Language", "ShowLanguageSelect");
-        LayerButton(prefab, "Body/Help", "ShowHelp");
-        LayerButton(prefab, "Body/Notice", "ShowNotice");
-        LayerButton(prefab, "Body/News", "ShowEventNoticeBanner");
-        LayerButton(prefab, "Body/PushNotification", "ShowPushNotification");
-        LayerButton(prefab, "Top/Close", "Close");
+        SocialButton(prefab, "Body/Bgm/TogggleButton", "ToggleBgm");
+        SocialButton(prefab, "Body/SoundEffect/TogggleButton", "ToggleSoundEffect");
+        SocialButton(prefab, "Body/LineMessage/TogggleButton", "ToggleLineMessage");
+        SocialButton(prefab, "Body/Language", "ShowLanguageSelect");
+        SocialButton(prefab, "Body/Help", "ShowHelp");
+        SocialButton(prefab, "Body/Notice", "ShowNotice");
+        SocialButton(prefab, "Body/News", "ShowEventNoticeBanner");
+        SocialButton(prefab, "Body/PushNotification", "ShowPushNotification");
+        SocialButton(prefab, "Top/Close", "Close");
     }
 
     // The language select: a button for each language, OK and close.
     static void LanguageSelect(GameObject prefab)
     {
-        LayerButton(prefab, "Body/English", "SelectEnglish");
-        LayerButton(prefab, "Body/Japanese", "SelectJapanese");
-        LayerButton(prefab, "Body/Chinese", "SelectChinese");
-        LayerButton(prefab, "Body/Ok", "Ok");
-        LayerButton(prefab, "Top/Close", "Close");
+        SocialButton(prefab, "Body/English", "SelectEnglish");
+        SocialButton(prefab, "Body/Japanese", "SelectJapanese");
+        SocialButton(prefab, "Body/Chinese", "SelectChinese");
+        SocialButton(prefab, "Body/Ok", "Ok");
+        SocialButton(prefab, "Top/Close", "Close");
     }
 
     // The player's marker on the map: a tap opens the player's profile.
@@ -103,11 +103,11 @@ public static partial class Scenes
     // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart and close buttons.
     static void Profile(GameObject prefab)
     {
-        LayerButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
-        LayerButton(prefab, "Profile/Desc/Name_Box/EditButton", "OnProfileNameClicked");
-        LayerButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
-        LayerButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
-        LayerButton(prefab, "Title/Close", "Close");
+        SocialButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
+        SocialButton(prefab, "Profile/Desc/Name_Box/EditButton", "OnProfileNameClicked");
+        SocialButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
+        SocialButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
+        SocialButton(prefab, "Title/Close", "Close");
     }
 
     // The list of pictures or frames: the cell its grid copies for each, a tap on a cell shows it; cancel.
@@ -120,23 +120,23 @@ public static partial class Scenes
         cell.name = "0";
         cell.transform.SetParent(layer.gridUi.transform, false);
         Button(cell, "OnClicked", new Vector3(150f, 150f, 0f));
-        LayerButton(prefab, "Cancel", "OnCancelClicked");
+        SocialButton(prefab, "Cancel", "OnCancelClicked");
     }
 
     // A picture or frame shown: wear it, or cancel.
     static void ProfileImageInfo(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.WorldMapProfileImageInfoLayer>();
-        LayerButton(prefab, "equipBtnUi", "OnEquipClicked");
-        LayerButton(prefab, "Cancel", "OnCancelClicked");
+        SocialButton(prefab, "equipBtnUi", "OnEquipClicked");
+        SocialButton(prefab, "Cancel", "OnCancelClicked");
     }
 
     // The nickname editor: its input, OK and cancel.
     static void ProfileNickName(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.WorldMapProfileNickNameLayer>();
-        LayerButton(prefab, "Ok", "OnOkClicked");
-        LayerButton(prefab, "Cancel", "OnCancelClicked");
+        SocialButton(prefab, "Ok", "OnOkClicked");
+        SocialButton(prefab, "Cancel", "OnCancelClicked");
     }
 
     // StarRankingLayer (the factory adds the layer): the row each ranking's grid copies, with its heart button; close.
@@ -145,59 +145,59 @@ public static partial class Scenes
         foreach (string panel in new[] { "CurrentRankingPanel", "LastRankingPanel" })
         {
             // One ranking a line, 125 high (StarRankingLayer's frameHeight).
-            UIGrid grid = At(prefab, "BodyPanel/" + panel + "/Grid").AddComponent<UIGrid>();
+            UIGrid grid = SocialPath(prefab, "BodyPanel/" + panel + "/Grid").AddComponent<UIGrid>();
             grid.arrangement = UIGrid.Arrangement.Vertical;
             grid.cellHeight = 125f;
-            GameObject row = At(prefab, "BodyPanel/" + panel + "/Grid/0");
+            GameObject row = SocialPath(prefab, "BodyPanel/" + panel + "/Grid/0");
             row.AddComponent<Zenletia.World.StarRankingItem>();
-            LayerButton(row, "sendButton", "SendHeart");
+            SocialButton(row, "sendButton", "SendHeart");
         }
-        LayerButton(prefab, "Top/Close", "Close");
+        SocialButton(prefab, "Top/Close", "Close");
     }
 
     // LineFriendLayer (the factory adds the layer): the row its grid copies, with the invite button; close.
     static void FriendList(GameObject prefab)
     {
         // One friend a line, 120 high (LineFriendLayer's frameHeight).
-        UIGrid grid = At(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
+        UIGrid grid = SocialPath(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
         grid.arrangement = UIGrid.Arrangement.Vertical;
         grid.cellHeight = 120f;
-        GameObject row = At(prefab, "Body/FriendList/Grid/0");
+        GameObject row = SocialPath(prefab, "Body/FriendList/Grid/0");
         row.AddComponent<Zenletia.World.LineFriendItem>();
-        LayerButton(row, "Invite", "Invite");
-        LayerButton(prefab, "Top/Close", "Close");
+        SocialButton(row, "Invite", "Invite");
+        SocialButton(prefab, "Top/Close", "Close");
     }
 
     // The popup after an invitation: OK.
     static void InvitePopup(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.RewardHeartPopupLayer>();
-        LayerButton(prefab, "Ok", "Ok");
+        SocialButton(prefab, "Ok", "Ok");
     }
 
     // The question before a heart is sent to or asked of a friend: OK and cancel.
     static void HeartPopup(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.RequestItemPopupLayer>();
-        LayerButton(prefab, "BtnOk", "Ok");
-        LayerButton(prefab, "BtnCancel", "Cancel");
+        SocialButton(prefab, "BtnOk", "Ok");
+        SocialButton(prefab, "BtnCancel", "Cancel");
     }
 
     // A full notice: its picture (a tap opens its page) and close.
     static void FullNotice(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.Notice.EventNoticeFullLayer>();
-        LayerButton(prefab, "Notice/Texture", "OnClickImage");
-        LayerButton(prefab, "Close", "NoticeClose");
+        SocialButton(prefab, "Notice/Texture", "OnClickImage");
+        SocialButton(prefab, "Close", "NoticeClose");
     }
 
     // The banner notices: the row its table copies for each banner (a tap shows the banner's full notice); close.
     static void BannerNotices(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.Notice.EventNoticeBannerLayer>();
-        GameObject row = At(prefab, "BannerList/EventNoticeBannerItem");
+        GameObject row = SocialPath(prefab, "BannerList/EventNoticeBannerItem");
         row.AddComponent<Zenletia.Notice.EventNoticeBannerItem>();
         row.AddComponent<BoxCollider>().size = new Vector3(600f, 150f, 0f);
-        LayerButton(prefab, "Close", "BannerClose");
+        SocialButton(prefab, "Close", "BannerClose");
     }
 }
