@@ -263,6 +263,7 @@ public class IntroObject : MonoBehaviour {
 
   void GameServerLogin(){
     introInitLayer.Show(4);
+    ClientEvents.GameServerLoginPrev();
 
     Hashtable ht = new Hashtable();
     
@@ -270,6 +271,7 @@ public class IntroObject : MonoBehaviour {
     ht.Add("userId", CFaceBook_Manager.instance.m_UserId);
     
     ApiRequest.Login2(ht).Call((result) => {
+      ClientEvents.GameServerLoginPost();
       if(result.newUser){
         TuneManager.instance.Registration();
       }

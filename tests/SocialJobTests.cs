@@ -148,6 +148,7 @@ public class SocialJobTests : PlayerRun, IDisposable
             Dispose();
             scenes.Clear();
             AppsFlyer.TrackedEvents.Clear();
+            Growthy.Growthy.FlushedEvents.Clear();
             RuntimeJNI.finishSession();
 
             Start("analytics.txt");
@@ -155,6 +156,8 @@ public class SocialJobTests : PlayerRun, IDisposable
             Assert.Contains(AppsFlyer.TrackedEvents, e => e.Key == "af_login" && e.Value["af_userid"] == "u0001");
             Assert.True(RuntimeJNI.InSession);
             Assert.Equal("u0001", RuntimeJNI.UserId);
+            Assert.Equal("u0001", Growthy.Growthy.LoginUserId);
+            Assert.Contains(Growthy.Growthy.FlushedEvents, e => e.Value.Contains("GAME_LOGIN_E"));
             // Five minutes after the sign-in the heartbeat, sent to the outside host, reaches the server stand-in.
             Player.RunSeconds(300f);
             Assert.Equal(1, (int)Kept()["heartBeats"]["count"]);
