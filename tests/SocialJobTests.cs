@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The friends, profile, settings and language, notices, notifications and analytics jobs from the Player's
+/// The friends, hearts, profile, settings and language, notices and analytics jobs from the Player's
 /// start, with two Facebook friends the server stand-in knows (data/social.json).
 /// </summary>
 [Collection("engine")]
@@ -80,6 +80,8 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Equal("Intro", scenes[4]);
         Assert.Equal("Japanese", PlayerPrefs.GetString("LANGUAGE"));
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
+        // The Intro signs in again by itself and returns to the World.
+        Assert.True(Player.RunUntil(() => scenes.Count == 7 && ActiveScene() == "World", 10f));
     }
 
     [Fact]

@@ -155,6 +155,7 @@ namespace GameServer
                 try { server.Answer(context); }
                 catch (ObjectDisposedException) { }
                 catch (HttpListenerException) { }
+                catch (InvalidOperationException) { }
             });
             return server;
         }
