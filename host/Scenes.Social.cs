@@ -1,0 +1,203 @@
+// The Player's part for friends, profile, settings and language, notices, notifications: the prefabs' shapes
+// the code relies on (their buttons, filled arrays) and the language source the game loads.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static partial class Scenes
+{
+    static partial void RegisterSocial()
+    {
+        Placeholder.PrefabContents["LanguageSourceList"] = LanguageSources;
+        Placeholder.PrefabContents["I2Languages"] = Languages;
+        Placeholder.PrefabContents["SettingLayer"] = Settings;
+        Placeholder.PrefabContents["LanguageSelectLayer"] = LanguageSelect;
+        Placeholder.PrefabContents["MyProfile"] = MyProfile;
+        Placeholder.PrefabContents["StarRankingLayer"] = StarRanking;
+        Placeholder.PrefabContents["LineFriendLayer"] = FriendList;
+        Placeholder.PrefabContents["RewardHeartPopup_Layer"] = InvitePopup;
+        Placeholder.PrefabContents["RequestItemPopupLayer"] = HeartPopup;
+        Placeholder.PrefabContents["EventNoticeFullLayer"] = FullNotice;
+        Placeholder.PrefabContents["EventNoticeBannerLayer"] = BannerNotices;
+        // The friend list adds its invitation rewards panel to its bottom itself.
+        Placeholder.NotMadeOnLookup.Add(typeof(Zenletia.World.InvitationRewardsPanel));
+        Placeholder.PrefabContents["WorldMapProfileLayer"] = Profile;
+        Placeholder.PrefabContents["WorldMapProfileImageListLayer"] = ProfileImageList;
+        Placeholder.PrefabContents["WorldMapProfileImageInfoLayer"] = ProfileImageInfo;
+        Placeholder.PrefabContents["WorldMapProfileNickNameLayer"] = ProfileNickName;
+    }
+
+    // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
+    static GameObject SocialButton(GameObject layer, string path, string functionName)
+    {
+        GameObject go = SocialPath(layer, path);
+        go.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 0f);
+        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
+        Object.DestroyImmediate(message.target);
+        message.target = layer;
+        message.functionName = functionName;
+        return go;
+    }
+
+    // The object at the path under root, made where the prefab does not hold it yet.
+    static GameObject SocialPath(GameObject root, string path)
+    {
+        GameObject go = root;
+        foreach (string name in path.Split('/')) go = Named(go, name) ?? Child(go, name);
+        return go;
+    }
+
+    // Resources/Prefabs/LanguageSourceList: every scene uses the one language source of Resources/I2Languages.
+    static void LanguageSources(GameObject prefab)
+    {
+        LanguageSourceList list = prefab.AddComponent<LanguageSourceList>();
+        list.defaultLanguageInfo = new LanguageSourceList.LanguageInfo
+        {
+            sceneName = string.Empty,
+            path = "I2Languages",
+            bundleName = string.Empty,
+            dependencyBundleNames = new List<string>()
+        };
+    }
+
+    // The language source: the languages the game offers (WorldLanguageSelectLayer), no terms of its own.
+    static void Languages(GameObject prefab)
+    {
+        I2.Loc.LanguageSource source = prefab.AddComponent<I2.Loc.LanguageSource>();
+        source.mLanguages.Add(new I2.Loc.LanguageData { Name = SystemLanguage.English.ToString(), Code = "en" });
+        source.mLanguages.Add(new I2.Loc.LanguageData { Name = SystemLanguage.Japanese.ToString(), Code = "ja" });
+        source.mLanguages.Add(new I2.Loc.LanguageData { Name = SystemLanguage.Chinese.ToString(), Code = "zh" });
+    }
+
+    // SettingLayer (of its name): its switches and the buttons to the other pages.
+    static void Settings(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.SettingLayer>();
+        SocialButton(prefab, "Body/Bgm/TogggleButton", "ToggleBgm");
+        SocialButton(prefab, "Body/SoundEffect/TogggleButton", "ToggleSoundEffect");
+        SocialButton(prefab, "Body/LineMessage/TogggleButton", "ToggleLineMessage");
+        SocialButton(prefab, "Body/Language", "ShowLanguageSelect");
+        SocialButton(prefab, "Body/Help", "ShowHelp");
+        SocialButton(prefab, "Body/Notice", "ShowNotice");
+        SocialButton(prefab, "Body/News", "ShowEventNoticeBanner");
+        SocialButton(prefab, "Body/PushNotification", "ShowPushNotification");
+        SocialButton(prefab, "Top/Close", "Close");
+    }
+
+    // The language select: a button for each language, OK and close.
+    static void LanguageSelect(GameObject prefab)
+    {
+        SocialButton(prefab, "Body/English", "SelectEnglish");
+        SocialButton(prefab, "Body/Japanese", "SelectJapanese");
+        SocialButton(prefab, "Body/Chinese", "SelectChinese");
+        SocialButton(prefab, "Body/Ok", "Ok");
+        SocialButton(prefab, "Top/Close", "Close");
+    }
+
+    // The player's marker on the map: a tap opens the player's profile.
+    static void MyProfile(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.MyProfileItem>();
+        Button(prefab, "ShowMyProfile", new Vector3(80f, 80f, 0f));
+    }
+
+    // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart and close buttons.
+    static void Profile(GameObject prefab)
+    {
+        SocialButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
+        SocialButton(prefab, "Profile/Desc/Name_Box/EditButton", "OnProfileNameClicked");
+        SocialButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
+        SocialButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
+        SocialButton(prefab, "Title/Close", "Close");
+    }
+
+    // The list of pictures or frames: the cell its grid copies for each, a tap on a cell shows it; cancel.
+    static void ProfileImageList(GameObject prefab)
+    {
+        Zenletia.World.WorldMapProfileImageListLayer layer = prefab.AddComponent<Zenletia.World.WorldMapProfileImageListLayer>();
+        // Three pictures a row.
+        layer.gridUi.maxPerLine = 3;
+        GameObject cell = layer.referenceUi.gameObject;
+        cell.name = "0";
+        cell.transform.SetParent(layer.gridUi.transform, false);
+        Button(cell, "OnClicked", new Vector3(150f, 150f, 0f));
+        SocialButton(prefab, "Cancel", "OnCancelClicked");
+    }
+
+    // A picture or frame shown: wear it, or cancel.
+    static void ProfileImageInfo(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.WorldMapProfileImageInfoLayer>();
+        SocialButton(prefab, "equipBtnUi", "OnEquipClicked");
+        SocialButton(prefab, "Cancel", "OnCancelClicked");
+    }
+
+    // The nickname editor: its input, OK and cancel.
+    static void ProfileNickName(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.WorldMapProfileNickNameLayer>();
+        SocialButton(prefab, "Ok", "OnOkClicked");
+        SocialButton(prefab, "Cancel", "OnCancelClicked");
+    }
+
+    // StarRankingLayer (the factory adds the layer): the row each ranking's grid copies, with its heart button; close.
+    static void StarRanking(GameObject prefab)
+    {
+        foreach (string panel in new[] { "CurrentRankingPanel", "LastRankingPanel" })
+        {
+            // One ranking a line, 125 high (StarRankingLayer's frameHeight).
+            UIGrid grid = SocialPath(prefab, "BodyPanel/" + panel + "/Grid").AddComponent<UIGrid>();
+            grid.arrangement = UIGrid.Arrangement.Vertical;
+            grid.cellHeight = 125f;
+            GameObject row = SocialPath(prefab, "BodyPanel/" + panel + "/Grid/0");
+            row.AddComponent<Zenletia.World.StarRankingItem>();
+            SocialButton(row, "sendButton", "SendHeart");
+        }
+        SocialButton(prefab, "Top/Close", "Close");
+    }
+
+    // LineFriendLayer (the factory adds the layer): the row its grid copies, with the invite button; close.
+    static void FriendList(GameObject prefab)
+    {
+        // One friend a line, 120 high (LineFriendLayer's frameHeight).
+        UIGrid grid = SocialPath(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
+        grid.arrangement = UIGrid.Arrangement.Vertical;
+        grid.cellHeight = 120f;
+        GameObject row = SocialPath(prefab, "Body/FriendList/Grid/0");
+        row.AddComponent<Zenletia.World.LineFriendItem>();
+        SocialButton(row, "Invite", "Invite");
+        SocialButton(prefab, "Top/Close", "Close");
+    }
+
+    // The popup after an invitation: OK.
+    static void InvitePopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.RewardHeartPopupLayer>();
+        SocialButton(prefab, "Ok", "Ok");
+    }
+
+    // The question before a heart is sent to or asked of a friend: OK and cancel.
+    static void HeartPopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.RequestItemPopupLayer>();
+        SocialButton(prefab, "BtnOk", "Ok");
+        SocialButton(prefab, "BtnCancel", "Cancel");
+    }
+
+    // A full notice: its picture (a tap opens its page) and close.
+    static void FullNotice(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.Notice.EventNoticeFullLayer>();
+        SocialButton(prefab, "Notice/Texture", "OnClickImage");
+        SocialButton(prefab, "Close", "NoticeClose");
+    }
+
+    // The banner notices: the row its table copies for each banner (a tap shows the banner's full notice); close.
+    static void BannerNotices(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.Notice.EventNoticeBannerLayer>();
+        GameObject row = SocialPath(prefab, "BannerList/EventNoticeBannerItem");
+        row.AddComponent<Zenletia.Notice.EventNoticeBannerItem>();
+        row.AddComponent<BoxCollider>().size = new Vector3(600f, 150f, 0f);
+        SocialButton(prefab, "Close", "BannerClose");
+    }
+}
