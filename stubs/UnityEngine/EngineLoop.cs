@@ -102,6 +102,8 @@ namespace UnityEngine
         // Destroys every object and forgets all state: a fresh engine (for tests in one process).
         public static void Reset()
         {
+            // A request still in flight answers the engine that is going, not the next one.
+            AwaitBackground();
             // OnDestroy may make objects (a singleton looked up once more): those go too.
             for (int pass = 0; pass < 3 && GameObject.AllLive().Count > 0; pass++)
                 foreach (GameObject go in GameObject.AllLive())

@@ -52,6 +52,15 @@ namespace BestHTTP
             }
         }
 
+        // The engine is reset: what was queued for it is dropped.
+        void OnDestroy()
+        {
+            Action dropped;
+            while (callbacks.TryDequeue(out dropped))
+            {
+            }
+        }
+
         void OnApplicationPause(bool pause)
         {
             ValvadorExtension.OnApplicationPause(pause);
