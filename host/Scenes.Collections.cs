@@ -1,0 +1,60 @@
+// The Player's part for spirits, pets, costumes and treasures: the prefab shapes their screens look up.
+using UnityEngine;
+using Zenletia.Spirit;
+
+public static partial class Scenes
+{
+    static partial void RegisterCollections()
+    {
+        Placeholder.PrefabContents["SpiritMainLayer"] = SpiritMain;
+        Placeholder.PrefabContents["SpiritBookLayer"] = SpiritBook;
+        Placeholder.PrefabContents["SpiritInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritInfoLayer>(), "Contents/Status/MyList/Change:Change", "Close:Close");
+        Placeholder.PrefabContents["SpiritGroundLayer"] = SpiritGround;
+        Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
+    }
+
+    // Buttons ("path:method") whose click sends the method to the component's object (a layer, a list's cell), as a designer wires them.
+    static void LayerButtons(Component owner, params string[] buttons)
+    {
+        foreach (string button in buttons)
+        {
+            string[] parts = button.Split(':');
+            GameObject go = At(owner.gameObject, parts[0]);
+            Button(go, parts[1], new Vector3(100f, 100f, 0f));
+            go.GetComponent<UIButtonMessage>().target = owner.gameObject;
+        }
+    }
+
+    // The object at a path under root, made where it isn't there yet.
+    static GameObject At(GameObject root, string path)
+    {
+        foreach (string name in path.Split('/')) root = Named(root, name) ?? Child(root, name);
+        return root;
+    }
+
+    // The spirit screen: its menu (feed, book, ground, close) and the spirit to touch.
+    static void SpiritMain(GameObject prefab)
+    {
+        LayerButtons(prefab.AddComponent<SpiritMainLayer>(), "Menu/Feed:Feed", "Menu/Book:ShowSpiritBook", "Menu/Ground:ShowSpiritGround",
+            "Menu/Close:Close", "Contents/SpiritBaseModelContainer/Touch:TouchSpirit");
+    }
+
+    // The spirit book: the list's cell (a tap shows the spirit's info) and the sort buttons.
+    static void SpiritBook(GameObject prefab)
+    {
+        SpiritBookLayer layer = prefab.AddComponent<SpiritBookLayer>();
+        LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Level:SortListLevel", "Close:Close");
+        GameObject cell = At(prefab, "Contents/SpiritList/Scroll/SpiritListItem");
+        Button(cell, "ShowSpiritInfo", new Vector3(150f, 150f, 0f));
+        cell.AddComponent<SpiritListItem>();
+    }
+
+    // The grounds: the sort buttons, the list's cell with its change and purchase buttons.
+    static void SpiritGround(GameObject prefab)
+    {
+        SpiritGroundLayer layer = prefab.AddComponent<SpiritGroundLayer>();
+        LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Owned:SortListUser", "Close:Close");
+        GameObject cell = At(prefab, "Contents/SpiritList/Scroll/SpiritGroundListItem");
+        LayerButtons(cell.AddComponent<SpiritGroundListItem>(), "Change:ChangeGround", "Purchase:PurchaseGround");
+    }
+}

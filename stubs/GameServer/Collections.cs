@@ -1,0 +1,179 @@
+// Stand-in for the game server's rules of spirits, pets, costumes and treasures (see ApiServer).
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+    public partial class ApiServer
+    {
+        /// <summary>
+        /// The element of a state list whose member equals value (null if none).
+        /// </summary>
+        private static JsonData Element(JsonData list, string member, string value)
+        {
+            for (int i = 0; list != null && i < list.Count; i++)
+            {
+                if (list[i][member] != null && list[i][member].ToString() == value)
+                {
+                    return list[i];
+                }
+            }
+            return null;
+        }
+
+        private static JsonData Active(JsonData list)
+        {
+            for (int i = 0; list != null && i < list.Count; i++)
+            {
+                if ((bool)list[i]["isActive"])
+                {
+                    return list[i];
+                }
+            }
+            return null;
+        }
+
+        private static JsonData Copy(JsonData value)
+        {
+            return value == null ? null : JsonMapper.ToObject("[" + value.ToJson() + "]")[0];
+        }
+
+        /// <summary>
+        /// The spirit the player keeps out, its ground and whether a present waits: the World's menu shows them.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool WorldSpirit(Dictionary<string, string> param, JsonData result)
+        {
+            result["userActiveSpirit"] = Copy(Active(State["userSpirits"]));
+            result["userActiveSpiritBackground"] = Copy(Active(State["userSpiritBackgrounds"]));
+            result["isExistSpiritPresent"] = State["spiritPresent"] != null;
+            return false;
+        }
+
+        /// <summary>
+        /// The spirit screen: the player's spirits, the one out, its ground and the feed left.
+        /// </summary>
+        [Rule("/api/spirit")]
+        private bool SpiritInfo(Dictionary<string, string> param, JsonData result)
+        {
+            WorldSpirit(param, result);
+            result["userSpirits"] = Copy(State["userSpirits"]);
+            result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
+            return false;
+        }
+
+        /// <summary>
+        /// Feeding takes one feed: the spirit out gains the feed's exp (a level when it reaches the
+        /// catalogue's next level) and satiety up to its last step, once more today up to its day's limit.
+        /// </summary>
+        [Rule("/api/spirit/feed")]
+        private bool SpiritFeed(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData spirit = Active(State["userSpirits"]);
+            if ((int)Number(State["userSpiritFeedCount"]) <= 0)
+            {
+                throw new Refusal(911, "no feed left");
+            }
+            if (!param.ContainsKey("feedId") || !Data["spiritFeeds"].ContainsKey(param["feedId"]))
+            {
+                throw new Refusal(903, "no such feed");
+            }
+            JsonData meta = Element(Data["calls"]["/api/user/login2"]["reply"]["spiritMeta"], "id", (string)spirit["id"]);
+            if (!(bool)spirit["isAbleEat"])
+            {
+                throw new Refusal(1023, "the spirit is full for today");
+            }
+            JsonData feed = Data["spiritFeeds"][param["feedId"]];
+            State["userSpiritFeedCount"] = (int)Number(State["userSpiritFeedCount"]) - 1;
+
+            JsonData satieties = meta["spiritSatieties"];
+            int full = (int)Number(satieties[satieties.Count - 1]["second"]);
+            spirit["satietyRemainSeconds"] = Math.Min(full, (int)Number(spirit["satietyRemainSeconds"]) + (int)Number(feed["satietySeconds"]));
+            spirit["todayEatCount"] = (int)Number(spirit["todayEatCount"]) + 1;
+            spirit["isAbleEat"] = (int)Number(spirit["todayEatCount"]) < (int)Number(meta["dayFoodLimit"]);
+
+            int level = (int)Number(spirit["level"]);
+            bool levelUp = false;
+            if (level < (int)Number(meta["maxLevel"]))
+            {
+                int exp = (int)Number(spirit["exp"]) + (int)Number(feed["exp"]);
+                spirit["exp"] = exp;
+                JsonData next = Element(meta["spiritLevels"], "level", (level + 1).ToString());
+                if (next != null && exp >= (int)Number(next["exp"]))
+                {
+                    spirit["level"] = level + 1;
+                    levelUp = true;
+                }
+            }
+            result["userActiveSpirit"] = Copy(spirit);
+            result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
+            result["isSpiritLevelUp"] = levelUp;
+            return true;
+        }
+
+        /// <summary>
+        /// Puts out another of the player's spirits; the reply is the one now out.
+        /// </summary>
+        [Rule("/api/spirit/change")]
+        private bool SpiritChange(Dictionary<string, string> param, JsonData result)
+        {
+            result["userActiveSpirit"] = Copy(Choose(State["userSpirits"], param));
+            return true;
+        }
+
+        /// <summary>
+        /// The grounds the player owns, beside the ground products the data offers.
+        /// </summary>
+        [Rule("/api/spirit/ground")]
+        private bool SpiritGrounds(Dictionary<string, string> param, JsonData result)
+        {
+            result["userSpiritBackgrounds"] = Copy(State["userSpiritBackgrounds"]);
+            return false;
+        }
+
+        /// <summary>
+        /// Lays another of the player's grounds under the spirit; the reply is the one now laid.
+        /// </summary>
+        [Rule("/api/spirit/ground/change")]
+        private bool SpiritGroundChange(Dictionary<string, string> param, JsonData result)
+        {
+            result["userActiveSpiritBackground"] = Copy(Choose(State["userSpiritBackgrounds"], param));
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the element the parameter id names the only active one of the list.
+        /// </summary>
+        private static JsonData Choose(JsonData list, Dictionary<string, string> param)
+        {
+            JsonData chosen = param.ContainsKey("id") ? Element(list, "id", param["id"]) : null;
+            if (chosen == null)
+            {
+                throw new Refusal(903, "not owned");
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                list[i]["isActive"] = list[i] == chosen;
+            }
+            return chosen;
+        }
+
+        /// <summary>
+        /// The spirit's present, when one waits: its goods go to the player and it is gone.
+        /// </summary>
+        [Rule("/api/spirit/reward")]
+        private bool SpiritReward(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData present = State["spiritPresent"];
+            if (present == null)
+            {
+                throw new Refusal(903, "no present");
+            }
+            Change(present["goodsType"].ToString(), (int)Number(present["amount"]));
+            State["spiritPresent"] = null;
+            result["rewardGoods"] = present;
+            return true;
+        }
+    }
+}
