@@ -1,5 +1,6 @@
 // The Player's part for spirits, pets, costumes and treasures: the prefab shapes their screens look up.
 using UnityEngine;
+using Zenletia.SpecialGacha;
 using Zenletia.Spirit;
 
 public static partial class Scenes
@@ -10,6 +11,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["SpiritBookLayer"] = SpiritBook;
         Placeholder.PrefabContents["SpiritInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritInfoLayer>(), "Contents/Status/MyList/Change:Change", "Close:Close");
         Placeholder.PrefabContents["SpiritGroundLayer"] = SpiritGround;
+        Placeholder.PrefabContents["SpecialGachaLayer"] = SpecialGacha;
+        Placeholder.PrefabContents["PetSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.PetSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
+        Placeholder.PrefabContents["PetSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Result/Button/Ok:Close", "Result/Button/Retry:RetryPetSpin");
         Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
     }
 
@@ -56,5 +60,19 @@ public static partial class Scenes
         LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Owned:SortListUser", "Close:Close");
         GameObject cell = At(prefab, "Contents/SpiritList/Scroll/SpiritGroundListItem");
         LayerButtons(cell.AddComponent<SpiritGroundListItem>(), "Change:ChangeGround", "Purchase:PurchaseGround");
+    }
+
+    // The special gacha: its tabs, the touch on the egg, and each tab's spin buttons (its product type set on the prefab).
+    static void SpecialGacha(GameObject prefab)
+    {
+        LayerButtons(prefab.AddComponent<SpecialGachaLayer>(), "Contents/TabMenu/Normal:SetTabNormalPet", "Contents/TabMenu/Premium:SetTabPremiumPet",
+            "Contents/TabMenu/Costume:SetTabCostume", "Contents/TabContents/Touch:TouchContents", "Close:Close");
+        foreach (string tab in new[] { "Normal", "Premium", "Costume" })
+        {
+            At(prefab, "Contents/TabContents/" + tab + "/SpinButtons/EventSpin");
+            GameObject spin = At(prefab, "Contents/TabContents/" + tab + "/SpinButtons/NormalSpin/" + tab);
+            spin.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 0f);
+            spin.AddComponent<SpecialGachaSpinButton>().autoProductType = (SpecialGachaSpinButton.ProductType)System.Enum.Parse(typeof(SpecialGachaSpinButton.ProductType), tab);
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using LitJson;
 using UnityEngine;
 using Xunit;
+using Zenletia.Support;
 
 /// <summary>
 /// Spirits, pets, costumes and treasures from the Player's start, through the World menu's buttons.
@@ -41,5 +42,25 @@ public class CollectionsJobTests : PlayerRun
         kept = Kept();
         Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpirits"][0]["isActive"], (bool)kept["userSpirits"][1]["isActive"] });
         Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpiritBackgrounds"][0]["isActive"], (bool)kept["userSpiritBackgrounds"][1]["isActive"] });
+    }
+
+    [Fact]
+    public void PetIsDrawnFromTheCatalogueForItsPrice()
+    {
+        Start("pets.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        Player.RunSeconds(3f);
+        SceneManager.instance.ShowLayer("SpecialGachaLayer", SceneManager.HidePrevLayerType.ONE, new object[] { SpecialGachaType.PREMIUM_PET });
+        // The premium spin's 8 diamonds of 10 drew the catalogue's platinum pet 4 (pet_fox): the seeded draw repeats.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetSpinResultLayer") != null, 20f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Pet/Level") == "Lv.1", 5f));
+        Assert.Equal("psm_bg_plat", GameObject.Find("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Grade").GetComponent<UISprite>().spriteName);
+        JsonData user = Kept()["user"];
+        Assert.Equal(2, (int)user["totalDiamond"]);
+        Assert.Equal(4, (int)user["ownPets"][0]["pet"]);
+        // Another spin with 2 diamonds left only tells of the shortage.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 10f));
+        Assert.Equal(1, Kept()["user"]["ownPets"].Count);
     }
 }

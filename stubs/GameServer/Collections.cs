@@ -175,5 +175,71 @@ namespace GameServer
             result["rewardGoods"] = present;
             return true;
         }
+            /// <summary>
+        /// A pet spin of a summon type takes the price of its product, or of its retry's (refused when the player holds
+        /// too little) and draws a pet of the catalogue among the type's grades: the draw is the
+        /// spin count's seeded Random, so a run repeats. A pet the player had gains a level.
+        /// </summary>
+        [Rule("/api/pet/spin")]
+        private bool PetSpin(Dictionary<string, string> param, JsonData result)
+        {
+            if (!param.ContainsKey("petSummonType") || !Data["petSummons"].ContainsKey(param["petSummonType"]))
+            {
+                throw new Refusal(903, "no such summon type");
+            }
+            JsonData summon = Data["petSummons"][param["petSummonType"]];
+            bool retry = param.ContainsKey("retry") && param["retry"].ToLower() == "true";
+            JsonData product = Element(Data["calls"]["/api/shop/petspin"]["reply"]["products"], "productId", (string)summon[retry ? "retryProductId" : "productId"]);
+            Pay(product);
+
+            List<int> pool = new List<int>();
+            JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
+            foreach (string name in metas.Keys)
+            {
+                foreach (JsonData grade in summon["grades"])
+                {
+                    if ((int)grade == (int)metas[name]["grade"])
+                    {
+                        pool.Add((int)metas[name]["code"]);
+                    }
+                }
+            }
+            pool.Sort();
+            int spins = State.ContainsKey("petSpinCount") ? (int)State["petSpinCount"] : 0;
+            State["petSpinCount"] = spins + 1;
+            int drawn = pool[new Random(spins).Next(pool.Count)];
+
+            JsonData user = State["user"];
+            JsonData pet = Element(user["ownPets"], "pet", drawn.ToString());
+            if (pet == null)
+            {
+                pet = JsonMapper.ToObject("{\"pet\":" + drawn + ",\"level\":1,\"active\":false}");
+                user["ownPets"].Add(pet);
+            }
+            else
+            {
+                pet["level"] = (int)pet["level"] + 1;
+            }
+            JsonData newPets = new JsonData();
+            newPets.Add(Copy(pet));
+            result["newPets"] = newPets;
+            return true;
+        }
+
+        /// <summary>
+        /// Takes a product's price in the goods its purchase method pays with; too little is refused
+        /// with the lack's code (coins 910, diamonds 909).
+        /// </summary>
+        private void Pay(JsonData product)
+        {
+            string method = product["purchaseMethod"].ToString();
+            string goods = (string)Data["prices"][method];
+            int price = (int)Number(product["salePrice"]);
+            if ((int)Number(State["user"][(string)Data["goods"][goods][1]]) < price)
+            {
+                throw new Refusal(method == "1" ? 909 : 910, "too little to pay");
+            }
+            Change(goods, -price);
+        }
     }
 }
