@@ -14,6 +14,10 @@ public static partial class Scenes
         Placeholder.PrefabContents["SpecialGachaLayer"] = SpecialGacha;
         Placeholder.PrefabContents["PetSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.PetSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
         Placeholder.PrefabContents["PetSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Result/Button/Ok:Close", "Result/Button/Retry:RetryPetSpin");
+        Placeholder.PrefabContents["CostumeSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.CostumeSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
+        Placeholder.PrefabContents["CostumeSpinLayer"] = prefab => LayerButtons(prefab.transform, "Skip:OnClickSkip");
+        Placeholder.PrefabContents["CostumeSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Buttons/Again:OnClickAgain", "Buttons/Close:OnClickClose");
+        Placeholder.PrefabContents["CostumeLoginBonusLayer"] = prefab => LayerButtons(prefab.transform, "ZenleTia/Touch:OnTouch", "Reward/Ok:Close");
         Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
     }
 

@@ -63,4 +63,22 @@ public class CollectionsJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 10f));
         Assert.Equal(1, Kept()["user"]["ownPets"].Count);
     }
+
+    [Fact]
+    public void CostumeLoginBonusIsGivenAndTheSpinDrawsACostume()
+    {
+        Start("costumes.txt");
+
+        // The login bonus of ct_1 at level 1 (a hint item) is queued after last week's star ranking.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 21f, 40f));
+        Assert.Equal("item_4", GameObject.Find("UI Root/Layers/CostumeLoginBonusLayer/Reward/Item").GetComponent<UISprite>().spriteName);
+        Assert.Equal(4, (int)Kept()["user"]["hintItem"]);
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24f, 40f));
+        SceneManager.instance.ShowLayer("SpecialGachaLayer", SceneManager.HidePrevLayerType.ONE, new object[] { SpecialGachaType.COSTUME });
+        // The spin's 5 diamonds drew ct_3 (the seeded draw repeats), which the player had not: it shows at level 1 and is kept.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/CostumeSpinResultLayer/Body/Level") == "Lv.1", 20f));
+        JsonData user = Kept()["user"];
+        Assert.Equal(5, (int)user["totalDiamond"]);
+        Assert.Equal("ct_3", (string)user["ownCostumes"][1]["costumeId"]);
+    }
 }

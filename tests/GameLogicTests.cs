@@ -9,9 +9,15 @@ using Zenletia.Support;
 // map, Init deals it, IsMatch/RemoveBlocks play a pair, GetHint and Shuffle help the player.
 // Map cells: 0 empty, 1 a dealt block, 2 an obstacle; 5001 and 5002 are fixed blocks of two shapes.
 [Collection("engine")]
-public class GameLogicTests
+public class GameLogicTests : System.IDisposable
 {
     const int O = 2, A = 5001, B = 5002;
+
+    // The objects a test made go, so the next test's Player starts on an empty engine.
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+    }
 
     static GameLogic Deal(params int[][] rows)
     {

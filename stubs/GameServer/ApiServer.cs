@@ -60,7 +60,10 @@ namespace GameServer
             {
                 foreach (RuleAttribute rule in method.GetCustomAttributes(typeof(RuleAttribute), false))
                 {
-                    rules[rule.Path] = (Func<Dictionary<string, string>, JsonData, bool>)method.CreateDelegate(typeof(Func<Dictionary<string, string>, JsonData, bool>), this);
+                    Func<Dictionary<string, string>, JsonData, bool> made = (Func<Dictionary<string, string>, JsonData, bool>)method.CreateDelegate(typeof(Func<Dictionary<string, string>, JsonData, bool>), this);
+                    Func<Dictionary<string, string>, JsonData, bool> before;
+                    // Rules of one call from two areas' files both run, in turn.
+                    rules[rule.Path] = rules.TryGetValue(rule.Path, out before) ? (p, r) => before(p, r) | made(p, r) : made;
                 }
             }
         }

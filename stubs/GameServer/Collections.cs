@@ -241,5 +241,81 @@ namespace GameServer
             }
             Change(goods, -price);
         }
+            private JsonData CostumeMeta
+        {
+            get { return Data["calls"]["/api/user/login2"]["reply"]["costumeMeta"]; }
+        }
+
+        /// <summary>
+        /// The first login of the day gives the login goods of the costume the player wears, at its level.
+        /// </summary>
+        [Rule("/api/user/login2")]
+        private bool CostumeLoginReward(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData worn = State["user"].ContainsKey("activeCostume") ? State["user"]["activeCostume"] : null;
+            if (worn == null || !(bool)result["todayFirstLogin"] || State.ContainsKey("costumeLoginRewarded"))
+            {
+                return false;
+            }
+            JsonData costume = Element(CostumeMeta, "id", (string)worn["costumeId"]);
+            JsonData effect = Element(costume["effects"], "level", worn["level"].ToString());
+            JsonData goods = effect["loginGoods"];
+            Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
+            State["costumeLoginRewarded"] = true;
+            result["costumeLoginReward"] = Copy(goods);
+            return true;
+        }
+
+        /// <summary>
+        /// The costume spin's products, and whether the player already holds every costume at its last level.
+        /// </summary>
+        [Rule("/api/shop/costume")]
+        private bool CostumeShop(Dictionary<string, string> param, JsonData result)
+        {
+            result["products"] = Copy(State["productsMap"]["COSTUME"]);
+            bool allMax = true;
+            foreach (JsonData costume in CostumeMeta)
+            {
+                JsonData owned = Element(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
+                allMax &= owned != null && (int)owned["level"] >= costume["effects"].Count;
+            }
+            result["costumeAllMax"] = allMax;
+            return false;
+        }
+
+        /// <summary>
+        /// A bought costume spin (priced by the purchase) draws a costume of the catalogue with the
+        /// spin count's seeded Random: a new one at level 1, one the player had a level up to its last.
+        /// The purchase results are the spin's goods, then the costume (an item, goods type 38).
+        /// </summary>
+        [Rule("/api/purchase")]
+        private bool CostumeSpin(Dictionary<string, string> param, JsonData result)
+        {
+            if (!param.ContainsKey("productId") || Element(State["productsMap"]["COSTUME"], "productId", param["productId"]) == null)
+            {
+                return false;
+            }
+            int spins = State.ContainsKey("costumeSpinCount") ? (int)State["costumeSpinCount"] : 0;
+            State["costumeSpinCount"] = spins + 1;
+            JsonData costume = CostumeMeta[new Random(spins).Next(CostumeMeta.Count)];
+            JsonData owned = Element(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
+            if (owned == null)
+            {
+                owned = JsonMapper.ToObject("{\"costumeId\":\"" + (string)costume["id"] + "\",\"level\":1}");
+                State["user"]["ownCostumes"].Add(owned);
+            }
+            else if ((int)owned["level"] < costume["effects"].Count)
+            {
+                owned["level"] = (int)owned["level"] + 1;
+            }
+            JsonData results = JsonMapper.ToObject("[{\"goodsType\":" + result["product"]["goodsType"].ToJson() + ",\"amount\":" + result["product"]["totalGoodsAmount"].ToJson() + "}]");
+            JsonData drawn = new JsonData();
+            drawn["goodsType"] = 38;
+            drawn["amount"] = 1;
+            drawn["userCostume"] = Copy(owned);
+            results.Add(drawn);
+            result["purchaseResults"] = results;
+            return true;
+        }
     }
 }
