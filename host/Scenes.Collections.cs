@@ -18,6 +18,11 @@ public static partial class Scenes
         Placeholder.PrefabContents["CostumeSpinLayer"] = prefab => LayerButtons(prefab.transform, "Skip:OnClickSkip");
         Placeholder.PrefabContents["CostumeSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Buttons/Again:OnClickAgain", "Buttons/Close:OnClickClose");
         Placeholder.PrefabContents["CostumeLoginBonusLayer"] = prefab => LayerButtons(prefab.transform, "ZenleTia/Touch:OnTouch", "Reward/Ok:Close");
+        Placeholder.PrefabContents["TreasureMainLayer"] = prefab => LayerButtons(prefab.transform, "BtnList:OnClickList", "BtnInventory:OnClickInventory", "BtnClose:OnClickClose");
+        Placeholder.PrefabContents["TreasureScrollLayer"] = TreasureScroll;
+        Placeholder.PrefabContents["TreasureTutorialLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.TreasureTutorialLayer>(),
+            "Top/Close:CloseTutorial", "Bottom/Back:BackTutorial", "Bottom/Next:NextTutorial");
+        Placeholder.PrefabContents["TreasureInventoryLayer"] = prefab => LayerButtons(prefab.transform, "Body/Close:OnClickClose");
         Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
     }
 
@@ -78,5 +83,25 @@ public static partial class Scenes
             spin.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 0f);
             spin.AddComponent<SpecialGachaSpinButton>().autoProductType = (SpecialGachaSpinButton.ProductType)System.Enum.Parse(typeof(SpecialGachaSpinButton.ProductType), tab);
         }
+    }
+
+    // The treasure list: its endless scroll view over a grid of three a row (the layout its rows are placed by),
+    // the row it copies, and its clip.
+    static void TreasureScroll(GameObject prefab)
+    {
+        LayerButtons(prefab.transform, "Background/Back:OnBack");
+        GameObject panel = At(prefab, "Background/List/Panel");
+        panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 660f, 900f);
+        Zenletia.Common.EndlessScrollView view = panel.AddComponent<Zenletia.Common.EndlessScrollView>();
+        Object.DestroyImmediate(view.grid.gameObject);
+        Object.DestroyImmediate(view.item_origin.gameObject);
+        UIGrid grid = Child(panel, "Grid").AddComponent<UIGrid>();
+        grid.maxPerLine = 3;
+        grid.cellWidth = 220f;
+        grid.cellHeight = 260f;
+        view.grid = grid;
+        GameObject row = Child(grid.gameObject, "Item");
+        row.AddComponent<BoxCollider>().size = new Vector3(200f, 240f, 0f);
+        view.item_origin = row.AddComponent<Zenletia.World.TreasureScrollItem>();
     }
 }

@@ -81,4 +81,22 @@ public class CollectionsJobTests : PlayerRun
         Assert.Equal(5, (int)user["totalDiamond"]);
         Assert.Equal("ct_3", (string)user["ownCostumes"][1]["costumeId"]);
     }
+
+    [Fact]
+    public void TreasureBookListsTheCatalogueItsScrollAndTheInventory()
+    {
+        Start("treasures.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24f, 40f));
+        SceneManager.instance.ShowLayer("TreasureMainLayer", SceneManager.HidePrevLayerType.ONE, null);
+        // The book's first treasure (tr_1, owned at level 1 with 2 of its 4 pieces) of the four.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "1/4", 5f));
+        Assert.Equal("2/4", Label("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Count"));
+        // The scroll lists the book three a row; its second is tr_2.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureScrollLayer/Background/List/Panel/Grid/item_3") != null, 6f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "2/4", 6f));
+        // The inventory holds the player's two treasures.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureInventoryLayer/Body/ScrollView/Grid/2/Piece") == "1/6", 6f));
+    }
 }
