@@ -14,6 +14,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["SpecialGachaLayer"] = SpecialGacha;
         Placeholder.PrefabContents["PetSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.PetSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
         Placeholder.PrefabContents["PetSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Result/Button/Ok:Close", "Result/Button/Retry:RetryPetSpin");
+        Placeholder.PrefabContents["PetShopLayer"] = PetShop;
+        Placeholder.PrefabContents["PetInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.Inventory.PetShop.PetInfoLayer>(),
+            "Body/Equip/Slot1:EquipSlot1", "Body/Equip/Slot2:EquipSlot2", "Body/Equip/Slot3:EquipSlot3", "Close:OnClickClose");
         Placeholder.PrefabContents["CostumeSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.CostumeSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
         Placeholder.PrefabContents["CostumeSpinLayer"] = prefab => LayerButtons(prefab.transform, "Skip:OnClickSkip");
         Placeholder.PrefabContents["CostumeSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Buttons/Again:OnClickAgain", "Buttons/Close:OnClickClose");
@@ -103,5 +106,18 @@ public static partial class Scenes
         GameObject row = Child(grid.gameObject, "Item");
         row.AddComponent<BoxCollider>().size = new Vector3(200f, 240f, 0f);
         view.item_origin = row.AddComponent<Zenletia.World.TreasureScrollItem>();
+    }
+
+    // The pet shop: its three slots' pictures, the grid of owned pets with the row it copies (a tap on the row
+    // tells the layer which), and its close button.
+    static void PetShop(GameObject prefab)
+    {
+        Component layer = prefab.AddComponent<Zenletia.Inventory.PetShop.PetShopLayer>();
+        LayerButtons(layer, "Body/Close:OnClickClose");
+        for (int i = 1; i <= 3; i++) At(prefab, "Body/Slots/" + i).AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
+        GameObject row = At(prefab, "Body/Pets/Grid/0");
+        Named(Named(Named(prefab, "Body"), "Pets"), "Grid").AddComponent<UIGrid>();
+        LayerButtons(layer, "Body/Pets/Grid/0:OnClickPet");
+        Child(row, "Pet").AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
     }
 }

@@ -62,6 +62,12 @@ public class CollectionsJobTests : PlayerRun
         // Another spin with 2 diamonds left only tells of the shortage.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 10f));
         Assert.Equal(1, Kept()["user"]["ownPets"].Count);
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 38f, 10f));
+        SceneManager.instance.ShowLayer("PetShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { null });
+        // The pet shop lists pet 4; equipped from its info, it fills the first slot.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.1", 5f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetShopLayer/Body/Slots/1") != null, 8f));  // an empty slot hides
+        Assert.Equal(4, LocalInfo.instance.User.activePets[1].pet);
     }
 
     [Fact]
