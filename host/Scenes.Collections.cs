@@ -35,14 +35,14 @@ public static partial class Scenes
         foreach (string button in buttons)
         {
             string[] parts = button.Split(':');
-            GameObject go = At(owner.gameObject, parts[0]);
+            GameObject go = MadeAt(owner.gameObject, parts[0]);
             Button(go, parts[1], new Vector3(100f, 100f, 0f));
             go.GetComponent<UIButtonMessage>().target = owner.gameObject;
         }
     }
 
     // The object at a path under root, made where it isn't there yet.
-    static GameObject At(GameObject root, string path)
+    static GameObject MadeAt(GameObject root, string path)
     {
         foreach (string name in path.Split('/')) root = Named(root, name) ?? Child(root, name);
         return root;
@@ -60,7 +60,7 @@ public static partial class Scenes
     {
         SpiritBookLayer layer = prefab.AddComponent<SpiritBookLayer>();
         LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Level:SortListLevel", "Close:Close");
-        GameObject cell = At(prefab, "Contents/SpiritList/Scroll/SpiritListItem");
+        GameObject cell = MadeAt(prefab, "Contents/SpiritList/Scroll/SpiritListItem");
         Button(cell, "ShowSpiritInfo", new Vector3(150f, 150f, 0f));
         cell.AddComponent<SpiritListItem>();
     }
@@ -70,7 +70,7 @@ public static partial class Scenes
     {
         SpiritGroundLayer layer = prefab.AddComponent<SpiritGroundLayer>();
         LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Owned:SortListUser", "Close:Close");
-        GameObject cell = At(prefab, "Contents/SpiritList/Scroll/SpiritGroundListItem");
+        GameObject cell = MadeAt(prefab, "Contents/SpiritList/Scroll/SpiritGroundListItem");
         LayerButtons(cell.AddComponent<SpiritGroundListItem>(), "Change:ChangeGround", "Purchase:PurchaseGround");
     }
 
@@ -81,8 +81,8 @@ public static partial class Scenes
             "Contents/TabMenu/Costume:SetTabCostume", "Contents/TabContents/Touch:TouchContents", "Close:Close");
         foreach (string tab in new[] { "Normal", "Premium", "Costume" })
         {
-            At(prefab, "Contents/TabContents/" + tab + "/SpinButtons/EventSpin");
-            GameObject spin = At(prefab, "Contents/TabContents/" + tab + "/SpinButtons/NormalSpin/" + tab);
+            MadeAt(prefab, "Contents/TabContents/" + tab + "/SpinButtons/EventSpin");
+            GameObject spin = MadeAt(prefab, "Contents/TabContents/" + tab + "/SpinButtons/NormalSpin/" + tab);
             spin.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 0f);
             spin.AddComponent<SpecialGachaSpinButton>().autoProductType = (SpecialGachaSpinButton.ProductType)System.Enum.Parse(typeof(SpecialGachaSpinButton.ProductType), tab);
         }
@@ -93,7 +93,7 @@ public static partial class Scenes
     static void TreasureScroll(GameObject prefab)
     {
         LayerButtons(prefab.transform, "Background/Back:OnBack");
-        GameObject panel = At(prefab, "Background/List/Panel");
+        GameObject panel = MadeAt(prefab, "Background/List/Panel");
         panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 660f, 900f);
         Zenletia.Common.EndlessScrollView view = panel.AddComponent<Zenletia.Common.EndlessScrollView>();
         Object.DestroyImmediate(view.grid.gameObject);
@@ -114,8 +114,8 @@ public static partial class Scenes
     {
         Component layer = prefab.AddComponent<Zenletia.Inventory.PetShop.PetShopLayer>();
         LayerButtons(layer, "Body/Close:OnClickClose");
-        for (int i = 1; i <= 3; i++) At(prefab, "Body/Slots/" + i).AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
-        GameObject row = At(prefab, "Body/Pets/Grid/0");
+        for (int i = 1; i <= 3; i++) MadeAt(prefab, "Body/Slots/" + i).AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
+        GameObject row = MadeAt(prefab, "Body/Pets/Grid/0");
         Named(Named(Named(prefab, "Body"), "Pets"), "Grid").AddComponent<UIGrid>();
         LayerButtons(layer, "Body/Pets/Grid/0:OnClickPet");
         Child(row, "Pet").AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();

@@ -10,7 +10,7 @@ namespace GameServer
         /// <summary>
         /// The element of a state list whose member equals value (null if none).
         /// </summary>
-        private static JsonData Element(JsonData list, string member, string value)
+        private static JsonData CollectionElement(JsonData list, string member, string value)
         {
             for (int i = 0; list != null && i < list.Count; i++)
             {
@@ -22,7 +22,10 @@ namespace GameServer
             return null;
         }
 
-        private static JsonData Active(JsonData list)
+        /// <summary>
+        /// The element of a state list marked isActive (null if none).
+        /// </summary>
+        private static JsonData ActiveOne(JsonData list)
         {
             for (int i = 0; list != null && i < list.Count; i++)
             {
@@ -34,7 +37,10 @@ namespace GameServer
             return null;
         }
 
-        private static JsonData Copy(JsonData value)
+        /// <summary>
+        /// A copy, so that a reply does not share the state's objects.
+        /// </summary>
+        private static JsonData CopyOf(JsonData value)
         {
             return value == null ? null : JsonMapper.ToObject("[" + value.ToJson() + "]")[0];
         }
@@ -45,8 +51,8 @@ namespace GameServer
         [Rule("/api/world")]
         private bool WorldSpirit(Dictionary<string, string> param, JsonData result)
         {
-            result["userActiveSpirit"] = Copy(Active(State["userSpirits"]));
-            result["userActiveSpiritBackground"] = Copy(Active(State["userSpiritBackgrounds"]));
+            result["userActiveSpirit"] = CopyOf(ActiveOne(State["userSpirits"]));
+            result["userActiveSpiritBackground"] = CopyOf(ActiveOne(State["userSpiritBackgrounds"]));
             result["isExistSpiritPresent"] = State["spiritPresent"] != null;
             return false;
         }
@@ -58,7 +64,7 @@ namespace GameServer
         private bool SpiritInfo(Dictionary<string, string> param, JsonData result)
         {
             WorldSpirit(param, result);
-            result["userSpirits"] = Copy(State["userSpirits"]);
+            result["userSpirits"] = CopyOf(State["userSpirits"]);
             result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
             return false;
         }
@@ -70,7 +76,7 @@ namespace GameServer
         [Rule("/api/spirit/feed")]
         private bool SpiritFeed(Dictionary<string, string> param, JsonData result)
         {
-            JsonData spirit = Active(State["userSpirits"]);
+            JsonData spirit = ActiveOne(State["userSpirits"]);
             if ((int)Number(State["userSpiritFeedCount"]) <= 0)
             {
                 throw new Refusal(911, "no feed left");
@@ -79,7 +85,7 @@ namespace GameServer
             {
                 throw new Refusal(903, "no such feed");
             }
-            JsonData meta = Element(Data["calls"]["/api/user/login2"]["reply"]["spiritMeta"], "id", (string)spirit["id"]);
+            JsonData meta = CollectionElement(Data["calls"]["/api/user/login2"]["reply"]["spiritMeta"], "id", (string)spirit["id"]);
             if (!(bool)spirit["isAbleEat"])
             {
                 throw new Refusal(1023, "the spirit is full for today");
@@ -99,14 +105,14 @@ namespace GameServer
             {
                 int exp = (int)Number(spirit["exp"]) + (int)Number(feed["exp"]);
                 spirit["exp"] = exp;
-                JsonData next = Element(meta["spiritLevels"], "level", (level + 1).ToString());
+                JsonData next = CollectionElement(meta["spiritLevels"], "level", (level + 1).ToString());
                 if (next != null && exp >= (int)Number(next["exp"]))
                 {
                     spirit["level"] = level + 1;
                     levelUp = true;
                 }
             }
-            result["userActiveSpirit"] = Copy(spirit);
+            result["userActiveSpirit"] = CopyOf(spirit);
             result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
             result["isSpiritLevelUp"] = levelUp;
             return true;
@@ -118,7 +124,7 @@ namespace GameServer
         [Rule("/api/spirit/change")]
         private bool SpiritChange(Dictionary<string, string> param, JsonData result)
         {
-            result["userActiveSpirit"] = Copy(Choose(State["userSpirits"], param));
+            result["userActiveSpirit"] = CopyOf(ChooseActive(State["userSpirits"], param));
             return true;
         }
 
@@ -128,7 +134,7 @@ namespace GameServer
         [Rule("/api/spirit/ground")]
         private bool SpiritGrounds(Dictionary<string, string> param, JsonData result)
         {
-            result["userSpiritBackgrounds"] = Copy(State["userSpiritBackgrounds"]);
+            result["userSpiritBackgrounds"] = CopyOf(State["userSpiritBackgrounds"]);
             return false;
         }
 
@@ -138,16 +144,16 @@ namespace GameServer
         [Rule("/api/spirit/ground/change")]
         private bool SpiritGroundChange(Dictionary<string, string> param, JsonData result)
         {
-            result["userActiveSpiritBackground"] = Copy(Choose(State["userSpiritBackgrounds"], param));
+            result["userActiveSpiritBackground"] = CopyOf(ChooseActive(State["userSpiritBackgrounds"], param));
             return true;
         }
 
         /// <summary>
         /// Makes the element the parameter id names the only active one of the list.
         /// </summary>
-        private static JsonData Choose(JsonData list, Dictionary<string, string> param)
+        private static JsonData ChooseActive(JsonData list, Dictionary<string, string> param)
         {
-            JsonData chosen = param.ContainsKey("id") ? Element(list, "id", param["id"]) : null;
+            JsonData chosen = param.ContainsKey("id") ? CollectionElement(list, "id", param["id"]) : null;
             if (chosen == null)
             {
                 throw new Refusal(903, "not owned");
@@ -189,8 +195,8 @@ namespace GameServer
             }
             JsonData summon = Data["petSummons"][param["petSummonType"]];
             bool retry = param.ContainsKey("retry") && param["retry"].ToLower() == "true";
-            JsonData product = Element(Data["calls"]["/api/shop/petspin"]["reply"]["products"], "productId", (string)summon[retry ? "retryProductId" : "productId"]);
-            Pay(product);
+            JsonData product = CollectionElement(Data["calls"]["/api/shop/petspin"]["reply"]["products"], "productId", (string)summon[retry ? "retryProductId" : "productId"]);
+            PayForSpin(product);
 
             List<int> pool = new List<int>();
             JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
@@ -210,7 +216,7 @@ namespace GameServer
             int drawn = pool[new Random(spins).Next(pool.Count)];
 
             JsonData user = State["user"];
-            JsonData pet = Element(user["ownPets"], "pet", drawn.ToString());
+            JsonData pet = CollectionElement(user["ownPets"], "pet", drawn.ToString());
             if (pet == null)
             {
                 pet = JsonMapper.ToObject("{\"pet\":" + drawn + ",\"level\":1,\"active\":false}");
@@ -221,7 +227,7 @@ namespace GameServer
                 pet["level"] = (int)pet["level"] + 1;
             }
             JsonData newPets = new JsonData();
-            newPets.Add(Copy(pet));
+            newPets.Add(CopyOf(pet));
             result["newPets"] = newPets;
             return true;
         }
@@ -230,7 +236,7 @@ namespace GameServer
         /// Takes a product's price in the goods its purchase method pays with; too little is refused
         /// with the lack's code (coins 910, diamonds 909).
         /// </summary>
-        private void Pay(JsonData product)
+        private void PayForSpin(JsonData product)
         {
             string method = product["purchaseMethod"].ToString();
             string goods = (string)Data["prices"][method];
@@ -241,7 +247,11 @@ namespace GameServer
             }
             Change(goods, -price);
         }
-            private JsonData CostumeMeta
+
+        /// <summary>
+        /// The costume catalogue, as the login sends it.
+        /// </summary>
+        private JsonData CostumeCatalogue
         {
             get { return Data["calls"]["/api/user/login2"]["reply"]["costumeMeta"]; }
         }
@@ -257,12 +267,12 @@ namespace GameServer
             {
                 return false;
             }
-            JsonData costume = Element(CostumeMeta, "id", (string)worn["costumeId"]);
-            JsonData effect = Element(costume["effects"], "level", worn["level"].ToString());
+            JsonData costume = CollectionElement(CostumeCatalogue, "id", (string)worn["costumeId"]);
+            JsonData effect = CollectionElement(costume["effects"], "level", worn["level"].ToString());
             JsonData goods = effect["loginGoods"];
             Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
             State["costumeLoginRewarded"] = true;
-            result["costumeLoginReward"] = Copy(goods);
+            result["costumeLoginReward"] = CopyOf(goods);
             return true;
         }
 
@@ -270,13 +280,13 @@ namespace GameServer
         /// The costume spin's products, and whether the player already holds every costume at its last level.
         /// </summary>
         [Rule("/api/shop/costume")]
-        private bool CostumeShop(Dictionary<string, string> param, JsonData result)
+        private bool CostumeSpinProducts(Dictionary<string, string> param, JsonData result)
         {
-            result["products"] = Copy(State["productsMap"]["COSTUME"]);
+            result["products"] = CopyOf(State["productsMap"]["COSTUME"]);
             bool allMax = true;
-            foreach (JsonData costume in CostumeMeta)
+            foreach (JsonData costume in CostumeCatalogue)
             {
-                JsonData owned = Element(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
+                JsonData owned = CollectionElement(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
                 allMax &= owned != null && (int)owned["level"] >= costume["effects"].Count;
             }
             result["costumeAllMax"] = allMax;
@@ -291,14 +301,14 @@ namespace GameServer
         [Rule("/api/purchase")]
         private bool CostumeSpin(Dictionary<string, string> param, JsonData result)
         {
-            if (!param.ContainsKey("productId") || Element(State["productsMap"]["COSTUME"], "productId", param["productId"]) == null)
+            if (!param.ContainsKey("productId") || CollectionElement(State["productsMap"]["COSTUME"], "productId", param["productId"]) == null)
             {
                 return false;
             }
             int spins = State.ContainsKey("costumeSpinCount") ? (int)State["costumeSpinCount"] : 0;
             State["costumeSpinCount"] = spins + 1;
-            JsonData costume = CostumeMeta[new Random(spins).Next(CostumeMeta.Count)];
-            JsonData owned = Element(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
+            JsonData costume = CostumeCatalogue[new Random(spins).Next(CostumeCatalogue.Count)];
+            JsonData owned = CollectionElement(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
             if (owned == null)
             {
                 owned = JsonMapper.ToObject("{\"costumeId\":\"" + (string)costume["id"] + "\",\"level\":1}");
@@ -312,7 +322,7 @@ namespace GameServer
             JsonData drawn = new JsonData();
             drawn["goodsType"] = 38;
             drawn["amount"] = 1;
-            drawn["userCostume"] = Copy(owned);
+            drawn["userCostume"] = CopyOf(owned);
             results.Add(drawn);
             result["purchaseResults"] = results;
             return true;
