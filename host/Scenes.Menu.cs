@@ -4,7 +4,7 @@
 //   UI Root/Menu/Top/Coin               MenuManager.ShowCoinShop      ShopLayer (COIN)
 //   UI Root/Menu/Top/Diamond            MenuManager.ShowDiamondShop   ShopLayer (DIAMOND)
 //   UI Root/Menu/Top/Heart              MenuManager.ShowHeartShop     ShopLayer (HEART)
-//   UI Root/Menu/Bottom/Spirit          MenuManager.ShowSpirit        SpiritMainLayer
+//   UI Root/Menu/Bottom/Spirit          MenuManager.ShowSpirit        SpiritRewardLayer when a present waits, else SpiritMainLayer
 //   UI Root/Menu/Bottom/Pet             MenuManager.ShowPetGacha      SpecialGachaLayer (PREMIUM_PET)
 //   UI Root/Menu/Bottom/PetShop         MenuManager.ShowPetShop       PetShopLayer
 //   UI Root/Menu/Bottom/Costume         MenuManager.ShowCostumeSpin   SpecialGachaLayer (COSTUME)

@@ -22,10 +22,8 @@ public class CollectionsJobTests : PlayerRun
         Start("spirit.txt");
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
-        Assert.True(Player.RunUntil(() => Player.Elapsed >= 18f, 10f));
-        SceneManager.instance.ShowLayer("SpiritRewardLayer", SceneManager.HidePrevLayerType.ONE, null);
-        // The present's 50 coins.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ItemResultLayer") != null, 10f));
+        // The menu's spirit button: the waiting present's 50 coins.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ItemResultLayer") != null, 20f));
         JsonData kept = Kept();
         Assert.Equal(1050, (int)kept["user"]["totalCoin"]);
         Assert.Null(kept["spiritPresent"]);
@@ -55,9 +53,7 @@ public class CollectionsJobTests : PlayerRun
         Start("pets.txt");
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
-        Player.RunSeconds(3f);
-        SceneManager.instance.ShowLayer("SpecialGachaLayer", SceneManager.HidePrevLayerType.ONE, new object[] { SpecialGachaType.PREMIUM_PET });
-        // The premium spin's 8 diamonds of 10 drew the catalogue's platinum pet 4 (pet_fox): the seeded draw repeats.
+        // The menu's pet button opens the gacha; the premium spin's 8 diamonds of 10 drew the catalogue's platinum pet 4 (pet_fox): the seeded draw repeats.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetSpinResultLayer") != null, 20f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Pet/Level") == "Lv.1", 5f));
         Assert.Equal("psm_bg_plat", GameObject.Find("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Grade").GetComponent<UISprite>().spriteName);
@@ -67,10 +63,8 @@ public class CollectionsJobTests : PlayerRun
         // Another spin with 2 diamonds left only tells of the shortage.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 10f));
         Assert.Equal(1, Kept()["user"]["ownPets"].Count);
-        Assert.True(Player.RunUntil(() => Player.Elapsed >= 38f, 10f));
-        SceneManager.instance.ShowLayer("PetShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { null });
-        // The pet shop lists pet 4; equipped from its info, it fills the first slot.
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.1", 5f));
+        // The menu's pet shop button: it lists pet 4; equipped from its info, it fills the first slot.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.1", 10f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetShopLayer/Body/Slots/1") != null, 8f));  // an empty slot hides
         Assert.Equal(4, LocalInfo.instance.User.activePets[1].pet);
     }
@@ -84,9 +78,7 @@ public class CollectionsJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 21f, 40f));
         Assert.Equal("item_4", GameObject.Find("UI Root/Layers/CostumeLoginBonusLayer/Reward/Item").GetComponent<UISprite>().spriteName);
         Assert.Equal(4, (int)Kept()["user"]["hintItem"]);
-        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24f, 40f));
-        SceneManager.instance.ShowLayer("SpecialGachaLayer", SceneManager.HidePrevLayerType.ONE, new object[] { SpecialGachaType.COSTUME });
-        // The spin's 5 diamonds drew ct_3 (the seeded draw repeats), which the player had not: it shows at level 1 and is kept.
+        // The menu's costume button opens the gacha's costume tab; the spin's 5 diamonds drew ct_3 (the seeded draw repeats), which the player had not: it shows at level 1 and is kept.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/CostumeSpinResultLayer/Body/Level") == "Lv.1", 20f));
         JsonData user = Kept()["user"];
         Assert.Equal(5, (int)user["totalDiamond"]);
@@ -99,10 +91,8 @@ public class CollectionsJobTests : PlayerRun
         Start("treasures.txt");
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
-        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24f, 40f));
-        SceneManager.instance.ShowLayer("TreasureMainLayer", SceneManager.HidePrevLayerType.ONE, null);
-        // The book's first treasure (tr_1, owned at level 1 with 2 of its 4 pieces) of the four.
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "1/4", 5f));
+        // The menu's treasure button: the book's first treasure (tr_1, owned at level 1 with 2 of its 4 pieces) of the four.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "1/4", 15f));
         Assert.Equal("2/4", Label("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Count"));
         // The scroll lists the book three a row; its second is tr_2.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureScrollLayer/Background/List/Panel/Grid/item_3") != null, 6f));

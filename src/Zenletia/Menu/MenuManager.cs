@@ -173,9 +173,13 @@ namespace Zenletia.Menu
             SceneManager.instance.ShowLayer("ShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { ProductGroup.HEART });
         }
 
+        /// <summary>
+        /// A waiting present opens first (SpiritRewardLayer goes on to the spirit screen).
+        /// </summary>
         void ShowSpirit()
         {
-            SceneManager.instance.ShowLayer("SpiritMainLayer", SceneManager.HidePrevLayerType.ONE, null);
+            string layerName = SingletonGameobject<SpiritManager>.instance.isExistSpiritPresent ? "SpiritRewardLayer" : "SpiritMainLayer";
+            SceneManager.instance.ShowLayer(layerName, SceneManager.HidePrevLayerType.ONE, null);
         }
 
         void ShowPetGacha()
