@@ -99,5 +99,7 @@ public class CollectionsJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "2/4", 6f));
         // The inventory holds the player's two treasures.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureInventoryLayer/Body/ScrollView/Grid/2/Piece") == "1/6", 6f));
+        Assert.Null(GameObject.Find("UI Root/Layers/TreasureTutorialLayer"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureMainLayer") == null, 8f));
     }
 }

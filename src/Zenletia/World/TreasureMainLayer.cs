@@ -48,7 +48,8 @@ namespace Zenletia.World
 			if (ZenleTiaUtils.IsShowedTreasureTutorial())
 				return;
 			ZenleTiaUtils.SetShowedTreasureTutorial(true);
-			SceneManager.instance.ShowLayer("TreasureTutorialLayer", SceneManager.HidePrevLayerType.NONE, new object[] { null });
+			// The tutorial only calls back on its close: the callback hides it.
+			SceneManager.instance.ShowLayer("TreasureTutorialLayer", SceneManager.HidePrevLayerType.NONE, new object[] { new System.Action(() => SceneManager.instance.HideLayer()) });
 		}
 
 		private void OnClickTab(int nIndex)
