@@ -1,0 +1,123 @@
+// The Player's part for spirits, pets, costumes and treasures: the prefab shapes their screens look up.
+using UnityEngine;
+using Zenletia.SpecialGacha;
+using Zenletia.Spirit;
+
+public static partial class Scenes
+{
+    static partial void RegisterCollections()
+    {
+        Placeholder.PrefabContents["SpiritMainLayer"] = SpiritMain;
+        Placeholder.PrefabContents["SpiritBookLayer"] = SpiritBook;
+        Placeholder.PrefabContents["SpiritInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritInfoLayer>(), "Contents/Status/MyList/Change:Change", "Close:Close");
+        Placeholder.PrefabContents["SpiritGroundLayer"] = SpiritGround;
+        Placeholder.PrefabContents["SpecialGachaLayer"] = SpecialGacha;
+        Placeholder.PrefabContents["PetSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.PetSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
+        Placeholder.PrefabContents["PetSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Result/Button/Ok:Close", "Result/Button/Retry:RetryPetSpin");
+        Placeholder.PrefabContents["PetShopLayer"] = PetShop;
+        Placeholder.PrefabContents["PetInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.Inventory.PetShop.PetInfoLayer>(),
+            "Body/Equip/Slot1:EquipSlot1", "Body/Equip/Slot2:EquipSlot2", "Body/Equip/Slot3:EquipSlot3", "Close:OnClickClose");
+        Placeholder.PrefabContents["CostumeSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.CostumeSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
+        Placeholder.PrefabContents["CostumeSpinLayer"] = prefab => LayerButtons(prefab.transform, "Skip:OnClickSkip");
+        Placeholder.PrefabContents["CostumeSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Buttons/Again:OnClickAgain", "Buttons/Close:OnClickClose");
+        Placeholder.PrefabContents["CostumeLoginBonusLayer"] = prefab => LayerButtons(prefab.transform, "ZenleTia/Touch:OnTouch", "Reward/Ok:Close");
+        Placeholder.PrefabContents["TreasureMainLayer"] = prefab => LayerButtons(prefab.transform, "BtnList:OnClickList", "BtnInventory:OnClickInventory", "BtnClose:OnClickClose");
+        Placeholder.PrefabContents["TreasureScrollLayer"] = TreasureScroll;
+        Placeholder.PrefabContents["TreasureTutorialLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.TreasureTutorialLayer>(),
+            "Top/Close:CloseTutorial", "Bottom/Back:BackTutorial", "Bottom/Next:NextTutorial");
+        Placeholder.PrefabContents["TreasureInventoryLayer"] = prefab => LayerButtons(prefab.transform, "Body/Close:OnClickClose");
+        Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
+    }
+
+    // Buttons ("path:method") whose click sends the method to the component's object (a layer, a list's cell), as a designer wires them.
+    static void LayerButtons(Component owner, params string[] buttons)
+    {
+        foreach (string button in buttons)
+        {
+            string[] parts = button.Split(':');
+            GameObject go = MadeAt(owner.gameObject, parts[0]);
+            Button(go, parts[1], new Vector3(100f, 100f, 0f));
+            go.GetComponent<UIButtonMessage>().target = owner.gameObject;
+        }
+    }
+
+    // The object at a path under root, made where it isn't there yet.
+    static GameObject MadeAt(GameObject root, string path)
+    {
+        foreach (string name in path.Split('/')) root = Named(root, name) ?? Child(root, name);
+        return root;
+    }
+
+    // The spirit screen: its menu (feed, book, ground, close) and the spirit to touch.
+    static void SpiritMain(GameObject prefab)
+    {
+        LayerButtons(prefab.AddComponent<SpiritMainLayer>(), "Menu/Feed:Feed", "Menu/Book:ShowSpiritBook", "Menu/Ground:ShowSpiritGround",
+            "Menu/Close:Close", "Contents/SpiritBaseModelContainer/Touch:TouchSpirit");
+    }
+
+    // The spirit book: the list's cell (a tap shows the spirit's info) and the sort buttons.
+    static void SpiritBook(GameObject prefab)
+    {
+        SpiritBookLayer layer = prefab.AddComponent<SpiritBookLayer>();
+        LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Level:SortListLevel", "Close:Close");
+        GameObject cell = MadeAt(prefab, "Contents/SpiritList/Scroll/SpiritListItem");
+        Button(cell, "ShowSpiritInfo", new Vector3(150f, 150f, 0f));
+        cell.AddComponent<SpiritListItem>();
+    }
+
+    // The grounds: the sort buttons, the list's cell with its change and purchase buttons.
+    static void SpiritGround(GameObject prefab)
+    {
+        SpiritGroundLayer layer = prefab.AddComponent<SpiritGroundLayer>();
+        LayerButtons(layer, "Contents/SpiritList/Sort/New:SortListNew", "Contents/SpiritList/Sort/Owned:SortListUser", "Close:Close");
+        GameObject cell = MadeAt(prefab, "Contents/SpiritList/Scroll/SpiritGroundListItem");
+        LayerButtons(cell.AddComponent<SpiritGroundListItem>(), "Change:ChangeGround", "Purchase:PurchaseGround");
+    }
+
+    // The special gacha: its tabs, the touch on the egg, and each tab's spin buttons (its product type set on the prefab).
+    static void SpecialGacha(GameObject prefab)
+    {
+        LayerButtons(prefab.AddComponent<SpecialGachaLayer>(), "Contents/TabMenu/Normal:SetTabNormalPet", "Contents/TabMenu/Premium:SetTabPremiumPet",
+            "Contents/TabMenu/Costume:SetTabCostume", "Contents/TabContents/Touch:TouchContents", "Close:Close");
+        foreach (string tab in new[] { "Normal", "Premium", "Costume" })
+        {
+            MadeAt(prefab, "Contents/TabContents/" + tab + "/SpinButtons/EventSpin");
+            GameObject spin = MadeAt(prefab, "Contents/TabContents/" + tab + "/SpinButtons/NormalSpin/" + tab);
+            spin.AddComponent<BoxCollider>().size = new Vector3(200f, 80f, 0f);
+            spin.AddComponent<SpecialGachaSpinButton>().autoProductType = (SpecialGachaSpinButton.ProductType)System.Enum.Parse(typeof(SpecialGachaSpinButton.ProductType), tab);
+        }
+    }
+
+    // The treasure list: its endless scroll view over a grid of three a row (the layout its rows are placed by),
+    // the row it copies, and its clip.
+    static void TreasureScroll(GameObject prefab)
+    {
+        LayerButtons(prefab.transform, "Background/Back:OnBack");
+        GameObject panel = MadeAt(prefab, "Background/List/Panel");
+        panel.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 660f, 900f);
+        Zenletia.Common.EndlessScrollView view = panel.AddComponent<Zenletia.Common.EndlessScrollView>();
+        Object.DestroyImmediate(view.grid.gameObject);
+        Object.DestroyImmediate(view.item_origin.gameObject);
+        UIGrid grid = Child(panel, "Grid").AddComponent<UIGrid>();
+        grid.maxPerLine = 3;
+        grid.cellWidth = 220f;
+        grid.cellHeight = 260f;
+        view.grid = grid;
+        GameObject row = Child(grid.gameObject, "Item");
+        row.AddComponent<BoxCollider>().size = new Vector3(200f, 240f, 0f);
+        view.item_origin = row.AddComponent<Zenletia.World.TreasureScrollItem>();
+    }
+
+    // The pet shop: its three slots' pictures, the grid of owned pets with the row it copies (a tap on the row
+    // tells the layer which), and its close button.
+    static void PetShop(GameObject prefab)
+    {
+        Component layer = prefab.AddComponent<Zenletia.Inventory.PetShop.PetShopLayer>();
+        LayerButtons(layer, "Body/Close:OnClickClose");
+        for (int i = 1; i <= 3; i++) MadeAt(prefab, "Body/Slots/" + i).AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
+        GameObject row = MadeAt(prefab, "Body/Pets/Grid/0");
+        Named(Named(Named(prefab, "Body"), "Pets"), "Grid").AddComponent<UIGrid>();
+        LayerButtons(layer, "Body/Pets/Grid/0:OnClickPet");
+        Child(row, "Pet").AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
+    }
+}

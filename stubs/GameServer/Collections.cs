@@ -1,0 +1,331 @@
+// Stand-in for the game server's rules of spirits, pets, costumes and treasures (see ApiServer).
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+    public partial class ApiServer
+    {
+        /// <summary>
+        /// The element of a state list whose member equals value (null if none).
+        /// </summary>
+        private static JsonData CollectionElement(JsonData list, string member, string value)
+        {
+            for (int i = 0; list != null && i < list.Count; i++)
+            {
+                if (list[i][member] != null && list[i][member].ToString() == value)
+                {
+                    return list[i];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The element of a state list marked isActive (null if none).
+        /// </summary>
+        private static JsonData ActiveOne(JsonData list)
+        {
+            for (int i = 0; list != null && i < list.Count; i++)
+            {
+                if ((bool)list[i]["isActive"])
+                {
+                    return list[i];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A copy, so that a reply does not share the state's objects.
+        /// </summary>
+        private static JsonData CopyOf(JsonData value)
+        {
+            return value == null ? null : JsonMapper.ToObject("[" + value.ToJson() + "]")[0];
+        }
+
+        /// <summary>
+        /// The spirit the player keeps out, its ground and whether a present waits: the World's menu shows them.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool WorldSpirit(Dictionary<string, string> param, JsonData result)
+        {
+            result["userActiveSpirit"] = CopyOf(ActiveOne(State["userSpirits"]));
+            result["userActiveSpiritBackground"] = CopyOf(ActiveOne(State["userSpiritBackgrounds"]));
+            result["isExistSpiritPresent"] = State["spiritPresent"] != null;
+            return false;
+        }
+
+        /// <summary>
+        /// The spirit screen: the player's spirits, the one out, its ground and the feed left.
+        /// </summary>
+        [Rule("/api/spirit")]
+        private bool SpiritInfo(Dictionary<string, string> param, JsonData result)
+        {
+            WorldSpirit(param, result);
+            result["userSpirits"] = CopyOf(State["userSpirits"]);
+            result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
+            return false;
+        }
+
+        /// <summary>
+        /// Feeding takes one feed: the spirit out gains the feed's exp (a level when it reaches the
+        /// catalogue's next level) and satiety up to its last step, once more today up to its day's limit.
+        /// </summary>
+        [Rule("/api/spirit/feed")]
+        private bool SpiritFeed(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData spirit = ActiveOne(State["userSpirits"]);
+            if ((int)Number(State["userSpiritFeedCount"]) <= 0)
+            {
+                throw new Refusal(911, "no feed left");
+            }
+            if (!param.ContainsKey("feedId") || !Data["spiritFeeds"].ContainsKey(param["feedId"]))
+            {
+                throw new Refusal(903, "no such feed");
+            }
+            JsonData meta = CollectionElement(Data["calls"]["/api/user/login2"]["reply"]["spiritMeta"], "id", (string)spirit["id"]);
+            if (!(bool)spirit["isAbleEat"])
+            {
+                throw new Refusal(1023, "the spirit is full for today");
+            }
+            JsonData feed = Data["spiritFeeds"][param["feedId"]];
+            State["userSpiritFeedCount"] = (int)Number(State["userSpiritFeedCount"]) - 1;
+
+            JsonData satieties = meta["spiritSatieties"];
+            int full = (int)Number(satieties[satieties.Count - 1]["second"]);
+            spirit["satietyRemainSeconds"] = Math.Min(full, (int)Number(spirit["satietyRemainSeconds"]) + (int)Number(feed["satietySeconds"]));
+            spirit["todayEatCount"] = (int)Number(spirit["todayEatCount"]) + 1;
+            spirit["isAbleEat"] = (int)Number(spirit["todayEatCount"]) < (int)Number(meta["dayFoodLimit"]);
+
+            int level = (int)Number(spirit["level"]);
+            bool levelUp = false;
+            if (level < (int)Number(meta["maxLevel"]))
+            {
+                int exp = (int)Number(spirit["exp"]) + (int)Number(feed["exp"]);
+                spirit["exp"] = exp;
+                JsonData next = CollectionElement(meta["spiritLevels"], "level", (level + 1).ToString());
+                if (next != null && exp >= (int)Number(next["exp"]))
+                {
+                    spirit["level"] = level + 1;
+                    levelUp = true;
+                }
+            }
+            result["userActiveSpirit"] = CopyOf(spirit);
+            result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
+            result["isSpiritLevelUp"] = levelUp;
+            return true;
+        }
+
+        /// <summary>
+        /// Puts out another of the player's spirits; the reply is the one now out.
+        /// </summary>
+        [Rule("/api/spirit/change")]
+        private bool SpiritChange(Dictionary<string, string> param, JsonData result)
+        {
+            result["userActiveSpirit"] = CopyOf(ChooseActive(State["userSpirits"], param));
+            return true;
+        }
+
+        /// <summary>
+        /// The grounds the player owns, beside the ground products the data offers.
+        /// </summary>
+        [Rule("/api/spirit/ground")]
+        private bool SpiritGrounds(Dictionary<string, string> param, JsonData result)
+        {
+            result["userSpiritBackgrounds"] = CopyOf(State["userSpiritBackgrounds"]);
+            return false;
+        }
+
+        /// <summary>
+        /// Lays another of the player's grounds under the spirit; the reply is the one now laid.
+        /// </summary>
+        [Rule("/api/spirit/ground/change")]
+        private bool SpiritGroundChange(Dictionary<string, string> param, JsonData result)
+        {
+            result["userActiveSpiritBackground"] = CopyOf(ChooseActive(State["userSpiritBackgrounds"], param));
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the element the parameter id names the only active one of the list.
+        /// </summary>
+        private static JsonData ChooseActive(JsonData list, Dictionary<string, string> param)
+        {
+            JsonData chosen = param.ContainsKey("id") ? CollectionElement(list, "id", param["id"]) : null;
+            if (chosen == null)
+            {
+                throw new Refusal(903, "not owned");
+            }
+            for (int i = 0; i < list.Count; i++)
+            {
+                list[i]["isActive"] = list[i] == chosen;
+            }
+            return chosen;
+        }
+
+        /// <summary>
+        /// The spirit's present, when one waits: its goods go to the player and it is gone.
+        /// </summary>
+        [Rule("/api/spirit/reward")]
+        private bool SpiritReward(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData present = State["spiritPresent"];
+            if (present == null)
+            {
+                throw new Refusal(903, "no present");
+            }
+            Change(present["goodsType"].ToString(), (int)Number(present["amount"]));
+            State["spiritPresent"] = null;
+            result["rewardGoods"] = present;
+            return true;
+        }
+            /// <summary>
+        /// A pet spin of a summon type takes the price of its product, or of its retry's (refused when the player holds
+        /// too little) and draws a pet of the catalogue among the type's grades: the draw is the
+        /// spin count's seeded Random, so a run repeats. A pet the player had gains a level.
+        /// </summary>
+        [Rule("/api/pet/spin")]
+        private bool PetSpin(Dictionary<string, string> param, JsonData result)
+        {
+            if (!param.ContainsKey("petSummonType") || !Data["petSummons"].ContainsKey(param["petSummonType"]))
+            {
+                throw new Refusal(903, "no such summon type");
+            }
+            JsonData summon = Data["petSummons"][param["petSummonType"]];
+            bool retry = param.ContainsKey("retry") && param["retry"].ToLower() == "true";
+            JsonData product = CollectionElement(Data["calls"]["/api/shop/petspin"]["reply"]["products"], "productId", (string)summon[retry ? "retryProductId" : "productId"]);
+            PayForSpin(product);
+
+            List<int> pool = new List<int>();
+            JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
+            foreach (string name in metas.Keys)
+            {
+                foreach (JsonData grade in summon["grades"])
+                {
+                    if ((int)grade == (int)metas[name]["grade"])
+                    {
+                        pool.Add((int)metas[name]["code"]);
+                    }
+                }
+            }
+            pool.Sort();
+            int spins = State.ContainsKey("petSpinCount") ? (int)State["petSpinCount"] : 0;
+            State["petSpinCount"] = spins + 1;
+            int drawn = pool[new Random(spins).Next(pool.Count)];
+
+            JsonData user = State["user"];
+            JsonData pet = CollectionElement(user["ownPets"], "pet", drawn.ToString());
+            if (pet == null)
+            {
+                pet = JsonMapper.ToObject("{\"pet\":" + drawn + ",\"level\":1,\"active\":false}");
+                user["ownPets"].Add(pet);
+            }
+            else
+            {
+                pet["level"] = (int)pet["level"] + 1;
+            }
+            JsonData newPets = new JsonData();
+            newPets.Add(CopyOf(pet));
+            result["newPets"] = newPets;
+            return true;
+        }
+
+        /// <summary>
+        /// Takes a product's price in the goods its purchase method pays with; too little is refused
+        /// with the lack's code (coins 910, diamonds 909).
+        /// </summary>
+        private void PayForSpin(JsonData product)
+        {
+            string method = product["purchaseMethod"].ToString();
+            string goods = (string)Data["prices"][method];
+            int price = (int)Number(product["salePrice"]);
+            if ((int)Number(State["user"][(string)Data["goods"][goods][1]]) < price)
+            {
+                throw new Refusal(method == "1" ? 909 : 910, "too little to pay");
+            }
+            Change(goods, -price);
+        }
+
+        /// <summary>
+        /// The costume catalogue, as the login sends it.
+        /// </summary>
+        private JsonData CostumeCatalogue
+        {
+            get { return Data["calls"]["/api/user/login2"]["reply"]["costumeMeta"]; }
+        }
+
+        /// <summary>
+        /// The first login of the day gives the login goods of the costume the player wears, at its level.
+        /// </summary>
+        [Rule("/api/user/login2")]
+        private bool CostumeLoginReward(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData worn = State["user"].ContainsKey("activeCostume") ? State["user"]["activeCostume"] : null;
+            if (worn == null || !(bool)result["todayFirstLogin"] || State.ContainsKey("costumeLoginRewarded"))
+            {
+                return false;
+            }
+            JsonData costume = CollectionElement(CostumeCatalogue, "id", (string)worn["costumeId"]);
+            JsonData effect = CollectionElement(costume["effects"], "level", worn["level"].ToString());
+            JsonData goods = effect["loginGoods"];
+            Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
+            State["costumeLoginRewarded"] = true;
+            result["costumeLoginReward"] = CopyOf(goods);
+            return true;
+        }
+
+        /// <summary>
+        /// The costume spin's products, and whether the player already holds every costume at its last level.
+        /// </summary>
+        [Rule("/api/shop/costume")]
+        private bool CostumeSpinProducts(Dictionary<string, string> param, JsonData result)
+        {
+            result["products"] = CopyOf(State["productsMap"]["COSTUME"]);
+            bool allMax = true;
+            foreach (JsonData costume in CostumeCatalogue)
+            {
+                JsonData owned = CollectionElement(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
+                allMax &= owned != null && (int)owned["level"] >= costume["effects"].Count;
+            }
+            result["costumeAllMax"] = allMax;
+            return false;
+        }
+
+        /// <summary>
+        /// A bought costume spin (priced by the purchase) draws a costume of the catalogue with the
+        /// spin count's seeded Random: a new one at level 1, one the player had a level up to its last.
+        /// The purchase results are the spin's goods, then the costume (an item, goods type 38).
+        /// </summary>
+        [Rule("/api/purchase")]
+        private bool CostumeSpin(Dictionary<string, string> param, JsonData result)
+        {
+            if (!param.ContainsKey("productId") || CollectionElement(State["productsMap"]["COSTUME"], "productId", param["productId"]) == null)
+            {
+                return false;
+            }
+            int spins = State.ContainsKey("costumeSpinCount") ? (int)State["costumeSpinCount"] : 0;
+            State["costumeSpinCount"] = spins + 1;
+            JsonData costume = CostumeCatalogue[new Random(spins).Next(CostumeCatalogue.Count)];
+            JsonData owned = CollectionElement(State["user"]["ownCostumes"], "costumeId", (string)costume["id"]);
+            if (owned == null)
+            {
+                owned = JsonMapper.ToObject("{\"costumeId\":\"" + (string)costume["id"] + "\",\"level\":1}");
+                State["user"]["ownCostumes"].Add(owned);
+            }
+            else if ((int)owned["level"] < costume["effects"].Count)
+            {
+                owned["level"] = (int)owned["level"] + 1;
+            }
+            JsonData results = JsonMapper.ToObject("[{\"goodsType\":" + result["product"]["goodsType"].ToJson() + ",\"amount\":" + result["product"]["totalGoodsAmount"].ToJson() + "}]");
+            JsonData drawn = new JsonData();
+            drawn["goodsType"] = 38;
+            drawn["amount"] = 1;
+            drawn["userCostume"] = CopyOf(owned);
+            results.Add(drawn);
+            result["purchaseResults"] = results;
+            return true;
+        }
+    }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Zenletia.Support;
+
+/// <summary>
+/// Spirits, pets, costumes and treasures from the Player's start, through the World menu's buttons.
+/// </summary>
+[Collection("engine")]
+public class CollectionsJobTests : PlayerRun
+{
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+    }
+
+    [Fact]
+    public void SpiritGivesItsPresentIsFedChangedAndLaidOnAnotherGround()
+    {
+        Start("spirit.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        // The menu's spirit button: the waiting present's 50 coins.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ItemResultLayer") != null, 20f));
+        JsonData kept = Kept();
+        Assert.Equal(1050, (int)kept["user"]["totalCoin"]);
+        Assert.Null(kept["spiritPresent"]);
+        // Two feeds: the first lifts sp_0 to level 2, the second is the last one held.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 54f, 40f));
+        Assert.Equal("0", Label("UI Root/Layers/SpiritMainLayer/Menu/Feed/Amount"));
+        Assert.Equal("LV 2", Label("UI Root/Layers/SpiritMainLayer/Contents/SpiritBaseModelContainer/SpiritBaseModel/NormalContainer/Level"));
+        // A third feed with none left only tells so.
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        kept = Kept();
+        Assert.Equal(0, (int)kept["userSpiritFeedCount"]);
+        Assert.Equal(new[] { 2, 160, 500 + 900 + 900 }, new[] { (int)kept["userSpirits"][0]["level"], (int)kept["userSpirits"][0]["exp"], (int)kept["userSpirits"][0]["satietyRemainSeconds"] });
+        // The menu's spirit looks full now.
+        Assert.Equal("spirit_eat_level_face2", GameObject.Find("UI Root/Menu/Bottom/Spirit/Satiety").GetComponent<UISprite>().spriteName);
+
+        // sp_1 is put out from the book, ground sg_1 laid.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 72f, 20f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/SpiritMainLayer/Contents/SpiritBaseModelContainer/SpiritBaseModel/SpiritContainer/spirit_sp_1_2"));
+        kept = Kept();
+        Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpirits"][0]["isActive"], (bool)kept["userSpirits"][1]["isActive"] });
+        Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpiritBackgrounds"][0]["isActive"], (bool)kept["userSpiritBackgrounds"][1]["isActive"] });
+    }
+
+    [Fact]
+    public void PetIsDrawnFromTheCatalogueForItsPrice()
+    {
+        Start("pets.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        // The menu's pet button opens the gacha; the premium spin's 8 diamonds of 10 drew the catalogue's platinum pet 4 (pet_fox): the seeded draw repeats.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetSpinResultLayer") != null, 20f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Pet/Level") == "Lv.1", 5f));
+        Assert.Equal("psm_bg_plat", GameObject.Find("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Grade").GetComponent<UISprite>().spriteName);
+        JsonData user = Kept()["user"];
+        Assert.Equal(2, (int)user["totalDiamond"]);
+        Assert.Equal(4, (int)user["ownPets"][0]["pet"]);
+        // Another spin with 2 diamonds left only tells of the shortage.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 10f));
+        Assert.Equal(1, Kept()["user"]["ownPets"].Count);
+        // The menu's pet shop button: it lists pet 4; equipped from its info, it fills the first slot.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.1", 10f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetShopLayer/Body/Slots/1") != null, 8f));  // an empty slot hides
+        Assert.Equal(4, LocalInfo.instance.User.activePets[1].pet);
+    }
+
+    [Fact]
+    public void CostumeLoginBonusIsGivenAndTheSpinDrawsACostume()
+    {
+        Start("costumes.txt");
+
+        // The login bonus of ct_1 at level 1 (a hint item) is queued after last week's star ranking.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 21f, 40f));
+        Assert.Equal("item_4", GameObject.Find("UI Root/Layers/CostumeLoginBonusLayer/Reward/Item").GetComponent<UISprite>().spriteName);
+        Assert.Equal(4, (int)Kept()["user"]["hintItem"]);
+        // The menu's costume button opens the gacha's costume tab; the spin's 5 diamonds drew ct_3 (the seeded draw repeats), which the player had not: it shows at level 1 and is kept.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/CostumeSpinResultLayer/Body/Level") == "Lv.1", 20f));
+        JsonData user = Kept()["user"];
+        Assert.Equal(5, (int)user["totalDiamond"]);
+        Assert.Equal("ct_3", (string)user["ownCostumes"][1]["costumeId"]);
+    }
+
+    [Fact]
+    public void TreasureBookListsTheCatalogueItsScrollAndTheInventory()
+    {
+        Start("treasures.txt");
+
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+        // The menu's treasure button: the book's first treasure (tr_1, owned at level 1 with 2 of its 4 pieces) of the four.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "1/4", 15f));
+        Assert.Equal("2/4", Label("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Count"));
+        // The scroll lists the book three a row; its second is tr_2.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureScrollLayer/Background/List/Panel/Grid/item_3") != null, 6f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "2/4", 6f));
+        // The inventory holds the player's two treasures.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureInventoryLayer/Body/ScrollView/Grid/2/Piece") == "1/6", 6f));
+        Assert.Null(GameObject.Find("UI Root/Layers/TreasureTutorialLayer"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureMainLayer") == null, 8f));
+    }
+}
