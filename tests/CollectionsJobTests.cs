@@ -11,11 +11,6 @@ using Zenletia.Support;
 [Collection("engine")]
 public class CollectionsJobTests : PlayerRun
 {
-    static JsonData Kept()
-    {
-        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
-    }
-
     [Fact]
     public void SpiritGivesItsPresentIsFedChangedAndLaidOnAnotherGround()
     {
@@ -72,7 +67,8 @@ public class CollectionsJobTests : PlayerRun
     [Fact]
     public void CostumeLoginBonusIsGivenAndTheSpinDrawsACostume()
     {
-        Start("costumes.txt");
+        // The player wears ct_1 (off in the stand-in's data, where its bonus would queue before every other job's screens).
+        Start("costumes.txt", "player|user|activeCostume", JsonMapper.ToObject("{\"costumeId\":\"ct_1\",\"level\":1}"));
 
         // The login bonus of ct_1 at level 1 (a hint item) is queued after last week's star ranking.
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 21f, 40f));

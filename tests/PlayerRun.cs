@@ -49,6 +49,12 @@ public abstract class PlayerRun : IDisposable
         scenes.Add(scene.name);
     }
 
+    // What the server keeps of the player (the server a test started on changed data, else the Player's).
+    protected JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText((server ?? Player.Server).DataFile))["player"];
+    }
+
     protected static string ActiveScene()
     {
         return USceneManager.GetActiveScene().name;
