@@ -76,6 +76,7 @@ public static partial class Scenes
         SocialButton(prefab, "Body/SoundEffect/TogggleButton", "ToggleSoundEffect");
         SocialButton(prefab, "Body/LineMessage/TogggleButton", "ToggleLineMessage");
         SocialButton(prefab, "Body/Language", "ShowLanguageSelect");
+        SocialButton(prefab, "Body/Tutorial", "ShowTutorial");
         SocialButton(prefab, "Body/Help", "ShowHelp");
         SocialButton(prefab, "Body/Notice", "ShowNotice");
         SocialButton(prefab, "Body/News", "ShowEventNoticeBanner");
