@@ -24,6 +24,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["WorldMapProfileImageListLayer"] = ProfileImageList;
         Placeholder.PrefabContents["WorldMapProfileImageInfoLayer"] = ProfileImageInfo;
         Placeholder.PrefabContents["WorldMapProfileNickNameLayer"] = ProfileNickName;
+        Placeholder.PrefabContents["StageInfoLayer"] = StageInfoRanking;
     }
 
     // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
@@ -108,6 +109,26 @@ public static partial class Scenes
         SocialButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
         SocialButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
         SocialButton(prefab, "Title/Close", "Close");
+    }
+
+    // StageInfoLayer's friend ranking: its four rows (three friends, the player's own) and the backgrounds of the
+    // rows left empty, hidden until the layer shows them; a tap on a friend's row opens the friend's profile.
+    static void StageInfoRanking(GameObject prefab)
+    {
+        Zenletia.World.StageInfoLayer layer = prefab.AddComponent<Zenletia.World.StageInfoLayer>();
+        layer.ranks = new GameObject[4];
+        layer.backGroundBg = new GameObject[3];
+        for (int i = 0; i < 4; i++)
+        {
+            layer.ranks[i] = SocialPath(prefab, "rankingExist/Rank" + (i + 1));
+            layer.ranks[i].SetActive(false);
+            if (i < 3)
+            {
+                SocialButton(prefab, "rankingExist/Rank" + (i + 1), "ShowRank" + (i + 1) + "Profile");
+                layer.backGroundBg[i] = SocialPath(prefab, "rankingExist/Bg" + (i + 1));
+                layer.backGroundBg[i].SetActive(false);
+            }
+        }
     }
 
     // The list of pictures or frames: the cell its grid copies for each, a tap on a cell shows it; cancel.

@@ -101,7 +101,7 @@ public class SocialJobTests : PlayerRun, IDisposable
     }
 
     [Fact]
-    public void TheStarRankingRanksTheFriendsByStarsAndSendsAHeartOnce()
+    public void TheStarRankingRanksTheFriendsByStarsAndSendsAHeartOnceAndAFriendsProfileAsksForOne()
     {
         Start("hearts.txt");
 
@@ -116,6 +116,16 @@ public class SocialJobTests : PlayerRun, IDisposable
         JsonData kept = Kept();
         Assert.Equal("u0002", (string)kept["heartsSent"][0]);
         Assert.Equal(1, (int)kept["friends"][0]["hearts"]);
+
+        // Stage 1's info ranks the friends by their scores on the stage; the first one's profile asks for a heart.
+        Player.RunSeconds(3.5f);
+        Assert.Equal(new[] { "Alice", "2,350" }, new[] { Label("UI Root/Layers/StageInfoLayer/rankingExist/Rank1/userNameUi"), Label("UI Root/Layers/StageInfoLayer/rankingExist/Rank1/Score") });
+        Assert.Equal("Bob", Label("UI Root/Layers/StageInfoLayer/rankingExist/Rank2/userNameUi"));
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer/rankingExist/Rank3"));
+        Player.RunSeconds(4.5f);
+        Assert.Equal("Alice", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Request_Heart/Done"));
+        Assert.Equal("u0002", (string)Kept()["heartsRequested"][0]);
     }
 
     [Fact]

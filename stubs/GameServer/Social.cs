@@ -1,5 +1,5 @@
-// Stand-in for the game server's friends, profile and settings calls, and for the outside hosts the Player sends
-// here (their pictures, the heartbeat).
+// Stand-in for the game server's friends, profile and settings calls (and the stage info's friend ranking), and
+// for the outside hosts the Player sends here (their pictures, the heartbeat).
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -165,6 +165,42 @@ namespace GameServer
                 rankings.Add(ranking);
             }
             result["starRanking"] = rankings;
+            return false;
+        }
+
+        /// <summary>
+        /// The stage info's friend ranking: the friends the server knows who have a score on the stage (their
+        /// stageScores), the best first, equal scores sharing a rank.
+        /// </summary>
+        [Rule("/api/stage")]
+        private bool StageFriendRanking(Dictionary<string, string> param, JsonData result)
+        {
+            if (!result.ContainsKey("stageStatus") || !param.ContainsKey("stageNum") || !State.ContainsKey("friends"))
+            {
+                return false;
+            }
+            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            foreach (JsonData friend in State["friends"])
+            {
+                if (friend.ContainsKey("stageScores") && friend["stageScores"].ContainsKey(param["stageNum"]))
+                {
+                    scores.Add(new KeyValuePair<string, int>((string)friend["mid"], (int)Number(friend["stageScores"][param["stageNum"]])));
+                }
+            }
+            scores.Sort((a, b) => b.Value.CompareTo(a.Value));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            for (int i = 0; i < scores.Count; i++)
+            {
+                JsonData ranking = new JsonData();
+                ranking["rank"] = i > 0 && scores[i].Value == scores[i - 1].Value ? (int)rankings[i - 1]["rank"] : i + 1;
+                ranking["score"] = scores[i].Value;
+                ranking["mine"] = false;
+                ranking["petCode"] = -1;
+                ranking["gameFriend"] = GameFriend(scores[i].Key);
+                rankings.Add(ranking);
+            }
+            result["stageStatus"]["friendRankings"] = rankings;
             return false;
         }
 
