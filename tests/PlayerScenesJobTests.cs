@@ -47,8 +47,10 @@ public class PlayerScenesJobTests : PlayerRun
     [Fact]
     public void PauseInAStagePausesTheGameAndKeepsTheHeartsNotificationUntilTheResume()
     {
-        Start("pause.txt");
+        // A player whose push switch is off: the first sign-in starts the push service to unregister, and goes on.
+        Start("pause.txt", "player|user|recievePushMsg", new JsonData(false));
 
+        Assert.True(Player.RunUntil(() => GameObject.Find("_Zenletia.Support.PushService") != null, 20f));
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 33f, 40f));
         // A heart was spent on the stage, so the paused app tells when the hearts are full again.
         Assert.NotNull(GameObject.Find("UI Root/Layers/PauseLayer"));
