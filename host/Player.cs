@@ -18,6 +18,9 @@ public class PlayerOptions
     public string InputFile;
     public bool Dump;
     public string DataFolder;
+    // --second-player USER INPUT: a second player signed in as USER, playing the input script INPUT.
+    public string SecondUser;
+    public string SecondInput;
 
     public static PlayerOptions Parse(string[] args)
     {
@@ -34,6 +37,7 @@ public class PlayerOptions
                 case "--input": o.InputFile = Value(args, ref i); break;
                 case "--dump": o.Dump = true; break;
                 case "--data": o.DataFolder = Value(args, ref i); break;
+                case "--second-player": o.SecondUser = Value(args, ref i); o.SecondInput = Value(args, ref i); break;
                 default: throw new ArgumentException("unknown option " + a);
             }
         }
@@ -68,6 +72,10 @@ public static class Player
     static float elapsed;
     public static float Elapsed { get { return elapsed; } }
     static string madeFolder;
+    static SecondPlayer second;
+    static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
+    // The second player (--second-player), none without it.
+    public static SecondPlayer Second { get { return second; } }
 
     public static int Run(PlayerOptions options)
     {
@@ -76,6 +84,7 @@ public static class Player
         {
             RunSeconds(options.Seconds);
             if (options.Dump) Dump(Console.Out);
+            if (options.Dump && second != null) second.Dump(Console.Out);
         }
         finally
         {
@@ -115,6 +124,8 @@ public static class Player
         ZaldaTra.ZaldaTraAccount.GameServerHost = string.IsNullOrEmpty(named) ? url : named;
 
         USceneManager.LoadScene(options.Scene ?? BootScene);
+        if (options.SecondUser != null) second = new SecondPlayer(options.SecondUser, options.SecondInput, url, options.Seed);
+        clock.Restart();
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -146,12 +157,22 @@ public static class Player
             FeedInput();
             EngineLoop.Frame(Step);
             elapsed += Step;
+            if (second != null)
+            {
+                second.RunFrames(1);
+                // Two players meet through the match server, whose countdown and time limit run on the
+                // machine's clock: the frames keep to it.
+                double ahead = elapsed - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            }
         }
     }
 
     public static void Shutdown()
     {
         USceneManager.sceneLoaded -= OnSceneLoaded;
+        if (second != null) second.Shutdown();
+        second = null;
         EngineLoop.Quit();
         EngineLoop.Reset();
         if (server != null) server.Stop();

@@ -38,21 +38,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A copy, so that a reply does not share the state's objects.
-        /// </summary>
-        private static JsonData CopyOf(JsonData value)
-        {
-            return value == null ? null : JsonMapper.ToObject("[" + value.ToJson() + "]")[0];
-        }
-
-        /// <summary>
         /// The spirit the player keeps out, its ground and whether a present waits: the World's menu shows them.
         /// </summary>
         [Rule("/api/world")]
         private bool WorldSpirit(Dictionary<string, string> param, JsonData result)
         {
-            result["userActiveSpirit"] = CopyOf(ActiveOne(State["userSpirits"]));
-            result["userActiveSpiritBackground"] = CopyOf(ActiveOne(State["userSpiritBackgrounds"]));
+            result["userActiveSpirit"] = Copy(ActiveOne(State["userSpirits"]));
+            result["userActiveSpiritBackground"] = Copy(ActiveOne(State["userSpiritBackgrounds"]));
             result["isExistSpiritPresent"] = State["spiritPresent"] != null;
             return false;
         }
@@ -64,7 +56,7 @@ namespace GameServer
         private bool SpiritInfo(Dictionary<string, string> param, JsonData result)
         {
             WorldSpirit(param, result);
-            result["userSpirits"] = CopyOf(State["userSpirits"]);
+            result["userSpirits"] = Copy(State["userSpirits"]);
             result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
             return false;
         }
@@ -112,7 +104,7 @@ namespace GameServer
                     levelUp = true;
                 }
             }
-            result["userActiveSpirit"] = CopyOf(spirit);
+            result["userActiveSpirit"] = Copy(spirit);
             result["userSpiritFeedCount"] = State["userSpiritFeedCount"];
             result["isSpiritLevelUp"] = levelUp;
             return true;
@@ -124,7 +116,7 @@ namespace GameServer
         [Rule("/api/spirit/change")]
         private bool SpiritChange(Dictionary<string, string> param, JsonData result)
         {
-            result["userActiveSpirit"] = CopyOf(ChooseActive(State["userSpirits"], param));
+            result["userActiveSpirit"] = Copy(ChooseActive(State["userSpirits"], param));
             return true;
         }
 
@@ -134,7 +126,7 @@ namespace GameServer
         [Rule("/api/spirit/ground")]
         private bool SpiritGrounds(Dictionary<string, string> param, JsonData result)
         {
-            result["userSpiritBackgrounds"] = CopyOf(State["userSpiritBackgrounds"]);
+            result["userSpiritBackgrounds"] = Copy(State["userSpiritBackgrounds"]);
             return false;
         }
 
@@ -144,7 +136,7 @@ namespace GameServer
         [Rule("/api/spirit/ground/change")]
         private bool SpiritGroundChange(Dictionary<string, string> param, JsonData result)
         {
-            result["userActiveSpiritBackground"] = CopyOf(ChooseActive(State["userSpiritBackgrounds"], param));
+            result["userActiveSpiritBackground"] = Copy(ChooseActive(State["userSpiritBackgrounds"], param));
             return true;
         }
 
@@ -227,7 +219,7 @@ namespace GameServer
                 pet["level"] = (int)pet["level"] + 1;
             }
             JsonData newPets = new JsonData();
-            newPets.Add(CopyOf(pet));
+            newPets.Add(Copy(pet));
             result["newPets"] = newPets;
             return true;
         }
@@ -272,7 +264,7 @@ namespace GameServer
             JsonData goods = effect["loginGoods"];
             Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
             State["costumeLoginRewarded"] = true;
-            result["costumeLoginReward"] = CopyOf(goods);
+            result["costumeLoginReward"] = Copy(goods);
             return true;
         }
 
@@ -282,7 +274,7 @@ namespace GameServer
         [Rule("/api/shop/costume")]
         private bool CostumeSpinProducts(Dictionary<string, string> param, JsonData result)
         {
-            result["products"] = CopyOf(State["productsMap"]["COSTUME"]);
+            result["products"] = Copy(State["productsMap"]["COSTUME"]);
             bool allMax = true;
             foreach (JsonData costume in CostumeCatalogue)
             {
@@ -322,7 +314,7 @@ namespace GameServer
             JsonData drawn = new JsonData();
             drawn["goodsType"] = 38;
             drawn["amount"] = 1;
-            drawn["userCostume"] = CopyOf(owned);
+            drawn["userCostume"] = Copy(owned);
             results.Add(drawn);
             result["purchaseResults"] = results;
             return true;

@@ -459,15 +459,5 @@ namespace GameServer
         {
             Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
         }
-
-        /// <summary>
-        /// A copy of a part of the state, as it is now (JsonData.ToJson() keeps the text of its first call).
-        /// </summary>
-        private static JsonData Copy(JsonData value)
-        {
-            JsonWriter writer = new JsonWriter();
-            value.ToJson(writer);
-            return JsonMapper.ToObject("[" + writer.ToString() + "]")[0];
-        }
     }
 }

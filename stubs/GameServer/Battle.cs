@@ -1,0 +1,222 @@
+// Stand-in for the game server's battle calls: rankings and teams from the match records the players' states keep.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+    public partial class ApiServer
+    {
+        /// <summary>
+        /// The rank screen: the user's match record and team, and the ranking of the players this server keeps
+        /// (the user among them) by score. A user without a team is put in the one with the fewest members (the
+        /// lowest number first); its team's creation is shown once.
+        /// </summary>
+        [Rule("/api/match/ranking/friends")]
+        private bool FriendsRanking(Dictionary<string, string> param, JsonData result)
+        {
+            bool changed = false;
+            JsonData state = State;
+            if (!state.ContainsKey("battleTeam") || state["battleTeam"] == null)
+            {
+                int teams = (int)Data["battle"]["teams"];
+                int[] members = new int[teams + 1];
+                foreach (JsonData other in Players())
+                {
+                    if (other.ContainsKey("battleTeam") && other["battleTeam"] != null)
+                    {
+                        members[(int)other["battleTeam"]["id"]]++;
+                    }
+                }
+                int team = 1;
+                for (int id = 2; id <= teams; id++)
+                {
+                    if (members[id] < members[team])
+                    {
+                        team = id;
+                    }
+                }
+                state["battleTeam"] = new JsonData();
+                state["battleTeam"]["id"] = team;
+                state["battleTeam"]["battleTeamType"] = 0;
+                state["battleTeam"]["needCreationEffect"] = true;
+                changed = true;
+            }
+            result["userBattleTeam"] = Copy(state["battleTeam"]);
+            if ((bool)state["battleTeam"]["needCreationEffect"])
+            {
+                state["battleTeam"]["needCreationEffect"] = false;
+                changed = true;
+            }
+            result["matchFriendRankings"] = Ranking(state, result);
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return changed;
+        }
+
+        /// <summary>
+        /// The weekly ranking tab: the players this server keeps by their score, the user's own record.
+        /// </summary>
+        [Rule("/api/match/ranking/weekly")]
+        private bool WeeklyRanking(Dictionary<string, string> param, JsonData result)
+        {
+            result["matchRankings"] = Ranking(State, result);
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return false;
+        }
+
+        /// <summary>
+        /// A battle's game starts on the data's board: the match ends when a player has removed its blocks.
+        /// </summary>
+        [Rule("/api/match/game/start")]
+        private bool BattleStart(Dictionary<string, string> param, JsonData result)
+        {
+            int blocks = 0;
+            foreach (JsonData phase in result["matchStartResult"]["stagesInfo"])
+            {
+                blocks += (int)phase["matchRemovableBlocks"];
+            }
+            if (Match != null && param.ContainsKey("matchKey"))
+            {
+                Match.SetRemovableBlocks(param["matchKey"], blocks);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The result of an ended battle, from the match server's outcome: the players by their places (the
+        /// winner first, then by the blocks they removed less those added), each one's record with the experience
+        /// its removed blocks gave. Each player's match record counts the match once (at the first call about
+        /// it): a win or a loss, the experience (a level every 100), and the score (its removed blocks, and 10 for
+        /// each player it placed above).
+        /// </summary>
+        [Rule("/api/match/game/result")]
+        private bool BattleResult(Dictionary<string, string> param, JsonData result)
+        {
+            string matchKey = param.ContainsKey("matchKey") ? param["matchKey"] : null;
+            List<Dictionary<string, object>> outcome = Match == null ? null : Match.Outcome(matchKey);
+            if (outcome == null)
+            {
+                throw new Refusal(10009, "the match is not over");
+            }
+            Func<Dictionary<string, object>, int> net = p => (int)p["removedBlocks"] - (int)p["addedBlocks"];
+            outcome.Sort((a, b) => (bool)a["winner"] != (bool)b["winner"] ? ((bool)a["winner"] ? -1 : 1) : net(b).CompareTo(net(a)));
+
+            bool changed = false;
+            JsonData records = new JsonData();
+            records.SetJsonType(JsonType.Array);
+            for (int place = 1; place <= outcome.Count; place++)
+            {
+                Dictionary<string, object> player = outcome[place - 1];
+                JsonData state = Players().Find(p => (string)p["user"]["mid"] == (string)player["mid"]);
+                if (state == null)
+                {
+                    continue;
+                }
+                JsonData match = state["match"];
+                if ((!match.ContainsKey("lastMatchKey") || (string)match["lastMatchKey"] != matchKey))
+                {
+                    match["lastMatchKey"] = matchKey;
+                    match[place == 1 ? "win" : "lose"] = (int)match[place == 1 ? "win" : "lose"] + 1;
+                    match["exp"] = (int)match["exp"] + net(player);
+                    match["level"] = 1 + (int)match["exp"] / 100;
+                    match["score"] = (int)match["score"] + net(player) + 10 * (outcome.Count - place);
+                    changed = true;
+                }
+                JsonData record = new JsonData();
+                JsonData userMatch = Copy(match);
+                userMatch["matchRanking"] = RankingRow(state, place, (int)match["score"]);
+                record["userMatch"] = userMatch;
+                record["playerOver"] = false;
+                record["remainBlocks"] = (int)player["removableBlocks"] - net(player);
+                record["gainExp"] = net(player);
+                records.Add(record);
+            }
+            result["matchResult"] = new JsonData();
+            result["matchResult"]["userMatchRecords"] = records;
+            return changed;
+        }
+
+        /// <summary>
+        /// A player's row in a ranking: its place, score and profile, and its pet and costume (none).
+        /// </summary>
+        private static JsonData RankingRow(JsonData state, int ranking, int score)
+        {
+            JsonData lineFriend = new JsonData();
+            lineFriend["mid"] = state["user"]["mid"];
+            lineFriend["displayName"] = state["user"]["displayName"];
+            lineFriend["pictureUrl"] = state["user"]["pictureUrl"];
+            lineFriend["costume"] = new JsonData();
+            lineFriend["costume"]["costumeId"] = string.Empty;
+            lineFriend["costume"]["level"] = 0;
+            JsonData pet = new JsonData();
+            pet["pet"] = -1;
+            pet["level"] = 0;
+            JsonData row = new JsonData();
+            row["ranking"] = ranking;
+            row["score"] = score;
+            row["lineFriend"] = lineFriend;
+            row["userPet"] = pet;
+            return row;
+        }
+
+        /// <summary>
+        /// The states of the players this server keeps: the data's own and the other signed-in users'.
+        /// </summary>
+        private List<JsonData> Players()
+        {
+            List<JsonData> players = new List<JsonData> { Data["player"] };
+            if (Data.ContainsKey("users"))
+            {
+                foreach (string mid in Data["users"].Keys)
+                {
+                    // Only a user who signed in has a state of its own.
+                    if (Data["users"][mid].ContainsKey("match"))
+                    {
+                        players.Add(Data["users"][mid]);
+                    }
+                }
+            }
+            return players;
+        }
+
+        /// <summary>
+        /// The players' match records (UserMatch) by score, highest first (then by mid), numbered from 1; the user's own is
+        /// marked and answered as userMatch too.
+        /// </summary>
+        private JsonData Ranking(JsonData mine, JsonData result)
+        {
+            List<JsonData> players = Players();
+            players.Sort((a, b) => Number(a["match"]["score"]) != Number(b["match"]["score"]) ? Number(b["match"]["score"]).CompareTo(Number(a["match"]["score"]))
+                : string.CompareOrdinal((string)a["user"]["mid"], (string)b["user"]["mid"]));
+            JsonData ranking = new JsonData();
+            ranking.SetJsonType(JsonType.Array);
+            for (int i = 0; i < players.Count; i++)
+            {
+                JsonData record = Copy(players[i]["match"]);
+                JsonData rank = RankingRow(players[i], i + 1, (int)record["score"]);
+                rank["mine"] = players[i] == mine;
+                record["matchRanking"] = rank;
+                ranking.Add(record);
+                if (players[i] == mine)
+                {
+                    result["userMatch"] = record;
+                }
+            }
+            return ranking;
+        }
+
+        /// <summary>
+        /// Seconds until the weekly ranking resets, on Monday at 0:00 UTC.
+        /// </summary>
+        private static long RankingRemainSeconds()
+        {
+            DateTime now = DateTime.UtcNow;
+            DateTime next = now.Date.AddDays(((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7);
+            if (next <= now)
+            {
+                next = next.AddDays(7);
+            }
+            return (long)(next - now).TotalSeconds;
+        }
+    }
+}

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using Facebook.Unity;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using ZaldaTra;
+
+/// <summary>
+/// Battle from the Player's start, with a second player (u0002) in the same run against the same servers.
+/// </summary>
+[Collection("engine")]
+public class BattleJobTests : PlayerRun
+{
+    // Starts the Player as `--input INPUT --second-player u0002 SECOND` does.
+    void StartTwo(string input, string second)
+    {
+        // What tests without the Player left in the engine (a SharedData naming no server) goes first, as at a start.
+        EngineLoop.Reset();
+        FacebookAccount.UserId = "u0001";
+        ZaldaTraAccount.UserId = "u0001";
+        string host = Path.Combine(AppContext.BaseDirectory, "host");
+        Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second) });
+    }
+
+    static string SecondScreen()
+    {
+        StringWriter dump = new StringWriter();
+        Player.Second.Dump(dump);
+        return dump.ToString();
+    }
+
+    // The names the first player's waiting room shows, slot by slot.
+    static string[] WaitingRoom()
+    {
+        GameObject list = GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List");
+        return list == null ? new string[0] : Array.ConvertAll(list.GetComponentsInChildren<UILabel>(), n => n.text);
+    }
+
+    // The spades the server keeps for a user (-1 while it keeps none of its own).
+    static int Spades(string mid)
+    {
+        JsonData kept = Kept();
+        JsonData state = mid == "u0001" ? kept["player"] : kept.ContainsKey("users") && kept["users"].ContainsKey(mid) ? kept["users"][mid] : null;
+        return state == null ? -1 : (int)state["user"]["totalSpade"];
+    }
+
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile));
+    }
+
+    [Fact]
+    public void TwoPlayersMeetInARandomBattleFromTheWorldMenuPlayItAndSeeTheResult()
+    {
+        StartTwo("battle.txt", "battle2.txt");
+
+        // A first battle: the battle tutorial's pages, then the rank screen and the team the server chose.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TutorialPagesLayer") != null, 30f));
+        Assert.Equal("Battle", ActiveScene());
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamSelectLayer") != null, 10f));
+        Assert.Contains("BattleTeamSelectLayer", SecondScreen());
+
+        // Both look for a random battle of two: the waiting room shows them both, on both screens.
+        Assert.True(Player.RunUntil(() => string.Join(",", WaitingRoom()) == "Player,Rival", 20f));
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("userNameUi screen(360,640) [UILabel text=\"Player\"]"), 5f));
+        Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Rival\"]", SecondScreen());
+
+        // The server keeps each user's data apart: each one's team (the one of fewest members: the first to ask gets 1) and the spade the battle took.
+        Assert.True(Player.RunUntil(() => Spades("u0002") == 4 && Spades("u0001") == 4, 10f));
+        JsonData kept = Kept();
+        int[] teams = { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] };
+        Array.Sort(teams);
+        Assert.Equal(new[] { 1, 2 }, teams);
+        Assert.Equal(new[] { "u0001", "u0002" }, new[] { (string)kept["player"]["user"]["mid"], (string)kept["users"]["u0002"]["user"]["mid"] });
+
+        // Both play the same deal: the first one joins its eight pairs first, which ends the match; each result lists
+        // the winner, then the other with its 10 blocks left, and the server counts the win and the loss.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultBattleLayer/Body/Users/1") != null, 40f));
+        Assert.Equal("Ingame", ActiveScene());
+        Assert.Equal("10", GameObject.Find("UI Root/Layers/ResultBattleLayer/Body/Users/1/Blocks").GetComponent<UILabel>().text);
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("ResultBattleLayer"), 5f));
+        JsonData first = Kept()["player"]["match"], second = Kept()["users"]["u0002"]["match"];
+        Assert.Equal(new[] { 1, 0, 26 }, new[] { (int)first["win"], (int)first["lose"], (int)first["score"] });
+        Assert.Equal(new[] { 0, 1, 6 }, new[] { (int)second["win"], (int)second["lose"], (int)second["score"] });
+    }
+
+    [Fact]
+    public void AFriendBattleInvitationCancelledInTheWaitingRoomThenAcceptedFillsIt()
+    {
+        StartTwo("battlefriend.txt", "battlefriend2.txt");
+
+        // The rank screen's row of the second player invites it: the inviter waits (with its close button), the
+        // invitee sees the invitation.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/Title/Close") != null, 40f));
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("RequestBattlePopupLayer screen"), 5f));
+        // Cancelled in the waiting room: the inviter is back on the rank screen, the invitee told so by a popup.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleWaitingRoomUI") == null, 10f));
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains(" PopupLayer screen"), 10f));
+        Assert.Null(GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List/BattleMatchingUserInfo"));
+
+        // Invited again and accepted: both waiting rooms show both, and the match starts (a spade each).
+        Assert.True(Player.RunUntil(() => string.Join(",", WaitingRoom()) == "Player,Rival", 15f));
+        Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Player\"]", SecondScreen());
+        Assert.True(Player.RunUntil(() => Spades("u0002") == 4, 10f));
+    }
+
+    [Fact]
+    public void TheRankScreensWeeklyTabListsThePlayersByScore()
+    {
+        EngineLoop.Reset();
+        Start("battlerank.txt");
+
+        // The friends list first, then the weekly tab's list in its place, with the weekly reward button.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll/Grid/item_1") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1") != null, 10f));
+        Assert.Null(GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll"));
+        Assert.Equal("Player", Label("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Name"));
+        Assert.Equal("medal_1", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Rank").GetComponent<UISprite>().spriteName);
+        Assert.Equal("battle_gift_btn", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/Frame/Top/RewardBtn").GetComponent<UISprite>().spriteName);
+    }
+}
