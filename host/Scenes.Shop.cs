@@ -20,7 +20,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
-        // The login event: its button that closes it.
+        // The welcome back and the login event: their buttons that close them.
+        Placeholder.PrefabContents["WelcomeBackLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<Zenletia.LoginEvent.WelcomeBackLayer>().gameObject, "Close");
         Placeholder.PrefabContents["LoginEventLayer"] = prefab =>
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
@@ -164,9 +166,10 @@ public static partial class Scenes
         ButtonTo(row, row, "ShowEventLayer");
     }
 
-    // The medal slot's spin button, and the OK button of its result panel.
+    // The medal slot's spin and close buttons, and the OK button of its result panel.
     static void MedalSlotPrefab(GameObject prefab)
     {
+        ButtonTo(Child(prefab, "Close"), prefab, "Close");
         ButtonTo(Child(Child(Child(prefab, "SlotMachine"), "BottomButton"), "Spin"), prefab, "MedalSlotSpin");
         ButtonTo(Child(Child(prefab, "Result"), "Ok"), prefab, "ResultClose");
     }

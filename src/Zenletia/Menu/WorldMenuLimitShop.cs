@@ -46,8 +46,9 @@ namespace Zenletia.Menu
 
         private void ShowLimitedShop()
         {
-            // The layer is opened with an empty string list as its argument.
-            SceneManager.instance.ShowLayer("LimitedShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { new List<string>() });
+            // The layer is opened with an empty string list (no popups after it) and the first sale,
+            // the one this button counts down.
+            SceneManager.instance.ShowLayer("LimitedShopLayer", SceneManager.HidePrevLayerType.ONE, new object[] { new List<string>(), SharedData.instance.limitedSales[0] });
         }
 
         protected override void OnClick()
