@@ -20,9 +20,11 @@ public static partial class Scenes
         Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
-        // The welcome back and the login event: their buttons that close them.
+        // The welcome back, the world clear event and the login event: their buttons that close them.
         Placeholder.PrefabContents["WelcomeBackLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<Zenletia.LoginEvent.WelcomeBackLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["WorldClearEventLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<WorldClearEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["LoginEventLayer"] = prefab =>
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;

@@ -137,7 +137,8 @@ public class ShopJobTests : PlayerRun
     {
         StartWith("attendance.txt", ("player|attendanceTaken", new JsonData(false)), ("player|comeback", new JsonData(true)),
             ("calls|/api/world|reply|missionRankingEvent", null),
-            ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")));
+            ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")),
+            ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")));
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/NewbieAttendanceRewardsLayer") != null, 20f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
@@ -156,6 +157,8 @@ public class ShopJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
         Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
         Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+        // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
     }
 
     [Fact]
