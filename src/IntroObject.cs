@@ -263,6 +263,7 @@ public class IntroObject : MonoBehaviour {
 
   void GameServerLogin(){
     introInitLayer.Show(4);
+    ClientEvents.GameServerLoginPrev();
 
     Hashtable ht = new Hashtable();
     
@@ -270,6 +271,7 @@ public class IntroObject : MonoBehaviour {
     ht.Add("userId", CFaceBook_Manager.instance.m_UserId);
     
     ApiRequest.Login2(ht).Call((result) => {
+      ClientEvents.GameServerLoginPost();
       if(result.newUser){
         TuneManager.instance.Registration();
       }
@@ -592,7 +594,7 @@ public class IntroObject : MonoBehaviour {
       LanguageSourceList.Instance.Refresh();
       
       // 언어 검색 
-      string prefLanguage = SystemLanguage.English.ToString();
+      string prefLanguage = PlayerPrefs.GetString("LANGUAGE", SystemLanguage.English.ToString());
   
       // 설정된 언어가 있다면 설정한다.
       if (I2.Loc.LocalizationManager.HasLanguage(prefLanguage, true, true, true)) {

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Facebook.Unity;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The friends, hearts, profile, settings and language, notices and analytics jobs from the Player's
+/// start, with two Facebook friends the server stand-in knows (data/social.json).
+/// </summary>
+[Collection("engine")]
+public class SocialJobTests : PlayerRun, IDisposable
+{
+    readonly List<KeyValuePair<string, string>> friendsBefore = FacebookAccount.Friends;
+
+    public SocialJobTests()
+    {
+        FacebookAccount.Friends = new List<KeyValuePair<string, string>>
+        {
+            new KeyValuePair<string, string>("u0002", "Alice"),
+            new KeyValuePair<string, string>("u0003", "Bob")
+        };
+    }
+
+    void IDisposable.Dispose()
+    {
+        Dispose();
+        FacebookAccount.Friends = friendsBefore;
+    }
+
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+    }
+
+    [Fact]
+    public void TheMarkerOpensTheProfileWherePictureAndNicknameChange()
+    {
+        Start("profile.txt");
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 18.5f, 20f));
+        Assert.Equal("1", Label("UI Root/Layers/WorldMapProfileLayer/PanelWorldInfo/Stage/StageNum"));
+        Player.RunSeconds(5f);
+
+        // The sign-in's photo, then the pictures by order: the first owned and now worn, the third not owned.
+        GameObject grid = GameObject.Find("UI Root/Layers/WorldMapProfileImageListLayer/gridUi");
+        Assert.Equal("picture_photo_1", grid.transform.GetChild(1).Find("imageUi").GetComponent<UISprite>().spriteName);
+        Assert.Equal("profile_select_bg", grid.transform.GetChild(1).Find("bgUi").GetComponent<UISprite>().spriteName);
+        Assert.True(grid.transform.GetChild(3).Find("lockUi").gameObject.activeSelf);
+        JsonData user = Kept()["user"];
+        Assert.Equal("1", (string)user["activeUserProfilePicture"]["profilePictureId"]);
+        Assert.False((bool)user["ownProfilePictures"][0]["newProfilePicture"]);
+
+        // An empty nickname: the game's check closes the editor and sends nothing.
+        Player.RunSeconds(5f);
+        Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileNickNameLayer"));
+        Assert.Equal("Player", (string)Kept()["user"]["displayNickName"]);
+        Player.RunSeconds(5f);
+        Assert.Equal("Neko7", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
+        Assert.Equal("Neko7", (string)Kept()["user"]["displayNickName"]);
+    }
+
+    [Fact]
+    public void SettingsKeepTheSwitchesAndTheLanguageSelectRestartsTheIntroInJapanese()
+    {
+        Start("settings.txt");
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 19.5f, 20f));
+        Assert.Equal("Version1.0.1", Label("UI Root/Layers/SettingLayer/Body/Bottom/Version/Text"));
+        Assert.True(GameObject.Find("UI Root/Layers/SettingLayer/bgmOn").activeSelf);
+        Player.RunSeconds(2f);
+        Assert.True(GameObject.Find("UI Root/Layers/SettingLayer/bgmOff").activeSelf);
+        Assert.Equal(0, PlayerPrefs.GetInt("BGMEnable", 1));
+        Assert.Equal(0, PlayerPrefs.GetInt("SoundEffectEnable", 1));
+        Assert.False((bool)Kept()["user"]["recieveLineMsg"]);
+
+        Assert.True(Player.RunUntil(() => scenes.Count == 5, 5f));
+        Assert.Equal("Intro", scenes[4]);
+        Assert.Equal("Japanese", PlayerPrefs.GetString("LANGUAGE"));
+        Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
+        // The Intro signs in again by itself and returns to the World.
+        Assert.True(Player.RunUntil(() => scenes.Count == 7 && ActiveScene() == "World", 10f));
+    }
+
+    [Fact]
+    public void TheFriendListShowsTheFacebookFriendsAndMarksTheInvitedOne()
+    {
+        Start("friends.txt");
+
+        Player.RunSeconds(23f);
+
+        Assert.Equal("Alice", Label("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/userNameUi"));
+        Assert.Equal("Bob", Label("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/1/userNameUi"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/Invited"));
+        Assert.Null(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/Invite"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/1/Invite"));
+        Assert.Null(GameObject.Find("UI Root/Layers/RewardHeartPopup_Layer"));
+        Assert.Equal(1, Zenletia.Support.LocalInfo.instance.User.inviteCount);
+    }
+
+    [Fact]
+    public void TheStarRankingRanksTheFriendsByStarsAndSendsAHeartOnce()
+    {
+        Start("hearts.txt");
+
+        Player.RunSeconds(21f);
+
+        string grid = "UI Root/Layers/StarRankingLayer/BodyPanel/CurrentRankingPanel/Grid/";
+        Assert.Equal(new[] { "Alice", "Bob", "Player" }, new[] { Label(grid + "0/userNameUi"), Label(grid + "1/userNameUi"), Label(grid + "2/userNameUi") });
+        Assert.Equal(new[] { "14", "2", "0" }, new[] { Label(grid + "0/score"), Label(grid + "1/score"), Label(grid + "2/score") });
+        Assert.NotNull(GameObject.Find(grid + "0/doneButton"));
+        Assert.Null(GameObject.Find(grid + "0/sendButton"));
+        Assert.NotNull(GameObject.Find(grid + "1/sendButton"));
+        JsonData kept = Kept();
+        Assert.Equal("u0002", (string)kept["heartsSent"][0]);
+        Assert.Equal(1, (int)kept["friends"][0]["hearts"]);
+    }
+
+    [Fact]
+    public void TheSignInsNoticesShowOnTheWorldAndHelpOpensTheWebViewTheBackKeyCloses()
+    {
+        JsonData reply = JsonMapper.ToObject("{\"newUser\":false,\"todayFirstLogin\":true,\"tutorials\":{},\"petNotice\":[],\"collaboNotice\":[],"
+            + "\"fullNotice\":[{\"orderId\":1,\"contentTextureName\":\"notice_1\",\"targetUrl\":\"\",\"enDateTime\":\"2026/12/14\"}],"
+            + "\"bannerNotice\":[{\"orderId\":1,\"titleTextureName\":\"banner_title_1\",\"contentTextureName\":\"banner_1\",\"targetUrl\":\"\",\"enDateTime\":\"2026/12/01 - 12/31\"}]}");
+        Start("notices.txt", "calls|/api/user/login2|reply", reply);
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 17.5f, 20f));
+        Assert.Equal("2026/12/14", Label("UI Root/Layers/EventNoticeFullLayer/Notice/DateTime"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/EventNoticeFullLayer/Notice/Texture").GetComponent<UITexture>().mainTexture);
+        Player.RunSeconds(3f);
+        Assert.Equal("2026/12/01 - 12/31", Label("UI Root/Layers/EventNoticeBannerLayer/BannerList/Table/EventNoticeBannerItem/DateTime"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/EventNoticeFullLayer"));
+
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 28f, 10f));
+        Assert.StartsWith("https://cs.example/htmls/help/", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
+        Player.RunSeconds(1.5f);
+        Assert.Null(GameObject.Find("WebViewObject"));
+    }
+
+    [Fact]
+    public void ASecondStartSignsInByItselfTracksTheLoginAndSendsTheHeartbeat()
+    {
+        dataFolder = Path.Combine(Path.GetTempPath(), "player-kept-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            Start("intro.txt");
+            Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+            Dispose();
+            scenes.Clear();
+            AppsFlyer.TrackedEvents.Clear();
+            Growthy.Growthy.FlushedEvents.Clear();
+            RuntimeJNI.finishSession();
+
+            Start("analytics.txt");
+            Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
+            Assert.Contains(AppsFlyer.TrackedEvents, e => e.Key == "af_login" && e.Value["af_userid"] == "u0001");
+            Assert.True(RuntimeJNI.InSession);
+            Assert.Equal("u0001", RuntimeJNI.UserId);
+            Assert.Equal("u0001", Growthy.Growthy.LoginUserId);
+            Assert.Contains(Growthy.Growthy.FlushedEvents, e => e.Value.Contains("GAME_LOGIN_E"));
+            // Five minutes after the sign-in the heartbeat, sent to the outside host, reaches the server stand-in.
+            Player.RunSeconds(300f);
+            Assert.Equal(1, (int)Kept()["heartBeats"]["count"]);
+        }
+        finally
+        {
+            Dispose();
+            Directory.Delete(dataFolder, true);
+        }
+    }
+}
