@@ -1,6 +1,7 @@
 // The shop's prefabs (ShopLayer, its product rows) and the other layers of the shop, lucky draws, missions,
 // attendance and the mailbox: only what their code looks up.
 using UnityEngine;
+using Zenletia.Support;
 using Zenletia.World;
 
 public static partial class Scenes
@@ -13,7 +14,8 @@ public static partial class Scenes
         Placeholder.PrefabContents["ShopHeartItemPreb"] = prefab => ShopItem<ShopHeartItem>(prefab, prefab);
         Placeholder.PrefabContents["ShopSpadeItemPreb"] = prefab => ShopItem<ShopSpadeItem>(prefab, prefab);
         // A special offer's button is its "buy_button" child.
-        Placeholder.PrefabContents["ShopSpecialItem_preb"] = prefab => ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
+        Placeholder.PrefabContents["ShopSpecialItem_preb"] = ShopSpecialItemPrefab;
+        Placeholder.PrefabContents["PackageShopLayer"] = PackageShopPrefab;
         Placeholder.PrefabContents["PostLayer"] = PostLayerPrefab;
         Placeholder.PrefabContents["DailyMissionLayer"] = DailyMissionLayerPrefab;
         Placeholder.PrefabContents["ContinueAttendanceRewards_Layer"] = ContinueAttendancePrefab;
@@ -68,6 +70,34 @@ public static partial class Scenes
     {
         prefab.AddComponent<T>();
         ButtonTo(button, prefab, "Buy");
+    }
+
+    // A special shop row: its buy button, and the banner (url_image) a month package shows instead, which opens
+    // the package shop.
+    static void ShopSpecialItemPrefab(GameObject prefab)
+    {
+        ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
+        GameObject banner = Child(prefab, "url_image");
+        banner.AddComponent<UITexture>();
+        ButtonTo(banner, prefab, "OpenMonthPackageSale");
+    }
+
+    // The package shop: its goods (three item slots, each an icon and a count), its buy and close buttons.
+    static void PackageShopPrefab(GameObject prefab)
+    {
+        GameObject body = Child(prefab, "Body");
+        GameObject goods = Child(body, "Goods");
+        ItemInfoUI[] slots = new ItemInfoUI[3];
+        for (int i = 0; i < slots.Length; i++)
+        {
+            GameObject slot = Child(goods, (i + 1).ToString());
+            slots[i] = slot.AddComponent<ItemInfoUI>();
+            slots[i].itemUi = Child(slot, "Icon").AddComponent<UISprite>();
+            slots[i].countUi = Child(slot, "Count").AddComponent<UILabel>();
+        }
+        goods.AddComponent<ItemInfoListUI>().itemUis = slots;
+        ButtonTo(Child(body, "Buy"), prefab, "OnClickBuy");
+        ButtonTo(Child(prefab, "Close"), prefab, "OnClickClose");
     }
 
     // The mailbox: its close button and the grid of posts, whose first row "0" is the template of the others.

@@ -40,7 +40,7 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
-    public void ShopSellsForDiamondsRefusesTooFewTheStoreAnswersUnpaidAndTheMenuOpensTheLimitedSale()
+    public void ShopSellsForDiamondsRefusesTooFewTheStoreAnswersUnpaidAndOpensTheLimitedSaleAndThePackage()
     {
         Start("shop.txt");
 
@@ -64,6 +64,10 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LimitedShopLayer") == null, 6f));
         Assert.Equal(new[] { 900, 8 }, new[] { (int)User()["totalCoin"], (int)User()["hintItem"] });
         Assert.Equal("900", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+        // The special tab's month package: the package shop with its goods; the store answers unpaid, nothing given.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PackageShopLayer/Body/Goods/2/Count") == "x3000", 8f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 8f));
+        Assert.Equal(new[] { 900, 9 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
     }
 
     [Fact]
