@@ -33,9 +33,13 @@ public static partial class Scenes
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
         // The limited shop's buy button.
         Placeholder.PrefabContents["LimitedShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItem");
-        // The conditional shop's buy button.
+        // The conditional shop's buy and close buttons; the conditional package shop's buy button.
         Placeholder.PrefabContents["ConditionalShopLayer"] = prefab =>
+        {
             ButtonTo(Child(prefab, "BuyButton"), prefab.AddComponent<ConditionalShopLayer>().gameObject, "BuyItem");
+            ButtonTo(Child(prefab, "Close"), prefab, "ShowCloseConfirmPopup");
+        };
+        Placeholder.PrefabContents["ConditionalPackageShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItemPackage");
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");

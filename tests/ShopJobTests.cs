@@ -71,13 +71,19 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
-    public void ConditionalShopOpensFromThePopupQueueAndTheStoreAnswersUnpaid()
+    public void ConditionalShopsOpenFromThePopupQueueAndTheStoreAnswersUnpaid()
     {
-        Start("conditionalshop.txt", "calls|/api/world|reply|stageClearProduct", JsonMapper.ToObject(
-            "{\"productId\": \"SC001\", \"productGroup\": 1, \"purchaseMethod\": 2, \"salePrice\": 360, \"goodsType\": 2, \"totalGoodsAmount\": 40, \"bonusRate\": 30, \"iapProductId\": \"stage_clear_40\"}"));
+        StartWith("conditionalshop.txt", ("calls|/api/world|reply|stageClearProduct", JsonMapper.ToObject(
+            "{\"productId\": \"SC001\", \"productGroup\": 1, \"purchaseMethod\": 2, \"salePrice\": 360, \"goodsType\": 2, \"totalGoodsAmount\": 40, \"bonusRate\": 30, \"iapProductId\": \"stage_clear_40\"}")),
+            ("calls|/api/world|reply|conditionalPackageProduct", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"textureName\": \"package_banner\", \"petAllMax\": false, \"costumeAllMax\": false, " +
+            "\"product\": {\"productId\": \"CP001\", \"productGroup\": 5, \"purchaseMethod\": 2, \"salePrice\": 1200, \"goodsType\": 2, \"totalGoodsAmount\": 50, \"iapProductId\": \"conditional_package\"}}")));
 
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ConditionalShopLayer/Contents/Item/Amount") == "40", 25f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 8f));
+        // Closed, the queue's package offer with its banner (the stand-in's blank image in place of the outside host's).
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ConditionalPackageShopLayer") != null, 12f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ConditionalPackageShopLayer/Body/Background").GetComponent<UITexture>().mainTexture != null, 2f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ConditionalPackageShopLayer") == null, 12f));
         Assert.Equal(10, (int)User()["totalDiamond"]);
     }
 
