@@ -16,6 +16,21 @@ public static partial class Scenes
         // A special offer's button is its "buy_button" child.
         Placeholder.PrefabContents["ShopSpecialItem_preb"] = ShopSpecialItemPrefab;
         Placeholder.PrefabContents["PackageShopLayer"] = PackageShopPrefab;
+        // The mystery spin's button (shown when its intro ends), and its skeletons, each starting on its intro
+        // animation; the tongs' touch animation keys the "finishlight" event that goes on to the reveal.
+        Placeholder.PrefabContents["MysterySpinLayer"] = prefab => ButtonTo(Child(Child(prefab, "Spin"), "SpinButton"), prefab, "OnGachaButtonClicked");
+        foreach (string[] spine in new[] { new[] { "body", "01_body_intro" }, new[] { "tongs", "01_tongs_intro" }, new[] { "ball", "01_ball_intro" },
+            new[] { "button", "01_button_intro" }, new[] { "finishlight", "03_tongs_finishlight" }, new[] { "reward", "zenletia_gacha_reward" } })
+        {
+            Placeholder.PrefabContents["mysterybox_gacha_" + spine[0]] = prefab =>
+            {
+                Spine.Unity.SkeletonAnimation animation = prefab.AddComponent<Spine.Unity.SkeletonAnimation>();
+                animation.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+                if (spine[0] == "tongs")
+                    animation.skeletonDataAsset.events["03_tongs_touch"] = new[] { new System.Collections.Generic.KeyValuePair<float, string>(0.5f, "finishlight") };
+                animation.AnimationName = spine[1];
+            };
+        }
         Placeholder.PrefabContents["PostLayer"] = PostLayerPrefab;
         Placeholder.PrefabContents["DailyMissionLayer"] = DailyMissionLayerPrefab;
         Placeholder.PrefabContents["ContinueAttendanceRewards_Layer"] = ContinueAttendancePrefab;

@@ -110,7 +110,7 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
-    public void MysteryBoxGivesThePrizeTheServerDrawsAndOpensTheMysterySpin()
+    public void MysteryBoxGivesThePrizeTheServerDrawsAndTheMysterySpinRevealsIt()
     {
         Start("mysteryspin.txt");
 
@@ -118,6 +118,9 @@ public class ShopJobTests : PlayerRun
         JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
         // 3 diamonds paid, one prize drawn and given (the seeded draw's first: 3 hammers).
         Assert.Equal(new[] { 7, 1, 6 }, new[] { (int)player["user"]["totalDiamond"], (int)player["draws"], (int)player["user"]["hammerItem"] });
+        // The spin's button: the tongs' "finishlight" event goes on to the reveal, which shows the prize.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 10f));
+        Assert.Equal("item_3", GameObject.Find("UI Root/Layers/MysterySpinResultLayer/Reward/Result/Item/Icon").GetComponent<UISprite>().spriteName);
     }
 
     [Fact]

@@ -1,4 +1,5 @@
-// Stand-in for the Spine runtime's animation state: tracks play a named animation for one second of simulated time, then fire Complete (and End unless looping).
+// Stand-in for the Spine runtime's animation state: tracks play a named animation for one second of simulated time, then fire Complete (and End unless looping);
+// the events a designer keyed on an animation's timeline (its skeleton data's) are raised at their times.
 using System.Collections.Generic;
 
 namespace Spine
@@ -26,7 +27,7 @@ namespace Spine
     }
 
     /// <summary>
-    /// A keyed event of an animation's timeline. The stand-in's animations carry no timeline, so none is raised.
+    /// A keyed event of an animation's timeline, raised by AnimationState.Event when the track passes its time.
     /// </summary>
     public class Event
     {
@@ -43,6 +44,9 @@ namespace Spine
         public Animation animation { get; internal set; }
         public bool Loop { get; set; }
         public float TrackTime { get; internal set; }
+
+        // The animation's timeline events (time, name), from the skeleton data.
+        internal KeyValuePair<float, string>[] events;
 
         public event AnimationState.TrackEntryDelegate End;
         public event AnimationState.TrackEntryDelegate Complete;
@@ -97,6 +101,11 @@ namespace Spine
                 animation = new Animation(animationName, AnimationDuration),
                 Loop = loop
             };
+            Spine.Unity.SkeletonRenderer renderer = owner as Spine.Unity.SkeletonRenderer;
+            if (renderer != null && renderer.skeletonDataAsset != null)
+            {
+                renderer.skeletonDataAsset.events.TryGetValue(animationName, out entry.events);
+            }
             TrackEntry old = GetCurrent(trackIndex);
             while (tracks.Count <= trackIndex)
             {
@@ -147,6 +156,11 @@ namespace Spine
                 float duration = entry.animation.duration;
                 float before = entry.TrackTime;
                 entry.TrackTime += delta;
+                FireEvents(entry, before);
+                if (tracks[i] != entry)
+                {
+                    continue;
+                }
                 if ((int)(entry.TrackTime / duration) == (int)(before / duration))
                 {
                     continue;
@@ -160,6 +174,27 @@ namespace Spine
                 {
                     tracks[i] = null;
                     FireEnd(entry);
+                }
+            }
+        }
+
+        // The entry's timeline events whose time (in each pass, for a loop) falls in [before, TrackTime).
+        void FireEvents(TrackEntry entry, float before)
+        {
+            if (entry.events == null || Event == null)
+            {
+                return;
+            }
+            float duration = entry.animation.duration;
+            for (float start = entry.Loop ? (int)(before / duration) * duration : 0f; start < entry.TrackTime && (entry.Loop || start == 0f); start += duration)
+            {
+                foreach (KeyValuePair<float, string> key in entry.events)
+                {
+                    float time = start + key.Key;
+                    if (before <= time && time < entry.TrackTime)
+                    {
+                        Event(entry, new Event(new EventData(key.Value)));
+                    }
                 }
             }
         }

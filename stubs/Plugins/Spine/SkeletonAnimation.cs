@@ -17,6 +17,12 @@ namespace Spine.Unity
     public class SkeletonDataAsset : UnityEngine.Object
     {
         public AtlasAsset[] atlasAssets = new AtlasAsset[0];
+
+        /// <summary>
+        /// The events a designer keyed on each animation's timeline: by animation name, (time in seconds, event name).
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<float, string>[]> events =
+            new System.Collections.Generic.Dictionary<string, System.Collections.Generic.KeyValuePair<float, string>[]>();
     }
 
     public class SkeletonRenderer : MonoBehaviour
