@@ -46,6 +46,8 @@ public static partial class Scenes
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
+        // The lucky bag's result: its close button.
+        Placeholder.PrefabContents["LuckyBagResultLayer"] = prefab => ButtonTo(Child(prefab, "Close"), prefab, "Close");
         // The limited shop's buy button.
         Placeholder.PrefabContents["LimitedShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItem");
         // The conditional shop's buy and close buttons; the conditional package shop's buy button.

@@ -9,8 +9,7 @@ using Facebook.Unity;
 
 /// <summary>
 /// The shop area's jobs from the Player's start, one test each: the shop, the lucky draws, the missions, the login
-/// rewards and event popups, the mailbox; and the branches they rest on (the popup queue's conditional shop, the
-/// mystery box's draw).
+/// rewards and event popups, the mailbox; and the branch they rest on of the popup queue's conditional shops.
 /// </summary>
 [Collection("engine")]
 public class ShopJobTests : PlayerRun
@@ -107,20 +106,12 @@ public class ShopJobTests : PlayerRun
         JsonData player = JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"];
         Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
             (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"] });
-    }
-
-    [Fact]
-    public void MysteryBoxGivesThePrizeTheServerDrawsAndTheMysterySpinRevealsIt()
-    {
-        Start("mysteryspin.txt");
-
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinLayer") != null, 35f));
-        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
-        // 3 diamonds paid, one prize drawn and given (the seeded draw's first: 3 hammers).
-        Assert.Equal(new[] { 7, 1, 6 }, new[] { (int)player["user"]["totalDiamond"], (int)player["draws"], (int)player["user"]["hammerItem"] });
-        // The spin's button: the tongs' "finishlight" event goes on to the reveal, which shows the prize.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 10f));
-        Assert.Equal("item_3", GameObject.Find("UI Root/Layers/MysterySpinResultLayer/Reward/Result/Item/Icon").GetComponent<UISprite>().spriteName);
+        // The mystery box: 3 diamonds paid, its prize drawn (the seeded draw's fourth: 5 diamonds) and given; the spin's
+        // button, the tongs' "finishlight" event, the reveal shows the prize.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 25f));
+        Assert.Equal("item_2", GameObject.Find("UI Root/Layers/MysterySpinResultLayer/Reward/Result/Item/Icon").GetComponent<UISprite>().spriteName);
+        player = JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"];
+        Assert.Equal(new[] { 4, 15 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
     }
 
     [Fact]
