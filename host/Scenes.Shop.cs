@@ -46,6 +46,9 @@ public static partial class Scenes
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
+        // The dormant friends' cumulative wake-up event: its close button.
+        Placeholder.PrefabContents["DormantCumulativeWakeUpPopupLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<DormantCumulativeWakeUpPopupLayer>().gameObject, "Close");
         // The lucky bag's result: its close button.
         Placeholder.PrefabContents["LuckyBagResultLayer"] = prefab => ButtonTo(Child(prefab, "Close"), prefab, "Close");
         // The limited shop's buy button.

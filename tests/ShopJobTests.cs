@@ -142,7 +142,10 @@ public class ShopJobTests : PlayerRun
         StartWith("attendance.txt", ("player|attendanceTaken", new JsonData(false)), ("player|comeback", new JsonData(true)),
             ("calls|/api/world|reply|missionRankingEvent", null),
             ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")),
-            ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")));
+            ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")),
+            ("calls|/api/friend/ranking/star|reply|dormantEvent", JsonMapper.ToObject("{\"remainSeconds\": 604800, \"begin\": 0, \"end\": 0}")),
+            ("calls|/api/friend/ranking/star|reply|cumulativeWakeUpCount", new JsonData(5)), ("calls|/api/friend/ranking/star|reply|cumulativeWakeUpRewardsMap",
+            JsonMapper.ToObject("{\"3\": {\"goodsType\": 1, \"amount\": 300}, \"5\": {\"goodsType\": 2, \"amount\": 5}, \"10\": {\"goodsType\": 2, \"amount\": 10}}")));
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/NewbieAttendanceRewardsLayer") != null, 20f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
@@ -150,7 +153,12 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 5f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LoginEventLayer") != null, 5f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 5f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WelcomeBackLayer") != null, 5f));
+        // The wake-up event's tiers: 3 and 5 wake-ups reached of the player's 5, not 10.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DormantCumulativeWakeUpPopupLayer") != null, 5f));
+        Transform grid = GameObject.Find("UI Root/Layers/DormantCumulativeWakeUpPopupLayer/Content/Grid").transform;
+        Assert.Equal(new[] { true, true, false }, new[] { grid.GetChild(1).Find("Clear").gameObject.activeSelf,
+            grid.GetChild(2).Find("Clear").gameObject.activeSelf, grid.GetChild(3).Find("Clear").gameObject.activeSelf });
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WelcomeBackLayer") != null, 8f));
         Assert.Equal("2/10", Label("UI Root/Layers/WelcomeBackLayer/Body/Gift/Progress/Bar/Text"));
         // The day's rewards: 100 + 50 coins, 2 diamonds, the login event's third day (2 diamonds) and today's
         // comeback rewards (2 diamonds, a hint item).
