@@ -1,6 +1,7 @@
 // The shop's prefabs (ShopLayer, its product rows) and the other layers of the shop, lucky draws, missions,
 // attendance and the mailbox: only what their code looks up.
 using UnityEngine;
+using Zenletia.Support;
 using Zenletia.World;
 
 public static partial class Scenes
@@ -13,23 +14,52 @@ public static partial class Scenes
         Placeholder.PrefabContents["ShopHeartItemPreb"] = prefab => ShopItem<ShopHeartItem>(prefab, prefab);
         Placeholder.PrefabContents["ShopSpadeItemPreb"] = prefab => ShopItem<ShopSpadeItem>(prefab, prefab);
         // A special offer's button is its "buy_button" child.
-        Placeholder.PrefabContents["ShopSpecialItem_preb"] = prefab => ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
+        Placeholder.PrefabContents["ShopSpecialItem_preb"] = ShopSpecialItemPrefab;
+        Placeholder.PrefabContents["PackageShopLayer"] = PackageShopPrefab;
+        // The mystery spin's button (shown when its intro ends), and its skeletons, each starting on its intro
+        // animation; the tongs' touch animation keys the "finishlight" event that goes on to the reveal.
+        Placeholder.PrefabContents["MysterySpinLayer"] = prefab => ButtonTo(Child(Child(prefab, "Spin"), "SpinButton"), prefab, "OnGachaButtonClicked");
+        foreach (string[] spine in new[] { new[] { "body", "01_body_intro" }, new[] { "tongs", "01_tongs_intro" }, new[] { "ball", "01_ball_intro" },
+            new[] { "button", "01_button_intro" }, new[] { "finishlight", "03_tongs_finishlight" }, new[] { "reward", "zenletia_gacha_reward" } })
+        {
+            Placeholder.PrefabContents["mysterybox_gacha_" + spine[0]] = prefab =>
+            {
+                Spine.Unity.SkeletonAnimation animation = prefab.AddComponent<Spine.Unity.SkeletonAnimation>();
+                animation.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+                if (spine[0] == "tongs")
+                    animation.skeletonDataAsset.events["03_tongs_touch"] = new[] { new System.Collections.Generic.KeyValuePair<float, string>(0.5f, "finishlight") };
+                animation.AnimationName = spine[1];
+            };
+        }
         Placeholder.PrefabContents["PostLayer"] = PostLayerPrefab;
         Placeholder.PrefabContents["DailyMissionLayer"] = DailyMissionLayerPrefab;
         Placeholder.PrefabContents["ContinueAttendanceRewards_Layer"] = ContinueAttendancePrefab;
         Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
-        // The login event: its button that closes it.
+        // The welcome back, the world clear event and the login event: their buttons that close them.
+        Placeholder.PrefabContents["WelcomeBackLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<Zenletia.LoginEvent.WelcomeBackLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["WorldClearEventLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<WorldClearEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["LoginEventLayer"] = prefab =>
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
+        // The dormant friends' cumulative wake-up event: its close button.
+        Placeholder.PrefabContents["DormantCumulativeWakeUpPopupLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<DormantCumulativeWakeUpPopupLayer>().gameObject, "Close");
+        // The lucky bag's result: its close button.
+        Placeholder.PrefabContents["LuckyBagResultLayer"] = prefab => ButtonTo(Child(prefab, "Close"), prefab, "Close");
         // The limited shop's buy button.
         Placeholder.PrefabContents["LimitedShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItem");
-        // The conditional shop's buy button.
+        // The conditional shop's buy and close buttons; the conditional package shop's buy button.
         Placeholder.PrefabContents["ConditionalShopLayer"] = prefab =>
+        {
             ButtonTo(Child(prefab, "BuyButton"), prefab.AddComponent<ConditionalShopLayer>().gameObject, "BuyItem");
+            ButtonTo(Child(prefab, "Close"), prefab, "ShowCloseConfirmPopup");
+        };
+        Placeholder.PrefabContents["ConditionalPackageShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItemPackage");
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");
@@ -64,6 +94,34 @@ public static partial class Scenes
     {
         prefab.AddComponent<T>();
         ButtonTo(button, prefab, "Buy");
+    }
+
+    // A special shop row: its buy button, and the banner (url_image) a month package shows instead, which opens
+    // the package shop.
+    static void ShopSpecialItemPrefab(GameObject prefab)
+    {
+        ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
+        GameObject banner = Child(prefab, "url_image");
+        banner.AddComponent<UITexture>();
+        ButtonTo(banner, prefab, "OpenMonthPackageSale");
+    }
+
+    // The package shop: its goods (three item slots, each an icon and a count), its buy and close buttons.
+    static void PackageShopPrefab(GameObject prefab)
+    {
+        GameObject body = Child(prefab, "Body");
+        GameObject goods = Child(body, "Goods");
+        ItemInfoUI[] slots = new ItemInfoUI[3];
+        for (int i = 0; i < slots.Length; i++)
+        {
+            GameObject slot = Child(goods, (i + 1).ToString());
+            slots[i] = slot.AddComponent<ItemInfoUI>();
+            slots[i].itemUi = Child(slot, "Icon").AddComponent<UISprite>();
+            slots[i].countUi = Child(slot, "Count").AddComponent<UILabel>();
+        }
+        goods.AddComponent<ItemInfoListUI>().itemUis = slots;
+        ButtonTo(Child(body, "Buy"), prefab, "OnClickBuy");
+        ButtonTo(Child(prefab, "Close"), prefab, "OnClickClose");
     }
 
     // The mailbox: its close button and the grid of posts, whose first row "0" is the template of the others.
@@ -164,9 +222,10 @@ public static partial class Scenes
         ButtonTo(row, row, "ShowEventLayer");
     }
 
-    // The medal slot's spin button, and the OK button of its result panel.
+    // The medal slot's spin and close buttons, and the OK button of its result panel.
     static void MedalSlotPrefab(GameObject prefab)
     {
+        ButtonTo(Child(prefab, "Close"), prefab, "Close");
         ButtonTo(Child(Child(Child(prefab, "SlotMachine"), "BottomButton"), "Spin"), prefab, "MedalSlotSpin");
         ButtonTo(Child(Child(prefab, "Result"), "Ok"), prefab, "ResultClose");
     }
