@@ -17,6 +17,9 @@ public class PlayerOptions
     public int Seed;
     public string InputFile;
     public bool Dump;
+    // --second-player USER INPUT: a second player signed in as USER, playing the input script INPUT.
+    public string SecondUser;
+    public string SecondInput;
 
     public static PlayerOptions Parse(string[] args)
     {
@@ -32,6 +35,7 @@ public class PlayerOptions
                 case "--seed": o.Seed = int.Parse(Value(args, ref i), CultureInfo.InvariantCulture); break;
                 case "--input": o.InputFile = Value(args, ref i); break;
                 case "--dump": o.Dump = true; break;
+                case "--second-player": o.SecondUser = Value(args, ref i); o.SecondInput = Value(args, ref i); break;
                 default: throw new ArgumentException("unknown option " + a);
             }
         }
@@ -66,6 +70,9 @@ public static class Player
     static float elapsed;
     public static float Elapsed { get { return elapsed; } }
     static string madeFolder;
+    static SecondPlayer second;
+    // The second player (--second-player), none without it.
+    public static SecondPlayer Second { get { return second; } }
 
     public static int Run(PlayerOptions options)
     {
@@ -74,6 +81,7 @@ public static class Player
         {
             RunSeconds(options.Seconds);
             if (options.Dump) Dump(Console.Out);
+            if (options.Dump && second != null) second.Dump(Console.Out);
         }
         finally
         {
@@ -111,6 +119,7 @@ public static class Player
         ZaldaTra.ZaldaTraAccount.GameServerHost = string.IsNullOrEmpty(named) ? url : named;
 
         USceneManager.LoadScene(options.Scene ?? BootScene);
+        if (options.SecondUser != null) second = new SecondPlayer(options.SecondUser, options.SecondInput, url, options.Seed);
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -141,6 +150,7 @@ public static class Player
         {
             FeedInput();
             EngineLoop.Frame(Step);
+            if (second != null) second.RunFrames(1);
             elapsed += Step;
         }
     }
@@ -148,6 +158,8 @@ public static class Player
     public static void Shutdown()
     {
         USceneManager.sceneLoaded -= OnSceneLoaded;
+        if (second != null) second.Shutdown();
+        second = null;
         EngineLoop.Quit();
         EngineLoop.Reset();
         if (server != null) server.Stop();

@@ -33,7 +33,7 @@ public class BattleMatchTests
             Frame();
             new GameObject("SharedData").AddComponent<SharedData>();
             SharedData.instance.gameServerHost = apiUrl;
-            ApiRequest.Login2(new Hashtable { { "accessToken", "t" }, { "userId", "u" } }).Call(r => heard.Add("login"));
+            ApiRequest.Login2(new Hashtable { { "accessToken", "t" } }).Call(r => heard.Add("login"));
             MatchLobby.instance.AddListener(this);
         }
 

@@ -87,9 +87,47 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The stored state of the player the call is for.
+        /// The stored state of the player the call is for: "player" for the data's own user and for a
+        /// call that names none; another signed-in user's is users[mid], made at its first call as
+        /// a copy of "player" under its own mid, with what the data's users[mid] already held over it.
         /// </summary>
-        protected JsonData State { get { return data["player"]; } }
+        protected JsonData State
+        {
+            get
+            {
+                JsonData player = data["player"];
+                if (caller == null || caller == (string)player["user"]["mid"])
+                {
+                    return player;
+                }
+                if (!data.ContainsKey("users"))
+                {
+                    data["users"] = new JsonData();
+                    data["users"].SetJsonType(JsonType.Object);
+                }
+                JsonData users = data["users"];
+                if (!users.ContainsKey(caller) || !users[caller].ContainsKey("user") || !users[caller]["user"].ContainsKey("mid"))
+                {
+                    // JsonData.ToJson() keeps the text of its first call: a writer takes the state as it is now.
+                    JsonWriter copy = new JsonWriter();
+                    player.ToJson(copy);
+                    JsonData state = JsonMapper.ToObject(copy.ToString());
+                    state["user"]["mid"] = caller;
+                    state["user"]["sessionKey"] = "s" + caller;
+                    if (users.ContainsKey(caller))
+                    {
+                        MergeInto(state, users[caller]);
+                    }
+                    users[caller] = state;
+                }
+                return users[caller];
+            }
+        }
+
+        /// <summary>
+        /// The user the call being answered is for: the sign-in's userId, else the session's mid header.
+        /// </summary>
+        private string caller;
 
         /// <summary>
         /// The whole data: State, stages, calls, goods, prices and the other areas' members.
@@ -183,9 +221,11 @@ namespace GameServer
             {
                 lock (gate)
                 {
+                    Dictionary<string, string> param = ReadParams(body, context.Request.ContentType);
+                    caller = param.ContainsKey("userId") && param["userId"].Length > 0 ? param["userId"] : context.Request.Headers["mid"];
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
-                        : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, ReadParams(body, context.Request.ContentType), data["player"]["user"]))
-                        : Encoding.UTF8.GetBytes(Reply(path, ReadParams(body, context.Request.ContentType)).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
+                        : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, param, State["user"]))
+                        : Encoding.UTF8.GetBytes(Reply(path, param).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
                 }
             }
             catch (Exception e)
@@ -241,7 +281,7 @@ namespace GameServer
         {
             JsonData calls = data["calls"];
             JsonData call = calls.ContainsKey(path) ? calls[path] : calls["default"];
-            JsonData player = data["player"];
+            JsonData player = State;
 
             if (call.ContainsKey("code"))
             {
@@ -399,7 +439,7 @@ namespace GameServer
         /// </summary>
         private void Clear(string stageNum, int grade)
         {
-            JsonData player = data["player"];
+            JsonData player = State;
             JsonData user = player["user"];
             int stage = int.Parse(stageNum);
             if (!player.ContainsKey("clearGrades"))
@@ -497,7 +537,7 @@ namespace GameServer
         /// </summary>
         private void Change(string goodsType, int delta)
         {
-            JsonData user = data["player"]["user"];
+            JsonData user = State["user"];
             if (!data["goods"].ContainsKey(goodsType))
             {
                 return;

@@ -1,0 +1,92 @@
+// The Player's part for battle: the "Battle" scene and the battle prefabs, only what the game's code looks up.
+using UnityEngine;
+using Zenletia.Battle;
+using Zenletia.Common;
+using USceneManager = UnityEngine.SceneManagement.SceneManager;
+
+public static partial class Scenes
+{
+    static partial void RegisterBattle()
+    {
+        USceneManager.RegisterScene("Battle", Battle);
+        Placeholder.PrefabContents["BattleRankUI"] = BattleRank;
+        Placeholder.PrefabContents["BattleWaitingRoomUI"] = BattleWaitingRoom;
+        Placeholder.PrefabContents["BattleReadyLayer"] = BattleReady;
+        // A player's slot in the waiting room: BattleWaitingRoomUI adds its BattleMatchingUserInfo itself.
+        Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
+    }
+
+    // Battle: the UI root with the coins and the lobby (BattleUIManager), which loads the rank screen and the
+    // waiting room into itself.
+    static void Battle()
+    {
+        Persistent();
+        GameObject root = UiRoot();
+        root.AddComponent<CoinManager>();
+        Child(root, "Battle").AddComponent<BattleUIManager>();
+    }
+
+    // The "BattleRankUI" prefab: the rank screen, inactive until BattleUIManager shows it (which loads the
+    // rankings), its buttons, and its rank lists laid out one row a line.
+    static void BattleRank(GameObject prefab)
+    {
+        prefab.AddComponent<BattleRankUI>();
+        // The random battle button.
+        Button(Child(Child(prefab, "Bottom"), "RandomBattle"), "PlayBattle", new Vector3(300f, 120f, 0f));
+        Named(Named(prefab, "Bottom"), "RandomBattle").GetComponent<UIButtonMessage>().target = prefab;
+        GameObject contents = Child(prefab, "Contents");
+        foreach (string scroll in new[] { "FriendsScroll", "WeeklyScroll" })
+            RankList(Child(contents, scroll), "Grid", "Row");
+        // The team list's two grids: the scroll view takes the one of the chosen tab.
+        GameObject team = Child(contents, "TeamScroll");
+        RankList(team, "MyTeamGrid", "BattleUserInfo");
+        GameObject top = Child(team, "TopTeamGrid");
+        top.AddComponent<UIGrid>().maxPerLine = 1;
+        Child(top, "BattleTeamUserInfo").AddComponent<GridItemBase>();
+        prefab.SetActive(false);
+    }
+
+    // A rank list: a clipped scroll view over a grid of one row a line, whose first row is the pool's model.
+    static void RankList(GameObject scroll, string gridName, string rowName)
+    {
+        scroll.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 700f);
+        EndlessScrollView view = scroll.AddComponent<EndlessScrollView>();
+        if (view.grid != null) Object.DestroyImmediate(view.grid.gameObject);
+        if (view.item_origin != null) Object.DestroyImmediate(view.item_origin.gameObject);
+        GameObject grid = Child(scroll, gridName);
+        view.grid = grid.AddComponent<UIGrid>();
+        view.grid.maxPerLine = 1;
+        view.grid.cellWidth = 600f;
+        view.grid.cellHeight = 120f;
+        view.item_origin = Child(grid, rowName).AddComponent<GridItemBase>();
+    }
+
+    // The "BattleReadyLayer" prefab (the game's LayerManagerFactory adds its BattleOptionUI): the buttons of a
+    // random battle (one against one, one against four) and of a friend battle, each with its tween.
+    static void BattleReady(GameObject prefab)
+    {
+        GameObject buttons = Child(prefab, "Btns");
+        GameObject random = Child(buttons, "BattleRandom");
+        LayerButton(prefab, Child(random, "1_1"), "StartBattleOneVsOne");
+        LayerButton(prefab, Child(random, "1_4"), "StartBattleOneVsFour");
+        LayerButton(prefab, Child(Child(buttons, "BattleFriend"), "Ready"), "StartBattle");
+    }
+
+    // A button of a layer's prefab that calls the layer's method, with the tween that brings it in.
+    static void LayerButton(GameObject layer, GameObject go, string functionName)
+    {
+        go.AddComponent<TweenScale>();
+        Button(go, functionName, new Vector3(200f, 100f, 0f));
+        go.GetComponent<UIButtonMessage>().target = layer;
+    }
+
+    // The "BattleWaitingRoomUI" prefab: the waiting room, inactive until a match is sought; its cancel button.
+    static void BattleWaitingRoom(GameObject prefab)
+    {
+        prefab.AddComponent<BattleWaitingRoomUI>();
+        GameObject close = Child(Child(prefab, "Title"), "Close");
+        Button(close, "CancelInvitationBattle", new Vector3(80f, 80f, 0f));
+        close.GetComponent<UIButtonMessage>().target = prefab;
+        prefab.SetActive(false);
+    }
+}
