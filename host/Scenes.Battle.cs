@@ -12,6 +12,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["BattleRankUI"] = BattleRank;
         Placeholder.PrefabContents["BattleWaitingRoomUI"] = BattleWaitingRoom;
         Placeholder.PrefabContents["BattleReadyLayer"] = BattleReady;
+        Placeholder.PrefabContents["TutorialPagesLayer"] = TutorialPages;
         // A player's slot in the waiting room: BattleWaitingRoomUI adds its BattleMatchingUserInfo itself.
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
     }
@@ -62,22 +63,34 @@ public static partial class Scenes
     }
 
     // The "BattleReadyLayer" prefab (the game's LayerManagerFactory adds its BattleOptionUI): the buttons of a
-    // random battle (one against one, one against four) and of a friend battle, each with its tween.
+    // random battle (one against one, one against four) and of a friend battle, each with the tween that brings it in.
     static void BattleReady(GameObject prefab)
     {
         GameObject buttons = Child(prefab, "Btns");
         GameObject random = Child(buttons, "BattleRandom");
-        LayerButton(prefab, Child(random, "1_1"), "StartBattleOneVsOne");
-        LayerButton(prefab, Child(random, "1_4"), "StartBattleOneVsFour");
-        LayerButton(prefab, Child(Child(buttons, "BattleFriend"), "Ready"), "StartBattle");
+        LayerButton(prefab, Child(random, "1_1"), "StartBattleOneVsOne").AddComponent<TweenScale>();
+        LayerButton(prefab, Child(random, "1_4"), "StartBattleOneVsFour").AddComponent<TweenScale>();
+        LayerButton(prefab, Child(Child(buttons, "BattleFriend"), "Ready"), "StartBattle").AddComponent<TweenScale>();
     }
 
-    // A button of a layer's prefab that calls the layer's method, with the tween that brings it in.
-    static void LayerButton(GameObject layer, GameObject go, string functionName)
+    // A button of a layer's prefab that calls the layer's method.
+    static GameObject LayerButton(GameObject layer, GameObject go, string functionName)
     {
-        go.AddComponent<TweenScale>();
         Button(go, functionName, new Vector3(200f, 100f, 0f));
         go.GetComponent<UIButtonMessage>().target = layer;
+        return go;
+    }
+
+    // The "TutorialPagesLayer" prefab: its layer, two picture pages, the next and previous buttons and the close button.
+    static void TutorialPages(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.Tutorial.TutorialPagesLayer>();
+        GameObject pages = Child(prefab, "Pages");
+        Child(pages, "Page1");
+        Child(pages, "Page2");
+        LayerButton(prefab, Child(prefab, "Next"), "Next");
+        LayerButton(prefab, Child(prefab, "Prev"), "Prev");
+        LayerButton(prefab, Child(prefab, "Close"), "Close");
     }
 
     // The "BattleWaitingRoomUI" prefab: the waiting room, inactive until a match is sought; its cancel button.

@@ -156,6 +156,8 @@ public class BattleMatchTests
             apiA.Stop();
             apiB.Stop();
             match.Stop();
+            // The first player's objects (its SharedData naming the stopped server) go, as the Player's shutdown does.
+            EngineLoop.Reset();
         }
     }
 

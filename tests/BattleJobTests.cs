@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using Facebook.Unity;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using ZaldaTra;
+
+/// <summary>
+/// Battle from the Player's start, with a second player (u0002) in the same run against the same servers.
+/// </summary>
+[Collection("engine")]
+public class BattleJobTests : PlayerRun
+{
+    // Starts the Player as `--input INPUT --second-player u0002 SECOND` does.
+    void StartTwo(string input, string second)
+    {
+        FacebookAccount.UserId = "u0001";
+        ZaldaTraAccount.UserId = "u0001";
+        string host = Path.Combine(AppContext.BaseDirectory, "host");
+        Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second) });
+    }
+
+    static string SecondScreen()
+    {
+        StringWriter dump = new StringWriter();
+        Player.Second.Dump(dump);
+        return dump.ToString();
+    }
+
+    static JsonData Kept()
+    {
+        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile));
+    }
+
+    [Fact]
+    public void TwoPlayersMeetInARandomBattleFromTheWorldMenu()
+    {
+        StartTwo("battle.txt", "battle2.txt");
+
+        // A first battle: the battle tutorial's pages, then the rank screen and the team the server chose.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TutorialPagesLayer") != null, 30f));
+        Assert.Equal("Battle", ActiveScene());
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamSelectLayer") != null, 10f));
+        Assert.Contains("BattleTeamSelectLayer", SecondScreen());
+
+        // Both look for a random battle of two: the waiting room shows them both, on both screens.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List/BattleMatchingUserInfo") != null, 20f));
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("userNameUi screen(360,640) [UILabel text=\"Player\"]"), 5f));
+        Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Rival\"]", SecondScreen());
+        UILabel[] names = GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List").GetComponentsInChildren<UILabel>();
+        Assert.Equal(new[] { "Player", "Rival" }, Array.ConvertAll(names, n => n.text));
+
+        // The server keeps each user's data apart: each one's team (the fewest members first) and the spade the battle took.
+        Assert.True(Player.RunUntil(() => (int)Kept()["users"]["u0002"]["user"]["totalSpade"] == 4 && (int)Kept()["player"]["user"]["totalSpade"] == 4, 10f));
+        JsonData kept = Kept();
+        Assert.Equal(new[] { 1, 2 }, new[] { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] });
+        Assert.Equal(new[] { "u0001", "u0002" }, new[] { (string)kept["player"]["user"]["mid"], (string)kept["users"]["u0002"]["user"]["mid"] });
+    }
+}
