@@ -71,6 +71,7 @@ public static class Player
     public static float Elapsed { get { return elapsed; } }
     static string madeFolder;
     static SecondPlayer second;
+    static readonly System.Diagnostics.Stopwatch clock = new System.Diagnostics.Stopwatch();
     // The second player (--second-player), none without it.
     public static SecondPlayer Second { get { return second; } }
 
@@ -120,6 +121,7 @@ public static class Player
 
         USceneManager.LoadScene(options.Scene ?? BootScene);
         if (options.SecondUser != null) second = new SecondPlayer(options.SecondUser, options.SecondInput, url, options.Seed);
+        clock.Restart();
     }
 
     static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
@@ -150,8 +152,15 @@ public static class Player
         {
             FeedInput();
             EngineLoop.Frame(Step);
-            if (second != null) second.RunFrames(1);
             elapsed += Step;
+            if (second != null)
+            {
+                second.RunFrames(1);
+                // Two players meet through the match server, whose countdown and time limit run on the
+                // machine's clock: the frames keep to it.
+                double ahead = elapsed - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            }
         }
     }
 

@@ -34,7 +34,7 @@ public class BattleJobTests : PlayerRun
     }
 
     [Fact]
-    public void TwoPlayersMeetInARandomBattleFromTheWorldMenu()
+    public void TwoPlayersMeetInARandomBattleFromTheWorldMenuPlayItAndSeeTheResult()
     {
         StartTwo("battle.txt", "battle2.txt");
 
@@ -56,5 +56,15 @@ public class BattleJobTests : PlayerRun
         JsonData kept = Kept();
         Assert.Equal(new[] { 1, 2 }, new[] { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] });
         Assert.Equal(new[] { "u0001", "u0002" }, new[] { (string)kept["player"]["user"]["mid"], (string)kept["users"]["u0002"]["user"]["mid"] });
+
+        // Both play the same deal: the first one joins its eight pairs first, which ends the match; each result lists
+        // the winner, then the other with its 10 blocks left, and the server counts the win and the loss.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultBattleLayer/Body/Users/1") != null, 40f));
+        Assert.Equal("Ingame", ActiveScene());
+        Assert.Equal("10", GameObject.Find("UI Root/Layers/ResultBattleLayer/Body/Users/1/Blocks").GetComponent<UILabel>().text);
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("ResultBattleLayer"), 5f));
+        JsonData first = Kept()["player"]["match"], second = Kept()["users"]["u0002"]["match"];
+        Assert.Equal(new[] { 1, 0, 26 }, new[] { (int)first["win"], (int)first["lose"], (int)first["score"] });
+        Assert.Equal(new[] { 0, 1, 6 }, new[] { (int)second["win"], (int)second["lose"], (int)second["score"] });
     }
 }

@@ -54,6 +54,101 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A battle's game starts on the data's board: the match ends when a player has removed its blocks.
+        /// </summary>
+        [Rule("/api/match/game/start")]
+        private bool BattleStart(Dictionary<string, string> param, JsonData result)
+        {
+            int blocks = 0;
+            foreach (JsonData phase in result["matchStartResult"]["stagesInfo"])
+            {
+                blocks += (int)phase["matchRemovableBlocks"];
+            }
+            if (Match != null && param.ContainsKey("matchKey"))
+            {
+                Match.SetRemovableBlocks(param["matchKey"], blocks);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The result of an ended battle, from the match server's outcome: the players by their places (the
+        /// winner first, then by the blocks they removed less those added), each one's record with the experience
+        /// its removed blocks gave. Each player's match record counts the match once (at the first call about
+        /// it): a win or a loss, the experience (a level every 100), and the score (its removed blocks, and 10 for
+        /// each player it placed above).
+        /// </summary>
+        [Rule("/api/match/game/result")]
+        private bool BattleResult(Dictionary<string, string> param, JsonData result)
+        {
+            string matchKey = param.ContainsKey("matchKey") ? param["matchKey"] : null;
+            List<Dictionary<string, object>> outcome = Match == null ? null : Match.Outcome(matchKey);
+            if (outcome == null)
+            {
+                throw new Refusal(10009, "the match is not over");
+            }
+            Func<Dictionary<string, object>, int> net = p => (int)p["removedBlocks"] - (int)p["addedBlocks"];
+            outcome.Sort((a, b) => (bool)a["winner"] != (bool)b["winner"] ? ((bool)a["winner"] ? -1 : 1) : net(b).CompareTo(net(a)));
+
+            bool changed = false;
+            JsonData records = new JsonData();
+            records.SetJsonType(JsonType.Array);
+            for (int place = 1; place <= outcome.Count; place++)
+            {
+                Dictionary<string, object> player = outcome[place - 1];
+                JsonData state = Players().Find(p => (string)p["user"]["mid"] == (string)player["mid"]);
+                if (state == null)
+                {
+                    continue;
+                }
+                JsonData match = state["match"];
+                if ((!match.ContainsKey("lastMatchKey") || (string)match["lastMatchKey"] != matchKey))
+                {
+                    match["lastMatchKey"] = matchKey;
+                    match[place == 1 ? "win" : "lose"] = (int)match[place == 1 ? "win" : "lose"] + 1;
+                    match["exp"] = (int)match["exp"] + net(player);
+                    match["level"] = 1 + (int)match["exp"] / 100;
+                    match["score"] = (int)match["score"] + net(player) + 10 * (outcome.Count - place);
+                    changed = true;
+                }
+                JsonData record = new JsonData();
+                JsonData userMatch = Copy(match);
+                userMatch["matchRanking"] = RankingRow(state, place, (int)match["score"]);
+                record["userMatch"] = userMatch;
+                record["playerOver"] = false;
+                record["remainBlocks"] = (int)player["removableBlocks"] - net(player);
+                record["gainExp"] = net(player);
+                records.Add(record);
+            }
+            result["matchResult"] = new JsonData();
+            result["matchResult"]["userMatchRecords"] = records;
+            return changed;
+        }
+
+        /// <summary>
+        /// A player's row in a ranking: its place, score and profile, and its pet and costume (none).
+        /// </summary>
+        private static JsonData RankingRow(JsonData state, int ranking, int score)
+        {
+            JsonData lineFriend = new JsonData();
+            lineFriend["mid"] = state["user"]["mid"];
+            lineFriend["displayName"] = state["user"]["displayName"];
+            lineFriend["pictureUrl"] = state["user"]["pictureUrl"];
+            lineFriend["costume"] = new JsonData();
+            lineFriend["costume"]["costumeId"] = string.Empty;
+            lineFriend["costume"]["level"] = 0;
+            JsonData pet = new JsonData();
+            pet["pet"] = -1;
+            pet["level"] = 0;
+            JsonData row = new JsonData();
+            row["ranking"] = ranking;
+            row["score"] = score;
+            row["lineFriend"] = lineFriend;
+            row["userPet"] = pet;
+            return row;
+        }
+
+        /// <summary>
         /// The states of the players this server keeps: the data's own and the other signed-in users'.
         /// </summary>
         private List<JsonData> Players()
@@ -85,16 +180,8 @@ namespace GameServer
             ranking.SetJsonType(JsonType.Array);
             for (int i = 0; i < players.Count; i++)
             {
-                JsonData user = players[i]["user"];
                 JsonData record = Copy(players[i]["match"]);
-                JsonData lineFriend = new JsonData();
-                lineFriend["mid"] = user["mid"];
-                lineFriend["displayName"] = user["displayName"];
-                lineFriend["pictureUrl"] = user["pictureUrl"];
-                JsonData rank = new JsonData();
-                rank["ranking"] = i + 1;
-                rank["score"] = record["score"];
-                rank["lineFriend"] = lineFriend;
+                JsonData rank = RankingRow(players[i], i + 1, (int)record["score"]);
                 rank["mine"] = players[i] == mine;
                 record["matchRanking"] = rank;
                 ranking.Add(record);

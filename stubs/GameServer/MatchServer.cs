@@ -68,6 +68,7 @@ namespace GameServer
             public long endTime;
             public int seq;
             public string nextMatchKey;
+            public int removableBlocks = REMOVABLE_BLOCKS;
             public Timer timer;
             public readonly List<Player> players = new List<Player>();
         }
@@ -100,7 +101,7 @@ namespace GameServer
         /// </summary>
         public bool Answers(string path)
         {
-            return path.StartsWith("/api/match/") && path != "/api/match/game/start" && !path.StartsWith("/api/match/ranking")
+            return path.StartsWith("/api/match/") && !path.StartsWith("/api/match/game/") && !path.StartsWith("/api/match/ranking")
                 && !path.StartsWith("/api/match/reward") && !path.StartsWith("/api/match/privacy") && !path.StartsWith("/api/match/friend")
                 || path == "/api/push/token";
         }
@@ -164,6 +165,40 @@ namespace GameServer
                         break;
                 }
                 return Response(SUCCESS, string.Empty, result);
+            }
+        }
+
+        /// <summary>
+        /// The game of the match starts on the board the API server dealt: a player who removes its blocks ends it.
+        /// </summary>
+        public void SetRemovableBlocks(string matchKey, int removableBlocks)
+        {
+            lock (gate)
+            {
+                Room room;
+                if (matchKey != null && rooms.TryGetValue(matchKey, out room))
+                {
+                    room.removableBlocks = removableBlocks;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The players of an ended match (mid, removedBlocks, addedBlocks, winner, the match's removableBlocks), none while it is not over.
+        /// </summary>
+        public List<Dictionary<string, object>> Outcome(string matchKey)
+        {
+            lock (gate)
+            {
+                Room room;
+                if (matchKey == null || !rooms.TryGetValue(matchKey, out room) || room.code != END && room.code != WAITING_REMATCH_PLAYERS && room.code != CLOSED)
+                {
+                    return null;
+                }
+                return room.players.ConvertAll(p => new Dictionary<string, object>
+                {
+                    { "mid", p.mid }, { "removedBlocks", p.removedBlocks }, { "addedBlocks", p.addedBlocks }, { "winner", p.winner }, { "removableBlocks", room.removableBlocks },
+                });
             }
         }
 
@@ -425,7 +460,7 @@ namespace GameServer
                     {
                         break;
                     }
-                    if (me.removedBlocks - me.addedBlocks >= REMOVABLE_BLOCKS)
+                    if (me.removedBlocks - me.addedBlocks >= room.removableBlocks)
                     {
                         End(room);
                     }
@@ -616,7 +651,7 @@ namespace GameServer
             {
                 { "matchKey", room.matchKey }, { "uri", Url + "/match" }, { "matchType", room.matchType }, { "difficulty", room.difficulty },
                 { "inviterMid", room.inviterMid }, { "numUser", room.numUser }, { "timeLimit", TIME_LIMIT },
-                { "removableBlocks", REMOVABLE_BLOCKS }, { "matchMode", 0 }, { "maxBlocks", 0 }, { "existMapBorderOfInfiniteMode", false },
+                { "removableBlocks", room.removableBlocks }, { "matchMode", 0 }, { "maxBlocks", 0 }, { "existMapBorderOfInfiniteMode", false },
             };
         }
 
@@ -636,7 +671,7 @@ namespace GameServer
             return new Dictionary<string, object>
             {
                 { "code", room.code }, { "players", players }, { "inviterMid", room.inviterMid }, { "maxPlayer", room.numUser },
-                { "timeLimit", TIME_LIMIT }, { "removableBlocks", REMOVABLE_BLOCKS }, { "beginTime", room.beginTime }, { "endTime", room.endTime },
+                { "timeLimit", TIME_LIMIT }, { "removableBlocks", room.removableBlocks }, { "beginTime", room.beginTime }, { "endTime", room.endTime },
                 { "rematchable", room.code == CLOSED && room.nextMatchKey != null }, { "savable", room.code == END }, { "totalGeneratedBlocks", 0 },
             };
         }

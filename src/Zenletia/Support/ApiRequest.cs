@@ -140,6 +140,7 @@ namespace Zenletia.Support
 		public static ApiRequest GrandPrixStageRankingFriends(Hashtable param) { return new ApiRequest("/api/grandprix/stage/ranking/friends", param); }
 		public static ApiRequest BattlePrivacyAgree() { return new ApiRequest("/api/match/privacy/agree", null); }
 		public static ApiRequest BattleStartGame(Hashtable param) { return new ApiRequest("/api/match/game/start", param); }
+		public static ApiRequest BattleResult(Hashtable param) { return new ApiRequest("/api/match/game/result", param); }
 		public static ApiRequest BattleInviteFriend(Hashtable param) { return new ApiRequest("/api/match/friend/invite", param); }
 		public static ApiRequest BattleFriendsRanking(Hashtable param) { return new ApiRequest("/api/match/ranking/friends", param); }
 		public static ApiRequest BattleWeeklyRanking(Hashtable param) { return new ApiRequest("/api/match/ranking/weekly", param); }
