@@ -13,6 +13,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["BattleWaitingRoomUI"] = BattleWaitingRoom;
         Placeholder.PrefabContents["BattleReadyLayer"] = BattleReady;
         Placeholder.PrefabContents["TutorialPagesLayer"] = TutorialPages;
+        Placeholder.PrefabContents["RequestBattlePopupLayer"] = RequestBattlePopup;
         // A player's slot in the waiting room: BattleWaitingRoomUI adds its BattleMatchingUserInfo itself.
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
     }
@@ -35,6 +36,8 @@ public static partial class Scenes
         // The random battle button.
         Button(Child(Child(prefab, "Bottom"), "RandomBattle"), "PlayBattle", new Vector3(300f, 120f, 0f));
         Named(Named(prefab, "Bottom"), "RandomBattle").GetComponent<UIButtonMessage>().target = prefab;
+        // The items button (the battle's options).
+        LayerButton(prefab, Child(Named(prefab, "Bottom"), "Item"), "ShowItem");
         GameObject contents = Child(prefab, "Contents");
         foreach (string scroll in new[] { "FriendsScroll", "WeeklyScroll" })
             RankList(Child(contents, scroll), "Grid", "Row");
@@ -47,7 +50,8 @@ public static partial class Scenes
         prefab.SetActive(false);
     }
 
-    // A rank list: a clipped scroll view over a grid of one row a line, whose first row is the pool's model.
+    // A rank list: a clipped scroll view over a grid of one row a line, whose first row (a player's ranking row) is the
+    // pool's model.
     static void RankList(GameObject scroll, string gridName, string rowName)
     {
         scroll.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 700f);
@@ -59,11 +63,15 @@ public static partial class Scenes
         view.grid.maxPerLine = 1;
         view.grid.cellWidth = 600f;
         view.grid.cellHeight = 120f;
-        view.item_origin = Child(grid, rowName).AddComponent<GridItemBase>();
+        GameObject row = Child(grid, rowName);
+        view.item_origin = row.AddComponent<BattleRankingItem>();
+        // The row's invite button.
+        LayerButton(row, Child(row, "Invite"), "InviteBattle");
     }
 
     // The "BattleReadyLayer" prefab (the game's LayerManagerFactory adds its BattleOptionUI): the buttons of a
-    // random battle (one against one, one against four) and of a friend battle, each with the tween that brings it in.
+    // random battle (one against one, one against four) and of a friend battle, each with the tween that brings it in,
+    // and its close button.
     static void BattleReady(GameObject prefab)
     {
         GameObject buttons = Child(prefab, "Btns");
@@ -71,6 +79,7 @@ public static partial class Scenes
         LayerButton(prefab, Child(random, "1_1"), "StartBattleOneVsOne").AddComponent<TweenScale>();
         LayerButton(prefab, Child(random, "1_4"), "StartBattleOneVsFour").AddComponent<TweenScale>();
         LayerButton(prefab, Child(Child(buttons, "BattleFriend"), "Ready"), "StartBattle").AddComponent<TweenScale>();
+        LayerButton(prefab, Child(prefab, "Close"), "CloseBattle");
     }
 
     // A button of a layer's prefab that calls the layer's method.
@@ -91,6 +100,14 @@ public static partial class Scenes
         LayerButton(prefab, Child(prefab, "Next"), "Next");
         LayerButton(prefab, Child(prefab, "Prev"), "Prev");
         LayerButton(prefab, Child(prefab, "Close"), "Close");
+    }
+
+    // The "RequestBattlePopupLayer" prefab: its layer, an invitation's message and inviter, the OK and cancel buttons.
+    static void RequestBattlePopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.RequestBattlePopupLayer>();
+        LayerButton(prefab, Child(prefab, "BtnOk"), "Ok");
+        LayerButton(prefab, Child(prefab, "BtnCancel"), "Cancel");
     }
 
     // The "BattleWaitingRoomUI" prefab: the waiting room, inactive until a match is sought; its cancel button.

@@ -15,6 +15,8 @@ public class BattleJobTests : PlayerRun
     // Starts the Player as `--input INPUT --second-player u0002 SECOND` does.
     void StartTwo(string input, string second)
     {
+        // What tests without the Player left in the engine (a SharedData naming no server) goes first, as at a start.
+        EngineLoop.Reset();
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
         string host = Path.Combine(AppContext.BaseDirectory, "host");
@@ -26,6 +28,13 @@ public class BattleJobTests : PlayerRun
         StringWriter dump = new StringWriter();
         Player.Second.Dump(dump);
         return dump.ToString();
+    }
+
+    // The names the first player's waiting room shows, slot by slot.
+    static string[] WaitingRoom()
+    {
+        GameObject list = GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List");
+        return list == null ? new string[0] : Array.ConvertAll(list.GetComponentsInChildren<UILabel>(), n => n.text);
     }
 
     static JsonData Kept()
@@ -45,16 +54,16 @@ public class BattleJobTests : PlayerRun
         Assert.Contains("BattleTeamSelectLayer", SecondScreen());
 
         // Both look for a random battle of two: the waiting room shows them both, on both screens.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List/BattleMatchingUserInfo") != null, 20f));
+        Assert.True(Player.RunUntil(() => string.Join(",", WaitingRoom()) == "Player,Rival", 20f));
         Assert.True(Player.RunUntil(() => SecondScreen().Contains("userNameUi screen(360,640) [UILabel text=\"Player\"]"), 5f));
         Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Rival\"]", SecondScreen());
-        UILabel[] names = GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List").GetComponentsInChildren<UILabel>();
-        Assert.Equal(new[] { "Player", "Rival" }, Array.ConvertAll(names, n => n.text));
 
-        // The server keeps each user's data apart: each one's team (the fewest members first) and the spade the battle took.
-        Assert.True(Player.RunUntil(() => (int)Kept()["users"]["u0002"]["user"]["totalSpade"] == 4 && (int)Kept()["player"]["user"]["totalSpade"] == 4, 10f));
+        // The server keeps each user's data apart: each one's team (the one of fewest members: the first to ask gets 1) and the spade the battle took.
+        Assert.True(Player.RunUntil(() => Kept().ContainsKey("users") && (int)Kept()["users"]["u0002"]["user"]["totalSpade"] == 4 && (int)Kept()["player"]["user"]["totalSpade"] == 4, 10f));
         JsonData kept = Kept();
-        Assert.Equal(new[] { 1, 2 }, new[] { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] });
+        int[] teams = { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] };
+        Array.Sort(teams);
+        Assert.Equal(new[] { 1, 2 }, teams);
         Assert.Equal(new[] { "u0001", "u0002" }, new[] { (string)kept["player"]["user"]["mid"], (string)kept["users"]["u0002"]["user"]["mid"] });
 
         // Both play the same deal: the first one joins its eight pairs first, which ends the match; each result lists
@@ -66,5 +75,25 @@ public class BattleJobTests : PlayerRun
         JsonData first = Kept()["player"]["match"], second = Kept()["users"]["u0002"]["match"];
         Assert.Equal(new[] { 1, 0, 26 }, new[] { (int)first["win"], (int)first["lose"], (int)first["score"] });
         Assert.Equal(new[] { 0, 1, 6 }, new[] { (int)second["win"], (int)second["lose"], (int)second["score"] });
+    }
+
+    [Fact]
+    public void AFriendBattleInvitationCancelledInTheWaitingRoomThenAcceptedFillsIt()
+    {
+        StartTwo("battlefriend.txt", "battlefriend2.txt");
+
+        // The rank screen's row of the second player invites it: the inviter waits (with its close button), the
+        // invitee sees the invitation.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/Title/Close") != null, 40f));
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("RequestBattlePopupLayer screen"), 5f));
+        // Cancelled in the waiting room: the inviter is back on the rank screen, the invitee told so by a popup.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleWaitingRoomUI") == null, 10f));
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains(" PopupLayer screen"), 10f));
+        Assert.Null(GameObject.Find("UI Root/Battle/BattleWaitingRoomUI/List/BattleMatchingUserInfo"));
+
+        // Invited again and accepted: both waiting rooms show both, and the match starts (a spade each).
+        Assert.True(Player.RunUntil(() => string.Join(",", WaitingRoom()) == "Player,Rival", 15f));
+        Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Player\"]", SecondScreen());
+        Assert.True(Player.RunUntil(() => Kept().ContainsKey("users") && (int)Kept()["users"]["u0002"]["user"]["totalSpade"] == 4, 10f));
     }
 }

@@ -169,13 +169,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The players' match records (UserMatch) by score, highest first, numbered from 1; the user's own is
+        /// The players' match records (UserMatch) by score, highest first (then by mid), numbered from 1; the user's own is
         /// marked and answered as userMatch too.
         /// </summary>
         private JsonData Ranking(JsonData mine, JsonData result)
         {
             List<JsonData> players = Players();
-            players.Sort((a, b) => Number(b["match"]["score"]).CompareTo(Number(a["match"]["score"])));
+            players.Sort((a, b) => Number(a["match"]["score"]) != Number(b["match"]["score"]) ? Number(b["match"]["score"]).CompareTo(Number(a["match"]["score"]))
+                : string.CompareOrdinal((string)a["user"]["mid"], (string)b["user"]["mid"]));
             JsonData ranking = new JsonData();
             ranking.SetJsonType(JsonType.Array);
             for (int i = 0; i < players.Count; i++)
