@@ -39,6 +39,11 @@ public static partial class Scenes
         // The items button (the battle's options).
         LayerButton(prefab, Child(Named(prefab, "Bottom"), "Item"), "ShowItem");
         GameObject contents = Child(prefab, "Contents");
+        // The tabs of the friends, weekly and team rankings.
+        GameObject tabs = Child(Child(Child(contents, "Frame"), "Top"), "Tab");
+        LayerButton(prefab, Child(tabs, "Friends"), "SelectFriendsTab");
+        LayerButton(prefab, Child(tabs, "Weekly"), "SelectWeeklyTab");
+        LayerButton(prefab, Child(tabs, "Team"), "SelectTeamTab");
         foreach (string scroll in new[] { "FriendsScroll", "WeeklyScroll" })
             RankList(Child(contents, scroll), "Grid", "Row");
         // The team list's two grids: the scroll view takes the one of the chosen tab.

@@ -37,6 +37,14 @@ public class BattleJobTests : PlayerRun
         return list == null ? new string[0] : Array.ConvertAll(list.GetComponentsInChildren<UILabel>(), n => n.text);
     }
 
+    // The spades the server keeps for a user (-1 while it keeps none of its own).
+    static int Spades(string mid)
+    {
+        JsonData kept = Kept();
+        JsonData state = mid == "u0001" ? kept["player"] : kept.ContainsKey("users") && kept["users"].ContainsKey(mid) ? kept["users"][mid] : null;
+        return state == null ? -1 : (int)state["user"]["totalSpade"];
+    }
+
     static JsonData Kept()
     {
         return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile));
@@ -59,7 +67,7 @@ public class BattleJobTests : PlayerRun
         Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Rival\"]", SecondScreen());
 
         // The server keeps each user's data apart: each one's team (the one of fewest members: the first to ask gets 1) and the spade the battle took.
-        Assert.True(Player.RunUntil(() => Kept().ContainsKey("users") && (int)Kept()["users"]["u0002"]["user"]["totalSpade"] == 4 && (int)Kept()["player"]["user"]["totalSpade"] == 4, 10f));
+        Assert.True(Player.RunUntil(() => Spades("u0002") == 4 && Spades("u0001") == 4, 10f));
         JsonData kept = Kept();
         int[] teams = { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] };
         Array.Sort(teams);
@@ -94,6 +102,21 @@ public class BattleJobTests : PlayerRun
         // Invited again and accepted: both waiting rooms show both, and the match starts (a spade each).
         Assert.True(Player.RunUntil(() => string.Join(",", WaitingRoom()) == "Player,Rival", 15f));
         Assert.Contains("userNameUi screen(360,640) [UILabel text=\"Player\"]", SecondScreen());
-        Assert.True(Player.RunUntil(() => Kept().ContainsKey("users") && (int)Kept()["users"]["u0002"]["user"]["totalSpade"] == 4, 10f));
+        Assert.True(Player.RunUntil(() => Spades("u0002") == 4, 10f));
+    }
+
+    [Fact]
+    public void TheRankScreensWeeklyTabListsThePlayersByScore()
+    {
+        EngineLoop.Reset();
+        Start("battlerank.txt");
+
+        // The friends list first, then the weekly tab's list in its place, with the weekly reward button.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll/Grid/item_1") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1") != null, 10f));
+        Assert.Null(GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll"));
+        Assert.Equal("Player", Label("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Name"));
+        Assert.Equal("medal_1", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Rank").GetComponent<UISprite>().spriteName);
+        Assert.Equal("battle_gift_btn", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/Frame/Top/RewardBtn").GetComponent<UISprite>().spriteName);
     }
 }

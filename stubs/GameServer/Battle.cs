@@ -54,6 +54,17 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The weekly ranking tab: the players this server keeps by their score, the user's own record.
+        /// </summary>
+        [Rule("/api/match/ranking/weekly")]
+        private bool WeeklyRanking(Dictionary<string, string> param, JsonData result)
+        {
+            result["matchRankings"] = Ranking(State, result);
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return false;
+        }
+
+        /// <summary>
         /// A battle's game starts on the data's board: the match ends when a player has removed its blocks.
         /// </summary>
         [Rule("/api/match/game/start")]
