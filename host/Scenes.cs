@@ -210,6 +210,8 @@ public static partial class Scenes
         Child(Named(root, "Layers"), "DoorLayer").AddComponent<Zenletia.Game.DoorLayer>();
         // The board's first floor, laid out so the widest map (11 x 12 cells) sits in the middle of the screen.
         Child(Child(root, "BlockGrid"), "Floor1").transform.localPosition = new Vector3(-345f, 456f, 0f);
+        // The board's backdrop (its Normal look, GameManager.SetSpecialStage): the collabo event's look beside it, switched by its CollaboSetter.
+        Named(root, "Background").AddComponent<Zenletia.Collabo.CollaboSetter>();
         Child(root, "GameManager").AddComponent<Zenletia.Game.GameManager>();
     }
 
