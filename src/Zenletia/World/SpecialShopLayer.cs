@@ -8,8 +8,7 @@ namespace Zenletia.World
 	/// <summary>
 	/// The special shop: the limited sales the server offers now, one SpecialShopItem card per
 	/// page with a page mark each ("Pages/0", "Pages/1"... under the template "Pages/0", cards
-	/// under the template "Items/0"), the price of the shown sale on the buy button. Buying the
-	/// mysterious random box goes on to its spin; any other sale is bought and the shop refreshed.
+	/// under the template "Items/0"), the price of the shown sale on the buy button.
 	/// </summary>
 	public class SpecialShopLayer : LayerManager
 	{
@@ -109,44 +108,6 @@ namespace Zenletia.World
 			priceLabel.text = product.purchaseMethod == PurchaseMethod.IAP
 				? SingletonGameobject<IAP>.instance.GetPriceString(product, " ")
 				: product.salePrice.ToString();
-		}
-
-		void OnClickNext()
-		{
-			if (current + 1 < items.Count)
-				ShowPage(current + 1);
-		}
-
-		void OnClickPrev()
-		{
-			if (current > 0)
-				ShowPage(current - 1);
-		}
-
-		void OnClickBuy()
-		{
-			if (current >= sales.Count)
-				return;
-			LimitedSale sale = sales[current];
-			string message = string.Format(ScriptLocalization.Get("Text.Question.BuyItem"), sale.product.totalGoodsAmount,
-				ScriptLocalization.Get("Text.SpecialShop." + sale.product.productId + ".Name"), priceLabel.text,
-				ScriptLocalization.Get("Text.Buy.Price.Type." + (int)sale.product.purchaseMethod));
-			CoinManager.instance.BuyProduct(sale.product, message, (List<PurchaseResult> results) =>
-			{
-				if (sale.product.goodsType == GoodsType.MYSTERIOUS_RANDOMBOX && results != null && results.Count > 0)
-				{
-					SceneManager.instance.ShowLayer("MysterySpinLayer", SceneManager.HidePrevLayerType.ONE, new object[] { sale.product, results[0] });
-					return;
-				}
-				sale.userBoughtCount++;
-				if (Menu.MenuManager.instance != null)
-					Menu.MenuManager.instance.UpdateCoins();
-			});
-		}
-
-		void OnClickClose()
-		{
-			Close();
 		}
 
 		private void Close()
