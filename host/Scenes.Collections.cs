@@ -26,6 +26,8 @@ public static partial class Scenes
         Placeholder.PrefabContents["TreasureTutorialLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.TreasureTutorialLayer>(),
             "Top/Close:CloseTutorial", "Bottom/Back:BackTutorial", "Bottom/Next:NextTutorial");
         Placeholder.PrefabContents["TreasureInventoryLayer"] = prefab => LayerButtons(prefab.transform, "Body/Close:OnClickClose");
+        Placeholder.PrefabContents["IngameChestPieceLayer"] = ChestPiece;
+        Placeholder.PrefabContents["IngameChestRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<IngameChestRewardLayer>(), "Close:OnClickClose");
         Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
     }
 
@@ -119,5 +121,22 @@ public static partial class Scenes
         Named(Named(Named(prefab, "Body"), "Pets"), "Grid").AddComponent<UIGrid>();
         LayerButtons(layer, "Body/Pets/Grid/0:OnClickPet");
         Child(row, "Pet").AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
+    }
+
+    // The treasure piece found: the statue's clips (raised, arms opened, the stone shown) with the events the
+    // layer waits for, the gem panel's animator, a tap on the statue and the close button.
+    static void ChestPiece(GameObject prefab)
+    {
+        GameObject root = MadeAt(prefab, "Center/AnimationRoot");
+        root.AddComponent<AnimationEventReceiver>();
+        AnimationClip[] clips = new AnimationClip[3];
+        string[,] states = { { "Up", "ShowComplete" }, { "Open Arms", "OpenArms" }, { "Done", "ScreenCoverComplete" } };
+        for (int i = 0; i < clips.Length; i++)
+            clips[i] = new AnimationClip { name = states[i, 0], events = new[] { new AnimationEvent { time = 0.5f, functionName = "AnimationTrigger", stringParameter = states[i, 1] } } };
+        root.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
+        GameObject panel = MadeAt(prefab, "Center/GemPanel");
+        panel.AddComponent<AnimationEventReceiver>();
+        panel.AddComponent<Animator>();
+        LayerButtons(prefab.AddComponent<IngameChestPieceLayer>(), "Center/AnimationRoot/Statue:OnClickStatue", "Center/Close:OnClickClose");
     }
 }

@@ -319,5 +319,74 @@ namespace GameServer
             result["purchaseResults"] = results;
             return true;
         }
+
+        /// <summary>
+        /// A stage whose data names a treasure box deals its treasure blocks: the start says the box,
+        /// kept until the game's save.
+        /// </summary>
+        [Rule("/api/game/start")]
+        private bool TreasureGameStart(Dictionary<string, string> param, JsonData result)
+        {
+            string stage = param.ContainsKey("stageNum") ? param["stageNum"] : "";
+            JsonData box = Data["stages"].ContainsKey(stage) && Data["stages"][stage].ContainsKey("treasureBox") ? Data["stages"][stage]["treasureBox"] : null;
+            if (box == null)
+            {
+                return false;
+            }
+            result["gameStartResult"]["treasureBoxType"] = box["boxType"];
+            State["treasureGame"] = stage;
+            return true;
+        }
+
+        /// <summary>
+        /// A cleared treasure stage removed its treasure blocks: the box's treasure gains a piece (a
+        /// level when the pieces reach its level's count in the book) and the opened chest gives the
+        /// box's reward.
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool TreasureGameSave(Dictionary<string, string> param, JsonData result)
+        {
+            string stage = param["stageNum"];
+            if (!State.ContainsKey("treasureGame") || State["treasureGame"] == null || (string)State["treasureGame"] != stage)
+            {
+                return false;
+            }
+            State["treasureGame"] = null;
+            if (param["cleared"].ToLower() != "true")
+            {
+                return true;
+            }
+            JsonData box = Data["stages"][stage]["treasureBox"];
+            string id = (string)box["treasureId"];
+            JsonData effects = CollectionElement(Data["calls"]["/api/treasure/book"]["reply"]["treasureBook"], "id", id)["effects"];
+            JsonData owned = CollectionElement(State["user"]["ownTreasures"], "treasureId", id);
+            int levelPiece = (int)CollectionElement(effects, "level", owned["level"].ToString())["piece"];
+            owned["piece"] = (int)owned["piece"] + 1;
+            bool upgrade = (int)owned["piece"] >= levelPiece && (int)owned["level"] < effects.Count;
+            if (upgrade)
+            {
+                owned["level"] = (int)owned["level"] + 1;
+                owned["piece"] = 0;
+            }
+            JsonData next = CollectionElement(effects, "level", owned["level"].ToString());
+            owned["nextLevel"] = Math.Min((int)owned["level"] + 1, effects.Count);
+            owned["nextRemainPiece"] = (int)next["piece"] - (int)owned["piece"];
+            Change(box["reward"]["goodsType"].ToString(), (int)Number(box["reward"]["amount"]));
+            JsonData piece = new JsonData();
+            piece["treasureId"] = id;
+            piece["type"] = box["type"];
+            piece["boxType"] = box["boxType"];
+            piece["level"] = owned["level"];
+            piece["nextLevel"] = owned["nextLevel"];
+            piece["levelUpgrade"] = upgrade;
+            piece["piece"] = owned["piece"];
+            piece["nextRemainPiece"] = owned["nextRemainPiece"];
+            piece["oldLevelMaxPiece"] = levelPiece;
+            piece["openTreasureBox"] = false;
+            piece["rewardGood"] = Copy(box["reward"]);
+            piece["rewardPet"] = -1;
+            result["gameResult"]["treasurePieceResult"] = piece;
+            return true;
+        }
     }
 }
