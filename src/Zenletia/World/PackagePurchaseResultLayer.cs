@@ -8,7 +8,7 @@ namespace Zenletia.World
 {
 	/// <summary>
 	/// What a package purchase brought: the goods and pets of the purchase results in the reward
-	/// slots. Opened with { List&lt;PurchaseResult&gt;, onClose }; OK closes it and runs onClose.
+	/// slots. Opened with { List&lt;PurchaseResult&gt;, onClose }.
 	/// </summary>
 	public class PackagePurchaseResultLayer : LayerManager
 	{
@@ -48,11 +48,6 @@ namespace Zenletia.World
 		protected override void GetRefObject()
 		{
 			rewardList = transform.Find("Body/Rewards").GetComponent<ItemInfoListUI>();
-		}
-
-		void OnClickOk()
-		{
-			SceneManager.instance.HideLayer(onClose);
 		}
 	}
 }

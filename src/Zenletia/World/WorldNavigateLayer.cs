@@ -90,11 +90,6 @@ namespace Zenletia.World
 			Close();
 		}
 
-		void OnClickClose()
-		{
-			Close();
-		}
-
 		private void Close()
 		{
 			if (OnClose != null)
