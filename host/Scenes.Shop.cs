@@ -44,6 +44,8 @@ public static partial class Scenes
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<WorldClearEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["LoginEventLayer"] = prefab =>
             ButtonTo(Child(prefab, "Ok"), prefab.AddComponent<LoginEventLayer>().gameObject, "Close");
+        // The star collection reward's OK.
+        Placeholder.PrefabContents["StarCollectionRewardLayer"] = prefab => ButtonTo(Child(prefab, "Ok"), prefab, "OnClickOk");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
         // The dormant friends' cumulative wake-up event: its close button.

@@ -25,10 +25,11 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Item/1/Item2", "SelectItem2");
             LayerButton(prefab, "Body/Item/3/Item1", "SelectItem1");
         };
-        // The ready screen: its four item switches, each a button.
+        // The ready screen: its four item switches, each a button, and Close (back to the stage info).
         Placeholder.PrefabContents["StageReady_Layer"] = prefab =>
         {
             prefab.AddComponent<Zenletia.World.StageReadyLayer>();
+            LayerButton(prefab, "Close", "OnClickClose");
             for (int i = 1; i <= 4; i++)
             {
                 GameObject item = prefab.transform.Find("Top/Item/Item" + i).gameObject;

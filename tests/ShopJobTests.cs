@@ -171,6 +171,7 @@ public class ShopJobTests : PlayerRun
         Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
         // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));
     }
 
     [Fact]
@@ -185,7 +186,9 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PostLayer/Top/Count") == "3", 3f));
         // Hearts full: the popup, and the heart post stays on the server.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MaxHeartPopupLayer") != null, 3f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SocialPostInfo_Layer") != null, 5f));
+        // The mailbox's close button closes it; opened again, the key request.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PostLayer") == null, 4f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SocialPostInfo_Layer") != null, 8f));
         JsonData posts = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["posts"];
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
