@@ -37,9 +37,7 @@ public static partial class Scenes
         foreach (string button in buttons)
         {
             string[] parts = button.Split(':');
-            GameObject go = MadeAt(owner.gameObject, parts[0]);
-            Button(go, parts[1], new Vector3(100f, 100f, 0f));
-            go.GetComponent<UIButtonMessage>().target = owner.gameObject;
+            Button(MadeAt(owner.gameObject, parts[0]), parts[1], new Vector3(100f, 100f, 0f), owner.gameObject);
         }
     }
 

@@ -85,9 +85,7 @@ public static partial class Scenes
     {
         GameObject go = Child(parent, name);
         go.transform.localPosition = position;
-        Button(go, functionName, size);
-        go.GetComponent<UIButtonMessage>().target = prefab;
-        return go;
+        return Button(go, functionName, size, prefab);
     }
 
     // A side button: its WorldMenuBase (with the collider, button and scale tween it requires), its remaining

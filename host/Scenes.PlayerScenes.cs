@@ -32,9 +32,7 @@ public static partial class Scenes
         ui.bundleEntityReferenceUI.gameObject.AddComponent<BoxCollider>().size = new Vector3(600f, 60f, 0f);
         foreach (string method in new[] { "OnLoadAll", "OnUnloadAll", "OnCheckLoadTime" })
         {
-            GameObject button = Child(list, method.Substring(2));
-            Button(button, method, new Vector3(200f, 80f, 0f));
-            button.GetComponent<UIButtonMessage>().target = list;
+            Button(Child(list, method.Substring(2)), method, new Vector3(200f, 80f, 0f), list);
         }
     }
 

@@ -70,9 +70,7 @@ public static partial class Scenes
     // A button whose click sends its message to another object (the layer or row that owns it).
     static GameObject ButtonTo(GameObject go, GameObject receiver, string functionName)
     {
-        Button(go, functionName, new Vector3(120f, 60f, 0f));
-        go.GetComponent<UIButtonMessage>().target = receiver;
-        return go;
+        return Button(go, functionName, new Vector3(120f, 60f, 0f), receiver);
     }
 
     // The shop: its tabs (the layer makes them radio buttons), its close button and the product lists of the body,

@@ -30,13 +30,7 @@ public static partial class Scenes
     // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
     static GameObject SocialButton(GameObject layer, string path, string functionName)
     {
-        GameObject go = SocialPath(layer, path);
-        go.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 0f);
-        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-        Object.DestroyImmediate(message.target);
-        message.target = layer;
-        message.functionName = functionName;
-        return go;
+        return Button(SocialPath(layer, path), functionName, new Vector3(100f, 60f, 0f), layer);
     }
 
     // The object at the path under root, made where the prefab does not hold it yet.

@@ -159,13 +159,7 @@ public static partial class Scenes
     // A button of a layer's prefab at path: its area, and the message a click sends to the layer.
     static GameObject LayerButton(GameObject layer, string path, string functionName)
     {
-        GameObject go = layer.transform.Find(path).gameObject;
-        go.AddComponent<BoxCollider>().size = new Vector3(160f, 80f, 0f);
-        UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-        Object.DestroyImmediate(message.target);
-        message.target = layer;
-        message.functionName = functionName;
-        return go;
+        return Button(layer.transform.Find(path).gameObject, functionName, new Vector3(160f, 80f, 0f), layer);
     }
 
     // Tutorial: the UI root with the TutorialManager and its practice boards under "Type", one for the basic

@@ -75,14 +75,16 @@ public static partial class Scenes
         return null;
     }
 
-    // A button as a designer sets one up: its area, and the message a click sends to the object itself.
-    static void Button(GameObject go, string functionName, Vector3 size)
+    // A button as a designer sets one up: its area, and the message a click sends to the target (a layer,
+    // row or menu that owns it), or to the object itself.
+    static GameObject Button(GameObject go, string functionName, Vector3 size, GameObject target = null)
     {
         go.AddComponent<BoxCollider>().size = size;
         UIButtonMessage message = go.AddComponent<UIButtonMessage>();
         Object.DestroyImmediate(message.target);
-        message.target = null;
+        message.target = target;
         message.functionName = functionName;
+        return go;
     }
 
     // The boot scene: CI with its logo Animator and line, the MainController, and the objects that live
