@@ -151,6 +151,15 @@ namespace GameServer
                     scores.Add(new KeyValuePair<string, int>(mid, (int)Number(friend["stars"])));
                 }
             }
+            result["starRanking"] = Rankings(scores);
+            return false;
+        }
+
+        /// <summary>
+        /// Rankings of the players' scores (mid, score): the best first, equal scores sharing a rank, the player's own marked.
+        /// </summary>
+        private JsonData Rankings(List<KeyValuePair<string, int>> scores)
+        {
             scores.Sort((a, b) => b.Value.CompareTo(a.Value));
             JsonData rankings = new JsonData();
             rankings.SetJsonType(JsonType.Array);
@@ -159,13 +168,12 @@ namespace GameServer
                 JsonData ranking = new JsonData();
                 ranking["rank"] = i > 0 && scores[i].Value == scores[i - 1].Value ? (int)rankings[i - 1]["rank"] : i + 1;
                 ranking["score"] = scores[i].Value;
-                ranking["mine"] = i == scores.FindIndex(s => s.Key == (string)State["user"]["mid"]);
+                ranking["mine"] = scores[i].Key == (string)State["user"]["mid"];
                 ranking["petCode"] = -1;
                 ranking["gameFriend"] = GameFriend(scores[i].Key);
                 rankings.Add(ranking);
             }
-            result["starRanking"] = rankings;
-            return false;
+            return rankings;
         }
 
         /// <summary>
@@ -187,20 +195,7 @@ namespace GameServer
                     scores.Add(new KeyValuePair<string, int>((string)friend["mid"], (int)Number(friend["stageScores"][param["stageNum"]])));
                 }
             }
-            scores.Sort((a, b) => b.Value.CompareTo(a.Value));
-            JsonData rankings = new JsonData();
-            rankings.SetJsonType(JsonType.Array);
-            for (int i = 0; i < scores.Count; i++)
-            {
-                JsonData ranking = new JsonData();
-                ranking["rank"] = i > 0 && scores[i].Value == scores[i - 1].Value ? (int)rankings[i - 1]["rank"] : i + 1;
-                ranking["score"] = scores[i].Value;
-                ranking["mine"] = false;
-                ranking["petCode"] = -1;
-                ranking["gameFriend"] = GameFriend(scores[i].Key);
-                rankings.Add(ranking);
-            }
-            result["stageStatus"]["friendRankings"] = rankings;
+            result["stageStatus"]["friendRankings"] = Rankings(scores);
             return false;
         }
 
