@@ -16,6 +16,11 @@ public static partial class Scenes
         Placeholder.PrefabContents["RequestBattlePopupLayer"] = RequestBattlePopup;
         // A player's slot in the waiting room: BattleWaitingRoomUI adds its BattleMatchingUserInfo itself.
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
+        Placeholder.PrefabContents["WeeklyRewardLayer"] = WeeklyReward;
+        // The team battle's info: its layer and its close button.
+        Placeholder.PrefabContents["BattleTeamInfoLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamInfoLayer>().gameObject, Child(prefab, "Close"), "Close");
+        // A row of the weekly rewards (WeeklyRewardLayer fills it in).
+        Placeholder.PrefabContents["WeeklyRewardItem"] = prefab => prefab.AddComponent<WeeklyRewardItem>();
     }
 
     // Battle: the UI root with the coins and the lobby (BattleUIManager), which loads the rank screen and the
@@ -49,9 +54,13 @@ public static partial class Scenes
         // The team list's two grids: the scroll view takes the one of the chosen tab.
         GameObject team = Child(contents, "TeamScroll");
         RankList(team, "MyTeamGrid", "BattleUserInfo");
-        GameObject top = Child(team, "TopTeamGrid");
-        top.AddComponent<UIGrid>().maxPerLine = 1;
-        Child(top, "BattleTeamUserInfo").AddComponent<GridItemBase>();
+        RankGrid<BattleTeamRankingItem>(team, "TopTeamGrid", "BattleTeamUserInfo");
+        // The team tab's tabs of the user's team and of the top teams.
+        GameObject teamTabs = Child(Named(Named(contents, "Frame"), "Top"), "TeamTab");
+        LayerButton(prefab, Child(teamTabs, "MyTeam"), "SelectMyTeamTab");
+        LayerButton(prefab, Child(teamTabs, "TopTeam"), "SelectTopTeamTab");
+        // The reward button, whose message the chosen tab sets (the weekly or the team rewards).
+        LayerButton(prefab, Child(Named(Named(contents, "Frame"), "Top"), "RewardBtn"), "ShowWeeklyReward").AddComponent<UISprite>();
         prefab.SetActive(false);
     }
 
@@ -63,15 +72,21 @@ public static partial class Scenes
         EndlessScrollView view = scroll.AddComponent<EndlessScrollView>();
         if (view.grid != null) Object.DestroyImmediate(view.grid.gameObject);
         if (view.item_origin != null) Object.DestroyImmediate(view.item_origin.gameObject);
-        GameObject grid = Child(scroll, gridName);
-        view.grid = grid.AddComponent<UIGrid>();
-        view.grid.maxPerLine = 1;
-        view.grid.cellWidth = 600f;
-        view.grid.cellHeight = 120f;
-        GameObject row = Child(grid, rowName);
-        view.item_origin = row.AddComponent<BattleRankingItem>();
+        view.item_origin = RankGrid<BattleRankingItem>(scroll, gridName, rowName);
+        view.grid = view.item_origin.transform.parent.GetComponent<UIGrid>();
         // The row's invite button.
-        LayerButton(row, Child(row, "Invite"), "InviteBattle");
+        LayerButton(view.item_origin.gameObject, Child(view.item_origin.gameObject, "Invite"), "InviteBattle");
+    }
+
+    // A rank list's grid of one row a line and its first row, of the given row class.
+    static T RankGrid<T>(GameObject scroll, string gridName, string rowName) where T : GridItemBase
+    {
+        GameObject grid = Child(scroll, gridName);
+        UIGrid layout = grid.AddComponent<UIGrid>();
+        layout.maxPerLine = 1;
+        layout.cellWidth = 600f;
+        layout.cellHeight = 120f;
+        return Child(grid, rowName).AddComponent<T>();
     }
 
     // The "BattleReadyLayer" prefab (the game's LayerManagerFactory adds its BattleOptionUI): the buttons of a
@@ -123,5 +138,12 @@ public static partial class Scenes
         Button(close, "CancelInvitationBattle", new Vector3(80f, 80f, 0f));
         close.GetComponent<UIButtonMessage>().target = prefab;
         prefab.SetActive(false);
+    }
+
+    // The "WeeklyRewardLayer" prefab: its layer (its rows go under Body/Reward) and its close button.
+    static void WeeklyReward(GameObject prefab)
+    {
+        prefab.AddComponent<WeeklyRewardLayer>();
+        LayerButton(prefab, Child(prefab, "Close"), "Close");
     }
 }

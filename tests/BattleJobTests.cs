@@ -106,17 +106,34 @@ public class BattleJobTests : PlayerRun
     }
 
     [Fact]
-    public void TheRankScreensWeeklyTabListsThePlayersByScore()
+    public void TheRankScreensWeeklyAndTeamTabsListThePlayersAndTeamsByScore()
     {
-        EngineLoop.Reset();
-        Start("battlerank.txt");
+        // Another player the server keeps, of team 2 with 30 points (the user is put in team 1, of the fewest).
+        JsonData rival = JsonMapper.ToObject("{\"user\":{\"mid\":\"u0002\",\"displayName\":\"Rival\",\"displayNickName\":\"Rival\",\"pictureUrl\":\"\"},"
+            + "\"match\":{\"level\":1,\"matchGrade\":1,\"exp\":0,\"win\":3,\"lose\":0,\"score\":30},\"battleTeam\":{\"id\":2,\"battleTeamType\":0,\"needCreationEffect\":false}}");
+        Start("battlerank.txt", "users|u0002", rival);
+        const string rank = "UI Root/Battle/BattleRankUI/Contents/";
 
-        // The friends list first, then the weekly tab's list in its place, with the weekly reward button.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll/Grid/item_1") != null, 30f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1") != null, 10f));
-        Assert.Null(GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll"));
-        Assert.Equal("Player", Label("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Name"));
-        Assert.Equal("medal_1", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Rank").GetComponent<UISprite>().spriteName);
-        Assert.Equal("battle_gift_btn", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/Frame/Top/RewardBtn").GetComponent<UISprite>().spriteName);
+        // The friends list first, then the weekly tab's list in its place, by score, with the weekly reward button.
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "FriendsScroll/Grid/item_1") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "WeeklyScroll/Grid/item_1") != null, 10f));
+        Assert.Null(GameObject.Find(rank + "FriendsScroll"));
+        Assert.Equal("Rival", Label(rank + "WeeklyScroll/Grid/item_1/Name"));
+        Assert.Equal("Player", Label(rank + "WeeklyScroll/Grid/item_2/Name"));
+        Assert.Equal("medal_1", GameObject.Find(rank + "WeeklyScroll/Grid/item_1/Rank").GetComponent<UISprite>().spriteName);
+        Assert.Equal("battle_gift_btn", GameObject.Find(rank + "Frame/Top/RewardBtn").GetComponent<UISprite>().spriteName);
+
+        // The reward button: the weekly rewards by place.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WeeklyRewardLayer/Body/Reward/WeeklyRewardItem2") != null, 5f));
+        Assert.Equal("2~3", Label("UI Root/Layers/WeeklyRewardLayer/Body/Reward/WeeklyRewardItem1/Body/Rank/Text"));
+
+        // The team tab: the user's team holds only the user; the top teams: Rival's first, with its 30 points.
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_1") != null, 8f));
+        Assert.Equal("Player", Label(rank + "TeamScroll/MyTeamGrid/item_1/Name"));
+        Assert.False(GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_2")?.activeInHierarchy ?? false);
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_2") != null, 5f));
+        Assert.Equal(new[] { "Rival", "30", "Player", "0" }, new[] { Label(rank + "TeamScroll/TopTeamGrid/item_1/No1"),
+            Label(rank + "TeamScroll/TopTeamGrid/item_1/Score"), Label(rank + "TeamScroll/TopTeamGrid/item_2/No1"), Label(rank + "TeamScroll/TopTeamGrid/item_2/Score") });
+        Assert.Equal("battle_team_mark_0_2", GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_1/Team").GetComponent<UISprite>().spriteName);
     }
 }

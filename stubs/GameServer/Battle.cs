@@ -65,6 +65,64 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The my team tab: the players of the user's team by their score, the user's own record.
+        /// </summary>
+        [Rule("/api/match/ranking/team/my")]
+        private bool MyTeamRanking(Dictionary<string, string> param, JsonData result)
+        {
+            result["matchRankings"] = Ranking(State, result, Team(State));
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return false;
+        }
+
+        /// <summary>
+        /// The top team tab: the teams that have players, by the sum of their players' scores (then by number), each
+        /// with its best player.
+        /// </summary>
+        [Rule("/api/match/ranking/team/top")]
+        private bool TopTeamRanking(Dictionary<string, string> param, JsonData result)
+        {
+            List<int> teams = new List<int>();
+            Dictionary<int, int> scores = new Dictionary<int, int>();
+            foreach (JsonData player in Players())
+            {
+                int team = Team(player);
+                if (team == 0) continue;
+                if (!scores.ContainsKey(team))
+                {
+                    teams.Add(team);
+                    scores[team] = 0;
+                }
+                scores[team] += (int)player["match"]["score"];
+            }
+            teams.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : a.CompareTo(b));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            for (int i = 0; i < teams.Count; i++)
+            {
+                JsonData row = new JsonData();
+                row["ranking"] = i + 1;
+                row["score"] = scores[teams[i]];
+                row["battleTeam"] = new JsonData();
+                row["battleTeam"]["id"] = teams[i];
+                row["battleTeam"]["battleTeamType"] = 0;
+                row["no1Ranker"] = Ranking(null, new JsonData(), teams[i])[0]["matchRanking"];
+                rankings.Add(row);
+            }
+            result["matchTeamRankings"] = rankings;
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return false;
+        }
+
+        /// <summary>
+        /// The number of a player's team (0 without one).
+        /// </summary>
+        private static int Team(JsonData player)
+        {
+            return player.ContainsKey("battleTeam") && player["battleTeam"] != null ? (int)player["battleTeam"]["id"] : 0;
+        }
+
+        /// <summary>
         /// A battle's game starts on the data's board: the match ends when a player has removed its blocks.
         /// </summary>
         [Rule("/api/match/game/start")]
@@ -181,11 +239,11 @@ namespace GameServer
 
         /// <summary>
         /// The players' match records (UserMatch) by score, highest first (then by mid), numbered from 1; the user's own is
-        /// marked and answered as userMatch too.
+        /// marked and answered as userMatch too. With a team number, only that team's players.
         /// </summary>
-        private JsonData Ranking(JsonData mine, JsonData result)
+        private JsonData Ranking(JsonData mine, JsonData result, int team = 0)
         {
-            List<JsonData> players = Players();
+            List<JsonData> players = Players().FindAll(p => team == 0 || Team(p) == team);
             players.Sort((a, b) => Number(a["match"]["score"]) != Number(b["match"]["score"]) ? Number(b["match"]["score"]).CompareTo(Number(a["match"]["score"]))
                 : string.CompareOrdinal((string)a["user"]["mid"], (string)b["user"]["mid"]));
             JsonData ranking = new JsonData();
