@@ -17,6 +17,9 @@ public static partial class Scenes
         // A player's slot in the waiting room: BattleWaitingRoomUI adds its BattleMatchingUserInfo itself.
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
         Placeholder.PrefabContents["WeeklyRewardLayer"] = WeeklyReward;
+        Placeholder.PrefabContents["BattleRankingRewardLayer"] = LastWeekRanking;
+        // Last week's battle reward: its layer, two reward slots (Reward/1, Reward/2) and its OK button.
+        Placeholder.PrefabContents["BattleRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOK");
         // The team battle's info: its layer and its close button.
         Placeholder.PrefabContents["BattleTeamInfoLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamInfoLayer>().gameObject, Child(prefab, "Close"), "Close");
         // A row of the weekly rewards (WeeklyRewardLayer fills it in).
@@ -145,5 +148,20 @@ public static partial class Scenes
     {
         prefab.AddComponent<WeeklyRewardLayer>();
         LayerButton(prefab, Child(prefab, "Close"), "Close");
+    }
+
+    // The "BattleRankingRewardLayer" prefab (the game's LayerManagerFactory adds its layer): the user's banner, the list
+    // of last week's top players laid out one row a line, and its OK button.
+    static void LastWeekRanking(GameObject prefab)
+    {
+        Child(prefab, "Banner").AddComponent<Zenletia.UserProfileUI>();
+        GameObject list = Child(prefab, "List");
+        list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 700f);
+        EndlessScrollView view = list.AddComponent<EndlessScrollView>();
+        if (view.grid != null) Object.DestroyImmediate(view.grid.gameObject);
+        if (view.item_origin != null) Object.DestroyImmediate(view.item_origin.gameObject);
+        view.item_origin = RankGrid<BattleLastRankingItem>(list, "Grid", "Row");
+        view.grid = view.item_origin.transform.parent.GetComponent<UIGrid>();
+        LayerButton(prefab, Child(prefab, "OK"), "OnOK");
     }
 }

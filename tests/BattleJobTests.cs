@@ -136,4 +136,31 @@ public class BattleJobTests : PlayerRun
             Label(rank + "TeamScroll/TopTeamGrid/item_1/Score"), Label(rank + "TeamScroll/TopTeamGrid/item_2/No1"), Label(rank + "TeamScroll/TopTeamGrid/item_2/Score") });
         Assert.Equal("battle_team_mark_0_2", GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_1/Team").GetComponent<UISprite>().spriteName);
     }
+
+    [Fact]
+    public void LastWeeksBattleRankingShowsOnTheWorldAndItsRewardReachesTheGoods()
+    {
+        // The server keeps the player's place of last week: second, whose reward is 3000 coins.
+        Start("battlereward.txt", "player|lastWeekMatch", JsonMapper.ToObject("{\"ranking\":2,\"score\":40,\"level\":2,\"matchGrade\":1}"));
+        int coins = (int)base.Kept()["user"]["totalCoin"];
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardLayer") != null, 21f), Screen());
+        Assert.Equal("2nd", Label("UI Root/Layers/BattleRankingRewardLayer/Banner/Rank"));
+        Assert.Equal("Lv.2", Label("UI Root/Layers/BattleRankingRewardLayer/Banner/Level/Text"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1") != null, 1f));
+        Assert.Equal(new[] { "Player", "40" }, new[] { Label("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1/Name"),
+            Label("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1/Score") });
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardPopup") != null, 3f), Screen());
+        Assert.Equal("x3000", Label("UI Root/Layers/BattleRankingRewardPopup/Reward/1/Amount"));
+        Assert.Equal(coins + 3000, (int)base.Kept()["user"]["totalCoin"]);
+        Assert.Null(base.Kept()["lastWeekMatch"]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardPopup") == null, 3f));
+    }
+
+    static string Screen()
+    {
+        StringWriter dump = new StringWriter();
+        Player.Dump(dump);
+        return dump.ToString();
+    }
 }

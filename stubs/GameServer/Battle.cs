@@ -115,6 +115,62 @@ namespace GameServer
         }
 
         /// <summary>
+        /// Last week's battle ranking, once after the week ends: a player's state keeps its last week's record
+        /// (lastWeekMatch: its place, score, level and grade) until the World's call gives it the weekly reward of
+        /// its place (the reward table of /api/match/reward/weekly), answered as lastMatchRanking with the players'
+        /// last week's records by place (lastMatchTopRankings).
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LastWeekMatchRanking(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("lastWeekMatch") || State["lastWeekMatch"] == null)
+            {
+                return false;
+            }
+            List<JsonData> players = Players().FindAll(p => p.ContainsKey("lastWeekMatch") && p["lastWeekMatch"] != null);
+            players.Sort((a, b) => ((int)a["lastWeekMatch"]["ranking"]).CompareTo((int)b["lastWeekMatch"]["ranking"]));
+            JsonData top = new JsonData();
+            top.SetJsonType(JsonType.Array);
+            foreach (JsonData player in players)
+            {
+                top.Add(LastWeekRow(player));
+            }
+            JsonData mine = LastWeekRow(State);
+            mine["level"] = State["lastWeekMatch"]["level"];
+            mine["matchGrade"] = State["lastWeekMatch"]["matchGrade"];
+            foreach (JsonData goods in mine["goodsList"])
+            {
+                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            }
+            State["lastWeekMatch"] = null;
+            result["lastMatchRanking"] = mine;
+            result["lastMatchTopRankings"] = top;
+            return true;
+        }
+
+        /// <summary>
+        /// A player's row of last week's ranking: its place, score and profile, and the weekly reward of its place.
+        /// </summary>
+        private JsonData LastWeekRow(JsonData state)
+        {
+            int ranking = (int)state["lastWeekMatch"]["ranking"];
+            JsonData row = RankingRow(state, ranking, (int)state["lastWeekMatch"]["score"]);
+            row["goodsList"] = new JsonData();
+            row["goodsList"].SetJsonType(JsonType.Array);
+            row["rewardPets"] = new JsonData();
+            row["rewardPets"].SetJsonType(JsonType.Array);
+            foreach (JsonData reward in Data["calls"]["/api/match/reward/weekly"]["reply"]["matchRewards"])
+            {
+                if ((int)reward["min"] <= ranking && ranking <= (int)reward["max"])
+                {
+                    row["goodsList"] = Copy(reward["rewards"]);
+                    row["rewardPets"] = Copy(reward["rewardPets"]);
+                }
+            }
+            return row;
+        }
+
+        /// <summary>
         /// The number of a player's team (0 without one).
         /// </summary>
         private static int Team(JsonData player)
