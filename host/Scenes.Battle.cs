@@ -18,6 +18,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
         Placeholder.PrefabContents["WeeklyRewardLayer"] = WeeklyReward;
         Placeholder.PrefabContents["BattleRankingRewardLayer"] = LastWeekRanking;
+        // Last week's team ranking and its rewards: each layer and its OK button.
+        Placeholder.PrefabContents["BattleTeamRankingRewardLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamRankingRewardLayer>().gameObject, Child(prefab, "OK"), "OnOKClicked");
+        Placeholder.PrefabContents["BattleTeamRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleTeamRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOkClicked");
         // Last week's battle reward: its layer, two reward slots (Reward/1, Reward/2) and its OK button.
         Placeholder.PrefabContents["BattleRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOK");
         // The team battle's info: its layer and its close button.

@@ -140,9 +140,10 @@ public class BattleJobTests : PlayerRun
     [Fact]
     public void LastWeeksBattleRankingShowsOnTheWorldAndItsRewardReachesTheGoods()
     {
-        // The server keeps the player's place of last week: second, whose reward is 3000 coins.
-        Start("battlereward.txt", "player|lastWeekMatch", JsonMapper.ToObject("{\"ranking\":2,\"score\":40,\"level\":2,\"matchGrade\":1}"));
-        int coins = (int)base.Kept()["user"]["totalCoin"];
+        // The server keeps the player's place of last week: second, whose reward is 3000 coins, in team 3 (the first
+        // team, whose reward is 3 diamonds; the player first in it: 500 coins).
+        Start("battlereward.txt", "player|lastWeekMatch", JsonMapper.ToObject("{\"ranking\":2,\"score\":40,\"level\":2,\"matchGrade\":1,\"battleTeam\":{\"id\":3,\"battleTeamType\":0}}"));
+        int coins = (int)base.Kept()["user"]["totalCoin"], diamonds = (int)base.Kept()["user"]["totalDiamond"];
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardLayer") != null, 21f), Screen());
         Assert.Equal("2nd", Label("UI Root/Layers/BattleRankingRewardLayer/Banner/Rank"));
@@ -152,9 +153,15 @@ public class BattleJobTests : PlayerRun
             Label("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1/Score") });
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardPopup") != null, 3f), Screen());
         Assert.Equal("x3000", Label("UI Root/Layers/BattleRankingRewardPopup/Reward/1/Amount"));
-        Assert.Equal(coins + 3000, (int)base.Kept()["user"]["totalCoin"]);
+        Assert.Equal(coins + 3500, (int)base.Kept()["user"]["totalCoin"]);
         Assert.Null(base.Kept()["lastWeekMatch"]);
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardPopup") == null, 3f));
+        Assert.Equal(diamonds + 3, (int)base.Kept()["user"]["totalDiamond"]);
+
+        // Then last week's team ranking: the player's team mark, and its reward.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardLayer") != null, 5f), Screen());
+        Assert.Equal("battle_team_mark_0_3", GameObject.Find("UI Root/Layers/BattleTeamRankingRewardLayer").GetComponent<Zenletia.Battle.BattleTeamRankingRewardLayer>().teamMarkUi.spriteName);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardPopup") != null, 3f), Screen());
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardPopup") == null, 3f), Screen());
     }
 
     static string Screen()

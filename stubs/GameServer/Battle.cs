@@ -116,7 +116,7 @@ namespace GameServer
 
         /// <summary>
         /// Last week's battle ranking, once after the week ends: a player's state keeps its last week's record
-        /// (lastWeekMatch: its place, score, level and grade) until the World's call gives it the weekly reward of
+        /// (lastWeekMatch: its place, score, level and grade, and its team if it had one) until the World's call gives it the weekly reward of
         /// its place (the reward table of /api/match/reward/weekly), answered as lastMatchRanking with the players'
         /// last week's records by place (lastMatchTopRankings).
         /// </summary>
@@ -142,10 +142,75 @@ namespace GameServer
             {
                 Change(goods["goodsType"].ToString(), (int)goods["amount"]);
             }
+            if (Team(State["lastWeekMatch"]) != 0)
+            {
+                LastWeekTeamRanking(players, result);
+            }
             State["lastWeekMatch"] = null;
             result["lastMatchRanking"] = mine;
             result["lastMatchTopRankings"] = top;
             return true;
+        }
+
+        /// <summary>
+        /// Last week's team ranking (with the team of the user's last week's record): the teams of the players' last
+        /// week's records by the sum of their scores
+        /// (then by number), each with the team reward of its place (battle.teamRewards); the user's record in its
+        /// team (its place among its team's players, with the reward of that place, battle.teamRankerRewards) as
+        /// lastMatchTeamRanking. The user's team reward and its place's reward reach its goods.
+        /// </summary>
+        private void LastWeekTeamRanking(List<JsonData> players, JsonData result)
+        {
+            List<int> teams = new List<int>();
+            Dictionary<int, int> scores = new Dictionary<int, int>();
+            foreach (JsonData player in players)
+            {
+                int team = Team(player["lastWeekMatch"]);
+                if (team == 0) continue;
+                if (!scores.ContainsKey(team))
+                {
+                    teams.Add(team);
+                    scores[team] = 0;
+                }
+                scores[team] += (int)player["lastWeekMatch"]["score"];
+            }
+            teams.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : a.CompareTo(b));
+            JsonData rewards = Data["battle"]["teamRewards"];
+            JsonData top = new JsonData();
+            top.SetJsonType(JsonType.Array);
+            for (int i = 0; i < teams.Count; i++)
+            {
+                JsonData row = new JsonData();
+                row["ranking"] = i + 1;
+                row["score"] = scores[teams[i]];
+                row["battleTeam"] = new JsonData();
+                row["battleTeam"]["id"] = teams[i];
+                row["battleTeam"]["battleTeamType"] = 0;
+                row["goodsList"] = i < rewards.Count ? Copy(rewards[i]) : JsonMapper.ToObject("[]");
+                row["rewardPets"] = JsonMapper.ToObject("[]");
+                if (teams[i] == Team(State["lastWeekMatch"]))
+                {
+                    foreach (JsonData goods in row["goodsList"])
+                    {
+                        Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                    }
+                }
+                top.Add(row);
+            }
+            int score = (int)State["lastWeekMatch"]["score"];
+            JsonData mine = new JsonData();
+            mine["ranking"] = 1 + players.FindAll(p => Team(p["lastWeekMatch"]) == Team(State["lastWeekMatch"]) && (int)p["lastWeekMatch"]["score"] > score).Count;
+            mine["score"] = score;
+            mine["battleTeam"] = Copy(State["lastWeekMatch"]["battleTeam"]);
+            JsonData rankerRewards = Data["battle"]["teamRankerRewards"];
+            mine["goodsList"] = (int)mine["ranking"] <= rankerRewards.Count ? Copy(rankerRewards[(int)mine["ranking"] - 1]) : JsonMapper.ToObject("[]");
+            mine["rewardPets"] = JsonMapper.ToObject("[]");
+            foreach (JsonData goods in mine["goodsList"])
+            {
+                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            }
+            result["lastMatchTeamRanking"] = mine;
+            result["lastMatchTeamTopRankings"] = top;
         }
 
         /// <summary>
