@@ -16,6 +16,17 @@ public static partial class Scenes
         Placeholder.PrefabContents["RequestBattlePopupLayer"] = RequestBattlePopup;
         // A player's slot in the waiting room: BattleWaitingRoomUI adds its BattleMatchingUserInfo itself.
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
+        Placeholder.PrefabContents["WeeklyRewardLayer"] = WeeklyReward;
+        Placeholder.PrefabContents["BattleRankingRewardLayer"] = LastWeekRanking;
+        // Last week's team ranking and its rewards: each layer and its OK button.
+        Placeholder.PrefabContents["BattleTeamRankingRewardLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamRankingRewardLayer>().gameObject, Child(prefab, "OK"), "OnOKClicked");
+        Placeholder.PrefabContents["BattleTeamRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleTeamRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOkClicked");
+        // Last week's battle reward: its layer, two reward slots (Reward/1, Reward/2) and its OK button.
+        Placeholder.PrefabContents["BattleRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOK");
+        // The team battle's info: its layer and its close button.
+        Placeholder.PrefabContents["BattleTeamInfoLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamInfoLayer>().gameObject, Child(prefab, "Close"), "Close");
+        // A row of the weekly rewards (WeeklyRewardLayer fills it in).
+        Placeholder.PrefabContents["WeeklyRewardItem"] = prefab => prefab.AddComponent<WeeklyRewardItem>();
     }
 
     // Battle: the UI root with the coins and the lobby (BattleUIManager), which loads the rank screen and the
@@ -49,9 +60,13 @@ public static partial class Scenes
         // The team list's two grids: the scroll view takes the one of the chosen tab.
         GameObject team = Child(contents, "TeamScroll");
         RankList(team, "MyTeamGrid", "BattleUserInfo");
-        GameObject top = Child(team, "TopTeamGrid");
-        top.AddComponent<UIGrid>().maxPerLine = 1;
-        Child(top, "BattleTeamUserInfo").AddComponent<GridItemBase>();
+        RankGrid<BattleTeamRankingItem>(team, "TopTeamGrid", "BattleTeamUserInfo");
+        // The team tab's tabs of the user's team and of the top teams.
+        GameObject teamTabs = Child(Named(Named(contents, "Frame"), "Top"), "TeamTab");
+        LayerButton(prefab, Child(teamTabs, "MyTeam"), "SelectMyTeamTab");
+        LayerButton(prefab, Child(teamTabs, "TopTeam"), "SelectTopTeamTab");
+        // The reward button, whose message the chosen tab sets (the weekly or the team rewards).
+        LayerButton(prefab, Child(Named(Named(contents, "Frame"), "Top"), "RewardBtn"), "ShowWeeklyReward").AddComponent<UISprite>();
         prefab.SetActive(false);
     }
 
@@ -63,15 +78,21 @@ public static partial class Scenes
         EndlessScrollView view = scroll.AddComponent<EndlessScrollView>();
         if (view.grid != null) Object.DestroyImmediate(view.grid.gameObject);
         if (view.item_origin != null) Object.DestroyImmediate(view.item_origin.gameObject);
-        GameObject grid = Child(scroll, gridName);
-        view.grid = grid.AddComponent<UIGrid>();
-        view.grid.maxPerLine = 1;
-        view.grid.cellWidth = 600f;
-        view.grid.cellHeight = 120f;
-        GameObject row = Child(grid, rowName);
-        view.item_origin = row.AddComponent<BattleRankingItem>();
+        view.item_origin = RankGrid<BattleRankingItem>(scroll, gridName, rowName);
+        view.grid = view.item_origin.transform.parent.GetComponent<UIGrid>();
         // The row's invite button.
-        LayerButton(row, Child(row, "Invite"), "InviteBattle");
+        LayerButton(view.item_origin.gameObject, Child(view.item_origin.gameObject, "Invite"), "InviteBattle");
+    }
+
+    // A rank list's grid of one row a line and its first row, of the given row class.
+    static T RankGrid<T>(GameObject scroll, string gridName, string rowName) where T : GridItemBase
+    {
+        GameObject grid = Child(scroll, gridName);
+        UIGrid layout = grid.AddComponent<UIGrid>();
+        layout.maxPerLine = 1;
+        layout.cellWidth = 600f;
+        layout.cellHeight = 120f;
+        return Child(grid, rowName).AddComponent<T>();
     }
 
     // The "BattleReadyLayer" prefab (the game's LayerManagerFactory adds its BattleOptionUI): the buttons of a
@@ -123,5 +144,27 @@ public static partial class Scenes
         Button(close, "CancelInvitationBattle", new Vector3(80f, 80f, 0f));
         close.GetComponent<UIButtonMessage>().target = prefab;
         prefab.SetActive(false);
+    }
+
+    // The "WeeklyRewardLayer" prefab: its layer (its rows go under Body/Reward) and its close button.
+    static void WeeklyReward(GameObject prefab)
+    {
+        prefab.AddComponent<WeeklyRewardLayer>();
+        LayerButton(prefab, Child(prefab, "Close"), "Close");
+    }
+
+    // The "BattleRankingRewardLayer" prefab (the game's LayerManagerFactory adds its layer): the user's banner, the list
+    // of last week's top players laid out one row a line, and its OK button.
+    static void LastWeekRanking(GameObject prefab)
+    {
+        Child(prefab, "Banner").AddComponent<Zenletia.UserProfileUI>();
+        GameObject list = Child(prefab, "List");
+        list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 700f);
+        EndlessScrollView view = list.AddComponent<EndlessScrollView>();
+        if (view.grid != null) Object.DestroyImmediate(view.grid.gameObject);
+        if (view.item_origin != null) Object.DestroyImmediate(view.item_origin.gameObject);
+        view.item_origin = RankGrid<BattleLastRankingItem>(list, "Grid", "Row");
+        view.grid = view.item_origin.transform.parent.GetComponent<UIGrid>();
+        LayerButton(prefab, Child(prefab, "OK"), "OnOK");
     }
 }

@@ -106,17 +106,68 @@ public class BattleJobTests : PlayerRun
     }
 
     [Fact]
-    public void TheRankScreensWeeklyTabListsThePlayersByScore()
+    public void TheRankScreensWeeklyAndTeamTabsListThePlayersAndTeamsByScore()
     {
-        EngineLoop.Reset();
-        Start("battlerank.txt");
+        // Another player the server keeps, of team 2 with 30 points (the user is put in team 1, of the fewest).
+        JsonData rival = JsonMapper.ToObject("{\"user\":{\"mid\":\"u0002\",\"displayName\":\"Rival\",\"displayNickName\":\"Rival\",\"pictureUrl\":\"\"},"
+            + "\"match\":{\"level\":1,\"matchGrade\":1,\"exp\":0,\"win\":3,\"lose\":0,\"score\":30},\"battleTeam\":{\"id\":2,\"battleTeamType\":0,\"needCreationEffect\":false}}");
+        Start("battlerank.txt", "users|u0002", rival);
+        const string rank = "UI Root/Battle/BattleRankUI/Contents/";
 
-        // The friends list first, then the weekly tab's list in its place, with the weekly reward button.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll/Grid/item_1") != null, 30f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1") != null, 10f));
-        Assert.Null(GameObject.Find("UI Root/Battle/BattleRankUI/Contents/FriendsScroll"));
-        Assert.Equal("Player", Label("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Name"));
-        Assert.Equal("medal_1", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/WeeklyScroll/Grid/item_1/Rank").GetComponent<UISprite>().spriteName);
-        Assert.Equal("battle_gift_btn", GameObject.Find("UI Root/Battle/BattleRankUI/Contents/Frame/Top/RewardBtn").GetComponent<UISprite>().spriteName);
+        // The friends list first, then the weekly tab's list in its place, by score, with the weekly reward button.
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "FriendsScroll/Grid/item_1") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "WeeklyScroll/Grid/item_1") != null, 10f));
+        Assert.Null(GameObject.Find(rank + "FriendsScroll"));
+        Assert.Equal("Rival", Label(rank + "WeeklyScroll/Grid/item_1/Name"));
+        Assert.Equal("Player", Label(rank + "WeeklyScroll/Grid/item_2/Name"));
+        Assert.Equal("medal_1", GameObject.Find(rank + "WeeklyScroll/Grid/item_1/Rank").GetComponent<UISprite>().spriteName);
+        Assert.Equal("battle_gift_btn", GameObject.Find(rank + "Frame/Top/RewardBtn").GetComponent<UISprite>().spriteName);
+
+        // The reward button: the weekly rewards by place.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WeeklyRewardLayer/Body/Reward/WeeklyRewardItem2") != null, 5f));
+        Assert.Equal("2~3", Label("UI Root/Layers/WeeklyRewardLayer/Body/Reward/WeeklyRewardItem1/Body/Rank/Text"));
+
+        // The team tab: the user's team holds only the user; the top teams: Rival's first, with its 30 points.
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_1") != null, 8f));
+        Assert.Equal("Player", Label(rank + "TeamScroll/MyTeamGrid/item_1/Name"));
+        Assert.False(GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_2")?.activeInHierarchy ?? false);
+        Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_2") != null, 5f));
+        Assert.Equal(new[] { "Rival", "30", "Player", "0" }, new[] { Label(rank + "TeamScroll/TopTeamGrid/item_1/No1"),
+            Label(rank + "TeamScroll/TopTeamGrid/item_1/Score"), Label(rank + "TeamScroll/TopTeamGrid/item_2/No1"), Label(rank + "TeamScroll/TopTeamGrid/item_2/Score") });
+        Assert.Equal("battle_team_mark_0_2", GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_1/Team").GetComponent<UISprite>().spriteName);
+    }
+
+    [Fact]
+    public void LastWeeksBattleRankingShowsOnTheWorldAndItsRewardReachesTheGoods()
+    {
+        // The server keeps the player's place of last week: second, whose reward is 3000 coins, in team 3 (the first
+        // team, whose reward is 3 diamonds; the player first in it: 500 coins).
+        Start("battlereward.txt", "player|lastWeekMatch", JsonMapper.ToObject("{\"ranking\":2,\"score\":40,\"level\":2,\"matchGrade\":1,\"battleTeam\":{\"id\":3,\"battleTeamType\":0}}"));
+        int coins = (int)base.Kept()["user"]["totalCoin"], diamonds = (int)base.Kept()["user"]["totalDiamond"];
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardLayer") != null, 21f), Screen());
+        Assert.Equal("2nd", Label("UI Root/Layers/BattleRankingRewardLayer/Banner/Rank"));
+        Assert.Equal("Lv.2", Label("UI Root/Layers/BattleRankingRewardLayer/Banner/Level/Text"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1") != null, 1f));
+        Assert.Equal(new[] { "Player", "40" }, new[] { Label("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1/Name"),
+            Label("UI Root/Layers/BattleRankingRewardLayer/List/Grid/item_1/Score") });
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleRankingRewardPopup") != null, 3f), Screen());
+        Assert.Equal("x3000", Label("UI Root/Layers/BattleRankingRewardPopup/Reward/1/Amount"));
+        Assert.Equal(coins + 3500, (int)base.Kept()["user"]["totalCoin"]);
+        Assert.Null(base.Kept()["lastWeekMatch"]);
+        Assert.Equal(diamonds + 3, (int)base.Kept()["user"]["totalDiamond"]);
+
+        // Then last week's team ranking: the player's team mark, and its reward.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardLayer") != null, 5f), Screen());
+        Assert.Equal("battle_team_mark_0_3", GameObject.Find("UI Root/Layers/BattleTeamRankingRewardLayer").GetComponent<Zenletia.Battle.BattleTeamRankingRewardLayer>().teamMarkUi.spriteName);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardPopup") != null, 3f), Screen());
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardPopup") == null, 3f), Screen());
+    }
+
+    static string Screen()
+    {
+        StringWriter dump = new StringWriter();
+        Player.Dump(dump);
+        return dump.ToString();
     }
 }

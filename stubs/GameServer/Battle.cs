@@ -65,6 +65,185 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The my team tab: the players of the user's team by their score, the user's own record.
+        /// </summary>
+        [Rule("/api/match/ranking/team/my")]
+        private bool MyTeamRanking(Dictionary<string, string> param, JsonData result)
+        {
+            result["matchRankings"] = Ranking(State, result, Team(State));
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return false;
+        }
+
+        /// <summary>
+        /// The top team tab: the teams that have players, by the sum of their players' scores (then by number), each
+        /// with its best player.
+        /// </summary>
+        [Rule("/api/match/ranking/team/top")]
+        private bool TopTeamRanking(Dictionary<string, string> param, JsonData result)
+        {
+            List<int> teams = new List<int>();
+            Dictionary<int, int> scores = new Dictionary<int, int>();
+            foreach (JsonData player in Players())
+            {
+                int team = Team(player);
+                if (team == 0) continue;
+                if (!scores.ContainsKey(team))
+                {
+                    teams.Add(team);
+                    scores[team] = 0;
+                }
+                scores[team] += (int)player["match"]["score"];
+            }
+            teams.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : a.CompareTo(b));
+            JsonData rankings = new JsonData();
+            rankings.SetJsonType(JsonType.Array);
+            for (int i = 0; i < teams.Count; i++)
+            {
+                JsonData row = new JsonData();
+                row["ranking"] = i + 1;
+                row["score"] = scores[teams[i]];
+                row["battleTeam"] = new JsonData();
+                row["battleTeam"]["id"] = teams[i];
+                row["battleTeam"]["battleTeamType"] = 0;
+                row["no1Ranker"] = Ranking(null, new JsonData(), teams[i])[0]["matchRanking"];
+                rankings.Add(row);
+            }
+            result["matchTeamRankings"] = rankings;
+            result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            return false;
+        }
+
+        /// <summary>
+        /// Last week's battle ranking, once after the week ends: a player's state keeps its last week's record
+        /// (lastWeekMatch: its place, score, level and grade, and its team if it had one) until the World's call gives it the weekly reward of
+        /// its place (the reward table of /api/match/reward/weekly), answered as lastMatchRanking with the players'
+        /// last week's records by place (lastMatchTopRankings).
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LastWeekMatchRanking(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("lastWeekMatch") || State["lastWeekMatch"] == null)
+            {
+                return false;
+            }
+            List<JsonData> players = Players().FindAll(p => p.ContainsKey("lastWeekMatch") && p["lastWeekMatch"] != null);
+            players.Sort((a, b) => ((int)a["lastWeekMatch"]["ranking"]).CompareTo((int)b["lastWeekMatch"]["ranking"]));
+            JsonData top = new JsonData();
+            top.SetJsonType(JsonType.Array);
+            foreach (JsonData player in players)
+            {
+                top.Add(LastWeekRow(player));
+            }
+            JsonData mine = LastWeekRow(State);
+            mine["level"] = State["lastWeekMatch"]["level"];
+            mine["matchGrade"] = State["lastWeekMatch"]["matchGrade"];
+            foreach (JsonData goods in mine["goodsList"])
+            {
+                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            }
+            if (Team(State["lastWeekMatch"]) != 0)
+            {
+                LastWeekTeamRanking(players, result);
+            }
+            State["lastWeekMatch"] = null;
+            result["lastMatchRanking"] = mine;
+            result["lastMatchTopRankings"] = top;
+            return true;
+        }
+
+        /// <summary>
+        /// Last week's team ranking (with the team of the user's last week's record): the teams of the players' last
+        /// week's records by the sum of their scores
+        /// (then by number), each with the team reward of its place (battle.teamRewards); the user's record in its
+        /// team (its place among its team's players, with the reward of that place, battle.teamRankerRewards) as
+        /// lastMatchTeamRanking. The user's team reward and its place's reward reach its goods.
+        /// </summary>
+        private void LastWeekTeamRanking(List<JsonData> players, JsonData result)
+        {
+            List<int> teams = new List<int>();
+            Dictionary<int, int> scores = new Dictionary<int, int>();
+            foreach (JsonData player in players)
+            {
+                int team = Team(player["lastWeekMatch"]);
+                if (team == 0) continue;
+                if (!scores.ContainsKey(team))
+                {
+                    teams.Add(team);
+                    scores[team] = 0;
+                }
+                scores[team] += (int)player["lastWeekMatch"]["score"];
+            }
+            teams.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : a.CompareTo(b));
+            JsonData rewards = Data["battle"]["teamRewards"];
+            JsonData top = new JsonData();
+            top.SetJsonType(JsonType.Array);
+            for (int i = 0; i < teams.Count; i++)
+            {
+                JsonData row = new JsonData();
+                row["ranking"] = i + 1;
+                row["score"] = scores[teams[i]];
+                row["battleTeam"] = new JsonData();
+                row["battleTeam"]["id"] = teams[i];
+                row["battleTeam"]["battleTeamType"] = 0;
+                row["goodsList"] = i < rewards.Count ? Copy(rewards[i]) : JsonMapper.ToObject("[]");
+                row["rewardPets"] = JsonMapper.ToObject("[]");
+                if (teams[i] == Team(State["lastWeekMatch"]))
+                {
+                    foreach (JsonData goods in row["goodsList"])
+                    {
+                        Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                    }
+                }
+                top.Add(row);
+            }
+            int score = (int)State["lastWeekMatch"]["score"];
+            JsonData mine = new JsonData();
+            mine["ranking"] = 1 + players.FindAll(p => Team(p["lastWeekMatch"]) == Team(State["lastWeekMatch"]) && (int)p["lastWeekMatch"]["score"] > score).Count;
+            mine["score"] = score;
+            mine["battleTeam"] = Copy(State["lastWeekMatch"]["battleTeam"]);
+            JsonData rankerRewards = Data["battle"]["teamRankerRewards"];
+            mine["goodsList"] = (int)mine["ranking"] <= rankerRewards.Count ? Copy(rankerRewards[(int)mine["ranking"] - 1]) : JsonMapper.ToObject("[]");
+            mine["rewardPets"] = JsonMapper.ToObject("[]");
+            foreach (JsonData goods in mine["goodsList"])
+            {
+                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            }
+            result["lastMatchTeamRanking"] = mine;
+            result["lastMatchTeamTopRankings"] = top;
+        }
+
+        /// <summary>
+        /// A player's row of last week's ranking: its place, score and profile, and the weekly reward of its place.
+        /// </summary>
+        private JsonData LastWeekRow(JsonData state)
+        {
+            int ranking = (int)state["lastWeekMatch"]["ranking"];
+            JsonData row = RankingRow(state, ranking, (int)state["lastWeekMatch"]["score"]);
+            row["goodsList"] = new JsonData();
+            row["goodsList"].SetJsonType(JsonType.Array);
+            row["rewardPets"] = new JsonData();
+            row["rewardPets"].SetJsonType(JsonType.Array);
+            foreach (JsonData reward in Data["calls"]["/api/match/reward/weekly"]["reply"]["matchRewards"])
+            {
+                if ((int)reward["min"] <= ranking && ranking <= (int)reward["max"])
+                {
+                    row["goodsList"] = Copy(reward["rewards"]);
+                    row["rewardPets"] = Copy(reward["rewardPets"]);
+                }
+            }
+            return row;
+        }
+
+        /// <summary>
+        /// The number of a player's team (0 without one).
+        /// </summary>
+        private static int Team(JsonData player)
+        {
+            return player.ContainsKey("battleTeam") && player["battleTeam"] != null ? (int)player["battleTeam"]["id"] : 0;
+        }
+
+        /// <summary>
         /// A battle's game starts on the data's board: the match ends when a player has removed its blocks.
         /// </summary>
         [Rule("/api/match/game/start")]
@@ -181,11 +360,11 @@ namespace GameServer
 
         /// <summary>
         /// The players' match records (UserMatch) by score, highest first (then by mid), numbered from 1; the user's own is
-        /// marked and answered as userMatch too.
+        /// marked and answered as userMatch too. With a team number, only that team's players.
         /// </summary>
-        private JsonData Ranking(JsonData mine, JsonData result)
+        private JsonData Ranking(JsonData mine, JsonData result, int team = 0)
         {
-            List<JsonData> players = Players();
+            List<JsonData> players = Players().FindAll(p => team == 0 || Team(p) == team);
             players.Sort((a, b) => Number(a["match"]["score"]) != Number(b["match"]["score"]) ? Number(b["match"]["score"]).CompareTo(Number(a["match"]["score"]))
                 : string.CompareOrdinal((string)a["user"]["mid"], (string)b["user"]["mid"]));
             JsonData ranking = new JsonData();
