@@ -45,8 +45,7 @@ public static partial class Scenes
     {
         prefab.AddComponent<BattleRankUI>();
         // The random battle button.
-        Button(Child(Child(prefab, "Bottom"), "RandomBattle"), "PlayBattle", new Vector3(300f, 120f, 0f));
-        Named(Named(prefab, "Bottom"), "RandomBattle").GetComponent<UIButtonMessage>().target = prefab;
+        Button(Child(Child(prefab, "Bottom"), "RandomBattle"), "PlayBattle", new Vector3(300f, 120f, 0f), prefab);
         // The items button (the battle's options).
         LayerButton(prefab, Child(Named(prefab, "Bottom"), "Item"), "ShowItem");
         GameObject contents = Child(prefab, "Contents");
@@ -111,9 +110,7 @@ public static partial class Scenes
     // A button of a layer's prefab that calls the layer's method.
     static GameObject LayerButton(GameObject layer, GameObject go, string functionName)
     {
-        Button(go, functionName, new Vector3(200f, 100f, 0f));
-        go.GetComponent<UIButtonMessage>().target = layer;
-        return go;
+        return Button(go, functionName, new Vector3(200f, 100f, 0f), layer);
     }
 
     // The "TutorialPagesLayer" prefab: its layer, two picture pages, the next and previous buttons and the close button.
@@ -140,9 +137,7 @@ public static partial class Scenes
     static void BattleWaitingRoom(GameObject prefab)
     {
         prefab.AddComponent<BattleWaitingRoomUI>();
-        GameObject close = Child(Child(prefab, "Title"), "Close");
-        Button(close, "CancelInvitationBattle", new Vector3(80f, 80f, 0f));
-        close.GetComponent<UIButtonMessage>().target = prefab;
+        Button(Child(Child(prefab, "Title"), "Close"), "CancelInvitationBattle", new Vector3(80f, 80f, 0f), prefab);
         prefab.SetActive(false);
     }
 
