@@ -40,12 +40,12 @@ public class BattleJobTests : PlayerRun
     // The spades the server keeps for a user (-1 while it keeps none of its own).
     static int Spades(string mid)
     {
-        JsonData kept = Kept();
+        JsonData kept = KeptData();
         JsonData state = mid == "u0001" ? kept["player"] : kept.ContainsKey("users") && kept["users"].ContainsKey(mid) ? kept["users"][mid] : null;
         return state == null ? -1 : (int)state["user"]["totalSpade"];
     }
 
-    static JsonData Kept()
+    static JsonData KeptData()
     {
         return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile));
     }
@@ -68,7 +68,7 @@ public class BattleJobTests : PlayerRun
 
         // The server keeps each user's data apart: each one's team (the one of fewest members: the first to ask gets 1) and the spade the battle took.
         Assert.True(Player.RunUntil(() => Spades("u0002") == 4 && Spades("u0001") == 4, 10f));
-        JsonData kept = Kept();
+        JsonData kept = KeptData();
         int[] teams = { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] };
         Array.Sort(teams);
         Assert.Equal(new[] { 1, 2 }, teams);
@@ -80,7 +80,7 @@ public class BattleJobTests : PlayerRun
         Assert.Equal("Ingame", ActiveScene());
         Assert.Equal("10", GameObject.Find("UI Root/Layers/ResultBattleLayer/Body/Users/1/Blocks").GetComponent<UILabel>().text);
         Assert.True(Player.RunUntil(() => SecondScreen().Contains("ResultBattleLayer"), 5f));
-        JsonData first = Kept()["player"]["match"], second = Kept()["users"]["u0002"]["match"];
+        JsonData first = KeptData()["player"]["match"], second = KeptData()["users"]["u0002"]["match"];
         Assert.Equal(new[] { 1, 0, 26 }, new[] { (int)first["win"], (int)first["lose"], (int)first["score"] });
         Assert.Equal(new[] { 0, 1, 6 }, new[] { (int)second["win"], (int)second["lose"], (int)second["score"] });
     }

@@ -30,10 +30,6 @@ public class SocialJobTests : PlayerRun, IDisposable
         FacebookAccount.Friends = friendsBefore;
     }
 
-    static JsonData Kept()
-    {
-        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
-    }
 
     [Fact]
     public void TheMarkerOpensTheProfileWherePictureAndNicknameChange()

@@ -10,10 +10,6 @@ using Zenletia.Support;
 [Collection("engine")]
 public class WorldsJobTests : PlayerRun
 {
-    static JsonData Kept()
-    {
-        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
-    }
 
     [Fact]
     public void QuestWorldStageClearMovesTheQuestWorldOnWithItsReward()
