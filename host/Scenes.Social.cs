@@ -13,6 +13,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["LanguageSelectLayer"] = LanguageSelect;
         Placeholder.PrefabContents["MyProfile"] = MyProfile;
         Placeholder.PrefabContents["StarRankingLayer"] = StarRanking;
+        Placeholder.PrefabContents["DormantWakeUpPopupLayer"] = WakeUpPopup;
         Placeholder.PrefabContents["LineFriendLayer"] = FriendList;
         Placeholder.PrefabContents["RewardHeartPopup_Layer"] = InvitePopup;
         Placeholder.PrefabContents["RequestItemPopupLayer"] = HeartPopup;
@@ -167,8 +168,19 @@ public static partial class Scenes
             GameObject row = SocialPath(prefab, "BodyPanel/" + panel + "/Grid/0");
             row.AddComponent<Zenletia.World.StarRankingItem>();
             SocialButton(row, "sendButton", "SendHeart");
+            // A dormant friend's wake-up button.
+            SocialButton(row, "StarRanking/Button/RequestWakeUp", "ShowWakeUpPopup");
         }
         SocialButton(prefab, "Top/Close", "Close");
+    }
+
+    // The wake-up popup: the request's OK and cancel, the answer's OK.
+    static void WakeUpPopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.DormantWakeUpPopupLayer>();
+        SocialButton(prefab, "WakeUp/Button/Request/Ok", "RequestWakeUpOk");
+        SocialButton(prefab, "WakeUp/Button/Request/Cancel", "RequestWakeUpCancel");
+        SocialButton(prefab, "WakeUp/Button/Response/Ok", "RequestWakeUpOk");
     }
 
     // LineFriendLayer (the factory adds the layer): the row its grid copies, with the invite button; close.

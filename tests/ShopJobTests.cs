@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GameServer;
 using LitJson;
@@ -139,39 +140,54 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void LoginRewardsWelcomeBackAndTheWorldClearEventQueueTheirLayersAndReachTheUsersGoods()
     {
-        StartWith("attendance.txt", ("player|attendanceTaken", new JsonData(false)), ("player|comeback", new JsonData(true)),
-            ("calls|/api/world|reply|missionRankingEvent", null),
-            ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")),
-            ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")),
-            ("calls|/api/friend/ranking/star|reply|dormantEvent", JsonMapper.ToObject("{\"remainSeconds\": 604800, \"begin\": 0, \"end\": 0}")),
-            ("calls|/api/friend/ranking/star|reply|cumulativeWakeUpCount", new JsonData(5)), ("calls|/api/friend/ranking/star|reply|cumulativeWakeUpRewardsMap",
-            JsonMapper.ToObject("{\"3\": {\"goodsType\": 1, \"amount\": 300}, \"5\": {\"goodsType\": 2, \"amount\": 5}, \"10\": {\"goodsType\": 2, \"amount\": 10}}")));
+        // The player's one friend (Bob) is dormant.
+        List<KeyValuePair<string, string>> friendsBefore = FacebookAccount.Friends;
+        FacebookAccount.Friends = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("u0003", "Bob") };
+        try
+        {
+            StartWith("attendance.txt", ("player|attendanceTaken", new JsonData(false)), ("player|comeback", new JsonData(true)),
+                ("calls|/api/world|reply|missionRankingEvent", null),
+                ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")),
+                ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")),
+                ("calls|/api/friend/ranking/star|reply|dormantEvent", JsonMapper.ToObject("{\"remainSeconds\": 604800, \"begin\": 0, \"end\": 0, " +
+                "\"goodsList\": [{\"goodsType\": 1, \"amount\": 30}, {\"goodsType\": 2, \"amount\": 1}]}")),
+                ("player|dormantFriends", JsonMapper.ToObject("[\"u0003\"]")), ("calls|/api/friend/ranking/star|reply|maxWakeUpCount", new JsonData(3)),
+                ("calls|/api/friend/ranking/star|reply|cumulativeWakeUpCount", new JsonData(5)), ("calls|/api/friend/ranking/star|reply|cumulativeWakeUpRewardsMap",
+                JsonMapper.ToObject("{\"3\": {\"goodsType\": 1, \"amount\": 300}, \"5\": {\"goodsType\": 2, \"amount\": 5}, \"10\": {\"goodsType\": 2, \"amount\": 10}}")));
 
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/NewbieAttendanceRewardsLayer") != null, 20f));
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ContinueAttendanceRewards_Layer") != null, 10f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 5f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LoginEventLayer") != null, 5f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 5f));
-        // The wake-up event's tiers: 3 and 5 wake-ups reached of the player's 5, not 10.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DormantCumulativeWakeUpPopupLayer") != null, 5f));
-        Transform grid = GameObject.Find("UI Root/Layers/DormantCumulativeWakeUpPopupLayer/Content/Grid").transform;
-        Assert.Equal(new[] { true, true, false }, new[] { grid.GetChild(1).Find("Clear").gameObject.activeSelf,
-            grid.GetChild(2).Find("Clear").gameObject.activeSelf, grid.GetChild(3).Find("Clear").gameObject.activeSelf });
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WelcomeBackLayer") != null, 8f));
-        Assert.Equal("2/10", Label("UI Root/Layers/WelcomeBackLayer/Body/Gift/Progress/Bar/Text"));
-        // The day's rewards: 100 + 50 coins, 2 diamonds, the login event's third day (2 diamonds) and today's
-        // comeback rewards (2 diamonds, a hint item).
-        Assert.Equal(new[] { 1150, 16, 4 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"] });
-        // The world clear event: worlds 1 and 2 of the event, from the player's world 1, neither cleared yet.
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/WorldClearEventLayer/WorldGates/WorldGates2/WorldGate2/Stage/Text") == "2", 10f));
-        Assert.Equal("1", Label("UI Root/Layers/WorldClearEventLayer/WorldGates/WorldGates2/WorldGate1/Stage/Text"));
-        Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
-        Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
-        Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
-        // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/NewbieAttendanceRewardsLayer") != null, 20f));
+            Assert.True(Player.RunUntil(() => Label("UI Root/Layers/NewbieAttendanceRewardsLayer/Day1/Amount") == "x2", 2f));
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ContinueAttendanceRewards_Layer") != null, 10f));
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CumulativeAttendanceRewards_Layer") != null, 5f));
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LoginEventLayer") != null, 5f));
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 5f));
+            // The wake-up event's tiers: 3 and 5 wake-ups reached of the player's 5, not 10.
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DormantCumulativeWakeUpPopupLayer") != null, 5f));
+            Transform grid = GameObject.Find("UI Root/Layers/DormantCumulativeWakeUpPopupLayer/Content/Grid").transform;
+            Assert.Equal(new[] { true, true, false }, new[] { grid.GetChild(1).Find("Clear").gameObject.activeSelf,
+                grid.GetChild(2).Find("Clear").gameObject.activeSelf, grid.GetChild(3).Find("Clear").gameObject.activeSelf });
+            // The dormant friend's row asks it to wake up: the answer shows the player's first of 3, the reward (30 coins).
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DormantWakeUpPopupLayer/WakeUp/Button/Response") != null, 6f));
+            Assert.Equal("u0003", (string)Kept()["wakeUps"][0]);
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WelcomeBackLayer") != null, 8f));
+            Assert.Equal("2/10", Label("UI Root/Layers/WelcomeBackLayer/Body/Gift/Progress/Bar/Text"));
+            // The day's rewards: 100 + 50 coins (and the wake-up's 30), 2 diamonds, the login event's third day (2 diamonds) and today's
+            // comeback rewards (2 diamonds, a hint item).
+            Assert.Equal(new[] { 1180, 16, 4 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"] });
+            // The world clear event: worlds 1 and 2 of the event, from the player's world 1, neither cleared yet.
+            Assert.True(Player.RunUntil(() => Label("UI Root/Layers/WorldClearEventLayer/WorldGates/WorldGates2/WorldGate2/Stage/Text") == "2", 10f));
+            Assert.Equal("1", Label("UI Root/Layers/WorldClearEventLayer/WorldGates/WorldGates2/WorldGate1/Stage/Text"));
+            Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
+            Assert.Equal("1,180", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+            Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+            // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
+            Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));
+        }
+        finally
+        {
+            FacebookAccount.Friends = friendsBefore;
+        }
     }
 
     [Fact]

@@ -129,6 +129,15 @@ namespace GameServer
             costume["costumeId"] = of.ContainsKey("costume") ? Text(of["costume"], "costumeId") : string.Empty;
             costume["level"] = of.ContainsKey("costume") ? (int)Number(of["costume"]["level"]) : 0;
             friend["costume"] = costume;
+            if (!mine && Holds(Mids("dormantFriends"), mid))
+            {
+                // A dormant friend (the state's dormantFriends): who asked it to wake up, and for how long the ask
+                // still stands (a day from the player's ask, which the state keeps in wakeUps).
+                JsonData info = new JsonData();
+                info["wakeupMid"] = Holds(Mids("wakeUps"), mid) ? (string)user["mid"] : string.Empty;
+                info["remainSeconds"] = Holds(Mids("wakeUps"), mid) ? 86400 : 0;
+                friend["dormantWakeUpInfo"] = info;
+            }
             return friend;
         }
 
@@ -152,7 +161,48 @@ namespace GameServer
                 }
             }
             result["starRanking"] = Rankings(scores);
+            result["wakeUpCount"] = Mids("wakeUps").Count;
             return false;
+        }
+
+        /// <summary>
+        /// A dormant friend (friendMid) asked to wake up: once for each friend, at most the star ranking's
+        /// maxWakeUpCount; the player gets the dormant event's first reward, and the wake-ups counted since the
+        /// event began (the ranking's cumulativeWakeUpCount and the player's) may reach a tier of its rewards.
+        /// </summary>
+        [Rule("/api/friend/wakeup")]
+        private bool WakeUp(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("friendMid") ? param["friendMid"] : string.Empty;
+            JsonData ranking = Data["calls"]["/api/friend/ranking/star"]["reply"];
+            if (Friend(mid) == null || !Holds(Mids("dormantFriends"), mid))
+            {
+                throw new Refusal(923, "no such dormant friend");
+            }
+            if (Holds(Mids("wakeUps"), mid))
+            {
+                throw new Refusal(919, "this friend was asked to wake up already");
+            }
+            int max = ranking.ContainsKey("maxWakeUpCount") ? (int)Number(ranking["maxWakeUpCount"]) : 0;
+            if (Mids("wakeUps").Count >= max)
+            {
+                throw new Refusal(919, "no wake-up left");
+            }
+            Mids("wakeUps").Add(mid);
+            JsonData reward = ranking["dormantEvent"]["goodsList"][0];
+            Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+            result["wakeUpReward"] = reward;
+            result["wakeUpCount"] = Mids("wakeUps").Count;
+            int cumulative = (ranking.ContainsKey("cumulativeWakeUpCount") ? (int)Number(ranking["cumulativeWakeUpCount"]) : 0) + Mids("wakeUps").Count;
+            result["cumulativeWakeUpCount"] = cumulative;
+            if (ranking.ContainsKey("cumulativeWakeUpRewardsMap") && ranking["cumulativeWakeUpRewardsMap"].ContainsKey(cumulative.ToString()))
+            {
+                JsonData tier = ranking["cumulativeWakeUpRewardsMap"][cumulative.ToString()];
+                Change(tier["goodsType"].ToString(), (int)Number(tier["amount"]));
+                result["cumulativeWakeUpReward"] = tier;
+            }
+            result["dormantWakeUpInfo"] = GameFriend(mid)["dormantWakeUpInfo"];
+            return true;
         }
 
         /// <summary>
