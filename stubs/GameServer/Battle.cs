@@ -82,20 +82,8 @@ namespace GameServer
         [Rule("/api/match/ranking/team/top")]
         private bool TopTeamRanking(Dictionary<string, string> param, JsonData result)
         {
-            List<int> teams = new List<int>();
-            Dictionary<int, int> scores = new Dictionary<int, int>();
-            foreach (JsonData player in Players())
-            {
-                int team = Team(player);
-                if (team == 0) continue;
-                if (!scores.ContainsKey(team))
-                {
-                    teams.Add(team);
-                    scores[team] = 0;
-                }
-                scores[team] += (int)player["match"]["score"];
-            }
-            teams.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : a.CompareTo(b));
+            Dictionary<int, int> scores;
+            List<int> teams = TeamsByScore(Players(), player => Team(player), player => player["match"], out scores);
             JsonData rankings = new JsonData();
             rankings.SetJsonType(JsonType.Array);
             for (int i = 0; i < teams.Count; i++)
@@ -153,6 +141,29 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The teams of the players (team 0: none) by the sum of their players' scores in the record, then by number.
+        /// </summary>
+        private static List<int> TeamsByScore(IEnumerable<JsonData> players, Func<JsonData, int> team, Func<JsonData, JsonData> record, out Dictionary<int, int> scores)
+        {
+            List<int> teams = new List<int>();
+            Dictionary<int, int> sums = new Dictionary<int, int>();
+            foreach (JsonData player in players)
+            {
+                int id = team(player);
+                if (id == 0) continue;
+                if (!sums.ContainsKey(id))
+                {
+                    teams.Add(id);
+                    sums[id] = 0;
+                }
+                sums[id] += (int)record(player)["score"];
+            }
+            teams.Sort((a, b) => sums[a] != sums[b] ? sums[b].CompareTo(sums[a]) : a.CompareTo(b));
+            scores = sums;
+            return teams;
+        }
+
+        /// <summary>
         /// Last week's team ranking (with the team of the user's last week's record): the teams of the players' last
         /// week's records by the sum of their scores
         /// (then by number), each with the team reward of its place (battle.teamRewards); the user's record in its
@@ -161,20 +172,8 @@ namespace GameServer
         /// </summary>
         private void LastWeekTeamRanking(List<JsonData> players, JsonData result)
         {
-            List<int> teams = new List<int>();
-            Dictionary<int, int> scores = new Dictionary<int, int>();
-            foreach (JsonData player in players)
-            {
-                int team = Team(player["lastWeekMatch"]);
-                if (team == 0) continue;
-                if (!scores.ContainsKey(team))
-                {
-                    teams.Add(team);
-                    scores[team] = 0;
-                }
-                scores[team] += (int)player["lastWeekMatch"]["score"];
-            }
-            teams.Sort((a, b) => scores[a] != scores[b] ? scores[b].CompareTo(scores[a]) : a.CompareTo(b));
+            Dictionary<int, int> scores;
+            List<int> teams = TeamsByScore(players, player => Team(player["lastWeekMatch"]), player => player["lastWeekMatch"], out scores);
             JsonData rewards = Data["battle"]["teamRewards"];
             JsonData top = new JsonData();
             top.SetJsonType(JsonType.Array);
