@@ -88,12 +88,7 @@ namespace GameServer
             rankings.SetJsonType(JsonType.Array);
             for (int i = 0; i < teams.Count; i++)
             {
-                JsonData row = new JsonData();
-                row["ranking"] = i + 1;
-                row["score"] = scores[teams[i]];
-                row["battleTeam"] = new JsonData();
-                row["battleTeam"]["id"] = teams[i];
-                row["battleTeam"]["battleTeamType"] = 0;
+                JsonData row = TeamRow(i + 1, teams[i], scores[teams[i]]);
                 row["no1Ranker"] = Ranking(null, new JsonData(), teams[i])[0]["matchRanking"];
                 rankings.Add(row);
             }
@@ -164,6 +159,20 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A team's row of a team ranking: its place, score and team.
+        /// </summary>
+        private static JsonData TeamRow(int place, int team, int score)
+        {
+            JsonData row = new JsonData();
+            row["ranking"] = place;
+            row["score"] = score;
+            row["battleTeam"] = new JsonData();
+            row["battleTeam"]["id"] = team;
+            row["battleTeam"]["battleTeamType"] = 0;
+            return row;
+        }
+
+        /// <summary>
         /// Last week's team ranking (with the team of the user's last week's record): the teams of the players' last
         /// week's records by the sum of their scores
         /// (then by number), each with the team reward of its place (battle.teamRewards); the user's record in its
@@ -179,12 +188,7 @@ namespace GameServer
             top.SetJsonType(JsonType.Array);
             for (int i = 0; i < teams.Count; i++)
             {
-                JsonData row = new JsonData();
-                row["ranking"] = i + 1;
-                row["score"] = scores[teams[i]];
-                row["battleTeam"] = new JsonData();
-                row["battleTeam"]["id"] = teams[i];
-                row["battleTeam"]["battleTeamType"] = 0;
+                JsonData row = TeamRow(i + 1, teams[i], scores[teams[i]]);
                 row["goodsList"] = i < rewards.Count ? Copy(rewards[i]) : JsonMapper.ToObject("[]");
                 row["rewardPets"] = JsonMapper.ToObject("[]");
                 if (teams[i] == Team(State["lastWeekMatch"]))
