@@ -62,25 +62,25 @@ namespace Zenletia.Support.SNS_
 		/// </summary>
 		public void RequestGameFriends(int pageNo, int pageSize, Action<GameFriendContainer> onResponse)
 		{
-			List<LineUser> friends = Friends;
-			int start = Math.Max(0, (pageNo - 1) * pageSize);
-			int count = Math.Max(0, Math.Min(pageSize, friends.Count - start));
-
-			GameFriendContainer container = new GameFriendContainer();
-			container.start = start;
-			container.count = count;
-			container.total = friends.Count;
-			container.gameFriends = new List<GameFriend>();
-			for (int i = start; i < start + count; i++)
+			RequestFriendList(pageNo, pageSize, result =>
 			{
-				GameFriend gameFriend = new GameFriend();
-				gameFriend.mid = friends[i].mid;
-				gameFriend.displayName = friends[i].displayName;
-				gameFriend.pictureUrl = friends[i].pictureUrl;
-				container.gameFriends.Add(gameFriend);
-			}
-			if (onResponse != null)
-				onResponse(container);
+				LineFriendContainer page = result.lineFriendContainer;
+				GameFriendContainer container = new GameFriendContainer();
+				container.start = page.start;
+				container.count = page.count;
+				container.total = page.total;
+				container.gameFriends = new List<GameFriend>();
+				foreach (LineUser friend in page.lineFriends)
+				{
+					GameFriend gameFriend = new GameFriend();
+					gameFriend.mid = friend.mid;
+					gameFriend.displayName = friend.displayName;
+					gameFriend.pictureUrl = friend.pictureUrl;
+					container.gameFriends.Add(gameFriend);
+				}
+				if (onResponse != null)
+					onResponse(container);
+			});
 		}
 
 		/// <summary>
