@@ -18,8 +18,8 @@ public static partial class Scenes
         Placeholder.PrefabContents["BattleMatchingUserInfo"] = prefab => { };
         Placeholder.PrefabContents["WeeklyRewardLayer"] = WeeklyReward;
         Placeholder.PrefabContents["BattleRankingRewardLayer"] = LastWeekRanking;
-        // Last week's team ranking and its rewards: each layer and its OK button.
-        Placeholder.PrefabContents["BattleTeamRankingRewardLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamRankingRewardLayer>().gameObject, Child(prefab, "OK"), "OnOKClicked");
+        // Last week's team ranking's reward: its layer and its OK button.
+        Placeholder.PrefabContents["BattleTeamRankingRewardLayer"] = TeamRankingReward;
         Placeholder.PrefabContents["BattleTeamRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleTeamRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOkClicked");
         // Last week's battle reward: its layer, two reward slots (Reward/1, Reward/2) and its OK button.
         Placeholder.PrefabContents["BattleRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOK");
@@ -161,5 +161,28 @@ public static partial class Scenes
         view.item_origin = RankGrid<BattleLastRankingItem>(list, "Grid", "Row");
         view.grid = view.item_origin.transform.parent.GetComponent<UIGrid>();
         LayerButton(prefab, Child(prefab, "OK"), "OnOK");
+    }
+
+    // The "BattleTeamRankingRewardLayer" prefab: its layer, the team's and the player's reward slots, the list of the
+    // top teams (a vertical scroll view whose wrap content recycles three rows, each with its reward slots) and its OK
+    // button.
+    static void TeamRankingReward(GameObject prefab)
+    {
+        BattleTeamRankingRewardLayer layer = prefab.AddComponent<BattleTeamRankingRewardLayer>();
+        ItemSlots(layer.teamBonusRewardsUi, 2);
+        ItemSlots(layer.rankingBonusrewardsUi, 2);
+        GameObject list = Child(prefab, "List");
+        list.AddComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 600f, 360f);
+        layer.scrollUi = list.AddComponent<UIScrollView>();
+        layer.scrollUi.movement = UIScrollView.Movement.Vertical;
+        layer.wrapContentUi = Child(list, "Grid").AddComponent<UIWrapContent>();
+        layer.wrapContentUi.itemSize = 120;
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject row = Child(layer.wrapContentUi.gameObject, "Row" + i);
+            row.transform.localPosition = new Vector3(0f, -120f * i, 0f);
+            ItemSlots(row.AddComponent<BattleTeamRankingRewardEntity>().rewardsUi, 2);
+        }
+        LayerButton(prefab, Child(prefab, "OK"), "OnOKClicked");
     }
 }

@@ -110,18 +110,22 @@ public static partial class Scenes
     static void PackageShopPrefab(GameObject prefab)
     {
         GameObject body = Child(prefab, "Body");
-        GameObject goods = Child(body, "Goods");
-        ItemInfoUI[] slots = new ItemInfoUI[3];
-        for (int i = 0; i < slots.Length; i++)
-        {
-            GameObject slot = Child(goods, (i + 1).ToString());
-            slots[i] = slot.AddComponent<ItemInfoUI>();
-            slots[i].itemUi = Child(slot, "Icon").AddComponent<UISprite>();
-            slots[i].countUi = Child(slot, "Count").AddComponent<UILabel>();
-        }
-        goods.AddComponent<ItemInfoListUI>().itemUis = slots;
+        ItemSlots(Child(body, "Goods").AddComponent<ItemInfoListUI>(), 3);
         ButtonTo(Child(body, "Buy"), prefab, "OnClickBuy");
         ButtonTo(Child(prefab, "Close"), prefab, "OnClickClose");
+    }
+
+    // A row of reward slots (ItemInfoListUI): count slots "1".., each an icon and a count.
+    static void ItemSlots(ItemInfoListUI list, int count)
+    {
+        list.itemUis = new ItemInfoUI[count];
+        for (int i = 0; i < count; i++)
+        {
+            GameObject slot = Child(list.gameObject, (i + 1).ToString());
+            list.itemUis[i] = slot.AddComponent<ItemInfoUI>();
+            list.itemUis[i].itemUi = Child(slot, "Icon").AddComponent<UISprite>();
+            list.itemUis[i].countUi = Child(slot, "Count").AddComponent<UILabel>();
+        }
     }
 
     // The mailbox: its close button and the grid of posts, whose first row "0" is the template of the others.

@@ -160,6 +160,11 @@ public class BattleJobTests : PlayerRun
         // Then last week's team ranking: the player's team mark, and its reward.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardLayer") != null, 5f), Screen());
         Assert.Equal("battle_team_mark_0_3", GameObject.Find("UI Root/Layers/BattleTeamRankingRewardLayer").GetComponent<Zenletia.Battle.BattleTeamRankingRewardLayer>().teamMarkUi.spriteName);
+        // The team's and the player's rewards in their slots, and the top teams' list: team 3 first, with its reward.
+        Assert.Equal(new[] { "x3", "x500" }, new[] { Label("UI Root/Layers/BattleTeamRankingRewardLayer/teamBonusRewardsUi/1/Count"),
+            Label("UI Root/Layers/BattleTeamRankingRewardLayer/rankingBonusrewardsUi/1/Count") });
+        Assert.Equal(new[] { "40", "x3" }, new[] { Label("UI Root/Layers/BattleTeamRankingRewardLayer/List/Grid/Row0/userScoreUi"),
+            Label("UI Root/Layers/BattleTeamRankingRewardLayer/List/Grid/Row0/rewardsUi/1/Count") });
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardPopup") != null, 3f), Screen());
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRankingRewardPopup") == null, 3f), Screen());
     }
