@@ -231,7 +231,7 @@ namespace GameServer
                     caller = param.ContainsKey("userId") && param["userId"].Length > 0 ? param["userId"] : context.Request.Headers["mid"];
                     bytes = path.StartsWith("/bundles/") ? BundleFile(path.Substring("/bundles/".Length))
                         : path.EndsWith(".png") ? BlankImage
-                        : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, param, State["user"]))
+                        : Match != null && Match.Answers(path) ? Encoding.UTF8.GetBytes(Match.Reply(path, param, State["user"], data["battle"]["match"]))
                         : Encoding.UTF8.GetBytes(Reply(path, param).Replace("{url}", Url).Replace("{ws}", "ws" + Url.Substring(4)));
                 }
             }

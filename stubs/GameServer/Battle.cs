@@ -136,6 +136,16 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The battle's mode this week (battle.match.matchMode: 0 classic, 1 infinite blocks), as the World shows it.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool WorldMatchMode(Dictionary<string, string> param, JsonData result)
+        {
+            result["matchMode"] = Data["battle"]["match"]["matchMode"];
+            return false;
+        }
+
+        /// <summary>
         /// The teams of the players (team 0: none) by the sum of their players' scores in the record, then by number.
         /// </summary>
         private static List<int> TeamsByScore(IEnumerable<JsonData> players, Func<JsonData, int> team, Func<JsonData, JsonData> record, out Dictionary<int, int> scores)
@@ -308,7 +318,8 @@ namespace GameServer
                 JsonData userMatch = Copy(match);
                 userMatch["matchRanking"] = RankingRow(state, place, (int)match["score"]);
                 record["userMatch"] = userMatch;
-                record["playerOver"] = false;
+                record["playerOver"] = (bool)player["over"];
+                record["playTime"] = (int)player["playTime"];
                 record["remainBlocks"] = (int)player["removableBlocks"] - net(player);
                 record["gainExp"] = net(player);
                 records.Add(record);

@@ -15,13 +15,18 @@ namespace GameServer
     /// that player's user). A room takes the players who join with the token that the API gave,
     /// relays each player's ready, progress, broadcasts and states to the others, counts the
     /// countdown and the time limit, and ends when the time is up or a player has removed the
-    /// match's blocks. The push side delivers invitations and denies to the player they name.
+    /// match's blocks. A room of the infinite blocks mode (the battle's match settings, battle.match
+    /// of the API server's data: matchMode, maxBlocks, blockGenerations) counts the blocks its
+    /// generations have made since the start; a player with maxBlocks on its board is over, and the
+    /// match ends when one player is left. The push side delivers invitations and denies to the player they name.
     /// </summary>
     public class MatchServer
     {
         // MatchStateCode of the client, by number.
         private const int EMPTY = 0, CANCELED = 1, CLOSED = 2, END = 3, PLAYING = 4, READY0 = 5, READY1 = 6,
             WAITING_INVITEES = 7, WAITING_MM = 8, WAITING_REMATCH_PLAYERS = 9;
+
+        private const int INFINITE = 1;
 
         private const int SUCCESS = 200;
         private const int MP_INVAILD_OR_EXPIRED_TOKEN = 10003;
@@ -51,6 +56,8 @@ namespace GameServer
             public int removedBlocks;
             public int addedBlocks;
             public bool winner;
+            public bool over;
+            public long playTime;
             public bool rematch;
             public Connection connection;
         }
@@ -69,7 +76,10 @@ namespace GameServer
             public int seq;
             public string nextMatchKey;
             public int removableBlocks = REMOVABLE_BLOCKS;
+            public JsonData settings;
+            public int totalGeneratedBlocks;
             public Timer timer;
+            public Timer generationTimer;
             public readonly List<Player> players = new List<Player>();
         }
 
@@ -107,10 +117,10 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Answers an API call of the player whose user (mid, displayName, pictureUrl) is given: a
-        /// whole reply, code and result.
+        /// Answers an API call of the player whose user (mid, displayName, pictureUrl) is given, with
+        /// the battle's match settings for a new room: a whole reply, code and result.
         /// </summary>
-        public string Reply(string path, Dictionary<string, string> param, JsonData user)
+        public string Reply(string path, Dictionary<string, string> param, JsonData user, JsonData settings)
         {
             lock (gate)
             {
@@ -127,7 +137,7 @@ namespace GameServer
                         break;
 
                     case "/api/match/create":
-                        room = param.ContainsKey("maxPlayer") ? FindOrOpenRandomRoom(int.Parse(param["maxPlayer"])) : OpenRoom(2, 2, WAITING_INVITEES, mid);
+                        room = param.ContainsKey("maxPlayer") ? FindOrOpenRandomRoom(int.Parse(param["maxPlayer"]), settings) : OpenRoom(2, 2, WAITING_INVITEES, mid, settings);
                         result["matchJoinToken"] = JoinToken(room, mid);
                         break;
 
@@ -169,14 +179,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The game of the match starts on the board the API server dealt: a player who removes its blocks ends it.
+        /// The game of the match starts on the board the API server dealt: a player who removes its blocks ends it
+        /// (the infinite blocks mode deals its board itself).
         /// </summary>
         public void SetRemovableBlocks(string matchKey, int removableBlocks)
         {
             lock (gate)
             {
                 Room room;
-                if (matchKey != null && rooms.TryGetValue(matchKey, out room))
+                if (matchKey != null && rooms.TryGetValue(matchKey, out room) && !Infinite(room))
                 {
                     room.removableBlocks = removableBlocks;
                 }
@@ -184,7 +195,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The players of an ended match (mid, removedBlocks, addedBlocks, winner, the match's removableBlocks), none while it is not over.
+        /// The players of an ended match (mid, removedBlocks, addedBlocks, winner, over and the seconds it played, the match's removableBlocks), none while it is not over.
         /// </summary>
         public List<Dictionary<string, object>> Outcome(string matchKey)
         {
@@ -198,6 +209,7 @@ namespace GameServer
                 return room.players.ConvertAll(p => new Dictionary<string, object>
                 {
                     { "mid", p.mid }, { "removedBlocks", p.removedBlocks }, { "addedBlocks", p.addedBlocks }, { "winner", p.winner }, { "removableBlocks", room.removableBlocks },
+                    { "over", p.over }, { "playTime", (int)(p.playTime - room.beginTime) / 1000 },
                 });
             }
         }
@@ -212,9 +224,9 @@ namespace GameServer
             return prefix + (++lastId).ToString("D4");
         }
 
-        private Room OpenRoom(int matchType, int numUser, int code, string inviterMid)
+        private Room OpenRoom(int matchType, int numUser, int code, string inviterMid, JsonData settings)
         {
-            Room room = new Room { matchKey = NewId("m"), matchType = matchType, numUser = numUser, code = code, inviterMid = inviterMid };
+            Room room = new Room { matchKey = NewId("m"), matchType = matchType, numUser = numUser, code = code, inviterMid = inviterMid, settings = settings };
             rooms[room.matchKey] = room;
             return room;
         }
@@ -222,7 +234,7 @@ namespace GameServer
         /// <summary>
         /// A random match waiting for players of this number, else a new one.
         /// </summary>
-        private Room FindOrOpenRandomRoom(int numUser)
+        private Room FindOrOpenRandomRoom(int numUser, JsonData settings)
         {
             foreach (Room room in rooms.Values)
             {
@@ -231,7 +243,7 @@ namespace GameServer
                     return room;
                 }
             }
-            return OpenRoom(1, numUser, WAITING_MM, null);
+            return OpenRoom(1, numUser, WAITING_MM, null, settings);
         }
 
         private int Reserved(Room room)
@@ -348,7 +360,10 @@ namespace GameServer
 
         private void Send(Connection connection, Dictionary<string, object> message)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(JsonMapper.ToJson(message));
+            // A writer of one's own writes the JsonData in the message (the match settings) as it writes the rest.
+            JsonWriter writer = new JsonWriter();
+            JsonMapper.ToJson(message, writer);
+            byte[] bytes = Encoding.UTF8.GetBytes(writer.ToString());
             try
             {
                 lock (connection.sendLock)
@@ -460,7 +475,7 @@ namespace GameServer
                     {
                         break;
                     }
-                    if (me.removedBlocks - me.addedBlocks >= room.removableBlocks)
+                    if (!Infinite(room) && me.removedBlocks - me.addedBlocks >= room.removableBlocks)
                     {
                         End(room);
                     }
@@ -497,7 +512,7 @@ namespace GameServer
                     if (room.players.TrueForAll(p => p.rematch))
                     {
                         room.code = CLOSED;
-                        room.nextMatchKey = OpenRoom(room.matchType, room.numUser, WAITING_INVITEES, room.inviterMid).matchKey;
+                        room.nextMatchKey = OpenRoom(room.matchType, room.numUser, WAITING_INVITEES, room.inviterMid, room.settings).matchKey;
                     }
                     NotifyState(room, null, false);
                     break;
@@ -559,11 +574,63 @@ namespace GameServer
             room.code = PLAYING;
             room.endTime = room.beginTime + TIME_LIMIT * 1000L;
             room.timer = new Timer(_ => { lock (gate) { End(room); } }, null, (int)Math.Max(0, room.endTime - Now()), Timeout.Infinite);
+            if (Infinite(room))
+            {
+                room.totalGeneratedBlocks = room.removableBlocks;
+                room.generationTimer = new Timer(_ => { lock (gate) { Generate(room); } }, null, 1000, 1000);
+            }
             NotifyState(room, null, true);
         }
 
+        private static bool Infinite(Room room)
+        {
+            return (int)room.settings["matchMode"] == INFINITE;
+        }
+
         /// <summary>
-        /// The match ends: the player who removed the most blocks (less those added) wins.
+        /// Once a second of an infinite blocks match: the blocks of the generations whose second has come; a
+        /// player whose board holds maxBlocks (what it was dealt and was made, and what it added, less what it
+        /// removed) is over, and the match ends when one player or none is left.
+        /// </summary>
+        private void Generate(Room room)
+        {
+            if (room.code != PLAYING)
+            {
+                return;
+            }
+            int total = room.removableBlocks;
+            foreach (JsonData generation in room.settings["blockGenerations"])
+            {
+                if ((int)generation["second"] * 1000L <= Now() - room.beginTime)
+                {
+                    foreach (string category in generation["blockCategory"].Keys)
+                    {
+                        total += (int)generation["blockCategory"][category];
+                    }
+                }
+            }
+            room.totalGeneratedBlocks = total;
+            foreach (Player player in room.players)
+            {
+                if (!player.over && total + player.addedBlocks - player.removedBlocks >= (int)room.settings["maxBlocks"])
+                {
+                    player.over = true;
+                    player.playTime = Now();
+                }
+            }
+            if (room.players.FindAll(p => !p.over).Count <= 1)
+            {
+                End(room);
+            }
+            else
+            {
+                NotifyState(room, null, true);
+            }
+        }
+
+        /// <summary>
+        /// The match ends: the player who removed the most blocks (less those added) wins; in the infinite
+        /// blocks mode, of those not over.
         /// </summary>
         private void End(Room room)
         {
@@ -572,10 +639,19 @@ namespace GameServer
                 return;
             }
             room.code = END;
+            if (room.generationTimer != null)
+            {
+                room.generationTimer.Dispose();
+            }
             Player best = null;
             foreach (Player player in room.players)
             {
-                if (best == null || player.removedBlocks - player.addedBlocks > best.removedBlocks - best.addedBlocks)
+                if (!player.over)
+                {
+                    player.playTime = Now();
+                }
+                if (best == null || best.over && !player.over
+                    || best.over == player.over && player.removedBlocks - player.addedBlocks > best.removedBlocks - best.addedBlocks)
                 {
                     best = player;
                 }
@@ -634,7 +710,7 @@ namespace GameServer
                 }
                 param["removedBlocks"] = removed;
                 param["addedBlocks"] = added;
-                param["totalBlocks"] = 0;
+                param["totalBlocks"] = room.totalGeneratedBlocks;
             }
             foreach (Player player in room.players)
             {
@@ -651,7 +727,8 @@ namespace GameServer
             {
                 { "matchKey", room.matchKey }, { "uri", Url + "/match" }, { "matchType", room.matchType }, { "difficulty", room.difficulty },
                 { "inviterMid", room.inviterMid }, { "numUser", room.numUser }, { "timeLimit", TIME_LIMIT },
-                { "removableBlocks", room.removableBlocks }, { "matchMode", 0 }, { "maxBlocks", 0 }, { "existMapBorderOfInfiniteMode", false },
+                { "removableBlocks", room.removableBlocks }, { "matchMode", room.settings["matchMode"] }, { "maxBlocks", room.settings["maxBlocks"] },
+                { "blockGenerations", room.settings["blockGenerations"] }, { "existMapBorderOfInfiniteMode", room.settings["existMapBorderOfInfiniteMode"] },
             };
         }
 
@@ -665,14 +742,14 @@ namespace GameServer
                 {
                     { "mid", player.mid }, { "ready", player.ready }, { "online", player.connection != null },
                     { "removedBlocks", player.removedBlocks }, { "addedBlocks", player.addedBlocks }, { "winner", player.winner },
-                    { "over", false }, { "readyParam", player.readyParam }, { "userMatchJson", JsonMapper.ToJson(userMatch) }, { "userMatch", userMatch },
+                    { "over", player.over }, { "readyParam", player.readyParam }, { "userMatchJson", JsonMapper.ToJson(userMatch) }, { "userMatch", userMatch },
                 });
             }
             return new Dictionary<string, object>
             {
                 { "code", room.code }, { "players", players }, { "inviterMid", room.inviterMid }, { "maxPlayer", room.numUser },
                 { "timeLimit", TIME_LIMIT }, { "removableBlocks", room.removableBlocks }, { "beginTime", room.beginTime }, { "endTime", room.endTime },
-                { "rematchable", room.code == CLOSED && room.nextMatchKey != null }, { "savable", room.code == END }, { "totalGeneratedBlocks", 0 },
+                { "rematchable", room.code == CLOSED && room.nextMatchKey != null }, { "savable", room.code == END }, { "totalGeneratedBlocks", room.totalGeneratedBlocks },
             };
         }
 
