@@ -12,15 +12,21 @@ using ZaldaTra;
 [Collection("engine")]
 public class BattleJobTests : PlayerRun
 {
-    // Starts the Player as `--input INPUT --second-player u0002 SECOND` does.
-    void StartTwo(string input, string second)
+    // Starts the Player as `--input INPUT --second-player u0002 SECOND` does; with a change to the server's data, against
+    // a server (and match server) started on that data.
+    void StartTwo(string input, string second, string dataPath = null, JsonData dataValue = null)
     {
         // What tests without the Player left in the engine (a SharedData naming no server) goes first, as at a start.
         EngineLoop.Reset();
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
         string host = Path.Combine(AppContext.BaseDirectory, "host");
-        Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second) });
+        if (dataPath != null)
+        {
+            server = ServerWith(dataPath, dataValue);
+            server.Match = GameServer.MatchServer.Start();
+        }
+        Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second), Server = server?.Url });
     }
 
     static string SecondScreen()
@@ -83,6 +89,32 @@ public class BattleJobTests : PlayerRun
         JsonData first = KeptData()["player"]["match"], second = KeptData()["users"]["u0002"]["match"];
         Assert.Equal(new[] { 1, 0, 26 }, new[] { (int)first["win"], (int)first["lose"], (int)first["score"] });
         Assert.Equal(new[] { 0, 1, 6 }, new[] { (int)second["win"], (int)second["lose"], (int)second["score"] });
+    }
+
+    [Fact]
+    public void TwoPlayersPlayABattleOfInfiniteBlocksTheOneWhoseBoardFillsLoses()
+    {
+        StartTwo("battleinfinite.txt", "battleinfinite2.txt", "battle|match|matchMode", new JsonData(1));
+        const string players = "UI Root/Header/BattleInfiniteBlocks/Players/";
+
+        // Ingame's infinite blocks header: a BattleFriendForInfiniteBlocks for each player, the user's first.
+        Assert.True(Player.RunUntil(() => GameObject.Find(players + "Player2/BattleFriendForInfiniteBlocks") != null, 45f));
+        Assert.Equal(new[] { "Player", "Rival" }, new[] { Label(players + "Player1/BattleFriendForInfiniteBlocks/profileUi/userNameUi"),
+            Label(players + "Player2/BattleFriendForInfiniteBlocks/profileUi/userNameUi") });
+
+        // The generations make 24 blocks at 5 and 10 s: the rival's bar shows its 40 + 48 blocks less the pair it joined, of 110.
+        UIProgressBar rival = GameObject.Find(players + "Player2/BattleFriendForInfiniteBlocks/blockProgressBar").GetComponent<UIProgressBar>();
+        Assert.True(Player.RunUntil(() => Math.Abs(rival.value - 86f / 110f) < 0.001f, 15f), rival.value.ToString());
+
+        // The third fills the rival's board (110): the match ends, the user's board holds 40 + 72 less its 8 blocks joined;
+        // the result lists the user, who outlasted, then the rival with the 15 s it lasted.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultBattleLayer/Body/Users/1") != null, 20f));
+        Assert.Equal("104", Label("UI Root/Header/Battle/RemainBlock/Text"));
+        Assert.Equal(new[] { "Player", "Rival", "15" }, new[] { Label("UI Root/Layers/ResultBattleLayer/Body/Users/0/userNameUi"),
+            Label("UI Root/Layers/ResultBattleLayer/Body/Users/1/userNameUi"), Label("UI Root/Layers/ResultBattleLayer/Body/Users/1/Blocks") });
+        JsonData kept = JsonMapper.ToObject(File.ReadAllText(server.DataFile));
+        Assert.Equal(new[] { 1, 0, 18 }, new[] { (int)kept["player"]["match"]["win"], (int)kept["player"]["match"]["lose"], (int)kept["player"]["match"]["score"] });
+        Assert.Equal(new[] { 0, 1, 2 }, new[] { (int)kept["users"]["u0002"]["match"]["win"], (int)kept["users"]["u0002"]["match"]["lose"], (int)kept["users"]["u0002"]["match"]["score"] });
     }
 
     [Fact]

@@ -29,19 +29,25 @@ public abstract class PlayerRun : IDisposable
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
         if (dataPath != null)
         {
-            server = ApiServer.Start(TestServerData.FolderWith(data =>
-            {
-                string[] keys = dataPath.Split('|');
-                JsonData at = data;
-                for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
-                at[keys[keys.Length - 1]] = dataValue;
-            }));
+            server = ServerWith(dataPath, dataValue);
             options.Server = server.Url;
         }
         // A test of the engine alone may have left its objects: the Player starts on a fresh engine, as a process does.
         EngineLoop.Reset();
         USceneManager.sceneLoaded += OnSceneLoaded;
         Player.Boot(options);
+    }
+
+    // A server started on the data with a change: the member at dataPath (its keys split by '|') set to dataValue.
+    protected static ApiServer ServerWith(string dataPath, JsonData dataValue)
+    {
+        return ApiServer.Start(TestServerData.FolderWith(data =>
+        {
+            string[] keys = dataPath.Split('|');
+            JsonData at = data;
+            for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
+            at[keys[keys.Length - 1]] = dataValue;
+        }));
     }
 
     void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
