@@ -23,7 +23,7 @@ public class BattleJobTests : PlayerRun
         string host = Path.Combine(AppContext.BaseDirectory, "host");
         if (dataPath != null)
         {
-            server = ServerWith(dataPath, dataValue);
+            server = ServerWith((dataPath, dataValue));
             server.Match = GameServer.MatchServer.Start();
         }
         Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second), Server = server?.Url });
@@ -44,16 +44,11 @@ public class BattleJobTests : PlayerRun
     }
 
     // The spades the server keeps for a user (-1 while it keeps none of its own).
-    static int Spades(string mid)
+    int Spades(string mid)
     {
         JsonData kept = KeptData();
         JsonData state = mid == "u0001" ? kept["player"] : kept.ContainsKey("users") && kept["users"].ContainsKey(mid) ? kept["users"][mid] : null;
         return state == null ? -1 : (int)state["user"]["totalSpade"];
-    }
-
-    static JsonData KeptData()
-    {
-        return JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile));
     }
 
     [Fact]
@@ -112,7 +107,7 @@ public class BattleJobTests : PlayerRun
         Assert.Equal("104", Label("UI Root/Header/Battle/RemainBlock/Text"));
         Assert.Equal(new[] { "Player", "Rival", "15" }, new[] { Label("UI Root/Layers/ResultBattleLayer/Body/Users/0/userNameUi"),
             Label("UI Root/Layers/ResultBattleLayer/Body/Users/1/userNameUi"), Label("UI Root/Layers/ResultBattleLayer/Body/Users/1/Blocks") });
-        JsonData kept = JsonMapper.ToObject(File.ReadAllText(server.DataFile));
+        JsonData kept = KeptData();
         Assert.Equal(new[] { 1, 0, 18 }, new[] { (int)kept["player"]["match"]["win"], (int)kept["player"]["match"]["lose"], (int)kept["player"]["match"]["score"] });
         Assert.Equal(new[] { 0, 1, 2 }, new[] { (int)kept["users"]["u0002"]["match"]["win"], (int)kept["users"]["u0002"]["match"]["lose"], (int)kept["users"]["u0002"]["match"]["score"] });
     }

@@ -106,7 +106,7 @@ public class PlayerJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultClearLayer/score") == "1,690", 10f));
 
         // The result went to the server with its checksum.
-        JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
+        JsonData saved = Kept()["savedResults"]["1"];
         Assert.Equal("true", saved["cleared"].ToString().ToLower());
         Assert.False(string.IsNullOrEmpty(saved["checksum"].ToString()));
 
@@ -114,7 +114,7 @@ public class PlayerJobTests : PlayerRun
         Assert.Equal(new[] { "CI", "Intro", "Loading", "World", "Loading", "Ingame", "Loading", "World" }, scenes);
         // The server counts stage 1 cleared with its computed grade (39 seconds left: 2 of the time grades 40, 30, 20)
         // and opens stage 2; the World shows that grade.
-        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+        JsonData player = Kept();
         Assert.Equal(new[] { 2, 2 }, new[] { (int)player["clearGrades"][0], (int)player["user"]["activeStage"] });
         Assert.True(Player.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Zenletia.World.StageGate>(),
             g => g.stageNum == 1 && g.grades != null && g.grades.activeSelf && g.grades.transform.GetChild(0).gameObject.activeSelf), 5f));
@@ -132,7 +132,7 @@ public class PlayerJobTests : PlayerRun
         Assert.True(BoardController.instance.TimeManager.IsFirstChance());
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultFailLayer") != null, 40f));
         Assert.False(BoardController.instance.GameManager.isCleared);
-        JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
+        JsonData saved = Kept()["savedResults"]["1"];
         Assert.Equal("false", saved["cleared"].ToString().ToLower());
     }
 }

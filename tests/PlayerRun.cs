@@ -29,7 +29,7 @@ public abstract class PlayerRun : IDisposable
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
         if (dataPath != null)
         {
-            server = ServerWith(dataPath, dataValue);
+            server = ServerWith((dataPath, dataValue));
             options.Server = server.Url;
         }
         // A test of the engine alone may have left its objects: the Player starts on a fresh engine, as a process does.
@@ -38,15 +38,18 @@ public abstract class PlayerRun : IDisposable
         Player.Boot(options);
     }
 
-    // A server started on the data with a change: the member at dataPath (its keys split by '|') set to dataValue.
-    protected static ApiServer ServerWith(string dataPath, JsonData dataValue)
+    // A server started on the data with changes: each member at its path (its keys split by '|') set to its value.
+    protected static ApiServer ServerWith(params (string path, JsonData value)[] changes)
     {
         return ApiServer.Start(TestServerData.FolderWith(data =>
         {
-            string[] keys = dataPath.Split('|');
-            JsonData at = data;
-            for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
-            at[keys[keys.Length - 1]] = dataValue;
+            foreach ((string path, JsonData value) in changes)
+            {
+                string[] keys = path.Split('|');
+                JsonData at = data;
+                for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
+                at[keys[keys.Length - 1]] = value;
+            }
         }));
     }
 
@@ -55,10 +58,15 @@ public abstract class PlayerRun : IDisposable
         scenes.Add(scene.name);
     }
 
-    // What the server keeps of the player (the server a test started on changed data, else the Player's).
+    // What the server keeps (the server a test started on changed data, else the Player's): all its data, and the player's.
+    protected JsonData KeptData()
+    {
+        return JsonMapper.ToObject(File.ReadAllText((server ?? Player.Server).DataFile));
+    }
+
     protected JsonData Kept()
     {
-        return JsonMapper.ToObject(File.ReadAllText((server ?? Player.Server).DataFile))["player"];
+        return KeptData()["player"];
     }
 
     protected static string ActiveScene()

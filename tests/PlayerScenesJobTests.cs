@@ -23,7 +23,7 @@ public class PlayerScenesJobTests : PlayerRun
             // The first start plays stage 1, whose save the server refuses: the result stays on the device.
             Start("stage.txt", "calls|/api/game/save|code", new JsonData(900));
             Assert.True(Player.RunUntil(() => scenes.Count == 8 && ActiveScene() == "World", 80f));
-            Assert.DoesNotContain("savedResults", JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"].Keys);
+            Assert.DoesNotContain("savedResults", Kept().Keys);
             string bundle = Path.Combine(Application.persistentDataPath, "zenletia", SharedData.instance.assetBundleInfos[0].bundleName + ".unity3d");
             DateTime downloaded = File.GetLastWriteTimeUtc(bundle);
             Dispose();
@@ -34,7 +34,7 @@ public class PlayerScenesJobTests : PlayerRun
             Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
             // No bundle was downloaded again; the kept result reached the server before the World.
             Assert.Equal(downloaded, File.GetLastWriteTimeUtc(bundle));
-            JsonData saved = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["savedResults"]["1"];
+            JsonData saved = Kept()["savedResults"]["1"];
             Assert.Equal("true", saved["cleared"].ToString().ToLower());
         }
         finally

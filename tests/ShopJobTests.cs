@@ -17,7 +17,7 @@ public class ShopJobTests : PlayerRun
 {
     JsonData User()
     {
-        return JsonMapper.ToObject(File.ReadAllText((server ?? Player.Server).DataFile))["player"]["user"];
+        return Kept()["user"];
     }
 
     // Starts the Player as PlayerRun.Start does, against a server whose data has each change ("a|b|member", value).
@@ -25,16 +25,7 @@ public class ShopJobTests : PlayerRun
     {
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
-        server = ApiServer.Start(TestServerData.FolderWith(data =>
-        {
-            foreach ((string path, JsonData value) in changes)
-            {
-                string[] keys = path.Split('|');
-                JsonData at = data;
-                for (int i = 0; i < keys.Length - 1; i++) at = at[keys[i]];
-                at[keys[keys.Length - 1]] = value;
-            }
-        }));
+        server = ServerWith(changes);
         EngineLoop.Reset();
         Player.Boot(new PlayerOptions { DataFolder = dataFolder, InputFile = Path.Combine(AppContext.BaseDirectory, "host", input), Server = server.Url });
     }
@@ -104,14 +95,14 @@ public class ShopJobTests : PlayerRun
         // bonus drawn.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001/BuyButton/Price") == "5", 15f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 10f));
-        JsonData player = JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"];
+        JsonData player = Kept();
         Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
             (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"] });
         // The mystery box: 3 diamonds paid, its prize drawn (the seeded draw's fourth: 5 diamonds) and given; the spin's
         // button, the tongs' "finishlight" event, the reveal shows the prize.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 25f));
         Assert.Equal("item_2", GameObject.Find("UI Root/Layers/MysterySpinResultLayer/Reward/Result/Item/Icon").GetComponent<UISprite>().spriteName);
-        player = JsonMapper.ToObject(File.ReadAllText(server.DataFile))["player"];
+        player = Kept();
         Assert.Equal(new[] { 4, 15 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
     }
 
@@ -123,7 +114,7 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem") != null, 20f));
         Assert.Equal("3 / [FFF900]3[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem/Progressbar/ProgressText"));
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 26f, 10f));
-        JsonData player = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"];
+        JsonData player = Kept();
         Assert.Equal(1150, (int)player["user"]["totalCoin"]);
         // The daily mission taken counts towards the all-clear one.
         Assert.False((bool)player["dailyMissions"][1]["rewardExists"]);
@@ -205,7 +196,7 @@ public class ShopJobTests : PlayerRun
         // The mailbox's close button closes it; opened again, the key request.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PostLayer") == null, 4f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SocialPostInfo_Layer") != null, 8f));
-        JsonData posts = JsonMapper.ToObject(File.ReadAllText(Player.Server.DataFile))["player"]["posts"];
+        JsonData posts = Kept()["posts"];
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
     }
