@@ -41,13 +41,6 @@ public static partial class Scenes
         }
     }
 
-    // The object at a path under root, made where it isn't there yet.
-    static GameObject MadeAt(GameObject root, string path)
-    {
-        foreach (string name in path.Split('/')) root = Named(root, name) ?? Child(root, name);
-        return root;
-    }
-
     // The spirit screen: its menu (feed, book, ground, close) and the spirit to touch.
     static void SpiritMain(GameObject prefab)
     {

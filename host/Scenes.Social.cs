@@ -31,15 +31,7 @@ public static partial class Scenes
     // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
     static GameObject SocialButton(GameObject layer, string path, string functionName)
     {
-        return Button(SocialPath(layer, path), functionName, new Vector3(100f, 60f, 0f), layer);
-    }
-
-    // The object at the path under root, made where the prefab does not hold it yet.
-    static GameObject SocialPath(GameObject root, string path)
-    {
-        GameObject go = root;
-        foreach (string name in path.Split('/')) go = Named(go, name) ?? Child(go, name);
-        return go;
+        return Button(MadeAt(layer, path), functionName, new Vector3(100f, 60f, 0f), layer);
     }
 
     // Resources/Prefabs/LanguageSourceList: every scene uses the one language source of Resources/I2Languages.
@@ -116,12 +108,12 @@ public static partial class Scenes
         layer.backGroundBg = new GameObject[3];
         for (int i = 0; i < 4; i++)
         {
-            layer.ranks[i] = SocialPath(prefab, "rankingExist/Rank" + (i + 1));
+            layer.ranks[i] = MadeAt(prefab, "rankingExist/Rank" + (i + 1));
             layer.ranks[i].SetActive(false);
             if (i < 3)
             {
                 SocialButton(prefab, "rankingExist/Rank" + (i + 1), "ShowRank" + (i + 1) + "Profile");
-                layer.backGroundBg[i] = SocialPath(prefab, "rankingExist/Bg" + (i + 1));
+                layer.backGroundBg[i] = MadeAt(prefab, "rankingExist/Bg" + (i + 1));
                 layer.backGroundBg[i].SetActive(false);
             }
         }
@@ -162,10 +154,10 @@ public static partial class Scenes
         foreach (string panel in new[] { "CurrentRankingPanel", "LastRankingPanel" })
         {
             // One ranking a line, 125 high (StarRankingLayer's frameHeight).
-            UIGrid grid = SocialPath(prefab, "BodyPanel/" + panel + "/Grid").AddComponent<UIGrid>();
+            UIGrid grid = MadeAt(prefab, "BodyPanel/" + panel + "/Grid").AddComponent<UIGrid>();
             grid.arrangement = UIGrid.Arrangement.Vertical;
             grid.cellHeight = 125f;
-            GameObject row = SocialPath(prefab, "BodyPanel/" + panel + "/Grid/0");
+            GameObject row = MadeAt(prefab, "BodyPanel/" + panel + "/Grid/0");
             row.AddComponent<Zenletia.World.StarRankingItem>();
             SocialButton(row, "sendButton", "SendHeart");
             // A dormant friend's wake-up button.
@@ -187,10 +179,10 @@ public static partial class Scenes
     static void FriendList(GameObject prefab)
     {
         // One friend a line, 120 high (LineFriendLayer's frameHeight).
-        UIGrid grid = SocialPath(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
+        UIGrid grid = MadeAt(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
         grid.arrangement = UIGrid.Arrangement.Vertical;
         grid.cellHeight = 120f;
-        GameObject row = SocialPath(prefab, "Body/FriendList/Grid/0");
+        GameObject row = MadeAt(prefab, "Body/FriendList/Grid/0");
         row.AddComponent<Zenletia.World.LineFriendItem>();
         SocialButton(row, "Invite", "Invite");
         SocialButton(prefab, "Top/Close", "Close");
@@ -223,7 +215,7 @@ public static partial class Scenes
     static void BannerNotices(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.Notice.EventNoticeBannerLayer>();
-        GameObject row = SocialPath(prefab, "BannerList/EventNoticeBannerItem");
+        GameObject row = MadeAt(prefab, "BannerList/EventNoticeBannerItem");
         row.AddComponent<Zenletia.Notice.EventNoticeBannerItem>();
         row.AddComponent<BoxCollider>().size = new Vector3(600f, 150f, 0f);
         SocialButton(prefab, "Close", "BannerClose");

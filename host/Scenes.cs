@@ -75,6 +75,13 @@ public static partial class Scenes
         return null;
     }
 
+    // The object at a path under root, made where it isn't there yet (where the prefab does not hold it).
+    static GameObject MadeAt(GameObject root, string path)
+    {
+        foreach (string name in path.Split('/')) root = Named(root, name) ?? Child(root, name);
+        return root;
+    }
+
     // A button as a designer sets one up: its area, and the message a click sends to the target (a layer,
     // row or menu that owns it), or to the object itself.
     static GameObject Button(GameObject go, string functionName, Vector3 size, GameObject target = null)
