@@ -32,9 +32,7 @@ namespace Zenletia.Battle
 
 		public override void UpdateData()
 		{
-			rankMark.spriteName = ImagePath.GetRankingMarkImage(lastRanking.ranking);
-			// The medal shows the first three places; from the fourth the number is written on the plain mark.
-			rank.text = lastRanking.ranking > 3 ? lastRanking.ranking.ToString() : string.Empty;
+			BattleRankingItem.ShowPlace(rankMark, rank, lastRanking.ranking);
 			userName.text = lastRanking.lineFriend.GetDisplayName(true);
 			score.text = lastRanking.score.ToString();
 		}

@@ -42,14 +42,22 @@ namespace Zenletia.Battle
 		public override void UpdateData()
 		{
 			MatchRanking matchRanking = userMatch.matchRanking;
-			rankMark.spriteName = ImagePath.GetRankingMarkImage(matchRanking.ranking);
-			// The medal shows the first three places; from the fourth the number is written on the plain mark.
-			rank.text = matchRanking.ranking > 3 ? matchRanking.ranking.ToString() : string.Empty;
+			ShowPlace(rankMark, rank, matchRanking.ranking);
 			userName.text = matchRanking.lineFriend.GetDisplayName(true);
 			levelIcon.spriteName = ZenleTiaUtils.GetLevelSpriteName(userMatch.level, false);
 			level.text = string.Format("Lv.{0}", userMatch.level);
 			score.text = matchRanking.score.ToString();
 			invite.SetActive(!ZenleTiaUtils.IsMyMid(matchRanking.lineFriend.mid));
+		}
+
+		/// <summary>
+		/// A ranking row's place: the medal shows the first three places; from the fourth the number is
+		/// written on the plain mark.
+		/// </summary>
+		internal static void ShowPlace(UISprite rankMark, UILabel rank, int ranking)
+		{
+			rankMark.spriteName = ImagePath.GetRankingMarkImage(ranking);
+			rank.text = ranking > 3 ? ranking.ToString() : string.Empty;
 		}
 
 		/// <summary>

@@ -35,9 +35,7 @@ namespace Zenletia.Battle
 
 		public override void UpdateData()
 		{
-			rankMark.spriteName = ImagePath.GetRankingMarkImage(teamRanking.ranking);
-			// The medal shows the first three places; from the fourth the number is written on the plain mark.
-			rank.text = teamRanking.ranking > 3 ? teamRanking.ranking.ToString() : string.Empty;
+			BattleRankingItem.ShowPlace(rankMark, rank, teamRanking.ranking);
 			teamMark.spriteName = ImagePath.GetTeamMarkImage(teamRanking.battleTeam.battleTeamType, teamRanking.battleTeam.id);
 			score.text = teamRanking.score.ToString();
 			no1Name.text = teamRanking.no1Ranker != null ? teamRanking.no1Ranker.lineFriend.GetDisplayName(true) : string.Empty;
