@@ -20,12 +20,12 @@ public abstract class PlayerRun : IDisposable
     protected string dataFolder;
 
     // Starts the Player as its command line does, signed in as the stand-in's player; with a
-    // change to the server's data, against a server started on that data.
-    protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0)
+    // change to the server's data, against a server started on that data; with a scene, on that scene (--scene).
+    protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0, string scene = null)
     {
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
-        PlayerOptions options = new PlayerOptions { Seed = seed, DataFolder = dataFolder };
+        PlayerOptions options = new PlayerOptions { Seed = seed, DataFolder = dataFolder, Scene = scene };
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
         if (dataPath != null)
         {

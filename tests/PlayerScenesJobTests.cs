@@ -9,13 +9,13 @@ using Zenletia.Support;
 
 /// <summary>
 /// What the Player does as the engine's player would beyond one run from its start: a second start on the
-/// data the first one kept, the app paused and resumed.
+/// data the first one kept (and the developer scene BundleList on it), the app paused and resumed.
 /// </summary>
 [Collection("engine")]
 public class PlayerScenesJobTests : PlayerRun
 {
     [Fact]
-    public void ASecondStartOnTheKeptDataDownloadsNoBundleAndSendsTheUnsentResultAgain()
+    public void ASecondStartOnTheKeptDataDownloadsNoBundleAndSendsTheUnsentResultAgainAndTheBundleListLoadsADevelopersBundle()
     {
         dataFolder = Path.Combine(Path.GetTempPath(), "player-kept-" + Guid.NewGuid().ToString("N"));
         try
@@ -36,6 +36,17 @@ public class PlayerScenesJobTests : PlayerRun
             Assert.Equal(downloaded, File.GetLastWriteTimeUtc(bundle));
             JsonData saved = Kept()["savedResults"]["1"];
             Assert.Equal("true", saved["cleared"].ToString().ToLower());
+            Dispose();
+
+            // A developer's bundle, without an extension, in the kept bundle folder: the bundle list shows its
+            // row, Load all loads it and Unload all lets it go.
+            File.Copy(bundle, Path.ChangeExtension(bundle, null));
+            Start("bundlelist.txt", scene: "BundleList");
+            Assert.True(Player.RunUntil(() => Player.Elapsed >= 1.5f, 5f));
+            Assert.StartsWith(Path.GetFileNameWithoutExtension(bundle) + " (", Label("UI Root/BundleList/gridUI/bundleEntityReferenceUI(Clone)/labelUI"));
+            Assert.Equal("Loaded count: 1", Label("UI Root/BundleList/bundleCountUI"));
+            Assert.True(Player.RunUntil(() => Player.Elapsed >= 2.5f, 5f));
+            Assert.Equal("Loaded count: 0", Label("UI Root/BundleList/bundleCountUI"));
         }
         finally
         {

@@ -52,9 +52,10 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static bool isPlaying { get { return true; } }
-        public static string persistentDataPath { get { return Path.Combine(root, "persistent"); } }
+        // Laid out as the editor's: the data folder is the project's Assets (the persistent one lies under it).
+        public static string persistentDataPath { get { return Path.Combine(dataPath, "persistent"); } }
         public static string temporaryCachePath { get { return Path.Combine(root, "cache"); } }
-        public static string dataPath { get { return Path.Combine(root, "data"); } }
+        public static string dataPath { get { return Path.Combine(root, "Assets"); } }
         public static int targetFrameRate { get; set; } = -1;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;

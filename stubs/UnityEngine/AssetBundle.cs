@@ -18,10 +18,11 @@ namespace UnityEngine
             name = Path.GetFileName(path);
         }
 
-        // Null when the file is missing or the same file is already loaded, as the engine answers.
+        // Null when the file is missing or the same file is already loaded, as the engine answers; a relative
+        // path ("Assets/...") lies in the project folder, the one that holds the data folder, as in the editor.
         public static AssetBundle LoadFromFile(string path)
         {
-            string full = Path.GetFullPath(path);
+            string full = Path.GetFullPath(path, Path.GetDirectoryName(Application.dataPath));
             if (!File.Exists(full))
             {
                 Debug.LogError("Unable to open archive file: " + path);
