@@ -62,6 +62,8 @@ public class CollectionsJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.1", 10f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetShopLayer/Body/Slots/1") != null, 8f));  // an empty slot hides
         Assert.Equal(4, LocalInfo.instance.User.activePets[1].pet);
+        // The list drawn again: the old row gone, the new one in the grid's first cell.
+        Assert.Equal(0f, GameObject.Find("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4").transform.localPosition.x);
     }
 
     [Fact]

@@ -55,7 +55,7 @@ namespace Zenletia.Inventory.PetShop
 			foreach (Transform row in grid.transform)
 			{
 				if (row.gameObject != rowTemplate)
-					Destroy(row.gameObject);
+					NGUITools.Destroy(row.gameObject);
 			}
 			foreach (UserPet userPet in LocalInfo.instance.User.ownPets)
 			{
