@@ -115,7 +115,8 @@ public static partial class Scenes
     }
 
     // The treasure piece found: the statue's clips (raised, arms opened, the stone shown) with the events the
-    // layer waits for, the gem panel's animator, a tap on the statue and the close button.
+    // layer waits for, the gem panel's clips (a new treasure unlocked, a level raised: the next level shown,
+    // then touch back), a tap on the statue, the close button and the gem panel's.
     static void ChestPiece(GameObject prefab)
     {
         GameObject root = MadeAt(prefab, "Center/AnimationRoot");
@@ -127,7 +128,14 @@ public static partial class Scenes
         root.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
         GameObject panel = MadeAt(prefab, "Center/GemPanel");
         panel.AddComponent<AnimationEventReceiver>();
-        panel.AddComponent<Animator>();
-        LayerButtons(prefab.AddComponent<IngameChestPieceLayer>(), "Center/AnimationRoot/Statue:OnClickStatue", "Center/Close:OnClickClose");
+        string[,] panelStates = { { "Unlock", "LockBroken", "UnlockComplete" }, { "Upgrade", "ShowNextLevel", "UpgradeComplete" } };
+        AnimationClip[] panelClips = new AnimationClip[2];
+        for (int i = 0; i < panelClips.Length; i++)
+            panelClips[i] = new AnimationClip { name = panelStates[i, 0], events = new[] {
+                new AnimationEvent { time = 0.3f, functionName = "AnimationTrigger", stringParameter = panelStates[i, 1] },
+                new AnimationEvent { time = 0.6f, functionName = "AnimationTrigger", stringParameter = panelStates[i, 2] } } };
+        panel.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = panelClips };
+        LayerButtons(prefab.AddComponent<IngameChestPieceLayer>(), "Center/AnimationRoot/Statue:OnClickStatue", "Center/Close:OnClickClose",
+            "Center/GemPanel/Close:OnClickCloseInfo");
     }
 }

@@ -86,8 +86,8 @@ public class CollectionsJobTests : PlayerRun
     [Fact]
     public void TreasureBookListsTheCatalogueItsScrollAndTheInventory()
     {
-        // Stage 1 with a bronze treasure box of tr_1 (the chest gives 50 coins) in the server's data.
-        Start("treasures.txt", "stages|1|treasureBox", JsonMapper.ToObject("{\"boxType\":\"BRONZE\",\"treasureId\":\"tr_1\",\"type\":\"MAGIC_STAGE\",\"reward\":{\"goodsType\":1,\"amount\":50}}"));
+        // Stage 1 with a bronze treasure box of tr_2, which the player does not own yet (the chest gives 50 coins), in the server's data.
+        Start("treasures.txt", "stages|1|treasureBox", JsonMapper.ToObject("{\"boxType\":\"BRONZE\",\"treasureId\":\"tr_2\",\"type\":\"MAGIC_STAGE\",\"reward\":{\"goodsType\":1,\"amount\":50}}"));
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
         // The menu's treasure button: the book's first treasure (tr_1, owned at level 1 with 2 of its 4 pieces) of the four.
@@ -101,12 +101,14 @@ public class CollectionsJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureTutorialLayer"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureMainLayer") == null, 8f));
 
-        // Stage 1 dealt its two treasure blocks among the pairs; all cleared, the chest gives tr_1 its third piece of four.
+        // Stage 1 dealt its two treasure blocks among the pairs; all cleared, the chest's first piece of tr_2 unlocks it
+        // (the gem panel, shown by the close, breaks the lock: level 1, none of its 4 pieces), the panel's own close goes on.
         Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame" && GameObject.Find("UI Root/BlockGrid/SpecialBlocks") != null
             && GameObject.Find("UI Root/BlockGrid/SpecialBlocks").GetComponentsInChildren<BlockTreasure>().Length == 2, 20f));
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/IngameChestPieceLayer/Center/AnimationRoot/ResultGemStone/Texts/RemainInfo/Progressbar/ProgressText") == "(3/4)", 30f));
-        JsonData kept = Kept();
-        Assert.Equal(new[] { 1, 3, 1 }, new[] { (int)kept["user"]["ownTreasures"][0]["level"], (int)kept["user"]["ownTreasures"][0]["piece"], (int)kept["user"]["ownTreasures"][0]["nextRemainPiece"] });
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/IngameChestPieceLayer/Center/GemPanel/Progressbar/label") == "0/4", 40f));
+        JsonData kept = Kept()["user"]["ownTreasures"][2];
+        Assert.Equal("tr_2", (string)kept["treasureId"]);
+        Assert.Equal(new[] { 1, 0, 4 }, new[] { (int)kept["level"], (int)kept["piece"], (int)kept["nextRemainPiece"] });
         // The chest's reward: 50 coins beside the clear's 30.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/IngameChestRewardLayer/ResultItem") != null, 16f));
         Assert.Equal("item_1", GameObject.Find("UI Root/Layers/IngameChestRewardLayer/ResultItem/Item").GetComponent<UISprite>().spriteName);

@@ -340,8 +340,8 @@ namespace GameServer
 
         /// <summary>
         /// A cleared treasure stage removed its treasure blocks: the box's treasure gains a piece (a
-        /// level when the pieces reach its level's count in the book) and the opened chest gives the
-        /// box's reward.
+        /// level when the pieces reach its level's count in the book; the first piece of a treasure not
+        /// owned yet unlocks it at level 1) and the opened chest gives the box's reward.
         /// </summary>
         [Rule("/api/game/save")]
         private bool TreasureGameSave(Dictionary<string, string> param, JsonData result)
@@ -360,7 +360,13 @@ namespace GameServer
             string id = (string)box["treasureId"];
             JsonData effects = CollectionElement(Data["calls"]["/api/treasure/book"]["reply"]["treasureBook"], "id", id)["effects"];
             JsonData owned = CollectionElement(State["user"]["ownTreasures"], "treasureId", id);
-            int levelPiece = (int)CollectionElement(effects, "level", owned["level"].ToString())["piece"];
+            bool unlock = owned == null;
+            if (unlock)
+            {
+                owned = JsonMapper.ToObject("{\"treasureId\":\"" + id + "\",\"level\":0,\"piece\":0,\"active\":false}");
+                State["user"]["ownTreasures"].Add(owned);
+            }
+            int levelPiece = unlock ? 1 : (int)CollectionElement(effects, "level", owned["level"].ToString())["piece"];
             owned["piece"] = (int)owned["piece"] + 1;
             bool upgrade = (int)owned["piece"] >= levelPiece && (int)owned["level"] < effects.Count;
             if (upgrade)
@@ -382,7 +388,7 @@ namespace GameServer
             piece["piece"] = owned["piece"];
             piece["nextRemainPiece"] = owned["nextRemainPiece"];
             piece["oldLevelMaxPiece"] = levelPiece;
-            piece["openTreasureBox"] = false;
+            piece["openTreasureBox"] = unlock;
             piece["rewardGood"] = Copy(box["reward"]);
             piece["rewardPet"] = -1;
             result["gameResult"]["treasurePieceResult"] = piece;
