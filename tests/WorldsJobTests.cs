@@ -51,8 +51,8 @@ public class WorldsJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 45.2f, 25f));
         Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer"));
 
-        // Stage 1 plays as stage 50001; cleared in 21.98 seconds it ranks second behind racer A (the grand
-        // prix time 60 less the time grade 40), ahead of racers B and C.
+        // Stage 1 plays as stage 50001; cleared in 21.98 seconds of its 70-second grand prix clock it ranks second
+        // behind racer A (the stage's time 60 less the time grade 40), ahead of racers B and C.
         Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 10f));
         Assert.Equal(50001, SharedData.instance.stage);
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/ResultGrandPrixLayer/Body/Friends/1/Time") == "00:21:98", 40f));
@@ -61,6 +61,8 @@ public class WorldsJobTests : PlayerRun
         JsonData record = Kept()["grandPrix"]["clearRecords"][0];
         Assert.Equal(2, (int)record["rank"]);
         Assert.Equal(21.98, (double)record["clearSeconds"], 2);
+        // The 48.02 seconds left reach all three time grades: grade 3, 30 coins.
+        Assert.Equal(1030, (int)Kept()["user"]["totalCoin"]);
 
         // Next: back in the grand prix the bear walks to stage 2, whose info opens.
         Assert.True(Player.RunUntil(() => ActiveScene() == "GrandPrix", 15f));

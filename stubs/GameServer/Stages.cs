@@ -26,7 +26,7 @@ namespace GameServer
         {
             bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
             int stage = int.Parse(param["stageNum"]);
-            int remain = cleared ? IntParam(param, "remainSeconds") : 0;
+            int remain = cleared && param.ContainsKey("remainSeconds") ? (int)double.Parse(param["remainSeconds"], System.Globalization.CultureInfo.InvariantCulture) : 0;
             int grade = 0;
             if (cleared && Data["stages"].ContainsKey(stage.ToString()))
             {

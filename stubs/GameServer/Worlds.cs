@@ -85,7 +85,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A race of the grand prix: the player's time (the stage's time less the seconds left) against the three
+        /// A race of the grand prix: the player's time (the stage's grand prix time less the seconds left) against the three
         /// racers', and the first clear of a stage, or a faster one, kept in the clear records, which opens the
         /// stage after it; the total and its world rank follow.
         /// </summary>
@@ -96,7 +96,7 @@ namespace GameServer
             // The grand prix's clock sends its seconds left with two decimals.
             double remain;
             double.TryParse(param.ContainsKey("remainSeconds") ? param["remainSeconds"] : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out remain);
-            double mine = cleared ? Math.Round((int)Number(playMap["time"]) - remain, 2) : 0;
+            double mine = cleared ? Math.Round((int)Number(playMap["grandPrixTime"]) - remain, 2) : 0;
             int myRank;
             gameResult["grandPrixSingleRankings"] = Race(stage, mine, out myRank);
             gameResult["grandPrixMySingleRanking"] = myRank;
@@ -127,7 +127,7 @@ namespace GameServer
 
         /// <summary>
         /// A stage's race: the player's time (0: retired, last) and the three racers', who finish in the stage's
-        /// grand prix time less each of its time grades, ranked by time.
+        /// time less each of its time grades, ranked by time.
         /// </summary>
         private JsonData Race(int stage, double mine, out int myRank)
         {
@@ -137,7 +137,7 @@ namespace GameServer
             JsonData timeGrade = playMap["timeGrade"];
             for (int i = 0; i < timeGrade.Count; i++)
             {
-                racers.Add(Racer(i + 1, (int)Number(playMap["grandPrixTime"]) - (int)Number(timeGrade[i])));
+                racers.Add(Racer(i + 1, (int)Number(playMap["time"]) - (int)Number(timeGrade[i])));
             }
             racers.Sort((a, b) => RaceTime(a).CompareTo(RaceTime(b)));
             JsonData rankings = new JsonData();
