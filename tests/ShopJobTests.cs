@@ -140,6 +140,7 @@ public class ShopJobTests : PlayerRun
                 ("calls|/api/world|reply|missionRankingEvent", null),
                 ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")),
                 ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")),
+                ("calls|/api/world|reply|normalEpisode|endStageNum", new JsonData(25)),
                 ("calls|/api/friend/ranking/star|reply|dormantEvent", JsonMapper.ToObject("{\"remainSeconds\": 604800, \"begin\": 0, \"end\": 0, " +
                 "\"goodsList\": [{\"goodsType\": 1, \"amount\": 30}, {\"goodsType\": 2, \"amount\": 1}]}")),
                 ("player|dormantFriends", JsonMapper.ToObject("[\"u0003\"]")), ("calls|/api/friend/ranking/star|reply|maxWakeUpCount", new JsonData(3)),

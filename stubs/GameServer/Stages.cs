@@ -167,6 +167,18 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The World's episode progress, as the episode's call answers it.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool WorldEpisode(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData episode = new JsonData();
+            EpisodeNormal(param, episode);
+            result["isEpisodeComplete"] = episode["isEpisodeComplete"];
+            return false;
+        }
+
+        /// <summary>
         /// The keys friends sent for the gate of the user's active world, and the product that opens it.
         /// </summary>
         [Rule("/api/gate/keys")]
