@@ -26,7 +26,7 @@ namespace GameServer
         {
             bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
             int stage = int.Parse(param["stageNum"]);
-            int remain = cleared ? IntParam(param, "remainSeconds") : 0;
+            int remain = cleared && param.ContainsKey("remainSeconds") ? (int)double.Parse(param["remainSeconds"], System.Globalization.CultureInfo.InvariantCulture) : 0;
             int grade = 0;
             if (cleared && Data["stages"].ContainsKey(stage.ToString()))
             {
@@ -163,6 +163,18 @@ namespace GameServer
             result["normalEpisode"] = episode;
             result["isEpisodeComplete"] = (int)Number(user["maxClearedStage"]) >= (int)Number(episode["endStageNum"]);
             result["nextNormalEpisodeStage"] = active >= (int)Number(episode["startStageNum"]) && active <= (int)Number(episode["endStageNum"]) ? active : 0;
+            return false;
+        }
+
+        /// <summary>
+        /// The World's episode progress, as the episode's call answers it.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool WorldEpisode(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData episode = new JsonData();
+            EpisodeNormal(param, episode);
+            result["isEpisodeComplete"] = episode["isEpisodeComplete"];
             return false;
         }
 
