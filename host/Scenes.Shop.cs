@@ -65,6 +65,19 @@ public static partial class Scenes
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["MissionRankingLayer"] = MissionRankingPrefab;
+        // The layers the mission ranking opens: their close buttons, the change's OK.
+        Placeholder.PrefabContents["MissionRankingInfoLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingInfoLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["MissionRankingBonusPointLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingBonusPointLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["MissionRankingRewardLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingRewardLayer>().gameObject, "Close");
+        Placeholder.PrefabContents["MissionRankingChangeLayer"] = prefab =>
+        {
+            ButtonTo(MadeAt(prefab, "Body/Ok"), prefab.AddComponent<MissionRankingChangeLayer>().gameObject, "Ok");
+            ButtonTo(MadeAt(prefab, "Body/Close"), prefab, "Close");
+        };
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).
@@ -240,5 +253,17 @@ public static partial class Scenes
         GameObject row = Child(Child(prefab, "Body"), "LuckyBagListItem");
         row.AddComponent<LuckyBagShopItem>();
         ButtonTo(Child(row, "BuyButton"), row, "Buy");
+    }
+
+    // The mission ranking: its rank, point bonus and first place's reward buttons, and its missions' row template,
+    // whose accept and change buttons call the row's OnAccept and OnChange.
+    static void MissionRankingPrefab(GameObject prefab)
+    {
+        ButtonTo(MadeAt(prefab, "Contents/MainPanel/Point/Ranking"), prefab, "ShowRanking");
+        ButtonTo(MadeAt(prefab, "Contents/TopPanel/Button/PointBonus"), prefab, "ShowPointBonus");
+        ButtonTo(MadeAt(prefab, "Contents/TopPanel/Reward"), prefab, "ShowRankingReward");
+        GameObject row = MadeAt(prefab, "Contents/MainPanel/MissionList/MissionListItem");
+        ButtonTo(MadeAt(row, "Button/Accept"), row, "OnAccept");
+        ButtonTo(MadeAt(row, "Button/Change"), row, "OnChange");
     }
 }
