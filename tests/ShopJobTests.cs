@@ -200,4 +200,34 @@ public class ShopJobTests : PlayerRun
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
     }
+
+    [Fact]
+    public void MissionRankingOpensItsInfoBonusAndRewardLayersGivesAMissionsRewardOnceAndChangesMissionsUpToTheMax()
+    {
+        Start("missionranking.txt");
+
+        // The rank, the point bonus and the first place's reward open their layers, each closed in turn.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingInfoLayer") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingBonusPointLayer") != null, 3f));
+        Assert.Null(GameObject.Find("UI Root/Layers/MissionRankingInfoLayer"));
+        Assert.Equal("0%", Label("UI Root/Layers/MissionRankingBonusPointLayer/Body/Rate"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingRewardLayer") != null, 3f));
+        Assert.Equal(new[] { "2~10", "x10" }, new[] { Label("UI Root/Layers/MissionRankingRewardLayer/Body/List/2/Rank"),
+            Label("UI Root/Layers/MissionRankingRewardLayer/Body/List/2/Goods1/Amount") });
+        // The first mission's reward: 50 coins and its 40 points, 160: third on the board.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Point/Text") == "160", 4f));
+        Assert.Equal("3", Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Ranking/Text"));
+        // Three changes of the second mission, the first asked with three left.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingChangeLayer") != null, 6f));
+        Assert.Equal("3", Label("UI Root/Layers/MissionRankingChangeLayer/Body/Count"));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 46f, 12f));
+        Assert.Null(GameObject.Find("UI Root/Layers/MissionRankingChangeLayer"));
+        Assert.False(GameObject.Find("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/MissionList/List").transform.GetChild(1).Find("Button/Change").gameObject.activeSelf);
+        // The second claim and the tap past the last change sent nothing: the reward given once, three changes,
+        // the second mission the third one drawn of the pool.
+        JsonData ranking = Kept()["missionRanking"];
+        Assert.Equal(new[] { 160, 3, 7 }, new[] { (int)ranking["record"]["point"], (int)ranking["changeCount"], (int)ranking["missions"][1]["id"] });
+        Assert.True((bool)ranking["missions"][0]["confirmed"]);
+        Assert.Equal(1050, (int)User()["totalCoin"]);
+    }
 }

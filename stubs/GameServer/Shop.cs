@@ -342,5 +342,80 @@ namespace GameServer
             result["gateOpen"] = gateOpen;
             return false;
         }
+
+        /// <summary>
+        /// A ranking mission's reward (slotNum), given once, when the mission is achieved: its goods, and its
+        /// points with the record's point bonus rate (rounded as the mission list shows them) added to the
+        /// record. Answers as the ranking does, with the rank of the new points.
+        /// </summary>
+        [Rule("/api/mission/ranking/reward")]
+        private bool MissionRankingReward(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData ranking = State["missionRanking"];
+            JsonData mission = ranking["missions"][RankingSlot(ranking["missions"], param)];
+            if (!(bool)mission["achieved"] || (bool)mission["confirmed"])
+            {
+                throw new Refusal(922, "no reward waits");
+            }
+            mission["confirmed"] = true;
+            Change(mission["rewardGoodsType"].ToString(), (int)mission["rewardGoodsAmount"]);
+            int trophy = (int)mission["rewardTrophy"];
+            JsonData record = ranking["record"];
+            record["point"] = (int)record["point"] + trophy + (int)System.Math.Round(trophy * (Number(record["pointBonusRate"]) / 100d));
+            MissionRanking(param, result);
+            return true;
+        }
+
+        /// <summary>
+        /// Changes the mission of a slot (slotNum) for one of data "missionRankingMissionPool" that the player
+        /// doesn't hold, drawn; the changes are counted, and refused past missionRankingChangeMaxCount.
+        /// Answers as the ranking does.
+        /// </summary>
+        [Rule("/api/mission/ranking/change")]
+        private bool MissionRankingChange(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData ranking = State["missionRanking"];
+            if ((int)ranking["changeCount"] >= (int)Data["missionRankingData"]["missionRankingChangeMaxCount"])
+            {
+                throw new Refusal(903, "no change left");
+            }
+            JsonData missions = ranking["missions"];
+            int index = RankingSlot(missions, param);
+            List<JsonData> others = new List<JsonData>();
+            foreach (JsonData mission in Data["missionRankingMissionPool"])
+            {
+                bool held = false;
+                foreach (JsonData mine in missions)
+                {
+                    held |= (int)mine["id"] == (int)mission["id"];
+                }
+                if (!held)
+                {
+                    others.Add(mission);
+                }
+            }
+            JsonData drawn = JsonMapper.ToObject(others[Draw(others.Count)].ToJson());
+            drawn["slot"] = missions[index]["slot"];
+            drawn["currentValue"] = 0;
+            drawn["achieved"] = false;
+            drawn["confirmed"] = false;
+            missions[index] = drawn;
+            ranking["changeCount"] = (int)ranking["changeCount"] + 1;
+            MissionRanking(param, result);
+            return true;
+        }
+
+        // The index of the ranking mission in the slot that slotNum names.
+        private static int RankingSlot(JsonData missions, Dictionary<string, string> param)
+        {
+            for (int i = 0; i < missions.Count; i++)
+            {
+                if (missions[i]["slot"].ToString() == param["slotNum"])
+                {
+                    return i;
+                }
+            }
+            throw new Refusal(903, "no such slot");
+        }
     }
 }
