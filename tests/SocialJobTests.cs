@@ -120,6 +120,9 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer/rankingExist/Rank3"));
         Player.RunSeconds(4.5f);
         Assert.Equal("Alice", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
+        // Her heart was sent: the profile no longer offers to send one.
+        Assert.NotNull(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Send_Heart/Done"));
+        Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Send_Heart/Send"));
         Assert.NotNull(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Request_Heart/Done"));
         Assert.Equal("u0002", (string)Kept()["heartsRequested"][0]);
     }

@@ -229,6 +229,8 @@ namespace Zenletia.World
                 result =>
                 {
                     gameFriendProfile = result.gameFriendProfile;
+                    CFaceBook_Manager.instance.EnableHeartSend = gameFriendProfile.enableHeartSend.ToString();
+                    CFaceBook_Manager.instance.EnableHeartRequest = gameFriendProfile.enableHeartRequest.ToString();
 
                     SetProfile();
                     SetWorldInfo();
