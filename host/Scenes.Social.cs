@@ -16,6 +16,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["DormantWakeUpPopupLayer"] = WakeUpPopup;
         Placeholder.PrefabContents["LineFriendLayer"] = FriendList;
         Placeholder.PrefabContents["RewardHeartPopup_Layer"] = InvitePopup;
+        Placeholder.PrefabContents["RewardItemPopup_Layer"] = InviteRewardPopup;
         Placeholder.PrefabContents["RequestItemPopupLayer"] = HeartPopup;
         Placeholder.PrefabContents["EventNoticeFullLayer"] = FullNotice;
         Placeholder.PrefabContents["EventNoticeBannerLayer"] = BannerNotices;
@@ -192,6 +193,13 @@ public static partial class Scenes
     static void InvitePopup(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.RewardHeartPopupLayer>();
+        SocialButton(prefab, "Ok", "Ok");
+    }
+
+    // The invitation's reward (diamonds, items): OK.
+    static void InviteRewardPopup(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.RewardItemPopupLayer>();
         SocialButton(prefab, "Ok", "Ok");
     }
 

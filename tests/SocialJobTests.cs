@@ -93,7 +93,14 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Null(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/Invite"));
         Assert.NotNull(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/1/Invite"));
         Assert.Null(GameObject.Find("UI Root/Layers/RewardHeartPopup_Layer"));
+        // The server keeps the invitation and counts it: the rewards panel shows the count against the next tier, and
+        // the first tier's 5 diamonds are given and shown.
         Assert.Equal(1, Zenletia.Support.LocalInfo.instance.User.inviteCount);
+        Assert.Equal(new[] { "1/3", "x10" }, new[] { Label("UI Root/Layers/LineFriendLayer/Bottom/Guage/Count"), Label("UI Root/Layers/LineFriendLayer/Bottom/Guage/Gift/Amount") });
+        Assert.NotNull(GameObject.Find("UI Root/Layers/RewardItemPopup_Layer"));
+        JsonData kept = Kept();
+        Assert.Equal("u0002", (string)kept["invitedFriends"][0]);
+        Assert.Equal(15, (int)kept["user"]["totalDiamond"]);
     }
 
     [Fact]

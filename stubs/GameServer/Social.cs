@@ -271,6 +271,67 @@ namespace GameServer
         }
 
         /// <summary>
+        /// Page pageNo (from 1) of pageSize of the platform's friends that the client sends (friends, a JSON list of
+        /// mid and displayName), each marked invited when the player invited it (the state's invitedFriends), with
+        /// the invitation rewards' tiers (the data's cumulativeInviteRewards, by invite count).
+        /// </summary>
+        [Rule("/api/friend/list")]
+        private bool LineFriends(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData friends = JsonMapper.ToObject(param.ContainsKey("friends") ? param["friends"] : "[]");
+            int size = int.Parse(param["pageSize"]);
+            int start = (int.Parse(param["pageNo"]) - 1) * size;
+            JsonData page = new JsonData();
+            page.SetJsonType(JsonType.Array);
+            for (int i = start; i < Math.Min(friends.Count, start + size); i++)
+            {
+                friends[i]["invited"] = Holds(Mids("invitedFriends"), (string)friends[i]["mid"]);
+                page.Add(friends[i]);
+            }
+            JsonData container = new JsonData();
+            container["start"] = start;
+            container["count"] = page.Count;
+            container["total"] = friends.Count;
+            container["lineFriends"] = page;
+            result["lineFriendContainer"] = container;
+            result["cumulativeInviteRewards"] = Data["cumulativeInviteRewards"];
+            return false;
+        }
+
+        /// <summary>
+        /// An invitation sent to a friend (receiverMid): once for each friend, kept in invitedFriends and counted in the
+        /// user's inviteCount; the count reaching a tier of cumulativeInviteRewards gives that tier's diamonds
+        /// (rewardType 4), answered as inviteReward.
+        /// </summary>
+        [Rule("/api/friend/invite")]
+        private bool Invite(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("receiverMid") ? param["receiverMid"] : string.Empty;
+            if (mid.Length == 0)
+            {
+                throw new Refusal(923, "no such user");
+            }
+            if (Holds(Mids("invitedFriends"), mid))
+            {
+                throw new Refusal(919, "this friend was invited already");
+            }
+            Mids("invitedFriends").Add(mid);
+            JsonData user = State["user"];
+            user["inviteCount"] = (int)Number(user["inviteCount"]) + 1;
+            string count = user["inviteCount"].ToString();
+            if (Data["cumulativeInviteRewards"].ContainsKey(count))
+            {
+                JsonData tier = Data["cumulativeInviteRewards"][count];
+                if ((int)tier["rewardType"] == 4)
+                {
+                    Change("2", (int)Number(tier["amount"]));
+                }
+                result["inviteReward"] = tier;
+            }
+            return true;
+        }
+
+        /// <summary>
         /// A heart asked of a friend (receiverMid): once a day for each friend, kept in heartsRequested.
         /// </summary>
         [Rule("/api/friend/heart/request")]

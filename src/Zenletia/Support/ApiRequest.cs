@@ -93,6 +93,8 @@ namespace Zenletia.Support
 		public static ApiRequest RequestKey(Hashtable param) { return new ApiRequest("/api/friend/key/request", param); }
 		public static ApiRequest ShareCompanion(Hashtable param) { return new ApiRequest("/api/friend/companion/share", param); }
 		public static ApiRequest StarRanking(Hashtable param) { return new ApiRequest("/api/friend/ranking/star", param); }
+		public static ApiRequest LineFriends(Hashtable param) { return new ApiRequest("/api/friend/list", param); }
+		public static ApiRequest InviteFriend(Hashtable param) { return new ApiRequest("/api/friend/invite", param); }
 		public static ApiRequest ComebackRequest(Hashtable param) { return new ApiRequest("/api/comeback/request", param); }
 		public static ApiRequest ShareRankUp(Hashtable param) { return new ApiRequest("/api/stage/share/rankup", param); }
 		public static ApiRequest ShareGlobalTopRank(Hashtable param) { return new ApiRequest("/api/stage/share/toprank", param); }

@@ -98,7 +98,7 @@ namespace Zenletia.Support
         public Action Request_Comeback_Success;
 
         public LineUser m_Invite_Friend;
-        public Action Invite_Success;
+        public Action<Result> Invite_Success;
         public Action Invite_Cancelled;
 
         public Hashtable m_ShareRankUp_Ht;
@@ -262,8 +262,15 @@ namespace Zenletia.Support
                     break;
 
                 case REQUEST_TYPE.INVITE:
-                    AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.Invite"), m_Invite_Friend != null ? m_Invite_Friend.mid : null,
-                        () => Fire(Invite_Success),
+                    Hashtable invite = new Hashtable();
+                    invite.Add("receiverMid", m_Invite_Friend != null ? m_Invite_Friend.mid : null);
+                    AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.Invite"), ReceiverOf(invite),
+                        () => ApiRequest.InviteFriend(invite).Call(
+                            r =>
+                            {
+                                if (Invite_Success != null) Invite_Success(r);
+                            },
+                            e => Fire(Invite_Cancelled)),
                         Invite_Cancelled);
                     break;
 

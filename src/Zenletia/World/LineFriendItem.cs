@@ -75,17 +75,17 @@ namespace Zenletia.World
 			SoundManager.instance.PlaySound("input_common");
 			lineFriendLayer.DisableClosedButton();
 
-			// The invitation goes to the friend as an app request, as the game's other requests to friends do.
-			// Once sent the friend counts as invited, and the popup tells of the invitation's reward.
+			// The invitation goes to the friend as an app request, as the game's other requests to friends do, and is
+			// claimed on the game server, whose reply's user carries the invite count. The friend then counts as
+			// invited, and the popup gets the invitation's reward.
 			CFaceBook_Manager manager = SingletonGameobject<CFaceBook_Manager>.instance;
 			manager.m_Invite_Friend = lineUser;
-			manager.Invite_Success = () =>
+			manager.Invite_Success = result =>
 			{
 				lineUser.invited = true;
-				SingletonGameobject<LocalInfo>.instance.User.inviteCount++;
 				UpdateInfo();
 				lineFriendLayer.UpdateInvitationStatus();
-				SceneManager.instance.ShowLayer("RewardHeartPopup_Layer", SceneManager.HidePrevLayerType.NONE, new object[] { this });
+				SceneManager.instance.ShowLayer("RewardHeartPopup_Layer", SceneManager.HidePrevLayerType.NONE, new object[] { this, result.inviteReward });
 			};
 			manager.Invite_Cancelled = EnableClosedButton;
 			manager.FBAppRequest(CFaceBook_Manager.REQUEST_TYPE.INVITE);

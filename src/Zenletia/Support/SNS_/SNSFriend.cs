@@ -1,14 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using LitJson;
 using Zenletia.Model;
 
 namespace Zenletia.Support.SNS_
 {
 	/// <summary>
 	/// Friend queries over the player's Facebook friends (CFaceBook_Manager's list): their ids for
-	/// the world map, pages of them for the friend list, and the weekly star ranking among them
-	/// from the game server.
+	/// the world map, and from the game server pages of them for the friend list and the weekly
+	/// star ranking among them.
 	/// </summary>
 	public class SNSFriend : ISNSFriend
 	{
@@ -37,24 +38,30 @@ namespace Zenletia.Support.SNS_
 		}
 
 		/// <summary>
-		/// Page pageNo (from 1) of pageSize friends, in Result.lineFriendContainer.
+		/// The game server's Result for page pageNo (from 1) of pageSize of the friends (sent as a
+		/// JSON list of mid and name): the page in lineFriendContainer, with the invitation rewards.
 		/// </summary>
 		public void RequestFriendList(int pageNo, int pageSize, Action<Result> onResult)
 		{
-			List<LineUser> friends = Friends;
-			int start = Math.Max(0, (pageNo - 1) * pageSize);
-			int count = Math.Max(0, Math.Min(pageSize, friends.Count - start));
+			JsonData friends = new JsonData();
+			friends.SetJsonType(JsonType.Array);
+			foreach (LineUser friend in Friends)
+			{
+				JsonData row = new JsonData();
+				row["mid"] = friend.mid;
+				row["displayName"] = friend.displayName;
+				friends.Add(row);
+			}
 
-			LineFriendContainer container = new LineFriendContainer();
-			container.start = start;
-			container.count = count;
-			container.total = friends.Count;
-			container.lineFriends = count > 0 ? friends.GetRange(start, count) : new List<LineUser>();
-
-			Result result = new Result();
-			result.lineFriendContainer = container;
-			if (onResult != null)
-				onResult(result);
+			Hashtable param = new Hashtable();
+			param.Add("pageNo", pageNo);
+			param.Add("pageSize", pageSize);
+			param.Add("friends", friends.ToJson());
+			ApiRequest.LineFriends(param).Call(result =>
+			{
+				if (onResult != null)
+					onResult(result);
+			});
 		}
 
 		/// <summary>
