@@ -377,8 +377,11 @@ public class IntroObject : MonoBehaviour {
   void CheckAssetUpdate() {
     introInitLayer.Hide();
 
-    // A heartbeat is tried only while Facebook reports a logged-in session.
+    // A heartbeat is tried only while Facebook reports a logged-in session, for the user and token
+    // of that sign-in (both paths of which keep them in CFaceBook_Manager).
     if (FB.IsLoggedIn) {
+      CHeartBeat_Manager.instance.m_HBRequestItem.user_id = CFaceBook_Manager.instance.m_UserId;
+      CHeartBeat_Manager.instance.m_HBRequestItem.api_key = CFaceBook_Manager.instance.m_AccessToken;
       CHeartBeat_Manager.instance.TryHeartBeat();
     }
 

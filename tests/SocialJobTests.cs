@@ -14,6 +14,7 @@ using Xunit;
 public class SocialJobTests : PlayerRun, IDisposable
 {
     readonly List<KeyValuePair<string, string>> friendsBefore = FacebookAccount.Friends;
+    readonly string tokenBefore = FacebookAccount.TokenString;
 
     public SocialJobTests()
     {
@@ -22,12 +23,14 @@ public class SocialJobTests : PlayerRun, IDisposable
             new KeyValuePair<string, string>("u0002", "Alice"),
             new KeyValuePair<string, string>("u0003", "Bob")
         };
+        FacebookAccount.TokenString = "t0001";
     }
 
     void IDisposable.Dispose()
     {
         Dispose();
         FacebookAccount.Friends = friendsBefore;
+        FacebookAccount.TokenString = tokenBefore;
     }
 
 
@@ -151,6 +154,7 @@ public class SocialJobTests : PlayerRun, IDisposable
 
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 28f, 10f));
         Assert.StartsWith("https://cs.example/htmls/help/", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
+        Assert.EndsWith("&u=u0001&ts=t0001", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
         Player.RunSeconds(1.5f);
         Assert.Null(GameObject.Find("WebViewObject"));
     }
@@ -179,6 +183,7 @@ public class SocialJobTests : PlayerRun, IDisposable
             // Five minutes after the sign-in the heartbeat, sent to the outside host, reaches the server stand-in.
             Player.RunSeconds(300f);
             Assert.Equal(1, (int)Kept()["heartBeats"]["count"]);
+            Assert.Equal("u0001", (string)Kept()["heartBeats"]["user_id"]);
         }
         finally
         {

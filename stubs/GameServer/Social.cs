@@ -22,11 +22,12 @@ namespace GameServer
 
         /// <summary>
         /// The heartbeat the game posts every few minutes after sign-in (to the outside host this server stands
-        /// for): counted in the state's heartBeats, with the user it named.
+        /// for): counted in the heartBeats of the state of the user it names (user_id), with that user.
         /// </summary>
         [Rule("/user/v1/heart-beat")]
         private bool HeartBeat(Dictionary<string, string> param, JsonData result)
         {
+            caller = param.ContainsKey("user_id") ? param["user_id"] : null;
             if (!State.ContainsKey("heartBeats"))
             {
                 State["heartBeats"] = new JsonData();

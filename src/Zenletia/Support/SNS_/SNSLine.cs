@@ -255,6 +255,7 @@ namespace Zenletia.Support.SNS_
 					});
 					ZaldaTraResponseModel responseModel = this.GetResponseModel(aParam);
 					LineSystemInfoResultMessage lineSystemInfoResultMessage = JsonMapper.ToObject<LineSystemInfoResultMessage>(responseModel.RstMsg.ToString());
+					SingletonGameobject<CHeartBeat_Manager>.instance.m_HBRequestItem.env = lineSystemInfoResultMessage.phase;
 					if (responseModel.status == 0)
 					{
 						onEnd(true, "US", "en");
