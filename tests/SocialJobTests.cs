@@ -14,6 +14,7 @@ using Xunit;
 public class SocialJobTests : PlayerRun, IDisposable
 {
     readonly List<KeyValuePair<string, string>> friendsBefore = FacebookAccount.Friends;
+    readonly string tokenBefore = FacebookAccount.TokenString;
 
     public SocialJobTests()
     {
@@ -22,12 +23,14 @@ public class SocialJobTests : PlayerRun, IDisposable
             new KeyValuePair<string, string>("u0002", "Alice"),
             new KeyValuePair<string, string>("u0003", "Bob")
         };
+        FacebookAccount.TokenString = "t0001";
     }
 
     void IDisposable.Dispose()
     {
         Dispose();
         FacebookAccount.Friends = friendsBefore;
+        FacebookAccount.TokenString = tokenBefore;
     }
 
 
@@ -93,7 +96,14 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Null(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/0/Invite"));
         Assert.NotNull(GameObject.Find("UI Root/Layers/LineFriendLayer/Body/FriendList/Grid/1/Invite"));
         Assert.Null(GameObject.Find("UI Root/Layers/RewardHeartPopup_Layer"));
+        // The server keeps the invitation and counts it: the rewards panel shows the count against the next tier, and
+        // the first tier's 5 diamonds are given and shown.
         Assert.Equal(1, Zenletia.Support.LocalInfo.instance.User.inviteCount);
+        Assert.Equal(new[] { "1/3", "x10" }, new[] { Label("UI Root/Layers/LineFriendLayer/Bottom/Guage/Count"), Label("UI Root/Layers/LineFriendLayer/Bottom/Guage/Gift/Amount") });
+        Assert.NotNull(GameObject.Find("UI Root/Layers/RewardItemPopup_Layer"));
+        JsonData kept = Kept();
+        Assert.Equal("u0002", (string)kept["invitedFriends"][0]);
+        Assert.Equal(15, (int)kept["user"]["totalDiamond"]);
     }
 
     [Fact]
@@ -120,6 +130,9 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer/rankingExist/Rank3"));
         Player.RunSeconds(4.5f);
         Assert.Equal("Alice", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
+        // Her heart was sent: the profile no longer offers to send one.
+        Assert.NotNull(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Send_Heart/Done"));
+        Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Send_Heart/Send"));
         Assert.NotNull(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Request_Heart/Done"));
         Assert.Equal("u0002", (string)Kept()["heartsRequested"][0]);
     }
@@ -141,6 +154,7 @@ public class SocialJobTests : PlayerRun, IDisposable
 
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 28f, 10f));
         Assert.StartsWith("https://cs.example/htmls/help/", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
+        Assert.EndsWith("&u=u0001&ts=t0001", GameObject.Find("WebViewObject").GetComponent<WebViewObject>().Url);
         Player.RunSeconds(1.5f);
         Assert.Null(GameObject.Find("WebViewObject"));
     }
@@ -169,6 +183,7 @@ public class SocialJobTests : PlayerRun, IDisposable
             // Five minutes after the sign-in the heartbeat, sent to the outside host, reaches the server stand-in.
             Player.RunSeconds(300f);
             Assert.Equal(1, (int)Kept()["heartBeats"]["count"]);
+            Assert.Equal("u0001", (string)Kept()["heartBeats"]["user_id"]);
         }
         finally
         {
