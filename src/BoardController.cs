@@ -25,7 +25,7 @@ public class BoardController : SingletonGameobject<BoardController>
 
         // add sub controller to only me
         SingletonGameobject<SceneAtlasManager>.Create(gameObject);
-        // These helpers are added to this same GameObject, so they share the board's lifetime.
+        // These helpers are added on objects of their own under this GameObject, so they share the board's lifetime.
         SingletonGameobject<MagicMissileController>.Create(gameObject);
         SingletonGameobject<IngameSkillController>.Create(gameObject);
     }
@@ -70,7 +70,7 @@ public class BoardController : SingletonGameobject<BoardController>
     public Zenletia.Game.GrandPrixTimeManager GrandPrixTimeManager { get { return this.grandPrixTimeManager; } }
 
     /// <summary>
-    /// The new controller is added to the board's own GameObject. It is not added to
+    /// The new controller is added on an object of its own under the board. It is not added to
     /// childControllers, so HasChildController does not see it.
     /// </summary>
     public T CreateChildController<T>() where T : SingletonGameobject<T>

@@ -28,11 +28,19 @@ public class SingletonGameobject<T> : MonoBehaviour where T : SingletonGameobjec
 	}
 
 	/// <summary>
-	/// Adds T to the given object and makes it the instance, unless one already lives there.
+	/// Adds T on an object of its own under the given object (named as <see cref="instance"/> names it)
+	/// and makes it the instance, unless one already lives there: a child controller that destroys its
+	/// own object leaves the given one standing.
 	/// </summary>
 	public static T Create(GameObject target)
 	{
-		_instance = target.GetOrAddCompopent<T>();
+		_instance = target.GetComponentInChildren<T>(true);
+		if (_instance == null)
+		{
+			GameObject child = new GameObject("_" + typeof(T).ToString());
+			child.transform.parent = target.transform;
+			_instance = child.AddComponent<T>();
+		}
 		return _instance;
 	}
 
