@@ -99,6 +99,12 @@ namespace GameServer
                 user[item] = (int)Number(user[item]) - 1;
                 changed = true;
             }
+            // The second and third time-overs offer more time where the stage's data allows them.
+            JsonData stage = param.ContainsKey("stageNum") && Data["stages"].ContainsKey(param["stageNum"]) ? Data["stages"][param["stageNum"]] : null;
+            foreach (string chance in new[] { "secondTimeExtendAvailable", "thirdTimeExtendAvailable" })
+            {
+                result[chance] = stage != null && stage.ContainsKey(chance) && (bool)stage[chance];
+            }
             return changed;
         }
 
@@ -121,13 +127,37 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The second time-over's ten or twenty more seconds: a coupon of the user's if any, else the product's price.
+        /// </summary>
+        [Rule("/api/game/extend/second10")]
+        private bool ExtendSecondTime10(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime("time2_10", "timeExtend10Coupon");
+        }
+
+        [Rule("/api/game/extend/second20")]
+        private bool ExtendSecondTime20(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime("time2_20", "timeExtend20Coupon");
+        }
+
+        /// <summary>
+        /// The third time-over's fifteen more seconds, for the product's price (no coupon serves it).
+        /// </summary>
+        [Rule("/api/game/extend/third15")]
+        private bool ExtendThirdTime15(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime("time3_15", null);
+        }
+
+        /// <summary>
         /// Takes a coupon, or the price of the time extension product (by its id) that the game start
         /// offered; too few diamonds are refused (LACK_OF_DIAMOND).
         /// </summary>
         private bool ExtendTime(string productId, string coupon)
         {
             JsonData user = State["user"];
-            if (user.ContainsKey(coupon) && (int)Number(user[coupon]) > 0)
+            if (coupon != null && user.ContainsKey(coupon) && (int)Number(user[coupon]) > 0)
             {
                 user[coupon] = (int)Number(user[coupon]) - 1;
                 return true;
