@@ -19,7 +19,7 @@ namespace GameServer
         /// seconds left; the grade (cleared only) counts the stage's time grades that the seconds left
         /// still reach, one at least; the clear coins follow the grade and go to the user's coins.
         /// The next stage opens on the first clear of the user's active stage; a boss stage's first
-        /// clear adds its reward's coins. The "clear" step then counts the stage with this grade.
+        /// clear adds its reward. The "clear" step then counts the stage with this grade.
         /// </summary>
         [Rule("/api/game/save")]
         private bool SaveGame(Dictionary<string, string> param, JsonData result)
@@ -53,17 +53,17 @@ namespace GameServer
             JsonData playMap = Data["stages"].ContainsKey(stage.ToString()) ? Data["stages"][stage.ToString()]["playMap"] : null;
             if (cleared && playMap != null && playMap.ContainsKey("bossStage") && (bool)playMap["bossStage"])
             {
-                // A boss stage's clear: its reward (coins) on the first clear, and the chest shows it.
+                // A boss stage's clear: its reward (the goods its data names) on the first clear, and the chest shows it.
                 bool first = stage > (int)Number(user["maxClearedStage"]);
                 int amount = first ? (int)Number(playMap["bossStageInfo"]["rewardAmount"]) : 0;
                 JsonData reward = new JsonData();
-                reward["reward"] = first ? 1 : 0;
+                reward["reward"] = first ? (int)Number(playMap["bossStageInfo"]["reward"]) : 0;
                 reward["rewardAmount"] = amount;
                 reward["reward2"] = 0;
                 reward["eventReward"] = 0;
                 gameResult["bossStageReward"] = reward;
                 gameResult["bossFirstClear"] = first;
-                Change("1", amount);
+                Change(playMap["bossStageInfo"]["reward"].ToString(), amount);
             }
             // The stages of the worlds beside the map count in their own state (Worlds.cs).
             SaveWorldStage(stage, grade, param, result);
