@@ -8,13 +8,24 @@ public static partial class Scenes
     static partial void RegisterStages()
     {
         USceneManager.RegisterScene("Tutorial", Tutorial);
-        // The tutorial list: the item list's header opens it; its rows replay the item tutorials.
+        // The tutorial list: the item list's header opens it; its rows replay the item tutorials. The game-mode
+        // list's and the trick list's headers open theirs: a row for each game mode, and for each trick that the
+        // in-game tutorial layer shows (the layer copies the ones the login names into the trick grid).
         Placeholder.PrefabContents["TutorialListLayer"] = prefab =>
         {
             prefab.AddComponent<Zenletia.Tutorial.TutorialListLayer>();
             LayerButton(prefab, "TutorialList/ItemTutorial/Contents/Background", "ScrollItemList");
             foreach (string item in new[] { "Hint", "Shuffle", "Hammer" })
                 LayerButton(prefab, "TutorialList/ItemTutorial/Contents/Grid/" + item, "ShowItem" + item);
+            const string modes = "TutorialList/GameModeTutorial/Contents/", tricks = modes + "TrickTutorial/Panel/Contents/";
+            LayerButton(prefab, modes + "Background", "ScrollGameModeList");
+            foreach (string mode in new[] { "BOSS_STAGE BossStage", "MISSION_BLOCK MissionBlockStage", "PHASES_STAGE PhasesStage" })
+                LayerButton(prefab, modes + "Grid/" + mode.Split(' ')[0], "ShowGameMode" + mode.Split(' ')[1]);
+            LayerButton(prefab, tricks + "Background", "ScrollTrickList");
+            foreach (string trick in new[] { "TUTU_BLOCK TuTuBlock", "OCTOPUS_BLOCK OctopusBlock", "DESTINY_BLOCK DestinyBlock",
+                "MOLE_BLOCK MoleBlock", "FIRE_CRACKER_BLOCK FireCrackerBlock", "RUNAWAY_TUTU_BLOCK RunawayTutuBlock",
+                "JELLY_BLOCK JellyBlock", "GEAR_BLOCK GearBlock", "EXCLAMATION_MARK_BLOCK ExclamationMarkBlock", "STOP_BLOCK StopBlock" })
+                LayerButton(prefab, tricks + "TrickList/" + trick.Split(' ')[0], "ShowTrick" + trick.Split(' ')[1]);
         };
         // The time-over layer: each offered time extension is a button (the first and second chance
         // lay out two, the third one).
@@ -61,17 +72,27 @@ public static partial class Scenes
             free.AddComponent<TweenScale>();
             free.SetActive(false);
         };
-        // The in-game tutorial: for each in-game tutorial type its two pages (only those: the layer pages on
-        // while the next one is there), and the Prev, Next and OK buttons.
+        // The in-game tutorial: for each in-game tutorial type (and the boss stage's, which the tutorial list shows)
+        // its two pages (only those: the layer pages on while the next one is there); a block type's block icon
+        // (shown after a moment) and the first five's title; and the Prev, Next and OK buttons.
         Placeholder.PrefabContents["TutorialLayer"] = prefab =>
         {
             prefab.AddComponent<Zenletia.Game.TutorialLayer>();
             GameObject types = Plain(prefab, "Type");
-            foreach (Zenletia.Model.TutorialType type in System.Enum.GetValues(typeof(Zenletia.Model.TutorialType)))
+            TutorialType[] blocks = { TutorialType.TUTU_BLOCK, TutorialType.OCTOPUS_BLOCK, TutorialType.DESTINY_BLOCK, TutorialType.MOLE_BLOCK,
+                TutorialType.FIRE_CRACKER_BLOCK, TutorialType.RUNAWAY_TUTU_BLOCK, TutorialType.JELLY_BLOCK, TutorialType.GEAR_BLOCK, TutorialType.EXCLAMATION_MARK_BLOCK };
+            foreach (TutorialType type in System.Enum.GetValues(typeof(TutorialType)))
             {
-                if (!Zenletia.Support.ZenleTiaUtils.IsIngameTutorial(type)) continue;
+                if (!Zenletia.Support.ZenleTiaUtils.IsIngameTutorial(type) && type != TutorialType.BOSS_STAGE) continue;
                 GameObject pages = Plain(types, type.ToString());
                 for (int i = 1; i <= 2; i++) Plain(pages, i.ToString()).SetActive(false);
+                int block = System.Array.IndexOf(blocks, type);
+                if (block >= 0)
+                {
+                    GameObject top = Plain(pages, "Top");
+                    if (block < 5) Plain(top, "Title");
+                    Plain(Plain(top, "Icon"), "Block").SetActive(false);
+                }
                 pages.SetActive(false);
             }
             LayerButton(prefab, "Button/Prev", "Prev");
