@@ -19,7 +19,7 @@ namespace GameServer
         /// seconds left; the grade (cleared only) counts the stage's time grades that the seconds left
         /// still reach, one at least; the clear coins follow the grade and go to the user's coins.
         /// The next stage opens on the first clear of the user's active stage; a boss stage's first
-        /// clear adds its reward's coins. The "clear" step then counts the stage with this grade.
+        /// clear adds its reward. The "clear" step then counts the stage with this grade.
         /// </summary>
         [Rule("/api/game/save")]
         private bool SaveGame(Dictionary<string, string> param, JsonData result)
@@ -53,17 +53,17 @@ namespace GameServer
             JsonData playMap = Data["stages"].ContainsKey(stage.ToString()) ? Data["stages"][stage.ToString()]["playMap"] : null;
             if (cleared && playMap != null && playMap.ContainsKey("bossStage") && (bool)playMap["bossStage"])
             {
-                // A boss stage's clear: its reward (coins) on the first clear, and the chest shows it.
+                // A boss stage's clear: its reward (the goods its data names) on the first clear, and the chest shows it.
                 bool first = stage > (int)Number(user["maxClearedStage"]);
                 int amount = first ? (int)Number(playMap["bossStageInfo"]["rewardAmount"]) : 0;
                 JsonData reward = new JsonData();
-                reward["reward"] = first ? 1 : 0;
+                reward["reward"] = first ? (int)Number(playMap["bossStageInfo"]["reward"]) : 0;
                 reward["rewardAmount"] = amount;
                 reward["reward2"] = 0;
                 reward["eventReward"] = 0;
                 gameResult["bossStageReward"] = reward;
                 gameResult["bossFirstClear"] = first;
-                Change("1", amount);
+                Change(playMap["bossStageInfo"]["reward"].ToString(), amount);
             }
             // The stages of the worlds beside the map count in their own state (Worlds.cs).
             SaveWorldStage(stage, grade, param, result);
@@ -99,6 +99,12 @@ namespace GameServer
                 user[item] = (int)Number(user[item]) - 1;
                 changed = true;
             }
+            // The second and third time-overs offer more time where the stage's data allows them.
+            JsonData stage = param.ContainsKey("stageNum") && Data["stages"].ContainsKey(param["stageNum"]) ? Data["stages"][param["stageNum"]] : null;
+            foreach (string chance in new[] { "secondTimeExtendAvailable", "thirdTimeExtendAvailable" })
+            {
+                result[chance] = stage != null && stage.ContainsKey(chance) && (bool)stage[chance];
+            }
             return changed;
         }
 
@@ -121,13 +127,37 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The second time-over's ten or twenty more seconds: a coupon of the user's if any, else the product's price.
+        /// </summary>
+        [Rule("/api/game/extend/second10")]
+        private bool ExtendSecondTime10(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime("time2_10", "timeExtend10Coupon");
+        }
+
+        [Rule("/api/game/extend/second20")]
+        private bool ExtendSecondTime20(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime("time2_20", "timeExtend20Coupon");
+        }
+
+        /// <summary>
+        /// The third time-over's fifteen more seconds, for the product's price (no coupon serves it).
+        /// </summary>
+        [Rule("/api/game/extend/third15")]
+        private bool ExtendThirdTime15(Dictionary<string, string> param, JsonData result)
+        {
+            return ExtendTime("time3_15", null);
+        }
+
+        /// <summary>
         /// Takes a coupon, or the price of the time extension product (by its id) that the game start
         /// offered; too few diamonds are refused (LACK_OF_DIAMOND).
         /// </summary>
         private bool ExtendTime(string productId, string coupon)
         {
             JsonData user = State["user"];
-            if (user.ContainsKey(coupon) && (int)Number(user[coupon]) > 0)
+            if (coupon != null && user.ContainsKey(coupon) && (int)Number(user[coupon]) > 0)
             {
                 user[coupon] = (int)Number(user[coupon]) - 1;
                 return true;
