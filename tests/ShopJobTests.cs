@@ -172,8 +172,10 @@ public class ShopJobTests : PlayerRun
             Assert.Equal("1,180", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
             Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
             // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
+            // Back on the World the new user's login reward, shown once, queues nothing more: the menu shows the server's goods.
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));
+            Assert.Equal(((int)User()["totalDiamond"]).ToString(), Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
         }
         finally
         {

@@ -53,6 +53,8 @@ namespace Zenletia.World
 
 			// WorldInitializer reads today's reward by the same key.
 			this.todayGoods = this.attendReward[this.targetDay.ToString()].goods;
+			// Shown and taken once: the next World's popup queue holds it no more.
+			SharedData.instance.newUserCumulativeLoginReward = null;
 
 			base.Show();
 		}
