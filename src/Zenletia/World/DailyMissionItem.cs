@@ -91,7 +91,7 @@ namespace Zenletia.World
 					completeMark.SetActive(true);
 					layer.SetDailyMissionRewardExist(missionIndex);
 					layer.CheckDailyMissionRewardExists();
-				}, () => rewardButton.SetActive(true));
+				}, () => rewardButton.SetActive(dailyMission.rewardExists));
 			}
 			else
 			{
@@ -100,7 +100,7 @@ namespace Zenletia.World
 					completeMark.SetActive(true);
 					layer.SetWeeklyMissionRewardExist(missionIndex);
 					layer.CheckWeeklyMissionRewardExists();
-				}, () => rewardButton.SetActive(true));
+				}, () => rewardButton.SetActive(weeklyMission.rewardExists));
 			}
 		}
 	}
