@@ -126,6 +126,10 @@ public class ShopJobTests : PlayerRun
         Assert.Equal("120", Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Point/Text"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 35f, 8f));
         Assert.Equal(1, PlayerPrefs.GetInt("ShowedMissionRankingTutorial", 0));
+        // Opened again: the terms agreed are kept on the server and not asked again.
+        Assert.True((bool)User()["missionRankingTermsAgreed"]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingLayer") != null && Player.Elapsed > 38f, 6f));
+        Assert.Null(GameObject.Find("UI Root/Layers/PopupLayer"));
     }
 
     [Fact]

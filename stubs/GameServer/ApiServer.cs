@@ -597,7 +597,7 @@ namespace GameServer
             double most = 0;
             foreach (JsonData member in data["goods"][goodsType])
             {
-                most = Math.Max(most, Number(data["player"]["user"][(string)member]));
+                most = Math.Max(most, Number(State["user"][(string)member]));
             }
             return most;
         }

@@ -286,6 +286,16 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The mission ranking's terms agreed: kept on the user, so they are asked once.
+        /// </summary>
+        [Rule("/api/mission/ranking/privacy/agree")]
+        private bool MissionRankingPrivacyAgree(Dictionary<string, string> param, JsonData result)
+        {
+            State["user"]["missionRankingTermsAgreed"] = true;
+            return true;
+        }
+
+        /// <summary>
         /// A mystery box (goods type 42) bought in the special shop: its prize is drawn from data
         /// "mysteryBox" and given.
         /// </summary>
