@@ -55,10 +55,16 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LimitedShopLayer") == null, 6f));
         Assert.Equal(new[] { 900, 8 }, new[] { (int)User()["totalCoin"], (int)User()["hintItem"] });
         Assert.Equal("900", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+        // Bought again, the one-time sale is refused by the server: nothing taken or given, one buy counted.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 56.5f, 10f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        Assert.Equal(new[] { 900, 8, 1 }, new[] { (int)User()["totalCoin"], (int)User()["hintItem"], (int)Kept()["specialShop"][1]["userBoughtCount"] });
         // The special tab's month package: the package shop with its goods; the store answers unpaid, nothing given.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PackageShopLayer/Body/Goods/2/Count") == "x3000", 8f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 8f));
         Assert.Equal(new[] { 900, 9 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
+        // The world reply the special tab asked for carries the sale's count.
+        Assert.Equal(1, Zenletia.Support.SharedData.instance.limitedSales[0].userBoughtCount);
     }
 
     [Fact]

@@ -354,6 +354,11 @@ namespace GameServer
                 {
                     return Response(price == "1" ? 910 : 909, "too few goods", null);
                 }
+                JsonData sale = SaleOf(player[(string)call["buy"]], product);
+                if (sale != null && !CountBuy(sale))
+                {
+                    return Response(926, "bought up to the limit", null);
+                }
                 Change(price, -(int)Number(product["salePrice"]));
                 Change(product["goodsType"].ToString(), (int)Number(product["totalGoodsAmount"]));
                 result["product"] = product;
@@ -635,6 +640,35 @@ namespace GameServer
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// The limited sale of list (a list of limited sales; else none) that holds product.
+        /// </summary>
+        private static JsonData SaleOf(JsonData list, JsonData product)
+        {
+            for (int i = 0; list.IsArray && i < list.Count; i++)
+            {
+                if (list[i].ContainsKey("product") && ReferenceEquals(list[i]["product"], product))
+                {
+                    return list[i];
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Counts one more buy of a limited sale, sold up to its limitedBuyCount times (0: no limit); past it,
+        /// false and nothing counted.
+        /// </summary>
+        private static bool CountBuy(JsonData sale)
+        {
+            if ((int)sale["limitedBuyCount"] > 0 && (int)sale["userBoughtCount"] >= (int)sale["limitedBuyCount"])
+            {
+                return false;
+            }
+            sale["userBoughtCount"] = (int)sale["userBoughtCount"] + 1;
+            return true;
         }
 
         /// <summary>

@@ -215,20 +215,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A lucky bag of the special shop bought with diamonds (too few are refused): it gives the bag's
-        /// rewards (player.luckyBagMap) and one of its bonus rewards, drawn; the purchase is counted.
+        /// A lucky bag of the special shop bought with diamonds (too few are refused, and past the sale's limit): it
+        /// gives the bag's rewards (player.luckyBagMap) and one of its bonus rewards, drawn; the purchase is counted.
         /// </summary>
         [Rule("/api/luckybag/buy")]
         private bool LuckyBagBuy(Dictionary<string, string> param, JsonData result)
         {
-            JsonData sale = null;
-            foreach (JsonData limitedSale in State["specialShop"])
-            {
-                if ((string)limitedSale["product"]["productId"] == param["productId"])
-                {
-                    sale = limitedSale;
-                }
-            }
+            JsonData sale = SaleOf(State["specialShop"], Find(State["specialShop"], "productId", param));
             if (sale == null || !State["luckyBagMap"].ContainsKey(param["productId"]))
             {
                 throw new Refusal(922, "no such lucky bag");
@@ -237,6 +230,10 @@ namespace GameServer
             if (Balance("2") < price)
             {
                 throw new Refusal(909, "too few diamonds");
+            }
+            if (!CountBuy(sale))
+            {
+                throw new Refusal(926, "bought up to the limit");
             }
             Change("2", -price);
             JsonData bag = State["luckyBagMap"][param["productId"]];
@@ -251,7 +248,6 @@ namespace GameServer
             {
                 Change(goods["goodsType"].ToString(), (int)goods["amount"]);
             }
-            sale["userBoughtCount"] = (int)sale["userBoughtCount"] + 1;
             result["purchaseResults"] = given;
             return true;
         }
@@ -310,6 +306,26 @@ namespace GameServer
             Change(prize["goodsType"].ToString(), (int)prize["amount"]);
             result["purchaseResults"] = JsonMapper.ToObject("[" + prize.ToJson() + "]");
             return true;
+        }
+
+        /// <summary>
+        /// The world reply's limited sales carry the buys counted of the special shop's sales of their products.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LimitedSales(Dictionary<string, string> param, JsonData result)
+        {
+            for (int i = 0; result.ContainsKey("limitedSales") && i < result["limitedSales"].Count; i++)
+            {
+                JsonData shown = result["limitedSales"][i];
+                foreach (JsonData sale in State["specialShop"])
+                {
+                    if (shown.ContainsKey("product") && (string)shown["product"]["productId"] == (string)sale["product"]["productId"])
+                    {
+                        shown["userBoughtCount"] = sale["userBoughtCount"];
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary>
