@@ -51,8 +51,15 @@ public static partial class Scenes
         // The dormant friends' cumulative wake-up event: its close button.
         Placeholder.PrefabContents["DormantCumulativeWakeUpPopupLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<DormantCumulativeWakeUpPopupLayer>().gameObject, "Close");
-        // The lucky bag's result: its close button.
-        Placeholder.PrefabContents["LuckyBagResultLayer"] = prefab => ButtonTo(Child(prefab, "Close"), prefab, "Close");
+        // The lucky bag's result: the bag, whose tap opens it, and the close button the reveal shows; the reveal's
+        // capsule skeleton plays the reward animation.
+        Placeholder.PrefabContents["LuckyBagResultLayer"] = prefab =>
+        {
+            ButtonTo(MadeAt(prefab, "Opening/LuckyBag"), prefab, "ShowResult");
+            ButtonTo(MadeAt(prefab, "Result/Button"), prefab, "Close");
+        };
+        Placeholder.PrefabContents["zenletia_gacha_reward"] = prefab =>
+            prefab.AddComponent<Spine.Unity.SkeletonAnimation>().AnimationName = "zenletia_gacha_reward";
         // The limited shop's buy button.
         Placeholder.PrefabContents["LimitedShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItem");
         // The conditional shop's buy and close buttons; the conditional package shop's buy button.

@@ -97,13 +97,20 @@ public class ShopJobTests : PlayerRun
         // Two spins took 20 medals; the third is refused by the game's check (5 left).
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
         Assert.Equal("5", Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount"));
-        // The lucky bag: 5 diamonds paid (13 left with the draws' diamonds); 500 coins and 2 hint items given, and one
-        // bonus drawn.
+        // The menu's lucky bag button: the LuckyBagShopLayer lists the bags of the shop's reply.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001/BuyButton/Price") == "5", 15f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 10f));
+        Assert.True(Player.Elapsed < 46f);
+        // The shop's special tab opens it too; the lucky bag: 5 diamonds paid (13 left with the draws' diamonds); 500 coins,
+        // 2 hint items and the bag's pet given, and one bonus drawn.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 15f));
         JsonData player = Kept();
-        Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
-            (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"] });
+        Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
+            (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"], (int)player["user"]["ownPets"][0]["pet"] });
+        // The bag tapped: the reveal shows the pet and the items, then the close button.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer/Result/Button") != null, 10f));
+        Transform result = GameObject.Find("UI Root/Layers/LuckyBagResultLayer/Result").transform;
+        Assert.Equal(new[] { "Lv.1", "x500" }, new[] { result.Find("RewardPet/Grid").GetChild(1).Find("PetInfo/Level").GetComponent<UILabel>().text,
+            result.Find("RewardItem/Grid").GetChild(1).Find("Amount").GetComponent<UILabel>().text });
         // The mystery box: 3 diamonds paid, its prize drawn (the seeded draw's fourth: 5 diamonds) and given; the spin's
         // button, the tongs' "finishlight" event, the reveal shows the prize.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 25f));

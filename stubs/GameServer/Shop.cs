@@ -216,7 +216,7 @@ namespace GameServer
 
         /// <summary>
         /// A lucky bag of the special shop bought with diamonds (too few are refused, and past the sale's limit): it
-        /// gives the bag's rewards (player.luckyBagMap) and one of its bonus rewards, drawn; the purchase is counted.
+        /// gives the bag's rewards (player.luckyBagMap), one of its bonus rewards, drawn, and its pets; the purchase is counted.
         /// </summary>
         [Rule("/api/luckybag/buy")]
         private bool LuckyBagBuy(Dictionary<string, string> param, JsonData result)
@@ -244,6 +244,20 @@ namespace GameServer
                 given.Add(goods);
             }
             given.Add(bag["bonusRewards"][Draw(bag["bonusRewards"].Count)]);
+            // The bag's pets: one the user lacks joins its pets, one it has gains a level.
+            foreach (JsonData rewardPet in bag["rewardPets"])
+            {
+                JsonData pet = CollectionElement(State["user"]["ownPets"], "pet", rewardPet["pet"].ToString());
+                if (pet == null)
+                {
+                    pet = JsonMapper.ToObject("{\"pet\":" + rewardPet["pet"].ToJson() + ",\"level\":0,\"active\":false}");
+                    State["user"]["ownPets"].Add(pet);
+                }
+                pet["level"] = (int)pet["level"] + 1;
+                JsonData petResult = JsonMapper.ToObject("{\"goodsType\":59,\"amount\":1}");
+                petResult["userPet"] = Copy(pet);
+                given.Add(petResult);
+            }
             foreach (JsonData goods in given)
             {
                 Change(goods["goodsType"].ToString(), (int)goods["amount"]);

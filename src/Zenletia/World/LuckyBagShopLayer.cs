@@ -42,9 +42,20 @@ namespace Zenletia.World {
         }
       }
 
-      // The list is built only after the store product list request completes.
+      // The list is built only after the store product list request completes. Opened with no parameters (the
+      // menu's button, the event popup), the bags and their sales come from the shop's reply, as the shop passes them.
       StartCoroutine(ZenleTiaUtils.RequestIapProductList(() => {
-        Show();
+        if (this._products != null) {
+          Show();
+          return;
+        }
+        ApiRequest.NewShop().Call((Result result) => {
+          _luckyBagMap = result.luckyBagMap;
+          _products = result.specialShop.FindAll((LimitedSale sale) => "TP".Equals(sale.product.productId.Substring(0, 2)));
+          Show();
+        }, (ApiErrorType apiErrorType) => {
+          Close();
+        });
       }));
     }
 
@@ -62,7 +73,6 @@ namespace Zenletia.World {
 
     private void Show() {
       _luckyBagListItems.Clear();
-      // _products must be set by this point; a missing second parameter makes this throw.
       for (int i = 0; i < _products.Count; i++) {
         GameObject luckyBagShopItem = NGUITools.AddChild(_luckyBagList, _luckyBagListItem);
         luckyBagShopItem.SetActive(true);
