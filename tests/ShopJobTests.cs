@@ -55,10 +55,16 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LimitedShopLayer") == null, 6f));
         Assert.Equal(new[] { 900, 8 }, new[] { (int)User()["totalCoin"], (int)User()["hintItem"] });
         Assert.Equal("900", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
+        // Bought again, the one-time sale is refused by the server: nothing taken or given, one buy counted.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 56.5f, 10f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        Assert.Equal(new[] { 900, 8, 1 }, new[] { (int)User()["totalCoin"], (int)User()["hintItem"], (int)Kept()["specialShop"][1]["userBoughtCount"] });
         // The special tab's month package: the package shop with its goods; the store answers unpaid, nothing given.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PackageShopLayer/Body/Goods/2/Count") == "x3000", 8f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 8f));
         Assert.Equal(new[] { 900, 9 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
+        // The world reply the special tab asked for carries the sale's count.
+        Assert.Equal(1, Zenletia.Support.SharedData.instance.limitedSales[0].userBoughtCount);
     }
 
     [Fact]
@@ -91,13 +97,20 @@ public class ShopJobTests : PlayerRun
         // Two spins took 20 medals; the third is refused by the game's check (5 left).
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
         Assert.Equal("5", Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount"));
-        // The lucky bag: 5 diamonds paid (13 left with the draws' diamonds); 500 coins and 2 hint items given, and one
-        // bonus drawn.
+        // The menu's lucky bag button: the LuckyBagShopLayer lists the bags of the shop's reply.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001/BuyButton/Price") == "5", 15f));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 10f));
+        Assert.True(Player.Elapsed < 46f);
+        // The shop's special tab opens it too; the lucky bag: 5 diamonds paid (13 left with the draws' diamonds); 500 coins,
+        // 2 hint items and the bag's pet given, and one bonus drawn.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 15f));
         JsonData player = Kept();
-        Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
-            (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"] });
+        Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
+            (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"], (int)player["user"]["ownPets"][0]["pet"] });
+        // The bag tapped: the reveal shows the pet and the items, then the close button.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer/Result/Button") != null, 10f));
+        Transform result = GameObject.Find("UI Root/Layers/LuckyBagResultLayer/Result").transform;
+        Assert.Equal(new[] { "Lv.1", "x500" }, new[] { result.Find("RewardPet/Grid").GetChild(1).Find("PetInfo/Level").GetComponent<UILabel>().text,
+            result.Find("RewardItem/Grid").GetChild(1).Find("Amount").GetComponent<UILabel>().text });
         // The mystery box: 3 diamonds paid, its prize drawn (the seeded draw's fourth: 5 diamonds) and given; the spin's
         // button, the tongs' "finishlight" event, the reveal shows the prize.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 25f));
@@ -126,6 +139,10 @@ public class ShopJobTests : PlayerRun
         Assert.Equal("120", Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Point/Text"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 35f, 8f));
         Assert.Equal(1, PlayerPrefs.GetInt("ShowedMissionRankingTutorial", 0));
+        // Opened again: the terms agreed are kept on the server and not asked again.
+        Assert.True((bool)User()["missionRankingTermsAgreed"]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingLayer") != null && Player.Elapsed > 38f, 6f));
+        Assert.Null(GameObject.Find("UI Root/Layers/PopupLayer"));
     }
 
     [Fact]
@@ -173,8 +190,10 @@ public class ShopJobTests : PlayerRun
             Assert.Equal("1,180", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
             Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
             // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
+            // Back on the World the new user's login reward, shown once, queues nothing more: the menu shows the server's goods.
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));
+            Assert.Equal(((int)User()["totalDiamond"]).ToString(), Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
         }
         finally
         {

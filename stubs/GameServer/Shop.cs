@@ -215,20 +215,13 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A lucky bag of the special shop bought with diamonds (too few are refused): it gives the bag's
-        /// rewards (player.luckyBagMap) and one of its bonus rewards, drawn; the purchase is counted.
+        /// A lucky bag of the special shop bought with diamonds (too few are refused, and past the sale's limit): it
+        /// gives the bag's rewards (player.luckyBagMap), one of its bonus rewards, drawn, and its pets; the purchase is counted.
         /// </summary>
         [Rule("/api/luckybag/buy")]
         private bool LuckyBagBuy(Dictionary<string, string> param, JsonData result)
         {
-            JsonData sale = null;
-            foreach (JsonData limitedSale in State["specialShop"])
-            {
-                if ((string)limitedSale["product"]["productId"] == param["productId"])
-                {
-                    sale = limitedSale;
-                }
-            }
+            JsonData sale = SaleOf(State["specialShop"], Find(State["specialShop"], "productId", param));
             if (sale == null || !State["luckyBagMap"].ContainsKey(param["productId"]))
             {
                 throw new Refusal(922, "no such lucky bag");
@@ -237,6 +230,10 @@ namespace GameServer
             if (Balance("2") < price)
             {
                 throw new Refusal(909, "too few diamonds");
+            }
+            if (!CountBuy(sale))
+            {
+                throw new Refusal(926, "bought up to the limit");
             }
             Change("2", -price);
             JsonData bag = State["luckyBagMap"][param["productId"]];
@@ -247,11 +244,24 @@ namespace GameServer
                 given.Add(goods);
             }
             given.Add(bag["bonusRewards"][Draw(bag["bonusRewards"].Count)]);
+            // The bag's pets: one the user lacks joins its pets, one it has gains a level.
+            foreach (JsonData rewardPet in bag["rewardPets"])
+            {
+                JsonData pet = CollectionElement(State["user"]["ownPets"], "pet", rewardPet["pet"].ToString());
+                if (pet == null)
+                {
+                    pet = JsonMapper.ToObject("{\"pet\":" + rewardPet["pet"].ToJson() + ",\"level\":0,\"active\":false}");
+                    State["user"]["ownPets"].Add(pet);
+                }
+                pet["level"] = (int)pet["level"] + 1;
+                JsonData petResult = JsonMapper.ToObject("{\"goodsType\":59,\"amount\":1}");
+                petResult["userPet"] = Copy(pet);
+                given.Add(petResult);
+            }
             foreach (JsonData goods in given)
             {
                 Change(goods["goodsType"].ToString(), (int)goods["amount"]);
             }
-            sale["userBoughtCount"] = (int)sale["userBoughtCount"] + 1;
             result["purchaseResults"] = given;
             return true;
         }
@@ -286,6 +296,16 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The mission ranking's terms agreed: kept on the user, so they are asked once.
+        /// </summary>
+        [Rule("/api/mission/ranking/privacy/agree")]
+        private bool MissionRankingPrivacyAgree(Dictionary<string, string> param, JsonData result)
+        {
+            State["user"]["missionRankingTermsAgreed"] = true;
+            return true;
+        }
+
+        /// <summary>
         /// A mystery box (goods type 42) bought in the special shop: its prize is drawn from data
         /// "mysteryBox" and given.
         /// </summary>
@@ -300,6 +320,26 @@ namespace GameServer
             Change(prize["goodsType"].ToString(), (int)prize["amount"]);
             result["purchaseResults"] = JsonMapper.ToObject("[" + prize.ToJson() + "]");
             return true;
+        }
+
+        /// <summary>
+        /// The world reply's limited sales carry the buys counted of the special shop's sales of their products.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LimitedSales(Dictionary<string, string> param, JsonData result)
+        {
+            for (int i = 0; result.ContainsKey("limitedSales") && i < result["limitedSales"].Count; i++)
+            {
+                JsonData shown = result["limitedSales"][i];
+                foreach (JsonData sale in State["specialShop"])
+                {
+                    if (shown.ContainsKey("product") && (string)shown["product"]["productId"] == (string)sale["product"]["productId"])
+                    {
+                        shown["userBoughtCount"] = sale["userBoughtCount"];
+                    }
+                }
+            }
+            return false;
         }
 
         /// <summary>
