@@ -26,6 +26,7 @@ public static partial class Scenes
         RegisterCollections();
         RegisterShop();
         RegisterSocial();
+        RegisterIngame();
         Placeholder.PrefabContents["World"] = WorldSection;
         Placeholder.PrefabContents["Block"] = BoardBlock;
         Placeholder.PrefabContents["ResultClearLayer"] = ResultClear;
@@ -58,6 +59,7 @@ public static partial class Scenes
     static partial void RegisterCollections();
     static partial void RegisterShop();
     static partial void RegisterSocial();
+    static partial void RegisterIngame();
 
     // A blank object standing for what a designer laid out: it makes the children and widgets the code asks of it.
     static GameObject Child(GameObject parent, string name)
@@ -221,6 +223,10 @@ public static partial class Scenes
         Child(Child(root, "BlockGrid"), "Floor1").transform.localPosition = new Vector3(-345f, 456f, 0f);
         // The board's backdrop (its Normal look, GameManager.SetSpecialStage): the collabo event's look beside it, switched by its CollaboSetter.
         Named(root, "Background").AddComponent<Zenletia.Collabo.CollaboSetter>();
+        // The dim that the result's rank up raises over the layers.
+        Child(root, "Dim").AddComponent<UIPanel>();
+        // The bomb's effect shows only while a bomb goes off (an in-game purchase waits for it to end).
+        MadeAt(root, "Effect/Bomb").SetActive(false);
         Child(root, "GameManager").AddComponent<Zenletia.Game.GameManager>();
     }
 
@@ -236,10 +242,22 @@ public static partial class Scenes
         block.moleBlock = null;
     }
 
-    // The "ResultClearLayer" prefab: its three grade stars and their three particle effects.
+    // The "ResultClearLayer" prefab: its three grade stars and their three particle effects; the stage's friend
+    // ranking with its four rows and the backgrounds of the rows left empty, hidden until it shows them.
     static void ResultClear(GameObject prefab)
     {
         Zenletia.Game.ResultClearLayer layer = prefab.AddComponent<Zenletia.Game.ResultClearLayer>();
+        Object.DestroyImmediate(layer.ranking);
+        layer.ranking = Child(prefab, "Ranking");
+        Zenletia.World.StageRanking ranking = layer.ranking.AddComponent<Zenletia.World.StageRanking>();
+        ranking.ranks = new GameObject[4];
+        ranking.backGroundBg = new GameObject[3];
+        for (int i = 0; i < 4; i++)
+        {
+            ranking.ranks[i] = Child(layer.ranking, "Rank" + (i + 1));
+            ranking.ranks[i].SetActive(false);
+            if (i < 3) (ranking.backGroundBg[i] = Child(layer.ranking, "Bg" + (i + 1))).SetActive(false);
+        }
         layer.stars = new GameObject[3];
         layer.particles = new GameObject[3];
         for (int i = 0; i < 3; i++)

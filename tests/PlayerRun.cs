@@ -20,7 +20,7 @@ public abstract class PlayerRun : IDisposable
     protected string dataFolder;
 
     // Starts the Player as its command line does, signed in as the stand-in's player; with a
-    // change to the server's data, against a server started on that data.
+    // change to the server's data (or a server the test started, ServerWith), against that server.
     protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0)
     {
         FacebookAccount.UserId = "u0001";
@@ -30,8 +30,8 @@ public abstract class PlayerRun : IDisposable
         if (dataPath != null)
         {
             server = ServerWith((dataPath, dataValue));
-            options.Server = server.Url;
         }
+        if (server != null) options.Server = server.Url;
         // A test of the engine alone may have left its objects: the Player starts on a fresh engine, as a process does.
         EngineLoop.Reset();
         USceneManager.sceneLoaded += OnSceneLoaded;

@@ -366,5 +366,46 @@ namespace GameServer
             State["user"]["displayNickName"] = name;
             return true;
         }
+
+        /// <summary>
+        /// A stage's rank up shared on the timeline: the share's reward (the data's shareRewards), once for the
+        /// rank up the stage's saved result found (sharesDue).
+        /// </summary>
+        [Rule("/api/stage/share/rankup")]
+        private bool ShareRankUp(Dictionary<string, string> param, JsonData result)
+        {
+            return ClaimShare("rankup", param);
+        }
+
+        /// <summary>
+        /// A stage's top of the friend ranking shared: its reward, once for the result that reached it.
+        /// </summary>
+        [Rule("/api/stage/share/toprank")]
+        private bool ShareTopRank(Dictionary<string, string> param, JsonData result)
+        {
+            return ClaimShare("toprank", param);
+        }
+
+        /// <summary>
+        /// The friend met on the stage the clear opened, told: its reward, once for that clear.
+        /// </summary>
+        [Rule("/api/friend/companion/share")]
+        private bool ShareCompanion(Dictionary<string, string> param, JsonData result)
+        {
+            return ClaimShare("companion", param);
+        }
+
+        private bool ClaimShare(string kind, Dictionary<string, string> param)
+        {
+            string stage = param.ContainsKey("stageNum") ? param["stageNum"] : string.Empty;
+            if (!State.ContainsKey("sharesDue") || !State["sharesDue"].ContainsKey(kind) || State["sharesDue"][kind].ToString() != stage || stage.Length == 0)
+            {
+                throw new Refusal(922, "no reward waits");
+            }
+            State["sharesDue"][kind] = string.Empty;
+            JsonData reward = Data["shareRewards"][kind];
+            Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+            return true;
+        }
     }
 }

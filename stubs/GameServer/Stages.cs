@@ -256,5 +256,108 @@ namespace GameServer
             int value;
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
         }
+
+        /// <summary>
+        /// The in-play products a game start offers (the in-game items' shop, the no-match layer's hammer): the
+        /// user's catalogue's INPLAY list, where a purchase finds them.
+        /// </summary>
+        [Rule("/api/game/start")]
+        private bool InplayProducts(Dictionary<string, string> param, JsonData result)
+        {
+            result["inplayProducts"] = State["productsMap"]["INPLAY"];
+            return false;
+        }
+
+        // The stages from which the game opens the hammer (GameManager.IsAvailableHammerItem) and the ready
+        // screen's items (EquipItemButton's openStage); FailGuideType's HAMMER_ITEM and PLUS3SEC_ITEM.
+        private const int HammerOpenStage = 8;
+        private const int ReadyItemsOpenStage = 9;
+        private const int GuideHammer = 4;
+        private const int GuidePlus3Sec = 8;
+
+        /// <summary>
+        /// What follows a saved result (after SaveGame above, whose score it reads). A fail's guide from its cause:
+        /// seconds left, the board had no pair left (the no-match layer closed), which a hammer breaks; none left,
+        /// the time ran out, which the +3 seconds item lengthens; each only from the stage where the game opens it.
+        /// A clear keeps the user's best score on the stage (stageScores), ranked with the friends' kept scores on
+        /// it (friendRankings, the first as bestRanking); where the best passes a friend's score that the last best
+        /// did not, the ranking moved up (rankUp), to the top too (becameTopRanker), and the share's reward waits
+        /// (sharesDue). The friend whose stage the
+        /// clear opens is met there (companion), and that share's reward waits too.
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool SaveGameFollowUps(Dictionary<string, string> param, JsonData result)
+        {
+            bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+            string stage = param["stageNum"];
+            JsonData gameResult = result["gameResult"];
+            if (!cleared)
+            {
+                bool stuck = IntParam(param, "remainSeconds") > 0;
+                int guide = stuck ? (int.Parse(stage) >= HammerOpenStage ? GuideHammer : 0) : (int.Parse(stage) >= ReadyItemsOpenStage ? GuidePlus3Sec : 0);
+                gameResult["failGuideType"] = guide;
+                return false;
+            }
+            JsonData user = State["user"];
+            JsonData kept = Member(State, "stageScores");
+            int before = kept.ContainsKey(stage) ? (int)Number(kept[stage]) : 0;
+            int best = Math.Max(before, (int)Number(gameResult["score"]));
+            kept[stage] = best;
+            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            int aboveBefore = 0, aboveNow = 0;
+            JsonData friends = State.ContainsKey("friends") ? State["friends"] : JsonMapper.ToObject("[]");
+            foreach (JsonData friend in friends)
+            {
+                if (friend.ContainsKey("stageScores") && friend["stageScores"].ContainsKey(stage))
+                {
+                    int score = (int)Number(friend["stageScores"][stage]);
+                    scores.Add(new KeyValuePair<string, int>((string)friend["mid"], score));
+                    aboveBefore += score >= before ? 1 : 0;
+                    aboveNow += score >= best ? 1 : 0;
+                }
+            }
+            if (scores.Count > 0)
+            {
+                scores.Add(new KeyValuePair<string, int>((string)user["mid"], best));
+                JsonData rankings = Rankings(scores);
+                gameResult["friendRankings"] = rankings;
+                gameResult["bestRanking"] = rankings[0];
+            }
+            JsonData due = Member(State, "sharesDue");
+            if (aboveNow < aboveBefore)
+            {
+                gameResult["rankUp"] = true;
+                gameResult["becameTopRanker"] = aboveNow == 0;
+                gameResult["rankupShareReward"] = Data["shareRewards"]["rankup"];
+                gameResult["topRankShareReward"] = Data["shareRewards"]["toprank"];
+                due["rankup"] = stage;
+                due["toprank"] = aboveNow == 0 ? stage : string.Empty;
+            }
+            int opened = int.Parse(stage) >= (int)Number(user["activeStage"]) ? int.Parse(stage) + 1 : 0;
+            foreach (JsonData friend in friends)
+            {
+                if ((int)Number(friend["activeStage"]) == opened)
+                {
+                    gameResult["companion"] = GameFriend((string)friend["mid"]);
+                    gameResult["companionShareReward"] = Data["shareRewards"]["companion"];
+                    due["companion"] = stage;
+                    break;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// The state's member of that name, made an empty object when missing.
+        /// </summary>
+        private static JsonData Member(JsonData of, string name)
+        {
+            if (!of.ContainsKey(name))
+            {
+                of[name] = new JsonData();
+                of[name].SetJsonType(JsonType.Object);
+            }
+            return of[name];
+        }
     }
 }
