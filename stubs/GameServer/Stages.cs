@@ -282,8 +282,7 @@ namespace GameServer
         /// A clear keeps the user's best score on the stage (stageScores), ranked with the friends' kept scores on
         /// it (friendRankings, the first as bestRanking); where the best passes a friend's score that the last best
         /// did not, the ranking moved up (rankUp), to the top too (becameTopRanker), and the share's reward waits
-        /// (sharesDue). The friend whose stage the
-        /// clear opens is met there (companion), and that share's reward waits too.
+        /// (sharesDue). The friend whose stage the clear opens is met there (companion), and that share's reward waits too.
         /// </summary>
         [Rule("/api/game/save")]
         private bool SaveGameFollowUps(Dictionary<string, string> param, JsonData result)
