@@ -62,6 +62,9 @@ public static partial class Scenes
             ButtonTo(Child(prefab, "Close"), prefab, "ShowCloseConfirmPopup");
         };
         Placeholder.PrefabContents["ConditionalPackageShopLayer"] = prefab => ButtonTo(Child(prefab, "Buy"), prefab, "BuyItemPackage");
+        // The alphabet collection event: its close button.
+        Placeholder.PrefabContents["AlphabetCollectionLayer"] = prefab =>
+            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<AlphabetCollectionLayer>().gameObject, "Close");
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");

@@ -139,6 +139,12 @@ public static partial class Scenes
             prefab.AddComponent<Zenletia.World.EpisodeLayer>();
             LayerButton(prefab, "background/close", "Close");
         };
+        // The alphabet collection's panel over a cleared stage: the OK of its step's reward.
+        Placeholder.PrefabContents["BlockCollectionLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.Game.BlockCollectionLayer>();
+            LayerButton(prefab, "Reward/Ok", "ReceiveReward");
+        };
         // The popup: its OK and Cancel buttons.
         Placeholder.PrefabContents["PopupLayer"] = prefab =>
         {

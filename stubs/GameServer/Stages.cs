@@ -1,4 +1,4 @@
-// Stand-in for the game server's stage rules: a saved result's score, grade, clear coins and boss reward; the ready screen's items; the time extensions' price; the normal episode's progress; the gate keys and the gate's opening.
+// Stand-in for the game server's stage rules: a saved result's score, grade, clear coins and boss reward; the ready screen's items; the time extensions' price; the normal episode's progress; the gate keys and the gate's opening; the alphabet collection event's progress, its letters gained and rewards.
 using System;
 using System.Collections.Generic;
 using LitJson;
@@ -255,6 +255,62 @@ namespace GameServer
         {
             int value;
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The player's progress in the alphabet collection event (player.blockCollection: the current step,
+        /// each step's word with the letters gained in their colours and NONE for the others, the rewards received).
+        /// </summary>
+        [Rule("/api/blockcollection")]
+        private bool BlockCollection(Dictionary<string, string> param, JsonData result)
+        {
+            result["userBlockCollection"] = Copy(State["blockCollection"]);
+            return false;
+        }
+
+        /// <summary>
+        /// A stage cleared while the alphabet collection event is on (the /api/world reply's blockCollectionEvent
+        /// with remainSeconds left) gains a letter of the current step's word, drawn among those not gained yet;
+        /// the word complete gives the step's reward and the next step begins. The save answers the step with the
+        /// letter gained (gainBlock) and whether its reward was given (isRewardResult).
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool GainLetter(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
+            JsonData progress = State["blockCollection"];
+            int step = (int)progress["currentStep"];
+            if (!param.ContainsKey("cleared") || param["cleared"].ToLower() != "true" || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            {
+                return false;
+            }
+            JsonData word = progress["userWords"][step]["blockList"];
+            List<int> missing = new List<int>();
+            for (int i = 0; i < word.Count; i++)
+            {
+                if (((string)word[i]).EndsWith("_NONE"))
+                {
+                    missing.Add(i);
+                }
+            }
+            int index = missing[Draw(missing.Count)];
+            word[index] = collection["words"][step]["blockList"][index];
+            bool complete = missing.Count == 1;
+            JsonData gained = Copy(progress);
+            if (complete)
+            {
+                JsonData reward = collection["blockCollectionRewards"][step];
+                Change(reward["goodsType"].ToString(), (int)reward["amount"]);
+                progress["receivedReward"][step] = true;
+                gained["receivedReward"][step] = true;
+                progress["currentStep"] = step + 1;
+            }
+            gained["blockType"] = collection["blockType"];
+            gained["gainBlock"] = JsonMapper.ToObject("{\"index\":" + index + ",\"block\":\"" + word[index] + "\"}");
+            gained["blockCollectionRewards"] = Copy(collection["blockCollectionRewards"]);
+            gained["isRewardResult"] = complete;
+            result["gameResult"]["userBlockCollection"] = gained;
+            return true;
         }
     }
 }

@@ -121,6 +121,8 @@ namespace Zenletia.Support
 		public static ApiRequest LuckyBagBuy(Hashtable param) { return new ApiRequest("/api/luckybag/buy", param); }
 		public static ApiRequest MedalSlot() { return new ApiRequest("/api/medalslot", null); }
 		public static ApiRequest MedalSlotSpin(Hashtable param) { return new ApiRequest("/api/medalslot/spin", param); }
+		public static ApiRequest BlockCollection() { return new ApiRequest("/api/blockcollection", null); }
+		public static ApiRequest LineSticker() { return new ApiRequest("/api/linesticker", null); }
 		public static ApiRequest ZenleTiaBonusPack() { return new ApiRequest("/api/bonuspack", null); }
 		public static ApiRequest ZenleTiaBonusPackAccept(Hashtable param) { return new ApiRequest("/api/bonuspack/accept", param); }
 		public static ApiRequest PetSpinSummon(Hashtable param) { return new ApiRequest("/api/pet/spin", param); }
