@@ -65,6 +65,9 @@ public static partial class Scenes
         // The alphabet collection event: its close button.
         Placeholder.PrefabContents["AlphabetCollectionLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<AlphabetCollectionLayer>().gameObject, "Close");
+        // The mission stamp event: its follow, sticker and close buttons.
+        Placeholder.PrefabContents["MissionStampLayer"] = prefab => LayerButtons(prefab.AddComponent<MissionStampLayer>(),
+            "Mission/Follow:OnClickFollow", "Complete/Sticker:OnClickSticker", "Close:Close");
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");

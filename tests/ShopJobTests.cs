@@ -200,4 +200,18 @@ public class ShopJobTests : PlayerRun
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
     }
+
+    [Fact]
+    public void MissionStampRowShowsTheProgressTowardTheStickerThatTheServerComputes()
+    {
+        // The World's reply names the mission stamp event.
+        Start("missionstamp.txt", "calls|/api/world|reply|lineStickerEvent", JsonMapper.ToObject("{\"active\": true}"));
+
+        // Its row of the event popup: no stage cleared of the goal's 20, the account not followed, no sticker yet.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionStampLayer/Mission/Stage") == "0/20", 22f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/MissionStampLayer/Mission/Follow"));
+        Assert.Null(GameObject.Find("UI Root/Layers/MissionStampLayer/Complete"));
+        // Its close button.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionStampLayer") == null, 5f));
+    }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game's API server: the rules of the shop area's calls (missions, lucky draws, attendance).
+// Stand-in for the game's API server: the rules of the shop area's calls (missions, lucky draws, attendance, the mission stamp event's LINE sticker).
 using System.Collections.Generic;
 using LitJson;
 
@@ -340,6 +340,32 @@ namespace GameServer
             gateOpen["activeWorldNum"] = activeWorld;
             gateOpen["hasReward"] = activeWorld > (int)gateOpen["endWorldNum"];
             result["gateOpen"] = gateOpen;
+            return false;
+        }
+
+        /// <summary>
+        /// The mission stamp event's LINE sticker (data "lineSticker": the goal stage, the official account's
+        /// followUrl and the sticker): the stages the player cleared of the goal's, whether it follows the account
+        /// (player.lineStickerFollowed), and the sticker once both are done.
+        /// </summary>
+        [Rule("/api/linesticker")]
+        private bool LineSticker(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData sticker = Data["lineSticker"];
+            int cleared = (int)Number(State["user"]["maxClearedStage"]);
+            bool followed = (bool)State["lineStickerFollowed"];
+            JsonData progress = new JsonData();
+            progress["followUrl"] = sticker["followUrl"];
+            progress["isFollowed"] = followed;
+            progress["currentStageNum"] = cleared;
+            progress["maxClearStageNum"] = sticker["goalStage"];
+            progress["isComplete"] = followed && cleared >= (int)sticker["goalStage"];
+            if ((bool)progress["isComplete"])
+            {
+                progress["stickerUrl"] = sticker["stickerUrl"];
+                progress["stickerId"] = sticker["stickerId"];
+            }
+            result["userLineSticker"] = progress;
             return false;
         }
     }
