@@ -250,4 +250,18 @@ public class ShopJobTests : PlayerRun
         Assert.True((bool)ranking["missions"][0]["confirmed"]);
         Assert.Equal(1050, (int)User()["totalCoin"]);
     }
+
+    [Fact]
+    public void MissionStampRowShowsTheProgressTowardTheStickerThatTheServerComputes()
+    {
+        // The World's reply names the mission stamp event.
+        Start("missionstamp.txt", "calls|/api/world|reply|lineStickerEvent", JsonMapper.ToObject("{\"active\": true}"));
+
+        // Its row of the event popup: no stage cleared of the goal's 20, the account not followed, no sticker yet.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionStampLayer/Mission/Stage") == "0/20", 22f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/MissionStampLayer/Mission/Follow"));
+        Assert.Null(GameObject.Find("UI Root/Layers/MissionStampLayer/Complete"));
+        // Its close button.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionStampLayer") == null, 5f));
+    }
 }
