@@ -65,6 +65,12 @@ public static partial class Scenes
         // The mission ranking's how-to: its close button.
         Placeholder.PrefabContents["MissionRankingTutorialLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<MissionRankingTutorialLayer>().gameObject, "Close");
+        // The World's popups of a banned user, an on-time event's reward and last period's mission ranking reward:
+        // their OK buttons.
+        Placeholder.PrefabContents["BannedUserPopupLayer"] = prefab => LayerButtons(prefab.AddComponent<BannedUserPopupLayer>(), "Ok:OnClickOk");
+        Placeholder.PrefabContents["OnTimeEventLayer"] = prefab => LayerButtons(prefab.AddComponent<OnTimeEventLayer>(), "Ok:OnClickOk");
+        Placeholder.PrefabContents["MissionRankingRewardResultLayer"] = prefab =>
+            LayerButtons(prefab.AddComponent<MissionRankingRewardResultLayer>(), "Ok:OnClickOk");
     }
 
     // A button whose click sends its message to another object (the layer or row that owns it).

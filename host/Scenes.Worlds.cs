@@ -35,6 +35,9 @@ public static partial class Scenes
             MagicTowerResultRewardLayer layer = prefab.AddComponent<MagicTowerResultRewardLayer>();
             Replace(ref layer._nextStageItem, null);
         };
+        // Last period's grand prix reward in the World's popup queue: its OK button.
+        Placeholder.PrefabContents["GrandPrixRewardResultLayer"] = prefab =>
+            LayerButtons(prefab.AddComponent<Zenletia.GrandPrix.GrandPrixRewardResultLayer>(), "Ok:OnClickOk");
     }
 
     // The quest world's stages, and its map's background parts.

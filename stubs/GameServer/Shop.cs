@@ -342,5 +342,99 @@ namespace GameServer
             result["gateOpen"] = gateOpen;
             return false;
         }
+
+        /// <summary>
+        /// The on-time events (data "ontimeEvents", by their member of the /api/world reply: ontimeEvent, ontimeEvent2,
+        /// ontimeEvent4): the first world call while one runs gives its reward, once (player.ontimeEventsTaken), and
+        /// answers the event, whose popup shows it: the event's goods, or of ontimeEvent4 one of them drawn
+        /// (ontimeEvent4Reward).
+        /// </summary>
+        [Rule("/api/world")]
+        private bool OnTimeEvents(Dictionary<string, string> param, JsonData result)
+        {
+            if (!Data.ContainsKey("ontimeEvents"))
+            {
+                return false;
+            }
+            if (!State.ContainsKey("ontimeEventsTaken"))
+            {
+                State["ontimeEventsTaken"] = JsonMapper.ToObject("[]");
+            }
+            bool changed = false;
+            foreach (string name in Data["ontimeEvents"].Keys)
+            {
+                bool taken = false;
+                foreach (JsonData took in State["ontimeEventsTaken"])
+                {
+                    taken |= (string)took == name;
+                }
+                if (taken)
+                {
+                    continue;
+                }
+                State["ontimeEventsTaken"].Add(name);
+                JsonData goodsList = Data["ontimeEvents"][name]["goodsList"];
+                if (name == "ontimeEvent4")
+                {
+                    result["ontimeEvent4Reward"] = Copy(goodsList[Draw(goodsList.Count)]);
+                    goodsList = JsonMapper.ToObject("[" + result["ontimeEvent4Reward"].ToJson() + "]");
+                }
+                foreach (JsonData goods in goodsList)
+                {
+                    Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                }
+                result[name] = Copy(Data["ontimeEvents"][name]);
+                changed = true;
+            }
+            return changed;
+        }
+
+        /// <summary>
+        /// Last period's mission ranking, once after it ends: the player's state keeps its points of that period
+        /// (lastMissionRanking) until the World's call gives the reward of its rank among the board's points (one more
+        /// than the players with more; missionRankingData's missionRankingRankRewards), answered as
+        /// missionRankingRankReward.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LastMissionRanking(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("lastMissionRanking") || State["lastMissionRanking"] == null)
+            {
+                return false;
+            }
+            int point = (int)State["lastMissionRanking"]["point"];
+            int rank = 1;
+            foreach (JsonData other in Data["missionRankingBoard"])
+            {
+                rank += (int)other > point ? 1 : 0;
+            }
+            JsonData reward = RankReward(Data["missionRankingData"]["missionRankingRankRewards"], rank);
+            reward["point"] = point;
+            State["lastMissionRanking"] = null;
+            result["missionRankingRankReward"] = reward;
+            return true;
+        }
+
+        /// <summary>
+        /// The reward of a rank in a table of rank rewards: a copy of the row whose range holds it (past the table, no
+        /// goods) with the rank; its goods are given.
+        /// </summary>
+        private JsonData RankReward(JsonData table, int rank)
+        {
+            JsonData reward = JsonMapper.ToObject("{\"rewards\":[],\"rewardPets\":[],\"rewardCostumes\":[]}");
+            foreach (JsonData row in table)
+            {
+                if ((int)row["rangeMin"] <= rank && rank <= (int)row["rangeMax"])
+                {
+                    reward = Copy(row);
+                }
+            }
+            foreach (JsonData goods in reward["rewards"])
+            {
+                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            }
+            reward["rank"] = rank;
+            return reward;
+        }
     }
 }

@@ -459,5 +459,35 @@ namespace GameServer
         {
             Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
         }
+
+        /// <summary>
+        /// Last period's grand prix, once after it ends: the player's state keeps its clear times of that period
+        /// (lastGrandPrix) until the World's call gives the reward of its rank among the racers' (more stages
+        /// cleared first, then the shorter total; grandPrix.rankRewards), answered as userGrandPrixRankReward with
+        /// its total time.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LastGrandPrix(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("lastGrandPrix") || State["lastGrandPrix"] == null)
+            {
+                return false;
+            }
+            JsonData mine = RankingEntry(State["user"], State["lastGrandPrix"], 0, true);
+            int rank = 1;
+            foreach (JsonData racer in Data["grandPrix"]["racers"])
+            {
+                JsonData other = RankingEntry(racer["lineFriend"], racer["clearSeconds"], 0, false);
+                if (other != null && ((int)other["stages"] > (int)mine["stages"] || (int)other["stages"] == (int)mine["stages"] && Number(other["record"]) < Number(mine["record"])))
+                {
+                    rank++;
+                }
+            }
+            JsonData reward = RankReward(Data["grandPrix"]["rankRewards"], rank);
+            reward["record"] = mine["record"];
+            State["lastGrandPrix"] = null;
+            result["userGrandPrixRankReward"] = reward;
+            return true;
+        }
     }
 }
