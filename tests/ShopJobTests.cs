@@ -206,14 +206,16 @@ public class ShopJobTests : PlayerRun
     {
         // Two on-time events running; last period's mission ranking points (160: third on the board) and grand prix
         // times (45 s over two stages: second, behind Aoi's 42.6 s).
-        StartWith("queue.txt", ("ontimeEvents", JsonMapper.ToObject("{\"ontimeEvent\": {\"remainSeconds\": 3600, \"goodsList\": [{\"goodsType\": 1, \"amount\": 100}]}, " +
+        StartWith("queue.txt", ("ontimeEvents", JsonMapper.ToObject("{\"ontimeEvent\": {\"remainSeconds\": 3600, \"goodsList\": [{\"goodsType\": 1, \"amount\": 100}, {\"goodsType\": 2, \"amount\": 1}]}, " +
             "\"ontimeEvent4\": {\"remainSeconds\": 3600, \"goodsList\": [{\"goodsType\": 2, \"amount\": 3}, {\"goodsType\": 4, \"amount\": 2}]}}")),
             ("player|lastMissionRanking", JsonMapper.ToObject("{\"point\": 160}")), ("player|lastGrandPrix", JsonMapper.ToObject("[20.0, 25.0]")));
         int[] before = { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"] };
 
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/OnTimeEventLayer/Reward/1/Amount") == "x100", 21f));
-        // The fourth event's reward, drawn among its goods.
+        Assert.Equal("x1", Label("UI Root/Layers/OnTimeEventLayer/Reward/2/Amount"));
+        // The fourth event's reward, drawn among its goods, alone in the layer shown again.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/OnTimeEventLayer/Reward/1/Amount") == "x2", 3f));
+        Assert.Null(GameObject.Find("UI Root/Layers/OnTimeEventLayer/Reward/2"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingRewardResultLayer") != null, 3f));
         Assert.Equal(new[] { "3", "160", "x10" }, new[] { Label("UI Root/Layers/MissionRankingRewardResultLayer/Rank/Text"),
             Label("UI Root/Layers/MissionRankingRewardResultLayer/Point/Text"), Label("UI Root/Layers/MissionRankingRewardResultLayer/Reward/1/Amount") });
@@ -223,7 +225,7 @@ public class ShopJobTests : PlayerRun
             Label("UI Root/Layers/GrandPrixRewardResultLayer/Reward/2/Amount") });
         // Back from the background, the World's call gives none of them again.
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 31f, 8f));
-        Assert.Equal(new[] { before[0] + 600, before[1] + 15, before[2] + 2 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"] });
+        Assert.Equal(new[] { before[0] + 600, before[1] + 16, before[2] + 2 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"] });
         Assert.Equal("1,600", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
     }
 

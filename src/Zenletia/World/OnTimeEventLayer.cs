@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 using Zenletia.Model;
 using Zenletia.Support;
 
@@ -18,6 +19,10 @@ namespace Zenletia.World
 			SharedData data = SharedData.instance;
 			List<Goods> rewards = data.ontimeEvent != null ? data.ontimeEvent.goodsList
 				: data.ontimeEvent2 != null ? data.ontimeEvent2.goodsList : new List<Goods> { data.ontimeEvent4Reward };
+			// The layer is shown again for the next event: slots beyond this event's rewards are hidden.
+			Transform slots = transform.Find("Reward");
+			for (int i = 0; i < slots.childCount; i++)
+				slots.GetChild(i).gameObject.SetActive(i < rewards.Count);
 			for (int i = 0; i < rewards.Count; i++)
 			{
 				ItemManager.SetItemIcon(transform.Find("Reward/" + (i + 1) + "/Item").GetComponent<UISprite>(), rewards[i]);
