@@ -139,6 +139,17 @@ public static partial class Scenes
             prefab.AddComponent<Zenletia.World.EpisodeLayer>();
             LayerButton(prefab, "background/close", "Close");
         };
+        // A complete episode's reward: its OK. The special episode's notice (the World's popup queue): its close.
+        Placeholder.PrefabContents["EpisodeRewardLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.EpisodeRewardLayer>();
+            LayerButton(prefab, "Body/Ok", "OnClickOk");
+        };
+        Placeholder.PrefabContents["EpisodeNoticeLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.EpisodeNoticeLayer>();
+            LayerButton(prefab, "background/close", "Close");
+        };
         // The popup: its OK and Cancel buttons.
         Placeholder.PrefabContents["PopupLayer"] = prefab =>
         {

@@ -153,6 +153,7 @@ namespace GameServer
         /// <summary>
         /// The normal episode that the World names, complete once the user has cleared its last stage;
         /// the stage of it the user plays next is the active stage while that lies in the episode.
+        /// Once its reward was given (rewardedEpisode) it is over: none follows in the data.
         /// </summary>
         [Rule("/api/episode/normal")]
         private bool EpisodeNormal(Dictionary<string, string> param, JsonData result)
@@ -160,6 +161,13 @@ namespace GameServer
             JsonData episode = Data["calls"]["/api/world"]["reply"]["normalEpisode"];
             JsonData user = State["user"];
             int active = (int)Number(user["activeStage"]);
+            if (State.ContainsKey("rewardedEpisode") && (int)State["rewardedEpisode"] >= (int)Number(episode["num"]))
+            {
+                result["normalEpisode"] = null;
+                result["isEpisodeComplete"] = false;
+                result["nextNormalEpisodeStage"] = 0;
+                return false;
+            }
             result["normalEpisode"] = episode;
             result["isEpisodeComplete"] = (int)Number(user["maxClearedStage"]) >= (int)Number(episode["endStageNum"]);
             result["nextNormalEpisodeStage"] = active >= (int)Number(episode["startStageNum"]) && active <= (int)Number(episode["endStageNum"]) ? active : 0;
@@ -167,14 +175,18 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The World's episode progress, as the episode's call answers it.
+        /// The World's episode progress, as the episode calls answer it.
         /// </summary>
         [Rule("/api/world")]
         private bool WorldEpisode(Dictionary<string, string> param, JsonData result)
         {
             JsonData episode = new JsonData();
             EpisodeNormal(param, episode);
+            EpisodeSpecial(param, episode);
+            result["normalEpisode"] = episode["normalEpisode"];
             result["isEpisodeComplete"] = episode["isEpisodeComplete"];
+            result["isSpecialEpisodeComplete"] = episode["isSpecialEpisodeComplete"];
+            result["isSpecialEpisodeReward"] = episode["isSpecialEpisodeReward"];
             return false;
         }
 
@@ -267,6 +279,67 @@ namespace GameServer
         {
             int value;
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The special episode that the World names (none in the default data): the special quest episode is
+        /// complete once the quest world's stages are all cleared; isSpecialEpisodeReward once its reward was given.
+        /// </summary>
+        [Rule("/api/episode/special")]
+        private bool EpisodeSpecial(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData world = Data["calls"]["/api/world"]["reply"];
+            JsonData quest = State["questWorld"];
+            bool running = world.ContainsKey("specialEpisode");
+            result["specialEpisode"] = running ? Copy(world["specialEpisode"]) : null;
+            result["isSpecialEpisodeComplete"] = running && quest["clearGrades"].Count >= (int)Number(quest["stageCount"]);
+            result["isSpecialEpisodeReward"] = State.ContainsKey("specialEpisodeRewarded");
+            return false;
+        }
+
+        [Rule("/api/episode/normal/reward")]
+        private bool EpisodeNormalReward(Dictionary<string, string> param, JsonData result)
+        {
+            return EpisodeReward(EpisodeNormal, "normalEpisode", "isEpisodeComplete", param, result);
+        }
+
+        [Rule("/api/episode/special/reward")]
+        private bool EpisodeSpecialReward(Dictionary<string, string> param, JsonData result)
+        {
+            return EpisodeReward(EpisodeSpecial, "specialEpisode", "isSpecialEpisodeComplete", param, result);
+        }
+
+        /// <summary>
+        /// A complete episode's reward, given once: its goods reach the user's (episodeReward lists them) and the
+        /// episode's progress after it is answered as its call answers it. Refused where the episode is not
+        /// complete or its reward was given.
+        /// </summary>
+        private bool EpisodeReward(Func<Dictionary<string, string>, JsonData, bool> progress, string name, string complete, Dictionary<string, string> param, JsonData result)
+        {
+            progress(param, result);
+            bool special = name == "specialEpisode";
+            if (!(bool)result[complete] || (special && (bool)result["isSpecialEpisodeReward"]))
+            {
+                throw new Refusal(936, "no episode reward waits");
+            }
+            JsonData reward = result[name]["rewardGoods"];
+            Give(reward);
+            if (special)
+            {
+                State["specialEpisodeRewarded"] = true;
+            }
+            else
+            {
+                State["rewardedEpisode"] = (int)Number(result[name]["num"]);
+            }
+            JsonData goods = new JsonData();
+            goods["goodsType"] = reward["goodsType"];
+            goods["amount"] = reward["amount"];
+            result["episodeReward"] = new JsonData();
+            result["episodeReward"]["goodsList"] = new JsonData();
+            result["episodeReward"]["goodsList"].Add(goods);
+            progress(param, result);
+            return true;
         }
     }
 }

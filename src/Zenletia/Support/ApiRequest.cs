@@ -98,6 +98,7 @@ namespace Zenletia.Support
 		public static ApiRequest ShareGlobalTopRank(Hashtable param) { return new ApiRequest("/api/stage/share/toprank", param); }
 		public static ApiRequest EpisodeNormal() { return new ApiRequest("/api/episode/normal", null); }
 		public static ApiRequest EpisodeSpecial() { return new ApiRequest("/api/episode/special", null); }
+		public static ApiRequest EpisodeReward(bool special) { return new ApiRequest(special ? "/api/episode/special/reward" : "/api/episode/normal/reward", null); }
 		public static ApiRequest QuestWorld() { return new ApiRequest("/api/questworld", null); }
 		public static ApiRequest RequestMagicTower() { return new ApiRequest("/api/magictower", null); }
 		public static ApiRequest GateKeys() { return new ApiRequest("/api/gate/keys", null); }
