@@ -26,6 +26,12 @@ public static partial class Scenes
             prefab.AddComponent<Zenletia.World.GrandPrixJoinLayer>();
             LayerButton(prefab, "Body/Ready", "MoveToGrandPrix").AddComponent<Zenletia.Common.Button>();
         };
+        // The grand prix's all-clear: its OK.
+        Placeholder.PrefabContents["GrandPrixAllClearLayer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.GrandPrix.GrandPrixAllClearLayer>();
+            LayerButton(prefab, "Body/Ok", "OnClickOk");
+        };
         // The quest world's and the grand prix's stage gate.
         Placeholder.PrefabContents["StageGate"] = WorldStageGate;
         // The tower's reward layer: the tower's manager it tells to open the next area arrives with its

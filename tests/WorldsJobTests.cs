@@ -76,6 +76,28 @@ public class WorldsJobTests : PlayerRun
     }
 
     [Fact]
+    public void GrandPrixLastStageFirstClearShowsTheAllClearWithTheWorldRank()
+    {
+        // Stages 1 to 7 cleared in 20 seconds each.
+        JsonData records = new JsonData();
+        for (int i = 1; i <= 7; i++) records.Add(JsonMapper.ToObject("{\"stageNum\": " + i + ", \"rank\": 2, \"clearSeconds\": 20.0}"));
+        Start("grandprixallclear.txt", "player|grandPrix|clearRecords", records, seed: 0);
+
+        // Stage 8 raced and cleared in 22 seconds: back in the grand prix the all-clear shows the total of the eight
+        // and its world rank, first of the players the server holds (the others cleared fewer stages).
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 40f));
+        Assert.Equal(50008, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/GrandPrixAllClearLayer") != null, 45f));
+        Assert.Equal("GrandPrix", ActiveScene());
+        Assert.Equal("02:42:00", Label("UI Root/Layers/GrandPrixAllClearLayer/Body/Record"));
+        Assert.Equal("1", Label("UI Root/Layers/GrandPrixAllClearLayer/Body/Rank"));
+        Assert.Equal(8, Kept()["grandPrix"]["clearRecords"].Count);
+        // Its OK closes it.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/GrandPrixAllClearLayer") == null, 8f));
+        Assert.False(SharedData.instance.grandPrixFirstCleared);
+    }
+
+    [Fact]
     public void GrandPrixJoinBelowItsLevelShowsTheRestriction()
     {
         // A senior grand prix (active stage 301 on) for a player on stage 1.
