@@ -27,11 +27,9 @@ public abstract class PlayerRun : IDisposable
         ZaldaTraAccount.UserId = "u0001";
         PlayerOptions options = new PlayerOptions { Seed = seed, DataFolder = dataFolder, Scene = scene };
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
-        if (dataPath != null)
-        {
-            server = ServerWith((dataPath, dataValue));
-            options.Server = server.Url;
-        }
+        if (dataPath != null) server = ServerWith((dataPath, dataValue));
+        // A server the test started on changed data (ServerWith) serves the run.
+        if (server != null) options.Server = server.Url;
         // A test of the engine alone may have left its objects: the Player starts on a fresh engine, as a process does.
         EngineLoop.Reset();
         USceneManager.sceneLoaded += OnSceneLoaded;

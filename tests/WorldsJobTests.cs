@@ -98,6 +98,31 @@ public class WorldsJobTests : PlayerRun
     }
 
     [Fact]
+    public void SpecialQuestEpisodeIsNoticedOnTheWorldAndGivesItsRewardWhenTheQuestWorldIsCleared()
+    {
+        // A special quest episode running, and the quest world's stages 1 to 14 cleared.
+        JsonData grades = JsonMapper.ToObject("[3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3, 3]");
+        server = ServerWith(("calls|/api/world|reply|specialEpisode", JsonMapper.ToObject("{\"episodeSpecialType\": 0, \"petId\": 1, " +
+            "\"rewardGoods\": {\"goodsType\": 2, \"amount\": 3, \"petId\": -1, \"costumeId\": \"ct_0\"}, \"begin\": 0, \"end\": 4102444800000}")),
+            ("player|questWorld|clearGrades", grades));
+        Start("specialepisode.txt", seed: 0);
+
+        // The World's popup queue: the special episode's notice with its reward, shown once for its time.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/EpisodeNoticeLayer/background/paper/content/right/bg/text") == "x3", 19f));
+        Assert.Equal("4102444800000", PlayerPrefs.GetString("special_episode_notice_end"));
+
+        // The quest world's last stage (10015) cleared: the quest world's reward (10 diamonds), whose tap goes on to the
+        // special episode, complete: its reward, given by the server (3 diamonds).
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 20f));
+        Assert.Equal(10015, SharedData.instance.stage);
+        Assert.True(Player.RunUntil(() => Label("UI Root/WorldMap/WorldPanel/Clear/Item/Amount") == "x10", 40f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/EpisodeRewardLayer/Body/Reward/Amount") == "x3", 5f));
+        Assert.True(SharedData.instance.episodeInfo.isSpecialEpisodeReward);
+        Assert.Equal(23, (int)Kept()["user"]["totalDiamond"]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/EpisodeRewardLayer") == null, 3f));
+    }
+
+    [Fact]
     public void GrandPrixJoinBelowItsLevelShowsTheRestriction()
     {
         // A senior grand prix (active stage 301 on) for a player on stage 1.
