@@ -140,7 +140,6 @@ public class ShopJobTests : PlayerRun
                 ("calls|/api/world|reply|missionRankingEvent", null),
                 ("calls|/api/world|reply|gateOpenEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"begin\": 0, \"end\": 0}")),
                 ("player|user|maxClearedStage", new JsonData(20)), ("calls|/api/world|reply|rewardExistWorlds", JsonMapper.ToObject("[1]")),
-                ("calls|/api/world|reply|normalEpisode|endStageNum", new JsonData(25)),
                 ("calls|/api/friend/ranking/star|reply|dormantEvent", JsonMapper.ToObject("{\"remainSeconds\": 604800, \"begin\": 0, \"end\": 0, " +
                 "\"goodsList\": [{\"goodsType\": 1, \"amount\": 30}, {\"goodsType\": 2, \"amount\": 1}]}")),
                 ("player|dormantFriends", JsonMapper.ToObject("[\"u0003\"]")), ("calls|/api/friend/ranking/star|reply|maxWakeUpCount", new JsonData(3)),
@@ -172,6 +171,8 @@ public class ShopJobTests : PlayerRun
             Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
             Assert.Equal("1,180", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
             Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+            // Past stage 20, beyond the normal episode's end (stage 6): stage 1's tap goes through the episode's reward (5 diamonds).
+            Assert.True(Player.RunUntil(() => Label("UI Root/Layers/EpisodeRewardLayer/Body/Reward/Amount") == "x5", 8f));
             // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));

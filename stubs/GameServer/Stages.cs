@@ -1,4 +1,4 @@
-// Stand-in for the game server's stage rules: a saved result's score, grade, clear coins and boss reward; the ready screen's items; the time extensions' price; the normal episode's progress; the gate keys and the gate's opening.
+// Stand-in for the game server's stage rules: a saved result's score, grade, clear coins and boss reward; the ready screen's items; the time extensions' price; the normal and special episodes' progress and rewards; the gate keys and the gate's opening.
 using System;
 using System.Collections.Generic;
 using LitJson;
