@@ -289,10 +289,9 @@ namespace GameServer
         private bool EpisodeSpecial(Dictionary<string, string> param, JsonData result)
         {
             JsonData world = Data["calls"]["/api/world"]["reply"];
-            JsonData quest = State["questWorld"];
             bool running = world.ContainsKey("specialEpisode");
             result["specialEpisode"] = running ? Copy(world["specialEpisode"]) : null;
-            result["isSpecialEpisodeComplete"] = running && quest["clearGrades"].Count >= (int)Number(quest["stageCount"]);
+            result["isSpecialEpisodeComplete"] = running && State["questWorld"]["clearGrades"].Count >= (int)Number(State["questWorld"]["stageCount"]);
             result["isSpecialEpisodeReward"] = State.ContainsKey("specialEpisodeRewarded");
             return false;
         }
