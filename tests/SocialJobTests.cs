@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Facebook.Unity;
 using LitJson;
 using UnityEngine;
@@ -40,6 +41,10 @@ public class SocialJobTests : PlayerRun, IDisposable
         Start("profile.txt");
 
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 18.5f, 20f));
+        // The friends' pictures at their stages on the map (the server's friendsLocations): Bob at 2, Alice at 7.
+        Zenletia.World.FriendProfileItem[] friends = UnityEngine.Object.FindObjectsOfType<Zenletia.World.FriendProfileItem>();
+        Assert.Equal(new[] { "2 Bob", "7 Alice" }, Array.ConvertAll(friends, f => f.GetComponentInParent<Zenletia.World.StageGate>().stageNum + " "
+            + f.transform.Find("Profile/userNameUi").GetComponent<UILabel>().text).OrderBy(s => s).ToArray());
         Assert.Equal("1", Label("UI Root/Layers/WorldMapProfileLayer/PanelWorldInfo/Stage/StageNum"));
         Player.RunSeconds(5f);
 

@@ -428,5 +428,32 @@ namespace GameServer
             State["user"]["displayNickName"] = name;
             return true;
         }
+
+        /// <summary>
+        /// Where the friends the World names (friendMids, by comma) are on the map: the friends the server knows, by
+        /// their activeStage (friendsLocations: stage number to its friends).
+        /// </summary>
+        [Rule("/api/world")]
+        private bool FriendsLocations(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData locations = new JsonData();
+            locations.SetJsonType(JsonType.Object);
+            foreach (string mid in (param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonData friend = Friend(mid);
+                if (friend != null)
+                {
+                    string stage = friend["activeStage"].ToString();
+                    if (!locations.ContainsKey(stage))
+                    {
+                        locations[stage] = new JsonData();
+                        locations[stage].SetJsonType(JsonType.Array);
+                    }
+                    locations[stage].Add(GameFriend(mid));
+                }
+            }
+            result["friendsLocations"] = locations;
+            return false;
+        }
     }
 }
