@@ -20,18 +20,16 @@ public abstract class PlayerRun : IDisposable
     protected string dataFolder;
 
     // Starts the Player as its command line does, signed in as the stand-in's player; with a
-    // change to the server's data, against a server started on that data; with a scene, on that scene (--scene).
+    // change to the server's data (or a server the test started), against a server started on that data; with a scene, on that scene (--scene).
     protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0, string scene = null)
     {
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
         PlayerOptions options = new PlayerOptions { Seed = seed, DataFolder = dataFolder, Scene = scene };
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
-        if (dataPath != null)
-        {
-            server = ServerWith((dataPath, dataValue));
-            options.Server = server.Url;
-        }
+        if (dataPath != null) server = ServerWith((dataPath, dataValue));
+        // A server the test started itself (ServerWith, with several changes) serves the run too.
+        if (server != null) options.Server = server.Url;
         // A test of the engine alone may have left its objects: the Player starts on a fresh engine, as a process does.
         EngineLoop.Reset();
         USceneManager.sceneLoaded += OnSceneLoaded;

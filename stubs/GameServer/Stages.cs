@@ -271,6 +271,7 @@ namespace GameServer
                 }
                 Change((string)Data["prices"][product["purchaseMethod"].ToString()], -price);
             }
+            GateOpenEventReward(world, result);
             user["activeWorld"] = world + 1;
             user["activeStage"] = Math.Max((int)Number(user["activeStage"]), (int)Number(user["maxClearedStage"]) + 1);
             return true;
@@ -297,6 +298,60 @@ namespace GameServer
         {
             int value;
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The gate open event (a gateOpenEvent in the World's reply): a gate of data "gates" with eventRewards gives
+        /// them when it opens while the event runs (gateOpenEventReward: the event's gates, those the user opened,
+        /// counted in eventGates, and the rewards).
+        /// </summary>
+        private void GateOpenEventReward(int world, JsonData result)
+        {
+            JsonData gate = Data["gates"].ContainsKey(world.ToString()) ? Data["gates"][world.ToString()] : null;
+            if (!Data["calls"]["/api/world"]["reply"].ContainsKey("gateOpenEvent") || gate == null || !gate.ContainsKey("eventRewards"))
+            {
+                return;
+            }
+            Mids("eventGates").Add(world.ToString());
+            foreach (JsonData goods in gate["eventRewards"])
+            {
+                Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
+            }
+            JsonData reward = new JsonData();
+            reward["rangeMax"] = EventGateRewards(0).Count;
+            reward["gateCount"] = Mids("eventGates").Count;
+            reward["rewards"] = gate["eventRewards"];
+            result["gateOpenEventReward"] = reward;
+        }
+
+        /// <summary>
+        /// The event's rewards of the gates of worlds from the given one on (by world).
+        /// </summary>
+        private JsonData EventGateRewards(int fromWorld)
+        {
+            JsonData map = new JsonData();
+            map.SetJsonType(JsonType.Object);
+            foreach (string world in Data["gates"].Keys)
+            {
+                if (int.Parse(world) >= fromWorld && Data["gates"][world].ContainsKey("eventRewards"))
+                {
+                    map[world] = Data["gates"][world]["eventRewards"];
+                }
+            }
+            return map;
+        }
+
+        /// <summary>
+        /// While the gate open event runs, the rewards of its gates that the user has still to open (gateOpenRewardMap).
+        /// </summary>
+        [Rule("/api/world")]
+        private bool GateOpenRewardMap(Dictionary<string, string> param, JsonData result)
+        {
+            if (result.ContainsKey("gateOpenEvent"))
+            {
+                result["gateOpenRewardMap"] = EventGateRewards((int)Number(State["user"]["activeWorld"]));
+            }
+            return false;
         }
     }
 }
