@@ -143,6 +143,25 @@ public class SocialJobTests : PlayerRun, IDisposable
     }
 
     [Fact]
+    public void LastWeeksStarRankingShowsFirstAndGivesItsPlacesRandomBoxOnce()
+    {
+        // The player ended last week with 8 stars: second behind Alice's 12, before Bob's 3.
+        Start("starreward.txt", "player|lastWeekStar", JsonMapper.ToObject("{\"stars\": 8}"));
+
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/StarRankingLayer/BodyPanel/LastRankingPanel/Grid/1/score") == "8", 19f));
+        Assert.Equal("Player", Label("UI Root/Layers/StarRankingLayer/BodyPanel/LastRankingPanel/Grid/1/userNameUi"));
+        Assert.Equal("Alice", Label("UI Root/Layers/StarRankingLayer/BodyPanel/LastRankingPanel/Grid/0/userNameUi"));
+        // The second place's random box (5 diamonds), given by the server with the World's reply, once.
+        Assert.Equal(Zenletia.World.BOX_TYPE.STAR_RANKING, Zenletia.Support.SharedData.instance.randomBoxType);
+        Assert.Equal(5, Zenletia.Support.SharedData.instance.randomBoxReward.amount);
+        JsonData kept = Kept();
+        Assert.Equal(15, (int)kept["user"]["totalDiamond"]);
+        Assert.True((bool)kept["lastWeekStar"]["rewarded"]);
+        // The ranking's close goes on to the random box's layer.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/RandomBox_Layer") != null, 8f));
+    }
+
+    [Fact]
     public void TheSignInsNoticesShowOnTheWorldAndHelpOpensTheWebViewTheBackKeyCloses()
     {
         JsonData reply = JsonMapper.ToObject("{\"newUser\":false,\"todayFirstLogin\":true,\"tutorials\":{},\"petNotice\":[],\"collaboNotice\":[],"

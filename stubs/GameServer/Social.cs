@@ -455,5 +455,76 @@ namespace GameServer
             result["friendsLocations"] = locations;
             return false;
         }
+
+
+        /// <summary>
+        /// Last week's star ranking among the player and the friends the call names (friendMids, by comma), by the
+        /// stars each had when the week ended (the player's lastWeekStar record, the friends' lastWeekStars), with the
+        /// player's place; null when the player keeps no record of last week.
+        /// </summary>
+        private JsonData LastWeekStarRankings(Dictionary<string, string> param, out int place)
+        {
+            place = 0;
+            if (!State.ContainsKey("lastWeekStar") || State["lastWeekStar"] == null)
+            {
+                return null;
+            }
+            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], (int)Number(State["lastWeekStar"]["stars"])));
+            foreach (string mid in (param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                JsonData friend = Friend(mid);
+                if (friend != null && friend.ContainsKey("lastWeekStars"))
+                {
+                    scores.Add(new KeyValuePair<string, int>(mid, (int)Number(friend["lastWeekStars"])));
+                }
+            }
+            JsonData rankings = Rankings(scores);
+            foreach (JsonData ranking in rankings)
+            {
+                place = (bool)ranking["mine"] ? (int)ranking["rank"] : place;
+            }
+            return rankings;
+        }
+
+        /// <summary>
+        /// Last week's star ranking (current false), from the player's record of last week.
+        /// </summary>
+        [Rule("/api/friend/ranking/star")]
+        private bool LastWeekStarRanking(Dictionary<string, string> param, JsonData result)
+        {
+            int place;
+            JsonData rankings = LastWeekStarRankings(param, out place);
+            if (rankings != null && param.ContainsKey("current") && param["current"].ToLower() == "false")
+            {
+                result["lastWeekStarRankings"] = rankings;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Last week's star ranking, once after the week ends: the World's call answers it (lastWeekStarRankings) with
+        /// the random box of the player's place (rankingCheckReward, the data's starRankingRewards by place; none past
+        /// them), given to the player; the record keeps that it was given (rewarded).
+        /// </summary>
+        [Rule("/api/world")]
+        private bool LastWeekStarReward(Dictionary<string, string> param, JsonData result)
+        {
+            int place;
+            JsonData rankings = LastWeekStarRankings(param, out place);
+            if (rankings == null || (State["lastWeekStar"].ContainsKey("rewarded") && (bool)State["lastWeekStar"]["rewarded"]))
+            {
+                return false;
+            }
+            State["lastWeekStar"]["rewarded"] = true;
+            result["lastWeekStarRankings"] = rankings;
+            if (place <= Data["starRankingRewards"].Count)
+            {
+                JsonData reward = Data["starRankingRewards"][place - 1];
+                Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+                result["rankingCheckReward"] = reward;
+            }
+            return true;
+        }
     }
 }
