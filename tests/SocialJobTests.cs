@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Facebook.Unity;
 using LitJson;
 using UnityEngine;
@@ -40,6 +41,10 @@ public class SocialJobTests : PlayerRun, IDisposable
         Start("profile.txt");
 
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 18.5f, 20f));
+        // The friends' pictures at their stages on the map (the server's friendsLocations): Bob at 3, Alice at 7.
+        Zenletia.World.FriendProfileItem[] friends = UnityEngine.Object.FindObjectsOfType<Zenletia.World.FriendProfileItem>();
+        Assert.Equal(new[] { "3 Bob", "7 Alice" }, Array.ConvertAll(friends, f => f.GetComponentInParent<Zenletia.World.StageGate>().stageNum + " "
+            + f.transform.Find("Profile/userNameUi").GetComponent<UILabel>().text).OrderBy(s => s).ToArray());
         Assert.Equal("1", Label("UI Root/Layers/WorldMapProfileLayer/PanelWorldInfo/Stage/StageNum"));
         Player.RunSeconds(5f);
 
@@ -135,6 +140,25 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Send_Heart/Send"));
         Assert.NotNull(GameObject.Find("UI Root/Layers/WorldMapProfileLayer/Button/Friend/Request_Heart/Done"));
         Assert.Equal("u0002", (string)Kept()["heartsRequested"][0]);
+    }
+
+    [Fact]
+    public void LastWeeksStarRankingShowsFirstAndGivesItsPlacesRandomBoxOnce()
+    {
+        // The player ended last week with 8 stars: second behind Alice's 12, before Bob's 3.
+        Start("starreward.txt", "player|lastWeekStar", JsonMapper.ToObject("{\"stars\": 8}"));
+
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/StarRankingLayer/BodyPanel/LastRankingPanel/Grid/1/score") == "8", 19f));
+        Assert.Equal("Player", Label("UI Root/Layers/StarRankingLayer/BodyPanel/LastRankingPanel/Grid/1/userNameUi"));
+        Assert.Equal("Alice", Label("UI Root/Layers/StarRankingLayer/BodyPanel/LastRankingPanel/Grid/0/userNameUi"));
+        // The second place's random box (5 diamonds), given by the server with the World's reply, once.
+        Assert.Equal(Zenletia.World.BOX_TYPE.STAR_RANKING, Zenletia.Support.SharedData.instance.randomBoxType);
+        Assert.Equal(5, Zenletia.Support.SharedData.instance.randomBoxReward.amount);
+        JsonData kept = Kept();
+        Assert.Equal(15, (int)kept["user"]["totalDiamond"]);
+        Assert.True((bool)kept["lastWeekStar"]["rewarded"]);
+        // The ranking's close goes on to the random box's layer.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/RandomBox_Layer") != null, 8f));
     }
 
     [Fact]
