@@ -29,6 +29,10 @@ public static partial class Scenes
         Placeholder.PrefabContents["IngameChestPieceLayer"] = ChestPiece;
         Placeholder.PrefabContents["IngameChestRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<IngameChestRewardLayer>(), "Close:OnClickClose");
         Placeholder.PrefabContents["SpiritRewardLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritRewardLayer>(), "Touch:OpenBox");
+        // The first spirit event's button to the spirit, whose chest a touch opens; the result's OK.
+        Placeholder.PrefabContents["SpiritGetEventLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritGetEventLayer>(), "Ok:ShowSpirit");
+        Placeholder.PrefabContents["SpiritGetResultLayer"] = prefab => LayerButtons(prefab.AddComponent<SpiritGetResultLayer>(),
+            "SpinContents/Touch:OpenChest", "ResultContents/Ok:Close");
     }
 
     // Buttons ("path:method") whose click sends the method to the component's object (a layer, a list's cell), as a designer wires them.

@@ -37,9 +37,20 @@ public static partial class Scenes
         Placeholder.PrefabContents["CumulativeAttendanceRewards_Layer"] = CumulativeAttendancePrefab;
         Placeholder.PrefabContents["NewbieAttendanceRewardsLayer"] = NewbieAttendancePrefab;
         Placeholder.PrefabContents["WorldEventPopLayer"] = WorldEventPopPrefab;
-        // The welcome back, the world clear event and the login event: their buttons that close them.
-        Placeholder.PrefabContents["WelcomeBackLayer"] = prefab =>
-            ButtonTo(Child(prefab, "Close"), prefab.AddComponent<Zenletia.LoginEvent.WelcomeBackLayer>().gameObject, "Close");
+        // The welcome back (and its heart gift's button), the world clear event and the login event: their buttons that close them.
+        Placeholder.PrefabContents["WelcomeBackLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.LoginEvent.WelcomeBackLayer>(),
+            "Close:Close", "Body/Gift/Progress/Go:GetGift");
+        // Asking a friend back: its button and close button; the master's cheering gift's OK, buy and cancel buttons;
+        // the bonus pack's buy, done and close buttons and its five stages' accept buttons.
+        Placeholder.PrefabContents["ComebackRequestLayer"] = prefab =>
+            LayerButtons(prefab.AddComponent<ComebackRequestLayer>(), "Body/Button:RequestComebackToFriend", "Close:Close");
+        Placeholder.PrefabContents["CheeringGift_Layer"] = prefab => LayerButtons(prefab.AddComponent<CheeringGiftLayer>(),
+            "Body/Bottom/Button/Ok:Close", "Body/Bottom/Button/Buy:Buy", "Close:Cancel");
+        Placeholder.PrefabContents["ZenleTiaBonusPackLayer"] = prefab =>
+        {
+            LayerButtons(prefab.transform, "BuyButton:OnClickBuy", "DoneButton:OnClickClose", "Close:OnClickClose");
+            for (int i = 1; i <= 5; i++) LayerButtons(MadeAt(prefab, "Map/Stages/Stage" + i).AddComponent<ZenleTiaBonusPackStage>(), "AcceptButton:OnClickAccept");
+        };
         Placeholder.PrefabContents["WorldClearEventLayer"] = prefab =>
             ButtonTo(Child(prefab, "Close"), prefab.AddComponent<WorldClearEventLayer>().gameObject, "Close");
         Placeholder.PrefabContents["LoginEventLayer"] = prefab =>

@@ -183,6 +183,32 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void ComebackRequestCheeringGiftWelcomeBackGiftAndFirstSpiritQueueInTurnEachKeptOnce()
+    {
+        StartWith("queueevents.txt", ("player|comebackFriends", JsonMapper.ToObject("[\"u0003\"]")), ("player|masterHeartGift", new JsonData(true)),
+            ("player|comeback", new JsonData(true)), ("comeback|userComebackGift|currentUseHeart", new JsonData(10)),
+            ("player|userSpirits", JsonMapper.ToObject("[]")));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ComebackRequestLayer") != null, 20f));
+        Assert.Equal("Bob", Label("UI Root/Layers/ComebackRequestLayer/Body/Post/Paper/User/Name"));
+        Assert.Equal("x3", Label("UI Root/Layers/ComebackRequestLayer/Body/Button/Amount"));
+        // Asked back once: kept, its 3 diamonds given; the next world call offers it no more.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 8f));
+        Assert.Equal("u0003", (string)Kept()["comebackRequests"][0]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CheeringGift_Layer/Body/Middle/Gift/Heart") != null, 5f));
+        Assert.False((bool)Kept()["masterHeartGift"]);
+        // The heart the master gave (6 of the 5 the player had), the welcome back's gift of step 1 (5 diamonds): step 2 begins.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/WelcomeBackLayer/Body/Gift/Progress/Bar/Text") == "0/10", 8f));
+        Assert.Equal("6", Label("UI Root/Menu/Top/Heart/Heart_Amount"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/WelcomeBackLayer/Body/Gift/Step/2/On"));
+        Assert.Equal(new[] { 6, 20, 2 }, new[] { (int)User()["totalHeart"], (int)User()["totalDiamond"], (int)Kept()["comebackGift"]["step"] });
+        // The first spirit: the catalogue's first, out, shown from the chest; then its tutorial.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SpiritGetResultLayer/ResultContents/SpineContainer/spirit_sp_0_1") != null, 8f));
+        Assert.Equal("sp_0", (string)Kept()["userSpirits"][0]["id"]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TutorialPagesLayer") != null, 4f));
+    }
+
+    [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
         Start("post.txt");

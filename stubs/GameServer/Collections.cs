@@ -394,5 +394,31 @@ namespace GameServer
             result["gameResult"]["treasurePieceResult"] = piece;
             return true;
         }
+
+        /// <summary>
+        /// A player with no spirit yet gets the catalogue's first (spiritMeta's lowest order) at its first level, put
+        /// out: the World's first spirit event, once.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool FirstSpirit(Dictionary<string, string> param, JsonData result)
+        {
+            if (State["userSpirits"].Count > 0)
+            {
+                return false;
+            }
+            JsonData first = null;
+            foreach (JsonData meta in Data["calls"]["/api/user/login2"]["reply"]["spiritMeta"])
+            {
+                first = first == null || (int)meta["order"] < (int)first["order"] ? meta : first;
+            }
+            JsonData spirit = JsonMapper.ToObject("{\"level\":1,\"exp\":0,\"satietyRemainSeconds\":0,\"appearProbability\":0.1,\"todayAppearCount\":0," +
+                "\"todayEatCount\":0,\"isAbleAppear\":true,\"isAbleEat\":true,\"isActive\":true}");
+            spirit["mid"] = State["user"]["mid"];
+            spirit["id"] = first["id"];
+            State["userSpirits"].Add(spirit);
+            result["isFirstSpiritEvent"] = true;
+            result["userActiveSpirit"] = Copy(spirit);
+            return true;
+        }
     }
 }

@@ -324,8 +324,25 @@ namespace GameServer
                     }
                 }
             }
-            result["userComebackInfo"] = Data["comeback"];
+            result["userComebackInfo"] = ComebackInfo();
             return true;
+        }
+
+        /// <summary>
+        /// The comeback event (data "comeback") with the heart gift's progress the player keeps (comebackGift, at
+        /// first the data's): its spin is active once the hearts used reach the step's totalHeart.
+        /// </summary>
+        private JsonData ComebackInfo()
+        {
+            if (!State.ContainsKey("comebackGift"))
+            {
+                State["comebackGift"] = Copy(Data["comeback"]["userComebackGift"]);
+            }
+            JsonData gift = State["comebackGift"];
+            gift["spinActive"] = (int)gift["currentUseHeart"] >= (int)gift["totalHeart"];
+            JsonData info = Copy(Data["comeback"]);
+            info["userComebackGift"] = Copy(gift);
+            return info;
         }
 
         /// <summary>
@@ -416,6 +433,202 @@ namespace GameServer
                 }
             }
             throw new Refusal(903, "no such slot");
+        }
+
+        /// <summary>
+        /// The welcome back's heart gift of the step the player is at (step), once its spin is active: the step's
+        /// goods of data "comebackGifts" given, the next step begun with the hearts used past the last one. Answers
+        /// the comeback event as it now is, the gift and the pet spin's products.
+        /// </summary>
+        [Rule("/api/comeback/gift")]
+        private bool ComebackGift(Dictionary<string, string> param, JsonData result)
+        {
+            ComebackInfo();
+            JsonData gift = State["comebackGift"];
+            int step = (int)gift["step"];
+            if (!(bool)gift["spinActive"] || !param.ContainsKey("step") || param["step"] != step.ToString() || step > Data["comebackGifts"].Count)
+            {
+                throw new Refusal(922, "no gift waits");
+            }
+            JsonData goods = Data["comebackGifts"][step - 1];
+            Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            gift["step"] = step + 1;
+            gift["currentUseHeart"] = (int)gift["currentUseHeart"] - (int)gift["totalHeart"];
+            result["userComebackInfo"] = ComebackInfo();
+            result["purchaseResults"] = JsonMapper.ToObject("[" + goods.ToJson() + "]");
+            result["products"] = Copy(Data["calls"]["/api/shop/petspin"]["reply"]["products"]);
+            return true;
+        }
+
+        /// <summary>
+        /// A friend away for long (the state's comebackFriends) that the player hasn't asked back yet (comebackRequests):
+        /// the World offers to ask it back, for data "comebackRequestReward".
+        /// </summary>
+        [Rule("/api/world")]
+        private bool ComebackRequestOffer(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("comebackFriends"))
+            {
+                return false;
+            }
+            foreach (JsonData mid in State["comebackFriends"])
+            {
+                JsonData friend = Friend((string)mid);
+                if (friend != null && !Holds(Mids("comebackRequests"), (string)mid))
+                {
+                    JsonData request = new JsonData();
+                    request["friendProfile"] = new JsonData();
+                    foreach (string name in new[] { "mid", "displayName", "displayNickName", "pictureUrl" })
+                    {
+                        request["friendProfile"][name] = Text(friend, name);
+                    }
+                    request["reward"] = Copy(Data["comebackRequestReward"]);
+                    result["comebackRequest"] = request;
+                    break;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The player asked a friend of comebackFriends back (friendMid): once a friend, kept in comebackRequests;
+        /// the player gets data "comebackRequestReward".
+        /// </summary>
+        [Rule("/api/comeback/request")]
+        private bool ComebackRequest(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("friendMid") ? param["friendMid"] : string.Empty;
+            if (!State.ContainsKey("comebackFriends") || !Holds(State["comebackFriends"], mid))
+            {
+                throw new Refusal(923, "no such friend away");
+            }
+            if (Holds(Mids("comebackRequests"), mid))
+            {
+                throw new Refusal(919, "this friend was asked back already");
+            }
+            Mids("comebackRequests").Add(mid);
+            JsonData reward = Data["comebackRequestReward"];
+            Change(reward["goodsType"].ToString(), (int)reward["amount"]);
+            return true;
+        }
+
+        /// <summary>
+        /// While the bonus pack event runs (data "bonusPack" with remainSeconds): whether a reward waits for the
+        /// player, who bought the pack (bonusPackBought), at a stage cleared and not yet accepted.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool BonusPackDisplay(Dictionary<string, string> param, JsonData result)
+        {
+            if ((int)Data["bonusPack"]["remainSeconds"] <= 0)
+            {
+                return false;
+            }
+            bool waits = false;
+            foreach (JsonData detail in BonusPackDetails())
+            {
+                waits |= BonusPackBought() && !(bool)detail["receive"] && (int)detail["stage"] <= (int)State["user"]["maxClearedStage"];
+            }
+            result["levelItemDisplay"] = new JsonData();
+            result["levelItemDisplay"]["newReward"] = waits;
+            return false;
+        }
+
+        /// <summary>
+        /// The bonus pack: its stages' rewards, those the player accepted marked received, and its product while
+        /// the player hasn't bought it (the store pays nothing here: a test may set bonusPackBought).
+        /// </summary>
+        [Rule("/api/bonuspack")]
+        private bool BonusPack(Dictionary<string, string> param, JsonData result)
+        {
+            result["levelItemEvent"] = new JsonData();
+            result["levelItemEvent"]["allowStage"] = Data["bonusPack"]["allowStage"];
+            result["levelItemEvent"]["levelItemDetails"] = BonusPackDetails();
+            result["products"] = JsonMapper.ToObject(BonusPackBought() ? "[]" : "[" + Data["bonusPack"]["product"].ToJson() + "]");
+            return false;
+        }
+
+        /// <summary>
+        /// A bought bonus pack's reward of a cleared stage (stageNum), given once: its goods and sub goods, kept in
+        /// bonusPackAccepted.
+        /// </summary>
+        [Rule("/api/bonuspack/accept")]
+        private bool BonusPackAccept(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData detail = null;
+            foreach (JsonData each in BonusPackDetails())
+            {
+                if (param.ContainsKey("stageNum") && each["stage"].ToString() == param["stageNum"])
+                {
+                    detail = each;
+                }
+            }
+            if (!BonusPackBought() || detail == null || (bool)detail["receive"] || (int)detail["stage"] > (int)State["user"]["maxClearedStage"])
+            {
+                throw new Refusal(922, "no reward waits");
+            }
+            Mids("bonusPackAccepted").Add((int)detail["stage"]);
+            JsonData goodsList = new JsonData();
+            goodsList.SetJsonType(JsonType.Array);
+            foreach (string[] goods in new[] { new[] { "rewardGoodsType", "rewardAmount" }, new[] { "rewardSubGoodsType", "rewardSubAmount" } })
+            {
+                if ((int)detail[goods[0]] != 0)
+                {
+                    Change(detail[goods[0]].ToString(), (int)detail[goods[1]]);
+                    goodsList.Add(JsonMapper.ToObject("{\"goodsType\":" + detail[goods[0]].ToJson() + ",\"amount\":" + detail[goods[1]].ToJson() + "}"));
+                }
+            }
+            result["rewardResult"] = new JsonData();
+            result["rewardResult"]["goodsList"] = goodsList;
+            return true;
+        }
+
+        private bool BonusPackBought()
+        {
+            return State.ContainsKey("bonusPackBought") && (bool)State["bonusPackBought"];
+        }
+
+        // The bonus pack's stages (data), each marked received where the player accepted it.
+        private JsonData BonusPackDetails()
+        {
+            JsonData details = Copy(Data["bonusPack"]["levelItemDetails"]);
+            foreach (JsonData detail in details)
+            {
+                bool received = false;
+                foreach (JsonData stage in Mids("bonusPackAccepted"))
+                {
+                    received |= (int)stage == (int)detail["stage"];
+                }
+                detail["receive"] = received;
+            }
+            return details;
+        }
+
+        /// <summary>
+        /// The master's cheering gifts the player keeps (masterHeartGift: a heart, masterHeartPassGift: a heart
+        /// free pass, hurdleItemProduct: a one-time offer): each is answered by the next world call once, the
+        /// gift given.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool CheeringGift(Dictionary<string, string> param, JsonData result)
+        {
+            bool changed = false;
+            foreach (string[] gift in new[] { new[] { "masterHeartGift", "10" }, new[] { "masterHeartPassGift", "11" } })
+            {
+                if (State.ContainsKey(gift[0]) && (bool)State[gift[0]])
+                {
+                    State[gift[0]] = false;
+                    Change(gift[1], 1);
+                    result[gift[0]] = true;
+                    changed = true;
+                }
+            }
+            if (State.ContainsKey("hurdleItemProduct") && State["hurdleItemProduct"] != null)
+            {
+                result["hurdleItemProduct"] = State["hurdleItemProduct"];
+                State["hurdleItemProduct"] = null;
+                changed = true;
+            }
+            return changed;
         }
     }
 }
