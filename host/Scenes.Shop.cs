@@ -241,6 +241,8 @@ public static partial class Scenes
     static void WorldEventPopPrefab(GameObject prefab)
     {
         prefab.AddComponent<WorldEventPopLayer>();
+        // Its panel drawn above the map's, so a tap on a row reaches the row.
+        prefab.AddComponent<UIPanel>().depth = 10;
         GameObject events = Child(prefab, "Event");
         GameObject list = new GameObject("List");
         list.transform.SetParent(events.transform, false);

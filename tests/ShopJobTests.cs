@@ -209,6 +209,30 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void BonusPackOpensFromTheQueueAndTheEventRowAndGivesAClearedStagesRewardOnce()
+    {
+        // The event running, the pack bought (the store pays nothing here: only a test sets it), stages 1 to 3 cleared.
+        StartWith("bonuspack.txt", ("bonusPack|remainSeconds", new JsonData(86400)), ("player|bonusPackBought", new JsonData(true)),
+            ("player|user|maxClearedStage", new JsonData(3)));
+
+        // The store lists the pack's product, as a store does (its stand-in lists none).
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer") != null, 25f));
+        Zenletia.Support.IAP.instance.AppendProduct("bonus_pack_50", new Zenletia.Model.IosIapProduct { productId = "bonus_pack_50" });
+        // Bought: the cleared stages 1 and 3 offer their rewards, stage 5 shows its number.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/DoneButton") != null, 3f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage2/AcceptButton"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage3/StageNum"));
+        Assert.Null(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/BuyButton"));
+        // Stage 1's 500 coins, given and kept once; reopened from the event popup's row, stage 1 shows received.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ItemResultLayer") != null, 5f));
+        Assert.Equal(1500, (int)User()["totalCoin"]);
+        Assert.Equal(1, (int)Kept()["bonusPackAccepted"][0]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WorldEventPopLayer") != null, 8f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage1/Clear") != null, 5f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage2/AcceptButton"));
+    }
+
+    [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
         Start("post.txt");
