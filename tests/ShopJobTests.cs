@@ -203,6 +203,56 @@ public class ShopJobTests : PlayerRun
     }
 
     [Fact]
+    public void ComebackRequestCheeringGiftWelcomeBackGiftAndFirstSpiritQueueInTurnEachKeptOnce()
+    {
+        StartWith("queueevents.txt", ("player|comebackFriends", JsonMapper.ToObject("[\"u0003\"]")), ("player|masterHeartGift", new JsonData(true)),
+            ("player|comeback", new JsonData(true)), ("comeback|userComebackGift|currentUseHeart", new JsonData(10)),
+            ("player|userSpirits", JsonMapper.ToObject("[]")));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ComebackRequestLayer") != null, 20f));
+        Assert.Equal("Bob", Label("UI Root/Layers/ComebackRequestLayer/Body/Post/Paper/User/Name"));
+        Assert.Equal("x3", Label("UI Root/Layers/ComebackRequestLayer/Body/Button/Amount"));
+        // Asked back once: kept, its 3 diamonds given; the next world call offers it no more.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarRankingLayer") != null, 8f));
+        Assert.Equal("u0003", (string)Kept()["comebackRequests"][0]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CheeringGift_Layer/Body/Middle/Gift/Heart") != null, 5f));
+        Assert.False((bool)Kept()["masterHeartGift"]);
+        // The heart the master gave (6 of the 5 the player had), the welcome back's gift of step 1 (5 diamonds): step 2 begins.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/WelcomeBackLayer/Body/Gift/Progress/Bar/Text") == "0/10", 8f));
+        Assert.Equal("6", Label("UI Root/Menu/Top/Heart/Heart_Amount"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/WelcomeBackLayer/Body/Gift/Step/2/On"));
+        Assert.Equal(new[] { 6, 20, 2 }, new[] { (int)User()["totalHeart"], (int)User()["totalDiamond"], (int)Kept()["comebackGift"]["step"] });
+        // The first spirit: the catalogue's first, out, shown from the chest; then its tutorial.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SpiritGetResultLayer/ResultContents/SpineContainer/spirit_sp_0_1") != null, 8f));
+        Assert.Equal("sp_0", (string)Kept()["userSpirits"][0]["id"]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TutorialPagesLayer") != null, 4f));
+    }
+
+    [Fact]
+    public void BonusPackOpensFromTheQueueAndTheEventRowAndGivesAClearedStagesRewardOnce()
+    {
+        // The event running, the pack bought (the store pays nothing here: only a test sets it), stages 1 to 3 cleared.
+        StartWith("bonuspack.txt", ("bonusPack|remainSeconds", new JsonData(86400)), ("player|bonusPackBought", new JsonData(true)),
+            ("player|user|maxClearedStage", new JsonData(3)));
+
+        // The store lists the pack's product, as a store does (its stand-in lists none).
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer") != null, 25f));
+        Zenletia.Support.IAP.instance.AppendProduct("bonus_pack_50", new Zenletia.Model.IosIapProduct { productId = "bonus_pack_50" });
+        // Bought: the cleared stages 1 and 3 offer their rewards, stage 5 shows its number.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/DoneButton") != null, 3f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage2/AcceptButton"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage3/StageNum"));
+        Assert.Null(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/BuyButton"));
+        // Stage 1's 500 coins, given and kept once; reopened from the event popup's row, stage 1 shows received.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ItemResultLayer") != null, 5f));
+        Assert.Equal(1500, (int)User()["totalCoin"]);
+        Assert.Equal(1, (int)Kept()["bonusPackAccepted"][0]);
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/WorldEventPopLayer") != null, 8f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage1/Clear") != null, 5f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/ZenleTiaBonusPackLayer/Map/Stages/Stage2/AcceptButton"));
+    }
+
+    [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
         Start("post.txt");
