@@ -146,6 +146,13 @@ public static partial class Scenes
             LayerButton(prefab, "Body/Ok", "Ok");
             LayerButton(prefab, "Body/Cancel", "Cancel");
         };
+        // The random box (the master's gift, last week's star ranking's box) and the stage's arrival reward: their OK.
+        Placeholder.PrefabContents["RandomBox_Layer"] = prefab =>
+        {
+            prefab.AddComponent<Zenletia.World.RandomBoxLayer>();
+            LayerButton(prefab, "Body/Ok", "OnClickOk");
+        };
+        Placeholder.PrefabContents["StageArriveLayer"] = prefab => LayerButton(prefab, "Body/Ok", "OnClickOk");
     }
 
     // A designer's object that holds only what it was given (a lookup of another child finds none).

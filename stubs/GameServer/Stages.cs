@@ -268,5 +268,74 @@ namespace GameServer
             int value;
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
         }
+
+        /// <summary>
+        /// The master's gifts and the arrival rewards still ahead of the user (data: masterGifts and
+        /// stageArriveRewards, goods by stage), in stage order, where the map shows them.
+        /// </summary>
+        [Rule("/api/world")]
+        private bool WorldStageGifts(Dictionary<string, string> param, JsonData result)
+        {
+            int active = (int)Number(State["user"]["activeStage"]);
+            foreach (string table in new[] { "masterGifts", "stageArriveRewards" })
+            {
+                List<int> ahead = new List<int>();
+                foreach (string stage in Data[table].Keys)
+                {
+                    if (int.Parse(stage) > active)
+                    {
+                        ahead.Add(int.Parse(stage));
+                    }
+                }
+                ahead.Sort();
+                JsonData list = new JsonData();
+                list.SetJsonType(JsonType.Array);
+                foreach (int stage in ahead)
+                {
+                    list.Add(table == "masterGifts" ? new JsonData(stage) : StageGift(table, stage));
+                }
+                result[table == "masterGifts" ? "masterLocations" : table] = list;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The first clear of the user's active stage takes the bear to the next stage: a master's gift
+        /// or an arrival reward there is given to the user's goods (once, as that stage opens once) and
+        /// the result names it.
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool SaveStageGifts(Dictionary<string, string> param, JsonData result)
+        {
+            int stage = int.Parse(param["stageNum"]);
+            if (!param.ContainsKey("cleared") || param["cleared"].ToLower() != "true" || stage < (int)Number(State["user"]["activeStage"]))
+            {
+                return false;
+            }
+            bool given = false;
+            foreach (string table in new[] { "masterGifts", "stageArriveRewards" })
+            {
+                if (!Data[table].ContainsKey((stage + 1).ToString()))
+                {
+                    continue;
+                }
+                JsonData gift = StageGift(table, stage + 1);
+                Change(gift["goodsType"].ToString(), (int)Number(gift["amount"]));
+                result["gameResult"][table == "masterGifts" ? "masterGift" : "stageArriveReward"] = gift;
+                given = true;
+            }
+            return given;
+        }
+
+        // The goods of a stage's gift; an arrival reward names its stage.
+        private JsonData StageGift(string table, int stage)
+        {
+            JsonData gift = Copy(Data[table][stage.ToString()]);
+            if (table == "stageArriveRewards")
+            {
+                gift["stageNum"] = stage;
+            }
+            return gift;
+        }
     }
 }

@@ -8,7 +8,8 @@ namespace Zenletia.World
 	/// <summary>
 	/// A treasure piece just won (medal slot, pet exploration...): the piece, the treasure's name,
 	/// the pieces gathered toward the next level, a level-up and, when the piece opened a treasure
-	/// box, the goods in it. Opened with { TreasurePieceResult, onClose, the caller's name }.
+	/// box, the goods in it. Opened with { TreasurePieceResult, onClose, the caller's name }; OK closes
+	/// it and runs onClose.
 	/// </summary>
 	public class TreasureResultLayer : LayerManager
 	{
@@ -62,6 +63,11 @@ namespace Zenletia.World
 			levelLabel = transform.Find("Body/Level").GetComponent<UILabel>();
 			rewardObject = transform.Find("Body/Reward").gameObject;
 			rewardItem = rewardObject.GetComponent<ItemInfoUI>();
+		}
+
+		void OnClickOk()
+		{
+			SceneManager.instance.HideLayer(onClose);
 		}
 	}
 }
