@@ -47,6 +47,8 @@ public static partial class Scenes
         // The star collection reward's OK.
         Placeholder.PrefabContents["StarCollectionRewardLayer"] = prefab => ButtonTo(Child(prefab, "Ok"), prefab, "OnClickOk");
         Placeholder.PrefabContents["MedalSlotLayer"] = MedalSlotPrefab;
+        // A treasure piece won (a medal slot prize): its OK.
+        Placeholder.PrefabContents["TreasureResultLayer"] = prefab => ButtonTo(Child(prefab, "Ok"), prefab, "OnClickOk");
         Placeholder.PrefabContents["LuckyBagShopLayer"] = LuckyBagShopPrefab;
         // The dormant friends' cumulative wake-up event: its close button.
         Placeholder.PrefabContents["DormantCumulativeWakeUpPopupLayer"] = prefab =>

@@ -81,29 +81,38 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void LuckyDrawsTakeTheirPriceAndGiveTheDrawnPrizes()
     {
-        Start("luckydraw.txt", "calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}"));
+        // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_1) instead.
+        JsonData slotGoods = ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["medalSlot"]["medalPointGoods"];
+        slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_1\", \"receive\": false}");
+        StartWith("luckydraw.txt", ("calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}")),
+            ("player|medalSlot|medalPointGoods", slotGoods));
 
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount") == "25", 25f));
         // The first spin's reward, drawn by the server's seeded draw: one hammer, shown and given.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MedalSlotLayer/Result") != null, 10f));
         Assert.Equal("item_3", GameObject.Find("UI Root/Layers/MedalSlotLayer/Result/Item/Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal(4, (int)User()["hammerItem"]);
+        // The second's: a piece of the treasure (its third of the four of level 1), shown by the TreasureResultLayer; its OK closes it.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureResultLayer") != null, 10f));
+        Assert.Equal("3/4", Label("UI Root/Layers/TreasureResultLayer/Body/Gauge/Count"));
+        Assert.Equal(3, (int)User()["ownTreasures"][0]["piece"]);
         // Two spins took 20 medals; the third is refused by the game's check (5 left).
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
+        Assert.Null(GameObject.Find("UI Root/Layers/TreasureResultLayer"));
         Assert.Equal("5", Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount"));
-        // The lucky bag: 5 diamonds paid (13 left with the draws' diamonds); 500 coins and 2 hint items given, and one
+        // The lucky bag: 5 diamonds paid (10 left with the bonus's diamonds); 500 coins and 2 hint items given, and one
         // bonus drawn.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001/BuyButton/Price") == "5", 15f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer") != null, 10f));
         JsonData player = Kept();
-        Assert.Equal(new[] { 5, 3, 1500, 13, 5, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
+        Assert.Equal(new[] { 5, 3, 1500, 10, 5, 1 }, new[] { (int)player["medalSlot"]["medalPoint"], (int)player["draws"], (int)player["user"]["totalCoin"],
             (int)player["user"]["totalDiamond"], (int)player["user"]["hintItem"], (int)player["specialShop"][0]["userBoughtCount"] });
         // The mystery box: 3 diamonds paid, its prize drawn (the seeded draw's fourth: 5 diamonds) and given; the spin's
         // button, the tongs' "finishlight" event, the reveal shows the prize.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 25f));
         Assert.Equal("item_2", GameObject.Find("UI Root/Layers/MysterySpinResultLayer/Reward/Result/Item/Icon").GetComponent<UISprite>().spriteName);
         player = Kept();
-        Assert.Equal(new[] { 4, 15 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
+        Assert.Equal(new[] { 4, 12 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
     }
 
     [Fact]

@@ -357,7 +357,21 @@ namespace GameServer
                 return true;
             }
             JsonData box = Data["stages"][stage]["treasureBox"];
-            string id = (string)box["treasureId"];
+            Change(box["reward"]["goodsType"].ToString(), (int)Number(box["reward"]["amount"]));
+            JsonData piece = TreasurePiece((string)box["treasureId"]);
+            piece["type"] = box["type"];
+            piece["boxType"] = box["boxType"];
+            piece["rewardGood"] = Copy(box["reward"]);
+            piece["rewardPet"] = -1;
+            result["gameResult"]["treasurePieceResult"] = piece;
+            return true;
+        }
+
+        /// <summary>
+        /// A piece of the treasure won (a treasure stage's box, a medal slot prize): the treasure gains it.
+        /// </summary>
+        private JsonData TreasurePiece(string id)
+        {
             JsonData effects = CollectionElement(Data["calls"]["/api/treasure/book"]["reply"]["treasureBook"], "id", id)["effects"];
             JsonData owned = CollectionElement(State["user"]["ownTreasures"], "treasureId", id);
             bool unlock = owned == null;
@@ -377,11 +391,8 @@ namespace GameServer
             JsonData next = CollectionElement(effects, "level", owned["level"].ToString());
             owned["nextLevel"] = Math.Min((int)owned["level"] + 1, effects.Count);
             owned["nextRemainPiece"] = (int)next["piece"] - (int)owned["piece"];
-            Change(box["reward"]["goodsType"].ToString(), (int)Number(box["reward"]["amount"]));
             JsonData piece = new JsonData();
             piece["treasureId"] = id;
-            piece["type"] = box["type"];
-            piece["boxType"] = box["boxType"];
             piece["level"] = owned["level"];
             piece["nextLevel"] = owned["nextLevel"];
             piece["levelUpgrade"] = upgrade;
@@ -389,10 +400,7 @@ namespace GameServer
             piece["nextRemainPiece"] = owned["nextRemainPiece"];
             piece["oldLevelMaxPiece"] = levelPiece;
             piece["openTreasureBox"] = unlock;
-            piece["rewardGood"] = Copy(box["reward"]);
-            piece["rewardPet"] = -1;
-            result["gameResult"]["treasurePieceResult"] = piece;
-            return true;
+            return piece;
         }
     }
 }

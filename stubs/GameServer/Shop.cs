@@ -144,7 +144,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The medal slot: the medals the player holds, the spin's product and the rewards on the slot.
+        /// The medal slot: the medals the player holds, the spin's product and the rewards on the slot
+        /// (with the treasure book where one is a treasure).
         /// </summary>
         [Rule("/api/medalslot")]
         private bool MedalSlot(Dictionary<string, string> param, JsonData result)
@@ -154,13 +155,21 @@ namespace GameServer
             result["medalPoint"] = slot["medalPoint"];
             result["medalPointResetCount"] = slot["medalPointResetCount"];
             result["medalPointGoods"] = slot["medalPointGoods"];
+            // A treasure on the slot shows from the treasure book, which comes with the reply.
+            foreach (JsonData reward in slot["medalPointGoods"])
+            {
+                if (reward.ContainsKey("treasureId"))
+                {
+                    result["treasureBook"] = Data["calls"]["/api/treasure/book"]["reply"]["treasureBook"];
+                }
+            }
             return false;
         }
 
         /// <summary>
         /// A spin of the medal slot (productId TP008, or TP011 for the box, whose rewards each come once):
         /// it takes a medal coupon, else the product's price in medals (too few are refused); its reward is
-        /// drawn from the slot's rewards and given.
+        /// drawn from the slot's rewards and given (a treasure on the slot: a piece of it).
         /// </summary>
         [Rule("/api/medalslot/spin")]
         private bool MedalSlotSpin(Dictionary<string, string> param, JsonData result)
@@ -196,6 +205,10 @@ namespace GameServer
             }
             Change(prize["goodsType"].ToString(), (int)prize["amount"]);
             result["purchaseResults"] = JsonMapper.ToObject("[{\"goodsType\":" + prize["goodsType"].ToJson() + ",\"amount\":" + prize["amount"].ToJson() + "}]");
+            if (prize.ContainsKey("treasureId"))
+            {
+                result["purchaseResults"][0]["treasurePieceResult"] = TreasurePiece((string)prize["treasureId"]);
+            }
             result["medalPoint"] = slot["medalPoint"];
             result["medalPointResetCount"] = slot["medalPointResetCount"];
             result["medalPointGoods"] = slot["medalPointGoods"];
