@@ -308,7 +308,8 @@ namespace GameServer
         private bool SaveStageGifts(Dictionary<string, string> param, JsonData result)
         {
             int stage = int.Parse(param["stageNum"]);
-            if (!param.ContainsKey("cleared") || param["cleared"].ToLower() != "true" || stage < (int)Number(State["user"]["activeStage"]))
+            // The stages of the worlds beside the map (10001 on) walk no bear to these.
+            if (!param.ContainsKey("cleared") || param["cleared"].ToLower() != "true" || stage < (int)Number(State["user"]["activeStage"]) || stage > 10000)
             {
                 return false;
             }
