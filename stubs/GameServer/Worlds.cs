@@ -400,7 +400,8 @@ namespace GameServer
 
         /// <summary>
         /// A quest world stage cleared for the first time is the next stage: its grade is kept, the stage after
-        /// it opens and its clear reward (if the quest world has one for it) is answered and given; the first
+        /// it opens and its clear reward and the arrival reward of the stage it opens (where the quest world
+        /// has them) are answered and given; the first
         /// clear of the last stage clears the quest world, whose reward is answered and given.
         /// </summary>
         private void SaveQuestStage(int stage, int grade, JsonData gameResult)
@@ -427,6 +428,15 @@ namespace GameServer
                 {
                     gameResult["stageClearRewardResult"] = Copy(clearReward);
                     Give(clearReward["reward"]);
+                }
+            }
+            // The stage it opens may hold an arrival reward, given as the bear arrives.
+            foreach (JsonData arriveReward in quest["stageArriveRewards"])
+            {
+                if ((int)Number(arriveReward["stageNum"]) == stage + 1)
+                {
+                    gameResult["stageArriveReward"] = Copy(arriveReward);
+                    Give(arriveReward);
                 }
             }
             if (last)
