@@ -18,6 +18,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["PetInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.Inventory.PetShop.PetInfoLayer>(),
             "Body/Equip/Slot1:EquipSlot1", "Body/Equip/Slot2:EquipSlot2", "Body/Equip/Slot3:EquipSlot3", "Close:OnClickClose");
         Placeholder.PrefabContents["CostumeSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.CostumeSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
+        // The spins' "all owned" popups: their close buttons.
+        Placeholder.PrefabContents["PetAllPopupLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.PetAllPopupLayer>(), "Body/Close:Close");
+        Placeholder.PrefabContents["CostumeAllPopupLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.CostumeAllPopupLayer>(), "Body/Close:Close");
         Placeholder.PrefabContents["CostumeSpinLayer"] = prefab => LayerButtons(prefab.transform, "Skip:OnClickSkip");
         Placeholder.PrefabContents["CostumeSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Buttons/Again:OnClickAgain", "Buttons/Close:OnClickClose");
         Placeholder.PrefabContents["CostumeLoginBonusLayer"] = prefab => LayerButtons(prefab.transform, "ZenleTia/Touch:OnTouch", "Reward/Ok:Close");

@@ -84,6 +84,28 @@ public class CollectionsJobTests : PlayerRun
     }
 
     [Fact]
+    public void SpinsWhosePetsOrCostumesAreAllOwnedAtTheLastLevelShowTheirPopupsInstead()
+    {
+        // The premium spin's pets (grades 2 to 4: pets 1, 2, 4, 5) at level 10, every costume at its last level.
+        JsonData user = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["user"];
+        user["ownPets"] = JsonMapper.ToObject("[{\"pet\":1,\"level\":10},{\"pet\":2,\"level\":10},{\"pet\":4,\"level\":10},{\"pet\":5,\"level\":10}]");
+        user["ownCostumes"] = JsonMapper.ToObject("[{\"costumeId\":\"ct_1\",\"level\":3},{\"costumeId\":\"ct_2\",\"level\":3},{\"costumeId\":\"ct_3\",\"level\":3}]");
+        Start("spinsowned.txt", "player|user", user);
+
+        // The menu's pet button, the premium spin: the popup names the premium spin, nothing is spent or drawn.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetAllPopupLayer/Body/Premium") != null, 30f));
+        Assert.Null(GameObject.Find("UI Root/Layers/PetAllPopupLayer/Body/Normal"));
+        Assert.Null(GameObject.Find("UI Root/Layers/PetSpinConfirmLayer"));
+        // Closed, the costume tab's spin.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CostumeAllPopupLayer") != null, 10f));
+        Assert.Null(GameObject.Find("UI Root/Layers/PetAllPopupLayer"));
+        Assert.Null(GameObject.Find("UI Root/Layers/CostumeSpinConfirmLayer"));
+        user = Kept()["user"];
+        Assert.Equal(10, (int)user["totalDiamond"]);
+        Assert.Equal(4, user["ownPets"].Count);
+    }
+
+    [Fact]
     public void TreasureBookListsTheCatalogueItsScrollAndTheInventory()
     {
         // Stage 1 with a bronze treasure box of tr_2, which the player does not own yet (the chest gives 50 coins), in the server's data.

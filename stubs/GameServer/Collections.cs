@@ -394,5 +394,29 @@ namespace GameServer
             result["gameResult"]["treasurePieceResult"] = piece;
             return true;
         }
+
+        /// <summary>
+        /// For each pet summon of the data, whether the player already holds every pet of its grades at the last
+        /// level (the game's PET_MAX_LEVEL, 10), in the pet spin products' reply member that the summon names.
+        /// </summary>
+        [Rule("/api/shop/petspin")]
+        private bool PetSpinAllMax(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
+            foreach (string summon in Data["petSummons"].Keys)
+            {
+                bool allMax = true;
+                foreach (string name in metas.Keys)
+                {
+                    foreach (JsonData grade in Data["petSummons"][summon]["grades"])
+                    {
+                        JsonData owned = CollectionElement(State["user"]["ownPets"], "pet", metas[name]["code"].ToString());
+                        allMax &= (int)grade != (int)metas[name]["grade"] || (owned != null && (int)owned["level"] >= 10);
+                    }
+                }
+                result[(string)Data["petSummons"][summon]["allMax"]] = allMax;
+            }
+            return false;
+        }
     }
 }
