@@ -16,6 +16,7 @@ public static partial class Scenes
         // A special offer's button is its "buy_button" child.
         Placeholder.PrefabContents["ShopSpecialItem_preb"] = ShopSpecialItemPrefab;
         Placeholder.PrefabContents["PackageShopLayer"] = PackageShopPrefab;
+        Placeholder.PrefabContents["SpecialShopDetailLayer"] = SpecialShopDetailPrefab;
         // The mystery spin's button (shown when its intro ends), and its skeletons, each starting on its intro
         // animation; the tongs' touch animation keys the "finishlight" event that goes on to the reveal.
         Placeholder.PrefabContents["MysterySpinLayer"] = prefab => ButtonTo(Child(Child(prefab, "Spin"), "SpinButton"), prefab, "OnGachaButtonClicked");
@@ -109,11 +110,12 @@ public static partial class Scenes
         ButtonTo(button, prefab, "Buy");
     }
 
-    // A special shop row: its buy button, and the banner (url_image) a month package shows instead, which opens
-    // the package shop.
+    // A special shop row: its buy button, its detail button (shown for a package or mystery box), and the banner
+    // (url_image) a month package shows instead, which opens the package shop.
     static void ShopSpecialItemPrefab(GameObject prefab)
     {
         ShopItem<ShopSpecialItem>(prefab, Child(prefab, "buy_button"));
+        ButtonTo(MadeAt(prefab, "special_item_icon/detail"), prefab, "ShowDetail");
         GameObject banner = Child(prefab, "url_image");
         banner.AddComponent<UITexture>();
         ButtonTo(banner, prefab, "OpenMonthPackageSale");
@@ -126,6 +128,14 @@ public static partial class Scenes
         ItemSlots(Child(body, "Goods").AddComponent<ItemInfoListUI>(), 3);
         ButtonTo(Child(body, "Buy"), prefab, "OnClickBuy");
         ButtonTo(Child(prefab, "Close"), prefab, "OnClickClose");
+    }
+
+    // A special sale's detail: its three rows of package goods (three slots each) and its close button.
+    static void SpecialShopDetailPrefab(GameObject prefab)
+    {
+        prefab.AddComponent<SpecialShopDetailLayer>();
+        for (int i = 1; i <= 3; i++) ItemSlots(MadeAt(prefab, "Body/Rewards/" + i).AddComponent<ItemInfoListUI>(), 3);
+        ButtonTo(Child(prefab, "Close"), prefab, "Close");
     }
 
     // A row of reward slots (ItemInfoListUI): count slots "1".., each an icon and a count.

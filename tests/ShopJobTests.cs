@@ -59,6 +59,12 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PackageShopLayer/Body/Goods/2/Count") == "x3000", 8f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 8f));
         Assert.Equal(new[] { 900, 9 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"] });
+        // The special package's detail button: its two lists of package goods; its close reopens the special tab.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/SpecialShopDetailLayer/Body/Rewards/1/1/Count") == "x2000", 15f));
+        Assert.Equal("x3", Label("UI Root/Layers/SpecialShopDetailLayer/Body/Rewards/2/2/Count"));
+        Assert.Null(GameObject.Find("UI Root/Layers/SpecialShopDetailLayer/Body/Rewards/3"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/SpecialList/SP_PACKAGE_A") != null, 6f));
+        Assert.Null(GameObject.Find("UI Root/Layers/SpecialShopDetailLayer"));
     }
 
     [Fact]
