@@ -11,6 +11,9 @@ public static partial class Scenes
         Placeholder.PrefabContents["I2Languages"] = Languages;
         Placeholder.PrefabContents["SettingLayer"] = Settings;
         Placeholder.PrefabContents["LanguageSelectLayer"] = LanguageSelect;
+        Placeholder.PrefabContents["PushNotificationLayer"] = PushNotifications;
+        Placeholder.PrefabContents["CouponInfoLayer"] = CouponInfo;
+        Placeholder.PrefabContents["PurchaseInfo_Layer"] = prefab => SocialButton(prefab.AddComponent<Zenletia.World.PurchaseInfo_Layer>().gameObject, "Close", "Close");
         Placeholder.PrefabContents["MyProfile"] = MyProfile;
         Placeholder.PrefabContents["StarRankingLayer"] = StarRanking;
         Placeholder.PrefabContents["DormantWakeUpPopupLayer"] = WakeUpPopup;
@@ -70,7 +73,27 @@ public static partial class Scenes
         SocialButton(prefab, "Body/Notice", "ShowNotice");
         SocialButton(prefab, "Body/News", "ShowEventNoticeBanner");
         SocialButton(prefab, "Body/PushNotification", "ShowPushNotification");
+        SocialButton(prefab, "Body/Bottom/Coupon", "ShowCouponInfo");
+        SocialButton(prefab, "Body/Bottom/Purchase", "ShowPurchaseInfo");
         SocialButton(prefab, "Top/Close", "Close");
+    }
+
+    // The push notification switches: push messages, hearts, explores; close.
+    static void PushNotifications(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.PushNotificationLayer>();
+        SocialButton(prefab, "Body/Push/TogggleButton", "TogglePush");
+        SocialButton(prefab, "Body/Heart/TogggleButton", "ToggleHeart");
+        SocialButton(prefab, "Body/Explore/TogggleButton", "ToggleExplore");
+        SocialButton(prefab, "Close", "Close");
+    }
+
+    // The coupons held: the slots of their list (seven, the kinds of coupon a user counts) and close.
+    static void CouponInfo(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.CouponInfoLayer>();
+        ItemSlots(MadeAt(prefab, "Body/Coupons").AddComponent<Zenletia.Support.ItemInfoListUI>(), 7);
+        SocialButton(prefab, "Close", "Close");
     }
 
     // The language select: a button for each language, OK and close.

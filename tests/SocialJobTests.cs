@@ -64,7 +64,11 @@ public class SocialJobTests : PlayerRun, IDisposable
     [Fact]
     public void SettingsKeepTheSwitchesAndTheLanguageSelectRestartsTheIntroInJapanese()
     {
-        Start("settings.txt");
+        // The player holds a time extension coupon and two medal spin coupons.
+        JsonData user = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["user"];
+        user["timeExtend10Coupon"] = 1;
+        user["medalCoupon"] = 2;
+        Start("settings.txt", "player|user", user);
 
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 19.5f, 20f));
         Assert.Equal("Version1.0.1", Label("UI Root/Layers/SettingLayer/Body/Bottom/Version/Text"));
@@ -74,8 +78,22 @@ public class SocialJobTests : PlayerRun, IDisposable
         Assert.Equal(0, PlayerPrefs.GetInt("BGMEnable", 1));
         Assert.Equal(0, PlayerPrefs.GetInt("SoundEffectEnable", 1));
         Assert.False((bool)Kept()["user"]["recieveLineMsg"]);
+        // The push notification switches: the push messages off on the server, the hearts' notification off on the
+        // device, the explores' left on.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 24.8f, 5f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PushNotificationLayer/Body/Push/TogggleButton/Off"));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PushNotificationLayer/Body/Explore/TogggleButton/On"));
+        Assert.False((bool)Kept()["user"]["recievePushMsg"]);
+        Assert.Equal("false", PlayerPrefs.GetString("PUSH_HEART"));
+        // The coupons held, then the purchase information: the diamonds, all free.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/CouponInfoLayer/Body/Coupons/2/Count") == "x2", 4f));
+        Assert.Equal("x1", Label("UI Root/Layers/CouponInfoLayer/Body/Coupons/1/Count"));
+        Assert.Null(GameObject.Find("UI Root/Layers/CouponInfoLayer/Body/Coupons/3"));
+        Assert.Null(GameObject.Find("UI Root/Layers/CouponInfoLayer/Body/Empty"));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PurchaseInfo_Layer/Body/Diamond/Free") == "10", 4f));
+        Assert.Equal("0", Label("UI Root/Layers/PurchaseInfo_Layer/Body/Diamond/Paid"));
 
-        Assert.True(Player.RunUntil(() => scenes.Count == 5, 5f));
+        Assert.True(Player.RunUntil(() => scenes.Count == 5, 10f));
         Assert.Equal("Intro", scenes[4]);
         Assert.Equal("Japanese", PlayerPrefs.GetString("LANGUAGE"));
         Assert.Equal("Japanese", I2.Loc.LocalizationManager.CurrentLanguage);
