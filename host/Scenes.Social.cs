@@ -113,7 +113,7 @@ public static partial class Scenes
         Button(prefab, "ShowMyProfile", new Vector3(80f, 80f, 0f));
     }
 
-    // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart and close buttons.
+    // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart, close, coupon and purchase buttons.
     static void Profile(GameObject prefab)
     {
         SocialButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
@@ -121,6 +121,8 @@ public static partial class Scenes
         SocialButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
         SocialButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
         SocialButton(prefab, "Title/Close", "Close");
+        SocialButton(prefab, "Button/Coupon", "ShowCouponInfoLayer");
+        SocialButton(prefab, "Button/Purchase", "ShowPurchaseInfoLayer");
     }
 
     // StageInfoLayer's friend ranking: its four rows (three friends, the player's own) and the backgrounds of the

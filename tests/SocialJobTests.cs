@@ -59,6 +59,9 @@ public class SocialJobTests : PlayerRun, IDisposable
         Player.RunSeconds(5f);
         Assert.Equal("Neko7", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
         Assert.Equal("Neko7", (string)Kept()["user"]["displayNickName"]);
+        // The coupon button: the coupons in the profile's place, none held.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CouponInfoLayer/Body/Empty") != null, 4f));
+        Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileLayer"));
     }
 
     [Fact]
