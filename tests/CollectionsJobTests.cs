@@ -86,23 +86,26 @@ public class CollectionsJobTests : PlayerRun
     [Fact]
     public void SpinsWhosePetsOrCostumesAreAllOwnedAtTheLastLevelShowTheirPopupsInstead()
     {
-        // The premium spin's pets (grades 2 to 4: pets 1, 2, 4, 5) at level 10, every costume at its last level.
+        // The premium spin's pets (grades 2 to 4: pets 1, 2, 4, 5) at level 10 but pet 4 at 9, every costume at its
+        // last level; 20 diamonds.
         JsonData user = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["user"];
-        user["ownPets"] = JsonMapper.ToObject("[{\"pet\":1,\"level\":10},{\"pet\":2,\"level\":10},{\"pet\":4,\"level\":10},{\"pet\":5,\"level\":10}]");
+        user["ownPets"] = JsonMapper.ToObject("[{\"pet\":1,\"level\":10},{\"pet\":2,\"level\":10},{\"pet\":4,\"level\":9},{\"pet\":5,\"level\":10}]");
         user["ownCostumes"] = JsonMapper.ToObject("[{\"costumeId\":\"ct_1\",\"level\":3},{\"costumeId\":\"ct_2\",\"level\":3},{\"costumeId\":\"ct_3\",\"level\":3}]");
+        user["freeDiamond"] = 20;
+        user["totalDiamond"] = 20;
         Start("spinsowned.txt", "player|user", user);
 
-        // The menu's pet button, the premium spin: the popup names the premium spin, nothing is spent or drawn.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetAllPopupLayer/Body/Premium") != null, 30f));
+        // The premium spin (8 diamonds) draws pet 4 to level 10; its retry shows the popup of the premium spin
+        // instead of its confirm, nothing spent or drawn.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetAllPopupLayer/Body/Premium") != null, 40f));
         Assert.Null(GameObject.Find("UI Root/Layers/PetAllPopupLayer/Body/Normal"));
-        Assert.Null(GameObject.Find("UI Root/Layers/PetSpinConfirmLayer"));
-        // Closed, the costume tab's spin.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CostumeAllPopupLayer") != null, 10f));
-        Assert.Null(GameObject.Find("UI Root/Layers/PetAllPopupLayer"));
-        Assert.Null(GameObject.Find("UI Root/Layers/CostumeSpinConfirmLayer"));
+        Assert.Null(GameObject.Find("UI Root/Layers/PopupLayer"));
         user = Kept()["user"];
-        Assert.Equal(10, (int)user["totalDiamond"]);
-        Assert.Equal(4, user["ownPets"].Count);
+        Assert.Equal(new[] { 12, 10 }, new[] { (int)user["totalDiamond"], (int)user["ownPets"][2]["level"] });
+        // Closed, the costume tab's spin.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CostumeAllPopupLayer") != null, 12f));
+        Assert.Null(GameObject.Find("UI Root/Layers/CostumeSpinConfirmLayer"));
+        Assert.Equal(12, (int)Kept()["user"]["totalDiamond"]);
     }
 
     [Fact]

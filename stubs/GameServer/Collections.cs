@@ -397,9 +397,11 @@ namespace GameServer
 
         /// <summary>
         /// For each pet summon of the data, whether the player already holds every pet of its grades at the last
-        /// level (the game's PET_MAX_LEVEL, 10), in the pet spin products' reply member that the summon names.
+        /// level (the game's PET_MAX_LEVEL, 10), in the reply member that the summon names: the pet spin products',
+        /// and a spin's, after its draw.
         /// </summary>
         [Rule("/api/shop/petspin")]
+        [Rule("/api/pet/spin")]
         private bool PetSpinAllMax(Dictionary<string, string> param, JsonData result)
         {
             JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
