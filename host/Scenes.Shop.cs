@@ -93,6 +93,8 @@ public static partial class Scenes
     {
         ButtonTo(Child(prefab, "Close"), prefab, "Close");
         GameObject body = Child(prefab, "Body");
+        // The heart tab's button that asks friends for hearts.
+        ButtonTo(Child(body, "Req_Heart"), prefab, "RequestHeart");
         foreach (string list in new[] { "GemList", "CoinList", "HeartList", "SpadeList", "SpecialList" })
         {
             GameObject go = new GameObject(list);

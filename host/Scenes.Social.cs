@@ -27,6 +27,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["WorldMapProfileImageInfoLayer"] = ProfileImageInfo;
         Placeholder.PrefabContents["WorldMapProfileNickNameLayer"] = ProfileNickName;
         Placeholder.PrefabContents["StageInfoLayer"] = StageInfoRanking;
+        Placeholder.PrefabContents["GameFriend_Layer"] = GameFriends;
     }
 
     // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
@@ -227,5 +228,18 @@ public static partial class Scenes
         row.AddComponent<Zenletia.Notice.EventNoticeBannerItem>();
         row.AddComponent<BoxCollider>().size = new Vector3(600f, 150f, 0f);
         SocialButton(prefab, "Close", "BannerClose");
+    }
+
+    // GameFriend_Layer: the row its grid copies for each game friend, with its request's button; close.
+    static void GameFriends(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.GameFriendLayer>();
+        UIGrid grid = MadeAt(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
+        grid.arrangement = UIGrid.Arrangement.Vertical;
+        grid.cellHeight = 120f;
+        GameObject row = MadeAt(prefab, "Body/FriendList/Grid/0");
+        row.AddComponent<Zenletia.World.GameFriendItem>();
+        SocialButton(row, "Button", "Request");
+        SocialButton(prefab, "Top/Close", "Close");
     }
 }

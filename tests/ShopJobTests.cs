@@ -200,6 +200,8 @@ public class ShopJobTests : PlayerRun
         JsonData posts = Kept()["posts"];
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
+        // The friend who asked gets the key for its gate.
+        Assert.Equal("u0001", (string)KeptData()["users"]["u0002"]["gateKeys"][0]["sender"]["mid"]);
     }
 
     [Fact]

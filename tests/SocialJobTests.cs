@@ -107,6 +107,36 @@ public class SocialJobTests : PlayerRun, IDisposable
     }
 
     [Fact]
+    public void TheGameFriendsAreAskedForAKeyAtAGateWithoutEnoughKeysOnceAndForAHeartFromTheShop()
+    {
+        // A user who cleared the first world's last stage, with one of the gate's three keys.
+        JsonData player = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"];
+        player["user"]["maxClearedStage"] = 12;
+        player["user"]["activeStage"] = 12;
+        JsonData keys = new JsonData();
+        keys.Add(player["gateKeys"][0]);
+        player["gateKeys"] = keys;
+        Start("gamefriends.txt", "player", player);
+
+        string grid = "UI Root/Layers/GameFriend_Layer/Body/FriendList/Grid/";
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 26.5f, 30f));
+        Assert.Equal(new[] { "Alice", "Bob" }, new[] { Label(grid + "0/userNameUi"), Label(grid + "1/userNameUi") });
+        Assert.NotNull(GameObject.Find(grid + "0/Done"));
+        Assert.NotNull(GameObject.Find(grid + "1/Button"));
+        // The key request waits in Alice's mailbox; asked again, the server refuses it.
+        Player.RunSeconds(9f);
+        JsonData mailbox = KeptData()["users"]["u0002"]["posts"];
+        Assert.Equal(1, mailbox.Count);
+        Assert.Equal(new[] { 7, 1 }, new[] { (int)mailbox[0]["postType"], (int)mailbox[0]["worldNum"] });
+        Assert.Equal("u0001", (string)mailbox[0]["sender"]["mid"]);
+        Assert.NotNull(GameObject.Find(grid + "0/Button"));
+        // The heart shop's request: Bob is asked for a heart.
+        Player.RunSeconds(8.5f);
+        Assert.NotNull(GameObject.Find(grid + "1/Done"));
+        Assert.Equal("u0003", (string)Kept()["heartsRequested"][0]);
+    }
+
+    [Fact]
     public void TheStarRankingRanksTheFriendsByStarsAndSendsAHeartOnceAndAFriendsProfileAsksForOne()
     {
         Start("hearts.txt");

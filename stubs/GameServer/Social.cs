@@ -428,5 +428,92 @@ namespace GameServer
             State["user"]["displayNickName"] = name;
             return true;
         }
+
+        /// <summary>
+        /// A list (posts, gateKeys) of another user's state (users[mid]), made empty when missing; the user's first
+        /// call keeps it over its copy of the player's state.
+        /// </summary>
+        private JsonData ListOf(string mid, string name)
+        {
+            if (!Data.ContainsKey("users"))
+            {
+                Data["users"] = new JsonData();
+                Data["users"].SetJsonType(JsonType.Object);
+            }
+            if (!Data["users"].ContainsKey(mid))
+            {
+                Data["users"][mid] = new JsonData();
+                Data["users"][mid].SetJsonType(JsonType.Object);
+            }
+            JsonData of = Data["users"][mid];
+            if (!of.ContainsKey(name))
+            {
+                of[name] = new JsonData();
+                of[name].SetJsonType(JsonType.Array);
+            }
+            return of[name];
+        }
+
+        /// <summary>
+        /// The player as the sender of a post or a key: mid, names and picture.
+        /// </summary>
+        private JsonData Sender()
+        {
+            JsonData sender = new JsonData();
+            foreach (string name in new[] { "mid", "displayName", "displayNickName", "pictureUrl" })
+            {
+                sender[name] = Text(State["user"], name);
+            }
+            return sender;
+        }
+
+        /// <summary>
+        /// A key for the gate of the player's active world asked of a friend (receiverMid): a KEY_REQUEST post from
+        /// the player in the friend's mailbox, once for each world while it waits there.
+        /// </summary>
+        [Rule("/api/friend/key/request")]
+        private bool RequestKey(Dictionary<string, string> param, JsonData result)
+        {
+            string mid = param.ContainsKey("receiverMid") ? param["receiverMid"] : string.Empty;
+            if (Friend(mid) == null)
+            {
+                throw new Refusal(923, "no such user");
+            }
+            int world = (int)Number(State["user"]["activeWorld"]);
+            JsonData mailbox = ListOf(mid, "posts");
+            foreach (JsonData waiting in mailbox)
+            {
+                if ((int)waiting["postType"] == 7 && (string)waiting["sender"]["mid"] == (string)State["user"]["mid"] && (int)waiting["worldNum"] == world)
+                {
+                    throw new Refusal(919, "a key for this gate was asked of this friend already");
+                }
+            }
+            JsonData post = JsonMapper.ToObject("{\"title\": \"\", \"content\": \"\", \"sendDtm\": 0, \"remainSeconds\": 86400, \"postAttachments\": []}");
+            post["postId"] = "key" + world + "-" + (string)State["user"]["mid"];
+            post["postType"] = 7;
+            post["worldNum"] = world;
+            post["sender"] = Sender();
+            post["lineFriend"] = Sender();
+            mailbox.Add(post);
+            return true;
+        }
+
+        /// <summary>
+        /// A friend's key request received from the mailbox (a KEY_REQUEST post taken): the friend who asked gets the
+        /// key, from the player, for the gate of the world it asked for (its gateKeys).
+        /// </summary>
+        [Rule("/api/post/receive")]
+        private bool SendKey(Dictionary<string, string> param, JsonData result)
+        {
+            if (!result.ContainsKey("post") || (int)result["post"]["postType"] != 7)
+            {
+                return false;
+            }
+            JsonData key = new JsonData();
+            key["worldNum"] = result["post"]["worldNum"];
+            key["sender"] = Sender();
+            ListOf((string)result["post"]["sender"]["mid"], "gateKeys").Add(key);
+            return true;
+        }
     }
 }

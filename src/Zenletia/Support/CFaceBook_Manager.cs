@@ -221,7 +221,7 @@ namespace Zenletia.Support
                     break;
 
                 case REQUEST_TYPE.HEART_REQUEST:
-                    AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.RequestHeart"), RequestFriend != null ? RequestFriend.mid : null,
+                    AppRequest(type, ScriptLocalization.Get("Text.Facebook.Request.RequestHeart"), ReceiverOf(m_RequestHeart_Ht),
                         () => ApiRequest.RequestHeart(m_RequestHeart_Ht).Call(r => Complete(RequestSuccess, RequestSuccess_ButtonSetting, r), e => Fire(RequestFailed, e)),
                         RequestCancelled_ButtonSetting);
                     break;
