@@ -515,5 +515,23 @@ namespace GameServer
             ListOf((string)result["post"]["sender"]["mid"], "gateKeys").Add(key);
             return true;
         }
+
+        /// <summary>
+        /// The store review that the review popup sends: kept once (the user's reviewed), with the reward of the
+        /// review event that the gate's opening offers (its goodsType and amount); another is refused.
+        /// </summary>
+        [Rule("/api/user/review")]
+        private bool Review(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData user = State["user"];
+            if (user.ContainsKey("reviewed") && (bool)user["reviewed"])
+            {
+                throw new Refusal(936, "reviewed already");
+            }
+            user["reviewed"] = true;
+            JsonData review = Data["calls"]["/api/gate/open"]["reply"]["marketReviewEvent"];
+            Change(review["goodsType"].ToString(), (int)Number(review["amount"]));
+            return true;
+        }
     }
 }
