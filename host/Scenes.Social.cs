@@ -91,10 +91,11 @@ public static partial class Scenes
         Button(prefab, "ShowMyProfile", new Vector3(80f, 80f, 0f));
     }
 
-    // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart and close buttons.
+    // WorldMapProfileLayer (the factory adds the layer): its picture, frame, nickname, heart and close buttons.
     static void Profile(GameObject prefab)
     {
         SocialButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
+        SocialButton(prefab, "PrifleButton/ProfileFrame", "OnProfileFrameClicked");
         SocialButton(prefab, "Profile/Desc/Name_Box/EditButton", "OnProfileNameClicked");
         SocialButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
         SocialButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");

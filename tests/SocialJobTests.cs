@@ -35,7 +35,7 @@ public class SocialJobTests : PlayerRun, IDisposable
 
 
     [Fact]
-    public void TheMarkerOpensTheProfileWherePictureAndNicknameChange()
+    public void TheMarkerOpensTheProfileWherePictureFrameAndNicknameChange()
     {
         Start("profile.txt");
 
@@ -59,6 +59,14 @@ public class SocialJobTests : PlayerRun, IDisposable
         Player.RunSeconds(5f);
         Assert.Equal("Neko7", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
         Assert.Equal("Neko7", (string)Kept()["user"]["displayNickName"]);
+
+        // The frames: the second, not owned, locked and not to be worn; the first worn, kept and shown on the profile.
+        Player.RunSeconds(3f);
+        Assert.True(GameObject.Find("UI Root/Layers/WorldMapProfileImageListLayer/gridUi").transform.GetChild(1).Find("lockUi").gameObject.activeSelf);
+        Assert.False(GameObject.Find("UI Root/Layers/WorldMapProfileImageInfoLayer/equipBtnUi").GetComponent<BoxCollider>().enabled);
+        Player.RunSeconds(7.5f);
+        Assert.Equal("1", (string)Kept()["user"]["activeUserFrame"]["frameId"]);
+        Assert.Equal("picture_frame_1", GameObject.Find("UI Root/Layers/WorldMapProfileLayer/frameUi").GetComponent<UISprite>().spriteName);
     }
 
     [Fact]

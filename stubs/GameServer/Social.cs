@@ -533,5 +533,42 @@ namespace GameServer
             Change(review["goodsType"].ToString(), (int)Number(review["amount"]));
             return true;
         }
+
+        /// <summary>
+        /// The frames a player may wear (the data's profileFrames) and those the player owns.
+        /// </summary>
+        [Rule("/api/user/profile/frame/meta")]
+        private bool ProfileFrameMeta(Dictionary<string, string> param, JsonData result)
+        {
+            result["frameMeta"] = Data["profileFrames"];
+            result["userFrameMeta"] = State["user"]["ownFrames"];
+            return false;
+        }
+
+        /// <summary>
+        /// Wears an owned frame (id); it is no longer new. A frame the player does not own is refused.
+        /// </summary>
+        [Rule("/api/user/profile/frame")]
+        private bool ChangeProfileFrame(Dictionary<string, string> param, JsonData result)
+        {
+            string id = param.ContainsKey("id") ? param["id"] : string.Empty;
+            JsonData user = State["user"];
+            JsonData owned = null;
+            foreach (JsonData frame in user["ownFrames"])
+            {
+                if ((string)frame["frameId"] == id)
+                {
+                    owned = frame;
+                }
+            }
+            if (owned == null)
+            {
+                throw new Refusal(903, "the player does not own this frame");
+            }
+            owned["newFrame"] = false;
+            user["activeUserFrame"] = owned;
+            user["activeFrameId"] = id;
+            return true;
+        }
     }
 }
