@@ -36,7 +36,16 @@ public static partial class Scenes
         Persistent();
         GameObject root = UiRoot();
         root.AddComponent<CoinManager>();
-        Child(root, "Battle").AddComponent<BattleUIManager>();
+        // The friends' hearts that the header's friend lists hand on to.
+        root.AddComponent<HeartManager>();
+        GameObject battle = Child(root, "Battle");
+        battle.AddComponent<BattleUIManager>();
+        // The header (BattleUIManager adds its Header): its buttons of the friend lists, to send or ask for spades
+        // (hearts) and to ask for keys.
+        GameObject header = Child(battle, "Header");
+        LayerButton(header, MadeAt(header, "Top/Spade/Send"), "ShowSpade");
+        LayerButton(header, MadeAt(header, "Top/Spade/Request"), "ShowRequestSpade");
+        LayerButton(header, MadeAt(header, "Top/Key/Request"), "ShowRequestKey");
     }
 
     // The "BattleRankUI" prefab: the rank screen, inactive until BattleUIManager shows it (which loads the

@@ -115,7 +115,7 @@ public class SocialJobTests : PlayerRun, IDisposable
     }
 
     [Fact]
-    public void TheGameFriendsAreAskedForAKeyAtAGateWithoutEnoughKeysOnceAndForAHeartFromTheShop()
+    public void TheGameFriendsAreAskedForAKeyAtAGateOnceForAHeartFromTheShopAndSentOneFromTheBattleHeader()
     {
         // A user who cleared the first world's last stage, with one of the gate's three keys.
         JsonData player = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"];
@@ -142,6 +142,11 @@ public class SocialJobTests : PlayerRun, IDisposable
         Player.RunSeconds(8.5f);
         Assert.NotNull(GameObject.Find(grid + "1/Done"));
         Assert.Equal("u0003", (string)Kept()["heartsRequested"][0]);
+        // The battle header's send button: Alice is sent a heart.
+        Player.RunSeconds(14.5f);
+        Assert.Equal("Battle", ActiveScene());
+        Assert.NotNull(GameObject.Find(grid + "0/Done"));
+        Assert.Equal("u0002", (string)Kept()["heartsSent"][0]);
     }
 
     [Fact]
