@@ -1,4 +1,4 @@
-// Stand-in for the game server's friends, profile and settings calls (and the stage info's friend ranking), and
+// Stand-in for the game server's friends, key requests, profile, review and settings calls (and the stage info's friend ranking), and
 // for the outside hosts the Player sends here (their pictures, the heartbeat).
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenletia.Model;
 using Zenletia.Support;
 
 namespace Zenletia.World
