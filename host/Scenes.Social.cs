@@ -30,6 +30,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["WorldMapProfileImageInfoLayer"] = ProfileImageInfo;
         Placeholder.PrefabContents["WorldMapProfileNickNameLayer"] = ProfileNickName;
         Placeholder.PrefabContents["StageInfoLayer"] = StageInfoRanking;
+        Placeholder.PrefabContents["GameFriend_Layer"] = GameFriends;
     }
 
     // A button of a layer's prefab (or of a row): its area, and the message a click sends to the layer's object.
@@ -113,10 +114,11 @@ public static partial class Scenes
         Button(prefab, "ShowMyProfile", new Vector3(80f, 80f, 0f));
     }
 
-    // WorldMapProfileLayer (the factory adds the layer): its picture, nickname, heart, close, coupon and purchase buttons.
+    // WorldMapProfileLayer (the factory adds the layer): its picture, frame, nickname, heart, close, coupon and purchase buttons.
     static void Profile(GameObject prefab)
     {
         SocialButton(prefab, "PrifleButton/ProfilePicture", "OnProfilePictureClicked");
+        SocialButton(prefab, "PrifleButton/ProfileFrame", "OnProfileFrameClicked");
         SocialButton(prefab, "Profile/Desc/Name_Box/EditButton", "OnProfileNameClicked");
         SocialButton(prefab, "Button/Friend/Send_Heart", "SendHeart");
         SocialButton(prefab, "Button/Friend/Request_Heart", "RequestHeart");
@@ -252,5 +254,18 @@ public static partial class Scenes
         row.AddComponent<Zenletia.Notice.EventNoticeBannerItem>();
         row.AddComponent<BoxCollider>().size = new Vector3(600f, 150f, 0f);
         SocialButton(prefab, "Close", "BannerClose");
+    }
+
+    // GameFriend_Layer: the row its grid copies for each game friend, with its request's button; close.
+    static void GameFriends(GameObject prefab)
+    {
+        prefab.AddComponent<Zenletia.World.GameFriendLayer>();
+        UIGrid grid = MadeAt(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
+        grid.arrangement = UIGrid.Arrangement.Vertical;
+        grid.cellHeight = 120f;
+        GameObject row = MadeAt(prefab, "Body/FriendList/Grid/0");
+        row.AddComponent<Zenletia.World.GameFriendItem>();
+        SocialButton(row, "Button", "Request");
+        SocialButton(prefab, "Top/Close", "Close");
     }
 }

@@ -36,7 +36,7 @@ public class SocialJobTests : PlayerRun, IDisposable
 
 
     [Fact]
-    public void TheMarkerOpensTheProfileWherePictureAndNicknameChange()
+    public void TheMarkerOpensTheProfileWherePictureFrameAndNicknameChange()
     {
         Start("profile.txt");
 
@@ -64,6 +64,13 @@ public class SocialJobTests : PlayerRun, IDisposable
         Player.RunSeconds(5f);
         Assert.Equal("Neko7", Label("UI Root/Layers/WorldMapProfileLayer/userNameUi"));
         Assert.Equal("Neko7", (string)Kept()["user"]["displayNickName"]);
+        // The frames: the second, not owned, locked and not to be worn; the first worn, kept and shown on the profile.
+        Player.RunSeconds(3f);
+        Assert.True(GameObject.Find("UI Root/Layers/WorldMapProfileImageListLayer/gridUi").transform.GetChild(1).Find("lockUi").gameObject.activeSelf);
+        Assert.False(GameObject.Find("UI Root/Layers/WorldMapProfileImageInfoLayer/equipBtnUi").GetComponent<BoxCollider>().enabled);
+        Player.RunSeconds(5.5f);
+        Assert.Equal("1", (string)Kept()["user"]["activeUserFrame"]["frameId"]);
+        Assert.Equal("picture_frame_1", GameObject.Find("UI Root/Layers/WorldMapProfileLayer/frameUi").GetComponent<UISprite>().spriteName);
         // The coupon button: the coupons in the profile's place, none held.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/CouponInfoLayer/Body/Empty") != null, 4f));
         Assert.Null(GameObject.Find("UI Root/Layers/WorldMapProfileLayer"));
@@ -130,6 +137,41 @@ public class SocialJobTests : PlayerRun, IDisposable
         JsonData kept = Kept();
         Assert.Equal("u0002", (string)kept["invitedFriends"][0]);
         Assert.Equal(15, (int)kept["user"]["totalDiamond"]);
+    }
+
+    [Fact]
+    public void TheGameFriendsAreAskedForAKeyAtAGateOnceForAHeartFromTheShopAndSentOneFromTheBattleHeader()
+    {
+        // A user who cleared the first world's last stage, with one of the gate's three keys.
+        JsonData player = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"];
+        player["user"]["maxClearedStage"] = 12;
+        player["user"]["activeStage"] = 12;
+        JsonData keys = new JsonData();
+        keys.Add(player["gateKeys"][0]);
+        player["gateKeys"] = keys;
+        Start("gamefriends.txt", "player", player);
+
+        string grid = "UI Root/Layers/GameFriend_Layer/Body/FriendList/Grid/";
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 26.5f, 30f));
+        Assert.Equal(new[] { "Alice", "Bob" }, new[] { Label(grid + "0/userNameUi"), Label(grid + "1/userNameUi") });
+        Assert.NotNull(GameObject.Find(grid + "0/Done"));
+        Assert.NotNull(GameObject.Find(grid + "1/Button"));
+        // The key request waits in Alice's mailbox; asked again, the server refuses it.
+        Player.RunSeconds(9f);
+        JsonData mailbox = KeptData()["users"]["u0002"]["posts"];
+        Assert.Equal(1, mailbox.Count);
+        Assert.Equal(new[] { 7, 1 }, new[] { (int)mailbox[0]["postType"], (int)mailbox[0]["worldNum"] });
+        Assert.Equal("u0001", (string)mailbox[0]["sender"]["mid"]);
+        Assert.NotNull(GameObject.Find(grid + "0/Button"));
+        // The heart shop's request: Bob is asked for a heart.
+        Player.RunSeconds(8.5f);
+        Assert.NotNull(GameObject.Find(grid + "1/Done"));
+        Assert.Equal("u0003", (string)Kept()["heartsRequested"][0]);
+        // The battle header's send button: Alice is sent a heart.
+        Player.RunSeconds(14.5f);
+        Assert.Equal("Battle", ActiveScene());
+        Assert.NotNull(GameObject.Find(grid + "0/Done"));
+        Assert.Equal("u0002", (string)Kept()["heartsSent"][0]);
     }
 
     [Fact]
