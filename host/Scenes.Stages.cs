@@ -10,7 +10,7 @@ public static partial class Scenes
         USceneManager.RegisterScene("Tutorial", Tutorial);
         // The tutorial list: the item list's header opens it; its rows replay the item tutorials. The game-mode
         // list's and the trick list's headers open theirs: a row for each game mode, and for each trick that the
-        // in-game tutorial layer shows (the layer copies the ones the login names into the trick grid).
+        // in-game tutorial layer or the Tutorial scene's boards show (the layer copies the ones the login names into the trick grid).
         Placeholder.PrefabContents["TutorialListLayer"] = prefab =>
         {
             prefab.AddComponent<Zenletia.Tutorial.TutorialListLayer>();
@@ -24,7 +24,8 @@ public static partial class Scenes
             LayerButton(prefab, tricks + "Background", "ScrollTrickList");
             foreach (string trick in new[] { "TUTU_BLOCK TuTuBlock", "OCTOPUS_BLOCK OctopusBlock", "DESTINY_BLOCK DestinyBlock",
                 "MOLE_BLOCK MoleBlock", "FIRE_CRACKER_BLOCK FireCrackerBlock", "RUNAWAY_TUTU_BLOCK RunawayTutuBlock",
-                "JELLY_BLOCK JellyBlock", "GEAR_BLOCK GearBlock", "EXCLAMATION_MARK_BLOCK ExclamationMarkBlock", "STOP_BLOCK StopBlock" })
+                "JELLY_BLOCK JellyBlock", "GEAR_BLOCK GearBlock", "EXCLAMATION_MARK_BLOCK ExclamationMarkBlock", "STOP_BLOCK StopBlock",
+                "KEY_BLOCK KeyBlock", "QUESTION_BLOCK QuestionBlock", "STONE_TRAP StoneTrap", "NUMBER_BLOCK NumberBlock", "BLINKING_BLOCK BlinkingBlock" })
                 LayerButton(prefab, tricks + "TrickList/" + trick.Split(' ')[0], "ShowTrick" + trick.Split(' ')[1]);
         };
         // The time-over layer: each offered time extension is a button (the first and second chance
@@ -208,7 +209,7 @@ public static partial class Scenes
     }
 
     // Tutorial: the UI root with the TutorialManager and its practice boards under "Type", one for the basic
-    // tutorial (NONE) and each item's, each a few blocks in pairs of shapes.
+    // tutorial (NONE), each item's and each trick's the tutorial list replays here, each a few blocks in pairs of shapes.
     static void Tutorial()
     {
         Persistent();
@@ -218,6 +219,11 @@ public static partial class Scenes
         TutorialBoard(types, TutorialType.HINT, new[] { 53, 116, 116, 53 });
         TutorialBoard(types, TutorialType.SHUFFLE, new[] { 95, 53, 289, 53, 95, 289 });
         TutorialBoard(types, TutorialType.HAMMER, new[] { 116, 116 });
+        TutorialBoard(types, TutorialType.KEY_BLOCK, new[] { 53, 95, 95, 53 });
+        TutorialBoard(types, TutorialType.QUESTION_BLOCK, new[] { 116, 289, 289, 116 });
+        TutorialBoard(types, TutorialType.STONE_TRAP, new[] { 95, 116, 95, 116 });
+        TutorialBoard(types, TutorialType.NUMBER_BLOCK, new[] { 289, 53, 53, 289 });
+        TutorialBoard(types, TutorialType.BLINKING_BLOCK, new[] { 53, 116, 116, 53 });
         manager.AddComponent<Zenletia.Tutorial.TutorialManager>();
     }
 
