@@ -243,6 +243,7 @@ namespace Zenletia.Support
 			else
 			{
 				SceneManager.instance.SetBackButtonDisable();
+				tween = GetComponent<TweenPosition>();
 				tween.duration = 0.2f;
 				tween.delay = 0.0f;
 				EventDelegate.Set(tween.onFinished, () =>
