@@ -6,31 +6,18 @@ public static partial class Scenes
     static partial void RegisterIngame()
     {
         // An in-game item's shop: a Buy button on each product's row, and Close.
-        Placeholder.PrefabContents["InGameShopLayer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.Game.InGameShopLayer>();
-            for (int i = 1; i <= 2; i++) LayerButton(prefab, "Body/Product" + i + "/Buy", "Buy" + i);
-            LayerButton(prefab, "Body/Close", "Close");
-        };
+        Placeholder.PrefabContents["InGameShopLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.Game.InGameShopLayer>(),
+            "Body/Product1/Buy:Buy1", "Body/Product2/Buy:Buy2", "Body/Close:Close");
         // No pair left: the hammer's Buy, and Close.
         Placeholder.PrefabContents["NoMatchLayer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.Game.NoMatchLayer>();
-            LayerButton(prefab, "Body/Buy", "Buy");
-            LayerButton(prefab, "Body/Close", "Close");
-        };
+            LayerButtons(prefab.AddComponent<Zenletia.Game.NoMatchLayer>(), "Body/Buy:Buy", "Body/Close:Close");
         // The friend ranking's rank up: a profile for each of the stage's three ranked players (the player and
         // two friends at most), each with its tween; the hands and the two platforms; the share button, Close.
         Placeholder.PrefabContents["ResultRankUpLayer"] = prefab =>
         {
             Zenletia.Game.ResultRankUpLayer layer = prefab.AddComponent<Zenletia.Game.ResultRankUpLayer>();
-            layer.user = new GameObject[3];
-            for (int i = 0; i < layer.user.Length; i++)
-            {
-                layer.user[i] = Child(prefab, "User" + (i + 1));
-                layer.user[i].AddComponent<TweenPosition>();
-                layer.user[i].AddComponent<Zenletia.UserProfileUI>();
-            }
+            layer.user = Profiles(prefab, 3);
+            foreach (GameObject user in layer.user) user.AddComponent<TweenPosition>();
             layer.hand = new GameObject[5];
             for (int i = 0; i < layer.hand.Length; i++) layer.hand[i] = Child(prefab, "Hand" + (i + 1));
             layer.platform = new GameObject[2];
@@ -47,16 +34,20 @@ public static partial class Scenes
         Placeholder.PrefabContents["ResultFriendLayer"] = prefab =>
         {
             Zenletia.Game.ResultFriendLayer layer = prefab.AddComponent<Zenletia.Game.ResultFriendLayer>();
-            layer.user = new GameObject[2];
-            for (int i = 0; i < layer.user.Length; i++)
-            {
-                layer.user[i] = Child(prefab, "User" + (i + 1));
-                layer.user[i].AddComponent<Zenletia.UserProfileUI>();
-            }
+            layer.user = Profiles(prefab, 2);
             LayerButton(prefab, "Close", "Close");
         };
         // The fail with a recommended item: Close.
         Placeholder.PrefabContents["ResultFailShopLayer"] = prefab =>
             LayerButton(prefab.AddComponent<Zenletia.Game.ResultFailShopLayer>().gameObject, "Bottom/Close", "Close");
+    }
+
+    // The players' profiles "User1".. of a result layer, count of them.
+    static GameObject[] Profiles(GameObject prefab, int count)
+    {
+        GameObject[] users = new GameObject[count];
+        for (int i = 0; i < count; i++)
+            (users[i] = Child(prefab, "User" + (i + 1))).AddComponent<Zenletia.UserProfileUI>();
+        return users;
     }
 }

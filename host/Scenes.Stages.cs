@@ -163,21 +163,12 @@ public static partial class Scenes
         };
         // The alphabet collection's panel over a cleared stage: the OK of its step's reward.
         Placeholder.PrefabContents["BlockCollectionLayer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.Game.BlockCollectionLayer>();
-            LayerButton(prefab, "Reward/Ok", "ReceiveReward");
-        };
+            LayerButtons(prefab.AddComponent<Zenletia.Game.BlockCollectionLayer>(), "Reward/Ok:ReceiveReward");
         // A complete episode's reward: its OK. The special episode's notice (the World's popup queue): its close.
         Placeholder.PrefabContents["EpisodeRewardLayer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.World.EpisodeRewardLayer>();
-            LayerButton(prefab, "Body/Ok", "OnClickOk");
-        };
+            LayerButtons(prefab.AddComponent<Zenletia.World.EpisodeRewardLayer>(), "Body/Ok:OnClickOk");
         Placeholder.PrefabContents["EpisodeNoticeLayer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.World.EpisodeNoticeLayer>();
-            LayerButton(prefab, "background/close", "Close");
-        };
+            LayerButtons(prefab.AddComponent<Zenletia.World.EpisodeNoticeLayer>(), "background/close:Close");
         // The popup: its OK and Cancel buttons.
         Placeholder.PrefabContents["PopupLayer"] = prefab =>
         {
@@ -187,10 +178,7 @@ public static partial class Scenes
         };
         // The random box (the master's gift, last week's star ranking's box) and the stage's arrival reward: their OK.
         Placeholder.PrefabContents["RandomBox_Layer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.World.RandomBoxLayer>();
-            LayerButton(prefab, "Body/Ok", "OnClickOk");
-        };
+            LayerButtons(prefab.AddComponent<Zenletia.World.RandomBoxLayer>(), "Body/Ok:OnClickOk");
         Placeholder.PrefabContents["StageArriveLayer"] = prefab => LayerButton(prefab, "Body/Ok", "OnClickOk");
     }
 

@@ -28,10 +28,7 @@ public static partial class Scenes
         };
         // The grand prix's all-clear: its OK.
         Placeholder.PrefabContents["GrandPrixAllClearLayer"] = prefab =>
-        {
-            prefab.AddComponent<Zenletia.GrandPrix.GrandPrixAllClearLayer>();
-            LayerButton(prefab, "Body/Ok", "OnClickOk");
-        };
+            LayerButtons(prefab.AddComponent<Zenletia.GrandPrix.GrandPrixAllClearLayer>(), "Body/Ok:OnClickOk");
         // The quest world's and the grand prix's stage gate.
         Placeholder.PrefabContents["StageGate"] = WorldStageGate;
         // The tower's reward layer: the tower's manager it tells to open the next area arrives with its

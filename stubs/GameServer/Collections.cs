@@ -357,7 +357,7 @@ namespace GameServer
                 return true;
             }
             JsonData box = Data["stages"][stage]["treasureBox"];
-            Change(box["reward"]["goodsType"].ToString(), (int)Number(box["reward"]["amount"]));
+            Give(box["reward"]);
             JsonData piece = TreasurePiece((string)box["treasureId"]);
             piece["type"] = box["type"];
             piece["boxType"] = box["boxType"];

@@ -454,12 +454,7 @@ namespace GameServer
             List<JsonData> others = new List<JsonData>();
             foreach (JsonData mission in Data["missionRankingMissionPool"])
             {
-                bool held = false;
-                foreach (JsonData mine in missions)
-                {
-                    held |= (int)mine["id"] == (int)mission["id"];
-                }
-                if (!held)
+                if (CollectionElement(missions, "id", mission["id"].ToString()) == null)
                 {
                     others.Add(mission);
                 }
@@ -527,23 +522,14 @@ namespace GameServer
             {
                 return false;
             }
-            if (!State.ContainsKey("ontimeEventsTaken"))
-            {
-                State["ontimeEventsTaken"] = JsonMapper.ToObject("[]");
-            }
             bool changed = false;
             foreach (string name in Data["ontimeEvents"].Keys)
             {
-                bool taken = false;
-                foreach (JsonData took in State["ontimeEventsTaken"])
-                {
-                    taken |= (string)took == name;
-                }
-                if (taken)
+                if (Holds(Mids("ontimeEventsTaken"), name))
                 {
                     continue;
                 }
-                State["ontimeEventsTaken"].Add(name);
+                Mids("ontimeEventsTaken").Add(name);
                 JsonData goodsList = Data["ontimeEvents"][name]["goodsList"];
                 if (name == "ontimeEvent4")
                 {
@@ -552,7 +538,7 @@ namespace GameServer
                 }
                 foreach (JsonData goods in goodsList)
                 {
-                    Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                    Give(goods);
                 }
                 result[name] = Copy(Data["ontimeEvents"][name]);
                 changed = true;
@@ -602,7 +588,7 @@ namespace GameServer
             }
             foreach (JsonData goods in reward["rewards"])
             {
-                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                Give(goods);
             }
             reward["rank"] = rank;
             return reward;
@@ -624,7 +610,7 @@ namespace GameServer
                 throw new Refusal(922, "no gift waits");
             }
             JsonData goods = Data["comebackGifts"][step - 1];
-            Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            Give(goods);
             gift["step"] = step + 1;
             gift["currentUseHeart"] = (int)gift["currentUseHeart"] - (int)gift["totalHeart"];
             result["userComebackInfo"] = ComebackInfo();
@@ -681,7 +667,7 @@ namespace GameServer
             }
             Mids("comebackRequests").Add(mid);
             JsonData reward = Data["comebackRequestReward"];
-            Change(reward["goodsType"].ToString(), (int)reward["amount"]);
+            Give(reward);
             return true;
         }
 

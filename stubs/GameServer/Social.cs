@@ -466,7 +466,7 @@ namespace GameServer
             }
             State["sharesDue"][kind] = string.Empty;
             JsonData reward = Data["shareRewards"][kind];
-            Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+            Give(reward);
             return true;
         }
 
@@ -562,7 +562,7 @@ namespace GameServer
             if (place <= Data["starRankingRewards"].Count)
             {
                 JsonData reward = Data["starRankingRewards"][place - 1];
-                Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+                Give(reward);
                 result["rankingCheckReward"] = reward;
             }
             return true;
@@ -669,7 +669,7 @@ namespace GameServer
             }
             user["reviewed"] = true;
             JsonData review = Data["calls"]["/api/gate/open"]["reply"]["marketReviewEvent"];
-            Change(review["goodsType"].ToString(), (int)Number(review["amount"]));
+            Give(review);
             return true;
         }
 
@@ -692,14 +692,7 @@ namespace GameServer
         {
             string id = param.ContainsKey("id") ? param["id"] : string.Empty;
             JsonData user = State["user"];
-            JsonData owned = null;
-            foreach (JsonData frame in user["ownFrames"])
-            {
-                if ((string)frame["frameId"] == id)
-                {
-                    owned = frame;
-                }
-            }
+            JsonData owned = CollectionElement(user["ownFrames"], "frameId", id);
             if (owned == null)
             {
                 throw new Refusal(903, "the player does not own this frame");

@@ -24,7 +24,7 @@ namespace GameServer
         [Rule("/api/game/save")]
         private bool SaveGame(Dictionary<string, string> param, JsonData result)
         {
-            bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+            bool cleared = Cleared(param);
             int stage = int.Parse(param["stageNum"]);
             int remain = cleared && param.ContainsKey("remainSeconds") ? (int)double.Parse(param["remainSeconds"], System.Globalization.CultureInfo.InvariantCulture) : 0;
             int grade = 0;
@@ -312,6 +312,12 @@ namespace GameServer
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
         }
 
+        // Whether a saved result (its cleared parameter) is a clear.
+        private static bool Cleared(Dictionary<string, string> param)
+        {
+            return param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+        }
+
         /// <summary>
         /// The in-play products a game start offers (the in-game items' shop, the no-match layer's hammer): the
         /// user's catalogue's INPLAY list, where a purchase finds them.
@@ -342,7 +348,7 @@ namespace GameServer
         [Rule("/api/game/save")]
         private bool SaveGameFollowUps(Dictionary<string, string> param, JsonData result)
         {
-            bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+            bool cleared = Cleared(param);
             string stage = param["stageNum"];
             JsonData gameResult = result["gameResult"];
             if (!cleared)
@@ -437,7 +443,7 @@ namespace GameServer
             JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
             JsonData progress = State["blockCollection"];
             int step = (int)progress["currentStep"];
-            if (!param.ContainsKey("cleared") || param["cleared"].ToLower() != "true" || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            if (!Cleared(param) || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
             {
                 return false;
             }
@@ -457,7 +463,7 @@ namespace GameServer
             if (complete)
             {
                 JsonData reward = collection["blockCollectionRewards"][step];
-                Change(reward["goodsType"].ToString(), (int)reward["amount"]);
+                Give(reward);
                 progress["receivedReward"][step] = true;
                 gained["receivedReward"][step] = true;
                 progress["currentStep"] = step + 1;
@@ -545,7 +551,7 @@ namespace GameServer
             Mids("eventGates").Add(world.ToString());
             foreach (JsonData goods in gate["eventRewards"])
             {
-                Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
+                Give(goods);
             }
             JsonData reward = new JsonData();
             reward["rangeMax"] = EventGateRewards(0).Count;
@@ -624,7 +630,7 @@ namespace GameServer
         {
             int stage = int.Parse(param["stageNum"]);
             // The stages of the worlds beside the map (10001 on) walk no bear to these.
-            if (!param.ContainsKey("cleared") || param["cleared"].ToLower() != "true" || stage < (int)Number(State["user"]["activeStage"]) || stage > 10000)
+            if (!Cleared(param) || stage < (int)Number(State["user"]["activeStage"]) || stage > 10000)
             {
                 return false;
             }
@@ -636,7 +642,7 @@ namespace GameServer
                     continue;
                 }
                 JsonData gift = StageGift(table, stage + 1);
-                Change(gift["goodsType"].ToString(), (int)Number(gift["amount"]));
+                Give(gift);
                 result["gameResult"][table == "masterGifts" ? "masterGift" : "stageArriveReward"] = gift;
                 given = true;
             }

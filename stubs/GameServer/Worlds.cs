@@ -92,7 +92,7 @@ namespace GameServer
         private void SaveGrandPrixStage(int stage, Dictionary<string, string> param, JsonData gameResult)
         {
             JsonData playMap = Data["stages"][stage.ToString()]["playMap"];
-            bool cleared = param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
+            bool cleared = Cleared(param);
             // The grand prix's clock sends its seconds left with two decimals.
             double remain;
             double.TryParse(param.ContainsKey("remainSeconds") ? param["remainSeconds"] : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out remain);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Zenletia.Model;
 using Zenletia.Support;
+using Zenletia.World;
 
 namespace Zenletia.Game
 {
@@ -22,7 +23,6 @@ namespace Zenletia.Game
 		private List<Product> products;
 
 		private UISprite icon;
-		private GameObject[] rows;
 		private bool closing;
 
 		public override void Initialize(params object[] param)
@@ -35,16 +35,7 @@ namespace Zenletia.Game
 			closing = false;
 
 			ItemManager.SetItemIcon(icon, type);
-			for (int i = 0; i < rows.Length; i++)
-			{
-				rows[i].SetActive(i < products.Count);
-				if (i < products.Count)
-				{
-					rows[i].transform.Find("Amount").GetComponent<UILabel>().text = "x" + products[i].totalGoodsAmount;
-					rows[i].transform.Find("Price").GetComponent<UILabel>().text = products[i].salePrice.ToString("n0");
-					ItemManager.SetItemIcon(rows[i].transform.Find("PriceIcon").GetComponent<UISprite>(), products[i].purchaseMethod);
-				}
-			}
+			ItemBuyLayer.ShowProducts(transform, ROWS, products);
 
 			Show(null, null);
 		}
@@ -52,9 +43,6 @@ namespace Zenletia.Game
 		protected override void GetRefObject()
 		{
 			icon = transform.Find("Body/Icon").GetComponent<UISprite>();
-			rows = new GameObject[ROWS];
-			for (int i = 0; i < ROWS; i++)
-				rows[i] = transform.Find("Body/Product" + (i + 1)).gameObject;
 		}
 
 		void Buy1()

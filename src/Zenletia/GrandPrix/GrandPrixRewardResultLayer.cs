@@ -19,11 +19,7 @@ namespace Zenletia.GrandPrix
 			// The time as the grand prix's result shows it: minutes, seconds and hundredths.
 			int hundredths = (int)System.Math.Round(reward.record * 100);
 			transform.Find("Record/Text").GetComponent<UILabel>().text = string.Format("{0:D2}:{1:D2}:{2:D2}", hundredths / 6000, hundredths / 100 % 60, hundredths % 100);
-			for (int i = 0; i < reward.rewards.Count; i++)
-			{
-				ItemManager.SetItemIcon(transform.Find("Reward/" + (i + 1) + "/Item").GetComponent<UISprite>(), reward.rewards[i]);
-				transform.Find("Reward/" + (i + 1) + "/Amount").GetComponent<UILabel>().text = string.Format("x{0}", reward.rewards[i].amount);
-			}
+			ShowRewards(reward.rewards);
 			Show();
 		}
 

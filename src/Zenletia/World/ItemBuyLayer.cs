@@ -26,7 +26,6 @@ namespace Zenletia.World
 
 		private UISprite icon;
 		private UILabel ownCount;
-		private GameObject[] rows;
 		private bool closing;
 
 		public override void Initialize(params object[] param)
@@ -41,27 +40,34 @@ namespace Zenletia.World
 
 			ItemManager.SetItemIcon(icon, (GoodsType)item.goodsType);
 			RefreshCount();
-			for (int i = 0; i < rows.Length; i++)
-			{
-				rows[i].SetActive(i < products.Count);
-				if (i < products.Count)
-				{
-					rows[i].transform.Find("Amount").GetComponent<UILabel>().text = "x" + products[i].totalGoodsAmount;
-					rows[i].transform.Find("Price").GetComponent<UILabel>().text = products[i].salePrice.ToString("n0");
-					ItemManager.SetItemIcon(rows[i].transform.Find("PriceIcon").GetComponent<UISprite>(), products[i].purchaseMethod);
-				}
-			}
+			ShowProducts(transform, ROWS, products);
 
 			Show(null, null);
+		}
+
+		/// <summary>
+		/// A shop layer's product rows ("Body/Product1".. up to rowCount): a row for each product, with its amount,
+		/// price and price icon; the rows past the products hidden.
+		/// </summary>
+		public static void ShowProducts(Transform layer, int rowCount, List<Product> products)
+		{
+			for (int i = 0; i < rowCount; i++)
+			{
+				Transform row = layer.Find("Body/Product" + (i + 1));
+				row.gameObject.SetActive(i < products.Count);
+				if (i < products.Count)
+				{
+					row.Find("Amount").GetComponent<UILabel>().text = "x" + products[i].totalGoodsAmount;
+					row.Find("Price").GetComponent<UILabel>().text = products[i].salePrice.ToString("n0");
+					ItemManager.SetItemIcon(row.Find("PriceIcon").GetComponent<UISprite>(), products[i].purchaseMethod);
+				}
+			}
 		}
 
 		protected override void GetRefObject()
 		{
 			icon = transform.Find("Body/Icon").GetComponent<UISprite>();
 			ownCount = transform.Find("Body/Own/Count").GetComponent<UILabel>();
-			rows = new GameObject[ROWS];
-			for (int i = 0; i < ROWS; i++)
-				rows[i] = transform.Find("Body/Product" + (i + 1)).gameObject;
 		}
 
 		private void RefreshCount()

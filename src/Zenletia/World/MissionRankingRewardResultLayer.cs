@@ -16,11 +16,7 @@ namespace Zenletia.World
 			UserRankReward reward = SharedData.instance.missionRankingRankReward;
 			transform.Find("Rank/Text").GetComponent<UILabel>().text = reward.rank.ToString();
 			transform.Find("Point/Text").GetComponent<UILabel>().text = reward.point.ToString("N0");
-			for (int i = 0; i < reward.rewards.Count; i++)
-			{
-				ItemManager.SetItemIcon(transform.Find("Reward/" + (i + 1) + "/Item").GetComponent<UISprite>(), reward.rewards[i]);
-				transform.Find("Reward/" + (i + 1) + "/Amount").GetComponent<UILabel>().text = string.Format("x{0}", reward.rewards[i].amount);
-			}
+			ShowRewards(reward.rewards);
 			Show();
 		}
 

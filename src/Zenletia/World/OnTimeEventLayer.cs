@@ -23,11 +23,7 @@ namespace Zenletia.World
 			Transform slots = transform.Find("Reward");
 			for (int i = 0; i < slots.childCount; i++)
 				slots.GetChild(i).gameObject.SetActive(i < rewards.Count);
-			for (int i = 0; i < rewards.Count; i++)
-			{
-				ItemManager.SetItemIcon(transform.Find("Reward/" + (i + 1) + "/Item").GetComponent<UISprite>(), rewards[i]);
-				transform.Find("Reward/" + (i + 1) + "/Amount").GetComponent<UILabel>().text = string.Format("x{0}", rewards[i].amount);
-			}
+			ShowRewards(rewards);
 			Show();
 		}
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Zenletia.Model;
 using Zenletia.Support;
 
 namespace Zenletia.World
@@ -26,6 +27,18 @@ namespace Zenletia.World
         protected virtual void Show()
         {
             Show(null, null);
+        }
+
+        /// <summary>
+        /// The rewards in the popup's slots "Reward/1".., each its goods' icon and amount.
+        /// </summary>
+        protected void ShowRewards(List<Goods> rewards)
+        {
+            for (int i = 0; i < rewards.Count; i++)
+            {
+                ItemManager.SetItemIcon(transform.Find("Reward/" + (i + 1) + "/Item").GetComponent<UISprite>(), rewards[i]);
+                transform.Find("Reward/" + (i + 1) + "/Amount").GetComponent<UILabel>().text = string.Format("x{0}", rewards[i].amount);
+            }
         }
 
         protected virtual void Close()
