@@ -210,6 +210,8 @@ public class ShopJobTests : PlayerRun
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") == null, 5f));
             Assert.Equal(((int)User()["totalDiamond"]).ToString(), Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
+            // The stage's heart counts toward the welcome back's heart gift.
+            Assert.Equal(3, (int)Kept()["comebackGift"]["currentUseHeart"]);
         }
         finally
         {

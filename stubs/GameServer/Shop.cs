@@ -399,6 +399,22 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The hearts a game start spends (its call's spend of goods 10) count toward the welcome back's heart gift
+        /// of a player the comeback event was shown to (comebackGift's currentUseHeart).
+        /// </summary>
+        [Rule("/api/game/start")]
+        private bool ComebackHeartsUsed(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("comebackGift"))
+            {
+                return false;
+            }
+            JsonData gift = State["comebackGift"];
+            gift["currentUseHeart"] = (int)gift["currentUseHeart"] + (int)Number(Data["calls"]["/api/game/start"]["spend"]["10"]);
+            return true;
+        }
+
+        /// <summary>
         /// The world clear event (data "worldClearEvent": its worlds and rewards): the player's world is
         /// the user's activeWorld, and the reward waits once the player's world is past the event's last.
         /// </summary>
