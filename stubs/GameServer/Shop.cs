@@ -729,14 +729,7 @@ namespace GameServer
         [Rule("/api/bonuspack/accept")]
         private bool BonusPackAccept(Dictionary<string, string> param, JsonData result)
         {
-            JsonData detail = null;
-            foreach (JsonData each in BonusPackDetails())
-            {
-                if (param.ContainsKey("stageNum") && each["stage"].ToString() == param["stageNum"])
-                {
-                    detail = each;
-                }
-            }
+            JsonData detail = CollectionElement(BonusPackDetails(), "stage", param.ContainsKey("stageNum") ? param["stageNum"] : string.Empty);
             if (!BonusPackBought() || detail == null || (bool)detail["receive"] || (int)detail["stage"] > (int)State["user"]["maxClearedStage"])
             {
                 throw new Refusal(922, "no reward waits");

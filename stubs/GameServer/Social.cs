@@ -145,25 +145,40 @@ namespace GameServer
         /// <summary>
         /// The week's star ranking among the player and the friends it names (friendMids, by comma): each one's
         /// stars (the player's from the grades of its cleared stages), the most first, equal stars sharing a rank.
-        /// Last week's ranking is the data's (lastWeekStarRankings of the call's reply).
+        /// Last week's ranking is the data's (lastWeekStarRankings of the call's reply) unless the player keeps a record
+        /// of last week (LastWeekStarRanking below).
         /// </summary>
         [Rule("/api/friend/ranking/star")]
         private bool StarRanking(Dictionary<string, string> param, JsonData result)
         {
-            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
-            scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], Stars()));
-            string named = param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty;
-            foreach (string mid in named.Split(',', StringSplitOptions.RemoveEmptyEntries))
-            {
-                JsonData friend = Friend(mid);
-                if (friend != null)
-                {
-                    scores.Add(new KeyValuePair<string, int>(mid, (int)Number(friend["stars"])));
-                }
-            }
-            result["starRanking"] = Rankings(scores);
+            result["starRanking"] = Rankings(StarScores(param, Stars(), "stars"));
             result["wakeUpCount"] = Mids("wakeUps").Count;
             return false;
+        }
+
+        /// <summary>
+        /// The player's stars (mine) and those of the friends the call names (friendMids, by comma) that the server
+        /// knows with that member.
+        /// </summary>
+        private List<KeyValuePair<string, int>> StarScores(Dictionary<string, string> param, int mine, string member)
+        {
+            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], mine));
+            foreach (string mid in FriendMids(param))
+            {
+                JsonData friend = Friend(mid);
+                if (friend != null && friend.ContainsKey(member))
+                {
+                    scores.Add(new KeyValuePair<string, int>(mid, (int)Number(friend[member])));
+                }
+            }
+            return scores;
+        }
+
+        // The friends a call names (friendMids, by comma).
+        private static string[] FriendMids(Dictionary<string, string> param)
+        {
+            return (param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
@@ -479,7 +494,7 @@ namespace GameServer
         {
             JsonData locations = new JsonData();
             locations.SetJsonType(JsonType.Object);
-            foreach (string mid in (param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
+            foreach (string mid in FriendMids(param))
             {
                 JsonData friend = Friend(mid);
                 if (friend != null)
@@ -510,17 +525,7 @@ namespace GameServer
             {
                 return null;
             }
-            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
-            scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], (int)Number(State["lastWeekStar"]["stars"])));
-            foreach (string mid in (param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
-            {
-                JsonData friend = Friend(mid);
-                if (friend != null && friend.ContainsKey("lastWeekStars"))
-                {
-                    scores.Add(new KeyValuePair<string, int>(mid, (int)Number(friend["lastWeekStars"])));
-                }
-            }
-            JsonData rankings = Rankings(scores);
+            JsonData rankings = Rankings(StarScores(param, (int)Number(State["lastWeekStar"]["stars"]), "lastWeekStars"));
             foreach (JsonData ranking in rankings)
             {
                 place = (bool)ranking["mine"] ? (int)ranking["rank"] : place;
