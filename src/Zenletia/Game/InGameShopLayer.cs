@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 using Zenletia.Model;
 using Zenletia.Support;
 using Zenletia.World;
