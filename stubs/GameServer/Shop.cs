@@ -399,6 +399,22 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The hearts a game start spends (its call's spend of goods 10) count toward the welcome back's heart gift
+        /// of a player the comeback event was shown to (comebackGift's currentUseHeart).
+        /// </summary>
+        [Rule("/api/game/start")]
+        private bool ComebackHeartsUsed(Dictionary<string, string> param, JsonData result)
+        {
+            if (!State.ContainsKey("comebackGift"))
+            {
+                return false;
+            }
+            JsonData gift = State["comebackGift"];
+            gift["currentUseHeart"] = (int)gift["currentUseHeart"] + (int)Number(Data["calls"]["/api/game/start"]["spend"]["10"]);
+            return true;
+        }
+
+        /// <summary>
         /// The world clear event (data "worldClearEvent": its worlds and rewards): the player's world is
         /// the user's activeWorld, and the reward waits once the player's world is past the event's last.
         /// </summary>
@@ -454,12 +470,7 @@ namespace GameServer
             List<JsonData> others = new List<JsonData>();
             foreach (JsonData mission in Data["missionRankingMissionPool"])
             {
-                bool held = false;
-                foreach (JsonData mine in missions)
-                {
-                    held |= (int)mine["id"] == (int)mission["id"];
-                }
-                if (!held)
+                if (CollectionElement(missions, "id", mission["id"].ToString()) == null)
                 {
                     others.Add(mission);
                 }
@@ -527,23 +538,14 @@ namespace GameServer
             {
                 return false;
             }
-            if (!State.ContainsKey("ontimeEventsTaken"))
-            {
-                State["ontimeEventsTaken"] = JsonMapper.ToObject("[]");
-            }
             bool changed = false;
             foreach (string name in Data["ontimeEvents"].Keys)
             {
-                bool taken = false;
-                foreach (JsonData took in State["ontimeEventsTaken"])
-                {
-                    taken |= (string)took == name;
-                }
-                if (taken)
+                if (Holds(Mids("ontimeEventsTaken"), name))
                 {
                     continue;
                 }
-                State["ontimeEventsTaken"].Add(name);
+                Mids("ontimeEventsTaken").Add(name);
                 JsonData goodsList = Data["ontimeEvents"][name]["goodsList"];
                 if (name == "ontimeEvent4")
                 {
@@ -552,7 +554,7 @@ namespace GameServer
                 }
                 foreach (JsonData goods in goodsList)
                 {
-                    Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                    Give(goods);
                 }
                 result[name] = Copy(Data["ontimeEvents"][name]);
                 changed = true;
@@ -602,7 +604,7 @@ namespace GameServer
             }
             foreach (JsonData goods in reward["rewards"])
             {
-                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                Give(goods);
             }
             reward["rank"] = rank;
             return reward;
@@ -624,7 +626,7 @@ namespace GameServer
                 throw new Refusal(922, "no gift waits");
             }
             JsonData goods = Data["comebackGifts"][step - 1];
-            Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+            Give(goods);
             gift["step"] = step + 1;
             gift["currentUseHeart"] = (int)gift["currentUseHeart"] - (int)gift["totalHeart"];
             result["userComebackInfo"] = ComebackInfo();
@@ -681,7 +683,7 @@ namespace GameServer
             }
             Mids("comebackRequests").Add(mid);
             JsonData reward = Data["comebackRequestReward"];
-            Change(reward["goodsType"].ToString(), (int)reward["amount"]);
+            Give(reward);
             return true;
         }
 
@@ -727,14 +729,7 @@ namespace GameServer
         [Rule("/api/bonuspack/accept")]
         private bool BonusPackAccept(Dictionary<string, string> param, JsonData result)
         {
-            JsonData detail = null;
-            foreach (JsonData each in BonusPackDetails())
-            {
-                if (param.ContainsKey("stageNum") && each["stage"].ToString() == param["stageNum"])
-                {
-                    detail = each;
-                }
-            }
+            JsonData detail = CollectionElement(BonusPackDetails(), "stage", param.ContainsKey("stageNum") ? param["stageNum"] : string.Empty);
             if (!BonusPackBought() || detail == null || (bool)detail["receive"] || (int)detail["stage"] > (int)State["user"]["maxClearedStage"])
             {
                 throw new Refusal(922, "no reward waits");
