@@ -127,7 +127,7 @@ namespace Zenletia.Game
 			gainBlock = ZenleTiaUtils.GetParseCollectionBlock(userBlockCollection.gainBlock.block);
 		}
 		
-		void SetBlock(GameObject go, BlockCollectionEvent.Block b)
+		internal static void SetBlock(GameObject go, BlockCollectionEvent.Block b)
 		{
 			// Frame sprite names are built from the numeric color value, image names from the
 			// lower-cased letter.

@@ -5,9 +5,9 @@ namespace Zenletia.Support
 
     public class LocalPushManager : MonoBehaviour
     {
-        private const string PUSH_HEART_KEY = "PUSH_HEART";
+        internal const string PUSH_HEART_KEY = "PUSH_HEART";
         private const string PUSH_SPADE_KEY = "PUSH_SPADE";
-        private const string PUSH_EXPLORE_KEY = "PUSH_EXPLORE";
+        internal const string PUSH_EXPLORE_KEY = "PUSH_EXPLORE";
 
         /// <summary>
         /// Only a send time still in the future is rescheduled; a past or equal time leaves any
@@ -162,7 +162,7 @@ namespace Zenletia.Support
         /// A missing or empty preference counts as switched on; any value other than "true" (any
         /// case) switches it off.
         /// </summary>
-        private static bool IsOnNotification(string key)
+        internal static bool IsOnNotification(string key)
         {
             string isOn = PlayerPrefs.GetString(key);
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenletia.Game;
 using Zenletia.Model;
 using Zenletia.Support;
 
@@ -42,7 +43,7 @@ namespace Zenletia.World
 				Transform step = steps.Find("Step" + (i + 1));
 				for (int j = 0; j < collection.userWords[i].blockList.Count; j++)
 				{
-					SetBlock(step.Find("BlockList/Block" + (j + 1)), ZenleTiaUtils.GetParseCollectionBlock(collection.userWords[i].blockList[j]));
+					BlockCollectionLayer.SetBlock(step.Find("BlockList/Block" + (j + 1)).gameObject, ZenleTiaUtils.GetParseCollectionBlock(collection.userWords[i].blockList[j]));
 				}
 				RewardGoods reward = blockCollectionEvent.blockCollectionRewards[i];
 				ItemManager.SetItemIcon(step.Find("Reward/Item").GetComponent<UISprite>(), reward.goodsType);
@@ -56,18 +57,6 @@ namespace Zenletia.World
 			}
 			rewardCount.text = string.Format("{0}/{1}", received, blockCollectionEvent.rewardCount);
 			Show(null, null);
-		}
-
-		/// <summary>
-		/// As the game's collection panel draws a letter: its colour's frame and its image, a letter
-		/// not gained (NONE) at half opacity.
-		/// </summary>
-		private void SetBlock(Transform block, BlockCollectionEvent.Block b)
-		{
-			block.Find("Frame").GetComponent<UISprite>().spriteName = "abc_block_bg" + (int)b.color;
-			UISprite image = block.Find("Image").GetComponent<UISprite>();
-			image.spriteName = "abc_block_alphabet_" + b.character.ToLower();
-			image.alpha = b.color == BlockCollectionEvent.BlockColorType.NONE ? 0.5f : 1.0f;
 		}
 
 		void Close()

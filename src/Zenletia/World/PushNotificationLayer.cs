@@ -13,9 +13,6 @@ namespace Zenletia.World
 	/// </summary>
 	public class PushNotificationLayer : LayerManager
 	{
-		private const string PUSH_HEART_KEY = "PUSH_HEART";
-		private const string PUSH_EXPLORE_KEY = "PUSH_EXPLORE";
-
 		private Vector3 onPosition = new Vector3(45, 0, 0);
 		private Vector3 offPosition = new Vector3(-45, 0, 0);
 
@@ -27,15 +24,9 @@ namespace Zenletia.World
 
 			pushMessageEnable = LocalInfo.instance.User.recievePushMsg;
 			ShowSwitch("Body/Push", pushMessageEnable);
-			ShowSwitch("Body/Heart", IsOn(PUSH_HEART_KEY));
-			ShowSwitch("Body/Explore", IsOn(PUSH_EXPLORE_KEY));
+			ShowSwitch("Body/Heart", LocalPushManager.IsOnNotification(LocalPushManager.PUSH_HEART_KEY));
+			ShowSwitch("Body/Explore", LocalPushManager.IsOnNotification(LocalPushManager.PUSH_EXPLORE_KEY));
 			Show(null, null);
-		}
-
-		private static bool IsOn(string key)
-		{
-			string isOn = PlayerPrefs.GetString(key);
-			return string.IsNullOrEmpty(isOn) || isOn.ToLower() == "true";
 		}
 
 		private void ShowSwitch(string path, bool on)
@@ -65,17 +56,17 @@ namespace Zenletia.World
 
 		private void ToggleHeart()
 		{
-			Toggle("Body/Heart", PUSH_HEART_KEY);
+			Toggle("Body/Heart", LocalPushManager.PUSH_HEART_KEY);
 		}
 
 		private void ToggleExplore()
 		{
-			Toggle("Body/Explore", PUSH_EXPLORE_KEY);
+			Toggle("Body/Explore", LocalPushManager.PUSH_EXPLORE_KEY);
 		}
 
 		private void Toggle(string path, string key)
 		{
-			bool on = !IsOn(key);
+			bool on = !LocalPushManager.IsOnNotification(key);
 			PlayerPrefs.SetString(key, on ? "true" : "false");
 			PlayerPrefs.Save();
 			ShowSwitch(path, on);
