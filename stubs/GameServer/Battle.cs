@@ -121,10 +121,7 @@ namespace GameServer
             JsonData mine = LastWeekRow(State);
             mine["level"] = State["lastWeekMatch"]["level"];
             mine["matchGrade"] = State["lastWeekMatch"]["matchGrade"];
-            foreach (JsonData goods in mine["goodsList"])
-            {
-                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
-            }
+            GiveAll(mine["goodsList"]);
             if (Team(State["lastWeekMatch"]) != 0)
             {
                 LastWeekTeamRanking(players, result);
@@ -203,10 +200,7 @@ namespace GameServer
                 row["rewardPets"] = JsonMapper.ToObject("[]");
                 if (teams[i] == Team(State["lastWeekMatch"]))
                 {
-                    foreach (JsonData goods in row["goodsList"])
-                    {
-                        Change(goods["goodsType"].ToString(), (int)goods["amount"]);
-                    }
+                    GiveAll(row["goodsList"]);
                 }
                 top.Add(row);
             }
@@ -218,10 +212,7 @@ namespace GameServer
             JsonData rankerRewards = Data["battle"]["teamRankerRewards"];
             mine["goodsList"] = (int)mine["ranking"] <= rankerRewards.Count ? Copy(rankerRewards[(int)mine["ranking"] - 1]) : JsonMapper.ToObject("[]");
             mine["rewardPets"] = JsonMapper.ToObject("[]");
-            foreach (JsonData goods in mine["goodsList"])
-            {
-                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
-            }
+            GiveAll(mine["goodsList"]);
             result["lastMatchTeamRanking"] = mine;
             result["lastMatchTeamTopRankings"] = top;
         }

@@ -271,10 +271,7 @@ namespace GameServer
                 petResult["userPet"] = Copy(pet);
                 given.Add(petResult);
             }
-            foreach (JsonData goods in given)
-            {
-                Change(goods["goodsType"].ToString(), (int)goods["amount"]);
-            }
+            GiveAll(given);
             result["purchaseResults"] = given;
             return true;
         }
@@ -371,10 +368,7 @@ namespace GameServer
             {
                 if ((bool)day["today"])
                 {
-                    foreach (JsonData goods in day["rewards"])
-                    {
-                        Change(goods["goodsType"].ToString(), (int)goods["amount"]);
-                    }
+                    GiveAll(day["rewards"]);
                 }
             }
             result["userComebackInfo"] = ComebackInfo();
@@ -475,7 +469,7 @@ namespace GameServer
                     others.Add(mission);
                 }
             }
-            JsonData drawn = JsonMapper.ToObject(others[Draw(others.Count)].ToJson());
+            JsonData drawn = Copy(others[Draw(others.Count)]);
             drawn["slot"] = missions[index]["slot"];
             drawn["currentValue"] = 0;
             drawn["achieved"] = false;
@@ -552,10 +546,7 @@ namespace GameServer
                     result["ontimeEvent4Reward"] = Copy(goodsList[Draw(goodsList.Count)]);
                     goodsList = JsonMapper.ToObject("[" + result["ontimeEvent4Reward"].ToJson() + "]");
                 }
-                foreach (JsonData goods in goodsList)
-                {
-                    Give(goods);
-                }
+                GiveAll(goodsList);
                 result[name] = Copy(Data["ontimeEvents"][name]);
                 changed = true;
             }
@@ -602,10 +593,7 @@ namespace GameServer
                     reward = Copy(row);
                 }
             }
-            foreach (JsonData goods in reward["rewards"])
-            {
-                Give(goods);
-            }
+            GiveAll(reward["rewards"]);
             reward["rank"] = rank;
             return reward;
         }

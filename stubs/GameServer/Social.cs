@@ -206,7 +206,7 @@ namespace GameServer
             }
             Mids("wakeUps").Add(mid);
             JsonData reward = ranking["dormantEvent"]["goodsList"][0];
-            Change(reward["goodsType"].ToString(), (int)Number(reward["amount"]));
+            Give(reward);
             result["wakeUpReward"] = reward;
             result["wakeUpCount"] = Mids("wakeUps").Count;
             int cumulative = (ranking.ContainsKey("cumulativeWakeUpCount") ? (int)Number(ranking["cumulativeWakeUpCount"]) : 0) + Mids("wakeUps").Count;
@@ -214,7 +214,7 @@ namespace GameServer
             if (ranking.ContainsKey("cumulativeWakeUpRewardsMap") && ranking["cumulativeWakeUpRewardsMap"].ContainsKey(cumulative.ToString()))
             {
                 JsonData tier = ranking["cumulativeWakeUpRewardsMap"][cumulative.ToString()];
-                Change(tier["goodsType"].ToString(), (int)Number(tier["amount"]));
+                Give(tier);
                 result["cumulativeWakeUpReward"] = tier;
             }
             result["dormantWakeUpInfo"] = GameFriend(mid)["dormantWakeUpInfo"];

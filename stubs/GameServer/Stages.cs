@@ -549,10 +549,7 @@ namespace GameServer
                 return;
             }
             Mids("eventGates").Add(world.ToString());
-            foreach (JsonData goods in gate["eventRewards"])
-            {
-                Give(goods);
-            }
+            GiveAll(gate["eventRewards"]);
             JsonData reward = new JsonData();
             reward["rangeMax"] = EventGateRewards(0).Count;
             reward["gateCount"] = Mids("eventGates").Count;

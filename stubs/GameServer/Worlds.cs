@@ -455,11 +455,19 @@ namespace GameServer
         /// </summary>
         private JsonData Rewards(JsonData rewards)
         {
+            GiveAll(rewards);
+            return Copy(rewards);
+        }
+
+        /// <summary>
+        /// Gives the user each reward (goodsType, amount) of a list.
+        /// </summary>
+        private void GiveAll(JsonData rewards)
+        {
             foreach (JsonData reward in rewards)
             {
                 Give(reward);
             }
-            return Copy(rewards);
         }
 
         /// <summary>
