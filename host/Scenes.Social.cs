@@ -132,18 +132,20 @@ public static partial class Scenes
     static void StageInfoRanking(GameObject prefab)
     {
         Zenletia.World.StageInfoLayer layer = prefab.AddComponent<Zenletia.World.StageInfoLayer>();
-        layer.ranks = new GameObject[4];
-        layer.backGroundBg = new GameObject[3];
+        RankingRows(MadeAt(prefab, "rankingExist"), out layer.ranks, out layer.backGroundBg);
+        for (int i = 0; i < 3; i++) SocialButton(prefab, "rankingExist/Rank" + (i + 1), "ShowRank" + (i + 1) + "Profile");
+    }
+
+    // A stage's friend ranking under parent: its four rows "Rank1".. (three friends, the player's own) and the
+    // backgrounds "Bg1".. of the rows left empty, hidden until the ranking shows them.
+    static void RankingRows(GameObject parent, out GameObject[] ranks, out GameObject[] backGrounds)
+    {
+        ranks = new GameObject[4];
+        backGrounds = new GameObject[3];
         for (int i = 0; i < 4; i++)
         {
-            layer.ranks[i] = MadeAt(prefab, "rankingExist/Rank" + (i + 1));
-            layer.ranks[i].SetActive(false);
-            if (i < 3)
-            {
-                SocialButton(prefab, "rankingExist/Rank" + (i + 1), "ShowRank" + (i + 1) + "Profile");
-                layer.backGroundBg[i] = MadeAt(prefab, "rankingExist/Bg" + (i + 1));
-                layer.backGroundBg[i].SetActive(false);
-            }
+            (ranks[i] = MadeAt(parent, "Rank" + (i + 1))).SetActive(false);
+            if (i < 3) (backGrounds[i] = MadeAt(parent, "Bg" + (i + 1))).SetActive(false);
         }
     }
 
@@ -206,14 +208,20 @@ public static partial class Scenes
     // LineFriendLayer (the factory adds the layer): the row its grid copies, with the invite button; close.
     static void FriendList(GameObject prefab)
     {
-        // One friend a line, 120 high (LineFriendLayer's frameHeight).
+        SocialButton(FriendRow<Zenletia.World.LineFriendItem>(prefab), "Invite", "Invite");
+    }
+
+    // A friend list's row "Body/FriendList/Grid/0" that its grid copies, one friend a line, 120 high (LineFriendLayer's
+    // frameHeight), with its row's component; the list's close.
+    static GameObject FriendRow<T>(GameObject prefab) where T : Component
+    {
         UIGrid grid = MadeAt(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
         grid.arrangement = UIGrid.Arrangement.Vertical;
         grid.cellHeight = 120f;
         GameObject row = MadeAt(prefab, "Body/FriendList/Grid/0");
-        row.AddComponent<Zenletia.World.LineFriendItem>();
-        SocialButton(row, "Invite", "Invite");
+        row.AddComponent<T>();
         SocialButton(prefab, "Top/Close", "Close");
+        return row;
     }
 
     // The popup after an invitation: OK.
@@ -260,12 +268,6 @@ public static partial class Scenes
     static void GameFriends(GameObject prefab)
     {
         prefab.AddComponent<Zenletia.World.GameFriendLayer>();
-        UIGrid grid = MadeAt(prefab, "Body/FriendList/Grid").AddComponent<UIGrid>();
-        grid.arrangement = UIGrid.Arrangement.Vertical;
-        grid.cellHeight = 120f;
-        GameObject row = MadeAt(prefab, "Body/FriendList/Grid/0");
-        row.AddComponent<Zenletia.World.GameFriendItem>();
-        SocialButton(row, "Button", "Request");
-        SocialButton(prefab, "Top/Close", "Close");
+        SocialButton(FriendRow<Zenletia.World.GameFriendItem>(prefab), "Button", "Request");
     }
 }

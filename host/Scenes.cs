@@ -250,14 +250,7 @@ public static partial class Scenes
         Object.DestroyImmediate(layer.ranking);
         layer.ranking = Child(prefab, "Ranking");
         Zenletia.World.StageRanking ranking = layer.ranking.AddComponent<Zenletia.World.StageRanking>();
-        ranking.ranks = new GameObject[4];
-        ranking.backGroundBg = new GameObject[3];
-        for (int i = 0; i < 4; i++)
-        {
-            ranking.ranks[i] = Child(layer.ranking, "Rank" + (i + 1));
-            ranking.ranks[i].SetActive(false);
-            if (i < 3) (ranking.backGroundBg[i] = Child(layer.ranking, "Bg" + (i + 1))).SetActive(false);
-        }
+        RankingRows(layer.ranking, out ranking.ranks, out ranking.backGroundBg);
         layer.stars = new GameObject[3];
         layer.particles = new GameObject[3];
         for (int i = 0; i < 3; i++)
