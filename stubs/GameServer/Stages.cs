@@ -26,7 +26,7 @@ namespace GameServer
         {
             bool cleared = Cleared(param);
             int stage = int.Parse(param["stageNum"]);
-            int remain = cleared && param.ContainsKey("remainSeconds") ? (int)double.Parse(param["remainSeconds"], System.Globalization.CultureInfo.InvariantCulture) : 0;
+            int remain = cleared ? (int)RemainSeconds(param) : 0;
             int grade = 0;
             if (cleared && Data["stages"].ContainsKey(stage.ToString()))
             {
@@ -306,6 +306,14 @@ namespace GameServer
             return keys;
         }
 
+        // The seconds left a saved result sends: whole, or with two decimals from the grand prix's clock.
+        private static double RemainSeconds(Dictionary<string, string> param)
+        {
+            double remain;
+            double.TryParse(param.ContainsKey("remainSeconds") ? param["remainSeconds"] : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out remain);
+            return remain;
+        }
+
         private static int IntParam(Dictionary<string, string> param, string name)
         {
             int value;
@@ -353,7 +361,7 @@ namespace GameServer
             JsonData gameResult = result["gameResult"];
             if (!cleared)
             {
-                bool stuck = IntParam(param, "remainSeconds") > 0;
+                bool stuck = RemainSeconds(param) > 0;
                 int guide = stuck ? (int.Parse(stage) >= HammerOpenStage ? GuideHammer : 0) : (int.Parse(stage) >= ReadyItemsOpenStage ? GuidePlus3Sec : 0);
                 gameResult["failGuideType"] = guide;
                 return false;

@@ -93,10 +93,7 @@ namespace GameServer
         {
             JsonData playMap = Data["stages"][stage.ToString()]["playMap"];
             bool cleared = Cleared(param);
-            // The grand prix's clock sends its seconds left with two decimals.
-            double remain;
-            double.TryParse(param.ContainsKey("remainSeconds") ? param["remainSeconds"] : "0", System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out remain);
-            double mine = cleared ? Math.Round((int)Number(playMap["grandPrixTime"]) - remain, 2) : 0;
+            double mine = cleared ? Math.Round((int)Number(playMap["grandPrixTime"]) - RemainSeconds(param), 2) : 0;
             int myRank;
             gameResult["grandPrixSingleRankings"] = Race(stage, mine, out myRank);
             gameResult["grandPrixMySingleRanking"] = myRank;
