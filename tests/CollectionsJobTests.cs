@@ -88,7 +88,7 @@ public class CollectionsJobTests : PlayerRun
     {
         // The premium spin's pets (grades 2 to 4: pets 1, 2, 4, 5) at level 10 but pet 4 at 9, every costume at its
         // last level; 20 diamonds.
-        JsonData user = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["user"];
+        JsonData user = TestServerData.Read()["player"]["user"];
         user["ownPets"] = JsonMapper.ToObject("[{\"pet\":1,\"level\":10},{\"pet\":2,\"level\":10},{\"pet\":4,\"level\":9},{\"pet\":5,\"level\":10}]");
         user["ownCostumes"] = JsonMapper.ToObject("[{\"costumeId\":\"ct_1\",\"level\":3},{\"costumeId\":\"ct_2\",\"level\":3},{\"costumeId\":\"ct_3\",\"level\":3}]");
         user["freeDiamond"] = 20;

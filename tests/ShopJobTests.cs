@@ -94,7 +94,7 @@ public class ShopJobTests : PlayerRun
     public void LuckyDrawsTakeTheirPriceAndGiveTheDrawnPrizes()
     {
         // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_1) instead.
-        JsonData slotGoods = ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["medalSlot"]["medalPointGoods"];
+        JsonData slotGoods = TestServerData.Read()["player"]["medalSlot"]["medalPointGoods"];
         slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_1\", \"receive\": false}");
         StartWith("luckydraw.txt", ("calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}")),
             ("player|medalSlot|medalPointGoods", slotGoods));

@@ -80,7 +80,7 @@ public class SocialJobTests : PlayerRun, IDisposable
     public void SettingsKeepTheSwitchesAndTheLanguageSelectRestartsTheIntroInJapanese()
     {
         // The player holds a time extension coupon and two medal spin coupons.
-        JsonData user = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"]["user"];
+        JsonData user = TestServerData.Read()["player"]["user"];
         user["timeExtend10Coupon"] = 1;
         user["medalCoupon"] = 2;
         Start("settings.txt", "player|user", user);
@@ -143,7 +143,7 @@ public class SocialJobTests : PlayerRun, IDisposable
     public void TheGameFriendsAreAskedForAKeyAtAGateOnceForAHeartFromTheShopAndSentOneFromTheBattleHeader()
     {
         // A user who cleared the first world's last stage, with one of the gate's three keys.
-        JsonData player = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"))["player"];
+        JsonData player = TestServerData.Read()["player"];
         player["user"]["maxClearedStage"] = 12;
         player["user"]["activeStage"] = 12;
         JsonData keys = new JsonData();

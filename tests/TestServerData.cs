@@ -3,7 +3,7 @@ using System.IO;
 using LitJson;
 
 /// <summary>
-/// The game server stand-in's data (data/*.json, merged) with a change, written to a fresh
+/// The game server stand-in's data (data/*.json, merged), and with a change, written to a fresh
 /// temporary folder for ApiServer.Start.
 /// </summary>
 static class TestServerData
@@ -12,9 +12,15 @@ static class TestServerData
     {
         string folder = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(folder);
-        JsonData data = GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"));
+        JsonData data = Read();
         change(data);
         File.WriteAllText(Path.Combine(folder, "player.json"), data.ToJson());
         return folder;
+    }
+
+    // The stand-in's data as it ships (data/*.json, merged).
+    internal static JsonData Read()
+    {
+        return GameServer.ApiServer.ReadData(Path.Combine(AppContext.BaseDirectory, "data"));
     }
 }
