@@ -127,11 +127,14 @@ public static partial class Scenes
         SocialButton(prefab, "Button/Purchase", "ShowPurchaseInfoLayer");
     }
 
-    // StageInfoLayer's friend ranking: its four rows (three friends, the player's own) and the backgrounds of the
-    // rows left empty, hidden until the layer shows them; a tap on a friend's row opens the friend's profile.
+    // StageInfoLayer: its three grade stars, hidden until a cleared stage's grade shows them; its friend ranking: its
+    // four rows (three friends, the player's own) and the backgrounds of the rows left empty, hidden until the layer
+    // shows them; a tap on a friend's row opens the friend's profile.
     static void StageInfoRanking(GameObject prefab)
     {
         Zenletia.World.StageInfoLayer layer = prefab.AddComponent<Zenletia.World.StageInfoLayer>();
+        layer.star = new GameObject[3];
+        for (int i = 0; i < 3; i++) (layer.star[i] = Child(prefab, "Star" + (i + 1))).SetActive(false);
         RankingRows(MadeAt(prefab, "rankingExist"), out layer.ranks, out layer.backGroundBg);
         for (int i = 0; i < 3; i++) SocialButton(prefab, "rankingExist/Rank" + (i + 1), "ShowRank" + (i + 1) + "Profile");
     }

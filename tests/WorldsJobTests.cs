@@ -37,6 +37,10 @@ public class WorldsJobTests : PlayerRun
         Assert.Equal(2, kept["questWorld"]["clearGrades"].Count);
         Assert.Equal(1070, (int)kept["user"]["totalCoin"]);
         Assert.Equal(0, kept["clearGrades"].Count);
+        // Its info closed, the cleared stage 2 opens again with the grade the server kept (2 stars).
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/StageInfoLayer/stageNum") == "2", 15f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/StageInfoLayer/Star2"));
+        Assert.Null(GameObject.Find("UI Root/Layers/StageInfoLayer/Star3"));
 
         // With an arrival reward on stage 3 (100 coins), the server gives it with the clear and the bear's arrival
         // shows it (StageArriveLayer), held back from the menu until its OK.

@@ -243,26 +243,61 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The stage info's friend ranking: the friends the server knows who have a score on the stage (their
-        /// stageScores), the best first, equal scores sharing a rank.
+        /// The stage info's friend ranking: the friends the server knows who have a score on the stage and the
+        /// player's best kept score on it (StageScores), the best first, equal scores sharing a rank.
         /// </summary>
         [Rule("/api/stage")]
         private bool StageFriendRanking(Dictionary<string, string> param, JsonData result)
         {
-            if (!result.ContainsKey("stageStatus") || !param.ContainsKey("stageNum") || !State.ContainsKey("friends"))
+            if (!result.ContainsKey("stageStatus") || !param.ContainsKey("stageNum"))
             {
                 return false;
             }
+            string stage = param["stageNum"];
+            JsonData kept = State.ContainsKey("stageScores") ? State["stageScores"] : null;
+            result["stageStatus"]["friendRankings"] = StageRankings(StageScores(stage, kept != null && kept.ContainsKey(stage) ? (int)Number(kept[stage]) : 0));
+            return false;
+        }
+
+        /// <summary>
+        /// The scores on a stage of the friends who have one (their stageScores) and, beside them, the player's best
+        /// (mine; left out where it is 0 or no friend has a score).
+        /// </summary>
+        private List<KeyValuePair<string, int>> StageScores(string stage, int mine)
+        {
             List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
-            foreach (JsonData friend in State["friends"])
+            JsonData friends = State.ContainsKey("friends") ? State["friends"] : JsonMapper.ToObject("[]");
+            foreach (JsonData friend in friends)
             {
-                if (friend.ContainsKey("stageScores") && friend["stageScores"].ContainsKey(param["stageNum"]))
+                if (friend.ContainsKey("stageScores") && friend["stageScores"].ContainsKey(stage))
                 {
-                    scores.Add(new KeyValuePair<string, int>((string)friend["mid"], (int)Number(friend["stageScores"][param["stageNum"]])));
+                    scores.Add(new KeyValuePair<string, int>((string)friend["mid"], (int)Number(friend["stageScores"][stage])));
                 }
             }
-            result["stageStatus"]["friendRankings"] = Rankings(scores);
-            return false;
+            if (scores.Count > 0 && mine > 0)
+            {
+                scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], mine));
+            }
+            return scores;
+        }
+
+        /// <summary>
+        /// A stage's ranking as the stage info and a clear show it: the first three of the scores, and the player's
+        /// own as a fourth row where it is below them.
+        /// </summary>
+        private JsonData StageRankings(List<KeyValuePair<string, int>> scores)
+        {
+            JsonData all = Rankings(scores);
+            JsonData shown = new JsonData();
+            shown.SetJsonType(JsonType.Array);
+            for (int i = 0; i < all.Count; i++)
+            {
+                if (i < 3 || (bool)all[i]["mine"])
+                {
+                    shown.Add(all[i]);
+                }
+            }
+            return shown;
         }
 
         /// <summary>

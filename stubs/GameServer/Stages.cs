@@ -27,22 +27,7 @@ namespace GameServer
             bool cleared = Cleared(param);
             int stage = int.Parse(param["stageNum"]);
             int remain = cleared ? (int)RemainSeconds(param) : 0;
-            int grade = 0;
-            if (cleared && Data["stages"].ContainsKey(stage.ToString()))
-            {
-                JsonData timeGrade = Data["stages"][stage.ToString()]["playMap"]["timeGrade"];
-                for (int i = 0; i < timeGrade.Count; i++)
-                {
-                    if (remain >= (int)Number(timeGrade[i]))
-                    {
-                        grade++;
-                    }
-                }
-            }
-            if (cleared)
-            {
-                grade = Math.Max(1, grade);
-            }
+            int grade = cleared ? Grade(stage, remain) : 0;
             JsonData user = State["user"];
             JsonData gameResult = result["gameResult"];
             gameResult["score"] = IntParam(param, "clearedBlockPairCount") * ScorePerPair + IntParam(param, "fiveComboCount") * ScorePerFiveCombo + remain * ScorePerSecond;
@@ -68,6 +53,22 @@ namespace GameServer
             // The stages of the worlds beside the map count in their own state (Worlds.cs).
             SaveWorldStage(stage, grade, param, result);
             return grade > 0;
+        }
+
+        /// <summary>
+        /// A clear's grade: the stage's time grades that the seconds left still reach, one at least.
+        /// </summary>
+        private int Grade(int stage, int remain)
+        {
+            int grade = 0;
+            if (Data["stages"].ContainsKey(stage.ToString()))
+            {
+                foreach (JsonData timeGrade in Data["stages"][stage.ToString()]["playMap"]["timeGrade"])
+                {
+                    grade += remain >= (int)Number(timeGrade) ? 1 : 0;
+                }
+            }
+            return Math.Max(1, grade);
         }
 
         /// <summary>
@@ -371,23 +372,17 @@ namespace GameServer
             int before = kept.ContainsKey(stage) ? (int)Number(kept[stage]) : 0;
             int best = Math.Max(before, (int)Number(gameResult["score"]));
             kept[stage] = best;
-            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            List<KeyValuePair<string, int>> scores = StageScores(stage, best);
             int aboveBefore = 0, aboveNow = 0;
             JsonData friends = State.ContainsKey("friends") ? State["friends"] : JsonMapper.ToObject("[]");
-            foreach (JsonData friend in friends)
+            foreach (KeyValuePair<string, int> score in scores)
             {
-                if (friend.ContainsKey("stageScores") && friend["stageScores"].ContainsKey(stage))
-                {
-                    int score = (int)Number(friend["stageScores"][stage]);
-                    scores.Add(new KeyValuePair<string, int>((string)friend["mid"], score));
-                    aboveBefore += score >= before ? 1 : 0;
-                    aboveNow += score >= best ? 1 : 0;
-                }
+                aboveBefore += score.Key != (string)user["mid"] && score.Value >= before ? 1 : 0;
+                aboveNow += score.Key != (string)user["mid"] && score.Value >= best ? 1 : 0;
             }
             if (scores.Count > 0)
             {
-                scores.Add(new KeyValuePair<string, int>((string)user["mid"], best));
-                JsonData rankings = Rankings(scores);
+                JsonData rankings = StageRankings(scores);
                 gameResult["friendRankings"] = rankings;
                 gameResult["bestRanking"] = rankings[0];
             }

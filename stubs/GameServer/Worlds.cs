@@ -349,6 +349,32 @@ namespace GameServer
         }
 
         /// <summary>
+        /// The stage info of a stage of the worlds beside the map shows the grade kept for it: the quest world's and the
+        /// magic tower's kept grades, the grand prix's from its kept clear time (the seconds it left of the stage's
+        /// grand prix time); 0 for a stage not cleared.
+        /// </summary>
+        [Rule("/api/stage")]
+        private bool WorldStageGrade(Dictionary<string, string> param, JsonData result)
+        {
+            int stage = param.ContainsKey("stageNum") ? int.Parse(param["stageNum"]) : 0;
+            bool quest = stage > QuestStageBase && stage < QuestStageEnd;
+            bool grandPrix = stage > GrandPrixStageBase && stage <= GrandPrixStageBase + GrandPrixStages;
+            if (!result.ContainsKey("stageStatus") || !quest && !grandPrix && stage <= MagicTowerStageBase)
+            {
+                return false;
+            }
+            JsonData kept = quest ? State["questWorld"]["clearGrades"] : grandPrix ? State["grandPrix"]["clearRecords"] : State["magicTower"]["clearGrades"];
+            int num = stage - (quest ? QuestStageBase : grandPrix ? GrandPrixStageBase : MagicTowerStageBase);
+            if (num > kept.Count)
+            {
+                return false;
+            }
+            double grandPrixTime = grandPrix ? Number(Data["stages"][stage.ToString()]["playMap"]["grandPrixTime"]) : 0;
+            result["stageStatus"]["clearGrade"] = grandPrix ? Grade(stage, (int)(grandPrixTime - Number(kept[num - 1]["clearSeconds"]))) : (int)Number(kept[num - 1]);
+            return false;
+        }
+
+        /// <summary>
         /// A saved stage of the worlds beside the map (from Stages' save rule, with the grade it computed).
         /// A magic tower floor cleared for the first time is the next floor: its grade is kept and the floor
         /// after it opens; the clear of an area's last floor earns that area's rewards, the clear of the
