@@ -100,11 +100,11 @@ namespace GameServer
                 user[item] = (int)Number(user[item]) - 1;
                 changed = true;
             }
-            // The second and third time-overs offer more time where the stage's data allows them.
+            // The second and third time-overs offer more time on every stage with a time limit.
             JsonData stage = param.ContainsKey("stageNum") && Data["stages"].ContainsKey(param["stageNum"]) ? Data["stages"][param["stageNum"]] : null;
             foreach (string chance in new[] { "secondTimeExtendAvailable", "thirdTimeExtendAvailable" })
             {
-                result[chance] = stage != null && stage.ContainsKey(chance) && (bool)stage[chance];
+                result[chance] = stage != null && (int)Number(stage["playMap"]["time"]) > 0;
             }
             return changed;
         }
