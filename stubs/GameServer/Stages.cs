@@ -435,20 +435,21 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A stage cleared while the alphabet collection event is on (the /api/world reply's blockCollectionEvent
-        /// with remainSeconds left) gains a letter of the current step's word, drawn among those not gained yet;
-        /// the word complete gives the step's reward and the next step begins. The save answers the step with the
-        /// letter gained (gainBlock) and whether its reward was given (isRewardResult).
+        /// A game started while the alphabet collection event is on (the /api/world reply's blockCollectionEvent with
+        /// remainSeconds left, a step left) hides on its board a letter of the current step's word, drawn among those
+        /// not gained yet: the start answers the step with the letter to find (gainBlock), whose pair the game deals,
+        /// and the letter is kept (hiddenLetter) for the game's save.
         /// </summary>
-        [Rule("/api/game/save")]
-        private bool GainLetter(Dictionary<string, string> param, JsonData result)
+        [Rule("/api/game/start")]
+        private bool HideLetter(Dictionary<string, string> param, JsonData result)
         {
             JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
             JsonData progress = State["blockCollection"];
             int step = (int)progress["currentStep"];
-            if (!Cleared(param) || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            State["hiddenLetter"] = null;
+            if ((int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
             {
-                return false;
+                return true;
             }
             JsonData word = progress["userWords"][step]["blockList"];
             List<int> missing = new List<int>();
@@ -460,23 +461,58 @@ namespace GameServer
                 }
             }
             int index = missing[Draw(missing.Count)];
+            State["hiddenLetter"] = index;
+            result["userBlockCollection"] = LetterStep(collection, step, index, false);
+            return true;
+        }
+
+        /// <summary>
+        /// A stage cleared, its board's letter found (the hiddenLetter of its start), while the event is on gains that
+        /// letter of the current step's word; the word complete gives the step's reward and the next step begins. The
+        /// save answers the step with the letter gained (gainBlock) and whether its reward was given (isRewardResult).
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool GainLetter(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
+            JsonData progress = State["blockCollection"];
+            int step = (int)progress["currentStep"];
+            JsonData hidden = State.ContainsKey("hiddenLetter") ? State["hiddenLetter"] : null;
+            State["hiddenLetter"] = null;
+            if (hidden == null || !Cleared(param) || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            {
+                return hidden != null;
+            }
+            int index = (int)hidden;
+            JsonData word = progress["userWords"][step]["blockList"];
             word[index] = collection["words"][step]["blockList"][index];
-            bool complete = missing.Count == 1;
-            JsonData gained = Copy(progress);
+            bool complete = true;
+            foreach (JsonData letter in word)
+            {
+                complete &= !((string)letter).EndsWith("_NONE");
+            }
             if (complete)
             {
-                JsonData reward = collection["blockCollectionRewards"][step];
-                Give(reward);
+                Give(collection["blockCollectionRewards"][step]);
                 progress["receivedReward"][step] = true;
-                gained["receivedReward"][step] = true;
-                progress["currentStep"] = step + 1;
             }
-            gained["blockType"] = collection["blockType"];
-            gained["gainBlock"] = JsonMapper.ToObject("{\"index\":" + index + ",\"block\":\"" + word[index] + "\"}");
-            gained["blockCollectionRewards"] = Copy(collection["blockCollectionRewards"]);
-            gained["isRewardResult"] = complete;
-            result["gameResult"]["userBlockCollection"] = gained;
+            result["gameResult"]["userBlockCollection"] = LetterStep(collection, step, index, complete);
+            progress["currentStep"] = complete ? step + 1 : step;
             return true;
+        }
+
+        /// <summary>
+        /// The player's progress in a step as the game reads it: the letter to find or gained (gainBlock: its index in
+        /// the word and its block), the event's block type and rewards, whether the step's reward was given.
+        /// </summary>
+        private JsonData LetterStep(JsonData collection, int step, int index, bool rewarded)
+        {
+            JsonData answer = Copy(State["blockCollection"]);
+            answer["blockType"] = collection["blockType"];
+            answer["gainBlock"] = JsonMapper.ToObject("{\"index\":" + index + ",\"block\":\"" + collection["words"][step]["blockList"][index] + "\"}");
+            answer["blockCollectionRewards"] = Copy(collection["blockCollectionRewards"]);
+            answer["isRewardResult"] = rewarded;
+            return answer;
         }
 
         /// <summary>

@@ -227,6 +227,7 @@ namespace Zenletia.Game
             if (map.isBossStage) specials.Add(BOSS);
             if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NONE) specials.Add(TREASURE);
             if (SharedData.instance.medalPointEvent != null) specials.Add(MEDAL);
+            if (SharedData.instance.userBlockCollection != null && SharedData.instance.userBlockCollection.gainBlock != null && map.IsFirstPhase()) specials.Add(ALPHABET);
             StagePhase phase = map.GetPlayMap().phases[map.currentPhase];
             for (int i = 0; i < phase.goldbarBlocks / 2; i++) specials.Add(GOLDBAR);
             if (petInfo != null && petInfo.petSkills != null)

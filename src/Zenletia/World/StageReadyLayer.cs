@@ -141,6 +141,7 @@ namespace Zenletia.World
 					SharedData.instance.gameStart_AutoHintItemEquipped = autoHint;
 					SharedData.instance.gameStart_BlinkingSpeedEquipped = blinkingSpeed;
 					SharedData.instance.missionRankingMissions = result.missionRankingMissions;
+					SharedData.instance.userBlockCollection = result.userBlockCollection;
 					// What the board offers to buy during play and when the time runs out.
 					SharedData.instance.inplayProducts = result.inplayProducts;
 					SharedData.instance.timeExtendProducts = result.timeExtendProducts;
