@@ -27,22 +27,7 @@ namespace GameServer
             bool cleared = Cleared(param);
             int stage = int.Parse(param["stageNum"]);
             int remain = cleared ? (int)RemainSeconds(param) : 0;
-            int grade = 0;
-            if (cleared && Data["stages"].ContainsKey(stage.ToString()))
-            {
-                JsonData timeGrade = Data["stages"][stage.ToString()]["playMap"]["timeGrade"];
-                for (int i = 0; i < timeGrade.Count; i++)
-                {
-                    if (remain >= (int)Number(timeGrade[i]))
-                    {
-                        grade++;
-                    }
-                }
-            }
-            if (cleared)
-            {
-                grade = Math.Max(1, grade);
-            }
+            int grade = cleared ? Grade(stage, remain) : 0;
             JsonData user = State["user"];
             JsonData gameResult = result["gameResult"];
             gameResult["score"] = IntParam(param, "clearedBlockPairCount") * ScorePerPair + IntParam(param, "fiveComboCount") * ScorePerFiveCombo + remain * ScorePerSecond;
@@ -68,6 +53,22 @@ namespace GameServer
             // The stages of the worlds beside the map count in their own state (Worlds.cs).
             SaveWorldStage(stage, grade, param, result);
             return grade > 0;
+        }
+
+        /// <summary>
+        /// A clear's grade: the stage's time grades that the seconds left still reach, one at least.
+        /// </summary>
+        private int Grade(int stage, int remain)
+        {
+            int grade = 0;
+            if (Data["stages"].ContainsKey(stage.ToString()))
+            {
+                foreach (JsonData timeGrade in Data["stages"][stage.ToString()]["playMap"]["timeGrade"])
+                {
+                    grade += remain >= (int)Number(timeGrade) ? 1 : 0;
+                }
+            }
+            return Math.Max(1, grade);
         }
 
         /// <summary>
@@ -99,11 +100,11 @@ namespace GameServer
                 user[item] = (int)Number(user[item]) - 1;
                 changed = true;
             }
-            // The second and third time-overs offer more time where the stage's data allows them.
+            // The second and third time-overs offer more time on every stage with a time limit.
             JsonData stage = param.ContainsKey("stageNum") && Data["stages"].ContainsKey(param["stageNum"]) ? Data["stages"][param["stageNum"]] : null;
             foreach (string chance in new[] { "secondTimeExtendAvailable", "thirdTimeExtendAvailable" })
             {
-                result[chance] = stage != null && stage.ContainsKey(chance) && (bool)stage[chance];
+                result[chance] = stage != null && (int)Number(stage["playMap"]["time"]) > 0;
             }
             return changed;
         }
@@ -371,23 +372,17 @@ namespace GameServer
             int before = kept.ContainsKey(stage) ? (int)Number(kept[stage]) : 0;
             int best = Math.Max(before, (int)Number(gameResult["score"]));
             kept[stage] = best;
-            List<KeyValuePair<string, int>> scores = new List<KeyValuePair<string, int>>();
+            List<KeyValuePair<string, int>> scores = StageScores(stage, best);
             int aboveBefore = 0, aboveNow = 0;
             JsonData friends = State.ContainsKey("friends") ? State["friends"] : JsonMapper.ToObject("[]");
-            foreach (JsonData friend in friends)
+            foreach (KeyValuePair<string, int> score in scores)
             {
-                if (friend.ContainsKey("stageScores") && friend["stageScores"].ContainsKey(stage))
-                {
-                    int score = (int)Number(friend["stageScores"][stage]);
-                    scores.Add(new KeyValuePair<string, int>((string)friend["mid"], score));
-                    aboveBefore += score >= before ? 1 : 0;
-                    aboveNow += score >= best ? 1 : 0;
-                }
+                aboveBefore += score.Key != (string)user["mid"] && score.Value >= before ? 1 : 0;
+                aboveNow += score.Key != (string)user["mid"] && score.Value >= best ? 1 : 0;
             }
             if (scores.Count > 0)
             {
-                scores.Add(new KeyValuePair<string, int>((string)user["mid"], best));
-                JsonData rankings = Rankings(scores);
+                JsonData rankings = StageRankings(scores);
                 gameResult["friendRankings"] = rankings;
                 gameResult["bestRanking"] = rankings[0];
             }
@@ -440,20 +435,21 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A stage cleared while the alphabet collection event is on (the /api/world reply's blockCollectionEvent
-        /// with remainSeconds left) gains a letter of the current step's word, drawn among those not gained yet;
-        /// the word complete gives the step's reward and the next step begins. The save answers the step with the
-        /// letter gained (gainBlock) and whether its reward was given (isRewardResult).
+        /// A game started while the alphabet collection event is on (the /api/world reply's blockCollectionEvent with
+        /// remainSeconds left, a step left) hides on its board a letter of the current step's word, drawn among those
+        /// not gained yet: the start answers the step with the letter to find (gainBlock), whose pair the game deals,
+        /// and the letter is kept (hiddenLetter) for the game's save.
         /// </summary>
-        [Rule("/api/game/save")]
-        private bool GainLetter(Dictionary<string, string> param, JsonData result)
+        [Rule("/api/game/start")]
+        private bool HideLetter(Dictionary<string, string> param, JsonData result)
         {
             JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
             JsonData progress = State["blockCollection"];
             int step = (int)progress["currentStep"];
-            if (!Cleared(param) || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            State["hiddenLetter"] = null;
+            if ((int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
             {
-                return false;
+                return true;
             }
             JsonData word = progress["userWords"][step]["blockList"];
             List<int> missing = new List<int>();
@@ -465,23 +461,58 @@ namespace GameServer
                 }
             }
             int index = missing[Draw(missing.Count)];
+            State["hiddenLetter"] = index;
+            result["userBlockCollection"] = LetterStep(collection, step, index, false);
+            return true;
+        }
+
+        /// <summary>
+        /// A stage cleared, its board's letter found (the hiddenLetter of its start), while the event is on gains that
+        /// letter of the current step's word; the word complete gives the step's reward and the next step begins. The
+        /// save answers the step with the letter gained (gainBlock) and whether its reward was given (isRewardResult).
+        /// </summary>
+        [Rule("/api/game/save")]
+        private bool GainLetter(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
+            JsonData progress = State["blockCollection"];
+            int step = (int)progress["currentStep"];
+            JsonData hidden = State.ContainsKey("hiddenLetter") ? State["hiddenLetter"] : null;
+            State["hiddenLetter"] = null;
+            if (hidden == null || !Cleared(param) || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            {
+                return hidden != null;
+            }
+            int index = (int)hidden;
+            JsonData word = progress["userWords"][step]["blockList"];
             word[index] = collection["words"][step]["blockList"][index];
-            bool complete = missing.Count == 1;
-            JsonData gained = Copy(progress);
+            bool complete = true;
+            foreach (JsonData letter in word)
+            {
+                complete &= !((string)letter).EndsWith("_NONE");
+            }
             if (complete)
             {
-                JsonData reward = collection["blockCollectionRewards"][step];
-                Give(reward);
+                Give(collection["blockCollectionRewards"][step]);
                 progress["receivedReward"][step] = true;
-                gained["receivedReward"][step] = true;
-                progress["currentStep"] = step + 1;
             }
-            gained["blockType"] = collection["blockType"];
-            gained["gainBlock"] = JsonMapper.ToObject("{\"index\":" + index + ",\"block\":\"" + word[index] + "\"}");
-            gained["blockCollectionRewards"] = Copy(collection["blockCollectionRewards"]);
-            gained["isRewardResult"] = complete;
-            result["gameResult"]["userBlockCollection"] = gained;
+            result["gameResult"]["userBlockCollection"] = LetterStep(collection, step, index, complete);
+            progress["currentStep"] = complete ? step + 1 : step;
             return true;
+        }
+
+        /// <summary>
+        /// The player's progress in a step as the game reads it: the letter to find or gained (gainBlock: its index in
+        /// the word and its block), the event's block type and rewards, whether the step's reward was given.
+        /// </summary>
+        private JsonData LetterStep(JsonData collection, int step, int index, bool rewarded)
+        {
+            JsonData answer = Copy(State["blockCollection"]);
+            answer["blockType"] = collection["blockType"];
+            answer["gainBlock"] = JsonMapper.ToObject("{\"index\":" + index + ",\"block\":\"" + collection["words"][step]["blockList"][index] + "\"}");
+            answer["blockCollectionRewards"] = Copy(collection["blockCollectionRewards"]);
+            answer["isRewardResult"] = rewarded;
+            return answer;
         }
 
         /// <summary>
