@@ -116,6 +116,9 @@ public class PlayerJobTests : PlayerRun
         // and opens stage 2; the World shows that grade.
         JsonData player = Kept();
         Assert.Equal(new[] { 2, 2 }, new[] { (int)player["clearGrades"][0], (int)player["user"]["activeStage"] });
+        // The hint, shuffle and hammer used in play are taken off the user's 3 each, as the World holds them.
+        Zenletia.Model.User user = LocalInfo.instance.User;
+        Assert.Equal(new[] { 2, 2, 2 }, new[] { user.hintItem, user.shuffleItem, user.hammerItem });
         Assert.True(Player.RunUntil(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<Zenletia.World.StageGate>(),
             g => g.stageNum == 1 && g.grades != null && g.grades.activeSelf && g.grades.transform.GetChild(0).gameObject.activeSelf), 5f));
     }

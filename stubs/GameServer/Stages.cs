@@ -180,6 +180,44 @@ namespace GameServer
             throw new Refusal(922, "no such product");
         }
 
+        // The user member that each item code of the used items (GameManager.UseItem's codes) counts in.
+        private static readonly Dictionary<string, string> UsedItemMembers = new Dictionary<string, string>
+        {
+            { "HINT", "hintItem" }, { "SHUFFLE", "shuffleItem" }, { "HAMMER", "hammerItem" },
+            { "BLIND", "blindItem" }, { "PLUS_BLOCK", "plusBlockItemCount" }, { "MISSILE", "missileItem" }
+        };
+
+        /// <summary>
+        /// The items used in a stage, sent as their codes each followed by a comma: with the saved result
+        /// (usedItemsStr), or, for a stage left without a save, with the next of these calls (unattendedItemsStr).
+        /// Each code takes one of the user's items.
+        /// </summary>
+        [Rule("/api/game/save")]
+        [Rule("/api/stage")]
+        [Rule("/api/mission/daily")]
+        [Rule("/api/mission/ranking")]
+        [Rule("/api/match/ranking/friends")]
+        private bool TakeUsedItems(Dictionary<string, string> param, JsonData result)
+        {
+            string used;
+            if (!param.TryGetValue("usedItemsStr", out used) && !param.TryGetValue("unattendedItemsStr", out used))
+            {
+                return false;
+            }
+            JsonData user = State["user"];
+            bool changed = false;
+            foreach (string code in used.Split(',', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string member;
+                if (UsedItemMembers.TryGetValue(code, out member) && user.ContainsKey(member) && (int)Number(user[member]) > 0)
+                {
+                    user[member] = (int)Number(user[member]) - 1;
+                    changed = true;
+                }
+            }
+            return changed;
+        }
+
         /// <summary>
         /// The normal episode that the World names, complete once the user has cleared its last stage;
         /// the stage of it the user plays next is the active stage while that lies in the episode.
@@ -485,14 +523,17 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The special episode that the World names (none in the default data): the special quest episode is
-        /// complete once the quest world's stages are all cleared; isSpecialEpisodeReward once its reward was given.
+        /// The special episode that the World names (none in the default data), while it runs (from its begin to its
+        /// end, in milliseconds since 1970): the special quest episode is complete once the quest world's stages are
+        /// all cleared; isSpecialEpisodeReward once its reward was given.
         /// </summary>
         [Rule("/api/episode/special")]
         private bool EpisodeSpecial(Dictionary<string, string> param, JsonData result)
         {
             JsonData world = Data["calls"]["/api/world"]["reply"];
-            bool running = world.ContainsKey("specialEpisode");
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            bool running = world.ContainsKey("specialEpisode") && world["specialEpisode"] != null
+                && Number(world["specialEpisode"]["begin"]) <= now && now < Number(world["specialEpisode"]["end"]);
             result["specialEpisode"] = running ? Copy(world["specialEpisode"]) : null;
             result["isSpecialEpisodeComplete"] = running && State["questWorld"]["clearGrades"].Count >= (int)Number(State["questWorld"]["stageCount"]);
             result["isSpecialEpisodeReward"] = State.ContainsKey("specialEpisodeRewarded");
@@ -552,7 +593,7 @@ namespace GameServer
         private void GateOpenEventReward(int world, JsonData result)
         {
             JsonData gate = Data["gates"].ContainsKey(world.ToString()) ? Data["gates"][world.ToString()] : null;
-            if (!Data["calls"]["/api/world"]["reply"].ContainsKey("gateOpenEvent") || gate == null || !gate.ContainsKey("eventRewards"))
+            if (!GateOpenEventRuns() || gate == null || !gate.ContainsKey("eventRewards"))
             {
                 return;
             }
@@ -563,6 +604,15 @@ namespace GameServer
             reward["gateCount"] = Mids("eventGates").Count;
             reward["rewards"] = gate["eventRewards"];
             result["gateOpenEventReward"] = reward;
+        }
+
+        /// <summary>
+        /// Whether the gate open event runs: the World's reply holds it with remainSeconds left.
+        /// </summary>
+        private bool GateOpenEventRuns()
+        {
+            JsonData world = Data["calls"]["/api/world"]["reply"];
+            return world.ContainsKey("gateOpenEvent") && world["gateOpenEvent"] != null && (int)Number(world["gateOpenEvent"]["remainSeconds"]) > 0;
         }
 
         /// <summary>
@@ -588,7 +638,7 @@ namespace GameServer
         [Rule("/api/world")]
         private bool GateOpenRewardMap(Dictionary<string, string> param, JsonData result)
         {
-            if (result.ContainsKey("gateOpenEvent"))
+            if (GateOpenEventRuns())
             {
                 result["gateOpenRewardMap"] = EventGateRewards((int)Number(State["user"]["activeWorld"]));
             }
