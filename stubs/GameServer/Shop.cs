@@ -521,9 +521,9 @@ namespace GameServer
 
         /// <summary>
         /// The on-time events (data "ontimeEvents", by their member of the /api/world reply: ontimeEvent, ontimeEvent2,
-        /// ontimeEvent4): the first world call while one runs gives its reward, once (player.ontimeEventsTaken), and
-        /// answers the event, whose popup shows it: the event's goods, or of ontimeEvent4 one of them drawn
-        /// (ontimeEvent4Reward).
+        /// ontimeEvent4): the first world call while one runs (remainSeconds left) gives its reward, once
+        /// (player.ontimeEventsTaken), and answers the event, whose popup shows it: the event's goods, or of
+        /// ontimeEvent4 one of them drawn (ontimeEvent4Reward).
         /// </summary>
         [Rule("/api/world")]
         private bool OnTimeEvents(Dictionary<string, string> param, JsonData result)
@@ -535,7 +535,7 @@ namespace GameServer
             bool changed = false;
             foreach (string name in Data["ontimeEvents"].Keys)
             {
-                if (Holds(Mids("ontimeEventsTaken"), name))
+                if (Holds(Mids("ontimeEventsTaken"), name) || (int)Number(Data["ontimeEvents"][name]["remainSeconds"]) <= 0)
                 {
                     continue;
                 }
