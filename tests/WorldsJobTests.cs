@@ -170,12 +170,12 @@ public class WorldsJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_open"));
 
         // The server kept floor 3's grade (2: 39 seconds left of 40, 30, 20) and gave the clear's 20 coins and
-        // the area's 100 coins and hint.
+        // the area's 100 coins and hint (to the 2 left of 3 after the hint used).
         JsonData kept = Kept();
         Assert.Equal(3, kept["magicTower"]["clearGrades"].Count);
         Assert.Equal(2, (int)kept["magicTower"]["clearGrades"][2]);
         Assert.Equal(1120, (int)kept["user"]["totalCoin"]);
-        Assert.Equal(4, (int)kept["user"]["hintItem"]);
+        Assert.Equal(3, (int)kept["user"]["hintItem"]);
         // The map's own stages are not touched.
         Assert.Equal(0, kept["clearGrades"].Count);
     }
