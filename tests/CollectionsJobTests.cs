@@ -14,7 +14,11 @@ public class CollectionsJobTests : PlayerRun
     [Fact]
     public void SpiritGivesItsPresentIsFedChangedAndLaidOnAnotherGround()
     {
-        Start("spirit.txt");
+        // A user with 400 diamonds, enough for the ground on sale (300).
+        JsonData user = TestServerData.Read()["player"]["user"];
+        user["freeDiamond"] = 400;
+        user["totalDiamond"] = 400;
+        Start("spirit.txt", "player|user", user);
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
         // The menu's spirit button: the waiting present's 50 coins.
@@ -40,6 +44,11 @@ public class CollectionsJobTests : PlayerRun
         kept = Kept();
         Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpirits"][0]["isActive"], (bool)kept["userSpirits"][1]["isActive"] });
         Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpiritBackgrounds"][0]["isActive"], (bool)kept["userSpiritBackgrounds"][1]["isActive"] });
+        // Sorted by new, the ground on sale (sg_2) bought: the player's, listed first as owned.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 74f, 5f));
+        kept = Kept();
+        Assert.Equal(new[] { "sg_2", "100" }, new[] { (string)kept["userSpiritBackgrounds"][2]["id"], kept["user"]["totalDiamond"].ToString() });
+        Assert.NotNull(GameObject.Find("UI Root/Layers/SpiritGroundLayer/Contents/SpiritList/Scroll/Grid/SpiritGroundListItem/Change"));
     }
 
     [Fact]

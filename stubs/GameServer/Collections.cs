@@ -121,13 +121,34 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The grounds the player owns, beside the ground products the data offers.
+        /// The grounds the player owns, beside the ground products (productsMap's SPIRIT_GROUND, which /api/purchase sells).
         /// </summary>
         [Rule("/api/spirit/ground")]
         private bool SpiritGrounds(Dictionary<string, string> param, JsonData result)
         {
             result["userSpiritBackgrounds"] = Copy(State["userSpiritBackgrounds"]);
+            result["products"] = Copy(State["productsMap"]["SPIRIT_GROUND"]);
             return false;
+        }
+
+        /// <summary>
+        /// A bought ground (goods type 55) is the player's, not laid; the purchase result names it by its targetId.
+        /// </summary>
+        [Rule("/api/purchase")]
+        private bool SpiritGroundPurchase(Dictionary<string, string> param, JsonData result)
+        {
+            if (!result.ContainsKey("product") || (int)result["product"]["goodsType"] != 55)
+            {
+                return false;
+            }
+            JsonData ground = new JsonData();
+            ground["mid"] = (string)State["user"]["mid"];
+            ground["productId"] = (string)result["product"]["productId"];
+            ground["id"] = (string)result["product"]["targetId"];
+            ground["isActive"] = false;
+            State["userSpiritBackgrounds"].Add(ground);
+            result["purchaseResults"][0]["targetId"] = (string)ground["id"];
+            return true;
         }
 
         /// <summary>
