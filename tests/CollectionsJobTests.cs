@@ -130,6 +130,9 @@ public class CollectionsJobTests : PlayerRun
         // The scroll lists the book three a row; its second is tr_2.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureScrollLayer/Background/List/Panel/Grid/item_3") != null, 6f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "2/4", 6f));
+        // Not owned: no level, none of the piece that unlocks it.
+        Assert.Equal("0/1", Label("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Count"));
+        Assert.Null(GameObject.Find("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Level"));
         // The inventory holds the player's two treasures.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureInventoryLayer/Body/ScrollView/Grid/2/Piece") == "1/6", 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureTutorialLayer"));

@@ -93,9 +93,9 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void LuckyDrawsTakeTheirPriceAndGiveTheDrawnPrizes()
     {
-        // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_1) instead.
+        // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_2, not owned yet) instead.
         JsonData slotGoods = TestServerData.Read()["player"]["medalSlot"]["medalPointGoods"];
-        slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_1\", \"receive\": false}");
+        slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_2\", \"receive\": false}");
         StartWith("luckydraw.txt", ("calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}")),
             ("player|medalSlot|medalPointGoods", slotGoods));
 
@@ -104,10 +104,11 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MedalSlotLayer/Result") != null, 10f));
         Assert.Equal("item_3", GameObject.Find("UI Root/Layers/MedalSlotLayer/Result/Item/Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal(4, (int)User()["hammerItem"]);
-        // The second's: a piece of the treasure (its third of the four of level 1), shown by the TreasureResultLayer; its OK closes it.
+        // The second's: the treasure's first piece unlocks it at the level the server keeps (none of level 1's four pieces),
+        // shown by the TreasureResultLayer; its OK closes it.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureResultLayer") != null, 10f));
-        Assert.Equal("3/4", Label("UI Root/Layers/TreasureResultLayer/Body/Gauge/Count"));
-        Assert.Equal(3, (int)User()["ownTreasures"][0]["piece"]);
+        Assert.Equal(new[] { "0/4", "Lv.1" }, new[] { Label("UI Root/Layers/TreasureResultLayer/Body/Gauge/Count"), Label("UI Root/Layers/TreasureResultLayer/Body/Level") });
+        Assert.Equal(1, (int)User()["ownTreasures"][2]["level"]);
         // Two spins took 20 medals; the third is refused by the game's check (5 left).
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureResultLayer"));

@@ -21,8 +21,10 @@ namespace Zenletia.World
 				UserTreasure mine = TreasureInspector.instance.GetMyTreasure(value);
 				int level = mine != null ? mine.level : 0;
 				int piece = mine != null ? mine.piece : 0;
-				int need = mine != null ? mine.piece + mine.nextRemainPiece : 0;
+				// A treasure not owned yet shows no level, and none of the one piece that unlocks it.
+				int need = mine != null ? mine.piece + mine.nextRemainPiece : 1;
 
+				transform.Find("Level").gameObject.SetActive(mine != null);
 				transform.Find("Level").GetComponent<UILabel>().text = "Lv." + level;
 				transform.Find("Count").GetComponent<UILabel>().text = need > 0 ? piece + "/" + need : "MAX";
 				transform.Find("Bar").GetComponent<UIProgressBar>().value = need > 0 ? (float)piece / need : 1f;

@@ -41,7 +41,7 @@ namespace Zenletia.World
 			pieceBar.value = need > 0 ? (float)result.piece / need : 1f;
 
 			levelUp.SetActive(result.levelUpgrade);
-			levelLabel.text = "Lv." + (result.levelUpgrade ? result.nextLevel : result.level);
+			levelLabel.text = "Lv." + result.level;
 
 			bool hasReward = result.openTreasureBox && result.rewardGood != null;
 			rewardObject.SetActive(hasReward);
