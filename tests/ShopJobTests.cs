@@ -71,6 +71,9 @@ public class ShopJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Layers/SpecialShopDetailLayer/Body/Rewards/3"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/SpecialList/SP_PACKAGE_A") != null, 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/SpecialShopDetailLayer"));
+        // Bought for 5 diamonds, the package gives those goods: 2000 coins, 3 hint and 3 shuffle items.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer") == null, 10f));
+        Assert.Equal(new[] { 2900, 4, 11, 6 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"], (int)User()["shuffleItem"] });
     }
 
     [Fact]

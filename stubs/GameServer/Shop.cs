@@ -333,6 +333,32 @@ namespace GameServer
         }
 
         /// <summary>
+        /// A special package bought in the special shop gives the goods of its sale's specialPackageGoods (each of its
+        /// rewards lists), answered as the purchase results.
+        /// </summary>
+        [Rule("/api/purchase/limited")]
+        private bool SpecialPackage(Dictionary<string, string> param, JsonData result)
+        {
+            JsonData sale = result.ContainsKey("product") ? SaleOf(State["specialShop"], result["product"]) : null;
+            if (sale == null || !sale.ContainsKey("specialPackageGoods"))
+            {
+                return false;
+            }
+            JsonData given = new JsonData();
+            given.SetJsonType(JsonType.Array);
+            foreach (string list in sale["specialPackageGoods"].Keys)
+            {
+                GiveAll(sale["specialPackageGoods"][list]);
+                foreach (JsonData goods in sale["specialPackageGoods"][list])
+                {
+                    given.Add(Copy(goods));
+                }
+            }
+            result["purchaseResults"] = given;
+            return true;
+        }
+
+        /// <summary>
         /// The world reply's limited sales carry the buys counted of the special shop's sales of their products.
         /// </summary>
         [Rule("/api/world")]
