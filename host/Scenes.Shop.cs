@@ -199,10 +199,12 @@ public static partial class Scenes
     }
 
     // The missions: the daily and weekly tabs, the two lists (plain scroll views with their grids: the layer fills
-    // a list once, while it holds no row) and the row template, whose reward button calls the row's GetReward.
+    // a list once, while it holds no row), the row template, whose reward button calls the row's GetReward, and the
+    // all-clear's result, whose touch hides it.
     static void DailyMissionLayerPrefab(GameObject prefab)
     {
         ButtonTo(Child(prefab, "Close"), prefab, "Close");
+        ButtonTo(Child(prefab, "AllClearResultRewardLayer"), prefab, "HideAllClearRewardItemLayer");
         GameObject tab = Child(prefab, "Tab");
         ButtonTo(Child(tab, "Daily"), prefab, "ShowDailyMission");
         ButtonTo(Child(tab, "Weekly"), prefab, "ShowWeeklyMission");

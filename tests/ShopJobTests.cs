@@ -145,22 +145,25 @@ public class ShopJobTests : PlayerRun
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem") != null, 20f));
         Assert.Equal("3 / [FFF900]3[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem/Progressbar/ProgressText"));
-        Assert.True(Player.RunUntil(() => Player.Elapsed >= 26f, 10f));
+        // Every daily mission done (the second's reward taken before): the all-clear waits, claimed after the first's.
+        Assert.Equal("2 / [FFF900]2[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/AllClear/AllClearProgressbar/ProgressText"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/AllClearResultRewardLayer") != null, 6f));
+        Assert.Equal("item_2", GameObject.Find("UI Root/Layers/DailyMissionLayer/AllClearResultRewardLayer/Body/Item").GetComponent<UISprite>().spriteName);
+        Assert.False((bool)Kept()["dailyMissions"][2]["rewardExists"]);
+        // The weekly tab's first mission and its all-clear the same way.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 29f, 10f));
         JsonData player = Kept();
-        Assert.Equal(1150, (int)player["user"]["totalCoin"]);
-        // The daily mission taken counts towards the all-clear one.
-        Assert.False((bool)player["dailyMissions"][1]["rewardExists"]);
-        Assert.Equal(1, (int)player["dailyMissions"][0]["progress"]);
-        Assert.False((bool)player["weeklyMissions"][1]["rewardExists"]);
+        Assert.Equal(new[] { 1150, 23 }, new[] { (int)player["user"]["totalCoin"], (int)player["user"]["totalDiamond"] });
+        Assert.False((bool)player["weeklyMissions"][0]["rewardExists"]);
         Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
         // 120 points: three players of the board have more.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Ranking/Text") == "4", 10f));
         Assert.Equal("120", Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Point/Text"));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 35f, 8f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 38f, 8f));
         Assert.Equal(1, PlayerPrefs.GetInt("ShowedMissionRankingTutorial", 0));
         // Opened again: the terms agreed are kept on the server and not asked again.
         Assert.True((bool)User()["missionRankingTermsAgreed"]);
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingLayer") != null && Player.Elapsed > 38f, 6f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingLayer") != null && Player.Elapsed > 41f, 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/PopupLayer"));
     }
 

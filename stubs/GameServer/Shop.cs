@@ -7,22 +7,22 @@ namespace GameServer
     public partial class ApiServer
     {
         /// <summary>
-        /// The daily and weekly missions the player holds, with their progress; a tab is marked new
-        /// while a reward of its list waits.
+        /// The daily and weekly missions the player holds, with their progress (the all-clear missions' counted
+        /// first); a tab is marked new while a reward of its list waits.
         /// </summary>
         [Rule("/api/mission/daily")]
         private bool Missions(Dictionary<string, string> param, JsonData result)
         {
+            bool changed = CountAllClear(State["dailyMissions"], "dailyMissionType", 1) | CountAllClear(State["weeklyMissions"], "weeklyMissionType", 0);
             result["dailyMissions"] = State["dailyMissions"];
             result["weeklyMissions"] = State["weeklyMissions"];
             result["hasNewDailyMissionReward"] = RewardWaits(State["dailyMissions"]);
             result["hasNewWeeklyMissionReward"] = RewardWaits(State["weeklyMissions"]);
-            return false;
+            return changed;
         }
 
         /// <summary>
-        /// Gives the reward of the daily mission of dailyMissionType; each regular mission received counts
-        /// towards the all-clear mission (type 1), whose reward then waits once all are received.
+        /// Gives the reward of the daily mission of dailyMissionType (the all-clear mission is type 1).
         /// </summary>
         [Rule("/api/mission/daily/reward")]
         private bool DailyMissionReward(Dictionary<string, string> param, JsonData result)
@@ -34,7 +34,6 @@ namespace GameServer
             }
             JsonData mission = Mission(State["dailyMissions"], "dailyMissionType", param);
             Change(mission["rewardGoodsType"].ToString(), (int)mission["rewardAmount"]);
-            CountTowardsAllClear(State["dailyMissions"], "dailyMissionType", 1, mission);
             return true;
         }
 
@@ -47,7 +46,6 @@ namespace GameServer
         {
             JsonData mission = Mission(State["weeklyMissions"], "weeklyMissionType", param);
             Change(mission["rewardGoods"]["goodsType"].ToString(), (int)mission["rewardGoods"]["amount"]);
-            CountTowardsAllClear(State["weeklyMissions"], "weeklyMissionType", 0, mission);
             return true;
         }
 
@@ -77,21 +75,32 @@ namespace GameServer
             return mission;
         }
 
-        private static void CountTowardsAllClear(JsonData missions, string key, int allClearType, JsonData received)
+        /// <summary>
+        /// The all-clear mission (of allClearType) counts the regular missions that reached their maxProgress; its reward
+        /// waits once its own maxProgress is counted. One reached already (received or waiting) stays; true if counted.
+        /// </summary>
+        private static bool CountAllClear(JsonData missions, string key, int allClearType)
         {
-            if ((int)received[key] == allClearType)
-            {
-                return;
-            }
+            JsonData allClear = null;
+            int reached = 0;
             for (int i = 0; i < missions.Count; i++)
             {
-                JsonData allClear = missions[i];
-                if ((int)allClear[key] == allClearType && (int)allClear["progress"] < (int)allClear["maxProgress"])
+                if ((int)missions[i][key] == allClearType)
                 {
-                    allClear["progress"] = (int)allClear["progress"] + 1;
-                    allClear["rewardExists"] = (int)allClear["progress"] >= (int)allClear["maxProgress"];
+                    allClear = missions[i];
+                }
+                else if ((int)missions[i]["progress"] >= (int)missions[i]["maxProgress"])
+                {
+                    reached++;
                 }
             }
+            if (allClear == null || (int)allClear["progress"] >= (int)allClear["maxProgress"])
+            {
+                return false;
+            }
+            allClear["progress"] = reached;
+            allClear["rewardExists"] = reached >= (int)allClear["maxProgress"];
+            return true;
         }
 
         /// <summary>
