@@ -234,7 +234,7 @@ namespace GameServer
         /// <summary>
         /// Opens the gate of the user's active world: with three of its
         /// keys (taken), a world open coupon, the product's price, or free from the gate tutorial (NONE).
-        /// The user goes on to the next world and its first stage.
+        /// The user goes on to the next world and its first stage. The review event is offered to a user who has not reviewed.
         /// </summary>
         [Rule("/api/gate/open")]
         private bool GateOpen(Dictionary<string, string> param, JsonData result)
@@ -284,6 +284,10 @@ namespace GameServer
                 Change((string)Data["prices"][product["purchaseMethod"].ToString()], -price);
             }
             GateOpenEventReward(world, result);
+            if (user.ContainsKey("reviewed") && (bool)user["reviewed"])
+            {
+                result["marketReviewEvent"] = null;
+            }
             user["activeWorld"] = world + 1;
             user["activeStage"] = Math.Max((int)Number(user["activeStage"]), (int)Number(user["maxClearedStage"]) + 1);
             return true;
