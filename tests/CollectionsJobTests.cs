@@ -14,7 +14,11 @@ public class CollectionsJobTests : PlayerRun
     [Fact]
     public void SpiritGivesItsPresentIsFedChangedAndLaidOnAnotherGround()
     {
-        Start("spirit.txt");
+        // A user with 400 diamonds, enough for the ground on sale (300).
+        JsonData user = TestServerData.Read()["player"]["user"];
+        user["freeDiamond"] = 400;
+        user["totalDiamond"] = 400;
+        Start("spirit.txt", "player|user", user);
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
         // The menu's spirit button: the waiting present's 50 coins.
@@ -40,6 +44,11 @@ public class CollectionsJobTests : PlayerRun
         kept = Kept();
         Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpirits"][0]["isActive"], (bool)kept["userSpirits"][1]["isActive"] });
         Assert.Equal(new[] { false, true }, new[] { (bool)kept["userSpiritBackgrounds"][0]["isActive"], (bool)kept["userSpiritBackgrounds"][1]["isActive"] });
+        // Sorted by new, the ground on sale (sg_2) bought: the player's, listed first as owned.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 74f, 5f));
+        kept = Kept();
+        Assert.Equal(new[] { "sg_2", "100" }, new[] { (string)kept["userSpiritBackgrounds"][2]["id"], kept["user"]["totalDiamond"].ToString() });
+        Assert.NotNull(GameObject.Find("UI Root/Layers/SpiritGroundLayer/Contents/SpiritList/Scroll/Grid/SpiritGroundListItem/Change"));
     }
 
     [Fact]
@@ -121,6 +130,9 @@ public class CollectionsJobTests : PlayerRun
         // The scroll lists the book three a row; its second is tr_2.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureScrollLayer/Background/List/Panel/Grid/item_3") != null, 6f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureMainLayer/InfoPanel/LabelPage") == "2/4", 6f));
+        // Not owned: no level, none of the piece that unlocks it.
+        Assert.Equal("0/1", Label("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Count"));
+        Assert.Null(GameObject.Find("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Level"));
         // The inventory holds the player's two treasures.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureInventoryLayer/Body/ScrollView/Grid/2/Piece") == "1/6", 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureTutorialLayer"));

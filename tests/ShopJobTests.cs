@@ -71,6 +71,9 @@ public class ShopJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Layers/SpecialShopDetailLayer/Body/Rewards/3"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/SpecialList/SP_PACKAGE_A") != null, 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/SpecialShopDetailLayer"));
+        // Bought for 5 diamonds, the package gives those goods: 2000 coins, 3 hint and 3 shuffle items.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer") == null, 10f));
+        Assert.Equal(new[] { 2900, 4, 11, 6 }, new[] { (int)User()["totalCoin"], (int)User()["totalDiamond"], (int)User()["hintItem"], (int)User()["shuffleItem"] });
     }
 
     [Fact]
@@ -93,9 +96,9 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void LuckyDrawsTakeTheirPriceAndGiveTheDrawnPrizes()
     {
-        // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_1) instead.
+        // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_2, not owned yet) instead.
         JsonData slotGoods = TestServerData.Read()["player"]["medalSlot"]["medalPointGoods"];
-        slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_1\", \"receive\": false}");
+        slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_2\", \"receive\": false}");
         StartWith("luckydraw.txt", ("calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}")),
             ("player|medalSlot|medalPointGoods", slotGoods));
 
@@ -104,10 +107,11 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MedalSlotLayer/Result") != null, 10f));
         Assert.Equal("item_3", GameObject.Find("UI Root/Layers/MedalSlotLayer/Result/Item/Icon").GetComponent<UISprite>().spriteName);
         Assert.Equal(4, (int)User()["hammerItem"]);
-        // The second's: a piece of the treasure (its third of the four of level 1), shown by the TreasureResultLayer; its OK closes it.
+        // The second's: the treasure's first piece unlocks it at the level the server keeps (none of level 1's four pieces),
+        // shown by the TreasureResultLayer; its OK closes it.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureResultLayer") != null, 10f));
-        Assert.Equal("3/4", Label("UI Root/Layers/TreasureResultLayer/Body/Gauge/Count"));
-        Assert.Equal(3, (int)User()["ownTreasures"][0]["piece"]);
+        Assert.Equal(new[] { "0/4", "Lv.1" }, new[] { Label("UI Root/Layers/TreasureResultLayer/Body/Gauge/Count"), Label("UI Root/Layers/TreasureResultLayer/Body/Level") });
+        Assert.Equal(1, (int)User()["ownTreasures"][2]["level"]);
         // Two spins took 20 medals; the third is refused by the game's check (5 left).
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureResultLayer"));
@@ -141,22 +145,25 @@ public class ShopJobTests : PlayerRun
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem") != null, 20f));
         Assert.Equal("3 / [FFF900]3[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem/Progressbar/ProgressText"));
-        Assert.True(Player.RunUntil(() => Player.Elapsed >= 26f, 10f));
+        // Every daily mission done (the second's reward taken before): the all-clear waits, claimed after the first's.
+        Assert.Equal("2 / [FFF900]2[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/AllClear/AllClearProgressbar/ProgressText"));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/AllClearResultRewardLayer") != null, 6f));
+        Assert.Equal("item_2", GameObject.Find("UI Root/Layers/DailyMissionLayer/AllClearResultRewardLayer/Body/Item").GetComponent<UISprite>().spriteName);
+        Assert.False((bool)Kept()["dailyMissions"][2]["rewardExists"]);
+        // The weekly tab's first mission and its all-clear the same way.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 29f, 10f));
         JsonData player = Kept();
-        Assert.Equal(1150, (int)player["user"]["totalCoin"]);
-        // The daily mission taken counts towards the all-clear one.
-        Assert.False((bool)player["dailyMissions"][1]["rewardExists"]);
-        Assert.Equal(1, (int)player["dailyMissions"][0]["progress"]);
-        Assert.False((bool)player["weeklyMissions"][1]["rewardExists"]);
+        Assert.Equal(new[] { 1150, 23 }, new[] { (int)player["user"]["totalCoin"], (int)player["user"]["totalDiamond"] });
+        Assert.False((bool)player["weeklyMissions"][0]["rewardExists"]);
         Assert.Equal("1,150", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
         // 120 points: three players of the board have more.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Ranking/Text") == "4", 10f));
         Assert.Equal("120", Label("UI Root/Layers/MissionRankingLayer/Contents/MainPanel/Point/Point/Text"));
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 35f, 8f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingTutorialLayer") == null && Player.Elapsed > 38f, 8f));
         Assert.Equal(1, PlayerPrefs.GetInt("ShowedMissionRankingTutorial", 0));
         // Opened again: the terms agreed are kept on the server and not asked again.
         Assert.True((bool)User()["missionRankingTermsAgreed"]);
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingLayer") != null && Player.Elapsed > 38f, 6f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MissionRankingLayer") != null && Player.Elapsed > 41f, 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/PopupLayer"));
     }
 
