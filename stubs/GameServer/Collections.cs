@@ -190,7 +190,23 @@ namespace GameServer
             JsonData product = CollectionElement(Data["calls"]["/api/shop/petspin"]["reply"]["products"], "productId", (string)summon[retry ? "retryProductId" : "productId"]);
             PayForSpin(product);
 
-            List<int> pool = new List<int>();
+            List<int> pool = SummonPets(summon);
+            int spins = State.ContainsKey("petSpinCount") ? (int)State["petSpinCount"] : 0;
+            State["petSpinCount"] = spins + 1;
+            int drawn = pool[new Random(spins).Next(pool.Count)];
+
+            JsonData newPets = new JsonData();
+            newPets.Add(Copy(GainPet(drawn)));
+            result["newPets"] = newPets;
+            return true;
+        }
+
+        /// <summary>
+        /// The pets a summon draws from: the codes of the catalogue's pets (login2's petMetas) of its grades, in order.
+        /// </summary>
+        private List<int> SummonPets(JsonData summon)
+        {
+            List<int> pets = new List<int>();
             JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
             foreach (string name in metas.Keys)
             {
@@ -198,30 +214,28 @@ namespace GameServer
                 {
                     if ((int)grade == (int)metas[name]["grade"])
                     {
-                        pool.Add((int)metas[name]["code"]);
+                        pets.Add((int)metas[name]["code"]);
                     }
                 }
             }
-            pool.Sort();
-            int spins = State.ContainsKey("petSpinCount") ? (int)State["petSpinCount"] : 0;
-            State["petSpinCount"] = spins + 1;
-            int drawn = pool[new Random(spins).Next(pool.Count)];
+            pets.Sort();
+            return pets;
+        }
 
-            JsonData user = State["user"];
-            JsonData pet = CollectionElement(user["ownPets"], "pet", drawn.ToString());
+        /// <summary>
+        /// A pet gained (a spin's, a lucky bag's): one the user lacks joins its pets at level 1, one it has gains a
+        /// level; the user's pet.
+        /// </summary>
+        private JsonData GainPet(int code)
+        {
+            JsonData pet = CollectionElement(State["user"]["ownPets"], "pet", code.ToString());
             if (pet == null)
             {
-                pet = JsonMapper.ToObject("{\"pet\":" + drawn + ",\"level\":1,\"active\":false}");
-                user["ownPets"].Add(pet);
+                pet = JsonMapper.ToObject("{\"pet\":" + code + ",\"level\":0,\"active\":false}");
+                State["user"]["ownPets"].Add(pet);
             }
-            else
-            {
-                pet["level"] = (int)pet["level"] + 1;
-            }
-            JsonData newPets = new JsonData();
-            newPets.Add(Copy(pet));
-            result["newPets"] = newPets;
-            return true;
+            pet["level"] = (int)pet["level"] + 1;
+            return pet;
         }
 
         /// <summary>
@@ -438,17 +452,13 @@ namespace GameServer
         [Rule("/api/pet/spin")]
         private bool PetSpinAllMax(Dictionary<string, string> param, JsonData result)
         {
-            JsonData metas = Data["calls"]["/api/user/login2"]["reply"]["petMetas"];
             foreach (string summon in Data["petSummons"].Keys)
             {
                 bool allMax = true;
-                foreach (string name in metas.Keys)
+                foreach (int code in SummonPets(Data["petSummons"][summon]))
                 {
-                    foreach (JsonData grade in Data["petSummons"][summon]["grades"])
-                    {
-                        JsonData owned = CollectionElement(State["user"]["ownPets"], "pet", metas[name]["code"].ToString());
-                        allMax &= (int)grade != (int)metas[name]["grade"] || (owned != null && (int)owned["level"] >= 10);
-                    }
+                    JsonData owned = CollectionElement(State["user"]["ownPets"], "pet", code.ToString());
+                    allMax &= owned != null && (int)owned["level"] >= 10;
                 }
                 result[(string)Data["petSummons"][summon]["allMax"]] = allMax;
             }

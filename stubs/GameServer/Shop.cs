@@ -257,18 +257,11 @@ namespace GameServer
                 given.Add(goods);
             }
             given.Add(bag["bonusRewards"][Draw(bag["bonusRewards"].Count)]);
-            // The bag's pets: one the user lacks joins its pets, one it has gains a level.
+            // The bag's pets, each gained.
             foreach (JsonData rewardPet in bag["rewardPets"])
             {
-                JsonData pet = CollectionElement(State["user"]["ownPets"], "pet", rewardPet["pet"].ToString());
-                if (pet == null)
-                {
-                    pet = JsonMapper.ToObject("{\"pet\":" + rewardPet["pet"].ToJson() + ",\"level\":0,\"active\":false}");
-                    State["user"]["ownPets"].Add(pet);
-                }
-                pet["level"] = (int)pet["level"] + 1;
                 JsonData petResult = JsonMapper.ToObject("{\"goodsType\":59,\"amount\":1}");
-                petResult["userPet"] = Copy(pet);
+                petResult["userPet"] = Copy(GainPet((int)rewardPet["pet"]));
                 given.Add(petResult);
             }
             GiveAll(given);
@@ -286,14 +279,7 @@ namespace GameServer
         {
             JsonData ranking = State["missionRanking"];
             int point = (int)ranking["record"]["point"];
-            int rank = 1;
-            foreach (JsonData other in Data["missionRankingBoard"])
-            {
-                if ((int)other > point)
-                {
-                    rank++;
-                }
-            }
+            int rank = BoardRank(point);
             result["missionRankingRecord"] = ranking["record"];
             result["missionRankingMissions"] = ranking["missions"];
             result["missionRankingChangeCount"] = ranking["changeCount"];
@@ -303,6 +289,20 @@ namespace GameServer
                 result[name] = Data["missionRankingData"][name];
             }
             return false;
+        }
+
+        /// <summary>
+        /// A point's rank on the mission ranking's board (data "missionRankingBoard"): one more than the players with
+        /// more points.
+        /// </summary>
+        private int BoardRank(int point)
+        {
+            int rank = 1;
+            foreach (JsonData other in Data["missionRankingBoard"])
+            {
+                rank += (int)other > point ? 1 : 0;
+            }
+            return rank;
         }
 
         /// <summary>
@@ -480,7 +480,9 @@ namespace GameServer
             return true;
         }
 
-        // The index of the ranking mission in the slot that slotNum names.
+        /// <summary>
+        /// The index of the ranking mission in the slot that slotNum names.
+        /// </summary>
         private static int RankingSlot(JsonData missions, Dictionary<string, string> param)
         {
             for (int i = 0; i < missions.Count; i++)
@@ -567,12 +569,7 @@ namespace GameServer
                 return false;
             }
             int point = (int)State["lastMissionRanking"]["point"];
-            int rank = 1;
-            foreach (JsonData other in Data["missionRankingBoard"])
-            {
-                rank += (int)other > point ? 1 : 0;
-            }
-            JsonData reward = RankReward(Data["missionRankingData"]["missionRankingRankRewards"], rank);
+            JsonData reward = RankReward(Data["missionRankingData"]["missionRankingRankRewards"], BoardRank(point));
             reward["point"] = point;
             State["lastMissionRanking"] = null;
             result["missionRankingRankReward"] = reward;
@@ -640,11 +637,7 @@ namespace GameServer
                 if (friend != null && !Holds(Mids("comebackRequests"), (string)mid))
                 {
                     JsonData request = new JsonData();
-                    request["friendProfile"] = new JsonData();
-                    foreach (string name in new[] { "mid", "displayName", "displayNickName", "pictureUrl" })
-                    {
-                        request["friendProfile"][name] = Text(friend, name);
-                    }
+                    request["friendProfile"] = Profile(friend);
                     request["reward"] = Copy(Data["comebackRequestReward"]);
                     result["comebackRequest"] = request;
                     break;
@@ -743,7 +736,9 @@ namespace GameServer
             return State.ContainsKey("bonusPackBought") && (bool)State["bonusPackBought"];
         }
 
-        // The bonus pack's stages (data), each marked received where the player accepted it.
+        /// <summary>
+        /// The bonus pack's stages (data), each marked received where the player accepted it.
+        /// </summary>
         private JsonData BonusPackDetails()
         {
             JsonData details = Copy(Data["bonusPack"]["levelItemDetails"]);

@@ -62,12 +62,7 @@ namespace GameServer
         /// </summary>
         private JsonData Mids(string name)
         {
-            if (!State.ContainsKey(name))
-            {
-                State[name] = new JsonData();
-                State[name].SetJsonType(JsonType.Array);
-            }
-            return State[name];
+            return Member(State, name, JsonType.Array);
         }
 
         private static bool Holds(JsonData list, string mid)
@@ -175,7 +170,9 @@ namespace GameServer
             return scores;
         }
 
-        // The friends a call names (friendMids, by comma).
+        /// <summary>
+        /// The friends a call names (friendMids, by comma).
+        /// </summary>
         private static string[] FriendMids(Dictionary<string, string> param)
         {
             return (param.ContainsKey("friendMids") ? param["friendMids"] : string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries);
@@ -574,41 +571,26 @@ namespace GameServer
         }
 
         /// <summary>
-        /// A list (posts, gateKeys) of another user's state (users[mid]), made empty when missing; the user's first
-        /// call keeps it over its copy of the player's state.
+        /// A list (posts, gateKeys) of a user's state, made empty when missing: the main player's own, another user's
+        /// users[mid], which the user's first call keeps over its copy of the player's state.
         /// </summary>
         private JsonData ListOf(string mid, string name)
         {
-            if (!Data.ContainsKey("users"))
-            {
-                Data["users"] = new JsonData();
-                Data["users"].SetJsonType(JsonType.Object);
-            }
-            if (!Data["users"].ContainsKey(mid))
-            {
-                Data["users"][mid] = new JsonData();
-                Data["users"][mid].SetJsonType(JsonType.Object);
-            }
-            JsonData of = Data["users"][mid];
-            if (!of.ContainsKey(name))
-            {
-                of[name] = new JsonData();
-                of[name].SetJsonType(JsonType.Array);
-            }
-            return of[name];
+            JsonData of = mid == (string)Data["player"]["user"]["mid"] ? Data["player"] : Member(Member(Data, "users"), mid);
+            return Member(of, name, JsonType.Array);
         }
 
         /// <summary>
-        /// The player as the sender of a post or a key: mid, names and picture.
+        /// A user's profile as a post's or a key's sender or a friend's shows it: mid, names and picture.
         /// </summary>
-        private JsonData Sender()
+        private static JsonData Profile(JsonData user)
         {
-            JsonData sender = new JsonData();
+            JsonData profile = new JsonData();
             foreach (string name in new[] { "mid", "displayName", "displayNickName", "pictureUrl" })
             {
-                sender[name] = Text(State["user"], name);
+                profile[name] = Text(user, name);
             }
-            return sender;
+            return profile;
         }
 
         /// <summary>
@@ -636,8 +618,8 @@ namespace GameServer
             post["postId"] = "key" + world + "-" + (string)State["user"]["mid"];
             post["postType"] = 7;
             post["worldNum"] = world;
-            post["sender"] = Sender();
-            post["lineFriend"] = Sender();
+            post["sender"] = Profile(State["user"]);
+            post["lineFriend"] = Profile(State["user"]);
             mailbox.Add(post);
             return true;
         }
@@ -655,7 +637,7 @@ namespace GameServer
             }
             JsonData key = new JsonData();
             key["worldNum"] = result["post"]["worldNum"];
-            key["sender"] = Sender();
+            key["sender"] = Profile(State["user"]);
             ListOf((string)result["post"]["sender"]["mid"], "gateKeys").Add(key);
             return true;
         }

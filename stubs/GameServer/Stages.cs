@@ -306,7 +306,9 @@ namespace GameServer
             return keys;
         }
 
-        // The seconds left a saved result sends: whole, or with two decimals from the grand prix's clock.
+        /// <summary>
+        /// The seconds left a saved result sends: whole, or with two decimals from the grand prix's clock.
+        /// </summary>
         private static double RemainSeconds(Dictionary<string, string> param)
         {
             double remain;
@@ -320,7 +322,9 @@ namespace GameServer
             return param.ContainsKey(name) && int.TryParse(param[name], out value) ? value : 0;
         }
 
-        // Whether a saved result (its cleared parameter) is a clear.
+        /// <summary>
+        /// Whether a saved result (its cleared parameter) is a clear.
+        /// </summary>
         private static bool Cleared(Dictionary<string, string> param)
         {
             return param.ContainsKey("cleared") && param["cleared"].ToLower() == "true";
@@ -416,14 +420,15 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The state's member of that name, made an empty object when missing.
+        /// The member of that name (of a state, of the data), made empty of its type (an object unless named) when
+        /// missing.
         /// </summary>
-        private static JsonData Member(JsonData of, string name)
+        private static JsonData Member(JsonData of, string name, JsonType type = JsonType.Object)
         {
             if (!of.ContainsKey(name))
             {
                 of[name] = new JsonData();
-                of[name].SetJsonType(JsonType.Object);
+                of[name].SetJsonType(type);
             }
             return of[name];
         }
@@ -654,7 +659,9 @@ namespace GameServer
             return given;
         }
 
-        // The goods of a stage's gift; an arrival reward names its stage.
+        /// <summary>
+        /// The goods of a stage's gift; an arrival reward names its stage.
+        /// </summary>
         private JsonData StageGift(string table, int stage)
         {
             JsonData gift = Copy(Data[table][stage.ToString()]);

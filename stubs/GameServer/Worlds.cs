@@ -278,7 +278,7 @@ namespace GameServer
                 entries.Add(mine);
             }
             entries.RemoveAll(entry => entry == null);
-            entries.Sort((a, b) => (int)b["stages"] != (int)a["stages"] ? ((int)b["stages"]).CompareTo((int)a["stages"]) : Number(a["record"]).CompareTo(Number(b["record"])));
+            entries.Sort(GrandPrixOrder);
             JsonData rankings = new JsonData();
             rankings.SetJsonType(JsonType.Array);
             for (int i = 0; i < entries.Count; i++)
@@ -318,6 +318,14 @@ namespace GameServer
             entry["mine"] = mine;
             entry["lineFriend"] = Copy(lineFriend);
             return entry;
+        }
+
+        /// <summary>
+        /// The grand prix's order of two ranking entries: more stages cleared first, then the shorter total.
+        /// </summary>
+        private static int GrandPrixOrder(JsonData a, JsonData b)
+        {
+            return (int)b["stages"] != (int)a["stages"] ? ((int)b["stages"]).CompareTo((int)a["stages"]) : Number(a["record"]).CompareTo(Number(b["record"]));
         }
 
         /// <summary>
@@ -493,7 +501,7 @@ namespace GameServer
             foreach (JsonData racer in Data["grandPrix"]["racers"])
             {
                 JsonData other = RankingEntry(racer["lineFriend"], racer["clearSeconds"], 0, false);
-                if (other != null && ((int)other["stages"] > (int)mine["stages"] || (int)other["stages"] == (int)mine["stages"] && Number(other["record"]) < Number(mine["record"])))
+                if (other != null && GrandPrixOrder(other, mine) < 0)
                 {
                     rank++;
                 }

@@ -42,21 +42,10 @@ namespace Zenletia.World
 		void OnClickOk()
 		{
 			// Given once: a second tap while the layer hides finds none.
-			if (reward != null && SharedData.instance.randomBoxType == BOX_TYPE.LUCKY)
-			{
-				ZenleTiaUtils.SetCoin(reward.goodsType, reward.amount);
-				CoinManager.instance.UpdateCoins();
-			}
+			Goods held = reward != null && SharedData.instance.randomBoxType == BOX_TYPE.LUCKY ? reward : null;
 			reward = null;
 			SharedData.instance.randomBoxReward = null;
-
-			if (!SharedData.instance.openNextStageInfoLayer)
-			{
-				Close();
-				return;
-			}
-			SharedData.instance.openNextStageInfoLayer = false;
-			SceneManager.instance.HideLayer(() => SharedData.instance.OpenStageInfoLayer(STAGE_OPEN_TYPE.OPEN, SceneManager.HidePrevLayerType.ALL));
+			StageArriveLayer.GiveHeldBack(held == null ? GoodsType.NONE : held.goodsType, held == null ? 0 : held.amount, Close);
 		}
 	}
 }

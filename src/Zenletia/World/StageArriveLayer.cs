@@ -52,23 +52,30 @@ namespace Zenletia.World
 			isClosing = true;
 
 			StageReward reward = SharedData.instance.stageArriveReward;
-			if (reward != null)
-				ZenleTiaUtils.SetCoin(reward.goodsType, reward.amount);
 			SharedData.instance.stageArriveReward = null;
-			if (Menu.MenuManager.instance != null)
-				Menu.MenuManager.instance.UpdateCoins();
-
 			if (nextStageNpc != null)
 				nextStageNpc.SetActive(true);
 
-			SceneManager.instance.HideLayer(() =>
+			GiveHeldBack(reward == null ? GoodsType.NONE : reward.goodsType, reward == null ? 0 : reward.amount, () => SceneManager.instance.HideLayer());
+		}
+
+		/// <summary>
+		/// The OK of a layer whose reward the world held back from the shown totals (RandomBoxLayer's too): adds
+		/// the reward (NONE: none) to the totals shown, then goes on to the stage info once the layer hides where
+		/// openNextStageInfoLayer says so, else closes.
+		/// </summary>
+		internal static void GiveHeldBack(GoodsType goodsType, int amount, System.Action close)
+		{
+			ZenleTiaUtils.SetCoin(goodsType, amount);
+			CoinManager.instance.UpdateCoins();
+
+			if (!SharedData.instance.openNextStageInfoLayer)
 			{
-				if (SharedData.instance.openNextStageInfoLayer)
-				{
-					SharedData.instance.openNextStageInfoLayer = false;
-					SharedData.instance.OpenStageInfoLayer(STAGE_OPEN_TYPE.OPEN, SceneManager.HidePrevLayerType.ALL);
-				}
-			});
+				close();
+				return;
+			}
+			SharedData.instance.openNextStageInfoLayer = false;
+			SceneManager.instance.HideLayer(() => SharedData.instance.OpenStageInfoLayer(STAGE_OPEN_TYPE.OPEN, SceneManager.HidePrevLayerType.ALL));
 		}
 	}
 }
