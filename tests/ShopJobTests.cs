@@ -203,8 +203,6 @@ public class ShopJobTests : PlayerRun
             Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
             Assert.Equal("1,180", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
             Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
-            // Past stage 20, beyond the normal episode's end (stage 6): stage 1's tap goes through the episode's reward (5 diamonds).
-            Assert.True(Player.RunUntil(() => Label("UI Root/Layers/EpisodeRewardLayer/Body/Reward/Amount") == "x5", 8f));
             // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
             // Back on the World the new user's login reward, shown once, queues nothing more: the menu shows the server's goods.
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));

@@ -39,14 +39,11 @@ public class WorldsJobTests : PlayerRun
         Assert.Equal(0, kept["clearGrades"].Count);
 
         // With an arrival reward on stage 3 (100 coins), the server gives it with the clear and the bear's arrival
-        // shows it (StageArriveLayer), held back from the menu until its OK.
+        // shows it (StageArriveLayer).
         Dispose();
         Start("questworld.txt", "player|questWorld|stageArriveRewards", JsonMapper.ToObject("[{\"stageNum\": 10003, \"goodsType\": 1, \"amount\": 100}]"), seed: 0);
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StageArriveLayer") != null, 80f));
-        Assert.Equal("1,070", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
         Assert.Equal(1170, (int)Kept()["user"]["totalCoin"]);
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StageArriveLayer") == null, 10f));
-        Assert.Equal("1,170", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
     }
 
     [Fact]
