@@ -29,13 +29,6 @@ public class BattleJobTests : PlayerRun
         Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second), Server = server?.Url });
     }
 
-    static string SecondScreen()
-    {
-        StringWriter dump = new StringWriter();
-        Player.Second.Dump(dump);
-        return dump.ToString();
-    }
-
     // The names the first player's waiting room shows, slot by slot.
     static string[] WaitingRoom()
     {

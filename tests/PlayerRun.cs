@@ -20,13 +20,15 @@ public abstract class PlayerRun : IDisposable
     protected string dataFolder;
 
     // Starts the Player as its command line does, signed in as the stand-in's player; with a
-    // change to the server's data (or a server the test started, ServerWith), against that server; with a scene, on that scene (--scene).
-    protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0, string scene = null)
+    // change to the server's data (or a server the test started, ServerWith), against that server; with a scene, on that scene (--scene);
+    // with a second input, a second player (u0002) on it (--second-player u0002 SECOND).
+    protected void Start(string input = null, string dataPath = null, JsonData dataValue = null, int seed = 0, string scene = null, string second = null)
     {
         FacebookAccount.UserId = "u0001";
         ZaldaTraAccount.UserId = "u0001";
         PlayerOptions options = new PlayerOptions { Seed = seed, DataFolder = dataFolder, Scene = scene };
         if (input != null) options.InputFile = Path.Combine(AppContext.BaseDirectory, "host", input);
+        if (second != null) (options.SecondUser, options.SecondInput) = ("u0002", Path.Combine(AppContext.BaseDirectory, "host", second));
         if (dataPath != null) server = ServerWith((dataPath, dataValue));
         // A server the test started on changed data (ServerWith) serves the run.
         if (server != null) options.Server = server.Url;
@@ -65,6 +67,14 @@ public abstract class PlayerRun : IDisposable
     protected JsonData Kept()
     {
         return KeptData()["player"];
+    }
+
+    // What the second player's screen shows (its --dump).
+    protected static string SecondScreen()
+    {
+        StringWriter dump = new StringWriter();
+        Player.Second.Dump(dump);
+        return dump.ToString();
     }
 
     protected static string ActiveScene()

@@ -270,7 +270,9 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
-        Start("post.txt");
+        // The friend who asked for the key (u0002, the second player) cleared the first world's last stage, with no key yet.
+        server = ServerWith(("users", JsonMapper.ToObject("{\"u0002\": {\"user\": {\"maxClearedStage\": 12, \"activeStage\": 12}, \"gateKeys\": []}}")));
+        Start("post.txt", second: "post2.txt");
 
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PostLayer/Top/Count") == "4", 20f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SystemPostInfoLayer") != null, 4f));
@@ -285,8 +287,9 @@ public class ShopJobTests : PlayerRun
         JsonData posts = Kept()["posts"];
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
-        // The friend who asked gets the key for its gate.
-        Assert.Equal("u0001", (string)KeptData()["users"]["u0002"]["gateKeys"][0]["sender"]["mid"]);
+        // The friend who asked gets the key: its gate shows it.
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("ProfileImg1 screen"), 8f));
+        Assert.DoesNotContain("ProfileImg2 screen", SecondScreen());
     }
 
     [Fact]

@@ -149,19 +149,26 @@ public class SocialJobTests : PlayerRun, IDisposable
         JsonData keys = new JsonData();
         keys.Add(player["gateKeys"][0]);
         player["gateKeys"] = keys;
-        Start("gamefriends.txt", "player", player);
+        // Alice (u0002, the second player) answers the player's earlier key request, the second post in her mailbox.
+        JsonData request = JsonMapper.ToObject("{\"postId\": \"k1\", \"postType\": 7, \"worldNum\": 1, \"remainSeconds\": 3600, \"postAttachments\": []}");
+        request["sender"] = request["lineFriend"] = JsonMapper.ToObject("{\"mid\": \"u0001\", \"displayName\": \"Player\", \"pictureUrl\": \"\"}");
+        server = ServerWith(("player", player), ("users", JsonMapper.ToObject("{\"u0002\": {\"posts\": [" + player["posts"][0].ToJson() + ", " + request.ToJson() + "]}}")));
+        Start("gamefriends.txt", second: "gamefriends2.txt");
 
         string grid = "UI Root/Layers/GameFriend_Layer/Body/FriendList/Grid/";
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 26.5f, 30f));
         Assert.Equal(new[] { "Alice", "Bob" }, new[] { Label(grid + "0/userNameUi"), Label(grid + "1/userNameUi") });
         Assert.NotNull(GameObject.Find(grid + "0/Done"));
         Assert.NotNull(GameObject.Find(grid + "1/Button"));
+        // The gate opened again shows Alice's key beside the first.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/GateOpenLayer/Buttons/OpenViaKey/ProfileImg2") != null, 5f));
+        Assert.Null(GameObject.Find("UI Root/Layers/GateOpenLayer/Buttons/OpenViaKey/ProfileImg3"));
         // The key request waits in Alice's mailbox; asked again, the server refuses it.
-        Player.RunSeconds(9f);
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 35.5f, 10f));
         JsonData mailbox = KeptData()["users"]["u0002"]["posts"];
-        Assert.Equal(1, mailbox.Count);
-        Assert.Equal(new[] { 7, 1 }, new[] { (int)mailbox[0]["postType"], (int)mailbox[0]["worldNum"] });
-        Assert.Equal("u0001", (string)mailbox[0]["sender"]["mid"]);
+        Assert.Equal(2, mailbox.Count);
+        Assert.Equal(new[] { 7, 1 }, new[] { (int)mailbox[1]["postType"], (int)mailbox[1]["worldNum"] });
+        Assert.Equal("u0001", (string)mailbox[1]["sender"]["mid"]);
         Assert.NotNull(GameObject.Find(grid + "0/Button"));
         // The heart shop's request: Bob is asked for a heart.
         Player.RunSeconds(8.5f);
