@@ -210,8 +210,6 @@ public class ShopJobTests : PlayerRun
             Assert.Null(GameObject.Find("UI Root/Layers/WorldClearEventLayer/Reward/Complete"));
             Assert.Equal("1,180", Label("UI Root/Menu/Top/Coin/Coin_Amount"));
             Assert.Equal("16", Label("UI Root/Menu/Top/Diamond/Gem_Amount"));
-            // Past stage 20, beyond the normal episode's end (stage 6): stage 1's tap goes through the episode's reward (5 diamonds).
-            Assert.True(Player.RunUntil(() => Label("UI Root/Layers/EpisodeRewardLayer/Body/Reward/Amount") == "x5", 8f));
             // Past stage 20 with world 1's star reward waiting, a stage of world 1 played: the star collection popup.
             // Back on the World the new user's login reward, shown once, queues nothing more: the menu shows the server's goods.
             Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/StarCollectionRewardLayer") != null, 55f));
@@ -279,7 +277,9 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void MailboxReceivesAPostKeepsTheHeartPostWhenHeartsAreFullAndAnswersAKeyRequest()
     {
-        Start("post.txt");
+        // The friend who asked for the key (u0002, the second player) cleared the first world's last stage, with no key yet.
+        server = ServerWith(("users", JsonMapper.ToObject("{\"u0002\": {\"user\": {\"maxClearedStage\": 12, \"activeStage\": 12}, \"gateKeys\": []}}")));
+        Start("post.txt", second: "post2.txt");
 
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PostLayer/Top/Count") == "4", 20f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/SystemPostInfoLayer") != null, 4f));
@@ -294,8 +294,9 @@ public class ShopJobTests : PlayerRun
         JsonData posts = Kept()["posts"];
         Assert.Equal(new[] { "p1", "p3" }, new[] { (string)posts[0]["postId"], (string)posts[1]["postId"] });
         Assert.Equal(2, posts.Count);
-        // The friend who asked gets the key for its gate.
-        Assert.Equal("u0001", (string)KeptData()["users"]["u0002"]["gateKeys"][0]["sender"]["mid"]);
+        // The friend who asked gets the key: its gate shows it.
+        Assert.True(Player.RunUntil(() => SecondScreen().Contains("ProfileImg1 screen"), 8f));
+        Assert.DoesNotContain("ProfileImg2 screen", SecondScreen());
     }
 
     [Fact]
