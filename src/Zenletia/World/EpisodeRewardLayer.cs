@@ -8,7 +8,7 @@ namespace Zenletia.World
 	/// The reward of a complete episode: param[0] picks the special or the normal episode and
 	/// param[1], when given, runs when the layer closes (the stage info the World was opening). The
 	/// server gives the episode's reward once and answers what it gave with the episode's progress
-	/// after it; a refusal (not complete, or given already) closes the layer.
+	/// after it; a refusal (not complete, or given already) shows the layer and closes it.
 	/// </summary>
 	public class EpisodeRewardLayer : LayerManager
 	{
@@ -28,7 +28,7 @@ namespace Zenletia.World
 
 			ApiRequest.EpisodeReward(isSpecialEpisode).Call(Init, (apiErrorType) =>
 			{
-				Close();
+				Show(Close, null);
 			});
 		}
 
