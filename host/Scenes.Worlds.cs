@@ -38,6 +38,9 @@ public static partial class Scenes
             MagicTowerResultRewardLayer layer = prefab.AddComponent<MagicTowerResultRewardLayer>();
             Replace(ref layer._nextStageItem, null);
         };
+        // The tower's final reward preview: a popup (PopupLayer's parameters) with its OK and Cancel.
+        Placeholder.PrefabContents["MagicTowerPopupLayer"] = prefab =>
+            LayerButtons(prefab.AddComponent<Zenletia.Common.PopupLayer>(), "Body/Ok:Ok", "Body/Cancel:Cancel");
         // Last period's grand prix reward in the World's popup queue: its OK button.
         Placeholder.PrefabContents["GrandPrixRewardResultLayer"] = prefab =>
             LayerButtons(prefab.AddComponent<Zenletia.GrandPrix.GrandPrixRewardResultLayer>(), "Ok:OnClickOk");
@@ -179,7 +182,7 @@ public static partial class Scenes
     const int TowerAreaHeight = 600;
 
     // MagicTower: the UI root holds the MagicTowerUIManager with its menu, the scroll of areas (three groups the
-    // wrap content moves over the pages, each of three floor buttons) and the intro's five moving parts.
+    // wrap content moves over the pages, each of three floor buttons), the top's buttons and the intro's five moving parts.
     static void MagicTower()
     {
         Persistent();
@@ -218,6 +221,11 @@ public static partial class Scenes
         }
         // The floor open for play is found when the floors are laid out.
         Replace(ref manager._nextStageItem, null);
+        // The top's buttons: the final reward's preview, the help and the close back to the World.
+        GameObject top = Child(root, "Top");
+        Button(Child(top, "FinalReward"), "OnClickFinalRewardPreView", new Vector3(160f, 120f, 0f), root).transform.localPosition = new Vector3(-250f, 470f, 0f);
+        Button(Child(top, "Help"), "OnClickHelp", new Vector3(100f, 100f, 0f), root).transform.localPosition = new Vector3(170f, 470f, 0f);
+        Button(Child(top, "Close"), "OnClickClose", new Vector3(100f, 100f, 0f), root).transform.localPosition = new Vector3(290f, 470f, 0f);
         manager._tpIntroObj = new TweenPosition[5];
         for (int i = 0; i < manager._tpIntroObj.Length; i++) manager._tpIntroObj[i] = Child(root, "Intro" + (i + 1)).AddComponent<TweenPosition>();
     }

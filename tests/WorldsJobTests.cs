@@ -151,7 +151,10 @@ public class WorldsJobTests : PlayerRun
 
         // The tower from the server's state: floors 1 and 2 cleared, floor 3 open, floor 4 locked.
         Assert.True(Player.RunUntil(() => ActiveScene() == "MagicTower", 25f));
+        // The final reward button's preview, closed by its OK.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MagicTowerPopupLayer") != null, 2f));
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 22.5f, 5f));
+        Assert.Null(GameObject.Find("UI Root/Layers/MagicTowerPopupLayer"));
         Assert.Equal("4", Label("UI Root/Tower/Areas/Area2/Floor1/_stageLabel"));
         Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area2/Floor1/_lock"));
         Assert.NotNull(GameObject.Find("UI Root/Tower/Areas/Area1/Floor3/_open"));
@@ -178,5 +181,7 @@ public class WorldsJobTests : PlayerRun
         Assert.Equal(4, (int)kept["user"]["hintItem"]);
         // The map's own stages are not touched.
         Assert.Equal(0, kept["clearGrades"].Count);
+        // The tower's close goes back to the World.
+        Assert.True(Player.RunUntil(() => ActiveScene() == "World", 20f));
     }
 }
