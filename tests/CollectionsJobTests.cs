@@ -140,4 +140,15 @@ public class CollectionsJobTests : PlayerRun
         Assert.Equal(1080, (int)Kept()["user"]["totalCoin"]);
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ResultClearLayer") != null, 8f));
     }
+
+    [Fact]
+    public void AStageStartedWithATreasureWornShowsItOnTheLoadingAndGoesOn()
+    {
+        // tr_1 worn, the treasure room not visited: the book the World fetched names its coin skill on the Loading.
+        Start("stage.txt", "player|user|activeTreasures", JsonMapper.ToObject("[{\"treasureId\": \"tr_1\", \"level\": 1, \"active\": true}]"));
+
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Pet/Gem/slot1/Treasure") != null, 30f));
+        Assert.Equal("Text.Loading.PetSkill.Coin", GameObject.Find("UI Root/Pet/Gem/slot1/skill").GetComponent<I2.Loc.Localize>().Term);
+        Assert.True(Player.RunUntil(() => ActiveScene() == "Ingame", 5f));
+    }
 }

@@ -774,6 +774,9 @@ namespace Zenletia.World
 			// Recycling is hooked up only now, so scrolling before the data arrives cannot swap
 			// sections.
 			worldPanel.GetComponent<UIPanel>().onClipMove = OnMove;
+
+			// The treasure book the Loading scene's worn treasures read (fetched once, after a delay).
+			LoadData.instance.UpdateTreasureBook();
 			
 			// Runs once per app session, guarded by WorldEntry_ONOFF; the tracking event and the
 			// interstitial both run only on Android.
