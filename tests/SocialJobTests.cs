@@ -45,6 +45,9 @@ public class SocialJobTests : PlayerRun, IDisposable
         Zenletia.World.FriendProfileItem[] friends = UnityEngine.Object.FindObjectsOfType<Zenletia.World.FriendProfileItem>();
         Assert.Equal(new[] { "3 Bob", "7 Alice" }, Array.ConvertAll(friends, f => f.GetComponentInParent<Zenletia.World.StageGate>().stageNum + " "
             + f.transform.Find("Profile/userNameUi").GetComponent<UILabel>().text).OrderBy(s => s).ToArray());
+        // The tap on Bob's marker unfolded the list of the friends at stage 3; Alice's stays folded.
+        Assert.Equal(new[] { "3 Bob" }, Array.ConvertAll(Array.FindAll(friends, f => f.transform.Find("List").gameObject.activeSelf), f => f.GetComponentInParent<Zenletia.World.StageGate>().stageNum
+            + " " + f.transform.Find("List/Grid/Item/userNameUi").GetComponent<UILabel>().text));
         Assert.Equal("1", Label("UI Root/Layers/WorldMapProfileLayer/PanelWorldInfo/Stage/StageNum"));
         Player.RunSeconds(5f);
 
