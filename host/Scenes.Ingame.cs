@@ -30,11 +30,13 @@ public static partial class Scenes
             layer.shareBtn = LayerButton(prefab, "Share", "ShareRankUpTimeline");
             LayerButton(prefab, "Close", "Close");
         };
-        // The friend met on the stage the clear opened: the friend's and the player's profiles, and Close.
+        // The friend met on the stage the clear opened: the friend's and the player's profiles, Share and Close.
         Placeholder.PrefabContents["ResultFriendLayer"] = prefab =>
         {
             Zenletia.Game.ResultFriendLayer layer = prefab.AddComponent<Zenletia.Game.ResultFriendLayer>();
             layer.user = Profiles(prefab, 2);
+            Object.DestroyImmediate(layer.shareBtn);
+            layer.shareBtn = LayerButton(prefab, "Share", "ShareFriendMessage");
             LayerButton(prefab, "Close", "Close");
         };
         // The fail with a recommended item: Close.
