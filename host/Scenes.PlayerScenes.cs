@@ -28,8 +28,13 @@ public static partial class Scenes
             on.SetActive(false);
             option.activate.Add(on);
         }
-        // A row is a button: its click loads or unloads its bundle.
+        // A row is a button: its click loads or unloads its bundle. The rows lie one under another in the list,
+        // above the buttons, a row's height apart.
         ui.bundleEntityReferenceUI.gameObject.AddComponent<BoxCollider>().size = new Vector3(600f, 60f, 0f);
+        ui.gridUI.transform.SetParent(ui.scrollUI.transform, false);
+        ui.gridUI.transform.localPosition = new Vector3(0f, 300f, 0f);
+        ui.gridUI.arrangement = UIGrid.Arrangement.Vertical;
+        ui.gridUI.cellHeight = 60f;
         foreach (string method in new[] { "OnLoadAll", "OnUnloadAll", "OnCheckLoadTime" })
         {
             Button(Child(list, method.Substring(2)), method, new Vector3(200f, 80f, 0f), list);

@@ -25,6 +25,7 @@ public class PlayerScenesJobTests : PlayerRun
             Assert.True(Player.RunUntil(() => scenes.Count == 8 && ActiveScene() == "World", 80f));
             Assert.DoesNotContain("savedResults", Kept().Keys);
             string bundle = Path.Combine(Application.persistentDataPath, "zenletia", SharedData.instance.assetBundleInfos[0].bundleName + ".unity3d");
+            string second = Path.Combine(Application.persistentDataPath, "zenletia", SharedData.instance.assetBundleInfos[1].bundleName + ".unity3d");
             DateTime downloaded = File.GetLastWriteTimeUtc(bundle);
             Dispose();
             server = null;
@@ -38,15 +39,20 @@ public class PlayerScenesJobTests : PlayerRun
             Assert.Equal("true", saved["cleared"].ToString().ToLower());
             Dispose();
 
-            // A developer's bundle, without an extension, in the kept bundle folder: the bundle list shows its
-            // row, Load all loads it and Unload all lets it go.
+            // Two developer's bundles, without an extension, in the kept bundle folder: the bundle list shows their
+            // rows, Load all loads them, Unload all lets them go, and a tap on the second row loads its bundle alone.
             File.Copy(bundle, Path.ChangeExtension(bundle, null));
+            File.Copy(second, Path.ChangeExtension(second, null));
             Start("bundlelist.txt", scene: "BundleList");
             Assert.True(Player.RunUntil(() => Player.Elapsed >= 1.5f, 5f));
-            Assert.StartsWith(Path.GetFileNameWithoutExtension(bundle) + " (", Label("UI Root/BundleList/gridUI/bundleEntityReferenceUI(Clone)/labelUI"));
-            Assert.Equal("Loaded count: 1", Label("UI Root/BundleList/bundleCountUI"));
+            Transform grid = GameObject.Find("UI Root/BundleList/scrollUI/gridUI").transform;
+            Assert.Equal(2, grid.childCount);
+            Assert.Equal("Loaded count: 2", Label("UI Root/BundleList/bundleCountUI"));
             Assert.True(Player.RunUntil(() => Player.Elapsed >= 2.5f, 5f));
             Assert.Equal("Loaded count: 0", Label("UI Root/BundleList/bundleCountUI"));
+            Assert.True(Player.RunUntil(() => Player.Elapsed >= 4.5f, 5f));
+            Assert.Equal("Loaded count: 1", Label("UI Root/BundleList/bundleCountUI"));
+            Assert.Equal(new[] { Color.white, Color.yellow }, new[] { grid.GetChild(0).GetComponent<BundleEntityUI>().labelUI.color, grid.GetChild(1).GetComponent<BundleEntityUI>().labelUI.color });
         }
         finally
         {
