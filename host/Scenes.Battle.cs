@@ -29,17 +29,17 @@ public static partial class Scenes
         Placeholder.PrefabContents["WeeklyRewardItem"] = prefab => prefab.AddComponent<WeeklyRewardItem>();
     }
 
-    // Battle: the UI root with the coins and the lobby (BattleUIManager), which loads the rank screen and the
-    // waiting room into itself.
+    // Battle: the UI root with the lobby (BattleUIManager), which loads the rank screen and the waiting room into
+    // itself, and the coins beside it (CoinManager finds its Header there).
     static void Battle()
     {
         Persistent();
         GameObject root = UiRoot();
-        root.AddComponent<CoinManager>();
         // The friends' hearts that the header's friend lists hand on to.
         root.AddComponent<HeartManager>();
         GameObject battle = Child(root, "Battle");
         battle.AddComponent<BattleUIManager>();
+        battle.AddComponent<CoinManager>();
         // The header (BattleUIManager adds its Header): its buttons of the friend lists, to send or ask for spades
         // (hearts) and to ask for keys.
         GameObject header = Child(battle, "Header");

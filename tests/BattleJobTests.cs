@@ -70,6 +70,9 @@ public class BattleJobTests : PlayerRun
         // The server keeps each user's data apart: each one's team (the one of fewest members: the first to ask gets 1) and the spade the battle took.
         Assert.True(Player.RunUntil(() => Spades("u0002") == 4 && Spades("u0001") == 4, 10f));
         JsonData kept = KeptData();
+        // The battle's header shows the user's goods, the spade taken.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Battle/Header/Top/Spade/Spade_Amount") == "4", 2f));
+        Assert.Equal(((int)kept["player"]["user"]["totalCoin"]).ToString("n0"), Label("UI Root/Battle/Header/Top/Coin/Coin_Amount"));
         int[] teams = { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] };
         Array.Sort(teams);
         Assert.Equal(new[] { 1, 2 }, teams);
