@@ -25,6 +25,8 @@ public static partial class Scenes
         Placeholder.PrefabContents["BattleRankingRewardPopup"] = prefab => LayerButton(prefab.AddComponent<Zenletia.World.BattleRankingRewardPopup>().gameObject, Child(prefab, "OK"), "OnOK");
         // The team battle's info: its layer and its close button.
         Placeholder.PrefabContents["BattleTeamInfoLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamInfoLayer>().gameObject, Child(prefab, "Close"), "Close");
+        // The team rewards: its layer (its bands go under Body/Contents/Grid) and its close button.
+        Placeholder.PrefabContents["BattleTeamRewardLayer"] = prefab => LayerButton(prefab.AddComponent<BattleTeamRewardLayer>().gameObject, Child(prefab, "Close"), "Close");
         // A row of the weekly rewards (WeeklyRewardLayer fills it in).
         Placeholder.PrefabContents["WeeklyRewardItem"] = prefab => prefab.AddComponent<WeeklyRewardItem>();
     }

@@ -144,8 +144,11 @@ public class BattleJobTests : PlayerRun
         Start("battlerank.txt", "users|u0002", rival);
         const string rank = "UI Root/Battle/BattleRankUI/Contents/";
 
-        // The friends list first, then the weekly tab's list in its place, by score, with the weekly reward button.
+        // The friends list first; the day's first visit (kept) shows the team battle's info, whose close goes on to the
+        // weekly tab's list in the friends list's place, by score, with the weekly reward button.
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "FriendsScroll/Grid/item_1") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamInfoLayer/Beginning") != null, 10f));
+        Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd"), (string)Kept()["matchAttendDay"]);
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "WeeklyScroll/Grid/item_1") != null, 10f));
         Assert.Null(GameObject.Find(rank + "FriendsScroll"));
         Assert.Equal("Rival", Label(rank + "WeeklyScroll/Grid/item_1/Name"));
@@ -161,6 +164,10 @@ public class BattleJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_1") != null, 8f));
         Assert.Equal("Player", Label(rank + "TeamScroll/MyTeamGrid/item_1/Name"));
         Assert.False(GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_2")?.activeInHierarchy ?? false);
+        // The team rewards: a band for each team place of the battle data, its team's reward, then its first player's.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRewardLayer/Body/Contents/Grid/BattleTeamRewardList") != null, 5f));
+        Assert.Equal(new[] { "x3", "x500", "x1", "x500" }, Array.ConvertAll(GameObject.Find("UI Root/Layers/BattleTeamRewardLayer/Body/Contents/Grid")
+            .GetComponentsInChildren<Zenletia.Battle.BattleTeamRewardItem>(), item => item.transform.Find("Amount").GetComponent<UILabel>().text));
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_2") != null, 5f));
         Assert.Equal(new[] { "Rival", "30", "Player", "0" }, new[] { Label(rank + "TeamScroll/TopTeamGrid/item_1/No1"),
             Label(rank + "TeamScroll/TopTeamGrid/item_1/Score"), Label(rank + "TeamScroll/TopTeamGrid/item_2/No1"), Label(rank + "TeamScroll/TopTeamGrid/item_2/Score") });

@@ -50,7 +50,50 @@ namespace GameServer
             }
             result["matchFriendRankings"] = Ranking(state, result);
             result["nextMatchRankingRemainSec"] = RankingRemainSeconds();
+            result["matchTeamRankingRewards"] = TeamRankingRewards();
+            // The first ranking call of the match day (UTC) is the day's first attendance, kept.
+            string today = DateTime.UtcNow.ToString("yyyy-MM-dd");
+            result["firstAttendFromMatchDay"] = !state.ContainsKey("matchAttendDay") || (string)state["matchAttendDay"] != today;
+            if ((bool)result["firstAttendFromMatchDay"])
+            {
+                state["matchAttendDay"] = today;
+                changed = true;
+            }
             return changed;
+        }
+
+        /// <summary>
+        /// The team rewards by the team's place (battle.teamRewards), each band with the rewards of the places within
+        /// the team (battle.teamRankerRewards).
+        /// </summary>
+        private JsonData TeamRankingRewards()
+        {
+            JsonData bands = JsonMapper.ToObject("[]");
+            for (int i = 0; i < Data["battle"]["teamRewards"].Count; i++)
+            {
+                JsonData band = new JsonData();
+                band["teamRankingReward"] = RankingReward(i + 1, Data["battle"]["teamRewards"][i]);
+                band["individualRankingRewards"] = JsonMapper.ToObject("[]");
+                for (int j = 0; j < Data["battle"]["teamRankerRewards"].Count; j++)
+                {
+                    band["individualRankingRewards"].Add(RankingReward(j + 1, Data["battle"]["teamRankerRewards"][j]));
+                }
+                bands.Add(band);
+            }
+            return bands;
+        }
+
+        /// <summary>
+        /// A place's reward (MatchRankingReward): its goods, no pets.
+        /// </summary>
+        private static JsonData RankingReward(int place, JsonData goods)
+        {
+            JsonData reward = new JsonData();
+            reward["min"] = place;
+            reward["max"] = place;
+            reward["rewards"] = Copy(goods);
+            reward["rewardPets"] = JsonMapper.ToObject("[]");
+            return reward;
         }
 
         /// <summary>
