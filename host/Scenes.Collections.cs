@@ -13,7 +13,7 @@ public static partial class Scenes
         Placeholder.PrefabContents["SpiritGroundLayer"] = SpiritGround;
         Placeholder.PrefabContents["SpecialGachaLayer"] = SpecialGacha;
         Placeholder.PrefabContents["PetSpinConfirmLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.World.PetSpinConfirmLayer>(), "Body/Ok:Ok", "Body/Close:Close");
-        Placeholder.PrefabContents["PetSpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Result/Button/Ok:Close", "Result/Button/Retry:RetryPetSpin");
+        Placeholder.PrefabContents["PetSpinResultLayer"] = PetSpinResult;
         Placeholder.PrefabContents["PetShopLayer"] = PetShop;
         Placeholder.PrefabContents["PetInfoLayer"] = prefab => LayerButtons(prefab.AddComponent<Zenletia.Inventory.PetShop.PetInfoLayer>(),
             "Body/Equip/Slot1:EquipSlot1", "Body/Equip/Slot2:EquipSlot2", "Body/Equip/Slot3:EquipSlot3", "Close:OnClickClose");
@@ -119,6 +119,19 @@ public static partial class Scenes
         Named(Named(Named(prefab, "Body"), "Pets"), "Grid").AddComponent<UIGrid>();
         LayerButtons(layer, "Body/Pets/Grid/0:OnClickPet");
         Child(row, "Pet").AddComponent<Zenletia.Inventory.PetShop.PetImageFrame>();
+    }
+
+    // The pet spin's result: its OK and Retry buttons (Retry beside OK), and the pet's power-up clip with the events the layer waits for
+    // (the level raised, then touch back).
+    static void PetSpinResult(GameObject prefab)
+    {
+        LayerButtons(prefab.transform, "Result/Button/Ok:Close", "Result/Button/Retry:RetryPetSpin");
+        MadeAt(prefab, "Result/Button/Retry").transform.localPosition = new Vector3(150f, -400f, 0f);
+        GameObject pet = MadeAt(prefab, "Result/PetInfo");
+        pet.AddComponent<AnimationEventReceiver>();
+        pet.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "PetSpinPowerUp", events = new[] {
+            new AnimationEvent { time = 0.3f, functionName = "AnimationTrigger", stringParameter = "PowerUpPetLevel" },
+            new AnimationEvent { time = 0.6f, functionName = "AnimationTrigger", stringParameter = "EndPowerUpAnim" } } } } };
     }
 
     // The treasure piece found: the statue's clips (raised, arms opened, the stone shown) with the events the

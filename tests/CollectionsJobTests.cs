@@ -45,24 +45,28 @@ public class CollectionsJobTests : PlayerRun
     [Fact]
     public void PetIsDrawnFromTheCatalogueForItsPrice()
     {
-        Start("pets.txt");
+        // The player owns pets 4 and 1 at level 1.
+        Start("pets.txt", "player|user|ownPets", JsonMapper.ToObject("[{\"pet\":4,\"level\":1,\"active\":false},{\"pet\":1,\"level\":1,\"active\":false}]"));
 
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 30f));
-        // The menu's pet button opens the gacha; the premium spin's 8 diamonds of 10 drew the catalogue's platinum pet 4 (pet_fox): the seeded draw repeats.
+        // The menu's pet button opens the gacha; the premium spin's 8 diamonds of 10 drew the catalogue's platinum pet 4 (pet_fox) again (the
+        // seeded draw repeats): the result's power-up clip raises the level shown to the server's 2, then gives Retry its touch back.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetSpinResultLayer") != null, 20f));
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Pet/Level") == "Lv.1", 5f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Pet/Level") == "Lv.2", 5f));
         Assert.Equal("psm_bg_plat", GameObject.Find("UI Root/Layers/PetSpinResultLayer/Result/PetInfo/Grade").GetComponent<UISprite>().spriteName);
+        BoxCollider retry = GameObject.Find("UI Root/Layers/PetSpinResultLayer/Result/Button/Retry").GetComponent<BoxCollider>();
+        Assert.True(Player.RunUntil(() => retry.enabled, 2f));
         JsonData user = Kept()["user"];
         Assert.Equal(2, (int)user["totalDiamond"]);
-        Assert.Equal(4, (int)user["ownPets"][0]["pet"]);
-        // Another spin with 2 diamonds left only tells of the shortage.
+        Assert.Equal(new[] { 4, 2 }, new[] { (int)user["ownPets"][0]["pet"], (int)user["ownPets"][0]["level"] });
+        // Retry tapped with 2 diamonds left only tells of the shortage.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 10f));
-        Assert.Equal(1, Kept()["user"]["ownPets"].Count);
+        Assert.Equal(2, Kept()["user"]["ownPets"].Count);
         // The menu's pet shop button: it lists pet 4; equipped from its info, it fills the first slot.
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.1", 10f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4/Level") == "Lv.2", 10f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PetShopLayer/Body/Slots/1") != null, 8f));  // an empty slot hides
         Assert.Equal(4, LocalInfo.instance.User.activePets[1].pet);
-        // The list drawn again: the old row gone, the new one in the grid's first cell.
+        // The list drawn again: the old rows gone, the new one in the grid's first cell.
         Assert.Equal(0f, GameObject.Find("UI Root/Layers/PetShopLayer/Body/Pets/Grid/4").transform.localPosition.x);
     }
 

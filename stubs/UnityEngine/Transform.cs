@@ -71,7 +71,8 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return children[index]; }
 
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
+        // As the engine's: by index over the children as they are, so a child unparented inside the loop skips the next.
+        public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
         // A child by name or by path "a/b/c"; a placeholder makes the children it is asked for.
         public Transform Find(string n)

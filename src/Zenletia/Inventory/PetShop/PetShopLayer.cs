@@ -52,10 +52,11 @@ namespace Zenletia.Inventory.PetShop
 			for (int i = 0; i < SLOT_COUNT; i++)
 				slots[i].Refresh(activePets[i + 1] != null ? activePets[i + 1].pet : -1);
 
-			foreach (Transform row in grid.transform)
+			for (int i = grid.transform.childCount - 1; i >= 0; i--)
 			{
-				if (row.gameObject != rowTemplate)
-					NGUITools.Destroy(row.gameObject);
+				GameObject row = grid.transform.GetChild(i).gameObject;
+				if (row != rowTemplate)
+					NGUITools.Destroy(row);
 			}
 			foreach (UserPet userPet in LocalInfo.instance.User.ownPets)
 			{
