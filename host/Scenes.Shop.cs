@@ -20,6 +20,8 @@ public static partial class Scenes
         // The mystery spin's button (shown when its intro ends), and its skeletons, each starting on its intro
         // animation; the tongs' touch animation keys the "finishlight" event that goes on to the reveal.
         Placeholder.PrefabContents["MysterySpinLayer"] = prefab => ButtonTo(Child(Child(prefab, "Spin"), "SpinButton"), prefab, "OnGachaButtonClicked");
+        // The reveal's OK (back to the shop) and Retry (another spin) buttons.
+        Placeholder.PrefabContents["MysterySpinResultLayer"] = prefab => LayerButtons(prefab.transform, "Reward/Result/Button/OK:Close", "Reward/Result/Button/Retry:RetrySpin");
         foreach (string[] spine in new[] { new[] { "body", "01_body_intro" }, new[] { "tongs", "01_tongs_intro" }, new[] { "ball", "01_ball_intro" },
             new[] { "button", "01_button_intro" }, new[] { "finishlight", "03_tongs_finishlight" }, new[] { "reward", "zenletia_gacha_reward" } })
         {

@@ -132,6 +132,9 @@ public class ShopJobTests : PlayerRun
         Assert.Equal("item_2", GameObject.Find("UI Root/Layers/MysterySpinResultLayer/Reward/Result/Item/Icon").GetComponent<UISprite>().spriteName);
         player = Kept();
         Assert.Equal(new[] { 4, 12 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
+        // Its OK goes back to the shop's special tab.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/SpecialList/SP_RANDOMBOX_B") != null, 5f));
+        Assert.Null(GameObject.Find("UI Root/Layers/MysterySpinResultLayer"));
     }
 
     [Fact]
