@@ -63,6 +63,9 @@ public class BattleJobTests : PlayerRun
         // The server keeps each user's data apart: each one's team (the one of fewest members: the first to ask gets 1) and the spade the battle took.
         Assert.True(Player.RunUntil(() => Spades("u0002") == 4 && Spades("u0001") == 4, 10f));
         JsonData kept = KeptData();
+        // The battle's header shows the user's goods, the spade taken.
+        Assert.True(Player.RunUntil(() => Label("UI Root/Battle/Header/Top/Spade/Spade_Amount") == "4", 2f));
+        Assert.Equal(((int)kept["player"]["user"]["totalCoin"]).ToString("n0"), Label("UI Root/Battle/Header/Top/Coin/Coin_Amount"));
         int[] teams = { (int)kept["player"]["battleTeam"]["id"], (int)kept["users"]["u0002"]["battleTeam"]["id"] };
         Array.Sort(teams);
         Assert.Equal(new[] { 1, 2 }, teams);
@@ -134,8 +137,11 @@ public class BattleJobTests : PlayerRun
         Start("battlerank.txt", "users|u0002", rival);
         const string rank = "UI Root/Battle/BattleRankUI/Contents/";
 
-        // The friends list first, then the weekly tab's list in its place, by score, with the weekly reward button.
+        // The friends list first; the day's first visit (kept) shows the team battle's info, whose close goes on to the
+        // weekly tab's list in the friends list's place, by score, with the weekly reward button.
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "FriendsScroll/Grid/item_1") != null, 30f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamInfoLayer/Beginning") != null, 10f));
+        Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd"), (string)Kept()["matchAttendDay"]);
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "WeeklyScroll/Grid/item_1") != null, 10f));
         Assert.Null(GameObject.Find(rank + "FriendsScroll"));
         Assert.Equal("Rival", Label(rank + "WeeklyScroll/Grid/item_1/Name"));
@@ -151,6 +157,10 @@ public class BattleJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_1") != null, 8f));
         Assert.Equal("Player", Label(rank + "TeamScroll/MyTeamGrid/item_1/Name"));
         Assert.False(GameObject.Find(rank + "TeamScroll/MyTeamGrid/item_2")?.activeInHierarchy ?? false);
+        // The team rewards: a band for each team place of the battle data, its team's reward, then its first player's.
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamRewardLayer/Body/Contents/Grid/BattleTeamRewardList") != null, 5f));
+        Assert.Equal(new[] { "x3", "x500", "x1", "x500" }, Array.ConvertAll(GameObject.Find("UI Root/Layers/BattleTeamRewardLayer/Body/Contents/Grid")
+            .GetComponentsInChildren<Zenletia.Battle.BattleTeamRewardItem>(), item => item.transform.Find("Amount").GetComponent<UILabel>().text));
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "TeamScroll/TopTeamGrid/item_2") != null, 5f));
         Assert.Equal(new[] { "Rival", "30", "Player", "0" }, new[] { Label(rank + "TeamScroll/TopTeamGrid/item_1/No1"),
             Label(rank + "TeamScroll/TopTeamGrid/item_1/Score"), Label(rank + "TeamScroll/TopTeamGrid/item_2/No1"), Label(rank + "TeamScroll/TopTeamGrid/item_2/Score") });
