@@ -44,25 +44,24 @@ namespace Zenletia.Game
 				return;
 			CoinManager.instance.BuyProduct(product, null, (List<PurchaseResult> results) =>
 			{
-				if (closing)
-					return;
-				closing = true;
-				SceneManager.instance.HideLayer(() =>
-				{
-					gameManager.ReadyForNoMatch();
-				});
+				CloseThen(gameManager.ReadyForNoMatch);
 			});
 		}
 
 		void Close()
 		{
+			CloseThen(gameManager.FailByTimeOverLayer);
+		}
+
+		/// <summary>
+		/// Hides the layer once, bought or closed, and then goes on as that asks.
+		/// </summary>
+		private void CloseThen(System.Action next)
+		{
 			if (closing)
 				return;
 			closing = true;
-			SceneManager.instance.HideLayer(() =>
-			{
-				gameManager.FailByTimeOverLayer();
-			});
+			SceneManager.instance.HideLayer(next);
 		}
 	}
 }
