@@ -12,7 +12,7 @@ namespace Zenletia.World
 		{
 			base.Initialize (param);
 			string productID = (string)param[0];
-			bool normal = productID == ProductId.NORMAL_PET_SPIN || productID == ProductId.NORMAL_PET_SPIN_RETRY || productID == "TP017";
+			bool normal = productID == ProductId.NORMAL_PET_SPIN || productID == ProductId.NORMAL_PET_SPIN_RETRY || productID == ProductId.ADHOC_NORMAL_SIX;
 			transform.Find("Body/Normal").gameObject.SetActive(normal);
 			transform.Find("Body/Premium").gameObject.SetActive(!normal);
 			Show( null, null );
