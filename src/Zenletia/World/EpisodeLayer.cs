@@ -139,12 +139,12 @@ namespace Zenletia.World
 
 			// This must run before InitText, which reads the episode number and stage from the
 			// freshly stored result.
-			UpdateEpisodeInfo (result);
+			UpdateEpisodeInfo (isSpecialEpisode, result);
 
 			InitText ();
 		}
 
-		private void UpdateEpisodeInfo(Zenletia.Model.Result result)
+		internal static void UpdateEpisodeInfo(bool isSpecialEpisode, Zenletia.Model.Result result)
 		{
 			if (isSpecialEpisode) {
 				Zenletia.Support.SharedData.instance.episodeInfo.specialEpisode = result.specialEpisode;

@@ -58,18 +58,7 @@ namespace Zenletia.World
 				rewardAmount.text = string.Format("x{0}", goods.amount);
 			}
 
-			if (isSpecialEpisode)
-			{
-				info.specialEpisode = result.specialEpisode;
-				info.isSpecialEpisodeComplete = result.isSpecialEpisodeComplete;
-				info.isSpecialEpisodeReward = result.isSpecialEpisodeReward;
-			}
-			else
-			{
-				info.normalEpisode = result.normalEpisode;
-				info.isEpisodeComplete = result.isEpisodeComplete;
-				info.nextNormalEpisodeStage = result.nextNormalEpisodeStage;
-			}
+			EpisodeLayer.UpdateEpisodeInfo(isSpecialEpisode, result);
 		}
 
 		void OnClickOk()
