@@ -725,7 +725,7 @@ namespace GameServer
         {
             int stage = int.Parse(param["stageNum"]);
             // The stages of the worlds beside the map (10001 on) walk no bear to these.
-            if (!Cleared(param) || stage < (int)Number(State["user"]["activeStage"]) || stage > 10000)
+            if (!Cleared(param) || stage < (int)Number(State["user"]["activeStage"]) || stage > QuestStageBase)
             {
                 return false;
             }
