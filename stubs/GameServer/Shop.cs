@@ -357,10 +357,9 @@ namespace GameServer
             given.SetJsonType(JsonType.Array);
             foreach (string list in sale["specialPackageGoods"].Keys)
             {
-                GiveAll(sale["specialPackageGoods"][list]);
-                foreach (JsonData goods in sale["specialPackageGoods"][list])
+                foreach (JsonData goods in Rewards(sale["specialPackageGoods"][list]))
                 {
-                    given.Add(Copy(goods));
+                    given.Add(goods);
                 }
             }
             result["purchaseResults"] = given;
