@@ -716,7 +716,7 @@ namespace GameServer
             bool waits = false;
             foreach (JsonData detail in BonusPackDetails())
             {
-                waits |= BonusPackBought() && !(bool)detail["receive"] && (int)detail["stage"] <= (int)State["user"]["maxClearedStage"];
+                waits |= BonusPackWaits(detail);
             }
             result["levelItemDisplay"] = new JsonData();
             result["levelItemDisplay"]["newReward"] = waits;
@@ -745,7 +745,7 @@ namespace GameServer
         private bool BonusPackAccept(Dictionary<string, string> param, JsonData result)
         {
             JsonData detail = CollectionElement(BonusPackDetails(), "stage", param.ContainsKey("stageNum") ? param["stageNum"] : string.Empty);
-            if (!BonusPackBought() || detail == null || (bool)detail["receive"] || (int)detail["stage"] > (int)State["user"]["maxClearedStage"])
+            if (detail == null || !BonusPackWaits(detail))
             {
                 throw new Refusal(922, "no reward waits");
             }
@@ -768,6 +768,14 @@ namespace GameServer
         private bool BonusPackBought()
         {
             return State.ContainsKey("bonusPackBought") && (bool)State["bonusPackBought"];
+        }
+
+        /// <summary>
+        /// Whether the reward of a bonus pack's stage waits: the pack bought, the stage cleared, not yet accepted.
+        /// </summary>
+        private bool BonusPackWaits(JsonData detail)
+        {
+            return BonusPackBought() && !(bool)detail["receive"] && (int)detail["stage"] <= (int)State["user"]["maxClearedStage"];
         }
 
         /// <summary>
