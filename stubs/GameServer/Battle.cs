@@ -68,16 +68,17 @@ namespace GameServer
         /// </summary>
         private JsonData TeamRankingRewards()
         {
+            JsonData individual = JsonMapper.ToObject("[]");
+            for (int j = 0; j < Data["battle"]["teamRankerRewards"].Count; j++)
+            {
+                individual.Add(RankingReward(j + 1, Data["battle"]["teamRankerRewards"][j]));
+            }
             JsonData bands = JsonMapper.ToObject("[]");
             for (int i = 0; i < Data["battle"]["teamRewards"].Count; i++)
             {
                 JsonData band = new JsonData();
                 band["teamRankingReward"] = RankingReward(i + 1, Data["battle"]["teamRewards"][i]);
-                band["individualRankingRewards"] = JsonMapper.ToObject("[]");
-                for (int j = 0; j < Data["battle"]["teamRankerRewards"].Count; j++)
-                {
-                    band["individualRankingRewards"].Add(RankingReward(j + 1, Data["battle"]["teamRankerRewards"][j]));
-                }
+                band["individualRankingRewards"] = individual;
                 bands.Add(band);
             }
             return bands;
