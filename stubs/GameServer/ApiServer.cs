@@ -469,7 +469,7 @@ namespace GameServer
             JsonData user = player["user"];
             int stage = int.Parse(stageNum);
             // The quest world's stages (10001 on), the grand prix's and the magic tower's count in their own state (Worlds.cs).
-            if (stage > 10000)
+            if (stage > QuestStageBase)
             {
                 return;
             }
