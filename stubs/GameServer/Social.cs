@@ -531,13 +531,7 @@ namespace GameServer
                 JsonData friend = Friend(mid);
                 if (friend != null)
                 {
-                    string stage = friend["activeStage"].ToString();
-                    if (!locations.ContainsKey(stage))
-                    {
-                        locations[stage] = new JsonData();
-                        locations[stage].SetJsonType(JsonType.Array);
-                    }
-                    locations[stage].Add(GameFriend(mid));
+                    Member(locations, friend["activeStage"].ToString(), JsonType.Array).Add(GameFriend(mid));
                 }
             }
             result["friendsLocations"] = locations;
