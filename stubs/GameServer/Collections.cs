@@ -189,7 +189,7 @@ namespace GameServer
             {
                 throw new Refusal(903, "no present");
             }
-            Change(present["goodsType"].ToString(), (int)Number(present["amount"]));
+            Give(present);
             State["spiritPresent"] = null;
             result["rewardGoods"] = present;
             return true;
@@ -297,7 +297,7 @@ namespace GameServer
             JsonData costume = CollectionElement(CostumeCatalogue, "id", (string)worn["costumeId"]);
             JsonData effect = CollectionElement(costume["effects"], "level", worn["level"].ToString());
             JsonData goods = effect["loginGoods"];
-            Change(goods["goodsType"].ToString(), (int)Number(goods["amount"]));
+            Give(goods);
             State["costumeLoginRewarded"] = true;
             result["costumeLoginReward"] = Copy(goods);
             return true;

@@ -45,7 +45,7 @@ namespace GameServer
         private bool WeeklyMissionReward(Dictionary<string, string> param, JsonData result)
         {
             JsonData mission = Mission(State["weeklyMissions"], "weeklyMissionType", param);
-            Change(mission["rewardGoods"]["goodsType"].ToString(), (int)mission["rewardGoods"]["amount"]);
+            Give(mission["rewardGoods"]);
             return true;
         }
 
@@ -129,7 +129,7 @@ namespace GameServer
                 JsonData goods = reward.ContainsKey("goods") ? reward["goods"] : reward;
                 if (goods != null)
                 {
-                    Change(goods["goodsType"].ToString(), (int)goods["amount"]);
+                    Give(goods);
                 }
                 result[table] = tables[table];
             }
@@ -145,7 +145,7 @@ namespace GameServer
                 eventDays.Add(reward);
             }
             JsonData todays = loginEvent["rewards"][loginDay - 1];
-            Change(todays["goodsType"].ToString(), (int)todays["amount"]);
+            Give(todays);
             result["checkAttendanceEvent"] = loginEvent["checkAttendanceEvent"];
             result["checkAttendanceEventRewardList"] = eventDays;
             result["checkAttendanceEventReward"] = JsonMapper.ToObject("{\"goodsList\":[" + todays.ToJson() + "]}");
@@ -212,7 +212,7 @@ namespace GameServer
             {
                 prize["receive"] = true;
             }
-            Change(prize["goodsType"].ToString(), (int)prize["amount"]);
+            Give(prize);
             result["purchaseResults"] = JsonMapper.ToObject("[{\"goodsType\":" + prize["goodsType"].ToJson() + ",\"amount\":" + prize["amount"].ToJson() + "}]");
             if (prize.ContainsKey("treasureId"))
             {
@@ -336,7 +336,7 @@ namespace GameServer
                 return false;
             }
             JsonData prize = Data["mysteryBox"][Draw(Data["mysteryBox"].Count)];
-            Change(prize["goodsType"].ToString(), (int)prize["amount"]);
+            Give(prize);
             result["purchaseResults"] = JsonMapper.ToObject("[" + prize.ToJson() + "]");
             return true;
         }
