@@ -129,9 +129,7 @@ public static partial class Scenes
         MadeAt(prefab, "Result/Button/Retry").transform.localPosition = new Vector3(150f, -400f, 0f);
         GameObject pet = MadeAt(prefab, "Result/PetInfo");
         pet.AddComponent<AnimationEventReceiver>();
-        pet.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "PetSpinPowerUp", events = new[] {
-            new AnimationEvent { time = 0.3f, functionName = "AnimationTrigger", stringParameter = "PowerUpPetLevel" },
-            new AnimationEvent { time = 0.6f, functionName = "AnimationTrigger", stringParameter = "EndPowerUpAnim" } } } } };
+        ClipEvents(pet.AddComponent<Animator>(), "PetSpinPowerUp", (0.3f, "PowerUpPetLevel"), (0.6f, "EndPowerUpAnim"));
     }
 
     // The treasure piece found: the statue's clips (raised, arms opened, the stone shown) with the events the
