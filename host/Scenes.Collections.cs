@@ -146,13 +146,9 @@ public static partial class Scenes
         root.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
         GameObject panel = MadeAt(prefab, "Center/GemPanel");
         panel.AddComponent<AnimationEventReceiver>();
-        string[,] panelStates = { { "Unlock", "LockBroken", "UnlockComplete" }, { "Upgrade", "ShowNextLevel", "UpgradeComplete" } };
-        AnimationClip[] panelClips = new AnimationClip[2];
-        for (int i = 0; i < panelClips.Length; i++)
-            panelClips[i] = new AnimationClip { name = panelStates[i, 0], events = new[] {
-                new AnimationEvent { time = 0.3f, functionName = "AnimationTrigger", stringParameter = panelStates[i, 1] },
-                new AnimationEvent { time = 0.6f, functionName = "AnimationTrigger", stringParameter = panelStates[i, 2] } } };
-        panel.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = panelClips };
+        Animator panelAnimator = panel.AddComponent<Animator>();
+        ClipEvents(panelAnimator, "Unlock", (0.3f, "LockBroken"), (0.6f, "UnlockComplete"));
+        ClipEvents(panelAnimator, "Upgrade", (0.3f, "ShowNextLevel"), (0.6f, "UpgradeComplete"));
         LayerButtons(prefab.AddComponent<IngameChestPieceLayer>(), "Center/AnimationRoot/Statue:OnClickStatue", "Center/Close:OnClickClose",
             "Center/GemPanel/Close:OnClickCloseInfo");
     }

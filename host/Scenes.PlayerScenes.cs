@@ -42,13 +42,14 @@ public static partial class Scenes
     }
 
     // The clip events a designer set on an animator: each state's clip calls AnimationTrigger (the
-    // AnimationEventReceiver's) with its string at its time.
+    // AnimationEventReceiver's) with its string at its time; a state's clip is added beside the clips set before.
     static void ClipEvents(Animator animator, string state, params (float time, string trigger)[] events)
     {
         AnimationEvent[] list = new AnimationEvent[events.Length];
         for (int i = 0; i < events.Length; i++)
             list[i] = new AnimationEvent { time = events[i].time, functionName = "AnimationTrigger", stringParameter = events[i].trigger };
-        animator.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = state, events = list } } };
+        RuntimeAnimatorController controller = animator.runtimeAnimatorController ?? (animator.runtimeAnimatorController = new RuntimeAnimatorController());
+        controller.animationClips = new System.Collections.Generic.List<AnimationClip>(controller.animationClips) { new AnimationClip { name = state, events = list } }.ToArray();
     }
 
     // The "IngameChestBossBonusLayer" prefab: the chest's open clip hides the scene's figures, then closes the layer.
