@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GameServer;
 using LitJson;
 using UnityEngine;
 using Xunit;
-using ZaldaTra;
 using Facebook.Unity;
 
 /// <summary>
@@ -23,11 +21,8 @@ public class ShopJobTests : PlayerRun
     // Starts the Player as PlayerRun.Start does, against a server whose data has each change ("a|b|member", value).
     void StartWith(string input, params (string path, JsonData value)[] changes)
     {
-        FacebookAccount.UserId = "u0001";
-        ZaldaTraAccount.UserId = "u0001";
         server = ServerWith(changes);
-        EngineLoop.Reset();
-        Player.Boot(new PlayerOptions { DataFolder = dataFolder, InputFile = Path.Combine(AppContext.BaseDirectory, "host", input), Server = server.Url });
+        Start(input);
     }
 
     [Fact]
