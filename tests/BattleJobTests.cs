@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using Facebook.Unity;
 using LitJson;
 using UnityEngine;
 using Xunit;
-using ZaldaTra;
 
 /// <summary>
 /// Battle from the Player's start, with a second player (u0002) in the same run against the same servers.
@@ -16,17 +14,12 @@ public class BattleJobTests : PlayerRun
     // a server (and match server) started on that data.
     void StartTwo(string input, string second, string dataPath = null, JsonData dataValue = null)
     {
-        // What tests without the Player left in the engine (a SharedData naming no server) goes first, as at a start.
-        EngineLoop.Reset();
-        FacebookAccount.UserId = "u0001";
-        ZaldaTraAccount.UserId = "u0001";
-        string host = Path.Combine(AppContext.BaseDirectory, "host");
         if (dataPath != null)
         {
             server = ServerWith((dataPath, dataValue));
             server.Match = GameServer.MatchServer.Start();
         }
-        Player.Boot(new PlayerOptions { InputFile = Path.Combine(host, input), SecondUser = "u0002", SecondInput = Path.Combine(host, second), Server = server?.Url });
+        Start(input, second: second);
     }
 
     // The names the first player's waiting room shows, slot by slot.
