@@ -53,6 +53,15 @@ public abstract class PlayerRun : IDisposable
         }));
     }
 
+    // The stand-in's user as it ships, who cleared the stages up to cleared and is at stage active.
+    protected static JsonData UserAt(int cleared, int active)
+    {
+        JsonData user = TestServerData.Read()["player"]["user"];
+        user["maxClearedStage"] = cleared;
+        user["activeStage"] = active;
+        return user;
+    }
+
     void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
     {
         scenes.Add(scene.name);

@@ -147,8 +147,7 @@ public class SocialJobTests : PlayerRun, IDisposable
     {
         // A user who cleared the first world's last stage, with one of the gate's three keys.
         JsonData player = TestServerData.Read()["player"];
-        player["user"]["maxClearedStage"] = 12;
-        player["user"]["activeStage"] = 12;
+        player["user"] = UserAt(12, 12);
         JsonData keys = new JsonData();
         keys.Add(player["gateKeys"][0]);
         player["gateKeys"] = keys;
