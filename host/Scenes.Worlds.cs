@@ -32,12 +32,16 @@ public static partial class Scenes
         // The quest world's and the grand prix's stage gate.
         Placeholder.PrefabContents["StageGate"] = WorldStageGate;
         // The tower's reward layer: the tower's manager it tells to open the next area arrives with its
-        // parameters (the layer holds none of its own).
+        // parameters (the layer holds none of its own); its close button.
         Placeholder.PrefabContents["MagicTowerResultRewardLayer"] = prefab =>
         {
             MagicTowerResultRewardLayer layer = prefab.AddComponent<MagicTowerResultRewardLayer>();
             Replace(ref layer._nextStageItem, null);
+            LayerButtons(layer, "Close:OnClickClose");
         };
+        // The tower's help: its close button.
+        Placeholder.PrefabContents["MagicTowerHelpLayer"] = prefab =>
+            LayerButtons(prefab.AddComponent<MagicTowerHelpLayer>(), "Close:OnClickClose");
         // The tower's final reward preview: a popup (PopupLayer's parameters) with its OK and Cancel.
         Placeholder.PrefabContents["MagicTowerPopupLayer"] = prefab =>
             LayerButtons(prefab.AddComponent<Zenletia.Common.PopupLayer>(), "Body/Ok:Ok", "Body/Cancel:Cancel");

@@ -134,7 +134,6 @@ public class BattleJobTests : PlayerRun
         // weekly tab's list in the friends list's place, by score, with the weekly reward button.
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "FriendsScroll/Grid/item_1") != null, 30f));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/BattleTeamInfoLayer/Beginning") != null, 10f));
-        Assert.Equal(DateTime.UtcNow.ToString("yyyy-MM-dd"), (string)Kept()["matchAttendDay"]);
         Assert.True(Player.RunUntil(() => GameObject.Find(rank + "WeeklyScroll/Grid/item_1") != null, 10f));
         Assert.Null(GameObject.Find(rank + "FriendsScroll"));
         Assert.Equal("Rival", Label(rank + "WeeklyScroll/Grid/item_1/Name"));

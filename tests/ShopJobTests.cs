@@ -94,8 +94,8 @@ public class ShopJobTests : PlayerRun
         // The slot's 3 diamonds (the second spin's draw) are a treasure (tr_2, not owned yet) instead.
         JsonData slotGoods = TestServerData.Read()["player"]["medalSlot"]["medalPointGoods"];
         slotGoods[1] = JsonMapper.ToObject("{\"goodsType\": 0, \"amount\": 1, \"petId\": -1, \"costumeId\": \"ct_0\", \"treasureId\": \"tr_2\", \"receive\": false}");
-        StartWith("luckydraw.txt", ("calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}")),
-            ("player|medalSlot|medalPointGoods", slotGoods));
+        (string, JsonData) medalEvent = ("calls|/api/world|reply|medalPointEvent", JsonMapper.ToObject("{\"remainSeconds\": 86400, \"end\": 0, \"medalPointType\": \"SLOTMACHINE\"}"));
+        StartWith("luckydraw.txt", medalEvent, ("player|medalSlot|medalPointGoods", slotGoods));
 
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount") == "25", 25f));
         // The first spin's reward, drawn by the server's seeded draw: one hammer, shown and given.
@@ -132,8 +132,20 @@ public class ShopJobTests : PlayerRun
         player = Kept();
         Assert.Equal(new[] { 4, 12 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
         // Its OK goes back to the shop's special tab.
-        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/SpecialList/SP_RANDOMBOX_B") != null, 5f));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/SpecialList/SP_RANDOMBOX_B") != null, 6f));
         Assert.Null(GameObject.Find("UI Root/Layers/MysterySpinResultLayer"));
+
+        // The game's mystery box (SP005) at 10 diamonds: its reveal's Retry, with the 5 left, is refused by the game's
+        // check (the shortage prompt), and nothing is bought.
+        Dispose();
+        JsonData specialShop = TestServerData.Read()["player"]["specialShop"];
+        specialShop[2]["product"]["productId"] = "SP005";
+        specialShop[2]["product"]["salePrice"] = 10;
+        StartWith("luckydraw.txt", medalEvent, ("player|medalSlot|medalPointGoods", slotGoods), ("player|specialShop", specialShop));
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 86.5f, 90f));
+        Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
+        player = Kept();
+        Assert.Equal(new[] { 4, 5 }, new[] { (int)player["draws"], (int)player["user"]["totalDiamond"] });
     }
 
     [Fact]

@@ -184,5 +184,11 @@ public class WorldsJobTests : PlayerRun
         Assert.Equal(0, kept["clearGrades"].Count);
         // The tower's close goes back to the World.
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 20f));
+
+        // With three floors, floor 3 is the last: after its area's rewards the layer's close shows the final reward.
+        Dispose();
+        Start("magictower.txt", "player|magicTower|stageCount", new JsonData(3), seed: 0);
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount") == "X100", 70f));
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount") == "X20", 5f));
     }
 }

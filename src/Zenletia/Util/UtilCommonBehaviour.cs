@@ -42,10 +42,12 @@ namespace Zenletia.Util
 
         /// <summary>
         /// Buys the product on the game server (limited and special products through their own
-        /// call); onSuccess gets the server's result after the counters are refreshed.
+        /// call) once CanBuyProduct passes; onSuccess gets the server's result after the counters are refreshed.
         /// </summary>
         public static void BuyProduct(Product product, Action<ApiErrorType> onError, Action<Result> onSuccess)
         {
+            if (!CanBuyProduct(product))
+                return;
             Hashtable param = new Hashtable();
             param.Add("productId", product.productId);
 
