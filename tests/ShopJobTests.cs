@@ -330,8 +330,10 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void MissionStampRowShowsTheProgressTowardTheStickerThatTheServerComputes()
     {
-        // The World's reply names the mission stamp event.
-        Start("missionstamp.txt", "calls|/api/world|reply|lineStickerEvent", JsonMapper.ToObject("{\"active\": true}"));
+        // The World's reply names the mission stamp event, and a special episode whose end has passed: no row of it, the
+        // stamp's row stays the third.
+        StartWith("missionstamp.txt", ("calls|/api/world|reply|lineStickerEvent", JsonMapper.ToObject("{\"active\": true}")),
+            ("calls|/api/world|reply|specialEpisode", JsonMapper.ToObject("{\"episodeSpecialType\": 0, \"petId\": 1, \"begin\": 0, \"end\": 1000}")));
 
         // Its row of the event popup: no stage cleared of the goal's 20, the account not followed, no sticker yet.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MissionStampLayer/Mission/Stage") == "0/20", 22f));

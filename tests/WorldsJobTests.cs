@@ -106,6 +106,12 @@ public class WorldsJobTests : PlayerRun
         // Its OK closes it.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/GrandPrixAllClearLayer") == null, 8f));
         Assert.False(SharedData.instance.grandPrixFirstCleared);
+
+        // With stage 8 cleared too (in 30 seconds), its info shows the player's record on it.
+        Dispose();
+        records.Add(JsonMapper.ToObject("{\"stageNum\": 8, \"rank\": 4, \"clearSeconds\": 30.0}"));
+        Start("grandprixallclear.txt", "player|grandPrix|clearRecords", records, seed: 0);
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/StageInfoLayer/Top/GrandPrixStage/Time/Text") == "00:30:00", 28f));
     }
 
     [Fact]

@@ -24,7 +24,7 @@ namespace GameServer
     ///   the parameter names out of a state list, answers it as "as" and gives its "gain" goods;
     ///   "save" keeps the parameters in a state member by stageNum; "clear" (a dotted member of
     ///   the reply, the grade), where the parameter cleared is true, counts stageNum cleared with
-    ///   that grade in clearGrades, maxClearedStage and stageStatus, and opens the stage after it.
+    ///   that grade in clearGrades and maxClearedStage, and opens the stage after it.
     /// - "goods": the user members a goods type counts in; "prices": the goods type each purchase
     ///   method pays with.
     /// "{url}" and "{ws}" in a reply become this server's address. GET /bundles/NAME_V{version}.unity3d.zip
@@ -460,8 +460,8 @@ namespace GameServer
 
         /// <summary>
         /// Counts a stage cleared with a grade: player.clearGrades holds one grade a stage from
-        /// stage 1 (0 for one not cleared), the user's maxClearedStage and activeStage move on to
-        /// it and the stage after it, and the stage's own stageStatus shows the grade.
+        /// stage 1 (0 for one not cleared), where the stage info reads it (Worlds.cs), and the user's
+        /// maxClearedStage and activeStage move on to it and the stage after it.
         /// </summary>
         private void Clear(string stageNum, int grade)
         {
@@ -485,10 +485,6 @@ namespace GameServer
             player["clearGrades"][stage - 1] = grade;
             user["maxClearedStage"] = Math.Max((int)Number(user["maxClearedStage"]), stage);
             user["activeStage"] = Math.Max((int)Number(user["activeStage"]), stage + 1);
-            if (data["stages"].ContainsKey(stageNum) && data["stages"][stageNum].ContainsKey("stageStatus"))
-            {
-                data["stages"][stageNum]["stageStatus"]["clearGrade"] = grade;
-            }
         }
 
         /// <summary>

@@ -241,7 +241,8 @@ namespace GameServer
 
         /// <summary>
         /// The stage info's friend ranking: the friends the server knows who have a score on the stage and the
-        /// player's best kept score on it (StageScores), the best first, equal scores sharing a rank.
+        /// player's best kept score on it (StageScores), the best first, equal scores sharing a rank; its first is the
+        /// stage's best (bestRanking), as a clear answers it.
         /// </summary>
         [Rule("/api/stage")]
         private bool StageFriendRanking(Dictionary<string, string> param, JsonData result)
@@ -252,7 +253,9 @@ namespace GameServer
             }
             string stage = param["stageNum"];
             JsonData kept = State.ContainsKey("stageScores") ? State["stageScores"] : null;
-            result["stageStatus"]["friendRankings"] = StageRankings(StageScores(stage, kept != null && kept.ContainsKey(stage) ? (int)Number(kept[stage]) : 0));
+            JsonData rankings = StageRankings(StageScores(stage, kept != null && kept.ContainsKey(stage) ? (int)Number(kept[stage]) : 0));
+            result["stageStatus"]["friendRankings"] = rankings;
+            result["stageStatus"]["bestRanking"] = rankings.Count > 0 ? rankings[0] : null;
             return false;
         }
 

@@ -254,6 +254,7 @@ namespace GameServer
             EpisodeSpecial(param, episode);
             result["normalEpisode"] = episode["normalEpisode"];
             result["isEpisodeComplete"] = episode["isEpisodeComplete"];
+            result["specialEpisode"] = episode["specialEpisode"];
             result["isSpecialEpisodeComplete"] = episode["isSpecialEpisodeComplete"];
             result["isSpecialEpisodeReward"] = episode["isSpecialEpisodeReward"];
             return false;
@@ -490,15 +491,14 @@ namespace GameServer
         [Rule("/api/game/start")]
         private bool HideLetter(Dictionary<string, string> param, JsonData result)
         {
-            JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
-            JsonData progress = State["blockCollection"];
-            int step = (int)progress["currentStep"];
+            JsonData collection;
+            int step;
+            JsonData word = LetterWord(out collection, out step);
             State["hiddenLetter"] = null;
-            if ((int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            if (word == null)
             {
                 return true;
             }
-            JsonData word = progress["userWords"][step]["blockList"];
             List<int> missing = new List<int>();
             for (int i = 0; i < word.Count; i++)
             {
@@ -521,17 +521,17 @@ namespace GameServer
         [Rule("/api/game/save")]
         private bool GainLetter(Dictionary<string, string> param, JsonData result)
         {
-            JsonData collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
-            JsonData progress = State["blockCollection"];
-            int step = (int)progress["currentStep"];
+            JsonData collection;
+            int step;
+            JsonData word = LetterWord(out collection, out step);
             JsonData hidden = State.ContainsKey("hiddenLetter") ? State["hiddenLetter"] : null;
             State["hiddenLetter"] = null;
-            if (hidden == null || !Cleared(param) || (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count)
+            if (hidden == null || !Cleared(param) || word == null)
             {
                 return hidden != null;
             }
             int index = (int)hidden;
-            JsonData word = progress["userWords"][step]["blockList"];
+            JsonData progress = State["blockCollection"];
             word[index] = collection["words"][step]["blockList"][index];
             bool complete = true;
             foreach (JsonData letter in word)
@@ -546,6 +546,17 @@ namespace GameServer
             result["gameResult"]["userBlockCollection"] = LetterStep(collection, step, index, complete);
             progress["currentStep"] = complete ? step + 1 : step;
             return true;
+        }
+
+        /// <summary>
+        /// The alphabet collection event (the /api/world reply's blockCollectionEvent), the player's current step and its
+        /// word as the player has it; no word where the event is off (no remainSeconds left) or no step is left.
+        /// </summary>
+        private JsonData LetterWord(out JsonData collection, out int step)
+        {
+            collection = Data["calls"]["/api/world"]["reply"]["blockCollectionEvent"];
+            step = (int)State["blockCollection"]["currentStep"];
+            return (int)collection["remainSeconds"] <= 0 || step >= collection["words"].Count ? null : State["blockCollection"]["userWords"][step]["blockList"];
         }
 
         /// <summary>

@@ -357,25 +357,30 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The stage info of a stage of the worlds beside the map shows the grade kept for it: the quest world's and the
-        /// magic tower's kept grades, the grand prix's from its kept clear time (the seconds it left of the stage's
-        /// grand prix time); 0 for a stage not cleared.
+        /// The stage info of a stage shows the grade kept for it: a map stage's kept grade (clearGrades), the quest
+        /// world's and the magic tower's kept grades, the grand prix's from its kept clear time (the seconds it left of
+        /// the stage's grand prix time) with the player's entry of the stage's ranking; 0 for a stage not cleared.
         /// </summary>
         [Rule("/api/stage")]
         private bool WorldStageGrade(Dictionary<string, string> param, JsonData result)
         {
             int stage = param.ContainsKey("stageNum") ? int.Parse(param["stageNum"]) : 0;
+            bool map = stage > 0 && stage <= QuestStageBase;
             bool quest = stage > QuestStageBase && stage < QuestStageEnd;
             bool grandPrix = stage > GrandPrixStageBase && stage <= GrandPrixStageBase + GrandPrixStages;
-            if (!result.ContainsKey("stageStatus") || !quest && !grandPrix && stage <= MagicTowerStageBase)
+            if (!result.ContainsKey("stageStatus") || !map && !quest && !grandPrix && stage <= MagicTowerStageBase)
             {
                 return false;
             }
-            JsonData kept = quest ? State["questWorld"]["clearGrades"] : grandPrix ? State["grandPrix"]["clearRecords"] : State["magicTower"]["clearGrades"];
-            int num = stage - (quest ? QuestStageBase : grandPrix ? GrandPrixStageBase : MagicTowerStageBase);
+            JsonData kept = map ? Member(State, "clearGrades", JsonType.Array) : quest ? State["questWorld"]["clearGrades"] : grandPrix ? State["grandPrix"]["clearRecords"] : State["magicTower"]["clearGrades"];
+            int num = stage - (map ? 0 : quest ? QuestStageBase : grandPrix ? GrandPrixStageBase : MagicTowerStageBase);
             if (num > kept.Count)
             {
                 return false;
+            }
+            if (grandPrix)
+            {
+                result["grandPrixMyRanking"] = GrandPrixRankings(num, false)["grandPrixMyRanking"];
             }
             double grandPrixTime = grandPrix ? Number(Data["stages"][stage.ToString()]["playMap"]["grandPrixTime"]) : 0;
             result["stageStatus"]["clearGrade"] = grandPrix ? Grade(stage, (int)(grandPrixTime - Number(kept[num - 1]["clearSeconds"]))) : (int)Number(kept[num - 1]);
