@@ -129,7 +129,8 @@ public static partial class Scenes
 
     // StageInfoLayer: its three grade stars, hidden until a cleared stage's grade shows them; its friend ranking: its
     // four rows (three friends, the player's own) and the backgrounds of the rows left empty, hidden until the layer
-    // shows them; a tap on a friend's row opens the friend's profile.
+    // shows them; a tap on a friend's row opens the friend's profile; the swap button with its label, hidden until the
+    // player's own row is the fourth: it shows that row (ShowMyRank), which re-points it to swap back.
     static void StageInfoRanking(GameObject prefab)
     {
         Zenletia.World.StageInfoLayer layer = prefab.AddComponent<Zenletia.World.StageInfoLayer>();
@@ -137,6 +138,9 @@ public static partial class Scenes
         for (int i = 0; i < 3; i++) (layer.star[i] = Child(prefab, "Star" + (i + 1))).SetActive(false);
         RankingRows(MadeAt(prefab, "rankingExist"), out layer.ranks, out layer.backGroundBg);
         for (int i = 0; i < 3; i++) SocialButton(prefab, "rankingExist/Rank" + (i + 1), "ShowRank" + (i + 1) + "Profile");
+        Replace(ref layer.swapButtonMessage, SocialButton(prefab, "swap", "ShowMyRank").GetComponent<UIButtonMessage>());
+        Replace(ref layer.swapText, Child(layer.swap, "Text").AddComponent<UILabel>());
+        layer.swap.SetActive(false);
     }
 
     // A stage's friend ranking under parent: its four rows "Rank1".. (three friends, the player's own) and the

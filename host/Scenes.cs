@@ -32,10 +32,11 @@ public static partial class Scenes
         Placeholder.PrefabContents["ResultClearLayer"] = ResultClear;
         // A cleared stage gate's grade: its three marks, as many shown as the grade.
         Placeholder.PrefabContents["StageGrade"] = prefab => { for (int i = 1; i <= 3; i++) Child(prefab, i.ToString()); };
-        // The friends' marker beside a stage gate (where the gate's FriendList button is): its list of the friends there, folded until a tap.
+        // The friends' marker beside a stage gate, made only where friends stand: its list of the friends there, folded
+        // until a tap on the marker (its button) unfolds or folds it.
         Placeholder.PrefabContents["FriendProfile"] = prefab =>
         {
-            prefab.transform.localPosition = new Vector3(-90f, 60f, 0f);
+            Button(prefab, "ShowFriendList", new Vector3(60f, 60f, 0f)).transform.localPosition = new Vector3(-90f, 60f, 0f);
             Child(prefab, "List").SetActive(false);
         };
         // A newly opened stage's effect: its glow fades in and out (the gate opens between the two).
@@ -213,9 +214,6 @@ public static partial class Scenes
             item.stageGates[i] = Child(item.stageObj, "Stage" + (i + 1)).AddComponent<Zenletia.World.StageGate>();
             // A tap on the gate opens its stage.
             Button(item.stageGates[i].gameObject, "ShowStage", new Vector3(120f, 120f, 0f));
-            // A tap on the friends' marker beside it (StageGate.ShowFriendProfile makes it) unfolds or folds their list.
-            Button(Child(item.stageGates[i].gameObject, "FriendList"), "ShowFriendList", new Vector3(60f, 60f, 0f), item.stageGates[i].gameObject)
-                .transform.localPosition = new Vector3(-90f, 60f, 0f);
         }
     }
 
