@@ -453,7 +453,9 @@ namespace GameServer
                 // JsonData.ToJson() keeps the text of its first call, which misses later changes.
                 JsonWriter writer = new JsonWriter();
                 data.ToJson(writer);
-                File.WriteAllText(dataFile, writer.ToString());
+                // Written aside and moved in, so that a reader never finds the file half written.
+                File.WriteAllText(dataFile + ".tmp", writer.ToString());
+                File.Move(dataFile + ".tmp", dataFile, true);
             }
             return Response(200, string.Empty, result);
         }
