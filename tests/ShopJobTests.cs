@@ -111,6 +111,9 @@ public class ShopJobTests : PlayerRun
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/PopupLayer") != null, 20f));
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureResultLayer"));
         Assert.Equal("5", Label("UI Root/Layers/MedalSlotLayer/SlotMachine/Frame/MedalPanel/Amount"));
+        // Its OK, tapped while it slid in, was refused; the next closed it, before the slot's close.
+        Assert.True(Player.RunUntil(() => Player.Elapsed >= 41.9f, 5f));
+        Assert.Null(GameObject.Find("UI Root/Layers/PopupLayer"));
         // The menu's lucky bag button: the LuckyBagShopLayer lists the bags of the shop's reply.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/LuckyBagShopLayer/Body/LuckyBagList/TP001/BuyButton/Price") == "5", 15f));
         Assert.True(Player.Elapsed < 46f);

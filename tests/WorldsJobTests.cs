@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using LitJson;
 using UnityEngine;
@@ -191,10 +192,15 @@ public class WorldsJobTests : PlayerRun
         // The tower's close goes back to the World.
         Assert.True(Player.RunUntil(() => ActiveScene() == "World", 20f));
 
-        // With three floors, floor 3 is the last: after its area's rewards the layer's close shows the final reward.
+        // With five floors, four cleared, floor 5 (the script's floor 3 tap on it, no tap on floor 4) is the last and ends
+        // the second area short: after its area's rewards (5 diamonds) the layer's close shows the final reward.
         Dispose();
-        Start("magictower.txt", "player|magicTower|stageCount", new JsonData(3), seed: 0);
-        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount") == "X100", 70f));
+        string floor5 = Path.Combine(Path.GetTempPath(), "magictower-floor5.txt");
+        File.WriteAllText(floor5, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "host", "magictower.txt"))
+            .Replace("at 22 click UI Root/Tower/Areas/Area2/Floor1\n", string.Empty).Replace("Area1/Floor3", "Area2/Floor2"));
+        server = ServerWith(("player|magicTower|stageCount", new JsonData(5)), ("player|magicTower|clearGrades", JsonMapper.ToObject("[3, 2, 3, 3]")));
+        Start(floor5, seed: 0);
+        Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount") == "X5", 70f));
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/MagicTowerResultRewardLayer/_grid/MagicTowerResultRewardItem/_amount") == "X20", 5f));
     }
 }

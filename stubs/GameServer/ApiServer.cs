@@ -461,7 +461,7 @@ namespace GameServer
         }
 
         /// <summary>
-        /// Counts a stage cleared with a grade: player.clearGrades holds one grade a stage from
+        /// Counts a stage cleared with a grade: player.clearGrades holds the best grade a stage from
         /// stage 1 (0 for one not cleared), where the stage info reads it (Worlds.cs), and the user's
         /// maxClearedStage and activeStage move on to it and the stage after it.
         /// </summary>
@@ -484,7 +484,7 @@ namespace GameServer
             {
                 player["clearGrades"].Add(0);
             }
-            player["clearGrades"][stage - 1] = grade;
+            player["clearGrades"][stage - 1] = Math.Max((int)Number(player["clearGrades"][stage - 1]), grade);
             user["maxClearedStage"] = Math.Max((int)Number(user["maxClearedStage"]), stage);
             user["activeStage"] = Math.Max((int)Number(user["activeStage"]), stage + 1);
         }

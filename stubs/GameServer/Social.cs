@@ -261,7 +261,7 @@ namespace GameServer
 
         /// <summary>
         /// The scores on a stage of the friends who have one (their stageScores) and, beside them, the player's best
-        /// (mine; left out where it is 0 or no friend has a score).
+        /// (mine; left out where it is 0).
         /// </summary>
         private List<KeyValuePair<string, int>> StageScores(string stage, int mine)
         {
@@ -274,7 +274,7 @@ namespace GameServer
                     scores.Add(new KeyValuePair<string, int>((string)friend["mid"], (int)Number(friend["stageScores"][stage])));
                 }
             }
-            if (scores.Count > 0 && mine > 0)
+            if (mine > 0)
             {
                 scores.Add(new KeyValuePair<string, int>((string)State["user"]["mid"], mine));
             }

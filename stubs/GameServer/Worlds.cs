@@ -424,9 +424,9 @@ namespace GameServer
                 return;
             }
             grades.Add(grade);
-            if (floor % MagicTowerFloorsPerArea == 0)
+            if (floor % MagicTowerFloorsPerArea == 0 || floor == (int)Number(tower["stageCount"]))
             {
-                gameResult["magicTowerArenaRewards"] = Rewards(tower["areaRewards"][floor / MagicTowerFloorsPerArea - 1]);
+                gameResult["magicTowerArenaRewards"] = Rewards(tower["areaRewards"][(floor - 1) / MagicTowerFloorsPerArea]);
             }
             if (floor == (int)Number(tower["stageCount"]))
             {

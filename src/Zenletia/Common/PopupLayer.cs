@@ -79,7 +79,8 @@ namespace Zenletia.Common
 
         private void CloseWith(Action callback)
         {
-            if (closing)
+            // The scene manager refuses a hide while a show plays; such a tap leaves the popup closable.
+            if (closing || SceneManager.instance.onPlayAnim)
                 return;
             closing = true;
             SoundManager.instance.PlaySound("button_click");
