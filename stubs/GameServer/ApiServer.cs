@@ -24,7 +24,7 @@ namespace GameServer
     ///   the parameter names out of a state list, answers it as "as" and gives its "gain" goods;
     ///   "save" keeps the parameters in a state member by stageNum; "clear" (a dotted member of
     ///   the reply, the grade), where the parameter cleared is true, counts stageNum cleared with
-    ///   that grade in clearGrades and maxClearedStage, and opens the stage after it.
+    ///   that grade in clearGrades (the best kept) and maxClearedStage, and opens the stage after it.
     /// - "goods": the user members a goods type counts in; "prices": the goods type each purchase
     ///   method pays with.
     /// "{url}" and "{ws}" in a reply become this server's address. GET /bundles/NAME_V{version}.unity3d.zip
