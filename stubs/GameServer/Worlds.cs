@@ -424,11 +424,12 @@ namespace GameServer
                 return;
             }
             grades.Add(grade);
-            if (floor % MagicTowerFloorsPerArea == 0 || floor == (int)Number(tower["stageCount"]))
+            bool last = floor == (int)Number(tower["stageCount"]);
+            if (floor % MagicTowerFloorsPerArea == 0 || last)
             {
                 gameResult["magicTowerArenaRewards"] = Rewards(tower["areaRewards"][(floor - 1) / MagicTowerFloorsPerArea]);
             }
-            if (floor == (int)Number(tower["stageCount"]))
+            if (last)
             {
                 gameResult["magicTowerFinalRewards"] = Rewards(tower["finalRewards"]);
             }
