@@ -468,9 +468,9 @@ public class BlockDestiny : MonoBehaviour {
 			
 			// 選択肢を決める
 			int totalValue = 0;
-			// && binds before ||. Any GOOD in types picks BAD. With neither category present, BAD
+			// && binds before ||. Any BAD in types picks BAD. With neither category present, BAD
 			// is picked when randValue is 70 or less. Every other case picks GOOD.
-			if (hasCategories.Contains(BlockCategory.GOOD_BLOCK) || !hasCategories.Contains(BlockCategory.BAD_BLOCK) && randValue <= 70) {
+			if (hasCategories.Contains(BlockCategory.BAD_BLOCK) || !hasCategories.Contains(BlockCategory.GOOD_BLOCK) && randValue <= 70) {
 				category = BlockCategory.BAD_BLOCK;
 			} else {
 				category = BlockCategory.GOOD_BLOCK;
