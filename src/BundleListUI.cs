@@ -93,10 +93,12 @@ public class BundleListUI : MonoBehaviour
         AssetBundle bundle = null;
         Object[] loadedObjects = null;
         List<Object> createObjects = new List<Object>();
+        string fullPath = null;
 
         public BundleFileInfo(string fileFullPath)
         {
             FileInfo fileInfo = new FileInfo(fileFullPath);
+            fullPath = fileFullPath;
             BundleName = fileInfo.Name;
             FileSize = fileInfo.Length;
             // Builds an "Assets/..." path by stripping the data path plus its trailing separator;
@@ -130,7 +132,7 @@ public class BundleListUI : MonoBehaviour
             checker.Start();
 
             // 에셋 번들 로딩
-            bundle = AssetBundle.LoadFromFile(UnityFilePath);
+            bundle = AssetBundle.LoadFromFile(fullPath);
 
             // 로딩 실패
             if (bundle == null)
