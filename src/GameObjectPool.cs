@@ -314,6 +314,7 @@ public class GameObjectPool : SingletonGameobject<GameObjectPool>
 
 		if(this.usePool == false)
 		{
+			GameObject.Destroy (obj);
 			return;
 		}
 
