@@ -310,10 +310,9 @@ public class IntroObject : MonoBehaviour {
           for(int i = 6; i < 25; ++i){
             if(result.tutorials.ContainsKey(i.ToString())){
               
-              // Dictionary.Add throws ArgumentException when a server stage is already a key, such
-              // as 0, 1, 6, 7, 8 or 10. That stops the loop. Entries added before it stay, and the
-              // sort below is skipped.
-              SharedData.instance.tutorials.Add(result.tutorials[i.ToString()], (TutorialType)i);
+              // A server stage that is already a key, such as 0, 1, 6, 7, 8 or 10, takes the
+              // server tutorial in place of the fixed entry, and the loop goes on.
+              SharedData.instance.tutorials[result.tutorials[i.ToString()]] = (TutorialType)i;
 
               TutorialInfo info = new TutorialInfo();
 
