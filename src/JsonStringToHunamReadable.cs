@@ -138,8 +138,7 @@ public class JsonStringToHunamReadable
 
 		private void ParseEntity(string str, int stepCount)
 		{
-            // Zero, so the modulo below throws DivideByZeroException from the second "user" at
-            // depth 3, which Format catches and falls back to raw text.
+            // Zero means every "user" at depth 3 after the first is abbreviated.
             int debugAbbreviationUserClass = 0;
 
 			string[] elements = SplitElements (str);
@@ -150,7 +149,7 @@ public class JsonStringToHunamReadable
 				{
 					// Static counter, shared across every Format call for the whole process.
 					CurrentUserClassPrintCount ++;
-					if(CurrentUserClassPrintCount > 1 && (CurrentUserClassPrintCount % debugAbbreviationUserClass != 0))
+					if(CurrentUserClassPrintCount > 1 && (debugAbbreviationUserClass == 0 || CurrentUserClassPrintCount % debugAbbreviationUserClass != 0))
 					{
                         PrintLine("\"user\" : ignore printing.....", stepCount);
 						return;
