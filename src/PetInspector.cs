@@ -711,7 +711,7 @@ public class PetInspector
         // one wins.
         for (var i=0; i < skills.Length; i++)
         {
-            if (petSkillType == skills[i].skillType) 
+            if (null != skills[i] && petSkillType == skills[i].skillType) 
                 foundedSkill = skills[i];
             else continue;
         }
@@ -977,14 +977,14 @@ public class PetInspector
         for (int i = 0; i < pet.petSkills.Length; i++)
         {
             // Each skill code listed on the pet is looked up as a string key; a code with no skill
-            // meta reaches _adoptSkill with null, unlike the match skill loop which skips it.
+            // meta is skipped, and its empty slot is dropped after the loop.
             psm = this._getPetSkillMeta(petSkillMetas, petMeta.skill[i].ToString());
+            if (null == psm) continue;
             pet.petSkills [i] = this._adoptSkill(psm);
             pet.petSkills [i].name = petMeta.skill[i].ToString();
-            // Grade is only assigned inside this loop, so a pet with no normal skills keeps the
-            // default grade and lands in whichever pools that value falls in.
-            pet.grade = petMeta.grade;
         }
+        pet.petSkills = Array.FindAll(pet.petSkills, s => null != s);
+        pet.grade = petMeta.grade;
 
         for (int i = 0; i < pet.matchSkills.Length; i++)
         {
