@@ -92,11 +92,13 @@ public class SceneManager : MonoBehaviour
         GetActiveUnitySceneName() == "Battle")
     {
 
-      PushScreenLockPrevent();
+      if (SharedData.instance.screenLockPreventCount == 0)
+        PushScreenLockPrevent();
     }
     else
     {
-      PopScreenLockPrevent();
+      if (SharedData.instance.screenLockPreventCount > 0)
+        PopScreenLockPrevent();
     }
   }
 
@@ -458,7 +460,7 @@ public class SceneManager : MonoBehaviour
       }
     }
 
-    if (layerActivated != null && onLayerCreated != null)
+    if (hidePrevLayerType != HidePrevLayerType.NONE && layerActivated != null && onLayerCreated != null)
     {
       onLayerCreated(layerActivated);
     }
