@@ -40,6 +40,7 @@ public class ButtonEffect : MonoBehaviour
 	{
 		// Every 2.5 s, starting 0.3 s after enable, the sequence runs: the twinkles, then the
 		// shine frames, then the last twinkle.
+		CancelInvoke("Play");
 		InvokeRepeating( "Play", 0.3f, delay);
 	}
 	

@@ -50,6 +50,7 @@ public class ShineMenuIcon : MonoBehaviour
             delay = Random.Range(3f, 5f);
         }
 
+        CancelInvoke("Play");
         InvokeRepeating("Play", delay, delay);
     }
 
