@@ -95,8 +95,8 @@ public class StageMinimapCreator {
 			for (Int32 line = 0; line < MapData.instance.NUM_ROW; ++line)
 			{
 				// Unity textures start at the bottom, so row 0 is placed at the top. E.g. with 12
-				// rows, row 0 on depth 0 gives y = 11*21 + 0 + 4 = 235.
-				Int32 y = (MapData.instance.NUM_ROW -  line - 1) * blockHeight + floorPadding * depth + 4;
+				// rows, row 0 on depth 0 gives y = 11*21 + 0 + 5 = 236.
+				Int32 y = (MapData.instance.NUM_ROW -  line - 1) * blockHeight + floorPadding * depth + 5;
 
 				for (Int32 pos = 0; pos < MapData.instance.NUM_COL; ++pos)
 				{
@@ -220,7 +220,7 @@ public class StageMinimapCreator {
 		// Copies only the bottom-left width x height area of the block image.
 		Color[] colors = src.GetPixels(0, 0, width, height, 0); // 복사해 올 픽셀값들
 
-		// The -2/-5 shift partly offsets the +2/+4 margins added by the caller.
+		// The -2/-5 shift offsets the +2/+5 margins added by the caller.
 		dst.SetPixels(x-2,y-5,width,height, colors, 0);
 	}
 }
