@@ -689,10 +689,13 @@ namespace Zenletia.Battle
             switch (tab)
             {
                 // On the friends tab the button shows the team mark and has its collider disabled,
-                // so it cannot be clicked. This needs battleTeam to be non-null here.
+                // so it cannot be clicked. The team mark is set only when battleTeam is non-null.
                 case TAB.FRIENDS:
-                    rewardBtn.GetComponent<UISprite>().spriteName =
-                              ImagePath.GetTeamMarkImage(battleTeam.battleTeamType, battleTeam.id);
+                    if (battleTeam != null)
+                    {
+                        rewardBtn.GetComponent<UISprite>().spriteName =
+                                  ImagePath.GetTeamMarkImage(battleTeam.battleTeamType, battleTeam.id);
+                    }
                     rewardBtn.GetComponent<BoxCollider>().enabled = false;
                     break;
                 case TAB.WEEKLY:
