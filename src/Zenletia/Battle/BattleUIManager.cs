@@ -168,6 +168,11 @@ namespace Zenletia.Battle
             SoundManager.instance.PlayBGM("tutorial_bgm");
         }
 
+        private void OnDestroy()
+        {
+            Destroy();
+        }
+
         private void Destroy()
         {
             MatchLobby.instance.RemoveListener(this);
@@ -562,7 +567,7 @@ namespace Zenletia.Battle
 
             // Positions are packed as y*100 + x. For example, 705 unpacks below to y = 7 and x =
             // 5. This works because x is always less than 100.
-            var randomPos = GetRandomMapPositions(12, 13, infiniteBattleRemovableBlockCount);
+            var randomPos = GetRandomMapPositions(12, 13, battleMap.matchRemovableBlocks);
             foreach (var pos in randomPos)
             {
                 var x = pos % 100;
