@@ -168,9 +168,18 @@ namespace Zenletia.Battle
 			} 
 			else
 			{
+				StopCoroutine ("DrawWaitingPlayer");
+				nextDelayTime = 0;
+				maxDelayTime = 10;
+				currentMaxDelayTime = 0;
+				nextDisplayCount = 0;
+				aiCount = 0;
 				for (int i = 0; i < matchState.players.Count; i++) 
 				{
 					var matchInfo = JsonAliasMapper.ToObject<UserMatch> (matchState.players [i].userMatchJson);
+					if (matchInfo == null || matchInfo.matchRanking.lineFriend == null) {
+						continue;
+					}
 					// Players whose mid contains "SYSTEM:" are counted as AI.
 					if (matchInfo.matchRanking.lineFriend.mid.IndexOf ("SYSTEM:") != -1)
 					{
@@ -250,6 +259,7 @@ namespace Zenletia.Battle
 
 		private void DrawUser(int index, UserMatch matchInfo) 
 		{
+			if (matchInfo == null) return;
 			BattleMatchingUserInfo userInfo = GetGameObject (index).GetComponent<BattleMatchingUserInfo>();
 			userInfo.SetUserInfo (matchInfo.matchRanking);
 		}
