@@ -36,8 +36,8 @@ namespace Zenletia.Common
 		private int _update_count;
 
         /// <summary>
-        /// Pool size; Refresh(int) overwrites it, and the pool is only rebuilt when not yet
-        /// initialized.
+        /// Pool size; Refresh(int) sets it only while not yet initialized, when the pool is
+        /// built.
         /// </summary>
         private int _nItemPoolCount = 7;
 
@@ -118,6 +118,7 @@ namespace Zenletia.Common
 				if(_datas != null)
 				{
 					_datas.Clear();
+					_data_nums = 0;
 				}
 
 				if(value == null)
@@ -147,10 +148,9 @@ namespace Zenletia.Common
 		/// </summary>
 		public void Refresh(int nItemPoolCount)
 		{
-			_nItemPoolCount = nItemPoolCount;
-
 			if(!_is_initialized)
 			{
+				_nItemPoolCount = nItemPoolCount;
 				_init();
 			}
 
@@ -249,6 +249,7 @@ namespace Zenletia.Common
             if (_datas != null)
             {
 				_datas.Clear();
+				_data_nums = 0;
             }
 
 			scrollV = 0;
@@ -354,6 +355,7 @@ namespace Zenletia.Common
 			for(i=0; i<length; ++i)
 			{								
 				_items[i].gameObject.SetActive(true);
+				_items[i].transform.localPosition = new Vector3(i%grid.maxPerLine*_cell_width, -i/grid.maxPerLine*_cell_height, 0);
 				if(min > i)
 				{					
 					_items[i].UpdateData();
@@ -374,6 +376,9 @@ namespace Zenletia.Common
 			}
 			
 			_data_nums = _datas.Count;
+
+			_index_item_head = 0;
+			_index_data_head = 0;
 
 			if(_scroll_v != -1)
 			{
@@ -396,7 +401,7 @@ namespace Zenletia.Common
 			float limit = _origin_scroll_v - _clipping.w/2 + _cell_height*(_datas.Count-1);
 			// This overrides the previous limit; with 20 items, 1 per line, cell 100, clip height
 			// 500: 2000-500-64 = 1436.
-			limit = _datas.Count/grid.maxPerLine*_cell_height - _clipping.w - 64;
+			limit = _origin_scroll_v + Math.Max(0f, _datas.Count/grid.maxPerLine*_cell_height - _clipping.w - 64);
 			if(move > limit)
 				move = limit;
 			MoveRelative(new Vector3(0f, move - this.transform.localPosition.y, 0f));	
@@ -477,7 +482,7 @@ namespace Zenletia.Common
 				_item_target = _items[((i+1)%_nItemPoolCount)];
 				if(_item.transform.position.y < _limit_bottom && _item_target.index == _index_item_head)
 				{
-					if(0 > _index_data_head - 1)
+					if(0 > _index_data_head - 1 || _data_nums < _index_data_head)
 					{
 						return;
 					}

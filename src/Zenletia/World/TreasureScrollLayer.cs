@@ -194,9 +194,9 @@ namespace Zenletia.World
             {
                 Vector2 viewSize = uipanel.GetViewSize();
 
-                // Scrollable height is rows times cell height minus the view height; e.g. 10 items
-                // are 4 rows, and with 100 cells in a 250 view that leaves 150.
-                float fScrollHeight = scrollView.grid.cellHeight * (treasures.Count / 3 + (treasures.Count % 3 > 0 ? 1 : 0)) - viewSize.y;
+                // Scrollable height is rows times cell height minus the view height, and never below
+                // zero; e.g. 10 items are 4 rows, and with 100 cells in a 250 view that leaves 150.
+                float fScrollHeight = Mathf.Max(0f, scrollView.grid.cellHeight * (treasures.Count / 3 + (treasures.Count % 3 > 0 ? 1 : 0)) - viewSize.y);
 
                 // Speed is four times the scrollable height per second, so a full run takes about
                 // a quarter second.
