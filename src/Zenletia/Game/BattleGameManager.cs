@@ -811,7 +811,7 @@ namespace Zenletia.Game
             List<int> index = new List<int>();
 
             // Shared ranks can leave gaps, so the wanted rank is lowered until some opponent holds
-            // it. If no opponent has any rank in prevPlayerRank, this loop does not end.
+            // it. If no opponent has any rank in prevPlayerRank, any opponent may be picked.
             while (index.Count <= 0)
             {
                 for (int i = 0; i < battleFriends.Length; i++)
@@ -832,7 +832,24 @@ namespace Zenletia.Game
                 if (index.Count <= 0)
                 {
                     selectEnemyRank--;
+                    if (selectEnemyRank < 1)
+                    {
+                        for (int i = 0; i < battleFriends.Length; i++)
+                        {
+                            var mid = battleFriends[i].GetComponent<BattleFriend>().mid;
+                            if (!string.IsNullOrEmpty(mid) && !ZenleTiaUtils.IsMyMid(mid))
+                            {
+                                index.Add(i);
+                            }
+                        }
+                        break;
+                    }
                 }
+            }
+
+            if (index.Count <= 0)
+            {
+                return;
             }
 
             var rand1 = new System.Random();
