@@ -539,6 +539,7 @@ namespace Zenletia.Game
             usedHammerItemCount = 0;
             usedBlindItemCount = 0;
             usedPlusBlockItemCount = 0;
+            usedMissileItemCount = 0;
         }
 
         bool HasFreeItem(GoodsType goodsType)
