@@ -485,7 +485,7 @@ namespace Zenletia.Game
 					GameObject[] arrayedBlocks = logicManager.CreateBlocks(pair.Key, pair.Value);
 					if( arrayedBlocks != null && arrayedBlocks.Length > 0 ) {
 						removedWithDrawBlocks.AddRange( arrayedBlocks );
-						generatedBlockPairCount += removedWithDrawBlocks.Count / 2;
+						generatedBlockPairCount += arrayedBlocks.Length / 2;
 					}
 
 					if (pair.Key.Equals(GameLogic.Blocks.TIME)) {
