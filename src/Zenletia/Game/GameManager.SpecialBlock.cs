@@ -103,10 +103,10 @@ namespace Zenletia.Game
     	private List<GameObject> AddBlockObjectsByPairInner(ref GameObject[] blockList, int arrayIndex, ref int arrayMax, int blockCount,
     		string assetName, GameObject parentObj)
     	{
-    		// Growth only happens when the pool cannot hold blockCount more entries from
-    		// arrayIndex; returns null otherwise. The test counts pairs, but growth adds
+    		// Growth only happens when the pool cannot hold blockCount more pairs from
+    		// arrayIndex; returns null otherwise. Both the test and the growth count
     		// blockCount*2 slots.
-    		if ((arrayIndex + blockCount) <= arrayMax)
+    		if ((arrayIndex + blockCount * 2) <= arrayMax)
     		{
 	    		return null;
     		}
