@@ -371,6 +371,7 @@ namespace Zenletia.Game
             // call.
             block.image.enabled = true;
             block.frame.enabled = true;
+            block.image.GetComponent<UISprite>().alpha = 1f;
 
             // specialName 규칙을 알아야 한다
             // NORMAL, NORMAL_FRAME는 공통값
