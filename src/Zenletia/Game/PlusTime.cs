@@ -18,8 +18,8 @@ namespace Zenletia.Game {
     float SLIDER_MAX     = 1.0f;
     float SLIDER_MIN     = 0.4f;
     /// <summary>
-    /// Treated as one frame's length, so each Update step is sized as if the game runs at about 57
-    /// frames per second.
+    /// The step the slider interval is sized for: the setup fill adds one interval per frame, and
+    /// the drain scales it by Time.deltaTime over this step.
     /// </summary>
     float timeInterval   = 0.0175f;
     float addTime;
@@ -51,7 +51,7 @@ namespace Zenletia.Game {
       // Drains only while the clock is in bonus time; at any other time it waits without ending.
       if (isStartSlider && timeManager.IsPlusTime()) {
         if (gaugeSlider.value > SLIDER_MIN) {
-          gaugeSlider.value -= sliderInterval;
+          gaugeSlider.value -= sliderInterval * Time.deltaTime / timeInterval;
           addTime -= Time.deltaTime;
           
           if (addTime <= 0) {
@@ -119,7 +119,7 @@ namespace Zenletia.Game {
     }
   
     private System.Collections.IEnumerator TicTocTimer() {
-      // 0.6 / (3 / 0.0175) is about 0.0035 per frame, so the gauge empties after about 171 frames.
+      // 0.6 / (3 / 0.0175) is about 0.0035 per 0.0175 seconds, so the gauge empties after 3 seconds.
       sliderInterval = (SLIDER_MAX - SLIDER_MIN) / (addTime / timeInterval);
       isStartSlider = true;
       
