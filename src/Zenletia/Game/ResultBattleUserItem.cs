@@ -354,9 +354,8 @@ namespace Zenletia.Game
 		public Vector3 GetExpPosition()
 		{
 			var cam = SceneManager.instance.FindGameObject("Camera").GetComponent<Camera>();
-			// The exp label's world position is passed through the camera transform again before
-			// it is projected to the screen.
-			return cam.WorldToScreenPoint(cam.transform.TransformPoint(this.exp.transform.position));
+			// The exp label's world position is projected to the screen.
+			return cam.WorldToScreenPoint(this.exp.transform.position);
 		}
 	}
 }
