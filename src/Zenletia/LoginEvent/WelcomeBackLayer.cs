@@ -57,11 +57,10 @@ namespace Zenletia.LoginEvent
 				rewardDays[i] = transform.Find("Body/Reward/List/" + (i + 1)).gameObject;
 				rewardDayItems[i] = rewardDays[i].transform.Find("List/Item").gameObject;
 
-				// The inner index is never used, so the same slot, named after the day number, is
-				// hidden three times; ShowRewardItem later turns on one slot per reward.
+				// All three reward slots start hidden; ShowRewardItem later turns on one slot per reward.
 				for (int j = 0; j < 3; j++)
 				{
-					rewardDayItems[i].transform.Find((i + 1).ToString()).gameObject.SetActive(false);
+					rewardDayItems[i].transform.Find((j + 1).ToString()).gameObject.SetActive(false);
 				}
 			}
             
