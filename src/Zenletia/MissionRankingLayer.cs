@@ -832,11 +832,11 @@ namespace Zenletia
 						GameObject light = stepTrans.Find("Light").gameObject;
 
 						string mrStepStr = missionRankingRecord.step.ToString();
-						// Any step name longer than five characters, such as "NONE" is not, is
-						// treated here as all steps achieved. Only names of the form "STEPn" reach
+						// Any step name longer than five characters, and "NONE", is treated here
+						// as all steps achieved. Only names of the form "STEPn" reach
 						// the Substring parse below, because int.Parse would throw on anything
 						// else.
-						if(mrStepStr.Length > 5)
+						if(mrStepStr.Length > 5 || missionRankingRecord.step == RankingMissionStep.NONE)
 						{
 							// STEP4
 							active.SetActive(true);
