@@ -394,6 +394,10 @@ namespace Zenletia.Notice
 						base.Close();
 					}
 				}
+				else
+				{
+					base.Close();
+				}
 			}
 			else if(noticeType == NoticeModel.NoticeType.PET)
 			{
@@ -418,6 +422,10 @@ namespace Zenletia.Notice
 
 						SceneManager.instance.HideLayer();
 					}
+				}
+				else
+				{
+					SceneManager.instance.HideLayer();
 				}
 			}
 			else if(noticeType == NoticeModel.NoticeType.COLLABO)
