@@ -122,8 +122,11 @@ namespace Zenletia.Quest
 			// fires EndCostumeSpineAnim.
 			if (userCostume.level > 1)
 			{
-				costumeInfoSpineSkelAnim = spine.GetComponent<SkeletonAnimation>();
-				costumeInfoSpineSkelAnim.enabled = false;
+				costumeInfoSpineSkelAnim = spine != null ? spine.GetComponent<SkeletonAnimation>() : null;
+				if (costumeInfoSpineSkelAnim != null)
+				{
+					costumeInfoSpineSkelAnim.enabled = false;
+				}
 				costumeInfo.enabled = true;
 				costumeNewText.SetActive(false);
 				costumePowerUpText.SetActive(true);
@@ -141,6 +144,11 @@ namespace Zenletia.Quest
 			// Slots are filled in order login, stage, stage 2, match; only the match skill checks
 			// the three-slot limit.
 			int skillCount = 0;
+			
+			for (int i = 0; i < costumeSkillDesc.Length; i++)
+			{
+				costumeSkillDesc[i].text = string.Empty;
+			}
 			
 			CostumeEffect effect = CostumeInspector.instance.GetCostumeEffect(userCostume.costumeId, userCostume.level);
 			if (effect != null)
@@ -178,7 +186,10 @@ namespace Zenletia.Quest
 				// Resumes the spine frozen in ShowCostume and turns on the light at the end of the
 				// power-up animation.
 				case "EndCostumeSpineAnim":
-					costumeInfoSpineSkelAnim.enabled = true;
+					if (costumeInfoSpineSkelAnim != null)
+					{
+						costumeInfoSpineSkelAnim.enabled = true;
+					}
 					costumeLight.SetActive(true);
 					break;
 			}

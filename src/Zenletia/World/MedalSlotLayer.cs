@@ -977,8 +977,11 @@ namespace Zenletia.World
 						if (_purchaseResult.userCostume.level > 1)
 						{
 							// Reset SpineAnimation and Play Anim before
-							_rewardResultCostumeInfoSpineSkelAnim = costumeSpine.GetComponent<Spine.Unity.SkeletonAnimation>();
-							_rewardResultCostumeInfoSpineSkelAnim.enabled = false;
+							_rewardResultCostumeInfoSpineSkelAnim = costumeSpine != null ? costumeSpine.GetComponent<Spine.Unity.SkeletonAnimation>() : null;
+							if (_rewardResultCostumeInfoSpineSkelAnim != null)
+							{
+								_rewardResultCostumeInfoSpineSkelAnim.enabled = false;
+							}
 							_rewardResultCostumeInfo.enabled = true;
 
 							_rewardResultCostumeNewText.SetActive(false);
@@ -1180,7 +1183,10 @@ namespace Zenletia.World
 			{
 				case "EndCostumeSpineAnim":
 					// Reset SpineAnimation
-					_rewardResultCostumeInfoSpineSkelAnim.enabled = true;
+					if (_rewardResultCostumeInfoSpineSkelAnim != null)
+					{
+						_rewardResultCostumeInfoSpineSkelAnim.enabled = true;
+					}
 					_rewardResultCostumeLight.SetActive(true);
 					break;
 
