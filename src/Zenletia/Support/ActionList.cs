@@ -143,6 +143,11 @@ namespace Zenletia.Support
 
 		private void ProcessActionDone(bool success)
 		{
+			if (this.forceStop)
+			{
+				return;
+			}
+
 			if (success)
 			{
 				this.currentActionInfoIndex++;
