@@ -30,6 +30,7 @@ namespace Zenletia.Support {
 			
 			float _CheckTime = 0.0f;
 			WWW _ResultData = PostHeart_Beat();
+			yield return _ResultData;
 			
 			Debug.Log("TryJoin Dt : " + _ResultData.text);			
 			
@@ -38,6 +39,7 @@ namespace Zenletia.Support {
 					_CheckTime = 0.0f;
 					
 					_ResultData = PostHeart_Beat();
+					yield return _ResultData;
 					
 					Debug.Log("TryJoin dt : " + _ResultData.text);
 				}
@@ -65,8 +67,6 @@ namespace Zenletia.Support {
                 headers.Add("Content-Type", "application/json");
 
             WWW www = new WWW(_url, _PostData, headers);            
-
-            while (!www.isDone) { }
 
             if (www.isDone)
             {
