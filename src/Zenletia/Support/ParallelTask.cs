@@ -37,8 +37,13 @@ namespace Zenletia.Support
             // Reset so a second Run does not count completions or failures from the previous run.
             completeTasks.Clear();
             failTaskCount = 0;
-            // An empty task list never reaches the completion check below, so it never reports an
-            // end.
+            // An empty task list never reaches the completion check below, so it reports its end
+            // here.
+            if (tasks.Count == 0)
+            {
+                CallEnd(true);
+                return;
+            }
             foreach(var task in tasks)
             {
                 task.Run(OnTaskEnd);
