@@ -39,15 +39,15 @@ namespace Zenletia.Support
 
         void Update()
         {
-            // time is normalized, yet the check below compares it with duration, so the fade stops
-            // when normalized time passes duration, not when it passes 1.
+            // time is normalized; the fade runs until the frame on which it reaches 1, and that
+            // frame applies the final value.
             time += Time.deltaTime * factor;
-            if (time <= duration)
+            if (time - Time.deltaTime * factor < 1f)
             {
                 r = from.r;
                 g = from.g;
                 b = from.b;
-                a = Mathf.Lerp(from.a, to.a, animationCurve.Evaluate(time));
+                a = Mathf.Lerp(from.a, to.a, animationCurve.Evaluate(Mathf.Min(time, 1f)));
                 // Accessing .material creates a per-renderer material instance, so other renderers
                 // that share the material are unaffected.
                 GetComponent<Renderer>().material.SetColor("_TintColor", new Color(r, g, b, a));
