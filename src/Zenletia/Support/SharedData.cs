@@ -439,9 +439,8 @@ namespace Zenletia.Support
         static SharedData _instance = null;
 
         /// <summary>
-        /// Finds the scene object on first access and then, on every access, marks it to survive
-        /// scene loads and resets the screen-lock counters and test-mode flags. Cache the result
-        /// instead of reading this in a loop, because each read clears those fields.
+        /// Finds the scene object on first access, resetting the screen-lock counters and test-mode
+        /// flags once when it is found, and on every access marks it to survive scene loads.
         /// </summary>
         public static SharedData instance
         {
@@ -450,6 +449,16 @@ namespace Zenletia.Support
                 if (_instance == null)
                 {
                     _instance = FindObjectOfType(typeof(SharedData)) as SharedData;
+                    if (_instance != null)
+                    {
+                        // These resets run only when the object is first found, so values set
+                        // through instance are kept across later reads.
+                        _instance.screenLockPreventCount = 0;
+                        _instance.revertSleepTimeoutToSystemSettingPending = false;
+                        _instance.isGameTestMode = false;
+                        _instance.isBattleTestMode = false;
+                        _instance.isGrandPrixTestMode = false;
+                    }
                 }
 
                 if (null == _instance)
@@ -473,14 +482,6 @@ namespace Zenletia.Support
                         _instance.extendedSpade = 7;
                     }
                 }
-
-                // These resets run on every access, not only on the first, so a value set through
-                // instance is lost on the next read.
-                _instance.screenLockPreventCount = 0;
-                _instance.revertSleepTimeoutToSystemSettingPending = false;
-                _instance.isGameTestMode = false;
-                _instance.isBattleTestMode = false;
-                _instance.isGrandPrixTestMode = false;
 
                 return _instance;
             }
@@ -572,7 +573,7 @@ namespace Zenletia.Support
         public void OpenStageInfoLayer(STAGE_OPEN_TYPE openType, SceneManager.HidePrevLayerType stageInfoLayerHidePrevType)
         {
             // バックグランドで更新された可能性を考慮し、進行可能なStageがNextNormalEpisodeStageのnumと同じ場合通信更新する。
-            if (instance.stage.Equals(instance.episodeInfo.nextNormalEpisodeStage))
+            if (instance.episodeInfo != null && instance.stage.Equals(instance.episodeInfo.nextNormalEpisodeStage))
             {
                 ApiRequest.EpisodeNormal().Call((Zenletia.Model.Result result) =>
                 {
