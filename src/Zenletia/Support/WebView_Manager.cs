@@ -390,12 +390,12 @@ namespace Zenletia.Support
         }
 
         /// <summary>
-        /// Closing waits until the button's scale tween ends. Each press adds another handler to
-        /// onFinished.
+        /// Closing waits until the button's scale tween ends. The handler is added to onFinished
+        /// only once.
         /// </summary>
         public void Button_Close()
         {
-            ExitButton.GetComponent<TweenScale>().onFinished.Add(Close_Button());
+            EventDelegate.Add(ExitButton.GetComponent<TweenScale>().onFinished, Close_Click);
         }
 
         public EventDelegate Close_Button()
