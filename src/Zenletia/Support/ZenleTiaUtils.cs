@@ -77,6 +77,7 @@ namespace Zenletia.Support
 					callback.Invoke(res.DataAsTexture2D);
 				}
 			);
+			request.Send();
 		}
 
 		public static bool isListEmpty<T>(List<T> lists)
