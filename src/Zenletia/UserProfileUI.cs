@@ -85,6 +85,7 @@ namespace Zenletia
             // userNameUi
             if (userNameUi != null) {
                 userNameUi.text = userName;
+                userNameUi.gameObject.SetActive(true);
             }
 
             // userprofile
@@ -106,9 +107,9 @@ namespace Zenletia
 
                 if (defaultFrameUi != null) {
                     // Must run after the frame step: the default frame shows only when frameUi
-                    // exists but ended up inactive. activeInHierarchy is also false while any
-                    // parent is inactive, so a hidden widget turns the default frame on too.
-                    var defaultFrameUiShouldBeActive = frameUi != null && !frameUi.gameObject.activeInHierarchy;
+                    // exists but ended up inactive. activeSelf is read so that an inactive
+                    // parent does not affect the choice.
+                    var defaultFrameUiShouldBeActive = frameUi != null && !frameUi.gameObject.activeSelf;
                     defaultFrameUi.gameObject.SetActive(defaultFrameUiShouldBeActive);
                 }
 
