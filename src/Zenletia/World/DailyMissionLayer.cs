@@ -375,7 +375,8 @@ namespace Zenletia.World
 			}
 			_missionWeeklyMissionList.GetComponent<UIScrollView>().ResetPosition();
 			_missionWeeklyMissionList.GetComponent<UIGrid>().Reposition();
-			StartCoroutine(UpdateWeeklyMissionResetRemainTime());
+			StopCoroutine("UpdateWeeklyMissionResetRemainTime");
+			StartCoroutine("UpdateWeeklyMissionResetRemainTime");
 		}
 
 		private void SelectTabWeeklyMission()
@@ -539,7 +540,7 @@ namespace Zenletia.World
 
 		private void SetDailyMissionAllClear()
 		{
-			if (dailyMissionAllClearIndex > 0)
+			if (dailyMissionAllClearIndex > -1)
 			{
 				DailyMission dailyMission = dailyMissions[dailyMissionAllClearIndex];
 				GetDailyMissionReward(dailyMission, delegate
