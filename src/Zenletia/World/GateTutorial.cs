@@ -143,6 +143,7 @@ namespace Zenletia.World
 
 				case 7:
 					desc.SetActive(false);
+					touch.SetActive(false);
 					step.transform.Find("6").gameObject.SetActive(false);
 					// Reversing both tweens returns the master to position 1 at its original
 					// scale.
@@ -154,6 +155,7 @@ namespace Zenletia.World
 					desc.SetActive(true);
 					text.text = tutorialText[stepIndex];
 					desc.transform.localPosition = descPosition[0];
+					touch.SetActive(true);
 					break;
 
 				case 8:
