@@ -227,6 +227,8 @@ namespace Zenletia.World
 			// The rewards panel is added to Bottom only when Bottom has none yet.
 			if (null == transform.Find("Bottom").gameObject.GetComponent<InvitationRewardsPanel> ()) {				
 				_invitationRewardsPanel = transform.Find("Bottom").gameObject.AddComponent<InvitationRewardsPanel> ();
+			} else {
+				_invitationRewardsPanel = transform.Find("Bottom").gameObject.GetComponent<InvitationRewardsPanel> ();
 			}
 			StartCoroutine(GetLineFriends());
 			StartCoroutine(Show());
