@@ -294,8 +294,13 @@ namespace Zenletia.World {
     private void ShowResultPet() {
 
       // Each pet wires its own fade callback into ShowResultCosutume, so with several pets the
-      // costume capsule animation is created once per pet; with no pets it never starts and the
-      // costume and items stay hidden.
+      // costume capsule animation is created once per pet; with no pets the costume reveal starts
+      // at once.
+      if (rewardPetList.Count == 0) {
+        ShowResultCosutume();
+        return;
+      }
+
       for (int i = 0; i < rewardPetList.Count; i++) {
         GameObject rewardPet = rewardPetList[i];
 
