@@ -1010,6 +1010,9 @@ namespace Zenletia.World
 						// filling means shrink from an earlier result does not carry over.
 						_setOriginFontSize();
 						_restoreFontSize();
+						for( int i = 0; i < _rewardResultCostumeSkillDesc.Length; i++ ) {
+							_rewardResultCostumeSkillDesc[i].text = string.Empty;
+						}
 						int boardIndex = 0;
 						// Tracks the smallest rendered font size among the filled lines, so all
 						// active lines share one size.
