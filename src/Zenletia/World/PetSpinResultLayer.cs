@@ -575,12 +575,12 @@ namespace Zenletia.World
 
 		/// <summary>
 		/// Called from the power-up clip to reveal the real level after the Lv.1 placeholder. For
-		/// TP005, only the bonus pet label is updated, and only when exactly seven pets were
-		/// gained.
+		/// the super result, only the bonus pet label is updated, and only when exactly seven pets
+		/// were gained.
 		/// </summary>
 		private void PowerUpPetLevel()
 		{
-			if ( _productID != "TP005" )
+			if ( !_superResult.activeSelf )
 			{
 				_petLevel.text = string.Format("Lv.{0}", _gainUserPets[0].level);
 				_petLevel.GetComponent<TweenScale>().PlayForward();
@@ -1257,10 +1257,10 @@ namespace Zenletia.World
 					EndSuperAnimFail();
 					break;
 				case "EndPowerUpAnim":
-					// Every product other than TP005 is treated as the single-pet result here. The
-					// retry button is unlocked only at the end of the power-up clip, so the player
-					// cannot retry before the level count-up finishes.
-					if(_productID != "TP005")
+					// Any product not shown as the super result is treated as the single-pet result
+					// here. The retry button is unlocked only at the end of the power-up clip, so
+					// the player cannot retry before the level count-up finishes.
+					if(!_superResult.activeSelf)
 					{
 						ShowHeartParticle();
 						SetRetryButtonEnabled(true);
