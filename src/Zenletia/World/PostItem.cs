@@ -519,6 +519,10 @@ namespace Zenletia.World
                         {
                             message.text = str["enPostTitle"];
                         }
+                        else
+                        {
+                            message.text = Zenletia.Support.ScriptLocalization.Get("Text.Post.System.AdminSend");
+                        }
 					}
 					else
 					{
