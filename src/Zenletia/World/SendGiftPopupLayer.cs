@@ -65,7 +65,7 @@ namespace Zenletia.World
 			
 			if (param[0] == null)
 			{
-				string tmpStr = param[0].ToString();
+				string tmpStr = Convert.ToString(param[0]);
 				try
 				{
 					_label_msg.text = tmpStr;
