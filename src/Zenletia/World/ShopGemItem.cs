@@ -92,7 +92,7 @@ namespace Zenletia.World
                         _bundleBadge.SetActive (true);
                         _bundleBadge.transform.Find ("Rate").GetComponent<UILabel> ().text = string.Format ("+{0}%", this.product.bonusRate);
                     } else {
-                        _etcBadge.SetActive (false);
+                        _etcBadge.SetActive (true);
                         _etcBadge.transform.Find ("Rate").GetComponent<UILabel> ().text = string.Format ("+{0}%", this.product.bonusRate);
                         totalAmount.color = normalAmount.color;
                     }
