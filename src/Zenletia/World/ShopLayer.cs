@@ -280,6 +280,8 @@ namespace Zenletia.World
 						// so the item after "DP010" takes index i in this same pass.
 						if("DP010"==products[i].productId) {
 							products.Remove(products[i]);
+							if (i >= products.Count)
+								break;
 						}
 						if (null != panel.transform.Find(products[i].productId))
 							continue;
