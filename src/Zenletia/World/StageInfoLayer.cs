@@ -694,7 +694,8 @@ namespace Zenletia.World
         }
         else
         {
-          rankingExist.SetActive(true);
+          rankingExist.SetActive(false);
+          rankingNotExist.SetActive(true);
         }
       }
 
