@@ -92,7 +92,8 @@ namespace Zenletia.World
 			}
 			else
 			{
-				rankingExist.SetActive(true);
+				rankingExist.SetActive(false);
+				rankingNotExist.SetActive(true);
 			}
 		}
 
