@@ -91,6 +91,8 @@ namespace Zenletia.World
 			// region does not show the old pictures.
 			SingletonGameobject<GameObjectPool>.instance.DestroyPoolObject(lastWorldBg);
 			SingletonGameobject<GameObjectPool>.instance.DestroyPoolObject(lastWorld);
+			lastWorldBg = null;
+			lastWorld = null;
 			bgTexture1.mainTexture = null;
 			bgTexture2.mainTexture = null;
 			for (int i = 0; i < stageGates.Length; i++)
