@@ -89,6 +89,7 @@ namespace Zenletia.World
 					string message = ScriptLocalization.Get("Text.ApiError.Unreachable");
 					SceneManager.instance.ShowPopup(PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, message);
 				});
+				yield break;
 			}
 
 			// The success callback fills _levelItemEvent and _products; the wait below ends only
