@@ -28,7 +28,10 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void ShopSellsForDiamondsRefusesTooFewTheStoreAnswersUnpaidAndOpensTheLimitedSaleAndThePackage()
     {
-        Start("shop.txt");
+        // The diamond list ends with DP010, which the shop leaves out.
+        JsonData diamonds = TestServerData.Read()["player"]["productsMap"]["DIAMOND"];
+        diamonds.Add(JsonMapper.ToObject("{\"productId\": \"DP010\", \"productGroup\": 1, \"purchaseMethod\": 2, \"salePrice\": 1200, \"goodsType\": 2, \"totalGoodsAmount\": 110}"));
+        StartWith("shop.txt", ("player|productsMap|DIAMOND", diamonds));
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/ShopLayer/Body/CoinList/coin_550") != null, 25f));
         Assert.Equal("550", Label("UI Root/Layers/ShopLayer/Body/CoinList/coin_550/labelAmountAfter"));
@@ -139,12 +142,14 @@ public class ShopJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Layers/MysterySpinResultLayer"));
 
         // The game's mystery box (SP005) at 10 diamonds: its reveal's Retry, with the 5 left, is refused by the game's
-        // check (the shortage prompt), and nothing is bought.
+        // check (the shortage prompt), and nothing is bought. The lucky bag gives no pet: its reveal goes on to the close button.
         Dispose();
         JsonData specialShop = TestServerData.Read()["player"]["specialShop"];
         specialShop[2]["product"]["productId"] = "SP005";
         specialShop[2]["product"]["salePrice"] = 10;
-        StartWith("luckydraw.txt", medalEvent, ("player|medalSlot|medalPointGoods", slotGoods), ("player|specialShop", specialShop));
+        StartWith("luckydraw.txt", medalEvent, ("player|medalSlot|medalPointGoods", slotGoods), ("player|specialShop", specialShop),
+            ("player|luckyBagMap|TP001|rewardPets", JsonMapper.ToObject("[]")));
+        Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/LuckyBagResultLayer/Result/Button") != null, 70f));
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 86.5f, 90f));
         Assert.NotNull(GameObject.Find("UI Root/Layers/PopupLayer"));
         player = Kept();
@@ -154,7 +159,13 @@ public class ShopJobTests : PlayerRun
     [Fact]
     public void MissionsGiveTheirRewardsAndTheMissionRankingShowsTheRankAmongTheBoardsPoints()
     {
-        Start("mission.txt");
+        // The daily all-clear listed first.
+        JsonData daily = TestServerData.Read()["player"]["dailyMissions"];
+        JsonData allClear = daily[2];
+        daily[2] = daily[1];
+        daily[1] = daily[0];
+        daily[0] = allClear;
+        StartWith("mission.txt", ("player|dailyMissions", daily));
 
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem") != null, 20f));
         Assert.Equal("3 / [FFF900]3[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/MissionList/MissionItem/Progressbar/ProgressText"));
@@ -162,7 +173,7 @@ public class ShopJobTests : PlayerRun
         Assert.Equal("2 / [FFF900]2[-]", Label("UI Root/Layers/DailyMissionLayer/Contents/Daily/AllClear/AllClearProgressbar/ProgressText"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/DailyMissionLayer/AllClearResultRewardLayer") != null, 6f));
         Assert.Equal("item_2", GameObject.Find("UI Root/Layers/DailyMissionLayer/AllClearResultRewardLayer/Body/Item").GetComponent<UISprite>().spriteName);
-        Assert.False((bool)Kept()["dailyMissions"][2]["rewardExists"]);
+        Assert.False((bool)Kept()["dailyMissions"][0]["rewardExists"]);
         // The weekly tab's first mission and its all-clear the same way.
         Assert.True(Player.RunUntil(() => Player.Elapsed >= 29f, 10f));
         JsonData player = Kept();
