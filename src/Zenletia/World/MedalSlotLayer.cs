@@ -977,8 +977,11 @@ namespace Zenletia.World
 						if (_purchaseResult.userCostume.level > 1)
 						{
 							// Reset SpineAnimation and Play Anim before
-							_rewardResultCostumeInfoSpineSkelAnim = costumeSpine.GetComponent<Spine.Unity.SkeletonAnimation>();
-							_rewardResultCostumeInfoSpineSkelAnim.enabled = false;
+							_rewardResultCostumeInfoSpineSkelAnim = costumeSpine != null ? costumeSpine.GetComponent<Spine.Unity.SkeletonAnimation>() : null;
+							if (_rewardResultCostumeInfoSpineSkelAnim != null)
+							{
+								_rewardResultCostumeInfoSpineSkelAnim.enabled = false;
+							}
 							_rewardResultCostumeInfo.enabled = true;
 
 							_rewardResultCostumeNewText.SetActive(false);
@@ -1007,6 +1010,9 @@ namespace Zenletia.World
 						// filling means shrink from an earlier result does not carry over.
 						_setOriginFontSize();
 						_restoreFontSize();
+						for( int i = 0; i < _rewardResultCostumeSkillDesc.Length; i++ ) {
+							_rewardResultCostumeSkillDesc[i].text = string.Empty;
+						}
 						int boardIndex = 0;
 						// Tracks the smallest rendered font size among the filled lines, so all
 						// active lines share one size.
@@ -1180,7 +1186,10 @@ namespace Zenletia.World
 			{
 				case "EndCostumeSpineAnim":
 					// Reset SpineAnimation
-					_rewardResultCostumeInfoSpineSkelAnim.enabled = true;
+					if (_rewardResultCostumeInfoSpineSkelAnim != null)
+					{
+						_rewardResultCostumeInfoSpineSkelAnim.enabled = true;
+					}
 					_rewardResultCostumeLight.SetActive(true);
 					break;
 
