@@ -12,8 +12,8 @@ public static class GameResultTemporaryStorage
         try
         {
             SimpleAes simpleAes = new SimpleAes();
-            // The fixed prefix is put in front of the JSON before encrypting; the restore path
-            // does not remove it when decrypting.
+            // The fixed prefix fills the first 16-byte block, which SimpleAes.Decrypt drops on
+            // restore.
             jsonData = IvKey + jsonData;
             string encryptedData = simpleAes.Encrypt(jsonData);
             simpleAes.Dispose();
