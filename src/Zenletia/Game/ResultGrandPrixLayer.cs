@@ -83,7 +83,7 @@ namespace Zenletia.Game
 		void SetData()
 		{
 			// Grand prix stages are numbered from 50000, so stage 50003 shows as "3".
-			stageNum.text = (SharedData.instance.stage - 50000).ToString();
+			stageNum.text = (SharedData.instance.stage - Constant.GRAND_PRIX_STAGE_NUM).ToString();
 
 			if (result.newScore)
 			{

@@ -320,7 +320,7 @@ namespace Zenletia.GrandPrix
                 SceneManager.instance.EnableTouchScreen();
                 isBearMove = false;
                 // Grand-prix stages use the ids 50001 to 50008 in the shared stage field.
-                SharedData.instance.stage = this.activeStageNum + 50000;
+                SharedData.instance.stage = this.activeStageNum + Constant.GRAND_PRIX_STAGE_NUM;
                 SceneManager.instance.ShowLayer("StageInfoLayer", SceneManager.HidePrevLayerType.ALL, null, null);
             };
 

@@ -151,7 +151,7 @@ namespace Zenletia.GrandPrix {
 			_stageRankingTop.SetActive (true);
 			// The label shows the stage number minus 50000. For example, stage 50012 displays as
 			// "12".
-			_stageRankingStage.text = (SharedData.instance.stage - 50000).ToString ();
+			_stageRankingStage.text = (SharedData.instance.stage - Constant.GRAND_PRIX_STAGE_NUM).ToString ();
 
 			SelectTabRankingSingle ();
 		}

@@ -673,7 +673,7 @@ namespace Zenletia.MagicTower
 			}
 
 			// Stage ids for this tower are 60000 plus the stage number.
-			SharedData.instance.stage = 60000 + item.GetStageNum();
+			SharedData.instance.stage = Constant.MAGICTOWER_STAGE_NUM + item.GetStageNum();
 			SceneManager.instance.ShowLayer("StageInfoLayer", SceneManager.HidePrevLayerType.NONE);
 		}
 		

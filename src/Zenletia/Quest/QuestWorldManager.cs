@@ -308,23 +308,23 @@ namespace Zenletia.Quest
 				stageGates[i].Init(type, stageNum);
 				//特別機会
 				StageSpecialGift gift = null;
-				gift = questWorld.specialGifts.Find(r => r.stageNum == 10000 + i + 1);
+				gift = questWorld.specialGifts.Find(r => r.stageNum == Constant.QUEST_STAGE_NUM + i + 1);
 				if(null != gift){ // リストにゴールデンプレゼントの情報があるならGateにオブジェクトを追加
 					// specialGifts entries carry stage numbers offset by 10000; subtracting it
 					// here turns the entry into a plain 1-based stage number. This mutates the
 					// shared list item, so running this loop twice on the same questWorld would
 					// leave 10000 + i + 1 unmatched and the gift unattached.
-					gift.stageNum-=10000; //基準を足しているのでここで戻す
+					gift.stageNum-=Constant.QUEST_STAGE_NUM; //基準を足しているのでここで戻す
 					AttachStageSpecialGift(stageGates[i],gift);
 				}
 				//ステージ到達報酬
 				StageReward sReward = null;
-				sReward = questWorld.stageArriveRewards.Find(r => r.stageNum == 10000 + i + 1);
+				sReward = questWorld.stageArriveRewards.Find(r => r.stageNum == Constant.QUEST_STAGE_NUM + i + 1);
 				if(null != sReward){ //リストにステージ到達報酬の情報があるならGateにオブジェクトを追加
 					// Same 10000 offset as the special gifts: stage 3 arrives as 10003 and becomes
 					// 3 here, so the equality check in AttachStageArriveReward compares like with
 					// like.
-					sReward.stageNum-=10000; //基準を足しているのでここで戻す
+					sReward.stageNum-=Constant.QUEST_STAGE_NUM; //基準を足しているのでここで戻す
 					AttachStageArriveReward(stageGates[i],sReward);
 				}
 				//ステージボス戦
@@ -354,14 +354,14 @@ namespace Zenletia.Quest
 				// SharedData.instance.stage uses the same 10000 offset, so stage 10005 with
 				// comingStageNum 5 means the clear has been recorded and the boss growth animation
 				// may play.
-				if(SharedData.instance.stage < comingStageNum+10000){
+				if(SharedData.instance.stage < comingStageNum+Constant.QUEST_STAGE_NUM){
 					//クリア判定が終わっていないとき
 					//進行状況からステージが成長を行わないステージかをチェック
 					//成長を行わないステージならQuestWorldStageClreadNextStepへ
 					QuestWorldStageClreadNextStep();
 				} else {
 					int stageObjectIndex = activeStageNum - 1;
-					if (SharedData.instance.bossStages.ContainsKey((comingStageNum+10000).ToString()))
+					if (SharedData.instance.bossStages.ContainsKey((comingStageNum+Constant.QUEST_STAGE_NUM).ToString()))
 					{
 						// Touch stays disabled until the boss animation's callback runs, so the
 						// bear move and reward animations in QuestWorldStageClreadNextStep cannot
@@ -404,7 +404,7 @@ namespace Zenletia.Quest
 					// stageClearReward.stageNum is offset by 10000; the reward is shown only when
 					// it belongs to the stage the bear is leaving (activeStageNum - 1). Every path
 					// ends in MoveBearNextStage, directly or as the animation's callback.
-					if(SharedData.instance.stageClearReward.reward!=null && (activeStageNum-1).Equals(SharedData.instance.stageClearReward.stageNum - 10000))
+					if(SharedData.instance.stageClearReward.reward!=null && (activeStageNum-1).Equals(SharedData.instance.stageClearReward.stageNum - Constant.QUEST_STAGE_NUM))
 					{
 						//ステージクリア報酬を表示
 						GameResult.StageClearReward stageClearReward = SharedData.instance.stageClearReward;
@@ -563,7 +563,7 @@ namespace Zenletia.Quest
 			//レスキュー対応
 			if(null != gift){
 				//特別機会にトロフィーが含まれているか確認
-				GameResult.StageClearReward clearReward = questWorld.clearRewards.Find(element => (element.stageNum-10000).Equals(gift.stageNum));
+				GameResult.StageClearReward clearReward = questWorld.clearRewards.Find(element => (element.stageNum-Constant.QUEST_STAGE_NUM).Equals(gift.stageNum));
 				if(null != clearReward){
 					System.Action<string> showObj = (prefabName)=>{
 						GameObject resultAnimationObj = AssetBundleManager.instance.LoadFrom<GameObject>("questworld", prefabName, true);
@@ -610,7 +610,7 @@ namespace Zenletia.Quest
 			{
 				// bossStages is keyed by the offset stage number as a string, for example "10003"
 				// for stage 3.
-				if (SharedData.instance.bossStages.ContainsKey((stageGate.stageNum + 10000).ToString()))
+				if (SharedData.instance.bossStages.ContainsKey((stageGate.stageNum + Constant.QUEST_STAGE_NUM).ToString()))
 				{
 					if(null == stageGate.stageBossBattle)
 					{
@@ -672,7 +672,7 @@ namespace Zenletia.Quest
 				isBearMove = false;
 				// The reached stage is stored with the 10000 offset, as the boss check in
 				// ShowQuestWorldInfo compares it that way.
-				SharedData.instance.stage = 10000 + activeStageNum;
+				SharedData.instance.stage = Constant.QUEST_STAGE_NUM + activeStageNum;
 				if (null != endGate.stageBossBattle && endGate.stageBossBattle.activeSelf)
 				{
 					endGate.stageBossBattle.GetComponent<StageBossBattleGameObj>().UpdateStage();

@@ -310,7 +310,7 @@ namespace Zenletia.Support
                 dicEventValues = Tracking_GrandrPrix_Make_Dic(_UserId, _CurGrandprixStage);
                 // Grand prix stage ids carry an offset of 50000, so 50003 is reported as stage 3.
                 // The same offset is removed in the event values.
-                string eventName = string.Format("af_stage_{0}_grandprix", _CurGrandprixStage - 50000);
+                string eventName = string.Format("af_stage_{0}_grandprix", _CurGrandprixStage - Constant.GRAND_PRIX_STAGE_NUM);
                 AppsFlyer.trackRichEvent(eventName, dicEventValues);
             }
         }
@@ -322,7 +322,7 @@ namespace Zenletia.Support
             dicEventValues.Add("af_userid", _UserId);
             // Must subtract the same offset as the event name so both report the same stage
             // number.
-            dicEventValues.Add("af_curgrandprixstagenum", (_CurGrandPrixStage - 50000).ToString());
+            dicEventValues.Add("af_curgrandprixstagenum", (_CurGrandPrixStage - Constant.GRAND_PRIX_STAGE_NUM).ToString());
 
             return dicEventValues;
         }
@@ -338,7 +338,7 @@ namespace Zenletia.Support
                 dicEventValues = Tracking_QuestWorld_Make_Dic(_UserId, _CurQuestWorldStage);
                 // Quest world stage ids carry an offset of 10000, so 10007 becomes
                 // "af_stage_7_questworld".
-                string eventName = string.Format("af_stage_{0}_questworld", _CurQuestWorldStage - 10000);
+                string eventName = string.Format("af_stage_{0}_questworld", _CurQuestWorldStage - Constant.QUEST_STAGE_NUM);
                 AppsFlyer.trackRichEvent(eventName, dicEventValues);
             }
         }
@@ -348,7 +348,7 @@ namespace Zenletia.Support
             Dictionary<string, string> dicEventValues = new Dictionary<string, string>();
 
             dicEventValues.Add("af_userid", _UserId);
-            dicEventValues.Add("af_cur_quest_world_stagenum", (_CurQuestWorldStage - 10000).ToString());
+            dicEventValues.Add("af_cur_quest_world_stagenum", (_CurQuestWorldStage - Constant.QUEST_STAGE_NUM).ToString());
 
             return dicEventValues;
         }

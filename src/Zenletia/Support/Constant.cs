@@ -598,16 +598,16 @@ namespace Zenletia.Support
 		// y座標幅
 		public const float SCREEN_HEIGHT = 1280f;
 
-		// クエスト最大ステージ
+		// Quest world stages are numbered from this base.
 		public const int QUEST_STAGE_NUM      = 10000;
 		
-		// ボーナスステージの最大ステージ
+		// Bonus stages are numbered from this base.
 		public const int BONUS_STAGE_NUM      = 30000;
 
-		// グランプリのステージの最大ステージ
+		// Grand prix stages are numbered from this base.
 		public const int GRAND_PRIX_STAGE_NUM = 50000;
 
-		// 魔法タワーステージの最大ステージ
+		// Magic tower stages are numbered from this base.
 		public const int MAGICTOWER_STAGE_NUM = 60000;
 		
 		// ワールド１のステージ数

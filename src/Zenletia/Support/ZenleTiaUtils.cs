@@ -240,7 +240,7 @@ namespace Zenletia.Support
 			if(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "World" || UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "QuestWorld")
 				return false;
 
-			if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GrandPrix" || (SharedData.instance.stage > 50000 && SharedData.instance.stage < 60000))
+			if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "GrandPrix" || (SharedData.instance.stage > Constant.GRAND_PRIX_STAGE_NUM && SharedData.instance.stage < Constant.MAGICTOWER_STAGE_NUM))
 				return true;
 
 			return false;
@@ -260,7 +260,7 @@ namespace Zenletia.Support
 		/// <returns><c>true</c>, if stage ingame was ised, <c>false</c> otherwise.</returns>
 		public static bool IsStageIngame()
 		{
-			if(IsIngame() && SharedData.instance.stage < 10000 && !IsBattleIngame() && !IsBossIngame() && !IsBonusIngame())
+			if(IsIngame() && SharedData.instance.stage < Constant.QUEST_STAGE_NUM && !IsBattleIngame() && !IsBossIngame() && !IsBonusIngame())
 				return true;
 
 			return false;
@@ -272,7 +272,7 @@ namespace Zenletia.Support
 		/// <returns><c>true</c>, if quest ingame was ised, <c>false</c> otherwise.</returns>
 		public static bool IsQuestIngame()
 		{
-			if(IsIngame() && SharedData.instance.stage > 10000 && SharedData.instance.stage < 30000)
+			if(IsIngame() && SharedData.instance.stage > Constant.QUEST_STAGE_NUM && SharedData.instance.stage < Constant.BONUS_STAGE_NUM)
 				return true;
 
 			return false;
@@ -321,7 +321,7 @@ namespace Zenletia.Support
 		/// <returns><c>true</c>, if grand prix ingame was ised, <c>false</c> otherwise.</returns>
 		public static bool IsGrandPrixIngame()
 		{
-			if(IsIngame() && SharedData.instance.stage > 50000 && SharedData.instance.stage < 60000)
+			if(IsIngame() && SharedData.instance.stage > Constant.GRAND_PRIX_STAGE_NUM && SharedData.instance.stage < Constant.MAGICTOWER_STAGE_NUM)
 				return true;
 
 			return false;
@@ -334,7 +334,7 @@ namespace Zenletia.Support
 		/// <returns><c>true</c>, if MAGIC TOWER was ised, <c>false</c> otherwise.</returns>
 		public static bool IsMagicTowerIngame()
 		{
-			if(IsIngame() && SharedData.instance.stage > 60000)
+			if(IsIngame() && SharedData.instance.stage > Constant.MAGICTOWER_STAGE_NUM)
 				return true;
 
 			return false;
@@ -594,11 +594,11 @@ namespace Zenletia.Support
 		{
 			int stage;
 			if(IsQuestIngame())
-				stage = SharedData.instance.stage - 10000;
+				stage = SharedData.instance.stage - Constant.QUEST_STAGE_NUM;
 			else if(IsBonusIngame())
-				stage = SharedData.instance.stage - 30000;
+				stage = SharedData.instance.stage - Constant.BONUS_STAGE_NUM;
 			else if (IsMagicTowerIngame ())
-				stage = SharedData.instance.stage - 60000;
+				stage = SharedData.instance.stage - Constant.MAGICTOWER_STAGE_NUM;
 			else
 				stage = SharedData.instance.stage;
 
@@ -1063,7 +1063,7 @@ namespace Zenletia.Support
 			}
 			else if(IsQuestIngame())
 			{
-				if(SharedData.instance.stage - 10000 == QuestWorldManager.instance.activeStageNum)
+				if(SharedData.instance.stage - Constant.QUEST_STAGE_NUM == QuestWorldManager.instance.activeStageNum)
 					return true;
 			}
 

@@ -91,7 +91,7 @@ namespace Zenletia.World
             else
             {
                 // クエボスフォルダと条件を分ける
-                this.bossType = SharedData.instance.bossStages[(stageGate.stageNum + 10000).ToString()];
+                this.bossType = SharedData.instance.bossStages[(stageGate.stageNum + Constant.QUEST_STAGE_NUM).ToString()];
             }
 
             this.onAnimFinished = onAnimFinished;
@@ -251,14 +251,14 @@ namespace Zenletia.World
                     }
 
                     // 遊んだワールドのON/OFF管理
-                    if (SharedData.instance.lastPlayedStage < activeStageNum + 10000)
+                    if (SharedData.instance.lastPlayedStage < activeStageNum + Constant.QUEST_STAGE_NUM)
                     {
                         tutu.SetActive(false);
                     }
                     else
                     {
                         if (stageGate.stageNum == activeStageNum &&
-                            SharedData.instance.bossStages.ContainsKey((activeStageNum + 10000).ToString()))
+                            SharedData.instance.bossStages.ContainsKey((activeStageNum + Constant.QUEST_STAGE_NUM).ToString()))
                         {
                             tutu.SetActive(true);
                             tutuAnimator.Play("StageBossBattleEscape");
@@ -406,7 +406,7 @@ namespace Zenletia.World
                 for (var i = currentActiveStageNum; i <= 15; i++)
                 {
                     // ボスキャッスルがあった場合は抜ける
-                    if (SharedData.instance.bossStages.ContainsKey((i + 10000).ToString()))
+                    if (SharedData.instance.bossStages.ContainsKey((i + Constant.QUEST_STAGE_NUM).ToString()))
                     {
                         nextClosedStage = i;
                         break;
@@ -416,7 +416,7 @@ namespace Zenletia.World
                 // 現在開いているステージにボスキャッスルがない かつ
                 // ボススキップのあとのステージが現在表示しているステージのとき
                 // -> 表示する
-                if (!SharedData.instance.bossStages.ContainsKey((QuestWorldManager.instance.activeStageNum + 10000).ToString()) &&
+                if (!SharedData.instance.bossStages.ContainsKey((QuestWorldManager.instance.activeStageNum + Constant.QUEST_STAGE_NUM).ToString()) &&
                     nextClosedStage == stageGate.stageNum)
                 {
                     tutu.SetActive(true);

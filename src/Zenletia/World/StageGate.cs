@@ -274,9 +274,9 @@ namespace Zenletia.World
 				if(ZenleTiaUtils.IsQuestWorld()) {
 					// Stage ids are offset by mode, so stage 7 becomes 10007 in quest worlds,
 					// 50007 in time-attack and stays 7 otherwise.
-					SharedData.instance.stage = stageNum + 10000;
+					SharedData.instance.stage = stageNum + Constant.QUEST_STAGE_NUM;
 				} else if(ZenleTiaUtils.IsGrandPrix()) {
-					SharedData.instance.stage = stageNum + 50000;
+					SharedData.instance.stage = stageNum + Constant.GRAND_PRIX_STAGE_NUM;
 				} else {
 					SharedData.instance.stage = stageNum;
 				}

@@ -389,7 +389,7 @@ namespace Zenletia.World
       if (ZenleTiaUtils.IsMagicTower() || ZenleTiaUtils.IsMagicTowerIngame())
       {
         // Magic tower stage ids carry an offset of 60000, so stage 60012 is displayed as 12.
-        this.stageNum.text = (currentStage - 60000).ToString();
+        this.stageNum.text = (currentStage - Constant.MAGICTOWER_STAGE_NUM).ToString();
       }
       else
       {
@@ -431,7 +431,7 @@ namespace Zenletia.World
           {
             // Clear reward entries use stage numbers offset by 10000 relative to the special gift,
             // so reward stage 10005 matches gift stage 5.
-            return (element.stageNum - 10000).Equals(specialGift.stageNum);
+            return (element.stageNum - Constant.QUEST_STAGE_NUM).Equals(specialGift.stageNum);
           });
 
           // 報酬が見つかった場合
@@ -577,7 +577,7 @@ namespace Zenletia.World
       {
         // Quest world stage ids carry an offset of 10000, so 10003 is displayed as 3 and overrides
         // the number set earlier.
-        this.stageNum.text = (currentStage - 10000).ToString();
+        this.stageNum.text = (currentStage - Constant.QUEST_STAGE_NUM).ToString();
         this.bottomRanking.SetActive(false);
         this.bottomQuest.SetActive(true);
         if (SharedData.instance.clearQuestWorld)
@@ -736,7 +736,7 @@ namespace Zenletia.World
       this.StartCoroutine(this.StartGrandPrixRoofDecoAnim());
 
       // Grand prix stage ids carry an offset of 50000, so 50007 is displayed as 7.
-      this.grandPrixStageNum.text = (this.currentStage - 50000).ToString();
+      this.grandPrixStageNum.text = (this.currentStage - Constant.GRAND_PRIX_STAGE_NUM).ToString();
       // A record of zero or no ranking counts as not yet played and shows the unknown marker.
       if (this.grandPrixMyRanking != null && this.grandPrixMyRanking.record > 0)
       {

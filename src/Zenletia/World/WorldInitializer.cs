@@ -246,9 +246,9 @@ namespace Zenletia.World
 			// A stage number from 30000 to 40000 falls back to stageBackup when that is a normal
 			// stage below 10000, and otherwise to the player's active stage. Any other number
 			// outside 1..9999, or a pending next-stage opening, uses the active stage.
-			if (stageNum > 30000 && stageNum <= 40000 && !SharedData.instance.isOpenNextStage)
+			if (stageNum > Constant.BONUS_STAGE_NUM && stageNum <= 40000 && !SharedData.instance.isOpenNextStage)
 			{
-				if (SharedData.instance.stageBackup < 10000)
+				if (SharedData.instance.stageBackup < Constant.QUEST_STAGE_NUM)
 				{
 					// 30000 ~ 40000 스테이지는 일반 모드로 변경함.
 					stageNum = SharedData.instance.stageBackup;
@@ -260,7 +260,7 @@ namespace Zenletia.World
 				
 				currentWorldInfo = FindWorldInfo(stageNum);
 			}
-			else if (stageNum > 0 && stageNum < 10000 && !SharedData.instance.isOpenNextStage)
+			else if (stageNum > 0 && stageNum < Constant.QUEST_STAGE_NUM && !SharedData.instance.isOpenNextStage)
 			{
 				currentWorldInfo = FindWorldInfo(stageNum);
 			}
@@ -331,7 +331,7 @@ namespace Zenletia.World
             float moveWorldPositionY = (worlds[0].worldInfo.positionOrder - currentWorldInfo.positionOrder) * -1280;
 			Stage effectiveStage;
 			
-			if (stageNum > 0 && stageNum < 10000 && !SharedData.instance.isOpenNextStage)
+			if (stageNum > 0 && stageNum < Constant.QUEST_STAGE_NUM && !SharedData.instance.isOpenNextStage)
 			{
 				effectiveStage = currentWorldInfo.GetStage(stageNum);
 			}
@@ -922,7 +922,7 @@ namespace Zenletia.World
 
 			if (SharedData.instance.rewardExistWorlds != null && SharedData.instance.rewardExistWorlds.Count > 0)
 			{
-				if (SharedData.instance.lastPlayedStage > 0 && SharedData.instance.lastPlayedStage < 10000)
+				if (SharedData.instance.lastPlayedStage > 0 && SharedData.instance.lastPlayedStage < Constant.QUEST_STAGE_NUM)
 				{
 					WorldInfo worldInfo = FindWorldInfo(SharedData.instance.lastPlayedStage);
 					// Star collection threshold: 20 cleared stages for world 1, then 15 more per
