@@ -30,8 +30,8 @@ namespace Zenletia.Support
 		}
 
 
-		float width = 720;
-		float height = 1280;
+		float width = Constant.SCREEN_WIDTH;
+		float height = Constant.SCREEN_HEIGHT;
 
 		/// <summary>
 		/// Pushes the layer far back in z so it is not seen or touched during the frames before the

@@ -863,7 +863,7 @@ namespace Zenletia.Support
 					break;
 				}
 				
-				if(userPet.level < 10)
+				if(userPet.level < Constant.PET_MAX_LEVEL)
 				{
 					returnValue = false;
 					break;
@@ -894,7 +894,7 @@ namespace Zenletia.Support
 						remainPlatinumPetNum += 1;
 					else
 					{
-						if(userPet.level < 10)
+						if(userPet.level < Constant.PET_MAX_LEVEL)
 							remainPlatinumPetNum += 1;
 					}
 				}
@@ -904,7 +904,7 @@ namespace Zenletia.Support
 						remainGoldPetNum += 1;
 					else
 					{
-						if(userPet.level < 10)
+						if(userPet.level < Constant.PET_MAX_LEVEL)
 							remainGoldPetNum += 1;
 					}
 				}
