@@ -225,8 +225,8 @@ public class IngameChestPieceLayer : LayerManager
 			// fragment just found. With piece = 3 and nextRemainPiece = 2, sumPieces is 5 and the
 			// bar goes from 0.4 to 0.6. If sumPieces is 0, both ratios come out as infinity or
 			// NaN.
-			gemStoneRemainInfoProgressbarStartRatio = ((float)treasurePieceResult.piece - 1f) / (float)sumPieces;
-			gemStoneRemainInfoProgressbarEndRatio = ((float)treasurePieceResult.piece) / (float)sumPieces;
+			gemStoneRemainInfoProgressbarStartRatio = ((float)treasurePieceResult.piece - 1f) / sumPieces;
+			gemStoneRemainInfoProgressbarEndRatio = ((float)treasurePieceResult.piece) / sumPieces;
 			remainGemStoneRemainInfoProgressbar.value = gemStoneRemainInfoProgressbarStartRatio;
 
 			var foreground = remainGemStoneRemainInfoProgressbar.transform.Find("Foreground").GetComponent<UISprite>();

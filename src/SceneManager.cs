@@ -106,7 +106,7 @@ public class SceneManager : MonoBehaviour
   {
     // The UI height is scaled to keep a 720-unit-wide canvas. For example, 1080x2340 gives 2.1667
     // * 720 = 1560. A 16:9 screen gives 1280, and any wider screen is clamped up to 1280.
-    float aspect = (float) Screen.height / (float) Screen.width;
+    float aspect = (float) Screen.height / Screen.width;
     float manualHeight = (aspect * 720);
     if (manualHeight < 1280)
     {
@@ -118,7 +118,7 @@ public class SceneManager : MonoBehaviour
 
   private void OnDestroy()
   {
-    SceneManager.instance = (SceneManager) null;
+    SceneManager.instance = null;
   }
 
   private void Update()
@@ -333,7 +333,7 @@ public class SceneManager : MonoBehaviour
   /// </summary>
   public LayerManager ShowLayer(string name, HidePrevLayerType hidePrevLayerType = HidePrevLayerType.NONE, params object[] param)
   {
-    return ShowLayer(name, hidePrevLayerType, param != null && param.Length == 0 ? null : param, (Action<LayerManager>)null);
+    return ShowLayer(name, hidePrevLayerType, param != null && param.Length == 0 ? null : param, null);
   }
 
   /// <summary>
@@ -375,7 +375,7 @@ public class SceneManager : MonoBehaviour
       {
         if (0 < layerManagerHistories.Count)
         {
-          prevLayer = (layerManagerHistories[layerManagerHistories.Count - 1] as LayerManager);
+          prevLayer = layerManagerHistories[layerManagerHistories.Count - 1];
           if (null != prevLayer && prevLayer.OnDeactivated != null)
           {
             prevLayer.OnDeactivated();
@@ -415,7 +415,7 @@ public class SceneManager : MonoBehaviour
         }
         while (num > 0)
         {
-          prevLayer = (layerManagerHistories[layerManagerHistories.Count - 1] as LayerManager);
+          prevLayer = layerManagerHistories[layerManagerHistories.Count - 1];
           this.layerManagerHistories.Remove(prevLayer);
           num--;
           // Only the deepest popped layer's Release callback builds the new layer. This keeps the
@@ -449,7 +449,7 @@ public class SceneManager : MonoBehaviour
       {
         if (0 < layerManagerHistories.Count)
         {
-          prevLayer = (layerManagerHistories[layerManagerHistories.Count - 1] as LayerManager);
+          prevLayer = layerManagerHistories[layerManagerHistories.Count - 1];
           if (null != prevLayer && prevLayer.OnDeactivated != null)
           {
             prevLayer.OnDeactivated();
@@ -579,7 +579,7 @@ public class SceneManager : MonoBehaviour
       var layerIndex = layerManagerHistories.Count - 1;
       if (layerIndex >= 0)
       {
-        currentLayer = (layerManagerHistories[layerIndex] as LayerManager);
+        currentLayer = layerManagerHistories[layerIndex];
         this.layerManagerHistories.Remove(currentLayer);
         currentLayer.Release(() =>
         {
@@ -590,7 +590,7 @@ public class SceneManager : MonoBehaviour
             layerIndex = layerManagerHistories.Count - 1;
             if (layerIndex >= 0)
             {
-              prevLayer = (layerManagerHistories[layerManagerHistories.Count - 1] as LayerManager);
+              prevLayer = layerManagerHistories[layerManagerHistories.Count - 1];
             }
 
             if (prevLayer != null)
@@ -801,7 +801,7 @@ public class SceneManager : MonoBehaviour
   {
     if (layerManagerHistories.Count <= 0)
       return null;
-    return layerManagerHistories[layerManagerHistories.Count - 1] as LayerManager;
+    return layerManagerHistories[layerManagerHistories.Count - 1];
   }
 
   /// <summary>
@@ -936,7 +936,7 @@ public class SceneManager : MonoBehaviour
     var index = layerManagerHistories.Count - 1;
     if (index < 0)
       return false;
-    var layer = layerManagerHistories[index] as LayerManager;
+    var layer = layerManagerHistories[index];
     return layer.name.Equals(layerName);
   }
 

@@ -100,7 +100,7 @@ namespace Zenletia.Game
                 var pet = PetInspector.instance.GetEquipPet();
                 if(pet == null || pet.pet == -1)
                 {
-                ((UITexture)footer.transform.Find("Pet2").GetComponent<UITexture>()).mainTexture = null;
+                footer.transform.Find("Pet2").GetComponent<UITexture>().mainTexture = null;
                 footer.transform.Find("Pet2").gameObject.SetActive(false);
                 } 
                 else
@@ -113,11 +113,11 @@ namespace Zenletia.Game
                     if(petInfo != null)
                     {
                         footer.transform.Find("Pet2").gameObject.SetActive(true);
-                        ((UITexture)footer.transform.Find("Pet2").GetComponent<UITexture>()).mainTexture = PetInspector.instance.GetTextureMedium(petInfo.petString);
+                        footer.transform.Find("Pet2").GetComponent<UITexture>().mainTexture = PetInspector.instance.GetTextureMedium(petInfo.petString);
                     }
                     else
                     {
-                        ((UITexture)footer.transform.Find("Pet2").GetComponent<UITexture>()).mainTexture = null;
+                        footer.transform.Find("Pet2").GetComponent<UITexture>().mainTexture = null;
                         footer.transform.Find("Pet2").gameObject.SetActive(false);
                     }
 
@@ -162,7 +162,7 @@ namespace Zenletia.Game
             int petLevel = PetInspector.instance.GetEquipPet().level;
             string petName = PetInspector.instance.GetPetInfo(PetInspector.instance.GetEquipPet().pet, true).petString;
 
-            ((UITexture)footer.transform.Find("Pet2Skill/Pet").GetComponent<UITexture>()).mainTexture = PetInspector.instance.GetTextureSkill(petName);
+            footer.transform.Find("Pet2Skill/Pet").GetComponent<UITexture>().mainTexture = PetInspector.instance.GetTextureSkill(petName);
 
             // The pet tries at most petLevel / 5 + 1 times, one chance per 10 seconds of play. For
             // example, a level 12 pet gets 12 / 5 + 1 = 3 tries, falling near 10, 20 and 30

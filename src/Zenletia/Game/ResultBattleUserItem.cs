@@ -203,7 +203,7 @@ namespace Zenletia.Game
 		private System.Collections.IEnumerator RollingNumber(int from, int to, float playTime, UILabel label, bool isPlaySound)
 		{
 			float num = (float)from;
-			float diff = (float)to - (float)from;
+			float diff = (float)to - from;
 			float step = diff / (playTime/0.05f);
 
 			while(true)

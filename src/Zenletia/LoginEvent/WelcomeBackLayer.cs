@@ -202,7 +202,7 @@ namespace Zenletia.LoginEvent
 			// Width is a fixed base of 56 plus the used fraction of the remaining 374 pixels; 30
 			// of 60 hearts gives 56 + 187 = 243. A totalHeart of zero makes the ratio non-finite
 			// and the cast result undefined.
-			giftProgress.transform.Find("Bar/Progress").GetComponent<UISprite>().width = (int)((float)giftResult.currentUseHeart / (float)giftResult.totalHeart * maxSize) + progressBaseSize;
+			giftProgress.transform.Find("Bar/Progress").GetComponent<UISprite>().width = (int)((float)giftResult.currentUseHeart / giftResult.totalHeart * maxSize) + progressBaseSize;
 			giftProgress.transform.Find("Bar/Text").GetComponent<UILabel>().text = giftResult.currentUseHeart + "/" + giftResult.totalHeart;
 		}
 

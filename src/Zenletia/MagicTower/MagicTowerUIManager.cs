@@ -548,7 +548,7 @@ namespace Zenletia.MagicTower
 			
 			// The bar shows completed areas out of the total. For example, 7 clears out of 9
 			// stages gives 2/3.
-			_rewardProgressBar.fillAmount = (float) Mathf.FloorToInt (currentStage / 3) / (float)(pageCount + 1);
+			_rewardProgressBar.fillAmount = (float) Mathf.FloorToInt (currentStage / 3) / (pageCount + 1);
 			_rewardProgressLabels.text = string.Format(ScriptLocalization.Get(("Text.MagicTower.Area")), rewardPage, (pageCount + 1));
 		}
 

@@ -1440,7 +1440,7 @@ namespace Zenletia.Support
 		public static void SetResolution(Camera camera)
 		{
 			float goalHeight = 0.5625f;
-			float volumeH = (float)Screen.width / (float)Screen.height;
+			float volumeH = (float)Screen.width / Screen.height;
 			float scaleH = volumeH / goalHeight;
 
 			if (scaleH <= 1)

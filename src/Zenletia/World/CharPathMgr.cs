@@ -101,7 +101,7 @@ namespace Zenletia.World
 
             GameObject uiCharPrefab = AssetBundleManager.instance.LoadFrom<GameObject>(currentAssetBundle, "Char", true);
 
-            m_CharObj = (GameObject)GameObject.Instantiate(uiCharPrefab);
+            m_CharObj = GameObject.Instantiate(uiCharPrefab);
             m_CharObj.transform.parent = parent.transform;
             m_CharObj.transform.localScale = new Vector3(1, 1, 1);
             m_CharObj.GetComponent<UISprite>().depth = 50;

@@ -241,7 +241,7 @@ namespace Zenletia.World
 						// A negative progress is shown as a full bar at maxProgress. For example,
 						// -1 with max 5 reads "5 / 5".
 						int num = ((dailyMission.progress > 0) ? dailyMission.progress : dailyMission.maxProgress);
-						float num2 = (float)num / (float)dailyMission.maxProgress;
+						float num2 = (float)num / dailyMission.maxProgress;
 						// Any nonzero progress shows at least a sliver of the bar. For example, 1
 						// / 20 = 0.05 is raised to 0.091. With progress 0 the foreground is hidden
 						// instead.
@@ -364,7 +364,7 @@ namespace Zenletia.World
 				// The same rules as the daily bar: negative progress counts as max, and nonzero
 				// ratios are floored at 0.091.
 				int num = ((userWeeklyMission.progress > 0) ? userWeeklyMission.progress : userWeeklyMission.maxProgress);
-				float num2 = (float)num / (float)userWeeklyMission.maxProgress;
+				float num2 = (float)num / userWeeklyMission.maxProgress;
 				if (num2 < 0.091f)
 				{
 					num2 = 0.091f;

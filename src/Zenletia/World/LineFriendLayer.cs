@@ -68,7 +68,7 @@ namespace Zenletia.World
 					//Clone
 					if (0 < i)
 					{
-						item = (GameObject)GameObject.Instantiate(source);
+						item = GameObject.Instantiate(source);
 						item.layer = source.layer;
 						item.transform.parent = source.transform.parent;
 						item.transform.localScale = new Vector3(1f, 1f, 1f);

@@ -1027,7 +1027,7 @@ namespace Zenletia
 				if(_rankingGrade < RankingGrade.GRADE_DEFAULT)
 				{
 					range = missionRankingRankRewards[(int)_rankingGrade].rangeMax - missionRankingRankRewards[(int)_rankingGrade].rangeMin;
-					ratio = (float)(missionRankingRanking.rank - missionRankingRankRewards[(int)_rankingGrade].rangeMin) / (float)range;
+					ratio = (float)(missionRankingRanking.rank - missionRankingRankRewards[(int)_rankingGrade].rangeMin) / range;
 					// range is an int, so this NaN check is never true. If range is zero, the
 					// float division gives NaN only when the rank equals rangeMin, and that case
 					// is reset to 0 below. In other cases it gives an infinity, which is not

@@ -551,13 +551,13 @@ namespace Zenletia.World
 			// Clones the template lamp 13 times, giving 14 lamps per side bar, spaced 58 units
 			// apart downward from y=375 (the last at 375 - 58*13 = -379).
 			for (int i = 1; i < 14; i++) {
-				UISprite sideBarLamp = Instantiate(_sideBarLamps1[0]) as UISprite;
+				UISprite sideBarLamp = Instantiate(_sideBarLamps1[0]);
 				sideBarLamp.transform.parent = _sideBarLamps1[0].transform.parent;
 				sideBarLamp.transform.localPosition = new Vector3(_sideBarLamps1[0].transform.localPosition.x, 375 - 58 * i, 0);
 				sideBarLamp.transform.localScale = new Vector3(1, 1, 1);
 				_sideBarLamps1.Add(sideBarLamp);
 
-				UISprite sideBarLamp2 = Instantiate(_sideBarLamps2[0]) as UISprite;
+				UISprite sideBarLamp2 = Instantiate(_sideBarLamps2[0]);
 				sideBarLamp2.transform.parent = _sideBarLamps2[0].transform.parent;
 				sideBarLamp2.transform.localPosition = new Vector3(_sideBarLamps2[0].transform.localPosition.x, 375 - 58 * i, 0);
 				sideBarLamp2.transform.localScale = new Vector3(1, 1, 1);

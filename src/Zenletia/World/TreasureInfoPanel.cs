@@ -83,12 +83,12 @@ namespace Zenletia.World
 			_guage             = transform.Find("ContainerGuage").gameObject.AddComponent<TreasureGuage>();
 			_treasureViewer    = transform.Find("ContainerItemMain").gameObject.AddComponent<TreasureItemMain>();
 			_storyWindow       = transform.Find("ContainerStory").gameObject.AddComponent<TreasureStoryWindow>();
-			_btn_prev          = transform.Find("BtnPrev").gameObject.AddComponent<Button>() as Button;
-			_btn_next          = transform.Find("BtnNext").gameObject.AddComponent<Button>() as Button;
-			_btn_tutorial      = transform.Find("BtnTutorial").gameObject.AddComponent<Button>() as Button;
+			_btn_prev          = transform.Find("BtnPrev").gameObject.AddComponent<Button>();
+			_btn_next          = transform.Find("BtnNext").gameObject.AddComponent<Button>();
+			_btn_tutorial      = transform.Find("BtnTutorial").gameObject.AddComponent<Button>();
 
-			_tab_0             = transform.Find("ContainerTab/Tab_0").gameObject.AddComponent<RadioButton>() as RadioButton;
-			_tab_1             = transform.Find("ContainerTab/Tab_1").gameObject.AddComponent<RadioButton>() as RadioButton;
+			_tab_0             = transform.Find("ContainerTab/Tab_0").gameObject.AddComponent<RadioButton>();
+			_tab_1             = transform.Find("ContainerTab/Tab_1").gameObject.AddComponent<RadioButton>();
 
 			_tab_0.OnMouseClick += _onClickTab;
 			_tab_1.OnMouseClick += _onClickTab;
@@ -114,7 +114,7 @@ namespace Zenletia.World
 			_originPosY[4] = _tab_0.transform.localPosition.y;
 			_originPosY[5] = _tab_1.transform.localPosition.y;
 
-			_label_page                              = transform.Find("LabelPage").GetComponent<UILabel>() as UILabel;
+			_label_page                              = transform.Find("LabelPage").GetComponent<UILabel>();
 		}
 		
 

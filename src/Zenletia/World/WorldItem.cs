@@ -372,7 +372,7 @@ namespace Zenletia.World
 					// The background is taken from the pool once and kept for reuse; Reset returns
 					// it to the pool.
 					lastWorldBg = CreateStageObject(STAGE_PREFAB_TYPE.LAST_WORLD_BG, transform);
-					lastWorldBg.transform.localPosition = new Vector3(0, (float)worldInfo.gatePosition.y + 158, 0);
+					lastWorldBg.transform.localPosition = new Vector3(0, worldInfo.gatePosition.y + 158, 0);
 					lastWorldBg.transform.localScale = new Vector3(1, 1, 1);
 				}
 				lastWorldBg.SetActive(true);
@@ -391,14 +391,14 @@ namespace Zenletia.World
 					// this region.
 					lastWorld.transform.Find("LastStage/Button").GetComponent<UIButtonMessage>().target = WorldInitializer.instance.gameObject;
 				}
-				lastWorld.transform.localPosition = new Vector3(0, (float)worldInfo.gatePosition.y + 360, 0);
+				lastWorld.transform.localPosition = new Vector3(0, worldInfo.gatePosition.y + 360, 0);
 				lastWorld.SetActive(true);
 
 				// In the active final region with a gate, the same background moves up to +247
 				// above the gate and is stretched to twice its height; otherwise it stays at +158
 				// and normal scale. Since it is set only on creation, it is not put back here when
 				// this branch is later left.
-				lastWorldBg.transform.localPosition = new Vector3(0, (float)worldInfo.gatePosition.y + 247, 0);
+				lastWorldBg.transform.localPosition = new Vector3(0, worldInfo.gatePosition.y + 247, 0);
 				lastWorldBg.transform.localScale = new Vector3(1, 2, 1);
 			}
 			else if (this.lastWorld != null)

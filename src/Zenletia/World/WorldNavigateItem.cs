@@ -165,7 +165,7 @@ namespace Zenletia.World
                 gatheredStar.text = string.Format("[FFF900]{0}[-] / {1}", worldNavigateInfo.gatheredStars, gatheredStarMax);
                 // Both operands are cast to float so the division is not integer division, which
                 // would give 0 for any count below the maximum.
-                float progress = (float)worldNavigateInfo.gatheredStars / (float)gatheredStarMax;
+                float progress = (float)worldNavigateInfo.gatheredStars / gatheredStarMax;
 
                 // Zero stars hides the bar entirely instead of drawing an empty one; any later
                 // call with stars shows it again below.
