@@ -556,7 +556,7 @@ where TMessage : BaseWebSocketMessage, new()
 		if (ws != null && readyStateWebSocket == OPEN)
 		{
 			long requestId = ++lastRequestId;
-			bool log = LogDisabledMethods.Contains(method) ? false : true;
+			bool log = !LogDisabledMethods.Contains(method);
 
 			WebSocketRequest message = new WebSocketRequest()
 			{

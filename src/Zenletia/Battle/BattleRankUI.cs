@@ -188,7 +188,7 @@ namespace Zenletia.Battle
             // On a first attendance the beginning layer is shown, so isShowedTeamBattleInfo stays
             // false and the ongoing layer can still appear later on the team tab. Otherwise it is
             // marked as already shown.
-            isShowedTeamBattleInfo = (isFirstAttendFromMatchDay ? false : true);
+            isShowedTeamBattleInfo = !isFirstAttendFromMatchDay;
 
             if (isFirstAttendFromMatchDay == true)
             {
@@ -342,7 +342,7 @@ namespace Zenletia.Battle
 
             for (int i = 0; i < mainTab.Length; i++)
             {
-                isTaggled = (mainTab[i] == go) ? true : false;
+                isTaggled = mainTab[i] == go;
 
                 mainTab[i].transform.Find("On").gameObject.SetActive(isTaggled);
                 mainTab[i].transform.Find("Off").gameObject.SetActive(!isTaggled);
@@ -371,7 +371,7 @@ namespace Zenletia.Battle
 
             for (int i = 0; i < subTab.Length; i++)
             {
-                isTaggled = (subTab[i] == go) ? true : false;
+                isTaggled = subTab[i] == go;
 
                 subTab[i].transform.Find("On").gameObject.SetActive(isTaggled);
                 subTab[i].transform.Find("Off").gameObject.SetActive(!isTaggled);

@@ -63,7 +63,7 @@ namespace Zenletia.Battle
         {
             // True until Show has run once. The flag is written as soon as the tutorial is shown,
             // not when it is finished.
-            return PlayerPrefs.GetInt("Battle.Tutorial", 0) == 0 ? true : false;
+            return PlayerPrefs.GetInt("Battle.Tutorial", 0) == 0;
         }
 
         public void Show(Action CB)

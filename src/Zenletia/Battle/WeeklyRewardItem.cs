@@ -52,7 +52,7 @@ namespace Zenletia.Battle
 			body.transform.localPosition = new Vector3 (0.0f, posY, 0.0f);
 
 			string sb = rewardItem.min.ToString();
-			bool isContinue = (rewardItem.min == rewardItem.max) ? false : true;
+			bool isContinue = rewardItem.min != rewardItem.max;
 
 			if (isContinue) {
 				sb = sb + "~" + rewardItem.max;

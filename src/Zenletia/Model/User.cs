@@ -255,7 +255,7 @@ namespace Zenletia.Model
             bool isLocalUser = (SingletonGameobject<LocalInfo>.instance.User != null && mid == SingletonGameobject<LocalInfo>.instance.User.mid) ? IS_USER_LOCAL : false;
 
             // True when displayNickName is non-empty.
-            bool isNickName = (string.IsNullOrEmpty(displayNickName) != IS_USER_LOCAL) ? true : false;
+            bool isNickName = string.IsNullOrEmpty(displayNickName) != IS_USER_LOCAL;
 
             string resultName = string.Empty;
 

@@ -166,7 +166,7 @@ namespace Zenletia.Support
         {
             string isOn = PlayerPrefs.GetString(key);
 
-            return (string.IsNullOrEmpty(isOn) || isOn.ToLower() == "true") ? true : false;
+            return string.IsNullOrEmpty(isOn) || isOn.ToLower() == "true";
         }
 
         /// <summary>

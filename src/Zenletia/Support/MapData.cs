@@ -378,7 +378,7 @@ namespace Zenletia.Support
 
 		public bool HasFirecracker()
 		{
-			return (mapData.phases[currentPhase].firecrackerCount > 0) ? true : false;
+			return mapData.phases[currentPhase].firecrackerCount > 0;
 		}
 
 		public int GetFirecrackerCount()
@@ -423,7 +423,7 @@ namespace Zenletia.Support
 
 		public bool HasExclamationMark()
 		{
-			return (mapData.phases[currentPhase].exclamationMarkCount > 0) ? true : false;
+			return mapData.phases[currentPhase].exclamationMarkCount > 0;
 		}
 
 		public int GetExclamationMarkCount()

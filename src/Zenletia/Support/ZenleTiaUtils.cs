@@ -1572,17 +1572,17 @@ namespace Zenletia.Support
 		
 		public static bool IsEnglishGameLanguage()
 		{
-			return GetGameLanguage() == GAME_LANGUAGE.ENGLISH ? true : false;
+			return GetGameLanguage() == GAME_LANGUAGE.ENGLISH;
 		}
 		
 		public static bool IsJapaneseGameLanguage()
 		{
-			return GetGameLanguage() == GAME_LANGUAGE.JAPANESE ? true : false;
+			return GetGameLanguage() == GAME_LANGUAGE.JAPANESE;
 		}
 		
 		public static bool IsChineseGameLanguage()
 		{
-			return GetGameLanguage() == GAME_LANGUAGE.CHINESE ? true : false;
+			return GetGameLanguage() == GAME_LANGUAGE.CHINESE;
 		}
 
 		public static string AESDecrypt256(string _Input, string _Key)

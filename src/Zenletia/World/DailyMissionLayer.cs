@@ -220,9 +220,9 @@ namespace Zenletia.World
 				}
 				else
 				{
-					// This is simply rewardExists. It records whether the all-clear reward is
-					// still unclaimed, for CheckDailyMissionRewardExists.
-					dailyMissionAllClearRewardExists = ((!dailyMission.rewardExists) ? false : true);
+					// Records whether the all-clear reward is still unclaimed, for
+					// CheckDailyMissionRewardExists.
+					dailyMissionAllClearRewardExists = dailyMission.rewardExists;
 					// The row index is kept so the all-clear entry can be claimed and shown later
 					// without searching the list again.
 					dailyMissionAllClearIndex = i;
@@ -320,7 +320,7 @@ namespace Zenletia.World
 					gameObject4.GetComponent<DailyMissionItem>().Init(i, userWeeklyMission, this);
 					continue;
 				}
-				weeklyMissionAllClearRewardExists = ((!userWeeklyMission.rewardExists) ? false : true);
+				weeklyMissionAllClearRewardExists = userWeeklyMission.rewardExists;
 				weeklyMissionAllClearIndex = i;
 				// The reward kinds are checked in order: goods, then pet, then costume, and only
 				// the first match is shown. All three icons were hidden above, so an unmatched

@@ -645,7 +645,7 @@ namespace Zenletia.World
 			SoundManager.instance.PlaySound("medal_slot_start");
 			SoundManager.instance.PlaySound("medal_slot_turn");
 
-			isUseCoupon = SingletonGameobject<LocalInfo>.instance.User.medalCoupon > 0 ? true : false;
+			isUseCoupon = SingletonGameobject<LocalInfo>.instance.User.medalCoupon > 0;
 
 			bool isResponse = false;
 

@@ -674,7 +674,7 @@ namespace Zenletia.World
 				
 				SharedData.instance.grandPrix = result.grandPrix;
                 SharedData.instance.userGrandPrixRankReward = result.userGrandPrixRankReward;
-				SharedData.instance.isGrandPrixJoined = result.userGrandPrix == null ? false : true;
+				SharedData.instance.isGrandPrixJoined = result.userGrandPrix != null;
 				
 				SharedData.instance.monthPackageSale = result.monthPackageSale;
 				SharedData.instance.blockCollectionEvent = result.blockCollectionEvent;
