@@ -108,8 +108,7 @@ namespace Zenletia.Game
         {
             // Loaded from the "ingame" bundle through the cache, so repeated calls can hand back
             // the same instance.
-            var temp = AssetBundleManager.instance.LoadFrom<FeverModeData>("ingame", nameof(FeverModeData));
-            return temp;
+            return AssetBundleManager.instance.LoadFrom<FeverModeData>("ingame", nameof(FeverModeData));
         }
         public void Initialize()
         {

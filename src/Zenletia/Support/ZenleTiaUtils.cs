@@ -718,9 +718,7 @@ namespace Zenletia.Support
 
 		public static long DateTimeToJavaTimestamp(DateTime datetime)
 		{
-			long timeStamp = (long)((datetime - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds * 1000);
-
-			return timeStamp;
+			return (long)((datetime - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds * 1000);
 		}
 
 		public static bool IsIngameTutorial(TutorialType tutorialType)
@@ -839,10 +837,9 @@ namespace Zenletia.Support
 		public static Color ColorFromString(string color)
 		{
 			int argb = Int32.Parse(color.Replace("#", ""), System.Globalization.NumberStyles.HexNumber);
-			Color c = new Color(((argb >> 16) & 0xFF) / 255f,
+			return new Color(((argb >> 16) & 0xFF) / 255f,
 										((argb >> 8) & 0xFF) / 255f,
 										(argb & 0xFF) / 255f);
-			return c;
 		}
 
 		public static bool IsUserOwnedAllPetMaxiumLevel(string targetPetNumString)
@@ -1375,8 +1372,7 @@ namespace Zenletia.Support
 
 		public static GameObject AttachSpine(GameObject parent, string assetBundleName, string prefabName)
 		{
-			GameObject go = NGUITools.AddChild(parent, AssetBundleManager.instance.LoadFrom<GameObject>(assetBundleName, prefabName));
-			return go;
+			return NGUITools.AddChild(parent, AssetBundleManager.instance.LoadFrom<GameObject>(assetBundleName, prefabName));
 		}
 
 		public static bool IsAvailableMultiPhaseIngame()
