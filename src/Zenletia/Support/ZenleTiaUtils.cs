@@ -718,9 +718,7 @@ namespace Zenletia.Support
 
 		public static long DateTimeToJavaTimestamp(DateTime datetime)
 		{
-			long timeStamp = (long)((datetime - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds * 1000);
-
-			return timeStamp;
+			return (long)((datetime - new DateTime(1970, 1, 1).ToLocalTime()).TotalSeconds * 1000);
 		}
 
 		public static bool IsIngameTutorial(TutorialType tutorialType)
@@ -839,10 +837,9 @@ namespace Zenletia.Support
 		public static Color ColorFromString(string color)
 		{
 			int argb = Int32.Parse(color.Replace("#", ""), System.Globalization.NumberStyles.HexNumber);
-			Color c = new Color(((argb >> 16) & 0xFF) / 255f,
+			return new Color(((argb >> 16) & 0xFF) / 255f,
 										((argb >> 8) & 0xFF) / 255f,
 										(argb & 0xFF) / 255f);
-			return c;
 		}
 
 		public static bool IsUserOwnedAllPetMaxiumLevel(string targetPetNumString)
@@ -1375,8 +1372,7 @@ namespace Zenletia.Support
 
 		public static GameObject AttachSpine(GameObject parent, string assetBundleName, string prefabName)
 		{
-			GameObject go = NGUITools.AddChild(parent, AssetBundleManager.instance.LoadFrom<GameObject>(assetBundleName, prefabName));
-			return go;
+			return NGUITools.AddChild(parent, AssetBundleManager.instance.LoadFrom<GameObject>(assetBundleName, prefabName));
 		}
 
 		public static bool IsAvailableMultiPhaseIngame()
@@ -1440,7 +1436,7 @@ namespace Zenletia.Support
 		public static void SetResolution(Camera camera)
 		{
 			float goalHeight = 0.5625f;
-			float volumeH = (float)Screen.width / (float)Screen.height;
+			float volumeH = (float)Screen.width / Screen.height;
 			float scaleH = volumeH / goalHeight;
 
 			if (scaleH <= 1)
@@ -1572,17 +1568,17 @@ namespace Zenletia.Support
 		
 		public static bool IsEnglishGameLanguage()
 		{
-			return GetGameLanguage() == GAME_LANGUAGE.ENGLISH ? true : false;
+			return GetGameLanguage() == GAME_LANGUAGE.ENGLISH;
 		}
 		
 		public static bool IsJapaneseGameLanguage()
 		{
-			return GetGameLanguage() == GAME_LANGUAGE.JAPANESE ? true : false;
+			return GetGameLanguage() == GAME_LANGUAGE.JAPANESE;
 		}
 		
 		public static bool IsChineseGameLanguage()
 		{
-			return GetGameLanguage() == GAME_LANGUAGE.CHINESE ? true : false;
+			return GetGameLanguage() == GAME_LANGUAGE.CHINESE;
 		}
 
 		public static string AESDecrypt256(string _Input, string _Key)
