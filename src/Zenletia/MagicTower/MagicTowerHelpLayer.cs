@@ -47,7 +47,5 @@ namespace Zenletia.MagicTower
 			{
 			});
 		}
-
-		private static System.Action bks;
 	}
 }

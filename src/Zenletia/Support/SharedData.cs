@@ -430,8 +430,6 @@ namespace Zenletia.Support
         [HideInInspector]
         public UserComebackInfo userComebackInfo;
 
-        private static Action<ApiErrorType> bay;
-
         [HideInInspector]
         public Dictionary<string, Product> products = new Dictionary<string, Product>();
 

@@ -79,8 +79,6 @@ namespace Zenletia.World
 		int normalPetSpinCoupon = 0;
 		int premiumPetSpinCoupon = 0;
 
-		private static Dictionary < string, int > bzz;
-
 		#region Initialize
 		/// <summary>
 		/// Parameters by position: product ID, close callback, already-gained pets and the no-retry

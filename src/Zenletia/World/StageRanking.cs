@@ -6,11 +6,6 @@ namespace Zenletia.World
 {
 	public class StageRanking : MonoBehaviour
 	{
-		/// <summary>
-		/// A tap swaps to the hit sprite and plays a sound. The normal body returns after 1 second.
-		/// </summary>
-		private static System.Action cct;
-
 		public GameObject worldBestExist;
 		public GameObject worldBestNotExist;
 		public UserProfileUI worldBestprofileUi;
