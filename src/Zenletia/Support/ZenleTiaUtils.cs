@@ -922,7 +922,7 @@ namespace Zenletia.Support
 			return false;
 		}
 
-		private static UserPet FindUserPet(List<UserPet> usetPets, int petNum)
+		private static UserPet FindUserPet(List<UserPet> userPets, int petNum)
 		{
 			List<UserPet> pets 	= SingletonGameobject<LocalInfo>.instance.User.ownPets;
 

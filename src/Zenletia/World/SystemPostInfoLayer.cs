@@ -273,21 +273,21 @@ namespace Zenletia.World {
                     }
                     //ペットスピンのチケット
                     if (_post.receivedAttachments != null && _post.receivedAttachments.Count > 0) {
-                        GoodsType tpyeList = GoodsType.NONE;
+                        GoodsType couponType = GoodsType.NONE;
                         int count = 0;
                         for (int i = 0; i < _post.receivedAttachments.Count; i++) {
                             // Amounts of every attachment of type 9 are summed into one premium
                             // pet-spin coupon popup; when none match, no popup appears.
                             if (_post.receivedAttachments[i].attachmentType == 9) {
-                                tpyeList = GoodsType.PREMIUM_PET_SPIN_COUPON;
+                                couponType = GoodsType.PREMIUM_PET_SPIN_COUPON;
                                 count += _post.receivedAttachments[i].amount;
                             }
                         }
 
-                        if (tpyeList == GoodsType.PREMIUM_PET_SPIN_COUPON) {
-                            Goods tipckets = new Goods(){goodsType = tpyeList,amount = count};
+                        if (couponType == GoodsType.PREMIUM_PET_SPIN_COUPON) {
+                            Goods coupons = new Goods(){goodsType = couponType,amount = count};
                             GameObject getItem = NGUITools.AddChild(_postLayer.gameObject, AssetBundleManager.instance.LoadFrom<GameObject>("world", "GetItemPopup", true));
-                            getItem.GetComponent<GetItemPopup>().ShowPopup(tipckets);
+                            getItem.GetComponent<GetItemPopup>().ShowPopup(coupons);
                         }
                     }
                 }
