@@ -624,13 +624,13 @@ public class IntroObject : MonoBehaviour {
     UISprite bgLogoObject_sprite = transform.Find("Background/Extras/Logo/Logo").GetComponent<UISprite>();
 
     string assetBundleName;
-    UIAtlas compColloAtlas_UIUI = AssetBundleManager.instance.LoadFrom<UIAtlas>("collabo", "CollaboUI2Atlas");
+    UIAtlas backgroundAtlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("collabo", "CollaboUI2Atlas");
     // The intro bundle is used when the collabo atlas is missing or the event value is 0.
     // Otherwise collabo artwork loads and the world entry is delayed.
-    if (compColloAtlas_UIUI == null || (int)ZenleTiaUtils.GetCollaboEventAvailable() == 0) {
+    if (backgroundAtlas == null || (int)ZenleTiaUtils.GetCollaboEventAvailable() == 0) {
       assetBundleName = "intro";
       Debug.Log("ASSET_BUNDLE_NAME_INTRO!!!!!!");
-      compColloAtlas_UIUI = AssetBundleManager.instance.LoadFrom<UIAtlas>("intro", "IntroDownloadAtlas");
+      backgroundAtlas = AssetBundleManager.instance.LoadFrom<UIAtlas>("intro", "IntroDownloadAtlas");
     } else {
       assetBundleName = "collabo";
       float delayTimer = 2.2f;
@@ -643,15 +643,15 @@ public class IntroObject : MonoBehaviour {
 
     // A missing atlas keeps the sprites' existing atlas. The background below likewise keeps its
     // texture when the bundle has none.
-    if (compColloAtlas_UIUI != null) {
-      bgMasterObject_sprite.atlas = compColloAtlas_UIUI;
-      bgBoarObject_sprite.atlas = compColloAtlas_UIUI;
-      bgLogoObject_sprite.atlas = compColloAtlas_UIUI;
+    if (backgroundAtlas != null) {
+      bgMasterObject_sprite.atlas = backgroundAtlas;
+      bgBoarObject_sprite.atlas = backgroundAtlas;
+      bgLogoObject_sprite.atlas = backgroundAtlas;
     }
 
-    Texture compColloAtlas_Background = AssetBundleManager.instance.LoadFrom<Texture>(assetBundleName, "li_bg_backimage");
-    if (compColloAtlas_Background != null) {
-      bgObject_texture.mainTexture = compColloAtlas_Background;
+    Texture backgroundTexture = AssetBundleManager.instance.LoadFrom<Texture>(assetBundleName, "li_bg_backimage");
+    if (backgroundTexture != null) {
+      bgObject_texture.mainTexture = backgroundTexture;
     }
 
     GameObject boar_SpinPrefab = AssetBundleManager.instance.LoadFrom<GameObject>(assetBundleName, "ZenleTiaSpinePrefab");

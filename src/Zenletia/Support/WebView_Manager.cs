@@ -37,14 +37,14 @@ namespace Zenletia.Support
 
         private Vector3 MarginY = new Vector3(0f, 0f, 0f);
         private int iLeft, iRight, iTop, iBottom;
-        private int OrinBottom;
+        private int originalBottom;
         new Camera camera;
 
         private string Current_Url, Pre_Url;
         private bool Start_Coroutine = false;
 
         /// <summary>
-        /// Must run before either page opener, because the margins and OrinBottom come from here.
+        /// Must run before either page opener, because the margins and originalBottom come from here.
         /// </summary>
         public void Init()
         {
@@ -68,7 +68,7 @@ namespace Zenletia.Support
             iRight = (int)(Screen.width - _screenRB.x);
             iBottom = System.Convert.ToInt32(_screenLT.y);
             // Kept so Close and Close_Click can undo the growth that each opener adds to iBottom.
-            OrinBottom = iBottom;
+            originalBottom = iBottom;
 
             Debug.Log("Initialize WebView_Manager");
 
@@ -134,7 +134,7 @@ namespace Zenletia.Support
 
             // Raises the bottom margin by the exit button's on-screen height so the page sits
             // clear of it. This runs on every call, including the early returns below, until a
-            // close resets it to OrinBottom.
+            // close resets it to originalBottom.
             iBottom += (int)(Mathf.Round(_screenRB.y) - Mathf.Round(_screenLT.y));
 
             // With no payment started, only the close panel is shown and no page is loaded.
@@ -433,7 +433,7 @@ namespace Zenletia.Support
                 m_CurProduct = null;
 
                 // Removes the close-button height that the openers added.
-                iBottom = OrinBottom;
+                iBottom = originalBottom;
 
                 Debug.Log("Current_Url : " + Current_Url);
                 Debug.Log("Pre_Url: " + Pre_Url);
@@ -466,7 +466,7 @@ namespace Zenletia.Support
 
             m_CurProduct = null;
 
-            iBottom = OrinBottom;
+            iBottom = originalBottom;
 
             SceneManager.instance.HideLoading();
         }
