@@ -246,30 +246,30 @@ namespace Zenletia.Game
         {
             // For each grade, the Enable object shows while the shown second is at or above the
             // grade, and Disable shows once it drops below.
-            for (int fori = 0; fori < timeGrade.Length; fori++)
+            for (int i = 0; i < timeGrade.Length; i++)
             {
-                if (time < timeGrade[fori])
+                if (time < timeGrade[i])
                 {
-                    if (deadLineEnable[fori])
+                    if (deadLineEnable[i])
                     {
-                        deadLineEnable[fori].SetActive(false);
+                        deadLineEnable[i].SetActive(false);
                     }
 
-                    if (deadLineDisable[fori])
+                    if (deadLineDisable[i])
                     {
-                        deadLineDisable[fori].SetActive(true);
+                        deadLineDisable[i].SetActive(true);
                     }
                 }
                 else
                 {
-                    if (deadLineEnable[fori])
+                    if (deadLineEnable[i])
                     {
-                        deadLineEnable[fori].SetActive(true);
+                        deadLineEnable[i].SetActive(true);
                     }
 
-                    if (deadLineDisable[fori])
+                    if (deadLineDisable[i])
                     {
-                        deadLineDisable[fori].SetActive(false);
+                        deadLineDisable[i].SetActive(false);
                     }
                 }
             }
@@ -372,10 +372,10 @@ namespace Zenletia.Game
             remainTimeLabel = SceneManager.instance.FindGameObject("Header/Normal/RemainTime/Text").GetComponent<UILabel>();
             plusTime = SceneManager.instance.FindGameObject("Header/Normal/PlusTime").GetComponent<PlusTime>();
 
-            for (int fori = 0; fori < deadLineEnable.Length; fori++)
+            for (int i = 0; i < deadLineEnable.Length; i++)
             {
-                deadLineEnable[fori] = SceneManager.instance.FindGameObject("Header/Normal/DeadLine/DeadLine" + (fori + 1) + "/Enable");
-                deadLineDisable[fori] = SceneManager.instance.FindGameObject("Header/Normal/DeadLine/DeadLine" + (fori + 1) + "/Disable");
+                deadLineEnable[i] = SceneManager.instance.FindGameObject("Header/Normal/DeadLine/DeadLine" + (i + 1) + "/Enable");
+                deadLineDisable[i] = SceneManager.instance.FindGameObject("Header/Normal/DeadLine/DeadLine" + (i + 1) + "/Disable");
             }
         }
 
@@ -431,21 +431,21 @@ namespace Zenletia.Game
             // and the marker arrays.
             float[] timeGradePos = new float[3];
 
-            for (int fori = 1; fori < timeGrade.Length; fori++)
+            for (int i = 1; i < timeGrade.Length; i++)
             {
                 // Markers 1 and 2 sit where their second falls on the gauge, 14 units to the left,
                 // never below 0. The math runs in int before the float store, so it truncates:
                 // grade 30 of 60 gives (29*292/60)-14 = 141-14 = 127. Index 0 is skipped and keeps
                 // its scene position.
-                timeGradePos[fori] = ((timeGrade[fori] - 1) * GAUGE_MAX / totalTime) - 14;
+                timeGradePos[i] = ((timeGrade[i] - 1) * GAUGE_MAX / totalTime) - 14;
 
-                if (timeGradePos[fori] < 0)
+                if (timeGradePos[i] < 0)
                 {
-                    timeGradePos[fori] = 0;
+                    timeGradePos[i] = 0;
                 }
 
-                deadLineEnable[fori].transform.localPosition = new Vector3(timeGradePos[fori], 1f, 0);
-                deadLineDisable[fori].transform.localPosition = new Vector3(timeGradePos[fori], 1f, 0);
+                deadLineEnable[i].transform.localPosition = new Vector3(timeGradePos[i], 1f, 0);
+                deadLineDisable[i].transform.localPosition = new Vector3(timeGradePos[i], 1f, 0);
             }
         }
 
