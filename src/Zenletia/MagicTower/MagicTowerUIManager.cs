@@ -396,11 +396,11 @@ namespace Zenletia.MagicTower
 			}
 			else
 			{
-				TweenAlpha ata = _openArea.GetComponent<TweenAlpha>();
-				ata.enabled = true;
-				ata.onFinished.Clear();
-				ata.SetOnFinished(new EventDelegate(() => {
-					ata.enabled = false;
+				TweenAlpha fadeOut = _openArea.GetComponent<TweenAlpha>();
+				fadeOut.enabled = true;
+				fadeOut.onFinished.Clear();
+				fadeOut.SetOnFinished(new EventDelegate(() => {
+					fadeOut.enabled = false;
 				
 					_openAreaDim.SetActive(false);
 					_openArea.SetActive(false);
@@ -412,13 +412,13 @@ namespace Zenletia.MagicTower
 						callback();
 				}));
 				
-				ata.ResetToBeginning();
-				ata.from = 1f;
-				ata.to = 0f;
-				ata.duration = 0.3f;
-				ata.method = UITweener.Method.EaseIn;
-				ata.tweenGroup = 1;
-				ata.PlayForward();
+				fadeOut.ResetToBeginning();
+				fadeOut.from = 1f;
+				fadeOut.to = 0f;
+				fadeOut.duration = 0.3f;
+				fadeOut.method = UITweener.Method.EaseIn;
+				fadeOut.tweenGroup = 1;
+				fadeOut.PlayForward();
 			}
 		}
 
@@ -583,10 +583,10 @@ namespace Zenletia.MagicTower
 
 			float nPos = -wrapContentUi.itemSize * currentPage;
 			
-			ScrollViewHelper svh = ScrollViewHelper.Begin(scrollUi.gameObject ,new Vector3(0f , nPos),1f);
-			svh.onFinished = callback;
-			svh.onMove = moveCallback;
-			svh.interval = duration;
+			ScrollViewHelper scrollHelper = ScrollViewHelper.Begin(scrollUi.gameObject ,new Vector3(0f , nPos),1f);
+			scrollHelper.onFinished = callback;
+			scrollHelper.onMove = moveCallback;
+			scrollHelper.interval = duration;
 		}
 
 		void OnInitializeItem(GameObject go, int wrapIndex, int realIndex)

@@ -24,21 +24,21 @@ namespace Zenletia.MagicTower
 
 		public static ScrollViewHelper Begin(GameObject go, Vector3 pos, float strength)
 		{
-			ScrollViewHelper svh = go.GetComponent<ScrollViewHelper>();
-			if (svh == null)
+			ScrollViewHelper scrollHelper = go.GetComponent<ScrollViewHelper>();
+			if (scrollHelper == null)
 			{
-				svh = go.AddComponent<ScrollViewHelper>();
+				scrollHelper = go.AddComponent<ScrollViewHelper>();
 			}
-			svh.scrollView = go.GetComponent<UIScrollView>();
-			svh.start = go.transform.localPosition;
-			svh.target = pos;
-			svh.strength = strength;
-			svh.interval = 0f;
-			svh.elapsed = 0f;
-			svh.onFinished = null;
-			svh.onMove = null;
-			svh.enabled = true;
-			return svh;
+			scrollHelper.scrollView = go.GetComponent<UIScrollView>();
+			scrollHelper.start = go.transform.localPosition;
+			scrollHelper.target = pos;
+			scrollHelper.strength = strength;
+			scrollHelper.interval = 0f;
+			scrollHelper.elapsed = 0f;
+			scrollHelper.onFinished = null;
+			scrollHelper.onMove = null;
+			scrollHelper.enabled = true;
+			return scrollHelper;
 		}
 
 		void Update()
