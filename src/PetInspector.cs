@@ -1004,14 +1004,14 @@ public class PetInspector
 
     private PetSkill _adoptSkill(PetSkillMeta psm)
     {
-        PetSkill psi = new PetSkill ();
-        psi.baseFactor = psm.baseFactor;
-        psi.skillType = psm.skillType;
-        psi.levelFactor = psm.levelFactor;
-        psi.spriteName = "prep_pet_inc_01";
-        psi.description = this.GetPetSkillDescription(psi.skillType);
+        PetSkill petSkill = new PetSkill ();
+        petSkill.baseFactor = psm.baseFactor;
+        petSkill.skillType = psm.skillType;
+        petSkill.levelFactor = psm.levelFactor;
+        petSkill.spriteName = "prep_pet_inc_01";
+        petSkill.description = this.GetPetSkillDescription(petSkill.skillType);
 
-        return psi;
+        return petSkill;
     }
 
     public string GetPetSkillDescription(PET_SKILL_TYPE petSkillType)

@@ -96,9 +96,9 @@ namespace Zenletia.Support.Bundle
 				TLog.Log("start to preload asset bundles... assetBundleInfo count: ", SharedData.instance.assetBundleInfos.Count.ToString());
 			}
 
-			foreach( AssetBundleInfo abi in SharedData.instance.assetBundleInfos )
+			foreach( AssetBundleInfo bundleInfo in SharedData.instance.assetBundleInfos )
 			{
-				string fileName = this.GetAssetBundleFileName(abi.bundleName);
+				string fileName = this.GetAssetBundleFileName(bundleInfo.bundleName);
 				if( this.bundleFilesToDelete.Contains(fileName) )
 					continue;
 				if( this.assetBundles.Find((a) => { return (a.name == fileName); }) != null )
@@ -106,7 +106,7 @@ namespace Zenletia.Support.Bundle
 
 				if( this.preloadBundleInfos == null )
 					this.preloadBundleInfos = new Queue<AssetBundleInfo>();
-				this.preloadBundleInfos.Enqueue(abi);
+				this.preloadBundleInfos.Enqueue(bundleInfo);
 			}
 
 			if( this.preloadBundleInfos != null )
@@ -129,19 +129,19 @@ namespace Zenletia.Support.Bundle
 		public List<AssetBundleInfo> GetExpiredAssetBundleInfos()
 		{
 			List<AssetBundleInfo> expiredAssetBundleInfos = new List<AssetBundleInfo>();
-			foreach( AssetBundleInfo abi in SharedData.instance.assetBundleInfos )
+			foreach( AssetBundleInfo bundleInfo in SharedData.instance.assetBundleInfos )
 			{
 				// A bundle never recorded reads as version 0, so it counts as expired unless the
 				// server also reports version 0.
-				int savedVersion = PlayerPrefs.GetInt(abi.bundleName, 0);
-				string localFileFullName = this.GetAssetBundleLocalFileFullPath(abi.bundleName);
+				int savedVersion = PlayerPrefs.GetInt(bundleInfo.bundleName, 0);
+				string localFileFullName = this.GetAssetBundleLocalFileFullPath(bundleInfo.bundleName);
 				long fileSize = FileDownloader.GetFilesize(localFileFullName);
 
 				// The checksum is compared against the local file size, so a missing or truncated
 				// file counts as expired even when the saved version matches.
-				if( fileSize != abi.checksum || abi.version != savedVersion )
+				if( fileSize != bundleInfo.checksum || bundleInfo.version != savedVersion )
 				{
-					expiredAssetBundleInfos.Add(abi);
+					expiredAssetBundleInfos.Add(bundleInfo);
 				}
 			}
 			return expiredAssetBundleInfos;
@@ -153,9 +153,9 @@ namespace Zenletia.Support.Bundle
 		/// </summary>
 		public void SetAssetBundleInfos()
 		{
-			foreach( AssetBundleInfo abi in SharedData.instance.assetBundleInfos )
+			foreach( AssetBundleInfo bundleInfo in SharedData.instance.assetBundleInfos )
 			{
-				PlayerPrefs.SetInt(abi.bundleName, abi.version);
+				PlayerPrefs.SetInt(bundleInfo.bundleName, bundleInfo.version);
 				PlayerPrefs.Save();
 			}
 		}
@@ -413,8 +413,8 @@ namespace Zenletia.Support.Bundle
 				return;
 			}
 
-			AssetBundleInfo abi = this.preloadBundleInfos.Dequeue();
-			string bundleFileName = this.GetAssetBundleFileName(abi.bundleName);
+			AssetBundleInfo bundleInfo = this.preloadBundleInfos.Dequeue();
+			string bundleFileName = this.GetAssetBundleFileName(bundleInfo.bundleName);
 			// This path is built from the already lower-cased name. That is harmless because
 			// GetAssetBundleFileName lower-cases again.
 			string bundleFullPath = this.GetAssetBundleLocalFileFullPath(bundleFileName);
