@@ -137,18 +137,18 @@ namespace Zenletia.Game
                 infiniteBlocks.Clear();
             }
 
-            foreach (var gobj in battleFriends)
+            foreach (var friendObject in battleFriends)
             {
-                if (!gobj)
+                if (!friendObject)
                 {
                     continue;
                 }
-                if (!gobj.activeInHierarchy)
+                if (!friendObject.activeInHierarchy)
                 {
                     continue;
                 }
 
-                var bf = gobj.GetComponent<BattleFriend>();
+                var bf = friendObject.GetComponent<BattleFriend>();
                 if (bf)
                 {
                     bf.Clear();
@@ -1204,14 +1204,14 @@ namespace Zenletia.Game
             {
                 fromTransform = footer.transform.Find("BlockPlus/Icon");
 
-                foreach (var bobj in battleFriends)
+                foreach (var friendObject in battleFriends)
                 {
-                    if (!bobj.activeInHierarchy)
+                    if (!friendObject.activeInHierarchy)
                     {
                         continue;
                     }
 
-                    var bf = bobj.GetComponent<BattleFriend>();
+                    var bf = friendObject.GetComponent<BattleFriend>();
                     if (bf.mid != attackerId)
                     {
                         toTransforms.Add(bf.transform);
@@ -1259,15 +1259,15 @@ namespace Zenletia.Game
                 GameObject effectPrefab = amIAttacker ? plusBlockEffectPrefab : plusBlockBeingAttackedEffectPrefab;
 
                 GameObject effectObj = NGUITools.AddChild(effectParentTransform.gameObject, effectPrefab);
-                var oma = effectObj.GetOrAddCompopent<ObjectMoveAnim>();
-                if (oma == null)
+                var moveAnim = effectObj.GetOrAddCompopent<ObjectMoveAnim>();
+                if (moveAnim == null)
                 {
                     TLog.LogWarning("invalid effect prefab... need ObjectMoveAnim component. prefab name: ", effectPrefab.name);
                     countChecker.ActionDone();
                     continue;
                 }
 
-                oma.Move(fromTransform, eachToTransform, onPlayDone: () =>
+                moveAnim.Move(fromTransform, eachToTransform, onPlayDone: () =>
                 {
                     countChecker.ActionDone();
                 });
@@ -1278,14 +1278,14 @@ namespace Zenletia.Game
         {
             if (!string.IsNullOrEmpty(mid) && battleFriends != null)
             {
-                foreach (var bobj in battleFriends)
+                foreach (var friendObject in battleFriends)
                 {
-                    if (!bobj.activeInHierarchy)
+                    if (!friendObject.activeInHierarchy)
                     {
                         continue;
                     }
 
-                    var bf = bobj.GetComponent<BattleFriend>();
+                    var bf = friendObject.GetComponent<BattleFriend>();
                     if (bf.mid == mid)
                     {
                         return bf;
