@@ -11,20 +11,20 @@ public class LV1_RQChanger : MonoBehaviour
 	void Start ()
     {
         //taget 이하에 모든 컴포넌트를 돌면서 Renderer가 있고 머터리얼이 있는 경우 renderQueue 값 설정
-        Transform[] mTransList = GetComponentsInChildren<Transform>();
-        foreach (Transform mTrans in mTransList)
+        Transform[] transforms = GetComponentsInChildren<Transform>();
+        foreach (Transform t in transforms)
         {
-            MeshRenderer rderer = mTrans.gameObject.GetComponent<MeshRenderer>();
-            ParticleSystemRenderer rderer2 = mTrans.gameObject.GetComponent<ParticleSystemRenderer>();
+            MeshRenderer meshRenderer = t.gameObject.GetComponent<MeshRenderer>();
+            ParticleSystemRenderer particleRenderer = t.gameObject.GetComponent<ParticleSystemRenderer>();
 
-            if (rderer != null && rderer.sharedMaterial != null)
+            if (meshRenderer != null && meshRenderer.sharedMaterial != null)
             {
-                rderer.sharedMaterial.renderQueue = RenderQueue;
+                meshRenderer.sharedMaterial.renderQueue = RenderQueue;
             }
 
-            if (rderer2 != null && rderer2.sharedMaterial != null)
+            if (particleRenderer != null && particleRenderer.sharedMaterial != null)
             {
-                rderer2.sharedMaterial.renderQueue = RenderQueue;
+                particleRenderer.sharedMaterial.renderQueue = RenderQueue;
             }
         }
     }
