@@ -174,8 +174,8 @@ namespace Zenletia.Game
 		{
 			// Sharing needs a logged-in user, so a guest is asked to switch first.
 			SingletonGameobject<SNS>.instance.SwitchToLoginUserIfGuest (() => {
-				string ment = string.Format(ScriptLocalization.Get("Text.ShareCompanion.Question"), result.companion.GetDisplayName(false, false), result.companionShareReward.amount.ToString());
-				SceneManager.instance.ShowPopup(PopupLayer.PopupType.CONFIRM, SceneManager.HidePrevLayerType.NONE, ment, UIWidget.Pivot.Left, ()=> {
+				string question = string.Format(ScriptLocalization.Get("Text.ShareCompanion.Question"), result.companion.GetDisplayName(false, false), result.companionShareReward.amount.ToString());
+				SceneManager.instance.ShowPopup(PopupLayer.PopupType.CONFIRM, SceneManager.HidePrevLayerType.NONE, question, UIWidget.Pivot.Left, ()=> {
 					// Money is saved before the request so the reward can be compared afterwards.
 					ClientEvents.SaveMoneyDataBeforeAction();
 					SingletonGameobject<CFaceBook_Manager>.instance.m_Caught_Friends_Name = result.companion.displayName;
@@ -192,8 +192,8 @@ namespace Zenletia.Game
 		
 		private void ShareFriendMessageSuccess()
 		{
-			string ment = string.Format(ScriptLocalization.Get("Text.ShareCompanion.Success"), result.companionShareReward.amount.ToString());
-			SceneManager.instance.ShowPopup(PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, ment, UIWidget.Pivot.Left, ()=>{
+			string message = string.Format(ScriptLocalization.Get("Text.ShareCompanion.Success"), result.companionShareReward.amount.ToString());
+			SceneManager.instance.ShowPopup(PopupLayer.PopupType.GENERAL, SceneManager.HidePrevLayerType.NONE, message, UIWidget.Pivot.Left, ()=>{
 				// Both popup buttons close the layer, so the flow always moves on after a share.
 				Close();
 			}, ()=>{

@@ -1020,11 +1020,11 @@ namespace Zenletia.World
 					DateTime end = ZenleTiaUtils.JavaTimeStampToDateTime(SharedData.instance.episodeInfo.specialEpisode.end);
 					DateTime now = DateTime.Now;
 
-					double b2n = (now - begin).TotalMilliseconds;
-					double b2e = (end - now).TotalMilliseconds;
+					double msSinceBegin = (now - begin).TotalMilliseconds;
+					double msUntilEnd = (end - now).TotalMilliseconds;
 
 					// Shown only while now lies strictly between begin and end, using local time.
-					showSpecialEpisodePopup = 0 < b2n && 0 < b2e;
+					showSpecialEpisodePopup = 0 < msSinceBegin && 0 < msUntilEnd;
 				}
 				
 				if (showSpecialEpisodePopup)
