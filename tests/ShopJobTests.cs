@@ -131,6 +131,8 @@ public class ShopJobTests : PlayerRun
         Transform result = GameObject.Find("UI Root/Layers/LuckyBagResultLayer/Result").transform;
         Assert.Equal(new[] { "Lv.1", "x500" }, new[] { result.Find("RewardPet/Grid").GetChild(1).Find("PetInfo/Level").GetComponent<UILabel>().text,
             result.Find("RewardItem/Grid").GetChild(1).Find("Amount").GetComponent<UILabel>().text });
+        // The pet's picture came from the bundle as the texture asked for.
+        Assert.NotNull(result.Find("RewardPet/Grid").GetChild(1).Find("PetInfo/Icon").GetComponent<UITexture>().mainTexture);
         // The mystery box: 3 diamonds paid, its prize drawn (the seeded draw's fourth: 5 diamonds) and given; the spin's
         // button, the tongs' "finishlight" event, the reveal shows the prize.
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/MysterySpinResultLayer") != null, 25f));

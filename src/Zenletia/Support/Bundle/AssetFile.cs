@@ -190,7 +190,7 @@ namespace Zenletia.Support.Bundle
         /// 에셋번들 안에 있는 에셋을 비동기적으로 로드함.
         /// onEnd 콜백으로 로드된 에셋을 반환. 에셋을 load할수 없다면 널을 반환
         /// </summary>
-        public void LoadAssetAsync<T>(MonoBehaviour monoBehaviour, string objectName, Action<T> onEnd) where T : UnityEngine.Object
+        public void LoadAssetAsync<T>(MonoBehaviour monoBehaviour, string objectName, Action<T> onEnd, Type type = null) where T : UnityEngine.Object
         {
             if (assetBundle == null)
             {
@@ -200,9 +200,9 @@ namespace Zenletia.Support.Bundle
             }
 
             // The asynchronous path neither reads nor fills the prefabs cache, and requests only
-            // type T with no untyped fallback.
+            // the given type (else T) with no untyped fallback.
             monoBehaviour.StartCoroutine(
-                StartToLoadAssetAsync<T>(objectName,
+                StartToLoadAssetAsync<T>(objectName, type,
                 (Object obj) =>
                 {
                     T convertObject = ConvertObject<T>(obj);
@@ -216,9 +216,9 @@ namespace Zenletia.Support.Bundle
                 }));
         }
 
-        private IEnumerator StartToLoadAssetAsync<T>(string objectName, Action<Object> onEnd)
+        private IEnumerator StartToLoadAssetAsync<T>(string objectName, Type type, Action<Object> onEnd)
         {
-            AssetBundleRequest findObject = assetBundle.LoadAssetAsync(objectName, typeof(T));
+            AssetBundleRequest findObject = assetBundle.LoadAssetAsync(objectName, type ?? typeof(T));
             yield return findObject;
 
             onEnd(findObject.asset);

@@ -152,7 +152,7 @@ namespace Zenletia.Support.Bundle
 							RemoveAsyncBundleLoadFilesIfExistInList(bundleName, false);
 						}
 						this.asyncRemoveBundleFiles.Clear();
-					});
+					}, info.type);
 			}
 
 			this.loadAsyncFileCoroutine = null;
