@@ -139,6 +139,7 @@ public class CollectionsJobTests : PlayerRun
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureMainLayer/InfoPanel/ContainerGuage/Level"));
         // The inventory holds the player's two treasures.
         Assert.True(Player.RunUntil(() => Label("UI Root/Layers/TreasureInventoryLayer/Body/ScrollView/Grid/2/Piece") == "1/6", 6f));
+        // The tutorial's close hid it itself; the room gives it no callback.
         Assert.Null(GameObject.Find("UI Root/Layers/TreasureTutorialLayer"));
         Assert.True(Player.RunUntil(() => GameObject.Find("UI Root/Layers/TreasureMainLayer") == null, 8f));
 

@@ -48,8 +48,7 @@ namespace Zenletia.World
 			if (ZenleTiaUtils.IsShowedTreasureTutorial())
 				return;
 			ZenleTiaUtils.SetShowedTreasureTutorial(true);
-			// The tutorial only calls back on its close: the callback hides it.
-			SceneManager.instance.ShowLayer("TreasureTutorialLayer", SceneManager.HidePrevLayerType.NONE, new object[] { new System.Action(() => SceneManager.instance.HideLayer()) });
+			SceneManager.instance.ShowLayer("TreasureTutorialLayer", SceneManager.HidePrevLayerType.NONE, new object[] { null });
 		}
 
 		private void OnClickTab(int nIndex)

@@ -130,8 +130,7 @@ namespace Zenletia.World
             // skip the restore.
             Zenletia.Support.ZenleTiaUtils.SetShowedTreasureTutorial(true);
 
-            if (CBClose != null)
-                CBClose();
+            SceneManager.instance.HideLayer(CBClose);
         }
 
         private void BackTutorial()
