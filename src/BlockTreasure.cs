@@ -41,8 +41,7 @@ public class BlockTreasure : MonoBehaviour
 				spriteAnimation.namePrefix = string.Format("sblock_treasure_{0}_", this.spriteNameDictionary[SharedData.instance.ingameTreasureBoxType] );
 			}
 
-			// destroyedEffect is set only when a box type exists. Otherwise Destroyed passes null
-			// to AddChild.
+			// destroyedEffect is set only when a box type exists; Destroyed shows it only then.
 			destroyedEffect = AssetBundleManager.instance.LoadFrom<GameObject>("ingame", "BlockTreasureDestroyEffect");
 			destroyedEffect.SetActive(false);
 		}
@@ -54,12 +53,11 @@ public class BlockTreasure : MonoBehaviour
 	/// </summary>
 	public void Destroyed(GameObject parent, Transform pet, bool firstBlock)
 	{
-		GameObject obj = NGUITools.AddChild(parent.transform.parent.gameObject, this.destroyedEffect);
-		obj.transform.localPosition = parent.transform.localPosition;
-		BlockTreasureDestroyEffect destroyEffect = obj.GetComponent<BlockTreasureDestroyEffect>();
-
 		if (SharedData.instance.ingameTreasureBoxType != TreasureBoxType.NONE)
 		{
+			GameObject obj = NGUITools.AddChild(parent.transform.parent.gameObject, this.destroyedEffect);
+			obj.transform.localPosition = parent.transform.localPosition;
+			BlockTreasureDestroyEffect destroyEffect = obj.GetComponent<BlockTreasureDestroyEffect>();
 			destroyEffect.ShowAnimation(SharedData.instance.ingameTreasureBoxType);
 		}
 		
@@ -80,10 +78,13 @@ public class BlockTreasure : MonoBehaviour
 				return;
 			}
 
-			GameObject obj2 = NGUITools.AddChild(pet.parent.gameObject, this.destroyedEffect);
-			obj2.transform.localPosition = gameObject.transform.localPosition;
-			BlockTreasureDestroyEffect destroyEffect2 = obj2.GetComponent<BlockTreasureDestroyEffect>();
-			destroyEffect2.ShowAnimation(SharedData.instance.ingameTreasureBoxType, false);
+			if (this.destroyedEffect != null)
+			{
+				GameObject obj2 = NGUITools.AddChild(pet.parent.gameObject, this.destroyedEffect);
+				obj2.transform.localPosition = gameObject.transform.localPosition;
+				BlockTreasureDestroyEffect destroyEffect2 = obj2.GetComponent<BlockTreasureDestroyEffect>();
+				destroyEffect2.ShowAnimation(SharedData.instance.ingameTreasureBoxType, false);
+			}
 
 			effect1.SetActive(true);
 			effect2.SetActive(true);
